@@ -1,0 +1,50 @@
+using DALLALIN.RENRIRA.Android.Model;
+using System;
+
+namespace DALLALIN.RENRIRA.Android.Model
+{
+    /// <summary>
+    /// 查询参数
+    /// </summary>
+    public class ReportSaleSummaryBrandParam
+    {
+        /// <summary>
+        /// begin and end set the range. brandId narrows it to one brand.
+        /// </summary>
+        public DateTime begin { get; set; }
+        public DateTime end { get; set; }
+        public string brandId { get; set; }
+
+    }
+    /// <summary>
+    /// 统计数据
+    /// </summary>
+    public class ReportSaleSummaryBrandData
+    {
+        /// <summary>
+        /// Rows are identified only by brandName; there is no code field.
+        /// </summary>
+        public string brandName { get; set; }
+
+        public decimal quantity { get; set; }
+
+        public decimal giftQuantity { get; set; }
+
+        public decimal returnQuantity { get; set; }
+
+        public decimal subQuantity { get; set; }
+
+        public decimal baseTotalAmount { get; set; }
+
+        public decimal totalReceivableAmount { get; set; }
+
+        public decimal totalDiscountAmount { get; set; }
+
+        public decimal returnAmount { get; set; }
+
+        public decimal subAmount { get; set; }
+
+        public decimal costgiftAmount { get; set; }
+
+     }
+}

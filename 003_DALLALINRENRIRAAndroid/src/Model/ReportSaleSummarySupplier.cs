@@ -1,0 +1,49 @@
+using DALLALIN.RENRIRA.Android.Model;
+using System;
+
+namespace DALLALIN.RENRIRA.Android.Model
+{
+    /// <summary>
+    /// 查询参数
+    /// </summary>
+    public class ReportSaleSummarySupplierParam
+    {
+        /// <summary>
+        /// begin and end set the range. supplierId narrows it to one supplier.
+        /// </summary>
+        public DateTime begin { get; set; }
+        public DateTime end { get; set; }
+        public string supplierId { get; set; }
+
+    }
+    /// <summary>
+    /// 统计数据
+    /// </summary>
+    public class ReportSaleSummarySupplierData
+    {
+        /// <summary>
+        /// The quantity and amount columns are the same as in the other sale summaries.
+        /// </summary>
+        public string supplierNo { get; set; }
+        public string supplierName { get; set; }
+        public decimal quantity { get; set; }
+
+        public decimal giftQuantity { get; set; }
+
+        public decimal returnQuantity { get; set; }
+
+        public decimal subQuantity { get; set; }
+
+        public decimal baseTotalAmount { get; set; }
+
+        public decimal totalReceivableAmount { get; set; }
+
+        public decimal totalDiscountAmount { get; set; }
+
+        public decimal returnAmount { get; set; }
+
+        public decimal subAmount { get; set; }
+
+        public decimal costgiftAmount { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+using Android.App;
+using Android.Runtime;
+
+namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor;
+
+[Application]
+public class MainApplication : MauiApplication
+{
+	/// <summary>
+	/// JNI constructor the Android runtime uses to create the application from a Java handle.
+	/// </summary>
+	public MainApplication(IntPtr handle, JniHandleOwnership ownership)
+		: base(handle, ownership)
+	{
+	}
+
+	protected override MauiApp CreateMauiApp() => MauiProgram.CreateMauiApp();
+}

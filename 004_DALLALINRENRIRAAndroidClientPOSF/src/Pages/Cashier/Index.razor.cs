@@ -1,0 +1,343 @@
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.Options;
+using Microsoft.JSInterop;
+using DALLALIN.RENRIRA.Android.Business;
+using DALLALIN.RENRIRA.Android.Business.DataServices;
+using DALLALIN.RENRIRA.Android.Business.EventsManager;
+using DALLALIN.RENRIRA.Android.Business.Utils;
+using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components;
+using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Platforms.Android;
+using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
+using DALLALIN.RENRIRA.Android.Common;
+using DALLALIN.RENRIRA.Android.Common.Encrypt;
+using DALLALIN.RENRIRA.Android.Common.Extensions;
+using DALLALIN.RENRIRA.Android.Common.NetWork;
+using DALLALIN.RENRIRA.Android.Common.PosModelLibrary;
+using DALLALIN.RENRIRA.Android.Common.ScaleClib;
+using DALLALIN.RENRIRA.Android.Model;
+using DALLALIN.RENRIRA.Android.Model.CommonApi;
+using DALLALIN.RENRIRA.Android.Model.DataModels;
+using DALLALIN.RENRIRA.Android.Model.DataModels.Requests;
+using DALLALIN.RENRIRA.Android.Model.DataModels.Responses;
+using DALLALIN.RENRIRA.Android.Model.Enums;
+using DALLALIN.RENRIRA.Android.Model.PermissionUtils;
+using System;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier.Components;
+using DALLALIN.RENRIRA.Android.Common.DataUtils;
+using System.Collections.Generic;
+using DALLALIN.RENRIRA.Android.Business.BusinessDataCache;
+using DALLALIN.RENRIRA.Android.Model.Encrypt;
+using System.Runtime.Intrinsics.Arm;
+using System.Net.Http.Json;
+
+namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
+{
+    [Route("/index")]
+    public partial class Index : BasePage, IDisposable
+    {
+        private bool _scaningFlag = false;
+        private List<ProductExt> products;
+        private List<ProductExt> allProducts;
+        private OrderObject orderObject;
+        private OrderItem selectedOrderItem;
+        private ProductCategory subSelectedCategory;
+        private ProductCategory mainCategorySelected;
+        private List<ProductCategory> subCategorys;
+        private Member member;
+        private bool _weightResult2UnitJin;
+        private bool _contactToMainProduct;
+        private ScanKeyManager scanKeyManager;
+        private decimal changeAmount;
+        private decimal realPayAmount;
+        private decimal needPayAmount;
+        private int gdNum;
+        private Timer timer;
+        private WeightControl weightComp;
+        private KeyboardComp keyboard;
+        private decimal weightRoundPrice;
+        private bool steelyardEnable;
+        private Worker salesTemp;
+        public TransparentEventArgs _transparentEventArgs;
+        private bool productChangeTask;
+        private bool AIHashInited;
+        private string keyData;
+        private bool isOnlyClearSearchText;
+
+        public void Dispose()
+        {
+            // Every Listen made in OnInitializedAsync is removed here; a handler left registered
+            // would keep calling into a disposed page.
+            EventsManager.MsgEvent.RemoveListener("AISteelyard_Inited", AISteelyardInitedNotify);
+            EventsManager.MsgEvent.RemoveListener(BusinessConsts.MEMBER_INFO_CHANGE, MemberInfoChangeNotify);
+            EventsManager.MsgEvent.RemoveListener(BusinessConsts.MEMBER_INFO_CHANGE2, MemberInfoChangeNotify);
+            EventsManager.MsgEvent.RemoveListener(BusinessConsts.MEMBER_INFO_USED, UsedMemberInfoNotify);
+            EventsManager.MsgEvent.RemoveListener("product:change", ProductDataSourceChange);
+            EventsManager.MsgEvent.RemoveListener("cashier:menuaction", OnMenuActionExecute);
+            EventsManager.MsgEvent.RemoveListener("setting:change", SettingChanged);
+            // Pairs with InitEngine in OnInitializedAsync.
+            WeightUtils.Instance.CloseEngine();
+            if (scanKeyManager != null)
+            {
+                scanKeyManager.UnBindCallback();
+            }
+
+            if (timer != null)
+            {
+                // The returned task is not awaited, so a callback already queued may still run
+                // during disposal.
+                timer.DisposeAsync();
+            }
+        }
+        #region button event
+
+        protected override async Task OnAfterRenderAsync(bool firstRender)
+        {
+            if (firstRender)
+            {
+                // Registered once on first render only, since repeating it on every render would
+                // register the handler again.
+                await JSRuntime.InvokeVoidAsync("registerKeyboardNoFocus");
+                // Runs after the first render so the grid exists; with no items the selection is
+                // cleared with null.
+                await SetCutItem(this.orderObject.Items?.FirstOrDefault());
+            }
+            await base.OnAfterRenderAsync(firstRender);
+        }
+
+        #endregion
+
+        #region methods
+        protected override async Task OnInitializedAsync()
+        {
+            LogUtil.Info("商品收银-桌面商品收银页开始进入");
+            WeightUtils.Instance.InitEngine();
+            this.allProducts = await ProductApi.GetAllWithDepotByScaleFlag();
+
+            await RefereshProductList();
+
+            this.members = await MemberApi.GetSelectList();
+
+            // Status 99 with page size 3 fetches the latest matching orders; only the first row is
+            // loaded into the cashier when any exist.
+            this.orders = await OrderApi.GetPaging(new Android.Model.DataModels.Requests.GetPagingRequest() { PageIndex = 1, PageSize = 3, Status = 99 });
+            if ((orders?.TotalCount ?? 0) > 0)
+            {
+                InternalDataAdapter(orders.Rows[0]);
+            }
+
+            // The first tick fires immediately, then every 30 seconds; the callback only marshals
+            // onto the renderer, and its task is discarded so the timer thread does not wait.
+            this.timer = new Timer(state => _ = Timer_CallBack(state), null, TimeSpan.Zero, TimeSpan.FromSeconds(30));
+
+            // Listeners are registered after the initial data is loaded, so notifications cannot
+            // act on a page whose products or order are still null.
+            EventsManager.MsgEvent.Listen(BusinessConsts.MEMBER_INFO_CHANGE, MemberInfoChangeNotify);
+            EventsManager.MsgEvent.Listen(BusinessConsts.MEMBER_INFO_CHANGE2, MemberInfoChangeNotify);
+            EventsManager.MsgEvent.Listen(BusinessConsts.MEMBER_INFO_USED, UsedMemberInfoNotify);
+            EventsManager.MsgEvent.Listen("product:change", ProductDataSourceChange);
+            EventsManager.MsgEvent.Listen("cashier:menuaction", OnMenuActionExecute);
+            EventsManager.MsgEvent.Listen("AISteelyard_Inited", AISteelyardInitedNotify);
+
+            EventsManager.MsgEvent.Listen("setting:change", SettingChanged);
+            try
+            {
+                // A missing or unreadable setting is ignored here; RefreshBySetting below reads it
+                // again and logs its own failures.
+                _weightResult2UnitJin = BusinessDataCache.Cache.GlobalConfigBoolValue("steelyard_unit_use_jin", false);
+            }
+            catch { }
+
+            await RefreshBySetting();
+
+            LogUtil.Info("商品收银-桌面商品收银页已经进入");
+        }
+
+        public async Task<bool> LoadNetwork()
+        {
+            if (!BusinessConsts.Online)
+            {
+                await AlertDialog.ShowInfoMessage("网络异常，请检查网络连接");
+                return false;
+            }
+            return true;
+        }
+
+        private async Task Timer_CallBack(object state)
+        {
+            await InvokeAsync(() =>
+            {
+            });
+        }
+        protected async Task SettingChanged(object sender, MsgEventArgs args)
+        {
+            await this.RefreshBySetting();
+        }
+
+        /// <summary>
+        /// 刷新界面根据当前设置
+        /// </summary>
+        /// <returns></returns>
+        public async Task RefreshBySetting()
+        {
+
+            try
+            {
+                _weightResult2UnitJin = BusinessDataCache.Cache.GlobalConfigBoolValue("steelyard_unit_use_jin", false);
+
+                this.TrainingModeChange();
+            }
+            catch (Exception ex)
+            {
+                LogUtil.Error(ex, "刷新设置发生异常");
+            }
+            // Keeps the method awaitable even though all work above is synchronous.
+            await Task.CompletedTask;
+        }
+        protected Task MemberInfoChangeNotify(object sender, MsgEventArgs args)
+        {
+            return base.InvokeAsync(async () =>
+            {
+                // Payloads that are not a Member are ignored.
+                var m = args.Data as Member;
+                if (m != null)
+                {
+                    await this.ApplyMember(m);
+                }
+            });
+        }
+
+        Task AISteelyardInitedNotify(object sender, MsgEventArgs args)
+        {
+            this.AIHashInited = true;
+            // The event may arrive off the render thread, so the redraw is marshalled through
+            // InvokeAsync and not awaited.
+            base.InvokeAsync(this.StateHasChanged);
+            return Task.CompletedTask;
+        }
+
+        protected Task UsedMemberInfoNotify(object sender, MsgEventArgs args)
+        {
+            return base.InvokeAsync(async () =>
+            {
+
+                // An order that already carries a member is never re-priced by a member-used
+                // notification.
+                if (orderObject.Member != null)
+                {
+                    return;
+                }
+
+
+                // Only a Tuple of Member and OrderObject is handled; any other payload leaves the
+                // current order untouched.
+                var data = args.Data as Tuple<Member, OrderObject>;
+                if (data != null)
+                {
+                    await this.ApplyMember(data.Item1);
+                    // Snapshot of the cashier's own order, restored after the settle order has
+                    // been evaluated, so the broadcast copy and the on-screen order stay separate
+                    // objects.
+                    var tempObj = ObjectCopyUtil.DeepCloneByEmit<OrderObject>(this.orderObject);
+                    this.orderObject = ObjectCopyUtil.DeepCloneByEmit<OrderObject>(data.Item2);
+                    // Receivable amount of the incoming order before the member is applied, used
+                    // to detect whether applying the member raised it.
+                    decimal receiveAmount = this.orderObject.ReceivableAmount;
+                    // The member is applied a second time because orderObject has just been
+                    // replaced by the clone; the first call acted on the cashier's previous order.
+                    await this.ApplyMember(data.Item1);
+
+                    // If the member made the order more expensive, e.g. receivable 100 before and
+                    // 105 after, the item list is reset from the original order's items.
+                    if (this.orderObject.ReceivableAmount > receiveAmount)
+                    {
+                        orderObject.Items.Clear();
+                        orderObject.Items.AddRange(data.Item2.Items);
+                        //重新加载桌面菜
+                        await this.UpdateGridAllRow();
+                    }
+                    // Settle listeners receive the member-applied clone, not tempObj, because the
+                    // swap back happens only after this send.
+                    MsgEvent.Send(BusinessConsts.SETTLE_ORDER_CHANGE, orderObject);
+
+                    this.orderObject = tempObj;
+                    await this.UpdateGridAllRow();
+                }
+            });
+        }
+        /// <summary>
+        /// 产品数据有变化，更新列表
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="args"></param>
+        protected Task ProductDataSourceChange(object sender, MsgEventArgs args)
+        {
+            LogUtil.Info(">>>>>>>>>>> 收到商品变动消息通知");
+            return base.InvokeAsync(RefereshProductList);
+        }
+        /// <summary>
+        /// 快捷菜单操作 
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="args"></param>
+        protected Task OnMenuActionExecute(object sender, MsgEventArgs args)
+        {
+            var kCode = ModuleKeyCode.None;
+            // An unparsable payload leaves kCode as None and the action is skipped.
+            Enum.TryParse(args.Data.ToStr(), out kCode);
+
+            if (kCode != ModuleKeyCode.None)
+            {
+                // Fire-and-forget: the event sender does not wait for the menu action to finish.
+                base.InvokeAsync(async () =>
+                {
+                    await this.MenuAction(kCode, DALLALIN.RENRIRA.Android.Business.Utils.PermissionUtils.GetModulePermission(kCode));
+                });
+            }
+            return Task.CompletedTask;
+        }
+
+
+
+
+        private async Task OnMenuMouseDown(Module e)
+        {
+            try
+            {
+                // A null permission code is passed on as an empty string.
+                var permission = string.IsNullOrEmpty(e.PermissionCode) ? "" : e.PermissionCode;
+                ModuleKeyCode kCode = ModuleKeyCode.None;
+                Enum.TryParse(e.KeyCode, out kCode);
+                // KeyData is kept only for None_561, so the action can read it from the field.
+                if (kCode == ModuleKeyCode.None_561 && !string.IsNullOrEmpty(e.KeyData.ToString()))
+                {
+                    keyData = e.KeyData.ToString();
+                }
+                await this.MenuAction(kCode, permission);
+            }
+            catch (MessageException mex)
+            {
+                await AlertDialog.ShowErrorMessage(mex.Message);
+            }
+        }
+
+
+        private async Task ShowKeyboard()
+        {
+            await Task.CompletedTask;
+            // Tapping toggles the keyboard; a keyboard that is not yet bound is ignored.
+            if (this.keyboard != null)
+            {
+                this.keyboard.IsOpened = !this.keyboard.IsOpened;
+            }
+        }
+        protected override bool ShouldRender()
+        {
+            return base.ShouldRender();
+        }
+        #endregion
+    }
+
+}

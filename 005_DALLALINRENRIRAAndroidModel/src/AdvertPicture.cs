@@ -1,0 +1,104 @@
+using Newtonsoft.Json;
+using SQLite;
+namespace DALLALIN.RENRIRA.Android.Model
+{
+    /// <summary>
+    /// 广告图片
+    /// </summary>
+    [Serializable]
+    [JsonObject(MemberSerialization.OptIn)]
+    [Table("pos_advert_picture")]
+    public class AdvertPicture : BaseEntity
+    {
+        /// <summary>
+        /// 租户ID
+        /// </summary>
+        [JsonProperty(PropertyName = "tenantId")]
+        [Column("tenantId")]
+        public string TenantId { get; set; }
+
+        /// <summary>
+        /// 排序号
+        /// </summary>
+        [JsonProperty(PropertyName = "orderNo")]
+        [Column("orderNo")]
+        public int OrderNo { get; set; }
+
+        /// <summary>
+        /// 宽度
+        /// </summary>
+        [JsonProperty(PropertyName = "width")]
+        [Column("width")]
+        public int Width { get; set; }
+
+        /// <summary>
+        /// 高度
+        /// </summary>
+        [JsonProperty(PropertyName = "height")]
+        [Column("height")]
+        public int Height { get; set; }
+
+        /// <summary>
+        /// 图片名称
+        /// </summary>
+        [JsonProperty(PropertyName = "name")]
+        [Column("name")]
+        public string Name { get; set; }
+
+        /// <summary>
+        /// 存储类型
+        /// 网络：uri
+        /// </summary>
+        [JsonProperty(PropertyName = "storageType")]
+        [Column("storageType")]
+        public string StorageType { get; set; }
+
+        /// <summary>
+        /// 存储地址
+        /// </summary>
+        [JsonProperty(PropertyName = "storageAddress")]
+        [Column("storageAddress")]
+        public string StorageAddress { get; set; }
+
+        /// <summary>
+        /// 状态
+        /// 0：不启用
+        /// 1：启用
+        /// </summary>
+        [JsonProperty(PropertyName = "isEnable")]
+        [Column("isEnable")]
+        public int IsEnable { get; set; }
+
+        /// <summary>
+        /// 删除标记
+        /// 0：正常
+        /// 1：删除
+        /// 
+        /// 该字段仅用于客户端软删除标记，更新和新增对该字段无效果
+        /// </summary>
+        [JsonProperty(PropertyName = "isDelete")]
+        [Column("isDelete")]
+        public int IsDelete { get; set; }
+
+        /// <summary>
+        /// 备用字段1   
+        /// </summary>
+        [JsonProperty(PropertyName = "ext1")]
+        [Column("ext1")]
+        public string Ext1 { get; set; }
+
+        /// <summary>
+        /// 	备用字段2
+        /// </summary>
+        [JsonProperty(PropertyName = "ext2")]
+        [Column("ext2")]
+        public string Ext2 { get; set; }
+
+        /// <summary>
+        /// 备用字段3
+        /// </summary>
+        [JsonProperty(PropertyName = "ext3")]
+        [Column("ext3")]
+        public string Ext3 { get; set; }
+    }
+}
