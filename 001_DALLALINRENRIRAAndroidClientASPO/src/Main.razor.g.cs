@@ -75,7 +75,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor
 
         private Task OnErrorHandleAsync(ILogger log, Exception ex)
         {
-            Console.WriteLine($"[OnErrorHandleAsync]{ex}");
+            System.Console.WriteLine($"[OnErrorHandleAsync]{ex}");
             LogUtil.Error(ex, "未处理的异常");
             return Task.CompletedTask;
         }

@@ -1,5 +1,6 @@
 using DALLALIN.RENRIRA.Android.Business;
 using System.Text;
+using Microsoft.Maui.Controls;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor
 {

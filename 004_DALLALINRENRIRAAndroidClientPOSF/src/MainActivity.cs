@@ -12,6 +12,7 @@ using DALLALIN.RENRIRA.Android.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Microsoft.Maui;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor;
 

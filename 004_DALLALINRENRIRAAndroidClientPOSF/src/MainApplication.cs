@@ -1,5 +1,7 @@
 using Android.App;
 using Android.Runtime;
+using Microsoft.Maui;
+using Microsoft.Maui.Hosting;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor;
 

@@ -14,6 +14,7 @@ using DALLALIN.RENRIRA.Android.Common;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using View = Android.Views.View;
+using Microsoft.Maui.Controls;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor;
 

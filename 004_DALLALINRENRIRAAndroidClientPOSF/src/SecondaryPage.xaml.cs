@@ -1,6 +1,7 @@
 using Microsoft.AspNetCore.Components.WebView;
 using Microsoft.JSInterop;
 using System.Diagnostics.CodeAnalysis;
+using Microsoft.Maui.Controls;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor;
 

@@ -6,5 +6,9 @@ namespace DALLALIN.RENRIRA.Android.Model;
 public enum FileType
 {
     F = 0,
-    D = 1
+    D = 1,
+    // 调用方使用的名称（同值别名或新值）
+    文件夹 = D,
+    文件 = F,
+
 }

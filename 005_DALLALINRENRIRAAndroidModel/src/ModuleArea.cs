@@ -10,5 +10,12 @@ public enum ModuleArea
     更多 = 3,
     其他 = 4,
     支付 = 5,
-    支付方式 = 6
+    支付方式 = 6,
+    // 调用方使用的名称（同值别名或新值）
+    Cashier = 904,
+    fixemain = 903,
+    shortcutcls = 902,
+    Left = 900,
+    System = 901,
+
 }

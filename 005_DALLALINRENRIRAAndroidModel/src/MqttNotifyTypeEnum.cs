@@ -36,5 +36,12 @@ public enum MqttNotifyTypeEnum
     点餐通知 = 23,
     企迈订单通知 = 24,
     企迈堂食订单通知 = 25,
-    有效期通知 = 26
+    有效期通知 = 26,
+    // 调用方使用的名称（同值别名或新值）
+    Null = None,
+    StoreNotifyMsg = 门店消息通知,
+    WeidianOrderNotify = 微店订单通知,
+    TakeoutOrderNotify = 美团订单通知,
+    P30Voice = 900,
+
 }

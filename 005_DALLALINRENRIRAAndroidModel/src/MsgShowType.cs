@@ -18,5 +18,8 @@ public enum MsgShowType
     /// <summary>
     ///     toast
     /// </summary>
-    toast = 2
+    toast = 2,
+    // 调用方使用的名称（同值别名或新值）
+    TOP = toast,
+
 }

@@ -23,5 +23,17 @@ public enum PayChannelEnum
     /// <summary>
     ///     会员卡消费
     /// </summary>
-    会员卡消费 = 11
+    会员卡消费 = 11,
+    // 调用方使用的名称（同值别名或新值）
+    None = 无,
+    N = 无,
+    UNKNOW = 无,
+    Unknown = 无,
+    AggregatePay = 聚好付,
+    LORRATEC = 聚好付,
+    会员卡 = 会员卡消费,
+    MemberCard = 会员卡消费,
+    银豹 = 900,
+    百富ScanPayV3 = 901,
+
 }

@@ -1,4 +1,3 @@
-using RENRIRAKit;
 
 namespace DALLALIN.RENRIRA.Android.Model
 {

@@ -28,5 +28,10 @@ public enum PrintPortType
     /// <summary>
     ///     蓝牙
     /// </summary>
-    蓝牙 = 6
+    蓝牙 = 6,
+    // 调用方使用的名称（同值别名或新值）
+    SerialPort = 串口,
+    NET = 网口,
+    Bluetooth = 蓝牙,
+
 }

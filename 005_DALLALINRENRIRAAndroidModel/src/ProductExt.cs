@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.Core.Extensions;
 using Newtonsoft.Json;
 using SQLite;
 using System;

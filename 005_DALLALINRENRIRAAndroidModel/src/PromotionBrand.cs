@@ -62,6 +62,12 @@ namespace DALLALIN.RENRIRA.Android.Model
         [Column("brandId")]
         public string BrandId { get; set; }
         /// <summary>
+        /// 品牌类型（2：类别+品牌混合折扣）
+        /// </summary>
+        [JsonProperty(PropertyName = "brandType")]
+        [Column("brandType")]
+        public int BrandType { get; set; }
+        /// <summary>
         /// 满足数量条件
         /// </summary>
         [JsonProperty(PropertyName = "lowerQuantityLimit")]

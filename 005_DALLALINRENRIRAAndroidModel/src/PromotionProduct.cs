@@ -69,6 +69,18 @@ namespace DALLALIN.RENRIRA.Android.Model
         [Column("lowerQuantityLimit")]
         public decimal LowerQuantityLimit { get; set; }
         /// <summary>
+        /// 数量上限
+        /// </summary>
+        [JsonProperty(PropertyName = "upperQuantityLimit")]
+        [Column("upperQuantityLimit")]
+        public decimal UpperQuantityLimit { get; set; }
+        /// <summary>
+        /// 数量上限比较方式
+        /// </summary>
+        [JsonProperty(PropertyName = "up")]
+        [Column("up")]
+        public Consts.FU Up { get; set; }
+        /// <summary>
         /// 优惠价
         /// </summary>
         [JsonProperty(PropertyName = "specialPrice")]

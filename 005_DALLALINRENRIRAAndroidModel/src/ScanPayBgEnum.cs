@@ -14,5 +14,12 @@ public enum ScanPayBgEnum
     成功 = 4,
     失败 = 5,
     超时 = 6,
-    银联云闪付 = 7
+    银联云闪付 = 7,
+    // 调用方使用的名称（同值别名或新值）
+    Init = 默认,
+    Paying = 默认,
+    Succ = 成功,
+    Fail = 失败,
+    Disconnection = 超时,
+
 }

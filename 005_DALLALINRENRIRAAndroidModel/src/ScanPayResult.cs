@@ -1,4 +1,3 @@
-using RENRIRAKit;
 using System;
 
 namespace DALLALIN.RENRIRA.Android.Model

@@ -9,5 +9,12 @@ public enum SmallPayTypeEnum
     /// Zero is FirstWhole.
     /// </summary>
     FirstWhole = 0,
-    FirstSmallChange = 1
+    FirstSmallChange = 1,
+    // 调用方使用的名称（同值别名或新值）
+    Cash = FirstWhole,
+    Member = FirstSmallChange,
+    FullAmount = FirstWhole,
+    Auto = 900,
+    Human = 901,
+
 }

@@ -76,5 +76,37 @@ public enum SteelyardBrandEnum
     /// <summary>
     ///     迪宝G系列
     /// </summary>
-    迪宝G系列 = 23
+    迪宝G系列 = 23,
+    // 调用方使用的名称（同值别名或新值）
+    ps1x = 顶尖PS1X,
+    pby = 顶尖PBX,
+    PBX = 顶尖PBX,
+    pbxz = 顶尖PBX一秤主动发,
+    PBXYiCheng = 顶尖PBX一秤主动发,
+    cas_PRPlus = 凯士PRPLUS404,
+    CasPRPLUS_CasPRPLUS = 凯士PRPLUS404,
+    cas_PingZheng = 凯士PRPLUS216,
+    CasPRPLUS_kalixiPRPLUS = 凯士PRPLUS216,
+    adsp = 耐克斯ADSP,
+    ADSP = 耐克斯ADSP,
+    dhAcs = 大华ACS,
+    DHACS = 大华ACS,
+    DHACS1A = 大华ACS一A系列,
+    dhDb = 大华地磅,
+    dhAcs_30_Ab = 大华ACS一30Ab,
+    DHACS1A_30AB = 大华ACS一30Ab,
+    dhAcs_30_A = 900,
+    DHACS1A_A30Ab = dhAcs_30_A,
+    dhTcs_Ab = 大华TCS一300Ab,
+    DHTCS1A_300Ab = 大华TCS一300Ab,
+    yt = 映拓,
+    ytxy = 901,
+    jiyutcs = 建宇tcs一15,
+    dbg = 迪宝G系列,
+    DBG = 迪宝G系列,
+    DeBaoUIp67 = 902,
+    DHIP67 = 903,
+    DHKeHu = 904,
+    Precia = 905,
+
 }

@@ -19,5 +19,11 @@ public enum TakeoutOrderStatus
     已完成 = 5,
     已退单 = 6,
     待自提 = 11,
-    退货申请 = 12
+    退货申请 = 12,
+    // 调用方使用的名称（同值别名或新值）
+    Null = NONE,
+    NoAccept = 待接单,
+    已发货 = 待收货,
+    已接单 = 待发货,
+
 }

@@ -20,5 +20,27 @@ public enum ViceNotifyType
     CLOSEPAYSCANCODE, //关闭会员卡支付二维码
 
     SHOWMARKETPAYSCANCODE,//显示市场码二维码
-    CLOSEMARKETPAYSCANCODE,//关闭市场码二维码
+    CLOSEMARKETPAYSCANCODE,
+    // 调用方使用的名称（同值别名或新值）
+    AddOrder = 902,
+    ORDER = 903,
+    CLEAN = 904,
+    DeleteItem = 905,
+    AddItem = 906,
+    NewProduct = 907,
+    ChangeOrderItem = 908,
+    OrderItem = 909,
+    orderItem = 910,
+    ChangeOrderItemAmount = 911,
+    updateOrder = 912,
+    ActionOrder = 913,
+    RefreshListAmount = 914,
+    SUMMARY = 915,
+    ChangeGiftAmount = 916,
+    RefreshListAndGift = 917,
+    MEMBER = 918,
+    ORDER_QRCODE = 919,
+    首页显示 = 900,
+    首页聚焦扫码 = 901,
+//关闭市场码二维码
 }

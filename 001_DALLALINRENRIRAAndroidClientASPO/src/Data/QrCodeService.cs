@@ -37,7 +37,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Data
 
             if (!tenantCode.IsNullOrEmpty() && vals[1] != tenantCode)
             {
-                throw Common.MessageException.GetException("非本商家二维码");
+                throw MessageException.GetException("非本商家二维码");
             }
 
             var wks = BusinessDataCache.Cache.GetWorker(vals[3], true);

@@ -35,7 +35,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
             await InvokeInLoading(async () =>
             {
                 // Guards against a second tap starting another check while one is running; the
-                // flag is cleared in finallyFun, so an error or early return never leaves it
+                // flag is cleared in finallyAction, so an error or early return never leaves it
                 // stuck.
                 if (isUpgradeChecking) return;
                 isUpgradeChecking = true;
@@ -60,7 +60,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
                 {
                     await AlertDialog.ShowInfoMessage("当前已是最新版本了");
                 }
-            }, null, finallyFun: () =>
+            }, null, finallyAction: () =>
             {
                 isUpgradeChecking = false;
                 return Task.CompletedTask;

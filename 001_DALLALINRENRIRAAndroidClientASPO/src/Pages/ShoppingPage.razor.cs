@@ -294,7 +294,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
             ThrowMsgExIF(payMode == null, "请出示微信或支付宝付款码");
 
             var payLogId = SnowFlakeUtil.GetId().ToString();
-            var result = await OnLinePayBusiness.Instance.OnLinePay(OnLinePayBusTypeEnum.ASPosPayment, orderObject.TradeNo,
+            var result = await OnLinePayBusiness.Instance.OnLinePay(OnLinePayBusTypeEnum.销售, orderObject.TradeNo,
                 payLogId, inputVal, orderObject.ReceivableAmount, payMode);
 
             if (result.Status == OrderStaus.PaySuccess)
@@ -337,7 +337,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
                     // reached.
                     _leaveTimes--;
                     var res = await OnLinePayBusiness.Instance.OnLinePayQuery(onlinePayLogId);
-                    Console.WriteLine($"OnPayQuery，onlinePayLogId:{onlinePayLogId}");
+                    System.Console.WriteLine($"OnPayQuery，onlinePayLogId:{onlinePayLogId}");
                     if (res.Status == OrderStaus.PaySuccess)
                     {
                         await OnPaySuccess(res);
@@ -364,7 +364,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
         /// <param name="payResult"></param>
         private async Task OnPayFailed(OnlinePayResultVModel payResult)
         {
-            Console.WriteLine(
+            System.Console.WriteLine(
                 $"OnPayFailed，onlinePayLogId:{payResult.OnlinePayLogId},status:{payResult.Status},msg:{payResult.PayMsg}");
 
             // Only final results mark the log as Failure. A log that is still Paying or WaitInput
@@ -372,7 +372,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
             if (!new List<OrderStaus>() { OrderStaus.Paying, OrderStaus.WaitInput }.Contains(payResult.Status))
             {
                 await OnLinePayLogBusiness.Instance.UpdatePayLogPayStatus(payResult.OnlinePayLogId,
-                    OnLinePayPayStatusEnum.Failure, payResult.PayMsg);
+                    OnLinePayPayStatusEnum.失败, payResult.PayMsg);
             }
 
             // Always throws. Callers treat this as the end of the payment attempt, and the
@@ -386,10 +386,10 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
         /// <param name="payResult"></param>
         private async Task OnPaySuccess(OnlinePayResultVModel payResult)
         {
-            Console.WriteLine($"OnPaySuccess，onlinePayLogId:{payResult.OnlinePayLogId}");
+            System.Console.WriteLine($"OnPaySuccess，onlinePayLogId:{payResult.OnlinePayLogId}");
 
             await OnLinePayLogBusiness.Instance.UpdatePayLogPayStatus(payResult.OnlinePayLogId,
-                OnLinePayPayStatusEnum.Succeed, payResult.PayMsg, payResult.ThirdPayNo);
+                OnLinePayPayStatusEnum.成功, payResult.PayMsg, payResult.ThirdPayNo);
     
             var scanPayResult = GetScanPayResult(payResult);
             
@@ -406,7 +406,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
                 TradeNo = payResult.BusNo,
                 PayNo = payResult.PayNo,
                 PaidAmount = payResult.PayAmount,
-                PayChannel = PayChannelEnum.AggregatePay, 
+                PayChannel = PayChannelEnum.聚好付, 
                 PayType = payResult.PayMode.No,
                 ChannelNo = payResult.ThirdPayNo,
                 VoucherNo = payResult.ThirdPayNo,
@@ -462,20 +462,20 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
             // or an open offline log queries as paid.
             var isNeedPay = true;
             var payLogs =
-                (await OnLinePayLogUtils.QueryPayLogRecord(OnLinePayBusTypeEnum.ASPosPayment,orderObject.TradeNo))
+                (await OnLinePayLogBusiness.Instance.QueryPayLogRecord(OnLinePayBusTypeEnum.销售,orderObject.TradeNo))
                 .Where(x =>
-                    x.PayStatus !=  OnLinePayPayStatusEnum.Failure && (x.PayTypeNo == "05" ||
+                    x.PayStatus !=  OnLinePayPayStatusEnum.失败 && (x.PayTypeNo == "05" ||
                                                                        x.PayTypeNo == "04"))
                 .ToList();
             if (!payLogs.IsNullOrEmpty())
             {
-                var paySuccessLog = payLogs.Where(x => x.PayStatus == OnLinePayPayStatusEnum.Succeed).FirstOrDefault();
+                var paySuccessLog = payLogs.Where(x => x.PayStatus == OnLinePayPayStatusEnum.成功).FirstOrDefault();
                 if (paySuccessLog == null)
                 {
                     // Only an Initial log whose quote status is Offline is queried again. Other
                     // open logs do not block a new payment.
                     var isWaitingPay = payLogs.Where(x =>
-                        x.PayStatus == OnLinePayPayStatusEnum.Initial &&
+                        x.PayStatus == OnLinePayPayStatusEnum.初始 &&
                         x.QuoteStatus == OnlinePayQuoteStatusEnum.Offline).FirstOrDefault();
                     if (isWaitingPay != null)
                     {
@@ -501,12 +501,12 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
         {
             var isSuccess = false;
             var payLogs =
-                (await OnLinePayLogUtils.QueryPayLogRecord(OnLinePayBusTypeEnum.ASPosPayment,orderObject.TradeNo))
+                (await OnLinePayLogBusiness.Instance.QueryPayLogRecord(OnLinePayBusTypeEnum.销售,orderObject.TradeNo))
                 .Where(x => x.PayTypeNo == "05" || x.PayTypeNo == "04")
                 .ToList();
             if (!payLogs.IsNullOrEmpty())
             {
-                var paySuccessLog = payLogs.Where(x => x.PayStatus == OnLinePayPayStatusEnum.Succeed).FirstOrDefault();
+                var paySuccessLog = payLogs.Where(x => x.PayStatus == OnLinePayPayStatusEnum.成功).FirstOrDefault();
                 if (paySuccessLog == null)
                 {
                     foreach (var opayLog in payLogs)
@@ -547,7 +547,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
         {
             var onlinePayLogId = log.Id;
             var result = await OnLinePayBusiness.Instance.OnLinePayQuery(onlinePayLogId);
-            Console.WriteLine($"DoCheckOnlineForOnlinePay，onlinePayLogId:{onlinePayLogId}，status:{result.Status},msg:{result.PayMsg}");
+            System.Console.WriteLine($"DoCheckOnlineForOnlinePay，onlinePayLogId:{onlinePayLogId}，status:{result.Status},msg:{result.PayMsg}");
             // Only PaySuccess and PayFailure update the log. Any other status leaves it as it is
             // and returns false.
             if (result.Status == OrderStaus.PaySuccess)
@@ -555,7 +555,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
                 // The updated log is used to build the pay result, so the third-party number set
                 // here is carried into the order's pay record.
                 log = await OnLinePayLogBusiness.Instance.UpdatePayLogPayStatus(result.OnlinePayLogId,
-                    OnLinePayPayStatusEnum.Succeed,
+                    OnLinePayPayStatusEnum.成功,
                     result.PayMsg, result.ThirdPayNo);
                 var scanPayResult = OnLinePayLogBusiness.Instance.TransPaylog2ScanPay(log);
                 await PaySuccessCallback(scanPayResult);
@@ -565,7 +565,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
             else if (result.Status == OrderStaus.PayFailure)
             {
                 await OnLinePayLogBusiness.Instance.UpdatePayLogPayStatus(result.OnlinePayLogId,
-                    OnLinePayPayStatusEnum.Failure, result.PayMsg);
+                    OnLinePayPayStatusEnum.失败, result.PayMsg);
                 return false;
             }
             else
@@ -798,11 +798,11 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
                     // CheckIsNeedPay found an existing success, because that path finishes the
                     // order itself.
                     NavigationManager.NavigateTo("/pay-success/" + orderObject.Id);
-                    Console.WriteLine("正常结账");
+                    System.Console.WriteLine("正常结账");
                 },() =>
                 {
                     orderObject = orderCopyBeforeSettle; 
-                    Console.WriteLine("异常结账");
+                    System.Console.WriteLine("异常结账");
                     return Task.CompletedTask;
                 },null, "支付中，请稍后...");
             }
@@ -869,7 +869,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
         /// <exception cref="MsgException"></exception>
         private async Task DoInsert(string inputVal)
         {
-            var posCanSaleProducts = ProductBusiness.Instance.GetASPosCanSaleProduct();
+            var posCanSaleProducts = ProductBusiness.Instance.GetPosCanSaleProduct();
             if (!posCanSaleProducts.IsNullOrEmpty())
             {
                 //获取13位条码标识

@@ -152,7 +152,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
             {
                 await InvokeInLoading(async () =>
                 {
-                    return await orderBusiness.NewOrderObject();
+                    return orderBusiness.NewOrderObject();
                 });
 
                 NavigationManager.NavigateTo("shopping");
@@ -191,7 +191,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
                 // A member without a default card cannot shop as a member, so the lookup counts as
                 // failed.
                 ThrowMsgExIF(member.DefaultCard == null, "当前会员没有卡");
-                return await orderBusiness.NewOrderObject(member);
+                return orderBusiness.NewOrderObject(member);
             }) != null)
             {
                 NavigationManager.NavigateTo("shopping");

@@ -23,7 +23,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Shared
                 // The order is written to the power-off file before it becomes the current order,
                 // so if the write throws, orderObject keeps its previous value and null is
                 // returned.
-                orderBusiness.WritePowerOffOrderFile(obj);
+                orderBusiness.WritePowerOffOrderFile(obj?.Id, obj);
                 orderObject = obj;
                 StateHasChanged();
             });
@@ -44,7 +44,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Shared
             bool isOk = await InvokeInLoading(async () =>
             {
                 var obj = await func.Invoke();
-                orderBusiness.WritePowerOffOrderFile(obj);
+                orderBusiness.WritePowerOffOrderFile(obj?.Id, obj);
                 orderObject = obj;
                 StateHasChanged();
             });

@@ -10,7 +10,7 @@ namespace VelviNix
         /// Base address shared by every endpoint below; it carries no trailing slash because each
         /// path is appended as "/Trade/..." or "/Activity/...".
         /// </summary>
-        private const string defaultGeteway = "https://pay.payment.example/v1.1";
+        public static string defaultGeteway { get; set; } = "https://pay.payment.example/v1.1";
 
         /// <summary>
         /// JS支付接口

@@ -78,8 +78,7 @@ namespace VelviNix
                     }
                     errorDetail = ex.ToString();
                 }
-                // "throw ex" resets the stack trace, unlike the bare throw below.
-                throw ex;
+                throw;
             }
             catch (Exception ex)
             {
@@ -153,7 +152,7 @@ namespace VelviNix
                     }
                     errorDetail = ex.ToString();
                 }
-                throw ex;
+                throw;
             }
             catch (Exception ex)
             {

@@ -242,8 +242,8 @@ namespace DALLALIN.RENRIRA.Android.Business
             // static default adapter.
             if (OperatingSystem.IsAndroidVersionAtLeast(32))
             {
-                var context = Android.App.Application.Context;
-                var bluetoothManager = context.GetSystemService(Android.Content.Context.BluetoothService) as BluetoothManager;
+                var context = global::Android.App.Application.Context;
+                var bluetoothManager = context.GetSystemService(global::Android.Content.Context.BluetoothService) as BluetoothManager;
                 defaultAdapter = bluetoothManager!.Adapter;
             }
             else

@@ -74,6 +74,22 @@ namespace DALLALIN.RENRIRA.Android.Business
 
         public static bool IsUseVelviNix { get; set; } = false;
         /// <summary>
+        /// 后台接口地址（签名请求）；启动时可改
+        /// </summary>
+        public static string ApiUrl { get; set; } = "https://api.backend.example/router/rest";
+        /// <summary>
+        /// 后台扩展接口地址（registextend、ruok，不签名）
+        /// </summary>
+        public static string ApiUrlExtend { get; set; } = "https://api.backend.example/router/extend";
+        /// <summary>
+        /// 后台文件上传地址
+        /// </summary>
+        public static string ApiUploadUrl { get; set; } = "https://api.backend.example/router/upload";
+        /// <summary>
+        /// 班次状态：未交班
+        /// </summary>
+        public const int SHIFT_STATUS_0 = 0;
+        /// <summary>
         /// Public key used by the card pay flow. Keep the value intact as one Base64 string,
         /// because any edited character makes it unusable.
         /// </summary>

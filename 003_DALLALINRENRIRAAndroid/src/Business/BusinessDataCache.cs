@@ -5,11 +5,8 @@ using System.Linq;
 using System.Threading.Tasks;
 
 using DALLALIN.RENRIRA.Android.Common;
-using DALLALIN.RENRIRA.Android.DataService;
 using DALLALIN.RENRIRA.Android.Model;
-using DALLALIN.RENRIRA.Android.Model.ApiResp;
 using DALLALIN.RENRIRA.Android.Model.DataModels;
-using DALLALIN.RENRIRA.Android.Business.MqttMessages;
 using DALLALIN.RENRIRA.Android.Business.Apis;
 using DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer;
 

@@ -3,7 +3,6 @@ using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;
 using DALLALIN.RENRIRA.Android.Model.DataModels;
 using DALLALIN.RENRIRA.Android.Model.VModels.Api;
-using DALLALIN.RENRIRA.Android.Model.VModels.Biz;
 
 namespace DALLALIN.RENRIRA.Android.Business
 {

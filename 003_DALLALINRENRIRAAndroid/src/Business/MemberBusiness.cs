@@ -74,7 +74,7 @@ namespace DALLALIN.RENRIRA.Android.Business
         /// </summary>
         /// <param name="cardNo"></param>
         /// <returns></returns>
-        public string GetMemberCardNoShow(string cardFaceNo, string cardNo, string mobileNo, string cardMedium = null)
+        public string GetMemberCardNoShow(string cardFaceNo, string cardNo, string mobileNo = null, string cardMedium = null)
         {
             var memberNo = cardFaceNo;
             if (string.IsNullOrEmpty(memberNo))

@@ -1,7 +1,5 @@
-using CommunityToolkit.Maui.Views;
 using Microsoft.Maui.Devices;
 using MQTTnet;
-using MQTTnet.Client;
 using MQTTnet.Protocol;
 using Newtonsoft.Json;
 using DALLALIN.RENRIRA.Android.Business.Apis;
@@ -21,6 +19,15 @@ namespace DALLALIN.RENRIRA.Android.Business
 {
     public class MqttJob : BaseJob
     {
+        /// <summary>
+        /// MQTT服务器地址；启动时可改
+        /// </summary>
+        public static string BrokerHost { get; set; } = "mqtt.broker.example";
+        /// <summary>
+        /// MQTT服务器端口
+        /// </summary>
+        public static int BrokerPort { get; set; } = 1883;
+
         private static IMqttClient? _mqttClient;
 
         private List<string> _topics = new List<string>();
@@ -68,7 +75,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             if (_mqttClient == null || !_mqttClient.IsConnected)
             {
                 _isConnecting = true;
-                var factory = new MqttFactory();
+                var factory = new MqttClientFactory();
                 if (_mqttClient == null)
                 {
                     _mqttClient = factory.CreateMqttClient();
@@ -80,7 +87,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 {
                     string clientId = $"renrira-aspos-{AndroidHelper.GetDeviceId()}-{BusinessConsts.TenantId}-{BusinessConsts.StoreNo}-{BusinessConsts.PosNo}";
                     var options = new MqttClientOptionsBuilder()
-                        .WithTcpServer("mqtt.broker.example", 1883)
+                        .WithTcpServer(BrokerHost, BrokerPort)
                         .WithClientId(clientId)
                         .Build();
                     // 连接
@@ -156,7 +163,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             {
                 string topic = e.ApplicationMessage.Topic;
 
-                string body = Encoding.UTF8.GetString(e.ApplicationMessage.PayloadSegment);
+                string body = e.ApplicationMessage.ConvertPayloadToString();
 
                 Console.WriteLine("接收Mqtt消息，topic:" + topic + "，body:" + body);
                 await OnReceivedMessage(topic, body);
@@ -219,7 +226,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             {
                 if (!string.IsNullOrEmpty(data))
                 {
-                    MsgEvent.Send("store:notify");
+                    MsgEvent.Send("store:notify", null);
                     LogUtil.Info("发送门店消息通知成功");
                 }
             }

@@ -2,7 +2,6 @@ using System.Linq.Expressions;
 using DALLALIN.RENRIRA.Android.Business.Utils;
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Common.Attributes;
-using DALLALIN.RENRIRA.Android.DbService;
 using DALLALIN.RENRIRA.Android.Model;
 using DALLALIN.RENRIRA.Android.Model.VModels;
 using SQLite;
@@ -45,7 +44,7 @@ public class OnLinePayBusiness : BaseBusiness
     {
         // The local log row is written before the provider is called, so an attempt is on record
         // even if the call throws or the app stops mid-payment.
-        string onlinePayLogId = OnLinePayLogUtils.SaveNewPayLog(busType, busNo, payNo, payAmount, 0, authCode, PayChannelEnum.聚好付, payMode.No, payMode.Name, DateTimeExtend.ToDateTimeString(DateTime.Now), "");
+        string onlinePayLogId = await OnLinePayLogBusiness.Instance.SaveNewPayLog(busType, busNo, payNo, payAmount, 0, authCode, PayChannelEnum.聚好付, payMode.No, payMode.Name, DateTimeExtend.ToDateTimeString(DateTime.Now), "");
 
         var payParam = OrderBusiness.Instance.GetPayParameterVModel(PayParameterSignEnum.统一下单, busType);
         // Pay mode "04" goes to the ZFB trade way; every other pay mode number falls through to

@@ -1,6 +1,5 @@
 using System.Linq.Expressions;
 using DALLALIN.RENRIRA.Android.Common;
-using DALLALIN.RENRIRA.Android.DbService;
 using DALLALIN.RENRIRA.Android.Model;
 using DALLALIN.RENRIRA.Android.Model.VModels;
 using DALLALIN.RENRIRA.Android.Model.VModels.Api;

@@ -10,8 +10,6 @@ using static DALLALIN.RENRIRA.Android.Common.EnumExtensions;
 
 namespace DALLALIN.RENRIRA.Android.Business
 {
-    using DALLALIN.RENRIRA.Android.Business.Collect;
-    using DALLALIN.RENRIRA.Android.Business.Promotion;
     using DALLALIN.RENRIRA.Android.Model.DataModels;
     using static DALLALIN.RENRIRA.Android.Common.EnumExtensions;
 

@@ -4,8 +4,6 @@ using DALLALIN.RENRIRA.Android.Model;
 using DALLALIN.RENRIRA.Android.Model.DataModels;
 using DALLALIN.RENRIRA.Android.Model.VModels;
 using DALLALIN.RENRIRA.Android.Model.VModels.Api;
-using DALLALIN.RENRIRA.Android.Model.VModels.Api.MiniCast;
-using DALLALIN.RENRIRA.Android.Model.VModels.SendModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,14 +1,8 @@
 namespace DALLALIN.RENRIRA.Android.Business;
 
 using DALLALIN.RENRIRA.Android.Common;
-using DALLALIN.RENRIRA.Android.Db.Framework.Repository;
-using DALLALIN.RENRIRA.Android.Db;
 using DALLALIN.RENRIRA.Android.Model;
 using DALLALIN.RENRIRA.Android.Model.DataModels;
-using DALLALIN.RENRIRA.Android.Model.DataModels.Request;
-using DALLALIN.RENRIRA.Android.Model.DataModels.Response;
-using DALLALIN.RENRIRA.Android.Model.DataModels.WebSocket;
-using DALLALIN.RENRIRA.Android.Model.Db.Sqlite.Business;
 using System;
 using System.Collections.Generic;
 using System.Linq;

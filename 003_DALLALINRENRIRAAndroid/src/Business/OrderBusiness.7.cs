@@ -3,7 +3,6 @@ using NLog.LayoutRenderers;
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;
 using DALLALIN.RENRIRA.Android.Model.DataModels;
-using DALLALIN.RENRIRA.Android.Model.RequestModels;
 using SQLite;
 using System;
 using System.Collections.Generic;
@@ -478,7 +477,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 // SuitQuantity, and their extra amount is main quantity × SuitAddPrice, rounded.
                 if (orderItem.RowType == OrderRowType.suitMain)
                 {
-                    foreach (var suit in orderObject.Items.FindAll(x => x.ParentUUID == orderItem.Id && x.RowType == OrderRowType.suitLeaf))
+                    foreach (var suit in orderObject.Items.FindAll(x => x.ParentId == orderItem.Id && x.RowType == OrderRowType.suitLeaf))
                     {
                         suit.SuitAmount = ToRound(orderItem.Quantity * suit.SuitAddPrice);
                         suit.Quantity = orderItem.Quantity * suit.SuitQuantity;

@@ -9,7 +9,6 @@ using DALLALIN.RENRIRA.Android.Business.Utils;
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;
 using DALLALIN.RENRIRA.Android.Model.DataModels;
-using DALLALIN.RENRIRA.Android.Model.QueryModels;
 using DALLALIN.RENRIRA.Android.Model.VModels.Api;
 using SQLite;
 

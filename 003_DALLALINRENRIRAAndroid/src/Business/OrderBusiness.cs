@@ -710,6 +710,16 @@ namespace DALLALIN.RENRIRA.Android.Business
         }       
 
         /// <summary>
+        /// 初始化订单对象并带上会员
+        /// </summary>
+        public OrderObject NewOrderObject(Member member)
+        {
+            OrderObject orderObject = NewOrderObject();
+            orderObject.Member = member;
+            return orderObject;
+        }
+
+        /// <summary>
         /// 加载断电保护订单
         /// </summary>
         public OrderObject LoadUnFinishedOrder()

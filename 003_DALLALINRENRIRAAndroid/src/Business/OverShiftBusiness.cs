@@ -111,7 +111,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 db.Update(_shift);
             });
             var log = string.Format("门店:{0},[{1}]执行了[交班]操作,交班金额为[{2}]", BusinessConsts.Store.Name, BusinessConsts.Worker.Name, ticket.ShiftAmount);
-            LogBusiness.Instance.Write(LogAction.OPERATE, ModuleKeyCode.SHIFT_CENTER, log, fAffter: ticket.ShiftAmount);
+            LogBusiness.Instance.Write(LogAction.OPERATE, ModuleKeyCode.SHIFT_CENTER, log, amount: ticket.ShiftAmount);
             var systemParam = new SystemLoginParam()
             {
                 WorkerNo = BusinessConsts.Worker == null ? BusinessConsts.NOLOGIN : BusinessConsts.Worker.No,

@@ -1,24 +1,13 @@
 using Newtonsoft.Json;
 using NLog;
 using DALLALIN.RENRIRA.Android.Business.Apis;
-using DALLALIN.RENRIRA.Android.Business.JobEngine.Print;
-using DALLALIN.RENRIRA.Android.Business.JobEngine.Print.JobData;
 using DALLALIN.RENRIRA.Android.Business.PrintEngine;
 using DALLALIN.RENRIRA.Android.Business.PrintEngine.Define;
 using DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer;
-using DALLALIN.RENRIRA.Android.Business.Sockets.Handlers;
 using DALLALIN.RENRIRA.Android.Business.Utils;
-using DALLALIN.RENRIRA.Android.Business.ViewModels;
 using DALLALIN.RENRIRA.Android.Common;
-using DALLALIN.RENRIRA.Android.Common.Configs;
-using DALLALIN.RENRIRA.Android.Common.Messages;
 using DALLALIN.RENRIRA.Android.Model;
 using DALLALIN.RENRIRA.Android.Model.DataModels;
-using DALLALIN.RENRIRA.Android.Model.PModels;
-using DALLALIN.RENRIRA.Android.Model.SocketModels;
-using DALLALIN.RENRIRA.Android.Model.SocketModels.Requests;
-using DALLALIN.RENRIRA.Android.Model.SocketModels.Responses;
-using DALLALIN.RENRIRA.Android.Model.VModels.PosPrint;
 using DALLALIN.RENRIRA.Android.Model.VModels.Api;
 
 namespace DALLALIN.RENRIRA.Android.Business

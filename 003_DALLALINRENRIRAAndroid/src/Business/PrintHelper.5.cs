@@ -1,6 +1,5 @@
 using NLog.Filters;
 using DALLALIN.RENRIRA.Android.Business;
-using DALLALIN.RENRIRA.Android.Business.Printer;
 using DALLALIN.RENRIRA.Android.Business.PrintEngine.Define;
 using DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer;
 using DALLALIN.RENRIRA.Android.Business.Utils;
@@ -598,7 +597,7 @@ namespace DALLALIN.RENRIRA.Android.Business
         /// <param name="printContents"></param>
         /// <returns></returns>
         private static async Task<bool> PrintTicket(PrintTicketEnum ticket, PrinterObject pobject,
-            List<VariableValue> args, string busNo, List<PrintContent> printContents = null)
+            List<VariableValue> args, string busNo = null, List<PrintContent> printContents = null)
         {
             bool isException = false;
             try

@@ -1,11 +1,8 @@
 using NLog;
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;
-using DALLALIN.RENRIRA.Android.Business.DataAccess;
 using DALLALIN.RENRIRA.Android.Business.PrintEngine;
 using DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer;
-using DALLALIN.RENRIRA.Android.Business.Request;
-using DALLALIN.RENRIRA.Android.Business.Request.Model;
 using DALLALIN.RENRIRA.Android.Business.Utils;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer;
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;
 using DALLALIN.RENRIRA.Android.Model.DataModels;
-using DALLALIN.RENRIRA.Android.Model.RequestModels.DataSyncRequests;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -12,7 +11,7 @@ using VariableValue = DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer.Vari
 
 namespace DALLALIN.RENRIRA.Android.Business
 {
-    public static class PrintHelper
+    public static partial class PrintHelper
     {
         /// <summary>
         /// 默认数据源(小票模板使用)

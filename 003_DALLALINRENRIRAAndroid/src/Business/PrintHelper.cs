@@ -5,22 +5,12 @@ using DALLALIN.RENRIRA.Android.Model.DataModels;
 using DALLALIN.RENRIRA.Android.Model.VModels.Api;
 using System.Reflection.Emit;
 using DALLALIN.RENRIRA.Android.Business.PrintEngine;
-using DALLALIN.RENRIRA.Android.Business.ReceiptBluetoothPrinter;
 using DALLALIN.RENRIRA.Android.Business.Utils;
-using DALLALIN.RENRIRA.Android.Model.ProductEnum;
 using DALLALIN.RENRIRA.Android.Model.VModels;
-using DALLALIN.RENRIRA.Android.Business.MPrinterSDK.MPrinterHelper;
-using DALLALIN.RENRIRA.Android.Business.MPrinterSDK;
-using DALLALIN.RENRIRA.Android.Business.MPrinterSDK.Action;
 using Newtonsoft.Json;
-using DALLALIN.RENRIRA.Android.Model.TicketMachineModels;
 using static Microsoft.Maui.ApplicationModel.Permissions;
 using System.Linq.Expressions;
-using DALLALIN.RENRIRA.Android.Business.Print;
-using DALLALIN.RENRIRA.Android.Model.ResultModel.Order;
 using static DALLALIN.RENRIRA.Android.Business.PrintHelper;
-using CommunityToolkit.Maui.Media;
-using DALLALIN.RENRIRA.Android.Model.ConfigModel;
 
 namespace DALLALIN.RENRIRA.Android.Business
 {

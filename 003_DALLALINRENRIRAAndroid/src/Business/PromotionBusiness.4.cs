@@ -1,5 +1,4 @@
 using DALLALIN.RENRIRA.Android.Business.Apis;
-using DALLALIN.RENRIRA.Android.Business.Services;
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;
 using DALLALIN.RENRIRA.Android.Model.DataModels;

@@ -3,7 +3,6 @@ using System.Linq;
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;
 using DALLALIN.RENRIRA.Android.Model.DataModels;
-using DALLALIN.RENRIRA.Android.Model.ParamModels;
 using System;
 using System.Diagnostics;
 
@@ -12,7 +11,7 @@ namespace DALLALIN.RENRIRA.Android.Business
     /// <summary>
     /// 促销引擎
     /// </summary>
-    public class PromotionEngine
+    public partial class PromotionEngine
     {
         /// <summary>
         /// 检查特价是否适用与满赠满减

@@ -10,6 +10,18 @@ namespace DALLALIN.RENRIRA.Android.Business
     public partial class PromotionEngine
     {
         /// <summary>
+        /// 促销方案此刻是否生效：状态为进行中（0/1），且在开始/结束日期、每日开始/结束时间之内（开始含，结束不含）
+        /// </summary>
+        private static bool IsActivity(PromotionTicket ticket, DateTime now)
+        {
+            if (ticket == null || (ticket.Status != 0 && ticket.Status != 1)) return false;
+            var date = now.ToString("yyyy-MM-dd");
+            var time = now.ToString("HH:mm:ss");
+            return string.CompareOrdinal(ticket.StartDate, date) <= 0 && string.CompareOrdinal(ticket.EndDate, date) >= 0
+                && string.CompareOrdinal(ticket.StartTime, time) <= 0 && string.CompareOrdinal(ticket.EndTime, time) > 0;
+        }
+
+        /// <summary>
         /// 计算促销
         /// </summary>
         /// <param name="order"></param>
@@ -36,7 +48,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 // Only promotions that are ACTIVITY, inside their begin/end window at this moment,
                 // and of one of the listed types are kept. Mode must also match ScopeType, or
                 // ScopeType must be ORDER. BeginTime is inclusive and EndTime is exclusive.
-                var cachePromotions = BusinessDataCache.Cache.PromotionEntitys?.FindAll(x => x.State == PromotionState.ACTIVITY && (x.Ticket.EndTime > DateTime.Now && x.Ticket.BeginTime <= DateTime.Now) && (x.Ticket.Mode == x.Ticket.ScopeType || x.Ticket.ScopeType == PromotionMode.ORDER) && applyPromotions.Contains(x.Ticket.Type));
+                var cachePromotions = BusinessDataCache.Cache.PromotionEntitys?.FindAll(x => IsActivity(x.Ticket, DateTime.Now) && (x.Ticket.Mode == x.Ticket.ScopeType || x.Ticket.ScopeType == PromotionMode.ORDER) && applyPromotions.Contains(x.Ticket.Type));
                 // A null or empty result covers both a missing cache and no matching promotion,
                 // and the method returns (false, false, 0) for both.
                 if (cachePromotions == null || cachePromotions.Count == 0) return Tuple.Create(false, false, 0m);
@@ -218,7 +230,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                         // item.
                         case "b_d_s_zjzk":
                             if (brands == null || brands.Count == 0) continue;
-                            var matchBrand = brands.FirstOrDefault(x => x.BrandId == item.Product18BrandId);
+                            var matchBrand = brands.FirstOrDefault(x => x.BrandId == item.BrandId);
                             if (matchBrand == null) continue;
                             var brandDiscountPrice2 = OrderBusiness.Convert2CalculateRate(matchBrand.Discount) * item.SalePrice;
                             brandDiscountPrice2 = brandDiscountPrice2.ToRound(2);
@@ -241,11 +253,11 @@ namespace DALLALIN.RENRIRA.Android.Business
                             }
                             break;
 
-                        // Category direct discount. The first category whose ClassId matches the
+                        // Category direct discount. The first category whose CategoryId matches the
                         // item sets the rate.
                         case "c_d_s_zjzk":
                             if (categorys == null || categorys.Count <= 0) continue;
-                            var category = categorys.FirstOrDefault(x => x.ClassId == item.Product18ClassId);
+                            var category = categorys.FirstOrDefault(x => x.CategoryId == item.CategoryId);
                             if (category == null) continue;
                             var cattegoryDiscountPrice2 = OrderBusiness.Convert2CalculateRate(category.Discount) * item.SalePrice;
                             cattegoryDiscountPrice2 = cattegoryDiscountPrice2.ToRound(2);
@@ -333,7 +345,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                                         {
                                             var promotionItems = or.AttendPromotions.FindAll(x => x.PromotionSn == ticket.Sn && x.PromotionType == PromotionType.ZJTJ);
                                             if (promotionItems != null && promotionItems.Count > 0)
-                                                promotionItems.ForEach(x => tempTotalOrderNum += x.Quantity);
+                                                promotionItems.ForEach(x => tempTotalOrderNum += or.Quantity);
                                         }
                                     }
                                 });
@@ -420,15 +432,15 @@ namespace DALLALIN.RENRIRA.Android.Business
                             }
                             break;
                         // Mixed category-and-brand discount. The item must match a category by
-                        // ClassId and a brand by BrandId, and the brand's Discount sets the rate.
+                        // CategoryId and a brand by BrandId, and the brand's Discount sets the rate.
                         case "cab_d_m_zjzk":
                             if (categorys == null || categorys.Count == 0) continue;
-                            var mixCategory = categorys.FirstOrDefault(x => x.ClassId == item.Product18ClassId);
+                            var mixCategory = categorys.FirstOrDefault(x => x.CategoryId == item.CategoryId);
                             if (mixCategory == null || brands == null || brands.Count == 0) continue;
-                            var findBrands = brands.FindAll(x => x.BrandId == item.Product18BrandId);
+                            var findBrands = brands.FindAll(x => x.BrandId == item.BrandId);
                             // findBrands holds only entries whose BrandId already equals the
                             // item's, so this takes the first of them.
-                            var mixBrand = findBrands.FirstOrDefault(x => x.BrandId == item.Product18BrandId);
+                            var mixBrand = findBrands.FirstOrDefault(x => x.BrandId == item.BrandId);
                             //检测满足混合直接折扣条件
                             if (mixBrand != null)
                             {
@@ -638,7 +650,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                             }
                             break;
                         // Half-price-pair deal per category. The steps are the same as the spec
-                        // case, with lines grouped by ClassId and priced at cate.Price.
+                        // case, with lines grouped by CategoryId and priced at cate.Price.
                         case "c_t_s_doubleprice":
                             {
                                 if (categorys == null || categorys.Count == 0) continue;
@@ -647,7 +659,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                                 foreach (var cate in categorys)
                                 {
                                     List<OrderItem> discountItems = new List<OrderItem>();
-                                    var doubles = order.Items.FindAll(x => x.Product18ClassId == cate.ClassId);
+                                    var doubles = order.Items.FindAll(x => x.CategoryId == cate.CategoryId);
                                     if (doubles != null && doubles.Count > 0)
                                     {
                                         doubles = doubles.OrderBy(x => x.SalePrice).ToList();
@@ -789,7 +801,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                                 foreach (var brand in brands)
                                 {
                                     List<OrderItem> discountItems = new List<OrderItem>();
-                                    var doubles = order.Items.FindAll(x => x.Product18BrandId == brand.BrandId);
+                                    var doubles = order.Items.FindAll(x => x.BrandId == brand.BrandId);
                                     if (doubles != null && doubles.Count > 0)
                                     {
                                         doubles = doubles.OrderBy(x => x.SalePrice).ToList();

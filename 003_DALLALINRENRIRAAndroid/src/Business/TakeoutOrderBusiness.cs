@@ -7,8 +7,6 @@ using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;
 using System.Diagnostics;
 using System.Text.RegularExpressions;
-using DALLALIN.RENRIRA.Android.Model.ConstConfig;
-using DALLALIN.RENRIRA.Android.Model.Enumerator;
 using DALLALIN.RENRIRA.Android.Model.VModels;
 using DALLALIN.RENRIRA.Android.Model.VModels.Api;
 using DALLALIN.RENRIRA.Android.Model.DataModels;

@@ -4,6 +4,7 @@ using Android.Hardware.Usb;
 using Microsoft.Maui.ApplicationModel;
 
 using DALLALIN.RENRIRA.Android.Common;
+using DALLALIN.RENRIRA.Android.Model;
 
 using Application = Android.App.Application;
 

@@ -1,7 +1,6 @@
 using DALLALIN.RENRIRA.Android.Business.Apis;
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;
-using DALLALIN.RENRIRA.Android.Model.DbModels;
 using DALLALIN.RENRIRA.Android.Model.VModels;
 using System;
 using System.Collections.Generic;

@@ -36,7 +36,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components
             __builder.OpenComponent<Button>(8);
             __builder.AddAttribute(9, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>((object)this, async () =>
             {
-                await Close(DialogResult.Cancel);
+                await Close(DialogResult.Close);
             }));
             __builder.AddAttribute(10, "ChildContent", (RenderFragment)(__builder2 =>
             {

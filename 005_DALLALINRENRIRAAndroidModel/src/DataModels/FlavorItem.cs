@@ -1,8 +1,6 @@
 using Newtonsoft.Json;
-using DALLALIN.RENRIRA.Android.Extension;
 using SQLite;
 using System.Collections.Generic;
-using static DALLALIN.RENRIRA.Android.Extension.ExtensionClass;
 
 namespace DALLALIN.RENRIRA.Android.Model.DataModels
 {

@@ -3,10 +3,8 @@ using SQLite;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Table = SQLite.TableAttribute;
 using Newtonsoft.Json;
 using DALLALIN.RENRIRA.Android.Common;
-using Device = Microsoft.Maui.Devices.DeviceInfo;
 namespace DALLALIN.RENRIRA.Android.Model.DataModels;
 
 /// <summary>

@@ -5,7 +5,6 @@ using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model.VModels.Api;
 using System.Security.Cryptography;
 using System.Text;
-using Plugin.Maui.Audio;
 using Microsoft.Maui.Controls;
 
 namespace DALLALIN.RENRIRA.Android.Business.Apis;

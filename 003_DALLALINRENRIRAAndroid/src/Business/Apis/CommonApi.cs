@@ -1,5 +1,7 @@
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model.VModels.Api;
+using DALLALIN.RENRIRA.Android.Model;
+using DALLALIN.RENRIRA.Android.Model.VModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;

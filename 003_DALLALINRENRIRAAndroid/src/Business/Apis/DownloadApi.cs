@@ -11,7 +11,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
 {
     /// <summary>
     /// Wraps the server's download endpoints for the store's master data. Every request is posted
-    /// with pincipal: false. Almost every request carries BusinessConsts.StoreId, so the store must
+    /// with useExtendApi: false, i.e. signed to BusinessConsts.ApiUrl. Almost every request carries BusinessConsts.StoreId, so the store must
     /// be set before any call. The paged methods pass pageNumber and pageSize through unchanged,
     /// and callers own the paging loop and its stop condition.
     /// </summary>
@@ -29,7 +29,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
             {
                 StoreId = BusinessConsts.StoreId,
             };
-            return this.Post<List<CheckDataVersionResponse>>("server.data.version", requestParam, pincipal: false);
+            return this.Post<List<CheckDataVersionResponse>>("server.data.version", requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -49,7 +49,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<DownProductBrandResponse>("product.brand.lists",
-                 requestParam, pincipal: false);
+                 requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -68,7 +68,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<DownloadProductCategoryResponse>("product.category.lists",
-                 requestParam, pincipal: false);
+                 requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -87,7 +87,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<DownloadProductUnitResponse>("product.unit.lists",
-                 requestParam, pincipal: false);
+                 requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -106,7 +106,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<DownloadProductResponse>("product.lists",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -125,7 +125,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<DownloadProductCodeResponse>("product.code.lists",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -144,7 +144,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<DownloadProductContactResponse>("product.contact.lists",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -163,7 +163,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<DownloadProductSpecResponse>("product.spec.lists",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -182,7 +182,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<DownloadStoreProductResponse>("store.product.lists",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -201,7 +201,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<DownloadWorkerResponse>("worker.lists",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -220,7 +220,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             var result = await this.Post<DownloadPosWorkerModuleResponse>("worker.posmodule.lists",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
 
             // Any id the server sent is overwritten, so these ids differ on every download. Do not
             // match these rows to earlier downloads by Id. A null list makes this loop throw.
@@ -248,7 +248,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             var result = await this.Post<DownloadWorkerRoleResponse>("worker.pos.role.lists",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
 
             // Same rule as for the modules: each row's Id is replaced with a new snowflake id, and
             // a null list throws here.
@@ -275,7 +275,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<DownloadWorkerDataResponse>("worker.rule.list",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -294,7 +294,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<DownloadSupplierResponse>("supplier.lists",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -313,7 +313,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<DownloadPayModeResponse>("payMode.lists",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -332,7 +332,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<DownloadStoreInfoResponse>("store.list",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -351,7 +351,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<DownloadWarehouseResponse>("warehouse.list",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -371,7 +371,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<List<LineSystemSet>>("member.setting",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -390,7 +390,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<List<MemberLevel>>("member.level",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -409,7 +409,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<List<MemberLevelCategoryDiscount>>("member.level.category.discount",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -428,7 +428,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<List<MemberType>>("member.type",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -447,7 +447,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<List<MemberTagGroup>>("member.tag.group",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -466,7 +466,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<List<MemberTag>>("member.tag",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -485,7 +485,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<List<MemberPointRule>>("member.point.rule",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -504,7 +504,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<List<MemberPointRuleCategory>>("member.point.rule.category",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -523,7 +523,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<List<MemberPointRuleBrand>>("member.point.rule.brand",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -542,7 +542,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<List<MemberCardType>>("member.card.type",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -561,7 +561,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<DownloadMemberCardTypeConsumeRangeResponse>("member.card.type.consume.range",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -581,7 +581,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<DownloadPromotionTicketResponse>("promotion.ticket.lists",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -601,7 +601,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 promotionTicketIds = promotionTicketIds.JoinString(",")
             };
             return this.Post<DownloadPromotionProductBlackResponse>("promotion.product.black.lists",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -619,7 +619,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 promotionTicketIds = promotionTicketIds.JoinString(",")
             };
             return this.Post<DownloadPromotionBrandResponse>("promotion.brand.lists",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -637,7 +637,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 promotionTicketIds = promotionTicketIds.JoinString(",")
             };
             return this.Post<DownloadPromotionCategoryResponse>("promotion.category.lists",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -655,7 +655,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 promotionTicketIds = promotionTicketIds.JoinString(",")
             };
             return this.Post<DownloadPromotionProductResponse>("promotion.product.lists",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -673,7 +673,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 promotionTicketIds = promotionTicketIds.JoinString(",")
             };
             return this.Post<DownloadPromotionMixRuleResponse>("promotion.mix.rule.lists",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -691,7 +691,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 promotionTicketIds = promotionTicketIds.JoinString(",")
             };
             return this.Post<DownloadPromotionGiftProductResponse>("promotion.gift.product.lists",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -710,7 +710,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<DownloadTimesCountProjectResponse>("member.times.count.project.list",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -729,7 +729,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<DownloadTimesCountProjectDetailResponse>("member.times.count.project.detail.list",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -749,7 +749,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<List<PaymentParameter>>("pay.setting.list",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -769,7 +769,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<List<PaymentGroupParameter>>("pay.group.setting.list",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -789,7 +789,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<List<LineSalesSetting>>("pos.sale.setting.template",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -808,7 +808,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<DownloadViceScreenResponse>("advert.picture.lists",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -827,7 +827,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<DownloadViceScreenCaptionResponse>("advert.caption.lists",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -846,7 +846,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<DownloadPlateformResponse>("plateform.lists",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -865,7 +865,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<DownloadBaseparameterResponse>("baseparameter.list",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -884,7 +884,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<DownloadProductPlusResponse>("product.plus.lists",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -903,7 +903,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             return this.Post<DownloadPrintImgResponse>("print.image.list",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -923,7 +923,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             var response = await this.Post<BasePagerResponseData<MakeCategory>>("make.category.lists",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
 
             return response.ListData;
         }
@@ -945,7 +945,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 pageSize
             };
             var response = await this.Post<BasePagerResponseData<MakeInfo>>("make.info.lists",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
 
             return response.ListData;
         }
@@ -966,7 +966,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 type
             };
             return this.Post<DateVersionCheckResponse>("data.version.check",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -984,7 +984,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 productIds
             };
             return this.Post<DownloadNewProductResponse>("download.new.product",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion
@@ -1002,7 +1002,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 promotionIds
             };
             return this.Post<DownloadNewPromotionResponse>("download.new.promotion",
-                requestParam, pincipal: false);
+                requestParam, useExtendApi: false);
         }
 
         #endregion

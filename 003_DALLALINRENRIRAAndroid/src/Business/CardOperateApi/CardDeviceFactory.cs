@@ -3,10 +3,9 @@ using NLog;
 using Newtonsoft.Json;
 using DALLALIN.RENRIRA.Android.Model;
 using DALLALIN.RENRIRA.Android.Common;
-using DALLALIN.RENRIRA.Android.Model.DALLALINResult;
-using DALLALIN.RENRIRA.Android.Business.ControllerApi.Api;
+using DALLALIN.RENRIRA.Android.Business.CardOperateApi;
 
-namespace DALLALIN.RENRIRA.Android.Business.CardOperateApi
+namespace DALLALIN.RENRIRA.Android.Business
 {
     public class CardDeviceFactory
     {
@@ -30,7 +29,10 @@ namespace DALLALIN.RENRIRA.Android.Business.CardOperateApi
                     {
                         case CardReadBrandEnum.MiaoHong1:
                         case CardReadBrandEnum.MiaoHong2:
+                        case CardReadBrandEnum.Braodcard06:
+                        case CardReadBrandEnum.MHDraw51:
                             return MHCardOperateApi.Instance(MHCardOperateApi.TransPort2MH(cardReadCfg.Port), cardReadCfg.Baud);
+                        // LvFei and LFR60 are the same reader (same value).
                         case CardReadBrandEnum.LvFei:
                             // The port string goes through the same TransPort2MH conversion as the
                             // MiaoHong readers.

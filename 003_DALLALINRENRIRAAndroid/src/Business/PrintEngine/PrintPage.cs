@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
+using System.Text;
 using static DALLALIN.RENRIRA.Android.Business.PrintEngine.PrintPage;
 
 namespace DALLALIN.RENRIRA.Android.Business.PrintEngine;
@@ -137,7 +138,102 @@ public sealed class PrintPage
             IEnumerator enumerator = list.GetEnumerator();
             using (enumerator as IDisposable)
             {
+                while (enumerator.MoveNext())
+                {
+                    // Each element of the list prints the area's items once, reading its values
+                    // from that element.
+                    foreach (PrintItemTemplate template in listPrtFormatDetail)
+                    {
+                        IPrintItem printItem = CreatePrintItem(template, this, enumerator.Current);
+                        if (printItem != null)
+                        {
+                            PrintItems.Add(printItem);
+                        }
+                    }
+                    num++;
+                }
             }
+        }
+    }
+
+    /// <summary>
+    /// 创建打印项：同命名空间下有"{ItemCode}PrintItem"类时用它，否则用CommonPrintItem
+    /// </summary>
+    private static IPrintItem CreatePrintItem(PrintItemTemplate template, PrintPage printPage, object loopItemDataSource)
+    {
+        Type type = Type.GetType($"{nameSpace}.{template.ItemCode}PrintItem") ?? typeof(CommonPrintItem);
+        CreatePrintItemDelegate create;
+        lock (lockerCreatePrintItemDelegate)
+        {
+            if (!_createInstanceDelegateList.TryGetValue(type, out create))
+            {
+                ConstructorInfo ctor = type.GetConstructor(new[] { typeof(PrintItemTemplate) });
+                create = format => ctor.Invoke(new object[] { format });
+                _createInstanceDelegateList[type] = create;
+            }
+        }
+        BasePrintItem printItem = (BasePrintItem)create(template);
+        printItem.PrintPage = printPage;
+        printItem.LoopItemDataSource = loopItemDataSource;
+        return printItem;
+    }
+
+    /// <summary>
+    /// 生成打印内容：打印项排成表格后，每行文本为一行，条码/二维码/图片单独成行
+    /// </summary>
+    public List<PrintContent> GetPrintContent()
+    {
+        if (ThrowExceptionWhenNoPrintItem && (PrintItems == null || PrintItems.Count == 0))
+        {
+            throw new Exception("没有打印项");
+        }
+        List<BasePrintItem> items = PrintItems.Cast<BasePrintItem>().ToList();
+        PGrid grid = new PGridUtil().GetPrintGrid(items.Select(t => t.PrintFormatDetailInfo).ToList(), items.Select(t => t.Value).ToList());
+        List<PrintContent> contents = new List<PrintContent>();
+        foreach (PRow row in grid.Rl)
+        {
+            StringBuilder line = new StringBuilder();
+            FontStyle fontStyle = FontStyle.正常字体;
+            foreach (PCell cell in row.Cl)
+            {
+                switch (cell.CellType)
+                {
+                    case PCellType.BarCode:
+                        contents.Add(new PrintContent { Format = RowFormat.Barcode, Content = new StringBuilder(cell.Barcode), AlignStyle = AlignStyle.居中 });
+                        break;
+                    case PCellType.QRCode:
+                        contents.Add(new PrintContent { Format = RowFormat.QRCode, Content = new StringBuilder(cell.QRCode), AlignStyle = AlignStyle.居中 });
+                        break;
+                    case PCellType.Image:
+                        contents.Add(new PrintContent { Format = RowFormat.Bitmap, Content = new StringBuilder(), BitmapFile = cell.Img, AlignStyle = AlignStyle.居中 });
+                        break;
+                    default:
+                        line.Append(cell.Txt);
+                        fontStyle = (FontStyle)Math.Max((int)fontStyle, (int)ToFontStyle(cell.Fst));
+                        break;
+                }
+            }
+            if (line.Length > 0)
+            {
+                contents.Add(new PrintContent { Format = RowFormat.Line, Content = line, AlignStyle = AlignStyle.居左, FontStyle = fontStyle });
+            }
+        }
+        return contents;
+    }
+
+    private static FontStyle ToFontStyle(PrintItemFontSize fontSize)
+    {
+        switch (fontSize)
+        {
+            case PrintItemFontSize.DoubleWidth:
+            case PrintItemFontSize.ThreeWidth:
+                return FontStyle.倍宽字体;
+            case PrintItemFontSize.DoubleHeight:
+                return FontStyle.倍高字体;
+            case PrintItemFontSize.Normal:
+                return FontStyle.正常字体;
+            default:
+                return FontStyle.倍宽倍高;
         }
     }
 }

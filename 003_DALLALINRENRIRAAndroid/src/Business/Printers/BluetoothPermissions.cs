@@ -10,8 +10,10 @@ namespace DALLALIN.RENRIRA.Android.Business.Printers
     /// </summary>
     public class BluetoothPermissions : Permissions.BasePlatformPermission
     {
+#if ANDROID
         public override (string androidPermission, bool isRuntime)[] RequiredPermissions
             => GetRequiredPermissions();
+#endif
 
         (string androidPermission, bool isRuntime)[] GetRequiredPermissions()
         {

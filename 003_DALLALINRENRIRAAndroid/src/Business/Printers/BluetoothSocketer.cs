@@ -3,8 +3,6 @@ using Android.Bluetooth;
 using Android.OS;
 using Java.Util;
 using DALLALIN.RENRIRA.Android.Common;
-using DALLALIN.RENRIRA.Android.Model.Constants;
-using DALLALIN.RENRIRA.Android.Model.PrinterEntities;
 using System.Collections.Concurrent;
 using System.Runtime.CompilerServices;
 using Toast = CommunityToolkit.Maui.Alerts.Toast;
@@ -55,7 +53,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Printers
                     double fontSize = 0;
                     // Font size comes from the shared idiom helper with 14 as the base value;
                     // fontSize stays 0 if the helper leaves it unchanged.
-                    14.TryParseDoubleForIdiom(ref fontSize);
+                    14.TryParseDoubleForIdiom(out fontSize);
                     await Toast.Make($"打印机设备不能为空", CommunityToolkit.Maui.Core.ToastDuration.Long, fontSize).Show();
                 });
             }
@@ -83,7 +81,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Printers
                     MainThread.InvokeOnMainThreadAsync(async () =>
                     {
                         double fontSize = 0;
-                        14.TryParseDoubleForIdiom(ref fontSize);
+                        14.TryParseDoubleForIdiom(out fontSize);
                         // _currentDevice is null here, so the message shows no device text.
                         await Toast.Make($"未能连接到打印机:{_currentDevice}", CommunityToolkit.Maui.Core.ToastDuration.Long, fontSize).Show();
                     });
@@ -120,7 +118,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Printers
                 MainThread.InvokeOnMainThreadAsync(async () =>
                 {
                     double fontSize = 0;
-                    14.TryParseDoubleForIdiom(ref fontSize);
+                    14.TryParseDoubleForIdiom(out fontSize);
                     await Toast.Make($"未能连接到打印机:{_currentDevice}", CommunityToolkit.Maui.Core.ToastDuration.Long, fontSize).Show();
                 });
                 return;
@@ -154,7 +152,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Printers
                 MainThread.InvokeOnMainThreadAsync(async () =>
                 {
                     double fontSize = 0;
-                    14.TryParseDoubleForIdiom(ref fontSize);
+                    14.TryParseDoubleForIdiom(out fontSize);
                     await Toast.Make($"未能连接到打印机:{_currentDevice}", CommunityToolkit.Maui.Core.ToastDuration.Long, fontSize).Show();
                 });
                 return;

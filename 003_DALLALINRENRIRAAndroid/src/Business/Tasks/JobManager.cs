@@ -120,7 +120,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Tasks
                                             bytes.Add(eng_bytes);
                                         }
 
-                                        Printer.Printer printer = null;
+                                        Printer printer = null;
                                         if (priceitem.Item1.PortType == DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer.PortType.网口)
                                         {
                                             printer = PrinterFactory.GetNetPrinter(priceitem.Item1.Data["ip"]);

@@ -1,5 +1,4 @@
 using System.Text;
-using DALLALIN.RENRIRA.Android.Business.BusinessMgr;
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;
 using DALLALIN.RENRIRA.Android.Model.DataModels;

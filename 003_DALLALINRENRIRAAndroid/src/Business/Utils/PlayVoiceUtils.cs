@@ -1,4 +1,3 @@
-using NLog.Fluent;
 using DALLALIN.RENRIRA.Android.Business.Apis;
 using DALLALIN.RENRIRA.Android.Common;
 using System;

@@ -14,7 +14,9 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
         /// </summary>
         public class FilePermissions : Microsoft.Maui.ApplicationModel.Permissions.BasePlatformPermission
         {
+#if ANDROID
             public override (string androidPermission, bool isRuntime)[] RequiredPermissions => GetRequiredPermissions();
+#endif
 
             private (string androidPermission, bool isRuntime)[] GetRequiredPermissions()
             {

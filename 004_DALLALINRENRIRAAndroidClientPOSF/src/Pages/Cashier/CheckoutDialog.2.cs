@@ -1,5 +1,4 @@
 using BootstrapBlazor.Components;
-using BootstrapBlazor.Extensions;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
@@ -8,23 +7,10 @@ using DALLALIN.RENRIRA.Android.Business.EventsManager;
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;
 using DALLALIN.RENRIRA.Android.Model.DataModels;
-using DALLALIN.RENRIRA.Android.Model.Enums;
-using DALLALIN.RENRIRA.Android.Model.EnumsExtension;
-using DALLALIN.RENRIRA.Android.Model.ViewModels;
-using DALLALIN.RENRIRA.Android.Model.ViewModels.RequestInput;
-using DALLALIN.RENRIRA.Android.Model.ViewModels.Result;
-using DALLALIN.RENRIRA.Android.Model.ViewModels.WX;
-using DALLALIN.RENRIRA.Android.Model.ViewModels.ZFB;
-using DALLALIN.RENRIRA.Android.Service.ServiceClient;
-using DALLALIN.RENRIRA.Android.Service.ServiceInterface;
-using DALLALIN.RENRIRA.Android.Service.ServiceInterface.Business;
-using DALLALIN.RENRIRA.Android.Service.ServiceInterface.Third;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
-using DALLALIN.RENRIRA.Android.Client.POSForBlazor.PrintTemplate;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using static DALLALIN.RENRIRA.Android.Model.EnumsExtension.EnumExtension;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 {

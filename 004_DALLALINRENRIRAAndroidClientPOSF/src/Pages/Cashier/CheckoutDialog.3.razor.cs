@@ -24,8 +24,6 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 
         private OrderItem selectedOrderItem;
 
-        private Member member;
-
         [Parameter]
         public EventCallback<TransparentEventArgs> OnAcceptClick { get; set; }
 

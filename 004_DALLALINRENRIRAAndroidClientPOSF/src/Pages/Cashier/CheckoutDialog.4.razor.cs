@@ -70,13 +70,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             return result;
         }
 
-        /// <summary>
-        /// This field is static, so its value is shared by every instance of this dialog, not kept
-        /// per order. OpenSelectGiftProduct resets it to 0 on every call.
-        /// </summary>
-        private static decimal promotionTotal;
         private bool isPrint = false;
-        private bool isAccepting = false;
         /// <summary>
         /// 计算找零金额
         /// </summary>

@@ -9,17 +9,12 @@ using DALLALIN.RENRIRA.Android.Business;
 using DALLALIN.RENRIRA.Android.Business.Utils;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
+using Microsoft.AspNetCore.Components;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 {
     public partial class CheckoutDialog : BaseDialog<DialogResult>, IDisposable
     {
-        private bool isAccepting = false;
-
-        private decimal unReceivedAmount = decimal.Zero;
-
-        private Member? member = null;
-
         /// <summary>
         /// 更新支付方式
         /// </summary>

@@ -18,7 +18,6 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
     {
         private bool _initFinished = false;
 
-        private bool enableTicketPrint = false;
         /// <summary>
         /// 已输金额
         /// </summary>
@@ -27,16 +26,6 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
         /// 应收
         /// </summary>
         private decimal receivableAmount = 0;
-        /// <summary>
-        /// 找零
-        /// </summary>
-        private decimal changeAmount = 0;
-        /// <summary>
-        /// 剩余应收
-        /// </summary>
-        private decimal unReceivedAmount = 0;
-        private decimal _oldPayAmount = 0;
-        private BootstrapInput<string> inputAmount;
 
 
         /// <summary>

@@ -7,16 +7,11 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using Newtonsoft.Json;
 using DALLALIN.RENRIRA.Android.Business;
-using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Forms;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;
 using DALLALIN.RENRIRA.Android.Model.DataModels;
-using DALLALIN.RENRIRA.Android.Model.DataModels.ApiRuleDataModels;
-using DALLALIN.RENRIRA.Android.Model.DataModels.ApiTradeModels;
 using DALLALIN.RENRIRA.Android.Model.VModels.Api;
-using DALLALIN.RENRIRA.Android.Model.VModels.Printer;
-using DALLALIN.RENRIRA.Android.Model.VModels.Response;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier;
 

@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Components;
 using DALLALIN.RENRIRA.Android.Business;
 using DALLALIN.RENRIRA.Android.Business.Utils;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components;
-using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Front.PromotionModule;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;
@@ -19,17 +18,10 @@ public partial class CheckoutDialog : BaseDialog<DialogResult>, IDisposable
 
     private string _inputPayModeNo = default!;
 
-    //是否正在提交
-    private bool isAccepting = false;
-
-    private decimal unReceivedAmount = 0;
-
     /// <summary>
     /// 是否已核销，只是辅助验证
     /// </summary>
     private bool checkState = false;
-
-    private BootstrapInput<string> inputAmount = default!;
 
     /// <summary>
     /// 第三方支付检查
@@ -60,7 +52,7 @@ public partial class CheckoutDialog : BaseDialog<DialogResult>, IDisposable
                 if (payingRecord != null)
                 {
                     var confirmRes = await AlertDialog.ShowConfirm("当前订单存在正在进行的支付,是否立即手工核销?", "支付提醒", true, true, Size.Small, "确认", "取消");
-                    if (confirmRes == DialogResult.OK)
+                    if (confirmRes == DialogResult.Yes)
                     {
                         // The amount to reconcile is the unpaid amount. When real-amount payment
                         // is configured, the rounding-off amount is added back, because the order
@@ -217,7 +209,7 @@ public partial class CheckoutDialog : BaseDialog<DialogResult>, IDisposable
                             if (memberId != null && !string.IsNullOrWhiteSpace(memberNo))
                             {
                                 var result = await AlertDialog.ShowConfirm($"会员[{memberNo}],现金找零金额:[{orderObject.ChangeAmount}],是否将尾数[{changAmountRemaind}]存入零钱", "存入零钱", true, true, Size.Medium, "存入零钱", "不存,立即结账");
-                                if (result == DialogResult.OK)
+                                if (result == DialogResult.Yes)
                                 {
                                     //存入 走支付判断
                                     await Task.Run(async () =>
@@ -281,7 +273,7 @@ public partial class CheckoutDialog : BaseDialog<DialogResult>, IDisposable
             case ModuleKeyCode.OrderDelete:
 
                 var confrimResult = await AlertDialog.ShowConfirm("确定消单？", "操作提醒", true, true, Size.Small, "确认", "取消");
-                if (confrimResult == DialogResult.OK)
+                if (confrimResult == DialogResult.Yes)
                 {
                     // A cancel request during an accept in progress is dropped after confirmation,
                     // so the order is not voided while it is being submitted.

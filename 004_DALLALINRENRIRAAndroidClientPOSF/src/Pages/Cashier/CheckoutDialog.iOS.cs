@@ -2,7 +2,6 @@ using DALLALIN.RENRIRA.Android.Business;
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;
 using DALLALIN.RENRIRA.Android.Model.DataModels;
-using DALLALIN.RENRIRA.Android.Model.POS;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
 using BootstrapBlazor.Components;
 using System;

@@ -126,7 +126,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
         {
             AddShortcutKey(new Dictionary<string, Func<Task>>()
             {
-                { BusinessConsts.CLOSE_KEY, () => InvokeAsync(async () => await Close(DialogResult.Cancel))}
+                { BusinessConsts.CLOSE_KEY, () => InvokeAsync(async () => await Close(DialogResult.Close))}
             });
             // Enter confirms the current picks; StateHasChanged goes through InvokeAsync because
             // the key handler may run off the render thread.
@@ -200,11 +200,11 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             await OnAcceptClick.InvokeAsync(new TransparentEventArgs(TransparentAction.SELECT_COUPON, "", tuple));
             // The dialog closes with Cancel even after a confirm; the picked coupons reach the
             // order only through OnAcceptClick.
-            await Close(DialogResult.Cancel);
+            await Close(DialogResult.Close);
         }
         private async Task OnBtnCancelTouchClick()
         {
-            await Close(DialogResult.Cancel);
+            await Close(DialogResult.Close);
         }
     }
 }

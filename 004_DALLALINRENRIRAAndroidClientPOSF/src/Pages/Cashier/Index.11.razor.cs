@@ -6,7 +6,6 @@ using BootstrapBlazor.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using DALLALIN.RENRIRA.Android.Business;
-using DALLALIN.RENRIRA.Android.Business.HttpServices.Interface;
 using DALLALIN.RENRIRA.Android.Business.Utils;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
 using System.Web;
@@ -17,7 +16,6 @@ using DALLALIN.RENRIRA.Android.Model.VModels;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 {
-    [Route("/index")]
     public partial class Index : BasePage, IDisposable
     {
         private async Task AsyncTestKey()

@@ -14,7 +14,6 @@ using DALLALIN.RENRIRA.Android.Model.DataModels;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 {
-    [Route("/index")]
     public partial class Index : BasePage, IDisposable
     {
 

@@ -1,22 +1,15 @@
 using Microsoft.AspNetCore.Components;
 using Newtonsoft.Json;
 using DALLALIN.RENRIRA.Android.Business;
-using DALLALIN.RENRIRA.Android.Business.Aops;
-using DALLALIN.RENRIRA.Android.Business.Handlers;
 using DALLALIN.RENRIRA.Android.Business.Utils;
-using DALLALIN.RENRIRA.Android.Business.ViewModels;
-using DALLALIN.RENRIRA.Android.Business.WMS;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;
-using DALLALIN.RENRIRA.Android.Model.APIModels;
 using DALLALIN.RENRIRA.Android.Model.DataModels;
 using DALLALIN.RENRIRA.Android.Model.VModels;
-using DALLALIN.RENRIRA.Android.Pos.Components;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 {
-    [Route("/index")]
     public partial class Index : BasePage, IDisposable
     {
         #region ToolBar条按钮定义

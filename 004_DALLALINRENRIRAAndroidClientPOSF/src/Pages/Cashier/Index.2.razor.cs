@@ -1,11 +1,8 @@
 using BootstrapBlazor.Components;
 using Microsoft.AspNetCore.Components;
 using DALLALIN.RENRIRA.Android.Business;
-using DALLALIN.RENRIRA.Android.Business.Common;
-using DALLALIN.RENRIRA.Android.Business.Cores;
 using DALLALIN.RENRIRA.Android.Business.Utils;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components;
-using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Manager;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
 using DALLALIN.RENRIRA.Android.Model;
 using DALLALIN.RENRIRA.Android.Model.Consts;

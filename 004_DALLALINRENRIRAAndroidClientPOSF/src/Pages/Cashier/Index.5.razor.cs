@@ -169,7 +169,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
         /// 会员默认导购
         /// </summary>
         /// <returns></returns>
-        private async Task MemberDefaultSales(Member member)
+        private async Task MemberDefaultSales(Model.Member member)
         {
             // The member's default assistant is applied only when the order has none yet and the
             // setting is "1". When the order already has an assistant, it is cleared only if the
@@ -255,7 +255,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 try
                 {
                     orderObject = orderBusiness.NewOrderObject();
-                    var ticketResult = await orderBusiness.GenerateTicketNo(4, true);
+                    var ticketResult = await orderBusiness.CreateOrderTradeNo(4, true);
                     // When ticket number generation fails, the order keeps whatever trade number
                     // NewOrderObject gave it.
                     if (ticketResult.Item1)

@@ -11,14 +11,10 @@ using DALLALIN.RENRIRA.Android.Business;
 using DALLALIN.RENRIRA.Android.Model.DataModels;
 using DALLALIN.RENRIRA.Android.Model;
 using BootstrapBlazor.Components;
-using DALLALIN.RENRIRA.Android.Business.Printer;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components;
-using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Services;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
 using DALLALIN.RENRIRA.Android.Common;
-using NativeHelper = DALLALIN.RENRIRA.Android.Client.POSForBlazor.Services.NativeHelper;
 using Android.OS;
-using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Services.NativeModals.Params;
 using Android.Bluetooth;
 using Java.Util;
 using Android.Content;
@@ -27,10 +23,8 @@ using Android.Media;
 using DALLALIN.RENRIRA.Android.Model.VModels;
 using DALLALIN.RENRIRA.Android.Business.Utils;
 using System.Runtime;
-using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier.components;
 using DALLALIN.RENRIRA.Android.Common.Utils;
 using Microsoft.Extensions.DependencyInjection;
-using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Services.Printer.Model;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 {

@@ -4,8 +4,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using DALLALIN.RENRIRA.Android.Business;
 using DALLALIN.RENRIRA.Android.Business.AISteelyard;
-using DALLALIN.RENRIRA.Android.Business.ScaleWeight;
-using DALLALIN.RENRIRA.Android.Business.ThemeConfig;
 using DALLALIN.RENRIRA.Android.Business.Utils;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier.Components;

@@ -2,17 +2,7 @@ using BootstrapBlazor.Components;
 using Microsoft.AspNetCore.Components;
 using Newtonsoft.Json;
 using DALLALIN.RENRIRA.Android.Business;
-using DALLALIN.RENRIRA.Android.Business.Engine;
 using DALLALIN.RENRIRA.Android.Business.EventsManager;
-using DALLALIN.RENRIRA.Android.Business.ViceManager;
-using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components.Card;
-using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components.Dialog;
-using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components.Vice.Image;
-using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components.Vice.Text;
-using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components.ComponentBase;
-using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components.ShoppingCart;
-using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components.WeighCacheDetail;
-using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Layout;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;
@@ -21,16 +11,8 @@ using System;
 using System.Threading.Tasks;
 using System.Timers;
 using System.Diagnostics;
-using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components.Common;
-using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Extensions;
-using DALLALIN.RENRIRA.Android.IService;
 using Microsoft.Extensions.DependencyInjection;
-using DALLALIN.RENRIRA.Android.Client.POSForBlazor.SwitchUtils;
 using DALLALIN.RENRIRA.Android.Business.Utils;
-using DALLALIN.RENRIRA.Android.Business.Printer;
-using DALLALIN.RENRIRA.Android.Business.Devices;
-using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components.Devices.Weight;
-using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components.Devices.Camera;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 {

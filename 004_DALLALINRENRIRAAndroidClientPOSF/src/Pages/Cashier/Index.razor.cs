@@ -2,34 +2,20 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Options;
 using Microsoft.JSInterop;
 using DALLALIN.RENRIRA.Android.Business;
-using DALLALIN.RENRIRA.Android.Business.DataServices;
 using DALLALIN.RENRIRA.Android.Business.EventsManager;
 using DALLALIN.RENRIRA.Android.Business.Utils;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Platforms.Android;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
 using DALLALIN.RENRIRA.Android.Common;
-using DALLALIN.RENRIRA.Android.Common.Encrypt;
-using DALLALIN.RENRIRA.Android.Common.Extensions;
-using DALLALIN.RENRIRA.Android.Common.NetWork;
-using DALLALIN.RENRIRA.Android.Common.PosModelLibrary;
-using DALLALIN.RENRIRA.Android.Common.ScaleClib;
 using DALLALIN.RENRIRA.Android.Model;
-using DALLALIN.RENRIRA.Android.Model.CommonApi;
 using DALLALIN.RENRIRA.Android.Model.DataModels;
-using DALLALIN.RENRIRA.Android.Model.DataModels.Requests;
-using DALLALIN.RENRIRA.Android.Model.DataModels.Responses;
-using DALLALIN.RENRIRA.Android.Model.Enums;
-using DALLALIN.RENRIRA.Android.Model.PermissionUtils;
 using System;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier.Components;
-using DALLALIN.RENRIRA.Android.Common.DataUtils;
 using System.Collections.Generic;
-using DALLALIN.RENRIRA.Android.Business.BusinessDataCache;
-using DALLALIN.RENRIRA.Android.Model.Encrypt;
 using System.Runtime.Intrinsics.Arm;
 using System.Net.Http.Json;
 
@@ -46,7 +32,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
         private ProductCategory subSelectedCategory;
         private ProductCategory mainCategorySelected;
         private List<ProductCategory> subCategorys;
-        private Member member;
+        private Model.Member member;
         private bool _weightResult2UnitJin;
         private bool _contactToMainProduct;
         private ScanKeyManager scanKeyManager;
@@ -66,8 +52,23 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
         private string keyData;
         private bool isOnlyClearSearchText;
 
-        public void Dispose()
+        /// <summary>
+        /// async void: the caller does not wait for this work, and exceptions reach it only through
+        /// the catch below.
+        /// </summary>
+        public async void Dispose()
         {
+            try
+            {
+                // Only a completed order is destroyed on leaving; an unfinished one is left as it
+                // is.
+                if (orderObject != null && orderObject.OrderStatus == OrderStatus.完成)
+                    await DestoryOrderObject(true, true);
+            }
+            catch (Exception ex)
+            {
+                LogUtil.Error(ex.Message);
+            }
             // Every Listen made in OnInitializedAsync is removed here; a handler left registered
             // would keep calling into a disposed page.
             EventsManager.MsgEvent.RemoveListener("AISteelyard_Inited", AISteelyardInitedNotify);
@@ -114,43 +115,96 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
         {
             LogUtil.Info("商品收银-桌面商品收银页开始进入");
             WeightUtils.Instance.InitEngine();
-            this.allProducts = await ProductApi.GetAllWithDepotByScaleFlag();
+            var stopwatch = System.Diagnostics.Stopwatch.StartNew();
 
-            await RefereshProductList();
-
-            this.members = await MemberApi.GetSelectList();
-
-            // Status 99 with page size 3 fetches the latest matching orders; only the first row is
-            // loaded into the cashier when any exist.
-            this.orders = await OrderApi.GetPaging(new Android.Model.DataModels.Requests.GetPagingRequest() { PageIndex = 1, PageSize = 3, Status = 99 });
-            if ((orders?.TotalCount ?? 0) > 0)
+            allProducts = ProductBusiness.Instance.GetPosCanSaleProduct();
+            ProductStyleParam productStyleParam = ProductBusiness.Instance.GetProductSetting();
+            if (productStyleParam != null)
             {
-                InternalDataAdapter(orders.Rows[0]);
+                if (productStyleParam.ShowWeight == 1)
+                    allProducts = allProducts.FindAll(x => x.WeightFlag == 1);
+                allProducts = ProductBusiness.Instance.ProductSortType(allProducts,productStyleParam.ProductSortType);
+
             }
 
-            // The first tick fires immediately, then every 30 seconds; the callback only marshals
-            // onto the renderer, and its task is discarded so the timer thread does not wait.
-            this.timer = new Timer(state => _ = Timer_CallBack(state), null, TimeSpan.Zero, TimeSpan.FromSeconds(30));
+            // Remove each listener before adding it so re-initialising the page does not register
+            // the same handler twice and run it once per registration.
+            EventsManager.MsgEvent.RemoveListener(BusinessConsts.MEMBER_INFO_CHANGE, MemberInfoChangeNotify);
+            EventsManager.MsgEvent.RemoveListener(BusinessConsts.MEMBER_INFO_CHANGE2, MemberInfoChangeNotify);
+            EventsManager.MsgEvent.RemoveListener(BusinessConsts.MEMBER_INFO_USED, UsedMemberInfoNotify);
 
-            // Listeners are registered after the initial data is loaded, so notifications cannot
-            // act on a page whose products or order are still null.
-            EventsManager.MsgEvent.Listen(BusinessConsts.MEMBER_INFO_CHANGE, MemberInfoChangeNotify);
-            EventsManager.MsgEvent.Listen(BusinessConsts.MEMBER_INFO_CHANGE2, MemberInfoChangeNotify);
-            EventsManager.MsgEvent.Listen(BusinessConsts.MEMBER_INFO_USED, UsedMemberInfoNotify);
-            EventsManager.MsgEvent.Listen("product:change", ProductDataSourceChange);
-            EventsManager.MsgEvent.Listen("cashier:menuaction", OnMenuActionExecute);
-            EventsManager.MsgEvent.Listen("AISteelyard_Inited", AISteelyardInitedNotify);
+            EventsManager.MsgEvent.Receive(BusinessConsts.MEMBER_INFO_CHANGE, MemberInfoChangeNotify);
+            EventsManager.MsgEvent.Receive(BusinessConsts.MEMBER_INFO_CHANGE2, MemberInfoChangeNotify);
+            EventsManager.MsgEvent.Receive(BusinessConsts.MEMBER_INFO_USED, UsedMemberInfoNotify);
 
-            EventsManager.MsgEvent.Listen("setting:change", SettingChanged);
-            try
+            EventsManager.MsgEvent.RemoveListener("product:change", ProductDataSourceChange);
+            EventsManager.MsgEvent.Receive("product:change", ProductDataSourceChange);
+
+            EventsManager.MsgEvent.RemoveListener("cashier:menuaction", OnMenuActionExecute);
+            EventsManager.MsgEvent.Receive("cashier:menuaction", OnMenuActionExecute);
+
+            EventsManager.MsgEvent.RemoveListener("AISteelyard_Inited", AISteelyardInitedNotify);
+            EventsManager.MsgEvent.Receive("AISteelyard_Inited", AISteelyardInitedNotify);
+
+            EventsManager.MsgEvent.RemoveListener("setting:change", SettingChanged);
+            EventsManager.MsgEvent.Receive("setting:change", SettingChanged);
+
+            cashierNameShow = BusinessConsts.Worker.Name;
+            OrderObject tempOrder = this.orderBusiness.LoadUnFinishedOrder();
+
+            // Restore the unfinished order only when it belongs to this store, POS and tenant and
+            // is not a quick-stocktake order; otherwise it is ignored.
+            if (tempOrder != null && tempOrder.MenuItemMode != "快速盘点" && tempOrder.StoreId == BusinessConsts.Store.Id && tempOrder.StoreNo == BusinessDataCache.Cache.Authc.StoreNo && tempOrder.PosNo == BusinessDataCache.Cache.Authc.PosNo && tempOrder.TenantId == BusinessDataCache.Cache.Authc.TenantId)
             {
-                // A missing or unreadable setting is ignored here; RefreshBySetting below reads it
-                // again and logs its own failures.
-                _weightResult2UnitJin = BusinessDataCache.Cache.GlobalConfigBoolValue("steelyard_unit_use_jin", false);
+                // Work on a deep copy so edits on this page do not change the object the order
+                // business loaded.
+                orderObject = ObjectCopyUtil.DeepCloneByEmit(tempOrder);
+                member = orderObject.Member;
+                await RefreshMemberInfo();
+
+                await this.RefreshSummary();
+                await this.RefreshSales();
+                if (BusinessConsts.EnableVice)
+                {
+                    EventsManager.MsgEvent.Send("vice:order", new Tuple<ViceNotifyType, Object>(ViceNotifyType.首页显示, orderObject));
+                    EventsManager.MsgEvent.Send("vice:order", new Tuple<ViceNotifyType, Object>(ViceNotifyType.首页聚焦扫码, null));
+                }
             }
-            catch { }
+
+            // Runs whether or not an order was restored, so orderObject is expected to be non-null
+            // after this call.
+            await this.NewOrderObject();
+
+            this.saleShow = this.orderObject.SalesName;
+            // Selects the first cart line, or passes null when the order has no items.
+            await this.SetCutItem(this.orderObject?.Items?.FirstOrDefault());
 
             await RefreshBySetting();
+
+            gdNum = await this.orderBusiness.UpdateGdNum();
+            await WeightUtils.Instance.StartEngine();
+            // Started without awaiting so the scale start-up does not hold up page initialisation;
+            // completion is signalled through the "AISteelyard_Inited" event.
+            _ = Task.Run(() => AISteelyardUtil.Start());
+            try
+            {
+                // Release any timer left from a previous initialisation before replacing it.
+                timer?.DisposeAsync();
+                // Due time and period of -1 create the timer stopped; it only fires after a later
+                // Change call.
+                timer = new Timer(state => _ = Timer_CallBack(state), 1, -1, -1);
+            }
+            catch (Exception ex)
+            {
+                LogUtil.Error(ex.Message);
+            }
+
+            BindKeyCode();
+
+            stopwatch.Stop();
+            var watchmilseconds = stopwatch.Elapsed.TotalMilliseconds;
+
+            await CheckUserAuth();
 
             LogUtil.Info("商品收银-桌面商品收银页已经进入");
         }

@@ -36,7 +36,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
         /// </summary>
         private bool PaymentVerify = false;
 
-        private Member member = new Member();
+        private Model.Member member = new Model.Member();
 
         private BootstrapInput<string>? currentPayInput;
 

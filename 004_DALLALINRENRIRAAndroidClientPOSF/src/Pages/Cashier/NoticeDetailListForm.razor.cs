@@ -330,7 +330,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     {
                         // The delete request is sent only after this confirmation dialog returns.
                         DialogResult result = await AlertDialog.ShowConfirm("确认要删除公告吗？", "操作提示", true, true, Size.Small, "确认", "取消");
-                        if (result == DialogResult.Cancel)
+                        if (result == DialogResult.Yes)
                         {
                             await InvokeAsync(async () =>
                             {

@@ -16,7 +16,6 @@ using System.Linq.Expressions;
 using System.Threading.Tasks;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components;
-using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Helper.Extension;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier.Components;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier;

@@ -30,7 +30,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
         private string pointText = string.Empty;
         private string pwdText = string.Empty;
         private List<LineSystemSet> systemSets = BusinessDataCache.Cache.SystemSetting;
-        private Member? member = new Member();
+        private Model.Member? member = new Model.Member();
 
         protected override async Task OnInitializedAsync()
         {

@@ -85,7 +85,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
         protected override void RegisterShortcutKey()
         {
             AddShortcutKey(new Dictionary<string, Func<Task>>() {
-                { BusinessConsts.CLOSE_KEY, async () => await this.InvokeAsync(async () => { await Close(DialogResult.Cancel); }) },
+                { BusinessConsts.CLOSE_KEY, async () => await this.InvokeAsync(async () => { await Close(DialogResult.Close); }) },
                 { BusinessConsts.RESTORY_KEY, async () => await this.InvokeAsync(async () => { await this.OnReadCardTouchClick(); })},
                 });
 
@@ -330,11 +330,11 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                 case 0:
                                     member.DefaultCard = null;
                                     await OnAcceptClick.InvokeAsync(new TransparentEventArgs(TransparentAction.Value, "", member));
-                                    await Close(DialogResult.Cancel);//cancel可以清除返回值
+                                    await Close(DialogResult.Close);//cancel可以清除返回值
                                     break;
                                 case 1:
                                     member.DefaultCard = cards.First();
-                                    await Close(DialogResult.Cancel);
+                                    await Close(DialogResult.Close);
                                     await OnAcceptClick.InvokeAsync(new TransparentEventArgs(TransparentAction.Value, "", member));
                                     break;
                                 default:
@@ -351,7 +351,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         {
                             member.DefaultCard = null;
                             await OnAcceptClick.InvokeAsync(new TransparentEventArgs(TransparentAction.Value, "", member));
-                            await Close(DialogResult.Cancel);//cancel可以清除返回值
+                            await Close(DialogResult.Close);//cancel可以清除返回值
                         }
 
 
@@ -525,7 +525,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                             member.DefaultCard = newMemberCard;
                             member.IdentificateCode = this._identificateCode;
                             await this.OnAcceptClick.InvokeAsync(new TransparentEventArgs(TransparentAction.Value, "", member));
-                            await this.InvokeAsync(async () => { await this.Close(DialogResult.Cancel); });
+                            await this.InvokeAsync(async () => { await this.Close(DialogResult.Close); });
                         }),
                         [nameof(SelectMemberCardDialogComp.Member)] = member
                     },

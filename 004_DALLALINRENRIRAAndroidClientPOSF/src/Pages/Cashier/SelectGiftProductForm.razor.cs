@@ -78,7 +78,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
         {
             AddShortcutKey(new Dictionary<string, Func<Task>>{
                     {
-                        BusinessConsts.CLOSE_KEY, ()=>InvokeAsync(()=>Close(DialogResult.Cancel))
+                        BusinessConsts.CLOSE_KEY, ()=>InvokeAsync(()=>Close(DialogResult.Close))
                     },{
                         BusinessConsts.TAB_KEY, ()=> InvokeAsync(async () => {
                             // Tab toggles: with nothing selected it selects every gift, otherwise
@@ -327,7 +327,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 // The dialog is closed before the callback fires, so the till receives the
                 // selected gifts after this form is gone; the close result is Cancel even on
                 // success.
-                await Close(DialogResult.Cancel);
+                await Close(DialogResult.Close);
                 await OnAcceptClick.InvokeAsync(new TransparentEventArgs(TransparentAction.UsePromotionGift, null,
                     selectGiftProduct));
             }

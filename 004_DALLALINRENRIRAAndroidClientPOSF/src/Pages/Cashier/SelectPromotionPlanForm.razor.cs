@@ -147,7 +147,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             builder.AddAttribute(24, "Text", "取消");
             builder.AddAttribute(25, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, async () =>
             {
-                await Close(DialogResult.Cancel);
+                await Close(DialogResult.Close);
             }));
             builder.CloseComponent();
             builder.CloseElement();
@@ -262,7 +262,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 });
                 // The dialog closes only after every ticked plan has been sent. The result is
                 // Cancel even on this path.
-                await Close(DialogResult.Cancel);
+                await Close(DialogResult.Close);
             }
             else
             {
@@ -327,7 +327,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 {
                     await InvokeAsync(async () =>
                     {
-                        await Close(DialogResult.Cancel);
+                        await Close(DialogResult.Close);
                     });
                 }},
                   /// <summary>

@@ -7,6 +7,7 @@ using DALLALIN.RENRIRA.Android.Business;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
 using DALLALIN.RENRIRA.Android.Common;
+using DALLALIN.RENRIRA.Android.Model;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier;
 

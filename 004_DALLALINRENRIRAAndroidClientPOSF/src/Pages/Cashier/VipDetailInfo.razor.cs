@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using DALLALIN.RENRIRA.Android.Business;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
+using DALLALIN.RENRIRA.Android.Model;
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier;
 
 /// <summary>

@@ -8,9 +8,7 @@ using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;
 using DALLALIN.RENRIRA.Android.Model.DataModels;
-using DALLALIN.RENRIRA.Android.Model.DataModels.Bill;
 using DALLALIN.RENRIRA.Android.Model.VModels.Api;
-using DALLALIN.RENRIRA.Android.Model.XModels.BWPosUCS;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 {

@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using DALLALIN.RENRIRA.Android.Business;
 using DALLALIN.RENRIRA.Android.Business.EventsManager;
-using DALLALIN.RENRIRA.Android.Business.NewSales;
 using DALLALIN.RENRIRA.Android.Business.Utils;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
 using DALLALIN.RENRIRA.Android.Common;
@@ -92,7 +91,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             await base.OnInitializedAsync();
         }
 
-        protected async Task WeightNumChangeNotify(object sender, EventsManager.MsgEventArgs args)
+        protected async Task WeightNumChangeNotify(object sender, Business.EventsManager.MsgEventArgs args)
         {
             try
             {

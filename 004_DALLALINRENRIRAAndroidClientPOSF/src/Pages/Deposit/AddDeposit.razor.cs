@@ -6,7 +6,6 @@ using DALLALIN.RENRIRA.Android.Business.Utils;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;
-using DALLALIN.RENRIRA.Android.Model.ApiModel;
 using DALLALIN.RENRIRA.Android.Model.DataModels;
 using System;
 using System.Collections.Generic;
@@ -40,7 +39,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Deposit
                 return;
             }
             // Only member orders may be deposited.
-            if(order.IsMember != (int)YesOrNo.Yes)
+            if(order.IsMember != (int)YesOrNoEnum.Y)
             {
                 await AlertDialog.ShowErrorMessage("只允许会员寄存");
                 return;

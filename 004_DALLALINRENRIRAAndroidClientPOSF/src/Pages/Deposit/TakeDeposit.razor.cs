@@ -12,7 +12,6 @@ using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;
 using DALLALIN.RENRIRA.Android.Model.VModels.Api;
-using DALLALIN.RENRIRA.Android.Model.VModels.Cashier;
 using System.Linq.Expressions;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Deposit

@@ -8,7 +8,6 @@ using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model.DataModels;
 using DALLALIN.RENRIRA.Android.Model.VModels;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
-using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Services;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Dialogs
 {

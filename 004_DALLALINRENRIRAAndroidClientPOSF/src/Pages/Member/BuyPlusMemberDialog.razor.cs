@@ -550,7 +550,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
             // This limit test relies on BuildSchemeDesc having already replaced a limit of 0 with
             // 999999; if it had not, a scheme with limit 0 would always be refused here.
             ThrowMsgExIF(Scheme.BuyTimes >= Scheme.PurchaseTimes, "该方案已达限购次数,请选择其他购买方案");
-            ThrowMsgExIF(Card != null && Card.Status != (int)MemberCardStatus.Normal, "会员卡状态非法");
+            ThrowMsgExIF(Card != null && Card.Status != (int)MemberCardStatusEnum.正常, "会员卡状态非法");
             // A price of zero or below is refused, so the order and payment amounts are always
             // positive.
             ThrowMsgExIF(Scheme.Price <= 0, "付款金额非法，必须大于零");

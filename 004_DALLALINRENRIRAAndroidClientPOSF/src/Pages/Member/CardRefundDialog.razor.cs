@@ -75,9 +75,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
             builder.AddMarkupContent(100, "\r\n        ");
             builder.OpenComponent<Button>(101);
             builder.AddAttribute(102, "Color", Color.Secondary);
-            // Cancel closes with DialogResult.Cancel. A successful refund also closes with Cancel,
+            // Cancel closes with DialogResult.Close. A successful refund also closes with Close,
             // so the caller cannot tell the two apart by result alone.
-            builder.AddAttribute(103, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, async () => await Close(DialogResult.Cancel)));
+            builder.AddAttribute(103, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, async () => await Close(DialogResult.Close)));
             builder.AddAttribute(104, "IsAsync", true);
             builder.AddAttribute(105, "ChildContent", (RenderFragment)(content => content.AddMarkupContent(106, "取消")));
             builder.CloseComponent();
@@ -230,7 +230,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
                     await AlertDialog.ShowInfoMessage($"操作成功，应退款：{refund.RefundMoney}");
                     // The dialog closes before printing starts, so a slow or failing printer never
                     // blocks the staff.
-                    await Close(DialogResult.Cancel);
+                    await Close(DialogResult.Close);
                     // Fire-and-forget: any print exception is lost and never reaches the user.
                     _ = Task.Run(async () => {
                         await PrintHelper.PrintVipCardRefund(PrintTicketEnum.VipCardRefundTicket, Member, Card.CardNo, refund.RefundMoney.ToString());

@@ -160,7 +160,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
             ThrowMsgExIF(Member == null, "会员不能为空");
             // A missing card passes this check; only a card that is present with a status other
             // than 正常 is rejected.
-            ThrowMsgExIF(Card != null && Card.Status != (int)VIPCardState.正常, $"会员卡状态非法");
+            ThrowMsgExIF(Card != null && Card.Status != (int)MemberCardStatusEnum.正常, $"会员卡状态非法");
             // 礼品明细不能为空
             ThrowMsgExIF(this.SelectedGifts.Count == 0, "请选择兑换商品");
             // Every selected gift is checked and all the messages are gathered, so staff see every

@@ -1,11 +1,8 @@
 using BootstrapBlazor.Components;
 using Microsoft.AspNetCore.Components;
 using DALLALIN.RENRIRA.Android.Business.Apis;
-using DALLALIN.RENRIRA.Android.Business.Devices;
-using DALLALIN.RENRIRA.Android.Business.Extention;
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;
-using DALLALIN.RENRIRA.Android.Model.VModels.Pos;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components;
 using DALLALIN.RENRIRA.Android.Business;

@@ -10,9 +10,9 @@ using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Data;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;
-using DALLALIN.RENRIRA.Android.Model.Common;
 using System.Linq.Expressions;
 using System.Web;
+using DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.PriceTicket
 {

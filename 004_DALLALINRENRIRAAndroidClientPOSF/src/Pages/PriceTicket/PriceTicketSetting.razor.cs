@@ -7,13 +7,13 @@ using Microsoft.AspNetCore.Components.Web;
 using Newtonsoft.Json;
 using DALLALIN.RENRIRA.Android.Business;
 using DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer;
-using DALLALIN.RENRIRA.Android.Business.TicketForPricePrintItem;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Data;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Platforms.Android;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;
 using ZXing;
+using static DALLALIN.RENRIRA.Android.Business.TicketForPricePrintItem;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.PriceTicket
 {

@@ -474,7 +474,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                 var returnOrderObject = OrderBusiness.Instance.NewOrderObject();
                 // If generation fails, TradeNo stays as NewOrderObject set it. Items, flavors and
                 // pays below copy TradeNo, so it must be set before them.
-                var result = await OrderBusiness.Instance.GenerateTicketNo(4, false);
+                var result = await OrderBusiness.Instance.CreateOrderTradeNo(4, false);
                 if (result.Item1)
                 {
                     returnOrderObject.TradeNo = result.Item3;

@@ -8,7 +8,6 @@ using DALLALIN.RENRIRA.Android.Business;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Common;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Data;
-using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Model.API.Response;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;

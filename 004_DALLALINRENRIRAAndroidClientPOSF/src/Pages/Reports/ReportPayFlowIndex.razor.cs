@@ -4,8 +4,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Data;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
-using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.HomePages;
-using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared.SubItem;
 using DALLALIN.RENRIRA.Android.Common;
 using System.Threading.Tasks;
 

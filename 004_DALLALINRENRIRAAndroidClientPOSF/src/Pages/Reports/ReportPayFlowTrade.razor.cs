@@ -9,7 +9,6 @@ using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Data;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;
-using DALLALIN.RENRIRA.Android.Model.Helper;
 using System.Linq.Expressions;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports;

@@ -13,7 +13,7 @@ using DALLALIN.RENRIRA.Android.Common;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq.Expressions;
 using DALLALIN.RENRIRA.Android.Business.Utils;
-using DALLALIN.RENRIRA.Android.Business.BusinessConsts;
+using static DALLALIN.RENRIRA.Android.Business.BusinessConsts;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
 {

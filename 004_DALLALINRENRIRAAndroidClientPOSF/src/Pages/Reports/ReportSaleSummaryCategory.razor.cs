@@ -11,6 +11,7 @@ using System.Linq.Expressions;
 using DALLALIN.RENRIRA.Android.Business;
 using Button = BootstrapBlazor.Components.Button;
 using Color = BootstrapBlazor.Components.Color;
+using DALLALIN.RENRIRA.Android.Model;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
 {

@@ -9,6 +9,7 @@ using DALLALIN.RENRIRA.Android.Business;
 using Microsoft.JSInterop;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
+using DALLALIN.RENRIRA.Android.Model;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports;
 

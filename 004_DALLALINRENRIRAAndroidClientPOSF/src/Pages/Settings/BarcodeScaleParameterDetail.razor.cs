@@ -8,7 +8,6 @@ using DALLALIN.RENRIRA.Android.Business;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Dialogs;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
-using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Utils;
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;
 using DALLALIN.RENRIRA.Android.Model.VModels.Api;

@@ -7,7 +7,6 @@ using DALLALIN.RENRIRA.Android.Business;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Data;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
 using DALLALIN.RENRIRA.Android.Common;
-using DALLALIN.RENRIRA.Android.Model.BusinessModel;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
 {

@@ -17,6 +17,7 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using System.Diagnostics.CodeAnalysis;
 using DALLALIN.RENRIRA.Android.Common;
+using DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
 {

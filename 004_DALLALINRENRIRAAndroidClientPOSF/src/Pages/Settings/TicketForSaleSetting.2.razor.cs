@@ -16,7 +16,6 @@ using System.Threading.Tasks;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
 {
-    [Route("/setting-ticketforsale")]
     public partial class TicketForSaleSetting : BasePage
     {
         /// <summary>

@@ -16,7 +16,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using DataSource = DALLALIN.RENRIRA.Android.Business.PrintEngine.DataSource;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
 {

@@ -4,16 +4,15 @@ using DALLALIN.RENRIRA.Android.Business.PrintEngine;
 using DALLALIN.RENRIRA.Android.Business.PrintEngine.Template;
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;
-using DALLALIN.RENRIRA.Android.Model.SystemModel;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using static DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer;
 using Microsoft.AspNetCore.Components;
 using Newtonsoft.Json;
+using Printer = DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
 {

@@ -5,7 +5,6 @@ using DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer;
 using DALLALIN.RENRIRA.Android.Business.PrintEngine.Template;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
 using DALLALIN.RENRIRA.Android.Common;
-using DALLALIN.RENRIRA.Android.Common.SystemEnum;
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings;
 
 [Route("/setting-ticketforsale")]

@@ -6,6 +6,7 @@ using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;
 using DALLALIN.RENRIRA.Android.Model.VModels.Api;
+using Microsoft.JSInterop;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Takeout
 {

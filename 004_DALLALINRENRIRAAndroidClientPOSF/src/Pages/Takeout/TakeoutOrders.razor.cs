@@ -12,6 +12,7 @@ using Microsoft.AspNetCore.Components.Web;
 using BootstrapBlazor.Components;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
 using System.Text;
+using Microsoft.JSInterop;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Takeout
 {

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using DALLALIN.RENRIRA.Android.Common.Enums;
 using DALLALIN.RENRIRA.Android.Model.DataModels;
 using SQLite;
 

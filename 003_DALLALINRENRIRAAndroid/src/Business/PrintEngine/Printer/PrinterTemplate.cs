@@ -1,10 +1,8 @@
 using Android.Content;
 using Android.Graphics;
 using Newtonsoft.Json;
-using DALLALIN.RENRIRA.Android.Business.Printer;
 using DALLALIN.RENRIRA.Android.Business.PrintEngine.Define;
 using DALLALIN.RENRIRA.Android.Common;
-using Plugin.Maui.Audio;
 using System;
 using System.Collections.Generic;
 using System.Linq;

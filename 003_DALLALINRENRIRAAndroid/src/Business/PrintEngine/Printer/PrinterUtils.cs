@@ -183,7 +183,7 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer
                 {
                     return new Tuple<bool, string>(false, "找不到打印机");
                 }
-                Business.Printer p = PrintEngine.Printer.PrinterFactory.GetPrinter(item);
+                Business.Printer p = PrinterFactory.GetPrinter(item);
                 if (p == null)
                     return new Tuple<bool, string>(false, "找不到打印机");
                 dResult = new Tuple<bool, string, List<byte[]>>(true, "打印成功", BuildPrintByteData(pobj, content));

@@ -3,9 +3,9 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Newtonsoft.Json;
 using DALLALIN.RENRIRA.Android.Business;
-using DALLALIN.RENRIRA.Android.Common.EventsManager;
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;
+using DALLALIN.RENRIRA.Android.Business.EventsManager;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier.Components;
 

@@ -217,6 +217,14 @@ namespace DALLALIN.RENRIRA.Android.Common
             return calendar.GetWeekOfYear(dateTime, System.Globalization.CalendarWeekRule.FirstDay, System.DayOfWeek.Monday);
         }
         /// <summary>
+        /// 当前时间
+        /// </summary>
+        public static DateTime GetNow()
+        {
+            return DateTime.Now;
+        }
+
+        /// <summary>
         /// 获取当前格式化日期
         /// </summary>
         /// <returns></returns>

@@ -410,7 +410,7 @@ namespace DALLALIN.RENRIRA.Android.Common
         /// </summary>
         /// <param name="obj"></param>
         /// <returns></returns>
-        public static decimal GetDecimal(object obj)
+        public static decimal GetDecimal(this object obj)
         {
             return GetDecimal(obj, decimal.Zero);
         }
@@ -654,7 +654,7 @@ namespace DALLALIN.RENRIRA.Android.Common
         /// <summary>
         /// 计算字符串的Length，汉字长度为2
         /// </summary> 
-        public static int GetStringLen(string content)
+        public static int GetStringLen(this string content)
         {
             if (content == null)
                 return 0;

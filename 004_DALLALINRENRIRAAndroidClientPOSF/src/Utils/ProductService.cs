@@ -1,0 +1,23 @@
+using DALLALIN.RENRIRA.Android.Business;
+using DALLALIN.RENRIRA.Android.Model;
+
+namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor
+{
+    /// <summary>
+    /// 商品查询服务
+    /// </summary>
+    public class ProductService
+    {
+        public static ProductService Instance { get; } = new ProductService();
+
+        /// <summary>
+        /// 按商品ID取可售商品（保持传入ID的顺序，找不到的跳过）
+        /// </summary>
+        public Task<List<ProductExt>> GetListById(params string[] ids)
+        {
+            var products = ProductBusiness.Instance.GetPosCanSaleProduct();
+            var result = ids.Select(id => products.Find(p => p.Id == id)).Where(p => p != null).ToList();
+            return Task.FromResult(result);
+        }
+    }
+}

@@ -1,0 +1,160 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using DALLALIN.RENRIRA.Android.Business;
+using DALLALIN.RENRIRA.Android.Business.PrintEngine;
+using DALLALIN.RENRIRA.Android.Business.Tasks;
+using DALLALIN.RENRIRA.Android.Common;
+using DALLALIN.RENRIRA.Android.Model;
+using DALLALIN.RENRIRA.Android.Model.DataModels;
+
+namespace Business.Tests;
+
+/// <summary>
+/// The business layer as the apps use it: one local database, the static cache and session, and
+/// the background job loop. The tests share that state, so they run one after another.
+/// </summary>
+public class BusinessTests
+{
+    private static readonly Task Ready = Setup();
+
+    /// <summary>
+    /// What the host and login do before any job: code pages, a database file, the registered
+    /// store, the worker and the open shift. Backend addresses point at a closed port here.
+    /// </summary>
+    private static async Task Setup()
+    {
+        Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+        var dir = Path.Combine(Path.GetTempPath(), "business-tests-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        LogUtil.BaseDirectory = dir;
+        BaseBusiness.DbPath = Path.Combine(dir, "pos.db3");
+        BusinessConsts.ApiUrl = BusinessConsts.ApiUrlExtend = BusinessConsts.ApiUploadUrl = "http://127.0.0.1:9/";
+        await new InitBusiness().InitTables();
+        BusinessDataCache.Cache.Authc = new Authc { TenantId = "T1", StoreId = "S1", StoreNo = "001", StoreName = "一号店", PosNo = "01" };
+        BusinessConsts.Worker = new Worker { No = "1001", Name = "张三" };
+        BusinessConsts.Shift = new ShiftLog { Id = "SH1", No = "1", Name = "早班" };
+    }
+
+    [Fact]
+    public async Task Tables_are_created_and_a_saved_config_reads_back()
+    {
+        await Ready;
+        Assert.True(await BusinessDataCache.Cache.SaveConfig("business", "order_no", "42"));
+        Assert.Equal("42", BusinessDataCache.Cache.GetConfigStringValue("order_no"));
+        var rows = await new InitBusiness().GetDb().Table<Config>().Where(c => c.Keys == "order_no").ToListAsync();
+        Assert.Equal("42", Assert.Single(rows).Values);
+    }
+
+    [Fact]
+    public async Task A_promotion_below_the_member_price_wins_and_prices_the_order()
+    {
+        await Ready;
+        var product = new ProductExt { Id = "P1", SpecId = "SP1", Name = "牛奶", SalePrice = 10m, VipPrice = 9m, SpecList = new List<ProductSpec>() };
+        var level = new MemberLevel { No = "L1", Name = "金卡", DiscountWay = 1 };
+        var member = new Member { MemberLevel = level };
+        var today = DateTime.Now.ToString("yyyy-MM-dd");
+        BusinessDataCache.Cache.PromotionEntitys = new List<PromotionEntity>
+        {
+            new PromotionEntity
+            {
+                Ticket = new PromotionTicket { Id = "PT1", Sn = "SN1", Type = "p_d_s_zjzk", Mode = "01", ScopeType = "01", Status = 1,
+                    StartDate = today, EndDate = today, StartTime = "00:00:00", EndTime = "23:59:59" },
+                Products = new List<PromotionProduct> { new PromotionProduct { ProductId = "P1", SpecId = "SP1", Discount = 80m } }
+            }
+        };
+
+        var biz = OrderBusiness.Instance;
+        var order = biz.NewOrderObject(member);
+        var item = biz.NewOrderItem(order, product, OrderItemJoinType.扫描条码);
+        item.Quantity = 2;
+        order.Items.Add(item);
+        Assert.True(biz.ApplyVipPrice(item, level, level.DiscountWay));
+        OrderBusiness.Calculate(item, false);
+        Assert.Equal(9m, item.Price);
+
+        var (effect, _, _) = await PromotionEngine.Calculate(order, item);
+        OrderBusiness.Calculate(item, false);
+        OrderBusiness.Calculate(order);
+
+        Assert.True(effect);
+        Assert.Equal(8m, item.Price);
+        Assert.Equal(16m, order.ReceivableAmount);
+    }
+
+    [Fact]
+    public async Task A_receipt_reaches_the_network_printer_as_bytes()
+    {
+        await Ready;
+        var listener = new TcpListener(IPAddress.Loopback, 9100);
+        listener.Start();
+        var received = Task.Run(async () =>
+        {
+            using var client = await listener.AcceptTcpClientAsync();
+            using var ms = new MemoryStream();
+            await client.GetStream().CopyToAsync(ms);
+            return ms.ToArray();
+        });
+        try
+        {
+            var db = new InitBusiness();
+            var printer = new PrinterItem { Id = "PR1", Name = "前台", Port = "NET", IpAddress = "127.0.0.1", DynamicLibrary = "通用打印模式", PageWidth = 58, CutType = "全切", BeepType = "不蜂鸣" };
+            await db.InsertOrReplace(printer);
+            await db.InsertOrReplace(new PrinterTicket { Id = "PRT1", PrinterId = "PR1", PrinterName = "前台", PrintTicket = PrintTicketEnum.Checkout.ToString(), Copies = 1 });
+            await BusinessDataCache.Cache.UpdateCache<PrinterItem>();
+
+            var template = new CheckoutPrintTemplate();
+            for (var i = 0; i < 5; i++) template.PrintAreas.Add(new PrintArea { SortIndex = i, Items = new List<PrintItemTemplate>() });
+            template.PrintAreas[0].Items.Add(PrintItemTemplate.CreateItemTemplate(PrintItemNameEnums.StoreName, "", PrintItemType.Text));
+            template.PrintAreas[1].LoopDataSourceProperty = nameof(CheckoutDataSource.Products);
+            template.PrintAreas[1].Items.Add(PrintItemTemplate.CreateItemTemplate(PrintItemNameEnums.ProductName, "", PrintItemType.Text));
+            template.PrintAreas[4].Items.Add(PrintItemTemplate.CreateItemTemplate(PrintItemNameEnums.ReceivableAmount, "应收:", PrintItemType.Number));
+            var source = new CheckoutDataSource
+            {
+                StoreName = "一号店",
+                Products = new List<CheckoutProductItem> { new CheckoutProductItem { ProductName = "牛奶" }, new CheckoutProductItem { ProductName = "面包" } },
+                ReceivableAmount = 16m
+            };
+            var content = new PrintPage(source, template, 32).GetPrintContent();
+
+            var result = await PrintHelper.PrintTestTicket(PrintTicketEnum.Checkout, content);
+
+            Assert.True(result.Item1, result.Item2);
+            var bytes = await received.WaitAsync(TimeSpan.FromSeconds(10));
+            var text = Encoding.GetEncoding("GBK").GetString(bytes);
+            Assert.Equal(new byte[] { 27, 64 }, bytes.Take(2).ToArray());
+            Assert.True(text.IndexOf("一号店") < text.IndexOf("牛奶") && text.IndexOf("牛奶") < text.IndexOf("面包"), text);
+            Assert.Contains("应收:16", text);
+        }
+        finally
+        {
+            listener.Stop();
+        }
+    }
+
+    [Fact]
+    public async Task The_job_loop_runs_the_normal_job_that_applies_plus_prices()
+    {
+        await Ready;
+        var product = new ProductExt { Id = "P2", SpecId = "SP2", SalePrice = 20m, SpecList = new List<ProductSpec>() };
+        BusinessDataCache.Cache.ProductExts = new List<ProductExt> { product };
+        BusinessDataCache.Cache.ProductPlus = new List<ProductPlus>
+        {
+            new ProductPlus { SpecId = "SP2", PlusPrice = 15m, ValidStartDate = DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd HH:mm:ss"), ValidendDate = DateTime.Now.AddDays(1).ToString("yyyy-MM-dd HH:mm:ss") }
+        };
+
+        JobManager.Start();
+        try
+        {
+            var until = DateTime.Now.AddSeconds(30);
+            while (!product.PlusFlag && DateTime.Now < until) await Task.Delay(200);
+        }
+        finally
+        {
+            JobManager.Stop();
+        }
+
+        Assert.True(product.PlusFlag);
+        Assert.Equal(15m, product.PlusPrice);
+    }
+}
