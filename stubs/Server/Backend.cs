@@ -106,7 +106,7 @@ public partial class Backend
         return Md5(secret + string.Concat(pairs.Select(p => p.Key + p.Value)) + secret);
     }
 
-    public JObject HandleSigned(string body, IDictionary<string, Microsoft.Extensions.Primitives.StringValues> headers = null)
+    public JObject HandleSigned(string body)
     {
         JObject env;
         try { env = JsonConvert.DeserializeObject<JObject>(body, new JsonSerializerSettings { DateParseHandling = DateParseHandling.None }); }
@@ -127,10 +127,13 @@ public partial class Backend
                 return Reply(BadSign, "签名校验失败");
             if (name == null || !api.TryGetValue(name, out var handler)) return Reply(NoSuchApi, $"接口[{name}]不存在");
             var raw = J.Str(env["data"]);
-            var req = new Req { Name = name, Term = term, File = file, FileName = fileName, D = string.IsNullOrWhiteSpace(raw) ? new JObject() : JToken.Parse(raw) as JObject ?? new JObject() };
-            try { return Reply(Ok, "成功", handler(req)); }
+            try
+            {
+                var req = new Req { Name = name, Term = term, File = file, FileName = fileName, D = string.IsNullOrWhiteSpace(raw) ? new JObject() : JToken.Parse(raw) as JObject ?? new JObject() };
+                return Reply(Ok, "成功", handler(req));
+            }
             catch (ApiException e) { return Reply(e.Code, e.Message); }
-            catch (Exception e) when (e is NullReferenceException or FormatException or InvalidOperationException or InvalidCastException or ArgumentException)
+            catch (Exception e) when (e is JsonException or NullReferenceException or FormatException or InvalidOperationException or InvalidCastException or ArgumentException)
             {
                 Console.Error.WriteLine($"{name}: {e}");
                 return Reply(Refused, $"请求参数错误:{e.Message}");

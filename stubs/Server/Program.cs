@@ -41,7 +41,7 @@ public static class ServerHost
         builder.Logging.SetMinimumLevel(LogLevel.Warning);
         builder.WebHost.ConfigureKestrel(k => k.Listen(IPAddress.Loopback, port));
         var app = builder.Build();
-        app.MapPost("/api", async ctx => await Reply(ctx, backend.HandleSigned(await Body(ctx), ctx.Request.Headers)));
+        app.MapPost("/api", async ctx => await Reply(ctx, backend.HandleSigned(await Body(ctx))));
         app.MapPost("/extend", async ctx => await Reply(ctx, backend.HandleExtend(await Body(ctx))));
         app.MapPost("/upload", async ctx =>
         {
