@@ -263,3 +263,13 @@ public enum PlusMemberRechargePaysStatus
     Unpay = 0,
     Paid = 1
 }
+
+/// <summary>
+/// 电子券折扣类型（ElecCoupon.DiscountType：0全额折扣 1金额折扣 2兑换消费）
+/// </summary>
+public enum DiscountTypeEnum
+{
+    PERCENT = 0,
+    AMOUNT = 1,
+    EXCHANGE = 2
+}

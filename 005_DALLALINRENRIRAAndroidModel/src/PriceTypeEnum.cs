@@ -21,7 +21,7 @@ public enum PriceTypeEnum
     SalePrice = 零售价,
     VIP_PRICE = 会员价,
     VipPrice = 会员价,
-    MemberPrice = 会员价,
+    MemberPrice = 900,
     PUR_PRICE = 进价,
     PurPrice = 进价,
     MinPrice = 最低售价,

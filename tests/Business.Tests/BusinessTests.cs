@@ -19,8 +19,8 @@ public class BusinessTests
     private static readonly Task Ready = Setup();
 
     /// <summary>
-    /// What the host and login do before any job: code pages, a database file, the registered
-    /// store, the worker and the open shift. Backend addresses point at a closed port here.
+    /// What the host and login do before any job: code pages, a database file and its tables, the
+    /// cached settings, the registered store, the worker and the open shift. Backend addresses point at a closed port here.
     /// </summary>
     private static async Task Setup()
     {
@@ -31,6 +31,9 @@ public class BusinessTests
         BaseBusiness.DbPath = Path.Combine(dir, "pos.db3");
         BusinessConsts.ApiUrl = BusinessConsts.ApiUrlExtend = BusinessConsts.ApiUploadUrl = "http://127.0.0.1:9/";
         await new InitBusiness().InitTables();
+        await BusinessDataCache.Cache.UpdateCache<LineSalesSetting>();
+        await BusinessDataCache.Cache.UpdateCache<LineSystemSet>();
+        await BusinessDataCache.Cache.UpdateCache<Config>();
         BusinessDataCache.Cache.Authc = new Authc { TenantId = "T1", StoreId = "S1", StoreNo = "001", StoreName = "一号店", PosNo = "01" };
         BusinessConsts.Worker = new Worker { No = "1001", Name = "张三" };
         BusinessConsts.Shift = new ShiftLog { Id = "SH1", No = "1", Name = "早班" };
@@ -108,7 +111,7 @@ public class BusinessTests
             template.PrintAreas[0].Items.Add(PrintItemTemplate.CreateItemTemplate(PrintItemNameEnums.StoreName, "", PrintItemType.Text));
             template.PrintAreas[1].LoopDataSourceProperty = nameof(CheckoutDataSource.Products);
             template.PrintAreas[1].Items.Add(PrintItemTemplate.CreateItemTemplate(PrintItemNameEnums.ProductName, "", PrintItemType.Text));
-            template.PrintAreas[4].Items.Add(PrintItemTemplate.CreateItemTemplate(PrintItemNameEnums.ReceivableAmount, "应收:", PrintItemType.Number));
+            template.PrintAreas[4].Items.Add(PrintItemTemplate.CreateItemTemplate(PrintItemNameEnums.ReceivableAmount, "应收", PrintItemType.Number));
             var source = new CheckoutDataSource
             {
                 StoreName = "一号店",
@@ -123,8 +126,8 @@ public class BusinessTests
             var bytes = await received.WaitAsync(TimeSpan.FromSeconds(10));
             var text = Encoding.GetEncoding("GBK").GetString(bytes);
             Assert.Equal(new byte[] { 27, 64 }, bytes.Take(2).ToArray());
-            Assert.True(text.IndexOf("一号店") < text.IndexOf("牛奶") && text.IndexOf("牛奶") < text.IndexOf("面包"), text);
-            Assert.Contains("应收:16", text);
+            Assert.True(0 < text.IndexOf("一号店") && text.IndexOf("一号店") < text.IndexOf("牛奶") && text.IndexOf("牛奶") < text.IndexOf("面包"), text);
+            Assert.Contains("应收:16.00", text);
         }
         finally
         {

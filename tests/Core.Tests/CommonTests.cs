@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using DALLALIN.RENRIRA.Android.Common;
@@ -38,6 +39,15 @@ public class CommonTests
         Assert.Equal(-2.35m, (-2.345m).ToRound(2));
         Assert.Equal(10.10m, 10.1m.ToRound(2));
         Assert.Equal(1234, DecimalUtils.Yuan2FenToInt(12.34m));
+    }
+
+    [Fact]
+    public void ThisWeek_RunsMondayToSunday_AlsoOnASunday()
+    {
+        var sunday = new DateTime(2026, 12, 13);
+        Assert.Equal(new DateTime(2026, 12, 7), DateTimeUtil.GetTimeStartByType(DateTimeUtil.DataTimeType.Week, sunday));
+        Assert.Equal(sunday, DateTimeUtil.GetTimeEndByType(DateTimeUtil.DataTimeType.Week, sunday));
+        Assert.Equal(new DateTime(2026, 12, 13), DateTimeUtil.GetTimeEndByType(DateTimeUtil.DataTimeType.Week, new DateTime(2026, 12, 7)));
     }
 
     [Fact]

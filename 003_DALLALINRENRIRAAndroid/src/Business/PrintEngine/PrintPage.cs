@@ -215,7 +215,7 @@ public sealed class PrintPage
             }
             if (line.Length > 0)
             {
-                contents.Add(new PrintContent { Format = RowFormat.Line, Content = line, AlignStyle = AlignStyle.居左, FontStyle = fontStyle });
+                contents.Add(new PrintContent { Format = RowFormat.None, Content = line, AlignStyle = AlignStyle.居左, FontStyle = fontStyle });
             }
         }
         return contents;

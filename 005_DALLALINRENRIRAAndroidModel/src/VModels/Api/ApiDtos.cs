@@ -258,6 +258,8 @@ namespace DALLALIN.RENRIRA.Android.Model.VModels.Api
         public string posNo { get; set; }
         [JsonProperty(PropertyName = "createDate")]
         public DateTime createDate { get; set; }
+        [JsonProperty(PropertyName = "settingData")]
+        public string settingData { get; set; }
     }
 
     /// <summary>
@@ -495,6 +497,18 @@ namespace DALLALIN.RENRIRA.Android.Model.VModels.Api
         public string CheckDate { get; set; }
         [JsonProperty(PropertyName = "memo")]
         public string Memo { get; set; }
+        [JsonProperty(PropertyName = "no")]
+        public string No { get; set; }
+        [JsonProperty(PropertyName = "storeNo")]
+        public string StoreNo { get; set; }
+        [JsonProperty(PropertyName = "storeName")]
+        public string StoreName { get; set; }
+        [JsonProperty(PropertyName = "printNum")]
+        public int PrintNum { get; set; }
+        [JsonProperty(PropertyName = "createUser")]
+        public string CreateUser { get; set; }
+        [JsonProperty(PropertyName = "createDate")]
+        public string CreateDate { get; set; }
     }
 
     /// <summary>
@@ -516,6 +530,10 @@ namespace DALLALIN.RENRIRA.Android.Model.VModels.Api
         public string ProductName { get; set; }
         [JsonProperty(PropertyName = "specName")]
         public string SpecName { get; set; }
+        [JsonProperty(PropertyName = "ticketId")]
+        public string TicketId { get; set; }
+        [JsonProperty(PropertyName = "quantity")]
+        public decimal Quantity { get; set; }
     }
 
     /// <summary>

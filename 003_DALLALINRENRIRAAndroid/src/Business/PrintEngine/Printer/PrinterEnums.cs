@@ -55,7 +55,7 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer
         /// <summary>
         /// 普通文本行
         /// </summary>
-        Normal = Line
+        Normal = None
     }
 
     /// <summary>
@@ -108,10 +108,12 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer
         串口 = 2,
         蓝牙 = 3,
         Net = 网口,
+        NET = 网口,
         LAN = 网口,
         Ethernet = 网口,
         Usb = USB,
         Serial = 串口,
+        SerialPort = 串口,
         Bluetooth = 蓝牙
     }
 

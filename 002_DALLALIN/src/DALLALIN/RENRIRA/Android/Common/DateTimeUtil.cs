@@ -90,7 +90,8 @@ namespace DALLALIN.RENRIRA.Android.Common
         //时间区间 类型
         public enum DataTimeType
         {
-            Week, Month, Season, Year
+            Week, Month, Season, Year,
+            WEEK = Week
         }
 
         /// <summary>
@@ -104,7 +105,7 @@ namespace DALLALIN.RENRIRA.Android.Common
             switch (type)
             {
                 case DataTimeType.Week:
-                    return time.AddDays(1 - (int)time.DayOfWeek);  //周日是第一天
+                    return time.AddDays(-(((int)time.DayOfWeek + 6) % 7));  //周一是第一天
 
                 case DataTimeType.Month:
                     return time.AddDays(-(time.Day) + 1);  //减的差值  1号就是第一天
@@ -119,7 +120,7 @@ namespace DALLALIN.RENRIRA.Android.Common
 
 
                 default:
-                    return time.AddDays(1 - (int)time.DayOfWeek);  //周日是第一天
+                    return time.AddDays(-(((int)time.DayOfWeek + 6) % 7));  //周一是第一天
             }
         }
 
@@ -135,7 +136,7 @@ namespace DALLALIN.RENRIRA.Android.Common
             switch (type)
             {
                 case DataTimeType.Week:
-                    return now.AddDays(7 - (int)now.DayOfWeek);  //周日是第一天
+                    return now.AddDays(6 - ((int)now.DayOfWeek + 6) % 7);  //周日是最后一天
 
                 case DataTimeType.Month:
                     DateTime time = now.AddMonths(1);
@@ -153,7 +154,7 @@ namespace DALLALIN.RENRIRA.Android.Common
                     return year.AddDays(-year.DayOfYear);
 
                 default:
-                    return now.AddDays(7 - (int)now.DayOfWeek);  //周日是第一天
+                    return now.AddDays(6 - ((int)now.DayOfWeek + 6) % 7);  //周日是最后一天
             }
         }
 

@@ -15,6 +15,14 @@ namespace DALLALIN.RENRIRA.Android.Common
             return source == null ? string.Empty : string.Join(separator, source);
         }
 
+        /// <summary>
+        /// 按每组 size 个分块（如按列数分行）
+        /// </summary>
+        public static List<List<T>> GetBlockList<T>(this IEnumerable<T> source, int size)
+        {
+            return source == null ? new List<List<T>>() : source.Chunk(Math.Max(1, size)).Select(o => o.ToList()).ToList();
+        }
+
         public static bool AnyOne<T>(this IEnumerable<T> source)
         {
             return source != null && source.Any();

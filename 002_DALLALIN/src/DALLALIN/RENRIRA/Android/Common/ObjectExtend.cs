@@ -20,6 +20,23 @@ namespace DALLALIN.RENRIRA.Android.Common
             return TryConvertUtil.ToDecimal(obj);
         }
 
+        /// <summary>
+        /// 转换为 T，null/空串或转换失败返回默认值
+        /// </summary>
+        public static T ConvertTo<T>(this object obj)
+        {
+            if (obj == null || obj is string str && string.IsNullOrWhiteSpace(str)) return default;
+            try
+            {
+                var type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
+                return (T)(type.IsEnum ? Enum.Parse(type, obj.ToString(), true) : Convert.ChangeType(obj, type, System.Globalization.CultureInfo.InvariantCulture));
+            }
+            catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is OverflowException || ex is ArgumentException)
+            {
+                return default;
+            }
+        }
+
         public static int ToInt(this object obj)
         {
             return TryConvertUtil.ToInt(obj);

@@ -433,7 +433,7 @@ namespace DALLALIN.RENRIRA.Android.Common
         /// Scales a raw integer reading by its number of decimal places. For example "12345" with
         /// degree 1 gives 1234.5. Degree 0 parses as int, so a value with a decimal point gives 0.
         /// </summary>
-        public static decimal FormatDegree(object str, int degree)
+        public static decimal FormatDegree(this object str, int degree)
         {
             decimal retNum = new decimal();          
             switch (degree)
