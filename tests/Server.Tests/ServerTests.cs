@@ -1,8 +1,9 @@
+extern alias server;
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
-using DALLALIN.RENRIRA.Server;
+using server::DALLALIN.RENRIRA.Server;
 using Microsoft.AspNetCore.Builder;
 using MQTTnet;
 using Newtonsoft.Json;
@@ -114,7 +115,7 @@ public class ServerTests : IAsyncLifetime
         p["sign"] = Convert.ToBase64String(rsa.SignData(Encoding.UTF8.GetBytes(content), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
         var form = string.Join("&", p.Select(x => $"{x.Key}={Uri.EscapeDataString(x.Value)}"));
         var reply = JObject.Parse(await (await http.PostAsync($"{baseUrl}/gateway/Trade/{op}", new StringContent(form))).Content.ReadAsStringAsync());
-        Assert.Equal(DALLALIN.RENRIRA.Server.Gateway.Md5Sign(reply, (string)body["aes_secret"]), (string)reply["sign"]);
+        Assert.Equal(server::DALLALIN.RENRIRA.Server.Gateway.Md5Sign(reply, (string)body["aes_secret"]), (string)reply["sign"]);
         return reply;
     }
 
