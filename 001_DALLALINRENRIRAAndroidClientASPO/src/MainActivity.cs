@@ -10,6 +10,7 @@ using AndroidX.Core.App;
 using AndroidX.Core.Content;
 using AndroidX.Core.View;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui;
 using Newtonsoft.Json;
 using DALLALIN.RENRIRA.Android.Business;
 using DALLALIN.RENRIRA.Android.Business.Tasks;
@@ -44,7 +45,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor
                 List<string> permissions = new();
                 foreach (var requestPermission in requestPermissions)
                 {
-                    if (ContextCompat.CheckSelfPermission(this.ApplicationContext, requestPermission) != Permission.PermissionGranted && ContextCompat.CheckSelfPermission(this.ApplicationContext, requestPermission) != Permission.PermissionGranted)
+                    if (ContextCompat.CheckSelfPermission(this.ApplicationContext, requestPermission) != Permission.Granted && ContextCompat.CheckSelfPermission(this.ApplicationContext, requestPermission) != Permission.Granted)
                     {
                         permissions.Add(requestPermission);
                     }

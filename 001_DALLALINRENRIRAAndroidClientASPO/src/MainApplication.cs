@@ -1,6 +1,8 @@
 using Android.App;
 using Android.OS;
 using Android.Runtime;
+using Microsoft.Maui;
+using Microsoft.Maui.Hosting;
 
 namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor
 {

@@ -1,5 +1,7 @@
 using BootstrapBlazor.Components;
 using CommunityToolkit.Maui;
+using Microsoft.Maui.Hosting;
+using Microsoft.Maui.Controls.Hosting;
 using DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Common;
 using DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Data;
 using DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Platforms.Android;

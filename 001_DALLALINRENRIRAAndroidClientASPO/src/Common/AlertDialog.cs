@@ -41,9 +41,8 @@ public class AlertDialog
 
     public void UnRegisterDialog(DialogComp dialogComp)
     {
-        // Empties the whole pool rather than removing just this host, so every registered host is
-        // dropped.
-        _queueDialog.Clear();
+        // Only this host leaves the pool; the hosts of another page (a reloaded browser page) stay.
+        _queueDialog = new ConcurrentQueue<DialogComp>(_queueDialog.Where(d => d != dialogComp));
     }
 
     public Task ShowErrorMessage(string msg)

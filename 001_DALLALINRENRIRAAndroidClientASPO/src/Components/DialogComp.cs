@@ -33,11 +33,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Components
                 if (option != null)
                 {
                     b.OpenComponent<ModalDialog>(5);
-                    var seq = 6;
-                    foreach (var attr in option.ToAttributes().Where(a => a.Key != "BodyTemplate"))
-                    {
-                        b.AddAttribute(seq++, attr.Key, attr.Value);
-                    }
+                    b.AddMultipleAttributes(6, option.ToAttributes().Where(a => a.Key != "BodyTemplate"));
                     // 对话框内容通过级联参数拿到关闭方法
                     b.AddAttribute(30, "BodyTemplate", (RenderFragment)(body =>
                     {

@@ -90,7 +90,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
                     var log = $"门店:{BusinessConsts.Store.Name},[{BusinessConsts.Worker.Name}]执行了[退出登录]操作";
                     // The config save and log write come before jobs, the printer queue and
                     // printers are stopped, and the app quits last, after all of them.
-                    await LogBusiness.Instance.Write(new LogVModel { Action = LogAction.EXITSYSTEM, Module = ModuleKeyCode.MODULE_USER_LOGIN, LogInfo = log });
+                    LogBusiness.Instance.Write(new LogVModel { Action = LogAction.EXITSYSTEM, Module = ModuleKeyCode.MODULE_USER_LOGIN, LogInfo = log });
                     // 关闭所有任务
                     JobManager.Stop();
                     // 清除订单队列
