@@ -31,7 +31,6 @@ public sealed class AndroidHost
     public MauiApplication Application { get; private set; }
     public MauiAppCompatActivity Activity { get; private set; }
     public string PackageDirectory { get; private set; }
-    readonly List<WebApplication> _servers = new();
 
     /// <summary>Android's part: the application is created and OnCreate'd, then the launcher activity.</summary>
     public void Start(string app)
@@ -55,7 +54,26 @@ public sealed class AndroidHost
         var builder = WebApplication.CreateBuilder(new WebApplicationOptions { ContentRootPath = PackageDirectory, WebRootPath = Path.Combine(PackageDirectory, "wwwroot") });
         builder.WebHost.UseUrls(url).UseStaticWebAssets();
         builder.Logging.SetMinimumLevel(LogLevel.Warning);
-        var asp = builder.Services;
+        AddAppServices(builder.Services);
+        var hosted = new HostedWebView(webView, PackageDirectory);
+        builder.Services.AddSingleton(hosted);
+        builder.Services.AddRazorComponents().AddInteractiveServerComponents(o => o.DetailedErrors = true);
+
+        var web = builder.Build();
+        web.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Path.Combine(PackageDirectory, "wwwroot")) });
+        web.UseAntiforgery();
+        web.MapStaticAssets();
+        web.MapPost("/__key", (HttpContext c) => Key(hosted, c.Request.Query) ? "1" : "0");
+        var root = webView.RootComponents[0].ComponentType;
+        web.MapRazorComponents<HostDocument>().AddInteractiveServerRenderMode().AddAdditionalAssemblies(root.Assembly);
+        web.MapFallback(c => { c.Response.Redirect("/"); return Task.CompletedTask; });
+        await web.StartAsync();
+        return web;
+    }
+
+    /// <summary>The services MauiProgram registered, for a web host (or a test renderer) that serves the app's components.</summary>
+    public void AddAppServices(IServiceCollection asp)
+    {
         var maui = Application.Services;
         var counts = new Dictionary<Type, int>();
         foreach (var d in Microsoft.Extensions.DependencyInjection.BlazorWebViewServiceCollectionExtensions.Services)
@@ -72,21 +90,6 @@ public sealed class AndroidHost
             else if (!asp.Any(a => a.ServiceType == d.ServiceType))
                 asp.Add(d);
         }
-        var hosted = new HostedWebView(webView, PackageDirectory);
-        asp.AddSingleton(hosted);
-        asp.AddRazorComponents().AddInteractiveServerComponents(o => o.DetailedErrors = true);
-
-        var web = builder.Build();
-        web.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Path.Combine(PackageDirectory, "wwwroot")) });
-        web.UseAntiforgery();
-        web.MapStaticAssets();
-        web.MapPost("/__key", (HttpContext c) => Key(hosted, c.Request.Query) ? "1" : "0");
-        var root = webView.RootComponents[0].ComponentType;
-        web.MapRazorComponents<HostDocument>().AddInteractiveServerRenderMode().AddAdditionalAssemblies(root.Assembly);
-        web.MapFallback(c => { c.Response.Redirect("/"); return Task.CompletedTask; });
-        await web.StartAsync();
-        _servers.Add(web);
-        return web;
     }
 
     /// <summary>A key of the browser's keyboard, as Android delivers it: the activity first, then the page's web view.</summary>
