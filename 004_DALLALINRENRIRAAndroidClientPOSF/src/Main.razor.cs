@@ -85,7 +85,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor
         /// </summary>
         private Task OnErrorHandleAsync(Microsoft.Extensions.Logging.ILogger log, System.Exception ex)
         {
-            Console.WriteLine($"[OnErrorHandleAsync]{ex}");
+            System.Console.WriteLine($"[OnErrorHandleAsync]{ex}");
             DALLALIN.RENRIRA.Android.Common.LogUtil.Error(ex, "未处理的异常");
             return Task.CompletedTask;
         }

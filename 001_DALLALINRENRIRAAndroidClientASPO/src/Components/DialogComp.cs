@@ -28,6 +28,8 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Components
             builder.AddAttribute(1, "IsKeyboard", option?.IsKeyboard ?? false);
             builder.AddAttribute(2, "IsBackdrop", option?.IsBackdrop ?? false);
             builder.AddAttribute(3, "style", $"z-index:{1055 + (option?.ZIndex ?? 0)}");
+            // 不用淡入淡出：bootstrap 在过渡中忽略 hide，很快结束的加载框会关不掉
+            builder.AddAttribute(36, "IsFade", false);
             builder.AddAttribute(4, "ChildContent", (RenderFragment)(b =>
             {
                 if (option != null)

@@ -157,7 +157,7 @@ public class AuthDialogComp : BaseDialog<AuthVModel>
             //读取登录老板权限
             var vModel = WorkerBusiness.Instance.GetPermission(authUser);
             string msg = null;
-            bool success = WorkerBusiness.Instance.CheckPermission(this.PermissionCode, vModel, this.ExpectDiscountRate, this.ExpectFreeAmount, ref msg);
+            bool success = WorkerBusiness.Instance.CheckPermission(this.PermissionCode, vModel, this.ExpectDiscountRate, this.ExpectFreeAmount, out msg);
             if (success)
             {
                 string authLog = string.Format("门店:{0},操作由[{1}]授权", BusinessConsts.StoreName, vModel.Worker.No);

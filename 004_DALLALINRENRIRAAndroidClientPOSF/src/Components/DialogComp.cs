@@ -29,20 +29,14 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components
             builder.AddAttribute(2, "IsBackdrop", current?.IsBackdrop ?? false);
             builder.AddAttribute(3, "style", $"z-index:{1050 + (current?.ZIndex ?? 0)}");
             builder.AddAttribute(4, "OnShownAsync", new Func<Task>(OnShownAsync));
-            builder.AddAttribute(5, "ChildContent", (RenderFragment)(content =>
+            // 弹窗内容关闭时（BB 的 ModalDialog 向内容级联关闭方法，BaseDialog.Close 调用它）Modal 隐藏后回调这里
+            builder.AddAttribute(5, "OnCloseAsync", new Func<Task>(OnClosedAsync));
+            builder.AddAttribute(6, "ChildContent", (RenderFragment)(content =>
             {
                 if (current != null)
                 {
-                    // 弹窗内的 BaseDialog 通过级联参数 OnCloseAsync 拿到关闭方法
-                    content.OpenComponent<CascadingValue<Func<Task>>>(6);
-                    content.AddAttribute(7, "Value", new Func<Task>(CloseAsync));
-                    content.AddAttribute(8, "IsFixed", true);
-                    content.AddAttribute(9, "ChildContent", (RenderFragment)(dialog =>
-                    {
-                        dialog.OpenComponent<ModalDialog>(10);
-                        dialog.AddMultipleAttributes(11, current.ToAttributes());
-                        dialog.CloseComponent();
-                    }));
+                    content.OpenComponent<ModalDialog>(7);
+                    content.AddMultipleAttributes(8, current.ToAttributes());
                     content.CloseComponent();
                 }
             }));
@@ -71,17 +65,16 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components
         }
 
         /// <summary>
-        /// 关闭弹窗并移除其内容，下次显示重新创建组件
+        /// 弹窗已隐藏：移除其内容（下次显示重新创建组件）并通知打开方
         /// </summary>
-        private async Task CloseAsync()
+        private async Task OnClosedAsync()
         {
             var current = option;
-            await modal.Close();
             option = null;
             current?.ShowTask.TrySetResult(false);
             if (current?.OnCloseAsync != null)
                 await current.OnCloseAsync();
-            await InvokeAsync(StateHasChanged);
+            StateHasChanged();
         }
 
         public void Dispose()

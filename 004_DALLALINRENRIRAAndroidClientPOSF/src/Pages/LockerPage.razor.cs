@@ -85,7 +85,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages
                 {
                     await AlertDialog.ShowErrorMessage("操作员去月球了....");
                 }
-            }, text: "密码校验中，请稍候...");
+            }, loadingMsg: "密码校验中，请稍候...");
         }
 
         protected override void BuildRenderTree(RenderTreeBuilder __builder)

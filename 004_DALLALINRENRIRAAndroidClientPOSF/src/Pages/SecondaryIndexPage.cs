@@ -105,7 +105,7 @@ public class SecondaryIndexPage : BasePage
     private async Task GetRollTxt()
     {
         // Captions are ordered by OrderNo, and only enabled, undeleted ones are included.
-        var cacheData = await SettingBusiness.Instance.Query<AdvertCaption>(o => o.IsDelete == 0 && o.IsEnable == 1, o => o.OrderNo, true);
+        var cacheData = (await SettingBusiness.Instance.Query<AdvertCaption>(o => o.IsDelete == 0 && o.IsEnable == 1)).OrderBy(o => o.OrderNo).ToList();
         // Captions are joined into one string with wide spacing so they scroll as a single
         // marquee. With no captions the string is empty and the caption bar is not rendered.
         TollTxt = cacheData.Select(o => o.Content).JoinString("                      ");

@@ -33,7 +33,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared
             // Milliseconds is only the millisecond part of the elapsed TimeSpan, so a run of 1250
             // ms prints 250.
             var ms = System.Diagnostics.Stopwatch.GetElapsedTime(now).Milliseconds;
-            Console.WriteLine($"[{title}]总耗时：{ms}ms");
+            System.Console.WriteLine($"[{title}]总耗时：{ms}ms");
         }
 
         protected async Task InvokeInWatch(Func<Task> func, string title = "")
@@ -41,7 +41,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared
             var now = System.Diagnostics.Stopwatch.GetTimestamp();
             await func();
             var ms = System.Diagnostics.Stopwatch.GetElapsedTime(now).Milliseconds;
-            Console.WriteLine($"[{title}]总耗时：{ms}ms");
+            System.Console.WriteLine($"[{title}]总耗时：{ms}ms");
         }
         /// <summary>
         /// 带Loading和异常处理的方式调用异步方法

@@ -39,7 +39,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared
 			string msg = "";
 			// When the local worker's own permission and limits fail the check, an authorisation
 			// dialog is opened instead.
-			if (!WorkerBusiness.Instance.CheckPermission(permissionCode, model, expectDiscountRate, expectFreeAmount, ref msg))
+			if (!WorkerBusiness.Instance.CheckPermission(permissionCode, model, expectDiscountRate, expectFreeAmount, out msg))
 			{
 				//打开权限对话框
 				var result = await AlertDialog.ShowAuthDialog(keyCode, permissionCode, expectDiscountRate, expectFreeAmount);

@@ -33,7 +33,9 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine
         Barcode = 4,
         QrCode = 5,
         SplitLineType = 6,
-        PrintEsc = 7
+        PrintEsc = 7,
+        // 小票设计器使用的名称
+        文本 = Text, 销售时间 = DateTime, Qr = QrCode, Qr码 = QrCode, 支付宝二维码 = 8
     }
 
     /// <summary>
@@ -47,7 +49,9 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine
         /// <summary>
         /// 两端分散
         /// </summary>
-        Spacing = 3
+        Spacing = 3,
+        // 小票设计器使用的名称
+        LAlign = Left, 左对齐 = Left, 居中对齐 = Center, 右对齐 = Right
     }
 
     /// <summary>
@@ -61,7 +65,10 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine
         DoubleHeightWidth = 3,
         ThreeWidth = 4,
         ThreeHeightWidth = 5,
-        FourHeightWidth = 6
+        FourHeightWidth = 6,
+        // 小票设计器使用的名称
+        BigNormal = DoubleHeight, Bigger = DoubleWidth, DoubleBoth = DoubleHeightWidth, TwoByTwo = DoubleHeightWidth, FourByFour = FourHeightWidth,
+        一倍长高大 = Normal, 二倍长高大 = DoubleHeightWidth, 三倍长高大 = ThreeHeightWidth, 四倍长高大 = FourHeightWidth, 二倍长大 = DoubleWidth, 三倍长大 = ThreeWidth
     }
 
     /// <summary>
@@ -72,7 +79,9 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine
         CutLeft = 0,
         CutRight = 1,
         ChangeLine = 2,
-        ShowOmit = 3
+        ShowOmit = 3,
+        // 小票设计器使用的名称
+        CutL = CutLeft, CutR = CutRight, AutoWrap = ChangeLine, 折行 = ChangeLine, Ellipsis = ShowOmit, Crlf = 4, 追加空行 = Crlf, CutOneByOne = 5, SingleCut = 6, 不处理 = 7
     }
 
     /// <summary>
@@ -93,7 +102,9 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine
         Image = 1,
         BarCode = 2,
         QRCode = 3,
-        PrintEsc = 4
+        PrintEsc = 4,
+        // 小票设计器使用的名称
+        文本 = Text, 图片 = Image, 条码 = BarCode, 二维码 = QRCode
     }
 
     /// <summary>
@@ -117,6 +128,8 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine
         /// <summary>
         /// 自定义文本（不判空）
         /// </summary>
-        Custom
+        Custom,
+        // 小票设计器使用的名称
+        IMEI号_商品明细, POS号, Plus优惠, 临时缓存, 优惠, 优惠券面额, 会员姓名, 会员手机号, 会员等级, 会员零钱, 会员零钱剩余, 储值卡消费, 剩余积分, 原价, 商品个数, 商品条码, 导购, 小票打印时间, 应收, 微信支付, 成交价, 成交金额, 扫码领取, 批发备注, 操作员, 支付宝支付, 支付方式名称, 数量, 日期自定义格式, 本次积分, 流水号, 礼品卡, 编号, 联系人电话, 订单完成, 课程数量, 送货地址, 门店, 零售价
     }
 }

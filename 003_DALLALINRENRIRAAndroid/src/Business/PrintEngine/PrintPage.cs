@@ -181,14 +181,21 @@ public sealed class PrintPage
     /// <summary>
     /// 生成打印内容：打印项排成表格后，每行文本为一行，条码/二维码/图片单独成行
     /// </summary>
-    public List<PrintContent> GetPrintContent()
+    public List<PrintContent> GetPrintContent() => GetPrintContent(out _);
+
+    /// <summary>
+    /// 取打印表格（预览用）及打印内容
+    /// </summary>
+    public void GetGrid(ref PGrid grid, ref List<PrintContent> pl) => pl = GetPrintContent(out grid);
+
+    private List<PrintContent> GetPrintContent(out PGrid grid)
     {
         if (ThrowExceptionWhenNoPrintItem && (PrintItems == null || PrintItems.Count == 0))
         {
             throw new Exception("没有打印项");
         }
         List<BasePrintItem> items = PrintItems.Cast<BasePrintItem>().ToList();
-        PGrid grid = new PGridUtil().GetPrintGrid(items.Select(t => t.PrintFormatDetailInfo).ToList(), items.Select(t => t.Value).ToList());
+        grid = new PGridUtil().GetPrintGrid(items.Select(t => t.PrintFormatDetailInfo).ToList(), items.Select(t => t.Value).ToList());
         List<PrintContent> contents = new List<PrintContent>();
         foreach (PRow row in grid.Rl)
         {

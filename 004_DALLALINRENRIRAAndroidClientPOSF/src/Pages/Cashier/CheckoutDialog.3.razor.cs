@@ -362,7 +362,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 
         private async Task OrderRemark()
         {
-            var result = await AlertDialog.ShowDialog<InputDialog, string>(new Components.DialogCompOption
+            var result = await AlertDialog.ShowDialog<InputDialog, string>(new POSForBlazor.Components.DialogCompOption
             {
                 Title = "备注",
                 Size = Size.Medium,

@@ -11,6 +11,7 @@ using DALLALIN.RENRIRA.Android.Model;
 using DALLALIN.RENRIRA.Android.Model.DataModels;
 using DALLALIN.RENRIRA.Android.Model.VModels;
 using System.Collections.Generic;
+using DALLALIN.RENRIRA.Android.Model.VModels.Api;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 {
@@ -409,7 +410,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     return;
                 var pagorder = 1;
                 var PageSize = 1000;
-                ApiPageList<ElecCoupon> elecCouponList = await MemberBusiness.Instance.ElecCouponList(member.Id, null, pagorder, 1, PageSize);
+                ElecCouponResponse elecCouponList = await MemberBusiness.Instance.ElecCouponList(member.Id, null, pagorder, 1, PageSize);
                 elecCoupons = elecCouponList.list;
                 try
                 {
@@ -779,9 +780,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             {
                 DALLALIN.RENRIRA.Android.Model.Member member = null;
                 // Events whose sender is not a Member are ignored.
-                if (args.Sender is DALLALIN.RENRIRA.Android.Model.Member)
+                if (sender is DALLALIN.RENRIRA.Android.Model.Member)
                 {
-                    member = args.Sender as DALLALIN.RENRIRA.Android.Model.Member;
+                    member = sender as DALLALIN.RENRIRA.Android.Model.Member;
                     await LoadMember(member);
                 }
             }
@@ -800,9 +801,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             try
             {
                 OrderObject _orderObject = null;
-                if (args.Sender is OrderObject)
+                if (sender is OrderObject)
                 {
-                    _orderObject = args.Sender as OrderObject;
+                    _orderObject = sender as OrderObject;
                     await LoadOrderObject(_orderObject);
                 }
                 else
@@ -839,7 +840,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             // when the result is DialogResult.No.
             if (!BusinessDataCache.Cache.GlobalConfigBoolValue("ticketPrintEnable", true))
             {
-                var result = await AlertDialog.ShowConfirm("提示", "全局打印开关已关闭，是否开启？", true, true, confirmButtonText: "确认", cancelButtonText: "取消", confirmButtonSize: Size.Small);
+                var result = await AlertDialog.ShowConfirm("全局打印开关已关闭，是否开启？", "提示", true, true, Size.Small, "确认", "取消");
                 if (result == DialogResult.No)
                 {
                     await Task.Run(async () =>

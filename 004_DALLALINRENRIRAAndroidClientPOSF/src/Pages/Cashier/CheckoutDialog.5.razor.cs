@@ -124,7 +124,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 
                         decimal point = decimal.Zero;
 
-                        Member? payMember = null;
+                        Model.Member? payMember = null;
                         MemberCard? defaultMemberCard = null;
 
                         // The member's default card is offered only for the first stored-value
@@ -229,10 +229,10 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                 { "UnReceivedAmount",unReceivedAmount},
                                 { "Order",orderObject},{"UsedCardNos",usedCardNos},
                                 {"PointValue",point},
-                                { "OnApplyMemberCallback", new Func<Member, Task>((Member member) =>
+                                { "OnApplyMemberCallback", new Func<Model.Member, Task>((Model.Member member) =>
                                 {
                                     //会员改变时通知更新用户信息
-                                    EventsManager.MsgEvent.Send(BusinessConsts.MEMBER_INFO_USED, new Tuple<Member, OrderObject>(member,orderObject));
+                                    EventsManager.MsgEvent.Send(BusinessConsts.MEMBER_INFO_USED, new Tuple<Model.Member, OrderObject>(member,orderObject));
 
                                     return Task.CompletedTask;
                                 }) },
@@ -437,7 +437,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                         //1.扫码代金券自动查询会员请求成功/失败
                                         if (orderObject.Member == null && lineConfigQueryMember == "1" && coupon?.Item2 != null)
                                         {
-                                            Member memberC = coupon.Item2.Member;
+                                            Model.Member memberC = coupon.Item2.Member;
                                             //会员和会员卡信息为空 更新会员信息&&刷会员业务操作
                                             if (coupon.Item2.CardList != null && coupon.Item2.CardList.Any())
                                             {

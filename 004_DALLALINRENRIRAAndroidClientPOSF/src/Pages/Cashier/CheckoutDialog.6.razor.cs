@@ -440,7 +440,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 // lines.
                 MemberBusiness.Instance.CheckCouponEffect(elecCoupons, orderObject);
                 // Other views listen for this message to redraw their coupon lists.
-                EventsManager.MsgEvent.Send("coupon:refresh");
+                EventsManager.MsgEvent.Send("coupon:refresh", null);
                 await UpdateGridAllRow();
             }
             catch (Exception ex)

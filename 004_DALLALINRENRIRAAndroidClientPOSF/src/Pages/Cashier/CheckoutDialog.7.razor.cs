@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
+using DALLALIN.RENRIRA.Android.Model.VModels;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 {

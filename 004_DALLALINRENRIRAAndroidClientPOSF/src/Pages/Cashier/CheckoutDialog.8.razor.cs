@@ -18,54 +18,6 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier;
 public partial class CheckoutDialog : BaseDialog<DialogResult>, IDisposable
 {
     /// <summary>
-    /// 零钱包支付
-    /// </summary>
-    /// <param name="money">交易金额</param>
-    /// <param name="no">会员编码</param>
-    /// <param name="memberId">会员ID</param>
-    private async Task SmallPay(decimal money, string memberId = "", string no = "")
-    {
-        // Saves the amount into the member's change wallet; a null response means nothing was
-        // stored, and the order is then left untouched.
-        var resSmall =
-            await MemberBusiness.Instance.MemberChangeAmountSave(memberId, money, orderObject.TradeNo, orderObject.MemberMobileNo);
-        // Only null is treated as failure here, so the ?. on Msg in the two lines below always
-        // yields null and the messages carry no server detail.
-        if (resSmall == null)
-        {
-            LogUtil.Error("存入会员零钱失败！" + resSmall?.Msg);
-            await AlertDialog.ShowErrorMessage("存入会员零钱失败！" + resSmall?.Msg);
-            return;
-        }
-
-        //扣除零钱金额
-        orderObject.ChangeAmount -= money;
-        // Pay mode "01" carries the change to give back, so its ChangeAmount is reduced by the
-        // same amount that was taken off the order's ChangeAmount.
-        orderObject.Pays.ForEach(x =>
-        {
-            if (x.No == "01")
-            {
-                x.ChangeAmount -= money;
-            }
-        });
-        orderObject.SmallChangeAmount = money;
-        // Wallet balance after the deposit is the member's balance loaded before the call plus
-        // this amount, e.g. 3.20 + 0.80 = 4.00.
-        orderObject.AftSmallAmount = orderObject.Member.SmallChangeAmount + money;
-        LogUtil.Info(resSmall.Msg);
-        var paySmallChange = $"成功存入会员零钱：{resSmall.ChangeAmount}元";
-        // Pay mode "11" is the wallet spending line; when present, the message also reports how
-        // much of the wallet this order consumed.
-        var smallAmount = orderObject.Pays.Find(x=>x.No=="11");
-        if (smallAmount!=null)
-        {
-            paySmallChange += $"\r\n消费零钱{smallAmount.PaidAmount}元";
-        }
-        await AlertDialog.ShowInfoMessage(paySmallChange);
-    }
-
-    /// <summary>
     /// async void: callers cannot await it, and an exception from the deposit is not passed back to
     /// them.
     /// </summary>

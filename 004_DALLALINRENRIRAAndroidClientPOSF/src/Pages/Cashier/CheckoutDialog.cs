@@ -40,7 +40,7 @@ public partial class CheckoutDialog : BaseDialog<DialogResult>, IDisposable
         }
 
         // Only log records with pay type numbers 04 or 05 for this trade number are considered.
-        var payLogs = (await OnLinePayLogUtils.QueryPayLogRecord(OnLinePayBusTypeEnum.Sale, orderObject.TradeNo)).Where(x => x.PayTypeNo == "05" || x.PayTypeNo == "04").ToList();
+        var payLogs = (await OnLinePayLogBusiness.Instance.QueryPayLogRecord(OnLinePayBusTypeEnum.Sale, orderObject.TradeNo)).Where(x => x.PayTypeNo == "05" || x.PayTypeNo == "04").ToList();
 
         if (payLogs != null && payLogs.Any())
         {
@@ -68,7 +68,7 @@ public partial class CheckoutDialog : BaseDialog<DialogResult>, IDisposable
                             Title = "在线支付核销",
                             Size = Size.Large,
                             ComponentParamters = new Dictionary<string, object?>(){
-                                { nameof(Components.OnlinePayCheckDialogComp.OnCheckSuccessCallback), new Func<ScanPayResult,Task<OnlinePayQuoteVModel>>(
+                                { nameof(POSForBlazor.Components.OnlinePayCheckDialogComp.OnCheckSuccessCallback), new Func<ScanPayResult,Task<OnlinePayQuoteVModel>>(
                                     async (data)=>{
                                         await AlertDialog.ShowInfoMessage("核销成功！确定后本单完成结账");
                                         if(data!=null)
@@ -105,21 +105,21 @@ public partial class CheckoutDialog : BaseDialog<DialogResult>, IDisposable
                                 },
                                 //传入参数
                                 {
-                                    nameof(Components.OnlinePayCheckDialogComp.Amount),amount
+                                    nameof(POSForBlazor.Components.OnlinePayCheckDialogComp.Amount),amount
                                 },
                                 {
-                                    nameof(Components.OnlinePayCheckDialogComp.BusType),payingRecord.BusType
+                                    nameof(POSForBlazor.Components.OnlinePayCheckDialogComp.BusType),payingRecord.BusType
                                 },
                                 {
-                                    nameof(Components.OnlinePayCheckDialogComp.PayTypeNo),payingRecord.PayTypeNo
+                                    nameof(POSForBlazor.Components.OnlinePayCheckDialogComp.PayTypeNo),payingRecord.PayTypeNo
                                 },
                                 {
-                                    nameof(Components.OnlinePayCheckDialogComp.IsRefund),false
+                                    nameof(POSForBlazor.Components.OnlinePayCheckDialogComp.IsRefund),false
                                 }
                             }
                         };
 
-                        await AlertDialog.ShowDialog<Components.OnlinePayCheckDialogComp, DialogResult>(option);
+                        await AlertDialog.ShowDialog<POSForBlazor.Components.OnlinePayCheckDialogComp, DialogResult>(option);
 
                         // Returning false stops the caller's own checkout while the reconciliation
                         // dialog has taken over.
@@ -164,6 +164,54 @@ public partial class CheckoutDialog : BaseDialog<DialogResult>, IDisposable
             return;
         }
         await AddPay(payMode);
+    }
+
+    /// <summary>
+    /// 零钱包支付
+    /// </summary>
+    /// <param name="money">交易金额</param>
+    /// <param name="no">会员编码</param>
+    /// <param name="memberId">会员ID</param>
+    private async Task SmallPay(decimal money, string memberId = "", string no = "")
+    {
+        // Saves the amount into the member's change wallet; a null response means nothing was
+        // stored, and the order is then left untouched.
+        var resSmall =
+            await MemberBusiness.Instance.MemberChangeAmountSave(memberId, money, orderObject.TradeNo, orderObject.MemberMobileNo);
+        // Only null is treated as failure here, so the ?. on Msg in the two lines below always
+        // yields null and the messages carry no server detail.
+        if (resSmall == null)
+        {
+            LogUtil.Error("存入会员零钱失败！" + resSmall?.Msg);
+            await AlertDialog.ShowErrorMessage("存入会员零钱失败！" + resSmall?.Msg);
+            return;
+        }
+
+        //扣除零钱金额
+        orderObject.ChangeAmount -= money;
+        // Pay mode "01" carries the change to give back, so its ChangeAmount is reduced by the
+        // same amount that was taken off the order's ChangeAmount.
+        orderObject.Pays.ForEach(x =>
+        {
+            if (x.No == "01")
+            {
+                x.ChangeAmount -= money;
+            }
+        });
+        orderObject.SmallChangeAmount = money;
+        // Wallet balance after the deposit is the member's balance loaded before the call plus
+        // this amount, e.g. 3.20 + 0.80 = 4.00.
+        orderObject.AftSmallAmount = orderObject.Member.SmallChangeAmount + money;
+        LogUtil.Info(resSmall.Msg);
+        var paySmallChange = $"成功存入会员零钱：{resSmall.ChangeAmount}元";
+        // Pay mode "11" is the wallet spending line; when present, the message also reports how
+        // much of the wallet this order consumed.
+        var smallAmount = orderObject.Pays.Find(x=>x.No=="11");
+        if (smallAmount!=null)
+        {
+            paySmallChange += $"\r\n消费零钱{smallAmount.PaidAmount}元";
+        }
+        await AlertDialog.ShowInfoMessage(paySmallChange);
     }
 
     private async Task CheckoutBySmallChange()
@@ -212,29 +260,7 @@ public partial class CheckoutDialog : BaseDialog<DialogResult>, IDisposable
                                 if (result == DialogResult.Yes)
                                 {
                                     //存入 走支付判断
-                                    await Task.Run(async () =>
-                                    {
-                                        OrderBusiness orderBusiness = new OrderBusiness();
-                                        var orderResult = await orderBusiness.ChangeWalletAsync(money, no, new CheckoutPayModeDto()
-                                        {
-                                            Order = orderObject
-                                        });
-                                        // A successful deposit raises an accept event of its own,
-                                        // in addition to the accept invoked at the end of this
-                                        // method.
-                                        if (orderResult.Success != null && orderResult.Success.Any())
-                                        {
-                                            TransparentEventArgs newArgs = new TransparentEventArgs(TransparentAction.Accept, "accept", orderObject);
-                                            await OnEvent(newArgs);
-                                        }
-
-                                        if (orderResult.Error != null)
-                                        {
-                                            SystemSound.Vibrate();
-                                            await Toast.ShowError($"{orderResult.Error.Message}");
-                                            audioProvider.CreateFromAsset("speech_error.wav")!.Play();//播报错误
-                                        }
-                                    });
+                                    await SmallPay(money, memberId, no);
                                 }
                             }
                         }

@@ -684,7 +684,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
         private async Task CancelPay()
         {
             //取消支付
-            await OnAcceptClick.InvokeAsync(new TransparentEventArgs(TransparentAction.Canel));
+            await OnAcceptClick.InvokeAsync(new TransparentEventArgs(TransparentAction.Canel, "", null));
             await Close(BootstrapBlazor.Components.DialogResult.Close);
         }
         /// <summary>

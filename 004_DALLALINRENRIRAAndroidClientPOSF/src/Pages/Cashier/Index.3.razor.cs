@@ -481,7 +481,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 }
                 else//单价不变 直接加商品
                 {
-                    await AddGridRowWithQuantity(p, realWeight, barcodeType == "12" ? OrderItemJoinType.steelyard12 : OrderItemJoinType.steelyard7, realMoney);
+                    await AddGridRow(p, realWeight, barcodeType == "12" ? OrderItemJoinType.steelyard12 : OrderItemJoinType.steelyard7, realMoney);
                 }
                 #endregion
             }

@@ -108,7 +108,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                 // a fresh order before any line is added to it.
                                 if (this.orderObject == null || this.orderObject.OrderStatus == OrderStatus.Pay || this.orderObject.OrderStatus == OrderStatus.WxPay)
                                 {
-                                    await DestoryOrderObject(init: true, ignoreCheckStatus: true);
+                                    await DestoryOrderObject(forced: true, newOrder: true);
                                 }
 
                                 // The line gets a deep copy, so later price changes on the line do
@@ -164,12 +164,12 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                             }
                             else
                             {
-                                await AddGridRowWithQuantity(p, weight, OrderItemJoinType.Inquire, realMoney);
+                                await AddGridRow(p, weight, OrderItemJoinType.Inquire, realMoney);
                             }
                         }
                         else
                         {
-                            await AddGridRowWithQuantity(p, weight, OrderItemJoinType.WeightUpdate, 0);
+                            await AddGridRow(p, weight, OrderItemJoinType.WeightUpdate, 0);
                         }
                     }
                     else
@@ -179,7 +179,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         // needs P013 permission.
                         if (this.orderObject == null || this.orderObject.OrderStatus == OrderStatus.Pay || this.orderObject.OrderStatus == OrderStatus.WxPay)
                         {
-                            await DestoryOrderObject(init: true, ignoreCheckStatus: true);
+                            await DestoryOrderObject(forced: true, newOrder: true);
                         }
 
                         var newOrderItem = orderBusiness.NewOrderItem(this.orderObject, p, OrderItemJoinType.Inquire);
@@ -250,7 +250,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                             break;
                     }
 
-                    await AddGridRowWithQuantity(p, realMoney, OrderItemJoinType.WeightUpdate, 0);
+                    await AddGridRow(p, realMoney, OrderItemJoinType.WeightUpdate, 0);
 
 
                 }
@@ -359,7 +359,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             // An order object is created first so that CashierAction can be read below.
             if (this.orderObject == null)
             {
-                await DestoryOrderObject(init: true, ignoreCheckStatus: true);
+                await DestoryOrderObject(forced: true, newOrder: true);
             }
 
             switch (this.orderObject.CashierAction)
@@ -405,8 +405,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
         }
 
         /// <summary>
-        /// Yes continues the refund with the chosen reason and order id, after a P011 permission
-        /// check. No falls back to the plain refund dialog.
+        /// 退货 (the dialog's accept) turns the current order into a no-receipt return with the
+        /// chosen reason, after a P011 permission check. No falls back to the plain refund dialog.
         /// </summary>
         private async Task<bool> SelectRefundReason(OrderObject orderObject)
         {
@@ -421,10 +421,11 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     ComponentParamters = new Dictionary<string, object>
                         {
                             { "OnAcceptClick", EventCallback.Factory.Create<TransparentEventArgs>(this, async (TransparentEventArgs args) => {
-                                var reason = args.Data as AuthRefundReason;
+                                // SelectRefundDialog hands over the chosen reason's name and the 退货 action.
+                                var reason = args.KeyCode;
                                 switch(args.Action)
                                 {
-                                    case TransparentAction.Yes:
+                                    case TransparentAction.退货:
 
                                         if (orderObject == null)
                                         {
@@ -445,7 +446,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 
                                         await CheckAuthz(ModuleKeyCode.P011, PermissionUtils.GetModulePermission(ModuleKeyCode.P011), async (a) =>
                                         {
-                                            await OpenRefund(reason.AuthRefundReasonId, orderObject.Id);
+                                            await OpenRefund(reason, orderObject);
                                         });
                                         break;
 
@@ -824,7 +825,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
         /// <param name="product"></param>
         /// <param name="quantity"></param>
         /// <returns></returns>
-        private async Task<bool> SelectSalesForm(ProductExt product, decimal quantity, OrderItemJoinType joinType, decimal labelAmount = 0)
+        private async Task<bool> SelectSalesForm(ProductExt product = null, decimal quantity = 0, OrderItemJoinType joinType = default, decimal labelAmount = 0)
         {
             bool isException = false;
 
@@ -851,7 +852,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                 {
                                     if (this.orderObject == null || this.orderObject.OrderStatus == OrderStatus.Pay || this.orderObject.OrderStatus == OrderStatus.WxPay)
                                     {
-                                        await DestoryOrderObject(init: true, ignoreCheckStatus: true);
+                                        await DestoryOrderObject(forced: true, newOrder: true);
                                     }
 
                                     salesTemp = null;

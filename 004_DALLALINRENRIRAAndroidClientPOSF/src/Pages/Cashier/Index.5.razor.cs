@@ -696,7 +696,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                         var temp = temps?.FirstOrDefault();
                                         if(temp!=null)
                                         {
-                                            await orderBusiness.Delete(temp);
+                                            await orderBusiness.GetDb().DeleteAsync(temp);
                                         }
 
                                         // The recalled order is credited to the cashier now logged

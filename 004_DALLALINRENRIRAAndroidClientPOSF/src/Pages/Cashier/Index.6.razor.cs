@@ -209,7 +209,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         // salesperson.
                         case TransparentAction.CLOSE_MEMMBER_CARD:
                             await CancelMember();
-                            await MemberDefaultSales();
+                            await MemberDefaultSales(null);
                             break;
                         case TransparentAction.QUERY_MEMBER_INFO:
                             // Switching to a new member needs the same authorization as entering
@@ -246,44 +246,14 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     ComponentParamters = new Dictionary<string, object>()
                     {
                         ["OnAcceptClick"] = EventCallback.Factory.Create<TransparentEventArgs>(this, async (tranEvtArgs) => {
-                            var member = MemberBusiness.Instance.GetMember(tranEvtArgs.Message);
+                            // SearchVipDialog hands over the member it has already found and checked.
+                            var member = tranEvtArgs.Data as Model.Member;
                             if (member == null)
                             {
-                                await AlertDialog.ShowMessage("会员不存在");
-                                return;
-                            }
-                            //会员卡状态处理
-                            var memberStatusErrorMsg = MemberBusiness.Instance.CheckMemberStatus(member);
-                            // A non-empty message means the card status blocks normal use; the
-                            // cashier picks continue or end, and the member is not applied on
-                            // either choice.
-                            if (!string.IsNullOrEmpty(memberStatusErrorMsg))
-                            {
-                                await TTSHelper.SpeekTextWithtSystemPlayer(memberStatusErrorMsg, PageRender.Instance);
-                                ApplyMsgDialog.SetContent($"{memberStatusErrorMsg}");
-                                ApplyMsgDialog.ShowClose("继续开单", () =>
-                                    {
-                                        return;
-
-                                    });
-                                ApplyMsgDialog.ShowClose("结束开单", async () =>
-                                    {
-                                        CancelOrder();
-                                        return;
-
-                                    });
-                                ApplyMsgDialog.Show();
-                                return;
-                            }
-                            // A checkout-member lookup is refused while an order already has a
-                            // member being billed.
-                            if (tranEvtArgs.AccessType == AccessType.CHECKOUT_MEMBER)
-                            {
-                                await AlertDialog.ShowMessage("请先结束当前会员开单");
+                                await AlertDialog.ShowErrorMessage("会员不存在");
                                 return;
                             }
                             await ApplyMember(member);
-                            await MemberBusiness.Instance.CheckMemberPointRule(ModuleKeyCode.EntryVip);
                         }),
                         ["Param"] = param
                     }

@@ -357,7 +357,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 // becoming "6901234" marks a scan. Scans skip live search and wait for Enter.
                 _scaningFlag = (value.Length - SearchText.Length) > 1;
                 SearchText = value;
-                Console.WriteLine($"当前搜索字符:{SearchText},是否扫描：{this._scaningFlag}");
+                System.Console.WriteLine($"当前搜索字符:{SearchText},是否扫描：{this._scaningFlag}");
 
                 if (!_scaningFlag)//非扫描模式下让分类实时反馈到UI
                 {
@@ -492,14 +492,14 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             {
                 BusinessConsts.CashierMenuItemMode = CashierMenuItemModeEnum.Normal;
             }
-            await AddGridRowWithQuantity(product, 0, joinType);
+            await AddGridRow(product, 0, joinType);
             if (this.AIHashInited)
             {
                 //归档这个商品，会使得这个商品减少出现在AI候选列表中的概率，以此给其他不常使用的商品更多的机会出现在候选列表
                 AISteelyardUtil.MarkProduct(product);
             }
             //搜索出的商品列表需要重置滚动条位置到最上方
-            await SetShoppingCartScrollTop();
+            await ScrollToSelectedItem();
 
             //为了方便用户连续扫码，扫码后清空搜索框，让鼠标焦点直接定位到搜索框
             try

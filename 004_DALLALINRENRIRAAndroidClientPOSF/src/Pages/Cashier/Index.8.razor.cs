@@ -316,7 +316,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             return isException;
         }
 
-        private async Task RefreshGrid(bool isNeedUpdateAll)
+        private async Task RefreshGrid(bool isNeedUpdateAll = true)
         {
             if (isNeedUpdateAll)
             {
@@ -390,7 +390,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 else
                 {
                     //规格没选择 说明第一次 弹窗 选规格
-                    await SelectSpecForm(master, product);
+                    await SelectSpecForm(master, product, false);
                 }
             }
             else

@@ -181,7 +181,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 await ContactProduct(selectedOrderItem);
                 await RefreshSales();
                 await RefreshSummary();
-                await SetShoppingCartScrollTop();
+                await ScrollToSelectedItem();
                 await InvokeAsync(StateHasChanged);
             }
 

@@ -18,6 +18,7 @@ using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier.Components;
 using System.Collections.Generic;
 using System.Runtime.Intrinsics.Arm;
 using System.Net.Http.Json;
+using DALLALIN.RENRIRA.Android.Business.AISteelyard;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 {
@@ -78,7 +79,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             EventsManager.MsgEvent.RemoveListener("product:change", ProductDataSourceChange);
             EventsManager.MsgEvent.RemoveListener("cashier:menuaction", OnMenuActionExecute);
             EventsManager.MsgEvent.RemoveListener("setting:change", SettingChanged);
-            // Pairs with InitEngine in OnInitializedAsync.
+            // Pairs with StartEngine in OnInitializedAsync.
             WeightUtils.Instance.CloseEngine();
             if (scanKeyManager != null)
             {
@@ -114,7 +115,6 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
         protected override async Task OnInitializedAsync()
         {
             LogUtil.Info("商品收银-桌面商品收银页开始进入");
-            WeightUtils.Instance.InitEngine();
             var stopwatch = System.Diagnostics.Stopwatch.StartNew();
 
             allProducts = ProductBusiness.Instance.GetPosCanSaleProduct();
@@ -209,6 +209,11 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             LogUtil.Info("商品收银-桌面商品收银页已经进入");
         }
 
+        /// <summary>
+        /// 进入收银页时校验当前员工的收银权限（无权限时弹出授权）
+        /// </summary>
+        private Task CheckUserAuth() => CheckAuthzUseRightMapping(ModuleKeyCode.收银);
+
         public async Task<bool> LoadNetwork()
         {
             if (!BusinessConsts.Online)
@@ -255,7 +260,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             return base.InvokeAsync(async () =>
             {
                 // Payloads that are not a Member are ignored.
-                var m = args.Data as Member;
+                var m = args.Data as Model.Member;
                 if (m != null)
                 {
                     await this.ApplyMember(m);
@@ -287,7 +292,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 
                 // Only a Tuple of Member and OrderObject is handled; any other payload leaves the
                 // current order untouched.
-                var data = args.Data as Tuple<Member, OrderObject>;
+                var data = args.Data as Tuple<Model.Member, OrderObject>;
                 if (data != null)
                 {
                     await this.ApplyMember(data.Item1);

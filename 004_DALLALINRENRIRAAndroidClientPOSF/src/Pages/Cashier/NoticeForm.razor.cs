@@ -251,7 +251,7 @@ public class NoticeForm : BaseDialog<BootstrapBlazor.Components.DialogResult>
                             }
                             // The caller is told after every confirmed read, so it can refresh its
                             // unread-notice state while the dialog stays open.
-                            await OnAcceptClick.InvokeAsync(new TransparentEventArgs(TransparentAction.HasNewState_StoreNotice));
+                            await OnAcceptClick.InvokeAsync(new TransparentEventArgs(TransparentAction.HasNewState_StoreNotice, "", null));
                             LogUtil.Info("收银员:" + BusinessConsts.Worker.No + "标记已读消息成功。消息ID为" + nowNotice.ID);
                         }
                         else

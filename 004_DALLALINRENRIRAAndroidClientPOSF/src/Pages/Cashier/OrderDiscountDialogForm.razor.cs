@@ -362,7 +362,7 @@ public class OrderDiscountDialogForm : BaseDialog<DialogResult>
         // never goes on to confirm.
         if (auth != null && discount < auth.DiscountRate)
         {
-            PermissionObject per = PermissionUtils.GetModulePermission(ModuleKeyCode.议价);
+            string per = PermissionUtils.GetModulePermission(ModuleKeyCode.议价);
             await CheckAuthz(ModuleKeyCode.议价, per, discount, 0, async v =>
             {
                 auth = v;

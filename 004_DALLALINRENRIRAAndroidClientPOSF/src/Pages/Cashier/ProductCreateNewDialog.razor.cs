@@ -225,14 +225,14 @@ public class ProductCreateNewDialog : BaseDialog<ProductExt>
             var result = await commonApi.SearchNewProduct(inputVal);
             if (result != null && result.ContainsKey("productInfoMap") && result["productInfoMap"] != null)
             {
-                var productInfo = result["productInfoMap"].ToString().Deserialize<Dictionary<string, string>>();
+                var productInfo = JsonUtils.Deserialize<Dictionary<string, string>>(result["productInfoMap"].ToString());
                 this.productName = productInfo["name"];
                 this.unitId = BusinessDataCache.Cache.Units.Find(t => t.Name == productInfo["unit"])?.Id ?? "";
                 // Only a productId together with productDefault counts as an existing server
                 // product. Otherwise the dialog falls back to manual entry with store defaults.
                 if (productInfo.ContainsKey("productId") && productInfo["productId"] != null && productInfo.TryGetValue("productDefault", out var productDefault))
                 {
-                    var product = productDefault.Deserialize<ProductExt>();
+                    var product = JsonUtils.Deserialize<ProductExt>(productDefault);
                     await this.AlertDialog.ShowErrorMessage("服务端已存在该商品，请点击保存上架该商品!");
                     this._product = product;
                     this._productInfoMap = productInfo;
@@ -261,7 +261,7 @@ public class ProductCreateNewDialog : BaseDialog<ProductExt>
                     // lookup left in them.
                     if (productInfo.ContainsKey("productDefault"))
                     {
-                        _productDefault = productInfo["productDefault"].ToString().Deserialize<Dictionary<string, string>>();
+                        _productDefault = JsonUtils.Deserialize<Dictionary<string, string>>(productInfo["productDefault"].ToString());
                         SetDefaultProductInfo(init);
                     }
                 }
@@ -271,7 +271,7 @@ public class ProductCreateNewDialog : BaseDialog<ProductExt>
                 await this.AlertDialog.ShowErrorMessage("云端未查询到该商品，请手动新建!");
             }
         }
-        , finallyFunc: async () =>
+        , finallyAction: async () =>
         {
             await this.AlertDialog.ClosingLoading();
         }

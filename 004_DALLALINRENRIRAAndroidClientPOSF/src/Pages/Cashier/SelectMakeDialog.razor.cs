@@ -195,7 +195,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
         {
             // The caller is given the edited dish before the dialog closes; the flavor list was
             // changed in place on that same object.
-            await OnAcceptClick.InvokeAsync(new TransparentEventArgs(TransparentAction.Close, data: OrderItem));
+            await OnAcceptClick.InvokeAsync(new TransparentEventArgs(TransparentAction.Close, "", OrderItem));
             await Close(DialogResult.Yes);
         }
 

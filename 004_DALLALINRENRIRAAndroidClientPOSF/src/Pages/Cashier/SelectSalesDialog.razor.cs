@@ -224,7 +224,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 // Only the radio value "0" means a single-item salesperson. Every other value is
                 // stored as 1, which is whole order.
                 BusinessConsts.SalesType = selectedType.Value == "0" ? 0 : 1;
-                await OnAcceptClick.InvokeAsync(new TransparentEventArgs(button: TransparentAction.Enter, "", worker));
+                await OnAcceptClick.InvokeAsync(new TransparentEventArgs(TransparentAction.Enter, "", worker));
                 await Close(DialogResult.Close);
             }
             else

@@ -538,7 +538,7 @@ public class SelectTempOrderForm : BaseDialog<DialogResult>
                         // call inside it is synchronous, since await is not allowed inside a lock.
                         lock (syncLock)
                         {
-                            OrderBusiness.Instance.Delete(orderTemp);
+                            OrderBusiness.Instance.GetDb().DeleteAsync(orderTemp);
                         }
                         // The list is reloaded before the log lines are written, which also
                         // reselects the top row; the local "order" still holds the deleted order,
@@ -547,7 +547,7 @@ public class SelectTempOrderForm : BaseDialog<DialogResult>
                         await QueryOrder();
                         // The caller is told about the delete with no payload, unlike Accept,
                         // which passes the order JSON.
-                        await OnAcceptClick.InvokeAsync(new TransparentEventArgs(TransparentAction.Delete, "删除"));
+                        await OnAcceptClick.InvokeAsync(new TransparentEventArgs(TransparentAction.Delete, "删除", null));
                         var memo = $"门店:{BusinessConsts.Store.Name},[{BusinessConsts.Worker.Name}]执行了[删除挂单]操作,订单总金额为[{order.ReceivableAmount}]";
                         LogUtil.Info(memo);
                         WriteBizLog(LogAction.Delete, ModuleKeyCode.POSReverseOrder, memo,

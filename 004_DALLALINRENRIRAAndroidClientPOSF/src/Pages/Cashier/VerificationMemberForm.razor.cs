@@ -160,7 +160,7 @@ public class VerificationMemberForm : BaseDialog<DialogResult>
         {
             txtValue = "";
             await AlertDialog.ShowErrorMessage("会员密码校验失败");
-            Common.LogUtil.Error(ex, "验证会员密码发生异常");
+            LogUtil.Error(ex, "验证会员密码发生异常");
         }
     }
 }

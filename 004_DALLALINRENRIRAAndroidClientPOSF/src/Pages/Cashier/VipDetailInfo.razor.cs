@@ -38,7 +38,7 @@ public class VipDetailInfo : BaseDialog<TransparentEventArgs>
     /// </summary>
     async Task OnCancelVip()
     {
-        await Close(new TransparentEventArgs(TransparentAction.CancelMember));
+        await Close(new TransparentEventArgs(TransparentAction.CancelMember, "", null));
     }
 
     /// <summary>

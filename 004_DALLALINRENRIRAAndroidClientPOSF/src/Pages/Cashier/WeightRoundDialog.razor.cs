@@ -295,7 +295,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             }
             // The tuple order is rounding mode, weight, rounded amount, then price. The receiver
             // depends on this order.
-            await OnAcceptClick.InvokeAsync(new TransparentEventArgs(TransparentAction.称重凑整, Data: new Tuple<WeightRoundTypeEnum, decimal, decimal, decimal>(_roundType, quantity, roundAmount, price)));
+            await OnAcceptClick.InvokeAsync(new TransparentEventArgs(TransparentAction.称重凑整, "", new Tuple<WeightRoundTypeEnum, decimal, decimal, decimal>(_roundType, quantity, roundAmount, price)));
             // The dialog closes only after the accept callback has completed.
             await Close(BootstrapBlazor.Components.DialogResult.Yes);
         }

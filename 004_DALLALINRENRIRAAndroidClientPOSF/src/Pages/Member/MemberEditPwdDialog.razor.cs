@@ -97,7 +97,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
 
                 // Both passwords are encrypted on the device before the call. Member has already
                 // been checked for null above.
-                Dictionary<string, object> result=await new MemberApi().MemberEditPassword(Member, OldPwd.EncryptString(), NewPwd.EncryptString());
+                Dictionary<string, object> result=await new MemberApi().MemberEditPassword(Member, DesUtils.EncryptString(OldPwd), DesUtils.EncryptString(NewPwd));
                 var status = result["status"].ToString();
                 // A status of "0" means success. The success reply carries its text under
                 // "message", while a failure reply carries it under "msg".
@@ -108,7 +108,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
                     // The business log is written only after the server accepts the change, so a
                     // rejected attempt leaves no log entry.
                     var bizContent = $"门店:{BusinessConsts.StoreName},[{BusinessConsts.WorkerName}]执行了[修改密码]操作,修改密码的会员号为[{Member.Mobile}]";
-                    WriteBizLog(LogAction.INSERT, SqlModel.BaseModuleKeys.Member, bizContent);
+                    WriteBizLog(LogAction.INSERT, ModuleKeyCode.Member, bizContent);
 
                     await AlertDialog.ShowInfoMessage(msg);
                     // On success the dialog closes with DialogResult.No, the same result the
@@ -122,7 +122,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
                 }
                     
             },
-          message: "执行中，请稍后...");
+          loadingMsg: "执行中，请稍后...");
         }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)

@@ -203,7 +203,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
                 // Member lookup needs the server, so the search stops here when offline.
                 this.CheckOnline();
 
-                (bool hasMPSMWatermark, DALLALIN.RENRIRA.Android.Model.Member member, bool hasVerificationCode) = await MemberBusiness.Instance.QueryMemberInfo(this.Query, false);
+                (MemberCardNoType cardNoType, DALLALIN.RENRIRA.Android.Model.Member member) = await MemberBusiness.Instance.QueryMemberInfo(this.Query, false);
                 if (member == null)
                 {
                     throw MessageException.GetException("不存在此会员");

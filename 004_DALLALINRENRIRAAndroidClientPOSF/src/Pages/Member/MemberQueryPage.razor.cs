@@ -157,7 +157,7 @@ public partial class MemberQueryPage
             // partial last page rounds up: 61 members at 30 per page give 3 pages. A total of zero
             // gives 0 pages.
             pageCount = (int) Math.Ceiling(res.totalCount * decimal.One / pageSize);
-        }, finallyCallBack: async () =>
+        }, finallyAction: async () =>
         {
             isLoading = false;
             StateHasChanged();

@@ -524,7 +524,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.PriceTicket
         private async Task Reset()
         {
             // Anything other than an explicit Yes leaves the current design untouched.
-            if (await AlertDialog.ShowConfirm("您确定要重置吗?", showFooter: true) != BootstrapBlazor.Components.DialogResult.Yes)
+            if (await AlertDialog.ShowConfirm("您确定要重置吗?") != BootstrapBlazor.Components.DialogResult.Yes)
             {
                 return;
             }

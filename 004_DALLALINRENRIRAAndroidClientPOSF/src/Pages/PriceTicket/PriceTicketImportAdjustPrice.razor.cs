@@ -362,10 +362,10 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.PriceTicket
                     auditStatus == "已审核" ? 1 :
                     auditStatus == "未审核" ? 0 :
                     -1,
-                    pageIndex:1,
+                    pageNumber: 1,
                     pageSize:200,
-                    beginStr: beginTime.ToDateString(),
-                    endStr: endTime.ToDateTimeString());
+                    startTime: beginTime.ToDateString(),
+                    endTime: endTime.ToDateTimeString());
 
                 // Details and selection belong to the previously chosen ticket, so they are reset
                 // before the new ticket list is shown.
@@ -374,7 +374,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.PriceTicket
                 currentSelectedTicket = null;
 
                 tickets = result.ListData;
-            }, loadingText: "正在查询中，请稍候...");
+            }, loadingMsg: "正在查询中，请稍候...");
 
             // Selects the first ticket automatically once loading has finished. With no tickets
             // this passes null, which clears the highlight and leaves the detail list empty.
@@ -422,7 +422,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.PriceTicket
                 // Every detail starts out selected. The selection holds clones, not the same
                 // objects, so membership is always tested by SpecId rather than by reference.
                 selectedTicketItems = ObjectCopyUtil.DeepCloneByEmit(ticketItems);
-            }, loadingText: "正在查询中，请稍候...");
+            }, loadingMsg: "正在查询中，请稍候...");
 
 
         }

@@ -456,7 +456,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.PriceTicket
                 currentSelectedTicket = default;
 
                 tickets = request.ListData;
-            }, loadingText: "正在查询中，请稍候...");
+            }, loadingMsg: "正在查询中，请稍候...");
 
             // Runs after the loading wrapper returns, so the first returned receipt is selected
             // and its details are loaded automatically. When the list is empty, FirstOrDefault
@@ -512,7 +512,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.PriceTicket
                 // selection and the row items are different objects, and all membership checks
                 // must compare by SpecId, not by reference.
                 selectedTicketItems = ticketItems.DeepCloneByEmit();
-            }, loadingText: "正在查询中，请稍候...");
+            }, loadingMsg: "正在查询中，请稍候...");
         }
 
         private Task OnItemsSelected(PurchaseReceiptTicketDetailResponse item, bool state)

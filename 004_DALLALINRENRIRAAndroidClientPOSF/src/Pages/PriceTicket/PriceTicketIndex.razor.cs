@@ -1189,7 +1189,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.PriceTicket
                 await PrintHelper.AddPrintPriceTicketLabelJob(this.selectedProducts, template);
                 this.selectedProducts.Clear();
                 await AlertDialog.ShowInfoMessage("已加入打印队列");
-            }, closingFunc: async () =>
+            }, finallyAction: async () =>
             {
                 await AlertDialog.ClosingLoading();
             });

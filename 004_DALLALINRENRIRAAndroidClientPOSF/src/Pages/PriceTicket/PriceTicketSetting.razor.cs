@@ -58,7 +58,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.PriceTicket
         private string deviceName; // 打印机设备名称
         private int blackH = 3;//黑标线高
         private int blackGoPageLength = 0;//附加走纸
-        private PrinterSensorTypeEnum printerSensor = PrinterSensorTypeEnum.BlackLine;//传感方式
+        private PrinterSensorTypeEnum printerSensor = PrinterSensorTypeEnum.黑标感测器;//传感方式
         private int density = 8;//打印浓度
         private int printerDpi = 203;//打印机DPI
         private int baud = 19200;//串口波特率
@@ -166,7 +166,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.PriceTicket
                 AddRadioList(__builder2, 124, "传感方式：", Enum.GetNames(typeof(PrinterSensorTypeEnum)).Select(t => new SelectedItem { Text = t.ToStr(), Value = t.ToStr() }), printerSensor, __value => printerSensor = __value, () => printerSensor);
                 __builder2.CloseElement();
 
-                if (printerSensor == PrinterSensorTypeEnum.BlackLine)
+                if (printerSensor == PrinterSensorTypeEnum.黑标感测器)
                 {
                     OpenDiv(__builder2, 132, "m-set-form-sub-item");
                     __builder2.OpenComponent<BootstrapInputNumber<int>>(135);

@@ -1260,7 +1260,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                     }
                     #endregion
                     string log = string.Format("门店:{0},[{1}]执行了[退货]操作,更改订单为[{2}]", BusinessConsts.StoreName, BusinessConsts.Worker.Name, returnOrderObject.OrgTradeNo);
-                    WriteBizLog(LogAction.UPDATE, ModuleKeyCode.SalesReportPage, log, orderNoOrTradeNo: returnOrderObject.TradeNo, cash: returnOrderObject.Amount);
+                    WriteBizLog(LogAction.UPDATE, ModuleKeyCode.SalesReportPage, log, tradeNo: returnOrderObject.TradeNo, amount: returnOrderObject.Amount);
                     // The dialog closes with Yes only on this branch. On the other branch it stays
                     // open with an error.
                     await Close(DialogResult.Yes);
@@ -1302,7 +1302,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
             // receives the number without it, so the log and the request differ in that character.
             string onlinePayLogId = await OnLinePayLogBusiness.Instance.SaveNewPayLog(OnLinePayBusTypeEnum.B, refundPayNo, oldPayNo, p.PaidAmount, 0, string.Empty, p.PayChannel, p.No, p.Name);
             refundPayNo = refundPayNo.Replace("_", "");
-            var result = await VelviNix.LORRATECApi.RefundPayResult(tradeId: oldPayNo, outTradeId: refundPayNo, (int)refundAmount, p.No);
+            var result = await VelviNix.LORRATECApi.RefundPayResult(oldPayNo, refundPayNo, (int)refundAmount, p.No);
 
             if (!result.Item1)
             {

@@ -435,7 +435,7 @@ public class ReportBusinessDay : BasePage
         StateHasChanged();
 
         return Invoke(
-            deal: async () =>
+            func: async () =>
             {
                 // Each sub-query calls CreateQueryParam again. Filter edits made while a query is
                 // still running will therefore reach the later sub-queries.
@@ -450,7 +450,7 @@ public class ReportBusinessDay : BasePage
                 //优惠
                 await OnDiscountQuery();
             },
-            ensure: async () =>
+            finallyAction: async () =>
             {
                 // This runs in the ensure branch, so the loading state is cleared whether the
                 // queries succeed or fail.

@@ -148,7 +148,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                 // Rounds up so a partial last page still gets a link. For example, 61 records at
                 // 30 per page give 3 pages, and 0 records give 0 pages.
                 this.pageCount = (int)Math.Ceiling((decimal)res.totalCount * (decimal.One) / this.pageSize);
-            }, onCompleted: async () =>
+            }, finallyAction: async () =>
             {
                 this.isLoading = false;
                 StateHasChanged();

@@ -400,7 +400,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                 // counts. For example, 61 records at 30 per page gives 2.03, which rounds up to 3
                 // pages. Zero records gives 0 pages.
                 pageCount = (int)Math.Ceiling(response.totalCount * decimal.One / pageSize);
-            }, OnError: null, OnComplete: async () =>
+            }, catchFunc: null, finallyAction: async () =>
             {
                 // The loading flag is cleared and a re-render requested before initTable is
                 // called. The script is only invoked after the row markup has replaced the spinner

@@ -339,7 +339,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                 // to 3 pages. Zero rows gives 0 pages.
                 this.pageCount = (int)Math.Ceiling((decimal)d.Item2 * 1 / (decimal)pageSize);
                 this.listData = d.Item1;
-            }, completeAct: async () =>
+            }, finallyAction: async () =>
             {
                 // The loading flag is cleared in the completion callback so the table comes back
                 // even after a failed query, if Invoke runs that callback on failure too.

@@ -836,13 +836,13 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
         {
             if (currentSelected == null)
             {
-                _ = await AlertDialog.ShowErrorMessage("请选择要操作的订单");
+                await AlertDialog.ShowErrorMessage("请选择要操作的订单");
                 return;
             }
 
             // Printing is started on a pool thread and not awaited, so the permission callback
             // returns at once. The RePrint flag is set on the shown order object itself.
-            _ = await CheckAuthz(ModuleKeyCode.POS_ReprintBill, (a) =>
+            await CheckAuthz(ModuleKeyCode.POS_ReprintBill, (a) =>
             {
                 _ = Task.Run(() =>
                 {
@@ -861,18 +861,18 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
         {
             if (currentSelected == null)
             {
-                _ = await AlertDialog.ShowErrorMessage("请选择要操作的订单");
+                await AlertDialog.ShowErrorMessage("请选择要操作的订单");
                 return;
             }
 
             // Return orders, with status 退货, cannot be returned again.
             if (currentSelected.OrderStatus == OrderStatus.退货)
             {
-                _ = await AlertDialog.ShowErrorMessage("当前订单为退款单，请选择销售单");
+                await AlertDialog.ShowErrorMessage("当前订单为退款单，请选择销售单");
                 return;
             }
 
-            _ = await CheckAuthz(ModuleKeyCode.POS_SalesReturn, async (a) =>
+            await CheckAuthz(ModuleKeyCode.POS_SalesReturn, async (a) =>
             {
                 var result = await AlertDialog.ShowDialog<RefundOrderDialog, DialogResult>(new DialogCompOption()
                 {

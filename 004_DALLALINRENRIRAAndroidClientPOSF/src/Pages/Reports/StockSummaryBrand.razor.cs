@@ -357,13 +357,13 @@ public class StockSummaryBrand : BaseComponent
         {
             var stockApi = new StockApi();
             var resultObj = await stockApi.StockSummaryBrand<dynamic>(
-            brandName: brandBrand,   //品牌
-            isZeroNegativeStock: isNonzeroBrand ? 1 : 0,
-            minStockLimit: minLimitBrand,//库存区间下界
-             maxStockLimit: maxLimitBrand, //库存区间上界
-             pageIndex: brandPageIndex,
+            brandId: brandBrand,   //品牌
+            isNonzero: isNonzeroBrand ? 1 : 0,
+            startInput: minLimitBrand,//库存区间下界
+             endInput: maxLimitBrand, //库存区间上界
+             pageNumber: brandPageIndex,
              pageSize: pageSize,
-             depotId: storeBrand);
+             storeId: storeBrand);
             brandPageCount = resultObj.pageCount;
             listData = resultObj.ListData;
             // The totals come back as an array and only its first element is used. The result is
@@ -371,7 +371,7 @@ public class StockSummaryBrand : BaseComponent
             // back to 0.
             sumData = (resultObj.sum as JArray)?.FirstOrDefault();
 
-        }, exception: null, final: async () =>
+        }, catchFunc: null, finallyAction: async () =>
         {
             isLoading = false;
             StateHasChanged();

@@ -198,9 +198,21 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                     __builder2.AddMarkupContent(44, "\r\n            ");
                     // Category nodes are expanded on demand through OnCategoryExpandNodeAsync,
                     // starting from the top-level nodes built at initialisation.
-                    __Blazor.DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports.StockSummaryWarehouse.TypeInference.CreateSelectTree_0<global::DALLALIN.RENRIRA.Android.Client.POSForBlazor.Data.TreeData>(__builder2, 45, 46, productCategory, 47, "请选择分类", 48, (global::System.Func<global::BootstrapBlazor.Components.TreeViewItem<global::DALLALIN.RENRIRA.Android.Client.POSForBlazor.Data.TreeData>, global::System.Threading.Tasks.Task<global::System.Collections.Generic.IEnumerable<global::BootstrapBlazor.Components.TreeViewItem<global::DALLALIN.RENRIRA.Android.Client.POSForBlazor.Data.TreeData>>>>)global::DALLALIN.RENRIRA.Android.Client.POSForBlazor.Data.BusinessDataService.OnCategoryExpandNodeAsync, 49, categoryWarehouse, 50, global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::DALLALIN.RENRIRA.Android.Client.POSForBlazor.Data.TreeData>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => categoryWarehouse = __value, categoryWarehouse)), 51, () => categoryWarehouse);
+                    __builder2.OpenComponent<global::BootstrapBlazor.Components.SelectTree<global::DALLALIN.RENRIRA.Android.Client.POSForBlazor.Data.TreeData>>(45);
+                    __builder2.AddAttribute(46, "Items", productCategory);
+                    __builder2.AddAttribute(47, "PlaceHolder", "请选择分类");
+                    __builder2.AddAttribute(48, "OnExpandNodeAsync", (global::System.Func<global::BootstrapBlazor.Components.TreeViewItem<global::DALLALIN.RENRIRA.Android.Client.POSForBlazor.Data.TreeData>, global::System.Threading.Tasks.Task<global::System.Collections.Generic.IEnumerable<global::BootstrapBlazor.Components.TreeViewItem<global::DALLALIN.RENRIRA.Android.Client.POSForBlazor.Data.TreeData>>>>)global::DALLALIN.RENRIRA.Android.Client.POSForBlazor.Data.BusinessDataService.OnCategoryExpandNodeAsync);
+                    __builder2.AddAttribute(49, "Value", categoryWarehouse);
+                    __builder2.AddAttribute(50, "ValueChanged", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::DALLALIN.RENRIRA.Android.Client.POSForBlazor.Data.TreeData>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => categoryWarehouse = __value, categoryWarehouse)));
+                    __builder2.AddAttribute(51, "ValueExpression", (global::System.Linq.Expressions.Expression<global::System.Func<global::DALLALIN.RENRIRA.Android.Client.POSForBlazor.Data.TreeData>>)(() => categoryWarehouse));
+                    __builder2.CloseComponent();
                     __builder2.AddMarkupContent(52, "\r\n            ");
-                    __Blazor.DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports.StockSummaryWarehouse.TypeInference.CreateSelect_1<string>(__builder2, 53, 54, productBrands, 55, brandWarehouse, 56, global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string?>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => brandWarehouse = __value, brandWarehouse)), 57, () => brandWarehouse);
+                    __builder2.OpenComponent<global::BootstrapBlazor.Components.Select<string>>(53);
+                    __builder2.AddAttribute(54, "Items", productBrands);
+                    __builder2.AddAttribute(55, "Value", brandWarehouse);
+                    __builder2.AddAttribute(56, "ValueChanged", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string?>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => brandWarehouse = __value, brandWarehouse)));
+                    __builder2.AddAttribute(57, "ValueExpression", (global::System.Linq.Expressions.Expression<global::System.Func<string>>)(() => brandWarehouse));
+                    __builder2.CloseComponent();
                     __builder2.AddMarkupContent(58, "\r\n            ");
                     __builder2.OpenComponent<global::BootstrapBlazor.Components.Select<string>>(59);
                     __builder2.AddAttribute(60, "Items", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.Collections.Generic.IEnumerable<global::BootstrapBlazor.Components.SelectedItem>>(stores));

@@ -270,7 +270,7 @@ public partial class CashierParameterSetting: Shared.BasePage
     {
         steelyard_unit_use_jin = BusinessDataCache.Cache.GlobalConfigBoolValue("steelyard_unit_use_jin");
         // With no stored value, automatic member recognition is switched on.
-        member_auto_judge_enable = BusinessDataCache.Cache.GlobalConfigBoolValue("member_auto_judge_enable", defaultValueIfNull: true);
+        member_auto_judge_enable = BusinessDataCache.Cache.GlobalConfigBoolValue("member_auto_judge_enable", true);
         quick_inventory_edit_quanity = BusinessDataCache.Cache.GlobalConfigBoolValue("quick_inventory_edit_quanity");
         judge_member_no_enable = BusinessDataCache.Cache.GlobalConfigBoolValue("judge_member_no_enable");
         quick_inventory_print_quanity = BusinessDataCache.Cache.GlobalConfigBoolValue("quick_inventory_print_quanity");
@@ -300,7 +300,7 @@ public partial class CashierParameterSetting: Shared.BasePage
             training_mode_enable = BusinessDataCache.Cache.GlobalConfigBoolValue("training_mode_enable");
             show_barcode_enable = BusinessDataCache.Cache.GlobalConfigBoolValue("show_barcode_enable");
             // With no stored value, paying the full amount by default is switched on.
-            check_fullpay_enable = BusinessDataCache.Cache.GlobalConfigBoolValue("check_fullpay_enable", defaultValueIfNull: true);
+            check_fullpay_enable = BusinessDataCache.Cache.GlobalConfigBoolValue("check_fullpay_enable", true);
             tickets_number_enable = BusinessDataCache.Cache.GlobalConfigBoolValue("tickets_number_enable");
             show_orderno_enable = BusinessDataCache.Cache.GlobalConfigBoolValue("show_orderno_enable");
             // Digit count and start number are read only when numbering is enabled. Otherwise the
@@ -373,29 +373,29 @@ public partial class CashierParameterSetting: Shared.BasePage
         var configs = new List<Config>();
         // Booleans are stored as the strings "1" and "0" under the group name passed to
         // BuildConfigValue. Each group is saved as one batch.
-        var configCloseVoice = SettingBusiness.Instance.BuildConfigValue("cashier_parameter_common", "close_paysuccess_voice", close_paysuccess_voice ? "1" : "0");
+        var configCloseVoice = BusinessDataCache.Cache.BuildConfigValue("cashier_parameter_common", "close_paysuccess_voice", close_paysuccess_voice ? "1" : "0");
         configs.Add(configCloseVoice);
-        var configTraining = SettingBusiness.Instance.BuildConfigValue("cashier_parameter_common", "training_mode_enable", training_mode_enable ? "1" : "0");
+        var configTraining = BusinessDataCache.Cache.BuildConfigValue("cashier_parameter_common", "training_mode_enable", training_mode_enable ? "1" : "0");
         configs.Add(configTraining);
-        var configBarcode = SettingBusiness.Instance.BuildConfigValue("cashier_parameter_common", "show_barcode_enable", show_barcode_enable ? "1" : "0");
+        var configBarcode = BusinessDataCache.Cache.BuildConfigValue("cashier_parameter_common", "show_barcode_enable", show_barcode_enable ? "1" : "0");
         configs.Add(configBarcode);
-        var configCheck = SettingBusiness.Instance.BuildConfigValue("cashier_parameter_common", "check_fullpay_enable", check_fullpay_enable ? "1" : "0");
+        var configCheck = BusinessDataCache.Cache.BuildConfigValue("cashier_parameter_common", "check_fullpay_enable", check_fullpay_enable ? "1" : "0");
         configs.Add(configCheck);
-        var configTicketsNumberEnable = SettingBusiness.Instance.BuildConfigValue("cashier_parameter_common", "tickets_number_enable", tickets_number_enable ? "1" : "0");
+        var configTicketsNumberEnable = BusinessDataCache.Cache.BuildConfigValue("cashier_parameter_common", "tickets_number_enable", tickets_number_enable ? "1" : "0");
         configs.Add(configTicketsNumberEnable);
 
-        var configOrderNoEnable = SettingBusiness.Instance.BuildConfigValue("cashier_parameter_common", "show_orderno_enable", show_orderno_enable ? "1" : "0");
+        var configOrderNoEnable = BusinessDataCache.Cache.BuildConfigValue("cashier_parameter_common", "show_orderno_enable", show_orderno_enable ? "1" : "0");
         configs.Add(configOrderNoEnable);
 
-        var configCheckoutEnable = SettingBusiness.Instance.BuildConfigValue("cashier_parameter_common", "checkout_mode_enable", checkout_mode_enable ? "1" : "0");
+        var configCheckoutEnable = BusinessDataCache.Cache.BuildConfigValue("cashier_parameter_common", "checkout_mode_enable", checkout_mode_enable ? "1" : "0");
         configs.Add(configCheckoutEnable);
 
         // Written even when auto-close is disabled, so the stored seconds follow whatever the
         // field holds. The drop-down limits it to 0 through 10.
-        var checkoutNumberValue = SettingBusiness.Instance.BuildConfigValue("cashier_parameter_common", "checkout_number_value", checkout_number_value.ToStr());
+        var checkoutNumberValue = BusinessDataCache.Cache.BuildConfigValue("cashier_parameter_common", "checkout_number_value", checkout_number_value.ToStr());
         configs.Add(checkoutNumberValue);
 
-        var configCleckoutAmountGt100 = SettingBusiness.Instance.BuildConfigValue("cashier_parameter_common", "checkout_allow_change_amount_gt_100", checkout_allow_change_amount_gt_100 ? "1" : "0");
+        var configCleckoutAmountGt100 = BusinessDataCache.Cache.BuildConfigValue("cashier_parameter_common", "checkout_allow_change_amount_gt_100", checkout_allow_change_amount_gt_100 ? "1" : "0");
         configs.Add(configCleckoutAmountGt100);
 
 
@@ -403,10 +403,10 @@ public partial class CashierParameterSetting: Shared.BasePage
         // off leaves their previously stored values in place.
         if (tickets_number_enable)
         {
-            var configNumberDigit = SettingBusiness.Instance.BuildConfigValue("cashier_parameter_common", "tickets_number_digit", tickets_number_digit.ToStr());
+            var configNumberDigit = BusinessDataCache.Cache.BuildConfigValue("cashier_parameter_common", "tickets_number_digit", tickets_number_digit.ToStr());
             configs.Add(configNumberDigit);
 
-            var configNumberValue = SettingBusiness.Instance.BuildConfigValue("cashier_parameter_common", "tickets_number_value", tickets_number_value.ToStr());
+            var configNumberValue = BusinessDataCache.Cache.BuildConfigValue("cashier_parameter_common", "tickets_number_value", tickets_number_value.ToStr());
             configs.Add(configNumberValue);
         }
 
@@ -422,7 +422,7 @@ public partial class CashierParameterSetting: Shared.BasePage
             OrderDiscountPayEnable = this.orderDiscountPayEnable,
             SmallChangeAmountEnable = this.smallChangeAmountEnable,
         };
-        var shiftOverTicket_config = SettingBusiness.Instance.BuildConfigValue("cashier_parameter_common", "shiftover_option_parameter", JsonUtils.Serialize(shiftOverTicket));
+        var shiftOverTicket_config = BusinessDataCache.Cache.BuildConfigValue("cashier_parameter_common", "shiftover_option_parameter", JsonUtils.Serialize(shiftOverTicket));
         configs.Add(shiftOverTicket_config);
 
         await SettingBusiness.Instance.SaveConfig(configs, "cashier_parameter_common");
@@ -452,35 +452,35 @@ public partial class CashierParameterSetting: Shared.BasePage
         // match the names read in InitCashierHightParam, or a saved value will never load back.
         var configs = new List<Config>();
 
-        var steelyardUseJinconfig = SettingBusiness.Instance.BuildConfigValue("cashier_parameter_high", "steelyard_unit_use_jin", steelyard_unit_use_jin ? "1" : "0");
+        var steelyardUseJinconfig = BusinessDataCache.Cache.BuildConfigValue("cashier_parameter_high", "steelyard_unit_use_jin", steelyard_unit_use_jin ? "1" : "0");
         configs.Add(steelyardUseJinconfig);
-        var memberAudoConfig = SettingBusiness.Instance.BuildConfigValue("cashier_parameter_high", "member_auto_judge_enable", member_auto_judge_enable ? "1" : "0");
+        var memberAudoConfig = BusinessDataCache.Cache.BuildConfigValue("cashier_parameter_high", "member_auto_judge_enable", member_auto_judge_enable ? "1" : "0");
         configs.Add(memberAudoConfig);
-        var quickInventoryEditQuanity = SettingBusiness.Instance.BuildConfigValue("cashier_parameter_high", "quick_inventory_edit_quanity", quick_inventory_edit_quanity ? "1" : "0");
+        var quickInventoryEditQuanity = BusinessDataCache.Cache.BuildConfigValue("cashier_parameter_high", "quick_inventory_edit_quanity", quick_inventory_edit_quanity ? "1" : "0");
         configs.Add(quickInventoryEditQuanity);
-        var judgeMemberNoConfig = SettingBusiness.Instance.BuildConfigValue("cashier_parameter_high", "judge_member_no_enable", judge_member_no_enable ? "1" : "0");
+        var judgeMemberNoConfig = BusinessDataCache.Cache.BuildConfigValue("cashier_parameter_high", "judge_member_no_enable", judge_member_no_enable ? "1" : "0");
         configs.Add(judgeMemberNoConfig);
-        var quickInventoryQuanityPrint = SettingBusiness.Instance.BuildConfigValue("cashier_parameter_high", "quick_inventory_print_quanity", quick_inventory_print_quanity ? "1" : "0");
+        var quickInventoryQuanityPrint = BusinessDataCache.Cache.BuildConfigValue("cashier_parameter_high", "quick_inventory_print_quanity", quick_inventory_print_quanity ? "1" : "0");
         configs.Add(quickInventoryQuanityPrint);
-        var judgeMemberMobileConfig = SettingBusiness.Instance.BuildConfigValue("cashier_parameter_high", "judge_member_mobile_enable", judge_member_mobile_enable ? "1" : "0");
+        var judgeMemberMobileConfig = BusinessDataCache.Cache.BuildConfigValue("cashier_parameter_high", "judge_member_mobile_enable", judge_member_mobile_enable ? "1" : "0");
         configs.Add(judgeMemberMobileConfig);
-        var checkMemberMessageConfig = SettingBusiness.Instance.BuildConfigValue("cashier_parameter_high", "check_member_message_enable", check_member_message_enable ? "1" : "0");
+        var checkMemberMessageConfig = BusinessDataCache.Cache.BuildConfigValue("cashier_parameter_high", "check_member_message_enable", check_member_message_enable ? "1" : "0");
         configs.Add(checkMemberMessageConfig);
-        var quickScanPayConfig = SettingBusiness.Instance.BuildConfigValue("cashier_parameter_high", "quick_scan_pay", quick_scan_pay ? "1" : "0");
+        var quickScanPayConfig = BusinessDataCache.Cache.BuildConfigValue("cashier_parameter_high", "quick_scan_pay", quick_scan_pay ? "1" : "0");
         configs.Add(quickScanPayConfig);
-        var addCheckStockConfig = SettingBusiness.Instance.BuildConfigValue("cashier_parameter_high", "add_product_check_stock", add_product_check_stock ? "1" : "0");
+        var addCheckStockConfig = BusinessDataCache.Cache.BuildConfigValue("cashier_parameter_high", "add_product_check_stock", add_product_check_stock ? "1" : "0");
         configs.Add(addCheckStockConfig);
-        var printBarCode13 = SettingBusiness.Instance.BuildConfigValue("cashier_parameter_high", "print_barcode_13", print_barcode_13 ? "1" : "0");
+        var printBarCode13 = BusinessDataCache.Cache.BuildConfigValue("cashier_parameter_high", "print_barcode_13", print_barcode_13 ? "1" : "0");
         configs.Add(printBarCode13);
-        var showProductSpecStock = SettingBusiness.Instance.BuildConfigValue("cashier_parameter_high", "show_productspec_stock", show_productspec_stock ? "1" : "0");
+        var showProductSpecStock = BusinessDataCache.Cache.BuildConfigValue("cashier_parameter_high", "show_productspec_stock", show_productspec_stock ? "1" : "0");
         configs.Add(showProductSpecStock);
-        var EAN13LastNumCheck = SettingBusiness.Instance.BuildConfigValue("cashier_parameter_high", "EAN13_last_num_check", EAN13_last_num_check ? "1" : "0");
+        var EAN13LastNumCheck = BusinessDataCache.Cache.BuildConfigValue("cashier_parameter_high", "EAN13_last_num_check", EAN13_last_num_check ? "1" : "0");
         configs.Add(EAN13LastNumCheck);
-        var memberBuyInfoEnable = SettingBusiness.Instance.BuildConfigValue("cashier_parameter_high", "member_buy_info_enable", member_buy_info_enable ? "1" : "0");
+        var memberBuyInfoEnable = BusinessDataCache.Cache.BuildConfigValue("cashier_parameter_high", "member_buy_info_enable", member_buy_info_enable ? "1" : "0");
         configs.Add(memberBuyInfoEnable);
-        var allowTouchSearchCheck = SettingBusiness.Instance.BuildConfigValue("cashier_parameter_high", "allow_touch_search_check", allow_touch_search_check ? "1" : "0");
+        var allowTouchSearchCheck = BusinessDataCache.Cache.BuildConfigValue("cashier_parameter_high", "allow_touch_search_check", allow_touch_search_check ? "1" : "0");
         configs.Add(allowTouchSearchCheck);
-        var allowLowercaseCheck = SettingBusiness.Instance.BuildConfigValue("cashier_parameter_high", "allow_lowercase_check", allow_lowercase_check ? "1" : "0");
+        var allowLowercaseCheck = BusinessDataCache.Cache.BuildConfigValue("cashier_parameter_high", "allow_lowercase_check", allow_lowercase_check ? "1" : "0");
         configs.Add(allowLowercaseCheck);
 
         await SettingBusiness.Instance.SaveConfig(configs, "cashier_parameter_high");
@@ -496,22 +496,22 @@ public partial class CashierParameterSetting: Shared.BasePage
         // those read in InitPrintParam.
         var configs = new List<Config>();
 
-        var cfgKgEnable = SettingBusiness.Instance.BuildConfigValue("print_option_parameter", "show_kg_enable", show_kg_enable ? "1" : "0");
+        var cfgKgEnable = BusinessDataCache.Cache.BuildConfigValue("print_option_parameter", "show_kg_enable", show_kg_enable ? "1" : "0");
         configs.Add(cfgKgEnable);
 
-        var cfgDiscountEnable = SettingBusiness.Instance.BuildConfigValue("print_option_parameter", "show_discount_enable", show_discount_enable ? "1" : "0");
+        var cfgDiscountEnable = BusinessDataCache.Cache.BuildConfigValue("print_option_parameter", "show_discount_enable", show_discount_enable ? "1" : "0");
         configs.Add(cfgDiscountEnable);
 
-        var cfgGiftEnable = SettingBusiness.Instance.BuildConfigValue("print_option_parameter", "show_gift_enable", show_gift_enable ? "1" : "0");
+        var cfgGiftEnable = BusinessDataCache.Cache.BuildConfigValue("print_option_parameter", "show_gift_enable", show_gift_enable ? "1" : "0");
         configs.Add(cfgGiftEnable);
 
-        var cfgNotPrintQtyPriceEnable = SettingBusiness.Instance.BuildConfigValue("print_option_parameter", "not_print_qty_price_enable", not_print_qty_price_enable ? "1" : "0");
+        var cfgNotPrintQtyPriceEnable = BusinessDataCache.Cache.BuildConfigValue("print_option_parameter", "not_print_qty_price_enable", not_print_qty_price_enable ? "1" : "0");
         configs.Add(cfgNotPrintQtyPriceEnable);
 
-        var cfgPriceEnable = SettingBusiness.Instance.BuildConfigValue("print_option_parameter", "print_product_price_enable", print_product_price_enable ? "1" : "0");
+        var cfgPriceEnable = BusinessDataCache.Cache.BuildConfigValue("print_option_parameter", "print_product_price_enable", print_product_price_enable ? "1" : "0");
         configs.Add(cfgPriceEnable);
 
-        var cfgUnitEnable = SettingBusiness.Instance.BuildConfigValue("print_option_parameter", "print_product_unit_enable", print_product_unit_enable ? "1" : "0");
+        var cfgUnitEnable = BusinessDataCache.Cache.BuildConfigValue("print_option_parameter", "print_product_unit_enable", print_product_unit_enable ? "1" : "0");
         configs.Add(cfgUnitEnable);
 
         await SettingBusiness.Instance.SaveConfig(configs, "print_option_parameter");

@@ -368,7 +368,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
 
             await InvokeInLoading(async () =>
             {
-                await SettingBusiness.Instance.DeleteSettingData(selectedItem.id);
+                await SettingBusiness.Instance.DeleteSettingData(selectedItem.id.ToLong());
                 listCurrentPosBaks = await SettingBusiness.Instance.QueryCurrentPosBakData();
                 // The restore tab is refreshed as well, since the deleted backup may be listed
                 // there.
@@ -420,7 +420,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
             {
                 // The backup content is fetched here by the selected id. The groups applied are
                 // the three checkbox values as they stand when the user confirms.
-                var settingDataJson = (await SettingBusiness.Instance.QuerySettingData(selectedItem.id)).settingData;
+                var settingDataJson = (await SettingBusiness.Instance.QuerySettingData(selectedItem.id.ToLong())).settingData;
                 var bakSettingData = SettingCloudBakVModel.ConvertToModel(settingDataJson);
                 await bakSettingData.RestoreSetting(baseSetting, cashSetting, printSetting);
 

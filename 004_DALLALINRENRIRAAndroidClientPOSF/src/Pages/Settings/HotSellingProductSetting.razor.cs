@@ -402,7 +402,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
                 Size = BootstrapBlazor.Components.Size.ExtraLarge,
                 ComponentParamters = new Dictionary<string, object>()
                 {
-                    ["OnSelectedResult"] = EventCallback<List<ProductExt>>.Factory.Create(this, (List<ProductExt> v) =>
+                    ["OnSelectedResult"] = EventCallback.Factory.Create<List<ProductExt>>(this, (List<ProductExt> v) =>
                     {
                         // A null result from the dialog leaves the list unchanged.
                         if (v == null)
@@ -502,7 +502,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
 
                     // The enable flag is written before the product list. If saving the products
                     // throws, the flag already says 1, and the catch below only reports the error.
-                    Config config = SettingBusiness.Instance.BuildConfigValue("hotSellingProduct", "hotSellingProductEnable", "1");
+                    Config config = BusinessDataCache.Cache.BuildConfigValue("hotSellingProduct", "hotSellingProductEnable", "1");
                     await SettingBusiness.Instance.SaveConfig(config);
 
                     // 保存商品
@@ -531,11 +531,11 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
                 {
                     // Auto mode stores the day count together with the flag in one SaveConfig
                     // call, so both values are written by the same call.
-                    Config config = SettingBusiness.Instance.BuildConfigValue("hotSellingProduct", "hotSellingProductDays", hotSellingProductDays.ToString());
+                    Config config = BusinessDataCache.Cache.BuildConfigValue("hotSellingProduct", "hotSellingProductDays", hotSellingProductDays.ToString());
                     List<Config> configs = new List<Config>();
                     configs.Add(config);
 
-                    config = SettingBusiness.Instance.BuildConfigValue("hotSellingProduct", "hotSellingProductEnable", "2");
+                    config = BusinessDataCache.Cache.BuildConfigValue("hotSellingProduct", "hotSellingProductEnable", "2");
                     configs.Add(config);
 
                     await SettingBusiness.Instance.SaveConfig(configs);
@@ -566,7 +566,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
                 else {
                     // Turning the feature off writes only the flag. Stored custom and automatic
                     // product lists are not removed.
-                    Config config = SettingBusiness.Instance.BuildConfigValue("hotSellingProduct", "hotSellingProductEnable", "0");
+                    Config config = BusinessDataCache.Cache.BuildConfigValue("hotSellingProduct", "hotSellingProductEnable", "0");
                     await SettingBusiness.Instance.SaveConfig(config);
                 }
 

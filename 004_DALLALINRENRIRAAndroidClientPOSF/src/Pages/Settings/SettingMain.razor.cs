@@ -230,7 +230,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
 
                 if (version.hasNew)
                 {
-                    if (await AlertDialog.ShowConfirm("检查到有最新版本v" + version.versionNum + ",是否需要升级？", "升级提醒", needCancel: true, needConfirm: true,
+                    if (await AlertDialog.ShowConfirm("检查到有最新版本v" + version.versionNum + ",是否需要升级？", "升级提醒", showCancel: true, showConfirm: true,
                        size: Size.Small, confirmText: "确认", cancelText: "取消") == DialogResult.Yes)
                     {
                         await Task.Delay(500);

@@ -74,7 +74,9 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer
     {
         默认 = 0,
         大图 = 1,
-        小图 = 2
+        小图 = 2,
+        // 小票设计器使用的名称
+        Medium = 默认, Large = 大图, Small = 小图, Big = 大图, 一倍大 = 默认, 三倍大 = 3
     }
 
     /// <summary>
@@ -82,7 +84,10 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer
     /// </summary>
     public enum PagerType
     {
-        每行32个字符_58纸 = 0
+        每行32个字符_58纸 = 0,
+        // 小票设计器使用的名称
+        _32_ = 每行32个字符_58纸, _40_ = 1, _42_ = 2, _48_ = 3, Char32 = _32_, Char40 = _40_, Char42 = _42_, Char48 = _48_,
+        rollWidth76_ChineseCount32 = 4, rollWidth80_ChineseCount32 = 5, BluetoothCall = 6, StandSecondaryCall = 7, PaperCounter = 8, EightPointColumn = 9
     }
 
     /// <summary>

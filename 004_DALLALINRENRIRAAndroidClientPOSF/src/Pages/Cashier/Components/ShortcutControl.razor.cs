@@ -6,6 +6,7 @@ using DALLALIN.RENRIRA.Android.Model;
 using DALLALIN.RENRIRA.Android.Model.DataModels;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
+using Microsoft.JSInterop;
 
 namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier.Components
 {

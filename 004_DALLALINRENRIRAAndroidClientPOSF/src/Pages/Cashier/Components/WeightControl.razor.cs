@@ -64,8 +64,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier.Components
         {
             // Dispose must drop both subscriptions, or the message bus keeps calling into a
             // disposed component.
-            MsgEvent.RemoveListener<MsgEventArgs>("steelyard_status:notify", this.WeightStatusChangeNotify, this);
-            MsgEvent.RemoveListener<MsgEventArgs>("steelyard_weight:notify", this.WeightNumChangeNotify, this);
+            MsgEvent.RemoveListener("steelyard_status:notify", this.WeightStatusChangeNotify, this);
+            MsgEvent.RemoveListener("steelyard_weight:notify", this.WeightNumChangeNotify, this);
         }
 
         public void StartLister()
@@ -76,17 +76,17 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier.Components
                 {
                     // Each Receive comes after a RemoveListener so calling StartLister again
                     // cannot register the same handler twice.
-                    MsgEvent.RemoveListener<MsgEventArgs>("steelyard_status:notify", this.WeightStatusChangeNotify, this);
-                    MsgEvent.Receive<MsgEventArgs>("steelyard_status:notify", this.WeightStatusChangeNotify, this, false);
-                    MsgEvent.RemoveListener<MsgEventArgs>("steelyard_weight:notify", this.WeightNumChangeNotify, this);
-                    MsgEvent.Receive<MsgEventArgs>("steelyard_weight:notify", this.WeightNumChangeNotify, this, false);
+                    MsgEvent.RemoveListener("steelyard_status:notify", this.WeightStatusChangeNotify, this);
+                    MsgEvent.Receive("steelyard_status:notify", this.WeightStatusChangeNotify, this, false);
+                    MsgEvent.RemoveListener("steelyard_weight:notify", this.WeightNumChangeNotify, this);
+                    MsgEvent.Receive("steelyard_weight:notify", this.WeightNumChangeNotify, this, false);
                 }
                 else
                 {
                     // With the scale disabled any earlier subscription is dropped, so the panel
                     // shows no more live status or weight.
-                    MsgEvent.RemoveListener<MsgEventArgs>("steelyard_status:notify", this.WeightStatusChangeNotify, this);
-                    MsgEvent.RemoveListener<MsgEventArgs>("steelyard_weight:notify", this.WeightNumChangeNotify, this);
+                    MsgEvent.RemoveListener("steelyard_status:notify", this.WeightStatusChangeNotify, this);
+                    MsgEvent.RemoveListener("steelyard_weight:notify", this.WeightNumChangeNotify, this);
                 }
             }
             catch (Exception ex)

@@ -56,7 +56,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings.Peripheral
             if (string.IsNullOrEmpty(searchText))
                 return;
 
-            var ids = await ProductBusiness.Instance.GetEntityIdsCodeByText(searchText);
+            var ids = await ProductService.Instance.GetEntityIdsCodeByText(searchText);
 
             if (!ids.Any())
                 return;

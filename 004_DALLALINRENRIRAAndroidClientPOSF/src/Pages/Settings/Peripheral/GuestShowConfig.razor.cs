@@ -105,7 +105,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings.Peripheral
                 .DisplayData(displayType == "商品单价" ? CustomerDisplayType.Price : CustomerDisplayType.TotalAmount, "100.00");
                 // 重新加载显示器配置
                 GuestShowUtils.RefreshInstance();
-            }, loadingText: "执行中，请稍后...");
+            }, loadingMsg: "执行中，请稍后...");
         }
     }
 }

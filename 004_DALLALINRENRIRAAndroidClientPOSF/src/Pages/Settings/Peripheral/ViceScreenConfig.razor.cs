@@ -45,7 +45,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings.Peripheral
         /// </summary>
         async Task LoadAdImg()
         {
-            var query = await SettingBusiness.Instance.Query<AdvertPicture>(o => o.IsEnable == 1 && o.IsDelete == 0, o => o.OrderNo, true);
+            var query = (await SettingBusiness.Instance.Query<AdvertPicture>(o => o.IsEnable == 1 && o.IsDelete == 0)).OrderBy(o => o.OrderNo).ToList();
 
             Pictures = query;
         }
@@ -129,7 +129,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings.Peripheral
                     // sent instead.
                     if (!MauiApplication.Current.Services.GetRequiredService<SecondaryDisplayManager>().Show())
                     {
-                        EventsManager.MsgEvent.Send("secondary:setting");
+                        EventsManager.MsgEvent.Send("secondary:setting", null);
                     }
                 }
                 else
