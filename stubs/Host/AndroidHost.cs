@@ -7,6 +7,7 @@
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Android.Runtime;
+using DALLALIN.RENRIRA.Android.Business;
 using Android.Views;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -31,6 +32,18 @@ public sealed class AndroidHost
     public MauiApplication Application { get; private set; }
     public MauiAppCompatActivity Activity { get; private set; }
     public string PackageDirectory { get; private set; }
+
+    /// <summary>Points the app's server settings (backend, upload, payment gateway, MQTT broker) at a server on this machine.</summary>
+    public static void PointAt(string server, int mqttPort)
+    {
+        server = server.TrimEnd('/');
+        BusinessConsts.ApiUrl = server + "/api";
+        BusinessConsts.ApiUrlExtend = server + "/extend";
+        BusinessConsts.ApiUploadUrl = server + "/upload";
+        VelviNix.ApiUrl.defaultGeteway = server + "/gateway";
+        MqttJob.BrokerHost = new Uri(server).Host;
+        MqttJob.BrokerPort = mqttPort;
+    }
 
     /// <summary>Android's part: the application is created and OnCreate'd, then the launcher activity.</summary>
     public void Start(string app)
@@ -57,7 +70,13 @@ public sealed class AndroidHost
         AddAppServices(builder.Services);
         var hosted = new HostedWebView(webView, PackageDirectory);
         builder.Services.AddSingleton(hosted);
-        builder.Services.AddRazorComponents().AddInteractiveServerComponents(o => o.DetailedErrors = true);
+        builder.Services.AddRazorComponents().AddInteractiveServerComponents(o =>
+        {
+            // One web view, as on the device: a page the browser leaves is gone at once, with its dialog hosts.
+            o.DetailedErrors = true;
+            o.DisconnectedCircuitMaxRetained = 0;
+            o.DisconnectedCircuitRetentionPeriod = TimeSpan.Zero;
+        });
 
         var web = builder.Build();
         web.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Path.Combine(PackageDirectory, "wwwroot")) });
@@ -78,16 +97,16 @@ public sealed class AndroidHost
         var counts = new Dictionary<Type, int>();
         foreach (var d in Microsoft.Extensions.DependencyInjection.BlazorWebViewServiceCollectionExtensions.Services)
         {
+            var type = d.ServiceType;
+            var index = counts[type] = counts.GetValueOrDefault(type) + 1;
             // A singleton is the app's own instance (MainActivity and the components share it); the rest are made per circuit.
-            if (d.Lifetime == ServiceLifetime.Singleton && !d.ServiceType.IsGenericTypeDefinition && !d.IsKeyedService)
+            if (d.Lifetime == ServiceLifetime.Singleton && !type.IsGenericTypeDefinition && !d.IsKeyedService)
             {
-                var index = counts[d.ServiceType] = counts.GetValueOrDefault(d.ServiceType) + 1;
-                var type = d.ServiceType;
                 if (asp.Any(a => a.ServiceType == type) && index == 1 && !type.Assembly.FullName.StartsWith("DALLALIN")
                     && !type.Assembly.FullName.StartsWith("BootstrapBlazor")) continue;
                 asp.AddSingleton(type, _ => maui.GetServices(type).ElementAt(index - 1));
             }
-            else if (!asp.Any(a => a.ServiceType == d.ServiceType))
+            else if (!asp.Any(a => a.ServiceType == type) || index > 1)
                 asp.Add(d);
         }
     }

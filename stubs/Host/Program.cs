@@ -1,23 +1,17 @@
 // Stand-in for the Android device: starts one app (pos or aspos) as Android does and serves it to a browser.
 // Usage: dotnet run --project stubs/Host -- pos|aspos [--port 5080] [--server http://127.0.0.1:5090] [--mqtt-port 1883] [--data DIR]
-using DALLALIN.RENRIRA.Android.Business;
 using Host;
 
 string Arg(string name, string fallback) { var i = Array.IndexOf(args, name); return i >= 0 && i + 1 < args.Length ? args[i + 1] : fallback; }
 
 var app = args.FirstOrDefault(a => !a.StartsWith("--")) ?? "pos";
 var port = int.Parse(Arg("--port", app == "pos" ? "5080" : "5081"));
-var server = Arg("--server", "http://127.0.0.1:5090").TrimEnd('/');
+var server = Arg("--server", "http://127.0.0.1:5090");
 var data = Arg("--data", null);
 if (data != null) Microsoft.Maui.MauiApplication.AppDataDirectory = Path.GetFullPath(data);
 
 // The app's server settings point at the replacement server on this machine.
-BusinessConsts.ApiUrl = server + "/api";
-BusinessConsts.ApiUrlExtend = server + "/extend";
-BusinessConsts.ApiUploadUrl = server + "/upload";
-VelviNix.ApiUrl.defaultGeteway = server + "/gateway";
-MqttJob.BrokerHost = new Uri(server).Host;
-MqttJob.BrokerPort = int.Parse(Arg("--mqtt-port", "1883"));
+AndroidHost.PointAt(server, int.Parse(Arg("--mqtt-port", "1883")));
 
 var host = new AndroidHost();
 host.Start(app);

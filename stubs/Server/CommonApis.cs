@@ -49,6 +49,7 @@ public partial class Backend
             api[name] = r =>
             {
                 var rows = Col(col).Rows().Where(x => Visible(r, x));
+                if (col == "products") rows = rows.Select(WithAllCode);
                 // promotion detail lists come per page of tickets: promotionTicketIds "id1,id2"
                 if (r.S("promotionTicketIds") is { } ids) rows = rows.Where(x => ids.Split(',').Contains(x.S("promotionId")));
                 if (col == "promotionProducts") rows = rows.Where(x => x.S("status") != "2");
@@ -68,7 +69,8 @@ public partial class Backend
         api["download.new.product"] = r =>
         {
             var ids = (r.D.G("productIds") ?? new JArray()).Select(J.Str).ToHashSet();
-            JArray Of(string col) => new(Col(col).Rows().Where(x => Visible(r, x) && ids.Contains(x.S(col switch { "products" => "id", "productContacts" => "masterId", _ => "productId" }))).Select(Out));
+            JArray Of(string col) => new(Col(col).Rows().Where(x => Visible(r, x) && ids.Contains(x.S(col switch { "products" => "id", "productContacts" => "masterId", _ => "productId" })))
+                .Select(x => col == "products" ? WithAllCode(x) : x).Select(Out));
             return new JObject { ["product"] = Of("products"), ["productCode"] = Of("productCodes"), ["productContact"] = Of("productContacts"), ["productSpec"] = Of("productSpecs"), ["storeProduct"] = Of("storeProducts") };
         };
         api["download.new.promotion"] = r =>
@@ -81,6 +83,23 @@ public partial class Backend
                 ["productBrand"] = Of("promotionBrands"), ["productList"] = Of("promotionProducts"), ["ruleList"] = Of("promotionMixRules"), ["giftProductList"] = Of("promotionGiftProducts")
             };
         };
+    }
+
+    /// <summary>A product with allCode: its barcode and its codes of product.code.lists, comma separated (the client matches a scan against it).</summary>
+    JObject WithAllCode(JObject p)
+    {
+        var c = (JObject)p.DeepClone();
+        c["allCode"] = string.Join(",", Col("productCodes").Rows().Where(x => x.Is("productId", p.S("id"))).Select(x => x.S("code"))
+            .Prepend(p.S("barCode")).Where(x => !string.IsNullOrEmpty(x)).Distinct());
+        // the ids of the product's category and its parents, root first, as the app matches categories on it
+        var path = new List<string>();
+        for (var cat = p.S("categoryId"); !string.IsNullOrEmpty(cat) && cat != "0" && !path.Contains(cat);)
+        {
+            path.Insert(0, cat);
+            cat = Col("categories").Rows().FirstOrDefault(x => x.Is("id", cat))?.S("parentId");
+        }
+        c["categoryPath"] = string.Join(",", path);
+        return c;
     }
 
     JObject Worker(Req r, string no) => Col("workers").Rows().FirstOrDefault(w => w.Is("no", no) && w.Is("tenantId", r.TenantId));

@@ -85,7 +85,7 @@ public class AppRoundTripTests
         var db = new InitBusiness().GetDb();
         var products = await db.Table<Product>().ToListAsync();
         Assert.Contains(products, p => p.Name == "可乐330ml");
-        Assert.Equal(6, products.Count);
+        Assert.Equal(7, products.Count);
         // a version row is kept only for a type whose download went through (failures are only logged)
         Assert.Equal((await new DownloadApi().GetServerDataVersions()).Count, await db.Table<DataVersion>().CountAsync());
 

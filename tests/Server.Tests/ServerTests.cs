@@ -74,8 +74,8 @@ public class ServerTests : IAsyncLifetime
         Assert.Equal("001", (string)keys["posNo"]);
 
         var page2 = (await Call("product.lists", new { StoreId = keys["storeId"], pageNumber = 2, pageSize = 4 }))["data"];
-        Assert.Equal(6, (int)page2["totalCount"]);
-        Assert.Equal(2, page2["list"].Count());
+        Assert.Equal(7, (int)page2["totalCount"]);
+        Assert.Equal(3, page2["list"].Count());
     }
 
     [Fact]

@@ -40,8 +40,8 @@ public class AlertDialog
 
     public void UnRegisterDialog(DialogComp dialogComp)
     {
-        // Empties the whole pool whatever the argument is.
-        _queueDialog.Clear();
+        // Only this host leaves the pool; the hosts of another page (a reloaded browser page) stay.
+        _queueDialog = new ConcurrentQueue<DialogComp>(_queueDialog.Where(d => d != dialogComp));
     }
 
     public void RegisterShowLoading(Func<string, Task> func)

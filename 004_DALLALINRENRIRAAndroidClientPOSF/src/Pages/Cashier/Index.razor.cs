@@ -212,7 +212,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
         /// <summary>
         /// 进入收银页时校验当前员工的收银权限（无权限时弹出授权）
         /// </summary>
-        private Task CheckUserAuth() => CheckAuthzUseRightMapping(ModuleKeyCode.收银);
+        private Task CheckUserAuth() => CheckAuthzUseRightMapping(ModuleKeyCode.ModulePos);
 
         public async Task<bool> LoadNetwork()
         {
