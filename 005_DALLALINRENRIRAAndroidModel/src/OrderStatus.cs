@@ -18,7 +18,8 @@ public enum OrderStatus
     Init = 等待付款,
     Open = 等待付款,
     Pending = 等待付款,
-    Cashiering = 等待付款,
+    // 结账中：本系统的订单在结账弹窗里仍是等待付款，没有这一状态（不与等待付款同值，否则扫18位秤码会清掉正在收银的订单）
+    Cashiering = 907,
     Sale = 等待付款,
     Paying = 等待付款,
     Pay = 已支付,

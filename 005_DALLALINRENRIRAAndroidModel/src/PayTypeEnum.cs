@@ -17,18 +17,5 @@ public enum PayTypeEnum
     会员零钱 = 9,
     自定义 = 10,
     其他 = 11,
-    储值卡 = 12,
-    // 调用方使用的名称（同值别名或新值）
-    UnDefined = None,
-    WechatpayPay = 扫码支付,
-    UnionPay = 银联云闪付,
-    CashPay = 现金,
-    MoLingPay = 抹零,
-    BankcardPay = 银行卡,
-    DeduPay = 代金券,
-    PointPay = 积分付款,
-    LingqianPay = 会员零钱,
-    StoreValueCardPay = 储值卡,
-    BalancePay = 储值卡,
-
+    储值卡 = 12
 }

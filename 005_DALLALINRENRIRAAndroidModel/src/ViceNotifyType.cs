@@ -21,26 +21,26 @@ public enum ViceNotifyType
 
     SHOWMARKETPAYSCANCODE,//显示市场码二维码
     CLOSEMARKETPAYSCANCODE,
-    // 调用方使用的名称（同值别名或新值）
+    // 调用方使用的名称（同值别名或新值）：收银/结账发出的名称指向副屏（SecondaryIndexPage）处理的名称
     AddOrder = 902,
-    ORDER = 903,
-    CLEAN = 904,
-    DeleteItem = 905,
-    AddItem = 906,
-    NewProduct = 907,
     ChangeOrderItem = 908,
-    OrderItem = 909,
-    orderItem = 910,
     ChangeOrderItemAmount = 911,
-    updateOrder = 912,
-    ActionOrder = 913,
     RefreshListAmount = 914,
+    ORDER = RefreshListAmount,
+    CLEAN = AddOrder,
+    DeleteItem = ChangeOrderItemAmount,
+    AddItem = ChangeOrderItem,
+    NewProduct = ChangeOrderItem,
+    OrderItem = ChangeOrderItem,
+    orderItem = RefreshListAmount,
+    updateOrder = RefreshListAmount,
+    ActionOrder = RefreshListAmount,
     SUMMARY = 915,
     ChangeGiftAmount = 916,
     RefreshListAndGift = 917,
     MEMBER = 918,
     ORDER_QRCODE = 919,
-    首页显示 = 900,
+    首页显示 = RefreshListAndGift,
     首页聚焦扫码 = 901,
 //关闭市场码二维码
 }

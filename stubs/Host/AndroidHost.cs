@@ -104,7 +104,7 @@ public sealed class AndroidHost
             {
                 if (asp.Any(a => a.ServiceType == type) && index == 1 && !type.Assembly.FullName.StartsWith("DALLALIN")
                     && !type.Assembly.FullName.StartsWith("BootstrapBlazor")) continue;
-                asp.AddSingleton(type, _ => maui.GetServices(type).ElementAt(index - 1));
+                asp.AddSingleton(type, maui.GetServices(type).ElementAt(index - 1));
             }
             else if (!asp.Any(a => a.ServiceType == type) || index > 1)
                 asp.Add(d);

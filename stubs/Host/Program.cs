@@ -13,8 +13,11 @@ if (data != null) Microsoft.Maui.MauiApplication.AppDataDirectory = Path.GetFull
 // The app's server settings point at the replacement server on this machine.
 AndroidHost.PointAt(server, int.Parse(Arg("--mqtt-port", "1883")));
 
+// The device has a second display (the customer screen), where the app shows its Presentation.
+Android.Hardware.Display.DisplayManager.PresentationDisplays.Add(new Android.Views.Display(1, "customer"));
 var host = new AndroidHost();
 host.Start(app);
 await host.Serve(host.MainWebView, $"http://127.0.0.1:{port}");
 Console.WriteLine($"{app}: http://127.0.0.1:{port}/");
-await host.WatchPresentations(port + 10);
+// port + 2: with the defaults (POS 5080, kiosk 5081) that is 5082, clear of the replacement server's 5090.
+await host.WatchPresentations(port + 2);

@@ -155,9 +155,12 @@ public partial class Backend
         // storeId "0" (or none) lists the backups of every store of the tenant
         api["local.setting.query"] = r => new JArray(Col("settingBackups").Rows().Where(b => b.Is("tenantId", r.TenantId) && (r.S("storeId") is null or "" or "0" || b.Is("storeId", r.S("storeId")))).Select(Out));
         api["local.setting.query.insingle"] = r => Col("settingBackups").Rows().FirstOrDefault(b => b.Is("id", r.S("id"))) ?? throw Fail("备份不存在");
+        // the app's restore takes only backups named "ANDROID|..." (both apps here are Android terminals); no name gets a dated one
         api["local.setting.upload"] = r =>
         {
-            Col("settingBackups").Add(new JObject { ["id"] = long.Parse(NewId()), ["tenantId"] = r.TenantId, ["name"] = r.S("fileName"), ["posNo"] = r.Term["posNo"], ["storeId"] = r.StoreId, ["storeName"] = r.Term["storeName"], ["settingData"] = r.S("settings"), ["createDate"] = Now() });
+            Col("settingBackups").Add(new JObject { ["id"] = long.Parse(NewId()), ["tenantId"] = r.TenantId, ["name"] = "ANDROID|" + (string.IsNullOrWhiteSpace(r.S("fileName")) ? DateTime.Now.ToString("yyyyMMddHHmmss") : r.S("fileName")), ["posNo"] = r.Term["posNo"], ["storeId"] = r.StoreId, ["storeName"] = r.Term["storeName"], ["settingData"] = r.S("settings"), ["createDate"] = Now() });
+            // 最多5条，超过时覆盖最早的备份
+            foreach (var old in Col("settingBackups").Rows().Where(b => b.Is("tenantId", r.TenantId) && b.Is("storeId", r.StoreId) && b.Is("posNo", r.Term.S("posNo"))).SkipLast(5).ToList()) old.Remove();
             return null;
         };
         api["local.setting.delete"] = r => { (Col("settingBackups").Rows().FirstOrDefault(b => b.Is("id", r.S("id"))) ?? throw Fail("备份不存在")).Remove(); return null; };

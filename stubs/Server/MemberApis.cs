@@ -18,7 +18,7 @@ public partial class Backend
         bool Card(JObject m, string f) => Cards(m).Any(c => c.Is(f, keyword));
         return Members(r).FirstOrDefault(m => property switch
         {
-            "mobile" => m.Is("mobile", keyword), "memberNo" => m.Is("no", keyword), "cardNo" => Card(m, "cardNo"), "surfaceNo" => Card(m, "cardFaceNo"),
+            "mobile" => m.Is("mobile", keyword), "memberNo" => m.Is("no", keyword), "cardNo" => Card(m, "cardNo"), "surfaceNo" => Card(m, "cardFaceNo") || Card(m, "cardNo"),
             _ => m.Is("mobile", keyword) || m.Is("no", keyword) || m.Is("id", keyword) || Card(m, "cardNo") || Card(m, "cardFaceNo")
         });
     }
@@ -271,7 +271,7 @@ public partial class Backend
             var (m, c) = CardOf(r, r.S("cardNo"));
             var type = Col("memberCardTypes").Rows().FirstOrDefault(t => t.Is("id", c.S("cardTypeId")));
             var bal = c.M("totalAmount") - c.M("giftAmount");
-            return new JObject { ["status"] = 1, ["isCancel"] = (int)(type?.M("isCancel") ?? 0), ["globalAmount"] = c.M("totalAmount"), ["deductionAmount"] = c.M("giftAmount"), ["refundAmount"] = Math.Max(0, bal) };
+            return new JObject { ["status"] = 0, ["isCancel"] = (int)(type?.M("isCancel") ?? 0), ["globalAmount"] = c.M("totalAmount"), ["deductionAmount"] = c.M("giftAmount"), ["refundAmount"] = Math.Max(0, bal) };
         };
         api["member.card.cancel"] = r =>
         {
@@ -280,7 +280,7 @@ public partial class Backend
             decimal total = c.M("totalAmount"), refund = Math.Max(0, total - c.M("giftAmount"));
             AddBalance(m, c, -total);
             c["status"] = 5;
-            return new JObject { ["status"] = 1, ["totalAmount"] = total, ["globalAmount"] = total, ["deductitonFee"] = total - refund, ["refundAmount"] = refund, ["subjectId"] = NewId() };
+            return new JObject { ["status"] = 0, ["totalAmount"] = total, ["globalAmount"] = total, ["deductitonFee"] = total - refund, ["refundAmount"] = refund, ["subjectId"] = NewId() };
         };
         api["member.card.exchange"] = r =>
         {
@@ -288,13 +288,13 @@ public partial class Backend
             CheckPwd(c, m, r.S("password"), false, 0);
             if (Members(r).SelectMany(Cards).Any(x => x.Is("cardNo", r.S("newCardNo")))) throw Fail("新卡号已被使用");
             c["oldCardNo"] = c["cardNo"]; c["cardNo"] = r.S("newCardNo"); c["cardFaceNo"] = r.S("newCardNo");
-            return new JObject { ["status"] = 1, ["cardNo"] = c["cardNo"], ["faceNo"] = c["cardFaceNo"], ["mobile"] = m["mobile"], ["totalAmount"] = c["totalAmount"], ["globalAmount"] = c["totalAmount"], ["giftAmount"] = c.M("giftAmount") };
+            return new JObject { ["status"] = 0, ["cardNo"] = c["cardNo"], ["faceNo"] = c["cardFaceNo"], ["mobile"] = m["mobile"], ["totalAmount"] = c["totalAmount"], ["globalAmount"] = c["totalAmount"], ["giftAmount"] = c.M("giftAmount") };
         };
         api["member.card.change"] = r =>
         {
             var c = Members(r).SelectMany(Cards).FirstOrDefault(x => x.Is("cardNo", r.S("memberCardCode")) || x.Is("cardFaceNo", r.S("memberCardCode"))) ?? throw Fail("会员卡不存在");
             if (!PwdOk(c.S("CardPwd"), r.S("memberCode"))) throw Fail("会员卡密码错误");
-            c["status"] = r.S("tag") == "FROZE" ? 4 : 1;
+            c["status"] = r.S("tag") switch { "3" or "FROZE" => 3, "5" => 4, _ => 1 }; // 3 挂失 4 解挂 5 冻结 6 解冻
             return new JObject { ["status"] = 1, ["cardNo"] = c["cardNo"] };
         };
         api["member.card.recharge.scheme.query"] = r => Col("rechargeSchemes").Rows().FirstOrDefault(s => s.S("status") == "0") is { } s ? Out(s) : null;
@@ -356,7 +356,7 @@ public partial class Backend
         api["member.point.change"] = r =>
         {
             var m = MemberById(r, r.S("memberId"));
-            AddPoint(m, r.S("type") == "1" ? -r.M("point") : r.M("point"));
+            AddPoint(m, r.S("type") == "1" ? r.M("point") : -r.M("point")); // PointAdjustDialog: 1 增加, 0 扣减
             NewTrade(r, "pointChange", m, null, new JObject { ["point"] = r.M("point"), ["type"] = r.S("type"), ["reason"] = r.S("reason") });
             return new JObject { ["totalPoint"] = m["totalPoint"] };
         };
@@ -409,12 +409,13 @@ public partial class Backend
             AddPoint(m, -need);
             return new JObject { ["preTotalPoint"] = pre.ToString(), ["shouldPoint"] = need.ToString(), ["aftTotalPoint"] = m.S("totalPoint") };
         };
-        // 100 points are worth 1 yuan, paid onto the member's stored-value card.
+        // pointConsumeValue points are worth pointConsumeMoneyValue yuan (member settings), paid onto the member's stored-value card.
         api["member.gift.exchange.amount"] = r =>
         {
             var (m, c) = CardOf(r, r.S("cardNo"));
             CheckPwd(c, m, r.S("cardPwd"), r.S("isNoPwd") == "1", 0);
-            decimal point = r.M("point"), prePoint = m.M("totalPoint"), preAmount = c.M("totalAmount"), amount = Math.Round(point / 100, 2);
+            decimal Set(string k) => Col("memberSettings").Rows().FirstOrDefault(x => x.Is("setKey", k))?.M("setValue") ?? 0;
+            decimal point = r.M("point"), prePoint = m.M("totalPoint"), preAmount = c.M("totalAmount"), amount = Set("pointConsumeValue") == 0 ? 0 : Math.Round(point * Set("pointConsumeMoneyValue") / Set("pointConsumeValue"), 2);
             AddPoint(m, -point);
             AddBalance(m, c, amount);
             return new JObject { ["preTotalPoint"] = prePoint.ToString(), ["shouldPoint"] = point.ToString(), ["aftTotalPoint"] = m.S("totalPoint"), ["preTotalAmount"] = preAmount.ToString(), ["shouldAmount"] = amount.ToString(), ["aftTotalAmount"] = c.S("totalAmount") };

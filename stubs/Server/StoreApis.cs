@@ -42,7 +42,15 @@ public partial class Backend
             && (r.S("isNonzero") != "1" && r.S("isNonzero") != "True" || x.M("quantity") != 0));
     }
 
-    JObject Summary(Req r, string key, string nameKey) => Page(r, StockFiltered(r).GroupBy(x => x.S(key)).Select(g =>
+    /// <summary>A stock report page with its totals row (`sum`: [{quantity,costAmount,saleAmount}] over all matching rows).</summary>
+    static JObject StockPage(Req r, IEnumerable<JObject> rows)
+    {
+        var all = rows.ToList(); var o = Page(r, all);
+        o["sum"] = new JArray(new JObject { ["quantity"] = all.Sum(x => x.M("quantity")), ["costAmount"] = all.Sum(x => x.M("costAmount")), ["saleAmount"] = all.Sum(x => x.M("saleAmount")) });
+        return o;
+    }
+
+    JObject Summary(Req r, string key, string nameKey) => StockPage(r, StockFiltered(r).GroupBy(x => x.S(key)).Select(g =>
     {
         var o = new JObject { [key] = g.Key, ["quantity"] = g.Sum(x => x.M("quantity")), ["costAmount"] = g.Sum(x => x.M("costAmount")), ["saleAmount"] = g.Sum(x => x.M("saleAmount")) };
         if (nameKey != null) o[nameKey] = key switch
@@ -69,15 +77,32 @@ public partial class Backend
     /// <summary>The shop's reply: success is status "1" for some calls and "0" for others (as each caller checks); refusals are "-1".</summary>
     static JObject Done(string status, string msg) => new() { ["status"] = status, ["message"] = msg, ["msg"] = msg };
 
-    /// <summary>Moves an online order from one of the given states to the next; more runs first and may refuse or change the target.</summary>
-    void Step(string name, string ok, string[] from, int to, Func<Req, JObject, int?> more = null) => api[name] = r =>
+    /// <summary>Moves an online order from one of the given states to the next; more runs first and may refuse or change the target.
+    /// Group-buy orders keep their state in groupOrderStatus (GroupbyOrderStatus: 1 paid, 2 shipped, 3 received).</summary>
+    void Step(string name, string ok, string[] from, int to, Func<Req, JObject, int?> more = null, string field = "orderStatus") => api[name] = r =>
     {
         var o = MallOrder(r);
-        if (!from.Contains(o.S("orderStatus"))) return Done("-1", "订单状态已变更,请刷新");
-        o["orderStatus"] = more?.Invoke(r, o) ?? to;
+        if (!from.Contains(o.S(field))) return Done("-1", "订单状态已变更,请刷新");
+        o[field] = more?.Invoke(r, o) ?? to;
         o["modifyDate"] = Now();
-        return Done(ok, "操作成功");
+        var d = Done(ok, "操作成功");
+        if (name == "mall.order.receive") d["order"] = MallOut(o);
+        return d;
     };
+
+    /// <summary>An online order as the shop sends it: with its item count, total quantity, create time, and postWayDes after postWay
+    /// (TakeoutOrder fills the text from postWay when the key comes).</summary>
+    JObject MallOut(JObject o)
+    {
+        var c = (JObject)Out(o);
+        c["itemCount"] = o["items"].Rows().Count();
+        // a weighed item counts as one piece (as the till counts it)
+        c["totalQuantity"] = o["items"].Rows().Sum(i => Col("products").Rows().Any(p => p.Is("id", i.S("productId")) && p.S("weightFlag") == "1") ? 1 : i.M("quantity"));
+        c["postWayDes"] = "";
+        // the shop sends its create time in unix seconds (DateTimeUtil.GetFormatDateTime reads it so)
+        if (DateTime.TryParse(o.S("saleDate"), out var t)) c["createDate"] = new DateTimeOffset(t).ToUnixTimeSeconds().ToString();
+        return c;
+    }
 
     void RegisterStore()
     {
@@ -189,10 +214,10 @@ public partial class Backend
                     return o;
                 }));
         // stock
-        api["stock.summary.warehouse.extend.signSpec"] = r => Page(r, StockFiltered(r));
-        api["stock.summary.warehouse.extend"] = r => Page(r, StockFiltered(r));
-        api["stock.summary.warehouse"] = r => Page(r, StockFiltered(r));
-        api["stock.summary.product"] = r => Page(r, StockFiltered(r).Where(x => x.Is("storeId", r.S("storeId") ?? r.StoreId) || string.IsNullOrEmpty(r.S("storeId"))));
+        api["stock.summary.warehouse.extend.signSpec"] = r => StockPage(r, StockFiltered(r));
+        api["stock.summary.warehouse.extend"] = r => StockPage(r, StockFiltered(r));
+        api["stock.summary.warehouse"] = r => StockPage(r, StockFiltered(r));
+        api["stock.summary.product"] = r => StockPage(r, StockFiltered(r).Where(x => x.Is("storeId", r.S("storeId") ?? r.StoreId) || string.IsNullOrEmpty(r.S("storeId"))));
         api["stock.summary.store"] = r => Summary(r, "storeId", "storeName");
         api["stock.summary.brand"] = r => Summary(r, "brandId", "brandName");
         api["stock.summary.category"] = r => Summary(r, "categoryId", "categoryName");
@@ -208,22 +233,25 @@ public partial class Backend
         };
         // notices
         api["store.notice.lists"] = r => Page(r, Col("notices").Rows().Where(n => Visible(r, n) && (r.S("noticeStatus") is not ("0" or "1") || n.Is("readFlag", r.S("noticeStatus")))).OrderByDescending(n => n.S("sendTime")));
-        api["store.notice.read"] = r => { foreach (var n in Notices(r)) n["readFlag"] = 1; return "ok"; };
-        api["store.notice.delete"] = r => { foreach (var n in Notices(r).ToList()) n.Remove(); return "ok"; };
+        // read and delete answer "1" when done (NoticeForm and NoticeDetailListForm check the data so)
+        api["store.notice.read"] = r => { foreach (var n in Notices(r)) n["readFlag"] = 1; return "1"; };
+        api["store.notice.delete"] = r => { foreach (var n in Notices(r).ToList()) n.Remove(); return "1"; };
         // the online shop
         IEnumerable<JObject> Mall(Req r, bool group) => Col("mallOrders").Rows().Where(o => Visible(r, o) && (o.S("x_group") == "1") == group
             && Has(o, r.S("keyword"), "tradeNo", "name", "memberId") && Has(o, r.S("memberValue"), "name", "phone") && In(o.S("saleDate"), r.S("startTime"), r.S("endTime"))
             && (r.S("orderId") is not { Length: > 0 } id || o.Is("id", id) || o.Is("tradeNo", id)));
-        api["mall.order.list"] = r => Page(r, Mall(r, false).Where(o => r.S("status") is null or "0" or "-99" || o.Is("orderStatus", r.S("status"))));
-        api["mall.store.todo.order.list"] = r => Page(r, Mall(r, false).Where(o => o.S("orderStatus") is "2" or "3"));
-        api["mall.store.todo.grouporder.list"] = r => Page(r, Mall(r, true).Where(o => r.S("status") is null or "0" ? o.S("orderStatus") is "2" or "3" or "11" : o.Is("orderStatus", r.S("status"))));
-        api["mall.order.return.apply.pos.list"] = r => Page(r, Mall(r, false).Where(o => o.S("returnStatus") == "1" && (r.S("agreeStatus") == null || o.Is("agreeStatus", r.S("agreeStatus")))));
-        Step("mall.order.receive", "1", ["2"], 3, (r, o) => o.S("postWay") == "2" ? 11 : null);
+        api["mall.order.list"] = r => Page(r, Mall(r, false).Where(o => r.S("status") is null or "0" or "-99" || o.Is("orderStatus", r.S("status"))).Select(MallOut));
+        api["mall.store.todo.order.list"] = r => Page(r, Mall(r, false).Where(o => o.S("orderStatus") is "2" or "3").Select(MallOut));
+        api["mall.store.todo.grouporder.list"] = r => Page(r, Mall(r, true).Where(o => r.S("status") is null or "0" ? o.S("groupOrderStatus") == "1" : o.Is("groupOrderStatus", r.S("status"))).Select(MallOut));
+        api["mall.order.return.apply.pos.list"] = r => Page(r, Mall(r, false).Where(o => o.S("returnStatus") == "1" && (r.S("agreeStatus") == null || o.Is("agreeStatus", r.S("agreeStatus")))).Select(MallOut));
+        // an accepted order for pickup in store (PostWay 自提 = 0) waits for pickup (11), another one for shipping (3)
+        Step("mall.order.receive", "1", ["2"], 3, (r, o) => o.S("postWay") == "0" ? 11 : null);
         Step("mall.order.refuse", "1", ["2"], -1, (r, o) => { o["backCause"] = r.S("refuseCause"); return null; });
         Step("mall.order.delivery", "1", ["3"], 4, (r, o) => { o["expressName"] = r.S("expressName"); o["expressNo"] = r.S("expressNo"); o["deliveryWorkerNo"] = r.S("deliverWorkerNo"); return null; });
-        Step("mall.store.grouporder.delivery", "0", ["3"], 4, (r, o) => { o["expressName"] = r.S("expressName"); o["expressNo"] = r.S("expressNo"); return null; });
-        foreach (var name in new[] { "mall.store.order.confirm.receipt", "mall.store.grouporder.confirm.receipt" })
-            Step(name, "0", ["4", "11"], 5, (r, o) => o.S("receiptCode") is { } code && code != r.S("receiptCode") ? throw Fail("核销码错误") : null);
+        Step("mall.store.grouporder.delivery", "0", ["1"], 2, (r, o) => { o["expressName"] = r.S("expressName"); o["expressNo"] = r.S("expressNo"); return null; }, "groupOrderStatus");
+        Func<Req, JObject, int?> code = (r, o) => o.S("receiptCode") is { } c && c != r.S("receiptCode") ? throw Fail("核销码错误") : null;
+        Step("mall.store.order.confirm.receipt", "0", ["4", "11"], 5, code);
+        Step("mall.store.grouporder.confirm.receipt", "0", ["1", "2"], 3, code, "groupOrderStatus");
         // A return application is first confirmed (1: agreed, applyStatus 4; 2: refused), then an agreed one is refunded.
         api["mall.order.return.apply.confirm"] = r =>
         {
@@ -231,7 +259,7 @@ public partial class Backend
             if (o.S("returnStatus") != "1" || o.S("agreeStatus") != "0") return Done("-1", "该退货申请已处理");
             bool ok = r.S("confirmStatus") == "1";
             o["agreeStatus"] = ok ? 1 : 2; o["applyStatus"] = ok ? 4 : 3;
-            if (!ok) { o["returnStatus"] = 3; o["orderStatus"] = 5; }
+            if (!ok) { o["returnStatus"] = 6; o["orderStatus"] = 5; }
             var d = Done("0", ok ? "已同意退货" : "已拒绝退货"); d["applyStatus"] = o.S("applyStatus");
             return d;
         };
@@ -239,7 +267,7 @@ public partial class Backend
         {
             var o = MallOrder(r);
             if (o.S("returnStatus") != "1" || o.S("agreeStatus") == "2") return Done("-1", "该退货申请已处理");
-            o["agreeStatus"] = 2; o["applyStatus"] = 5; o["returnStatus"] = 2; o["orderStatus"] = 6;
+            o["agreeStatus"] = 2; o["applyStatus"] = 5; o["returnStatus"] = 4; o["orderStatus"] = 6;
             return Done("0", "退货完成");
         };
         api["mall.store.setBusiness"] = r =>

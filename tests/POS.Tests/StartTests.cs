@@ -1,44 +1,41 @@
-using System.Text;
-using Bunit;
-using BootstrapBlazor.Components;
 using DALLALIN.RENRIRA.Android.Business;
-using DALLALIN.RENRIRA.Android.Client.POSForBlazor;
-using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Common;
-using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Data;
-using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Platforms.Android;
-using DALLALIN.RENRIRA.Android.Common;
-using Microsoft.Extensions.DependencyInjection;
 
 namespace POS.Tests;
 
-/// <summary>
-/// The cashier app as the host starts it: the root component Main with the services MauiProgram
-/// registers, on a fresh local database.
-/// </summary>
-public class StartTests
+/// <summary>A1 to A4: the first start registers the device, downloads the data, logs in and opens the cashier page.</summary>
+[Collection("pos")]
+public class StartTests(PosApp app)
 {
     [Fact]
-    public void An_unregistered_device_starts_on_the_register_page()
+    public async Task First_run_registers_downloads_logs_in_and_shows_the_products()
     {
-        Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
-        var dir = Path.Combine(Path.GetTempPath(), "pos-tests-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        LogUtil.BaseDirectory = dir;
-        BaseBusiness.DbPath = Path.Combine(dir, "pos.db3");
-        BusinessConsts.ApiUrl = BusinessConsts.ApiUrlExtend = BusinessConsts.ApiUploadUrl = "http://127.0.0.1:9/";
+        await app.FirstRun;
+        Assert.Equal("0001", BusinessConsts.StoreNo);
+        using var s = app.Open();
+        s.Until(() => s.Nav.Uri.EndsWith("/index") && s.Main.Markup.Contains("可乐330ml"));
+    }
 
-        using var ctx = new BunitContext();
-        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
-        ctx.Services.AddBootstrapBlazor();
-        ctx.Services.AddSingleton<ScanKeyManager>();
-        ctx.Services.AddSingleton<KeyService>();
-        ctx.Services.AddSingleton<BusinessDataService>();
-        ctx.Services.AddSingleton<AlertDialog>();
-        ctx.Services.AddSingleton<DialogService>();
-        ctx.Services.AddSingleton<MessageService>();
-
-        var cut = ctx.Render<Main>();
-
-        cut.WaitForAssertion(() => Assert.Contains("激活设备", cut.Markup), TimeSpan.FromSeconds(10));
+    [Fact]
+    public async Task Unknown_codes_and_a_wrong_password_are_refused_with_the_servers_message()
+    {
+        await app.FirstRun;
+        using var s = app.Open();
+        s.Go("register");
+        foreach (var (tenant, store, refused) in new[] { ("T9999", "0001", "商户[T9999]不存在"), ("T1001", "9999", "门店[9999]不存在") })
+        {
+            s.Until(() => s.Main.Markup.Contains("激活设备"));
+            s.Main.FindAll("input")[0].Change(tenant);
+            s.Main.FindAll("input")[1].Change(store);
+            s.Click("激活设备");
+            s.Until(() => s.Main.Markup.Contains(refused));
+        }
+        Assert.EndsWith("/register", s.Nav.Uri);
+        s.Go("login");
+        s.Until(() => s.Main.Markup.Contains("请输入登录密码") && !s.Main.Find("input").HasAttribute("disabled"));
+        s.Main.FindAll("input")[0].Change("1001");
+        s.Main.FindAll("input")[1].Change("654321");
+        s.Click("登录");
+        s.Until(() => s.Main.Markup.Contains("工号或者密码错误"));
+        Assert.EndsWith("/login", s.Nav.Uri);
     }
 }

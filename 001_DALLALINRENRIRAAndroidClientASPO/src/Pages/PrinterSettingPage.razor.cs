@@ -152,27 +152,26 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
         private PrinterItem _printerItem;
 
         /// <summary>
-        /// Text and Value are both PortType member names, so RadioList&lt;PortType&gt; can map the
-        /// chosen value back to the enum. Renaming a member changes both the label and what gets
-        /// selected.
+        /// Text is the member name shown; Value is the enum's own string (PortType.ToString, the
+        /// name saved as the printer's port), so RadioList&lt;PortType&gt; finds the selected item.
         /// </summary>
         private List<SelectedItem> printerPorts = new List<SelectedItem>()
         {
             new ()
             {
-                Text = nameof(PortType.USB),Value = nameof(PortType.USB),
+                Text = nameof(PortType.USB),Value = PortType.USB.ToString(),
             },
             new ()
             {
-                Text = nameof(PortType.Net),Value = nameof(PortType.Net)
+                Text = nameof(PortType.Net),Value = PortType.Net.ToString()
             },
             new ()
             {
-                Text = nameof(PortType.Serial),Value = nameof(PortType.Serial)
+                Text = nameof(PortType.Serial),Value = PortType.Serial.ToString()
             },
             new ()
             {
-                Text = nameof(PortType.Bluetooth),Value = nameof(PortType.Bluetooth)
+                Text = nameof(PortType.Bluetooth),Value = PortType.Bluetooth.ToString()
             }
         };
         private IEnumerable<SelectedItem> serialDeviceList;

@@ -152,11 +152,20 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
             {
                 await InvokeInLoading(async () =>
                 {
-                    return orderBusiness.NewOrderObject();
+                    return await WithTradeNo(orderBusiness.NewOrderObject());
                 });
 
                 NavigationManager.NavigateTo("shopping");
             }
+        }
+        /// <summary>
+        /// 新订单取本机交易流水号（收银台同样在新建订单后取号）
+        /// </summary>
+        private async Task<OrderObject> WithTradeNo(OrderObject order)
+        {
+            var tradeNo = await orderBusiness.CreateOrderTradeNo(4, true);
+            if (tradeNo.Item1) order.TradeNo = tradeNo.Item3;
+            return order;
         }
         private async Task MemberLogin()
         {
@@ -191,7 +200,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
                 // A member without a default card cannot shop as a member, so the lookup counts as
                 // failed.
                 ThrowMsgExIF(member.DefaultCard == null, "当前会员没有卡");
-                return orderBusiness.NewOrderObject(member);
+                return await WithTradeNo(orderBusiness.NewOrderObject(member));
             }) != null)
             {
                 NavigationManager.NavigateTo("shopping");

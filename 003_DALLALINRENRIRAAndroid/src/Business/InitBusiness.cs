@@ -54,6 +54,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                     }
                 }
             }
+            await InitModules(db);
         }
 
         /// <summary>

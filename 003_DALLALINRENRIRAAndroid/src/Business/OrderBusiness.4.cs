@@ -445,7 +445,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                                                             {
                                                                 latestOrder.RePrint = true;
                                                             }
-                                                            PrintHelper.PrintCheckoutTicket(PrintTicketEnum.PrintOrder, latestOrder);
+                                                            PrintHelper.PrintCheckoutTicket(PrintTicketEnum.结账单, latestOrder);
                                                         }
                                                         else
                                                         {
@@ -612,7 +612,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 // Printing works on a deep copy, so the background print never reads the live
                 // order while it changes.
                 OrderObject newOrderObject = ObjectCopyUtil.DeepCloneByEmit<OrderObject>(orderObject);
-                PrintHelper.PrintCheckoutTicket(PrintTicketEnum.PrintOrder, newOrderObject);
+                PrintHelper.PrintCheckoutTicket(PrintTicketEnum.结账单, newOrderObject);
                 PrintHelper.PrintOrderLabel(PrintTicketEnum.PrintOrderLabel, newOrderObject, true);
             });
         }

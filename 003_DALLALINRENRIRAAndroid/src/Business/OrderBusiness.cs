@@ -101,6 +101,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 // Clearing before the task starts stops a pending write from recreating the file
                 // after it has been deleted.
                 powerOffOrders.Clear();
+                LocalBackOrder = null; // 内存中的断电保护订单一并清除（LoadUnFinishedOrder 读它）
                 Task.Run(() =>
                 {
 

@@ -733,7 +733,7 @@ namespace DALLALIN.RENRIRA.Android.Business
         /// <returns></returns>
         public static async Task<bool> PrintShiftTicket(string title, ShiftOverTicket shiftOrder)
         {
-            var ticket = PrintTicketEnum.ShiftOrder;
+            var ticket = PrintTicketEnum.交班单;
             bool result = false;
             try
             {

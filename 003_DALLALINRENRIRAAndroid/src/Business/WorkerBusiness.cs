@@ -46,6 +46,9 @@ namespace DALLALIN.RENRIRA.Android.Business
             string sql = "update pos_worker set passwd=? where no = ? ";
             string password = SecurityUtil.BCryptEncrypt(newPassword);
             await Execute(sql, password, BusinessConsts.Worker.No);
+            // 锁屏、授权读取的是当前员工和缓存中的密码
+            BusinessConsts.Worker.Passwd = password;
+            BusinessDataCache.Cache.Workers.FindAll(o => o.No == BusinessConsts.Worker.No).ForEach(o => o.Passwd = password);
         }
 
         public Worker LocalLogin(string workerNo, string password)
@@ -126,7 +129,8 @@ namespace DALLALIN.RENRIRA.Android.Business
         public bool CheckPermission(string permisssionCode, AuthVModel auth, decimal expectDiscountRate,decimal expectFreeAmount, out string errMsg)
         {
             errMsg = string.Empty;
-            if (!(permisssionCode == "__ASPOS__" || auth.Permission.Contains(permisssionCode)))
+            // 没有权限码的功能不需校验（否则连授权人也无法通过）
+            if (!(string.IsNullOrEmpty(permisssionCode) || permisssionCode == "__ASPOS__" || auth.Permission.Contains(permisssionCode)))
             {
                 errMsg = "授权人[" + auth.Worker.No + "]没有该权限";
                 return false;

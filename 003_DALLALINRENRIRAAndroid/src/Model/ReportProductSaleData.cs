@@ -268,7 +268,10 @@ namespace DALLALIN.RENRIRA.Android.Model
         /// </summary>
         public int onlineFlag { get; set; }
 
-        public PromotionType promotionType { get; set; }
+        /// <summary>
+        /// Null for a line without promotion (the left join finds none), so it is not read as gift (0).
+        /// </summary>
+        public PromotionType? promotionType { get; set; }
 
         /// <summary>
         /// proDiscountRate is stored apart from discountRate.

@@ -14,6 +14,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components
 
         private Modal modal;
         private DialogCompOption option;
+        private bool showPending;
 
         protected override void OnInitialized()
         {
@@ -50,8 +51,20 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components
         public async Task Show(DialogCompOption option)
         {
             this.option = option;
+            showPending = true;
             await InvokeAsync(StateHasChanged);
-            await InvokeAsync(() => modal.Show());
+        }
+
+        /// <summary>
+        /// Modal 的脚本只在弹窗内容已到页面后才能显示它，所以等这次渲染完成再显示
+        /// </summary>
+        protected override async Task OnAfterRenderAsync(bool firstRender)
+        {
+            if (showPending)
+            {
+                showPending = false;
+                await modal.Show();
+            }
         }
 
         private async Task OnShownAsync()

@@ -321,9 +321,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared
             // The style config must be read before rows are built, because colCount and sortType
             // come from it.
             await GetProductStyle();
-            // A newProductDay value that cannot be parsed is handed to TryConvertUtil.ToInt as it
-            // stands.
-            newProductDay = TryConvertUtil.ToInt(newProductDayStr);
+            // An unset or unparsable newProductDay counts as 0 days (ToInt's own default, int.MinValue, overflows AddDays).
+            newProductDay = TryConvertUtil.ToInt(newProductDayStr, 0);
             await base.OnInitializedAsync();
         }
 

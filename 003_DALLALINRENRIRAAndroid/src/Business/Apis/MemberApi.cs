@@ -938,7 +938,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                 posNo = BusinessDataCache.Cache.Authc.PosNo,
                 memberId = memberId,
                 reason = reason,
-                type= type,//调整类型（0=发放积分,1=扣减积分）
+                type= type,//调整类型（1=增加积分,0=扣减积分，见PointAdjustDialog）
                 point=point
             };
             return Post<MemberPointAdjustResponse>("member.point.change", request);

@@ -81,9 +81,29 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine
         {
             get
             {
-                return this.PrintFormatDetailInfo.ItemCode.ToString();
+                var code = this.PrintFormatDetailInfo.ItemCode;
+                return DesignerItemKeys.TryGetValue(code, out var key) ? key : code.ToString();
             }
         }
+
+        /// <summary>
+        /// 小票设计器使用的中文打印项名称对应的数据源属性名（未列出的如 订单完成、临时缓存 只打印默认值）
+        /// </summary>
+        static readonly Dictionary<PrintItemNameEnums, string> DesignerItemKeys = new()
+        {
+            [PrintItemNameEnums.门店] = "StoreName", [PrintItemNameEnums.流水号] = "Flow", [PrintItemNameEnums.POS号] = "PosNo",
+            [PrintItemNameEnums.导购] = "SalePerson", [PrintItemNameEnums.编号] = "OrderNo", [PrintItemNameEnums.操作员] = "Cashier",
+            [PrintItemNameEnums.日期自定义格式] = "SaleTime", [PrintItemNameEnums.IMEI号_商品明细] = "ProductName", [PrintItemNameEnums.商品条码] = "BarCode",
+            [PrintItemNameEnums.数量] = "Number", [PrintItemNameEnums.零售价] = "OldPrice", [PrintItemNameEnums.成交价] = "Price",
+            [PrintItemNameEnums.成交金额] = "Total", [PrintItemNameEnums.商品个数] = "ProductCount", [PrintItemNameEnums.应收] = "ReceivableAmount",
+            [PrintItemNameEnums.原价] = "SaleAmount", [PrintItemNameEnums.优惠] = "ConsumeAmount", [PrintItemNameEnums.课程数量] = "ProductSum",
+            [PrintItemNameEnums.支付方式名称] = "PaymentName", [PrintItemNameEnums.会员等级] = "VipNo", [PrintItemNameEnums.会员姓名] = "VipName",
+            [PrintItemNameEnums.本次积分] = "Point", [PrintItemNameEnums.剩余积分] = "PointResidue", [PrintItemNameEnums.储值卡消费] = "SurplusAmount",
+            [PrintItemNameEnums.Plus优惠] = "PlusConsume", [PrintItemNameEnums.会员零钱] = "SmallChangeAmount", [PrintItemNameEnums.会员零钱剩余] = "SmallChangeAmountResidue",
+            [PrintItemNameEnums.会员手机号] = "MemberPhone", [PrintItemNameEnums.优惠券面额] = "CouponName", [PrintItemNameEnums.微信支付] = "TickQrCode",
+            [PrintItemNameEnums.支付宝支付] = "TickQrCode", [PrintItemNameEnums.联系人电话] = "Phone", [PrintItemNameEnums.送货地址] = "Address",
+            [PrintItemNameEnums.小票打印时间] = "PrintTime", [PrintItemNameEnums.批发备注] = "Remark",
+        };
 
         public virtual PrintPage PrintPage
         {

@@ -90,6 +90,9 @@ public class PermissionUtils
                 // key paired with its own code rather than renumbering by position.
                 _permissionDic.Add(ModuleKeyCode.ModuleBespeak_IANDENTLIST, PermissionObject.Wrapper("10047", string.Empty));
                 _permissionDic.Add(ModuleKeyCode.ModuleBespeak_IANDENTDEAL, PermissionObject.Wrapper("10038", string.Empty));
+                // 网店页签（TakeoutIndex）沿用订单列表、订单处理的权限
+                _permissionDic.Add(ModuleKeyCode.网店订单, PermissionObject.Wrapper("10047", string.Empty));
+                _permissionDic.Add(ModuleKeyCode.网店管理, PermissionObject.Wrapper("10038", string.Empty));
                 _permissionDic.Add(ModuleKeyCode.ModuleSale_Extend1, PermissionObject.Wrapper("10039", string.Empty));
                 _permissionDic.Add(ModuleKeyCode.ModuleSale_Extend2, PermissionObject.Wrapper("10040", string.Empty));
                 _permissionDic.Add(ModuleKeyCode.ModuleRecharge, PermissionObject.Wrapper("20001", string.Empty));

@@ -283,12 +283,12 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         __builder.AddMarkupContent(175, "<img src=\"images/cashier/payType/card.png\" b-ci9h269rpt>\r\n                                            ");
                         __builder.OpenElement(176, "span");
                         __builder.AddAttribute(177, "b-ci9h269rpt");
-                        __builder.AddContent(178, ShowShortcut(PayTypeEnum.BalancePay));
+                        __builder.AddContent(178, ShowShortcut(PayTypeEnum.储值卡));
                         __builder.CloseElement();
                         __builder.CloseElement();
                         continue;
                     // Codes "05" and "04" share one tile. Both show the image and shortcut label
-                    // of PayTypeEnum.WechatpayPay, but each still passes its own code.
+                    // of PayTypeEnum.扫码支付, but each still passes its own code.
                     case "05":
                     case "04":
                         __builder.OpenElement(179, "div");
@@ -298,7 +298,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         __builder.AddMarkupContent(183, "<img src=\"images/cashier/payType/wxzfb.png\" b-ci9h269rpt>\r\n                                            ");
                         __builder.OpenElement(184, "span");
                         __builder.AddAttribute(185, "b-ci9h269rpt");
-                        __builder.AddContent(186, ShowShortcut(PayTypeEnum.WechatpayPay));
+                        __builder.AddContent(186, ShowShortcut(PayTypeEnum.扫码支付));
                         __builder.CloseElement();
                         __builder.CloseElement();
                         continue;
@@ -310,7 +310,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         __builder.AddMarkupContent(191, "<img src=\"images/cashier/payType/yunshanfu.png\" b-ci9h269rpt>\r\n                                            ");
                         __builder.OpenElement(192, "span");
                         __builder.AddAttribute(193, "b-ci9h269rpt");
-                        __builder.AddContent(194, ShowShortcut(PayTypeEnum.UnionPay));
+                        __builder.AddContent(194, ShowShortcut(PayTypeEnum.银联云闪付));
                         __builder.CloseElement();
                         __builder.CloseElement();
                         continue;
@@ -322,7 +322,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         __builder.AddMarkupContent(199, "<img src=\"images/cashier/payType/rmb.png\" b-ci9h269rpt>\r\n                                            ");
                         __builder.OpenElement(200, "span");
                         __builder.AddAttribute(201, "b-ci9h269rpt");
-                        __builder.AddContent(202, ShowShortcut(PayTypeEnum.CashPay));
+                        __builder.AddContent(202, ShowShortcut(PayTypeEnum.现金));
                         __builder.CloseElement();
                         __builder.CloseElement();
                         continue;
@@ -334,7 +334,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         __builder.AddMarkupContent(207, "<img src=\"images/cashier/payType/moling.png\" b-ci9h269rpt>\r\n                                            ");
                         __builder.OpenElement(208, "span");
                         __builder.AddAttribute(209, "b-ci9h269rpt");
-                        __builder.AddContent(210, ShowShortcut(PayTypeEnum.MoLingPay));
+                        __builder.AddContent(210, ShowShortcut(PayTypeEnum.抹零));
                         __builder.CloseElement();
                         __builder.CloseElement();
                         continue;
@@ -346,7 +346,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         __builder.AddMarkupContent(215, "<img src=\"images/cashier/payType/unionPay.png\" b-ci9h269rpt>\r\n                                            ");
                         __builder.OpenElement(216, "span");
                         __builder.AddAttribute(217, "b-ci9h269rpt");
-                        __builder.AddContent(218, ShowShortcut(PayTypeEnum.BankcardPay));
+                        __builder.AddContent(218, ShowShortcut(PayTypeEnum.银行卡));
                         __builder.CloseElement();
                         __builder.CloseElement();
                         continue;
@@ -358,7 +358,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         __builder.AddMarkupContent(223, "<img src=\"images/cashier/payType/discount.png\" b-ci9h269rpt>\r\n                                            ");
                         __builder.OpenElement(224, "span");
                         __builder.AddAttribute(225, "b-ci9h269rpt");
-                        __builder.AddContent(226, ShowShortcut(PayTypeEnum.DeduPay));
+                        __builder.AddContent(226, ShowShortcut(PayTypeEnum.代金券));
                         __builder.CloseElement();
                         __builder.CloseElement();
                         continue;
@@ -370,7 +370,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         __builder.AddMarkupContent(231, "<img src=\"images/cashier/payType/point.png\" b-ci9h269rpt>\r\n                                            ");
                         __builder.OpenElement(232, "span");
                         __builder.AddAttribute(233, "b-ci9h269rpt");
-                        __builder.AddContent(234, ShowShortcut(PayTypeEnum.PointPay));
+                        __builder.AddContent(234, ShowShortcut(PayTypeEnum.积分付款));
                         __builder.CloseElement();
                         __builder.CloseElement();
                         continue;
@@ -382,7 +382,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         __builder.AddMarkupContent(239, "<img src=\"images/cashier/payType/giftCard.png\" b-ci9h269rpt>\r\n                                            ");
                         __builder.OpenElement(240, "span");
                         __builder.AddAttribute(241, "b-ci9h269rpt");
-                        __builder.AddContent(242, ShowShortcut(PayTypeEnum.StoreValueCardPay));
+                        __builder.AddContent(242, ShowShortcut(PayTypeEnum.礼品卡));
                         __builder.CloseElement();
                         __builder.CloseElement();
                         continue;
@@ -394,7 +394,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         __builder.AddMarkupContent(247, "<img src=\"images/cashier/payType/smallChamgeAmount.png\" b-ci9h269rpt>\r\n                                            ");
                         __builder.OpenElement(248, "span");
                         __builder.AddAttribute(249, "b-ci9h269rpt");
-                        __builder.AddContent(250, ShowShortcut(PayTypeEnum.LingqianPay));
+                        __builder.AddContent(250, ShowShortcut(PayTypeEnum.会员零钱));
                         __builder.CloseElement();
                         __builder.CloseElement();
                         continue;

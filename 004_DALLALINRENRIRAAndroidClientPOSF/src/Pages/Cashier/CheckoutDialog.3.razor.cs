@@ -172,7 +172,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 {
                     PayTypeEnum type=0;
                     Enum.TryParse(hootKey.Module, out type);
-                    if (type != PayTypeEnum.UnDefined)
+                    if (type != PayTypeEnum.None)
                     {
                         // A pay type keeps the first key bound to it, and later bindings are
                         // ignored.

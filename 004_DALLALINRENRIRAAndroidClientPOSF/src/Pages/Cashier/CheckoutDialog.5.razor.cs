@@ -521,11 +521,13 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 
         private async Task AfterCardPay(MemberCardPayEntity data)
         {
-            OrderPaymentStatus orderPaymentStatus = OrderPaymentStatus.succeeded;
+            // Without a status the card was only checked (member.trade.pay.check): the row stays unpaid (0)
+            // and WaitDealPayForm charges it (member.trade.pay) before the order closes.
+            OrderPaymentStatus orderPaymentStatus = OrderPaymentStatus.未付款;
             if (!String.IsNullOrEmpty(data.OrderPaymentStatus))
             {
                 // When the status string does not parse, TryParse still overwrites the out value
-                // with the enum's default, not with succeeded.
+                // with the enum's default.
                 Enum.TryParse<OrderPaymentStatus>(data.OrderPaymentStatus, out orderPaymentStatus);
             }
             //添加储值卡支付信息

@@ -63,9 +63,10 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 
         private Task RedAdd() => AlertDialog.ShowErrorMessage("结算界面不支持快捷键[增加]");
 
-        private Task FinishView() => DoCheckOut();
+        /// <summary>快捷键"完成"与回车：同键盘[完成]（扫入的付款码、现金、全额校验后结账）</summary>
+        private Task FinishView() => OnKbTouchClick("accept");
 
-        private Task Finish() => DoCheckOut();
+        private Task Finish() => OnKbTouchClick("accept");
 
         /// <summary>会员变更通知：换成新会员并重新载入其电子券</summary>
         private async Task LoadMember(Model.Member newMember)

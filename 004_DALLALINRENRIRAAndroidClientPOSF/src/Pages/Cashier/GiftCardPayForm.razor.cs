@@ -425,11 +425,16 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     isNp = true;
                     PaymentVerify = true;
                 }
-                else
+                else if (string.IsNullOrEmpty(pwdText))
                 {
                     PaymentVerify = false;
                     await AlertDialog.ShowErrorMessage("请输入6位密码！");
                     return;
+                }
+                else
+                {
+                    // 需密码的卡：已输入密码即进入支付环节（密码由礼品卡支付校验核对）
+                    PaymentVerify = true;
                 }
             }
         }

@@ -89,7 +89,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                             }
                             // The order is destroyed after the drawer check, because that check
                             // reads orderObject.OrderStatus.
-                            await DestoryOrderObject();
+                            await DestoryOrderObject(true);
                             if (productChangeTask)
                             {
                                 LogUtil.Info("结账完成  有未处理商品变动  执行商品刷新>>>");
@@ -139,7 +139,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 // refund cause is written, so the cause lands on a fresh order.
                 if (orderObject.OrderStatus == OrderStatus.Succ || orderObject.OrderStatus == OrderStatus.Bad)
                 {
-                    await DestoryOrderObject(bindPromotion: true);
+                    await DestoryOrderObject(true);
                 }
                 // The dialog's KeyCode is used as the refund reason, and it is shown to the
                 // cashier in the prompt below.
@@ -155,7 +155,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
         {
             // Only a Member payload is applied; any other data leaves the order unchanged and the
             // page is not refreshed.
-            if (args.Data is Member member)
+            if (args.Data is Model.Member member)
             {
                 await ApplyMember(member);
                 await InvokeAsync(StateHasChanged);

@@ -354,6 +354,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 if (_isSuccess)
                 {
                     SearchText = string.Empty;
+                    // 重绘后输入组件（KeyInputComp）的值随之清空，下一次扫码不会接在这次的条码后面
+                    StateHasChanged();
                 }
             }
         }

@@ -678,7 +678,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                             { "OnAcceptClick", EventCallback.Factory.Create<TransparentEventArgs>(this, async (TransparentEventArgs args) => {
                                 switch (args.Action)
                                 {
-                                    case TransparentAction.Yes:
+                                    case TransparentAction.Accept:
                                         // 前台商品折扣，按商品的售价折扣
                                         var data = args.Data as Tuple<decimal, string>;
                                         // The dialog returns a percentage; for example 85 becomes
@@ -740,7 +740,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 
                                     // Clear removes every manual price adjustment and then
                                     // re-prices the line.
-                                    case TransparentAction.Clear:
+                                    case TransparentAction.Cancel:
                                         if (orderItem.Promotions != null)
                                         {
                                             if (orderItem.Promotions.Exists(x => x.PromotionType == PromotionType.ProductAdjustPrice))

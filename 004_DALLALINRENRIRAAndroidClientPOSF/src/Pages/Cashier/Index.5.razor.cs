@@ -314,16 +314,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 var confirm = await AlertDialog.ShowConfirm("确定消单？");
                 if (confirm == DialogResult.Yes)
                 {
-                    await CheckAuthz(ModuleKeyCode.DESTORY_ORDER, PermissionUtils.GetModulePermission(ModuleKeyCode.DESTORY_ORDER), async x =>
-                    {
-                        BusinessConsts.CashierMenuItemMode = CashierMenuItemModeEnum.CashierView;
-                        var content = $"门店:{BusinessConsts.Store.Name},[{BusinessConsts.Worker.Name}]执行了[消单]操作,消单总金额为[{ orderObject.ReceivableAmount}]";
-                        // The log entry is written before the order is destroyed, while its amount
-                        // and trade number are still readable.
-                        WriteBizLog(default(LogAction), ModuleKeyCode.DESTORY_ORDER, content, "", orderObject.TradeNo, orderObject.ReceivableAmount);
-                        await DestoryOrderObject(true);
-                        await RefreshSummary();
-                    });
+                    await CheckAuthz(ModuleKeyCode.DESTORY_ORDER, PermissionUtils.GetModulePermission(ModuleKeyCode.DESTORY_ORDER), XdChangeAction);
                 }
             }
             catch (Exception e)
@@ -333,6 +324,20 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             }
 
             return isException;
+        }
+
+        /// <summary>
+        /// 消单（授权通过后）：收银页的消单与结账界面的消单共用
+        /// </summary>
+        private async Task XdChangeAction(AuthVModel x)
+        {
+            BusinessConsts.CashierMenuItemMode = CashierMenuItemModeEnum.CashierView;
+            var content = $"门店:{BusinessConsts.Store.Name},[{BusinessConsts.Worker.Name}]执行了[消单]操作,消单总金额为[{ orderObject.ReceivableAmount}]";
+            // The log entry is written before the order is destroyed, while its amount
+            // and trade number are still readable.
+            WriteBizLog(default(LogAction), ModuleKeyCode.DESTORY_ORDER, content, "", orderObject.TradeNo, orderObject.ReceivableAmount);
+            await DestoryOrderObject(true);
+            await RefreshSummary();
         }
 
         /// <summary>
@@ -404,10 +409,10 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 Class = "m-dialog-body-padding-none",
                 ComponentParamters = new Dictionary<string, object?>
                 {
+                    // The dialog hands back "accept" once the order is paid (the sale is completed through
+                    // Transparent's Submit) and 挂单/消单/返回 for the page's own functions.
                     { "OnAcceptClick", EventCallback.Factory.Create<TransparentEventArgs>(this, args =>
-                        {
-                            return Task.CompletedTask;
-                        })
+                        Transparent(new TransparentEventArgs(args.Action == TransparentAction.Accept ? TransparentAction.Submit : TransparentAction.Function, args.KeyCode, args.Data)))
                     },
                     { "PayModeNo", payModeNo },
                     { "InputValue", inputVal },
@@ -665,7 +670,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     {
                         { "OnAcceptClick", EventCallback.Factory.Create<TransparentEventArgs>(this, async args =>
                         {
-                            if (args.Action == TransparentAction.Confirm)
+                            if (args.Action == TransparentAction.Select)
                             {
                                 if(args.Data!=null && !string.IsNullOrEmpty(args.Data.ToString()))
                                 {
@@ -724,7 +729,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                     
                                 }
                             }
-                            else if(args.Action == TransparentAction.PrintExchangeTicket)
+                            else if(args.Action == TransparentAction.Delete)
                             {
                                 // Deleting a parked order inside the dialog only needs the parked
                                 // count refreshed.

@@ -43,7 +43,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                             {
                                 switch (args.Action)
                                 {
-                                    case TransparentAction.Reject:
+                                    case TransparentAction.Restore:
                                         //撤销议价
                                         if (orderItem.Promotions != null)
                                         {
@@ -61,7 +61,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                         }
                                         await UpdateGridRow(orderItem, true, true);
                                         break;
-                                    case TransparentAction.Accept:
+                                    case TransparentAction.Bargain:
                                         // Accept from this dialog carries (agreed unit price,
                                         // reason, receivable amount). A payload of any other shape
                                         // leaves model null and the next line throws inside the
@@ -185,9 +185,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     {
                         { "OnAcceptClick",EventCallback.Factory.Create<TransparentEventArgs>(this, async (args) =>
                             {
-                                if (args.Action == TransparentAction.Accept)
+                                if (args.Action == TransparentAction.Bargain)
                                 {
-                                    var model = args.Data as Tuple<decimal, string>;
+                                    var model = args.Data as Tuple<decimal, string, decimal>;
                                     var price = model.Item1;
                                     var reason = model.Item2;
                                     orderItem.SalePrice = price;

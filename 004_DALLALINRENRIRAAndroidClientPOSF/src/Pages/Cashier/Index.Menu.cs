@@ -1,5 +1,6 @@
 using Microsoft.AspNetCore.Components;
 using DALLALIN.RENRIRA.Android.Business;
+using DALLALIN.RENRIRA.Android.Business.Utils;
 using DALLALIN.RENRIRA.Android.Model;
 using DALLALIN.RENRIRA.Android.Model.DataModels;
 using DALLALIN.RENRIRA.Android.Model.VModels;
@@ -83,6 +84,12 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                             if (result != null && !result.Item1)
                                 await AlertDialog.ShowErrorMessage(result.Item2);
                         });
+                        break;
+                    case ModuleKeyCode.清零:
+                        WeightUtils.Instance.ClearZero();
+                        break;
+                    case ModuleKeyCode.去皮:
+                        WeightUtils.Instance.PeelSkin();
                         break;
                     case ModuleKeyCode.锁屏:
                         MenuNavigation.NavigateTo("lock");

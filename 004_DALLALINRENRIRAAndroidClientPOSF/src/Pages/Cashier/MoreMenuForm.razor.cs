@@ -36,8 +36,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 
         protected override async Task OnInitializedAsync()
         {
-            // FindAll returns a new list, so the sort below does not reorder the shared cache.
-            var modules = BusinessDataCache.Cache.Modules.FindAll(x => x.Area == ModuleArea.Cashier.ToString());
+            // The keys of the shortcut panel (area fixemain) beyond the ones it shows. FindAll returns a new list, so the sort below does not reorder the shared cache.
+            var modules = BusinessDataCache.Cache.Modules.FindAll(x => x.Area == ModuleArea.fixemain.ToString());
             // List.Sort is unstable, so modules with equal OrderNo may come out in any order.
             modules.Sort((x, y) => { return x.OrderNo.CompareTo(y.OrderNo); });
             // The first ShortcutMaxCount - 1 cashier modules in order are skipped, and the rest

@@ -251,7 +251,8 @@ public class NoticeForm : BaseDialog<BootstrapBlazor.Components.DialogResult>
                             }
                             // The caller is told after every confirmed read, so it can refresh its
                             // unread-notice state while the dialog stays open.
-                            await OnAcceptClick.InvokeAsync(new TransparentEventArgs(TransparentAction.HasNewState_StoreNotice, "", null));
+                            // This runs on a pool thread, so the caller's handler is posted back to the dispatcher.
+                            await InvokeAsync(() => OnAcceptClick.InvokeAsync(new TransparentEventArgs(TransparentAction.HasNewState_StoreNotice, "", null)));
                             LogUtil.Info("收银员:" + BusinessConsts.Worker.No + "标记已读消息成功。消息ID为" + nowNotice.ID);
                         }
                         else

@@ -302,7 +302,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Deposit
             if (!string.IsNullOrEmpty(memberDepositPwdFlag) && memberDepositPwdFlag.Equals("1"))
             {
                 // On this path the pickup is made from the dialog's accept callback, and only when
-                // it reports SubmitOk with true. Cancelling or failing verification submits
+                // it reports CheckMember with true. Cancelling or failing verification submits
                 // nothing.
                 await VerificationMember();
             }
@@ -351,9 +351,10 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Deposit
                     ["OnAcceptClick"] = EventCallback.Factory.Create<TransparentEventArgs>(this,
                         async (args) =>
                         {
-                            // Both conditions are required: the action must be SubmitOk and Data
+                            // Both conditions are required: the action must be CheckMember (what
+                            // VerificationMemberForm sends once the password is accepted) and Data
                             // must be a bool. Any other payload is ignored and no pickup happens.
-                            if (args.Action == TransparentAction.SubmitOk && args.Data is bool retSuccess)
+                            if (args.Action == TransparentAction.CheckMember && args.Data is bool retSuccess)
                             {
                                 if (retSuccess)
                                 {

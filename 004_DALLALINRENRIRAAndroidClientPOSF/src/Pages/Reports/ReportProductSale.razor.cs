@@ -44,8 +44,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
         private static readonly string[] ColumnKeys =
         {
             "tradeNo", "finishDate", "saleType", "barCode", "subNo", "productName", "productUnitName", "specName",
-            "salePrice", "discountPrice", "quantity", "totalAmount", "totalReceivableAmount", "totalDiscountAmount",
-            "promotionType", "discountRate", "promotionNo", "memberNo", "memberName", "memberMobileNo", "areaName",
+            "price", "discountPrice", "quantity", "totalAmount", "totalReceivableAmount", "discountMoney",
+            "promotionInfo", "proDiscountRate", "promotionNo", "memberNo", "memberName", "memberMobileNo", "areaName",
             "storeNo", "storeName"
         };
 
@@ -286,7 +286,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                     foreach (var column in ColumnKeys)
                     {
                         builder.OpenElement(4, "td");
-                        builder.AddContent(5, row[column]);
+                        // QueryProductSale carries no promotion number or store area: those cells stay empty
+                        builder.AddContent(5, dataTable.Columns.Contains(column) ? row[column] : null);
                         builder.CloseElement();
                     }
                     builder.CloseElement();

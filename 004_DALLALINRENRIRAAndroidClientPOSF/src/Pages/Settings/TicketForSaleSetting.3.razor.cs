@@ -56,8 +56,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
             // numeric.
             int size = Convert.ToInt32(sizeStr.Substring(sizeStr.IndexOf("_") + 1, 2));
             // There is one saved template per receipt type, tenant and width, so each paper size
-            // keeps its own layout. The key reads Print_<Sale>_<tenant>_<size>.
-            string gloabkey = string.Format("Print_{0}_{1}_{2}", ObjectExtend.ToStr(PrintTicketEnum.Sale), BusinessConsts.TenantId, size);
+            // keeps its own layout. The key reads Print_<结账单>_<tenant>_<size>, the key the checkout print reads.
+            string gloabkey = string.Format("Print_{0}_{1}_{2}", ObjectExtend.ToStr(PrintTicketEnum.结账单), BusinessConsts.TenantId, size);
             string templateJosn = BusinessDataCache.Cache.GlobalConfigStringValue(gloabkey);
             if (!string.IsNullOrWhiteSpace(templateJosn))
             {

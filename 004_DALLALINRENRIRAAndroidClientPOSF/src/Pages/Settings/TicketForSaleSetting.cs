@@ -341,7 +341,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
                 // The template key combines ticket kind, tenant and paper size, so each paper
                 // width keeps its own saved layout; SaveTicket, ResetTicket and the load path must
                 // build it the same way.
-                var key = string.Format("Print_{0}_{1}_{2}", PrintTicketEnum.FreightTicket.ToStr(), BusinessConsts.TenantId, printsize);
+                var key = string.Format("Print_{0}_{1}_{2}", PrintTicketEnum.结账单.ToStr(), BusinessConsts.TenantId, printsize);
                 Config config = new Config()
                 {
                     Id = SnowFlakeUtil.GetIdStr(),
@@ -378,7 +378,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
                 return;
             }
             var printsize = Convert.ToInt32(tickParamer.TickSize.ToString().Substring(tickParamer.TickSize.ToString().IndexOf('_') + 1, 2));
-            var key = string.Format("Print_{0}_{1}_{2}", PrintTicketEnum.FreightTicket.ToStr(), BusinessConsts.TenantId, printsize);
+            var key = string.Format("Print_{0}_{1}_{2}", PrintTicketEnum.结账单.ToStr(), BusinessConsts.TenantId, printsize);
             // Reset stores an empty string under the same key rather than deleting it, so loading
             // must treat an empty value as "use the default layout".
             var configPrintTemplate = BusinessDataCache.Cache.BuildConfigValue("GroupPrintTemplate", key, "");
@@ -409,7 +409,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
                 // InvokeAsync.
                 await Task.Run(async () =>
                 {
-                    var ret = await PrintHelper.PrintTestTicket(PrintTicketEnum.FreightTicket, printContent);
+                    var ret = await PrintHelper.PrintTestTicket(PrintTicketEnum.结账单, printContent);
                     // A null result is handled as a failure, and its message is then null.
                     if (!(ret?.Item1 ?? false))
                     {

@@ -279,9 +279,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Takeout
         async Task GroupbyOrderReceive()
         {
             await AlertDialog.ShowLoading("处理中...");
-            // The second argument is always an empty string. This method calls
-            // TakeoutOrderReceiptBySelf.
-            var response = await (new TakeoutApi()).TakeoutOrderReceiptBySelf(Order.Id, string.Empty, receiptCode);
+            // The second argument is always an empty string.
+            var response = await (new TakeoutApi()).GroupbyOrderReceiptBySelf(Order.Id, string.Empty, receiptCode);
             if (response["status"].ToString().Equals("0"))
             {
                 await Close(DialogResult.Yes);
@@ -297,13 +296,12 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Takeout
         }
 
         /// <summary>
-        /// Same response handling as GroupbyOrderReceive. This method calls
-        /// GroupbyOrderReceiptBySelf.
+        /// Same response handling as GroupbyOrderReceive.
         /// </summary>
         async Task TakeoutOrderReceive()
         {
             await AlertDialog.ShowLoading("处理中...");
-            var response = await (new TakeoutApi()).GroupbyOrderReceiptBySelf(Order.Id, string.Empty, receiptCode);
+            var response = await (new TakeoutApi()).TakeoutOrderReceiptBySelf(Order.Id, string.Empty, receiptCode);
             if (response["status"].ToString().Equals("0"))
             {
                 await Close(DialogResult.Yes);

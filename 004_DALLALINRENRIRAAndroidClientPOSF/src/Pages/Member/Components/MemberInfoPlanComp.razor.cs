@@ -138,10 +138,10 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member.Components
                 BuildActionButton(buttons, 63, "储值错冲", MemberRechargeReverse);
                 BuildActionButton(buttons, 64, "兑换礼品", MemberExchangeGift);
                 BuildActionButton(buttons, 65, "兑换储值", PointExchangeAmount);
-                BuildActionButton(buttons, 66, "冻结", () => ManageCard(ModuleKeyCode.member_freeze));
-                BuildActionButton(buttons, 67, "解冻", () => ManageCard(ModuleKeyCode.member_unfreeze));
-                BuildActionButton(buttons, 68, "挂失", () => ManageCard(ModuleKeyCode.member_report_loss));
-                BuildActionButton(buttons, 69, "解挂", () => ManageCard(ModuleKeyCode.member_cancel_loss));
+                BuildActionButton(buttons, 66, "冻结", () => ManageCard(ModuleKeyCode.MemberCardFreeze));
+                BuildActionButton(buttons, 67, "解冻", () => ManageCard(ModuleKeyCode.MemberCardUnFreeze));
+                BuildActionButton(buttons, 68, "挂失", () => ManageCard(ModuleKeyCode.MemberCardLoss));
+                BuildActionButton(buttons, 69, "解挂", () => ManageCard(ModuleKeyCode.MemberCardUnLoss));
                 BuildActionButton(buttons, 70, "退卡", RefundCard);
                 BuildActionButton(buttons, 71, "换卡", ExchangeCard);
                 BuildActionButton(buttons, 72, "计次充值", TimesRecharge);
@@ -199,7 +199,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member.Components
         {
             if (Card != null)
             {
-                return MemberBusiness.Instance.GetMemberCardNoShow(Card.CardFaceNo, Card.CardNo, Member.Mobile);
+                return MemberBusiness.Instance.GetMemberCardNoShow(Card.CardFaceNo, Card.CardNo, Member?.Mobile);
             }
 
             return string.Empty;

@@ -48,6 +48,7 @@ namespace DALLALIN.RENRIRA.Android.Common
                             FileName = Path.Combine(LogDirectory, "${shortdate}.log"),
                             Layout = "${longdate} [${level:uppercase=true}] ${message}${onexception:${newline}${exception:format=tostring}}",
                             Encoding = System.Text.Encoding.UTF8,
+                            WriteBom = true, // 日志查看按 GBK 读，除非文件带 BOM
                         };
                         config.AddRule(LogLevel.Debug, LogLevel.Fatal, file);
                         LogManager.Configuration = config;

@@ -1,0 +1,224 @@
+using Bunit;
+using DALLALIN.RENRIRA.Android.Business;
+using DALLALIN.RENRIRA.Android.Common;
+using DALLALIN.RENRIRA.Android.Model;
+using DALLALIN.RENRIRA.Android.Model.DataModels;
+
+namespace ASPOS.Tests;
+
+/// <summary>The kiosk's jobs (aspos_jobs.md J1 to J24) through its own pages, started as the host starts it.</summary>
+[Collection("aspos")]
+public class KioskJobTests(KioskApp app)
+{
+    /// <summary>A sale with a plain product scanned in, on the shopping page.</summary>
+    static void StartSale(Screen s)
+    {
+        s.Click("开始购物");
+        s.Until(() => s.Nav.Uri.EndsWith("/shopping"));
+        s.Scan("6901234567890");
+        s.Until(() => s.Main.Markup.Contains("可乐330ml"));
+    }
+
+    /// <summary>The start page with no sale left over from another job.</summary>
+    Screen Kiosk()
+    {
+        OrderBusiness.Instance.CancelUnFinishedOrder();
+        return app.Ready("start");
+    }
+
+    static OrderObject Saved(string id) => new InitBusiness().GetDb().Table<OrderObject>().Where(o => o.Id == id).FirstOrDefaultAsync().Result;
+
+    [Fact] // J1, J14 to J16: boot, the hidden corner to registration, staff login with the first download
+    public void J01_first_run_registers_downloads_and_logs_in()
+    {
+        using var s = app.Ready("setting");
+        Assert.Equal(("10010001", "0001", "001", "1001"), (BusinessConsts.TenantId, BusinessConsts.StoreNo, BusinessConsts.PosNo, BusinessConsts.Worker.No));
+        Assert.Contains(BusinessDataCache.Cache.ProductExts, p => p.Name == "可乐330ml");
+        Assert.Contains("切换到自助收银", s.Main.Markup);
+    }
+
+    [Fact] // J2, J4 to J7: start a sale, scan plain and scale-label codes, key in a code, add a bag, change and delete lines
+    public void J02_shopping_by_scanning_keying_and_bags()
+    {
+        using var s = Kiosk();
+        StartSale(s);
+        s.Scan("2200005012502"); // scale label: apple, 1.250 kg
+        s.Until(() => s.Main.Markup.Contains("红富士苹果") && s.Main.Markup.Contains("1.25"));
+        s.Click("输入条码");
+        s.Until(() => s.Main.FindAll(".num-key").Count == 12);
+        foreach (var c in "6901234567891") // a finger on the keypad
+        {
+            s.Tap(() => s.Main.FindAll(".num-key").First(k => k.TextContent == c.ToString()));
+            Thread.Sleep(100);
+        }
+        s.Until(() => s.Main.Markup.Contains("value=\"6901234567891\""));
+        s.Click("确定");
+        s.Until(() => s.Main.Markup.Contains("矿泉水550ml"));
+        s.Click("购物袋");
+        s.Until(() => s.Main.FindAll(".bag-item").Count == 1);
+        s.Tap(() => s.Main.Find(".bag-item"));
+        s.Until(() => s.Main.Markup.Contains("购物袋(大)"));
+        s.Tap(() => s.Main.FindAll(".goods-item")[0].QuerySelectorAll("button").Last()); // + on the cola
+        s.Until(() => s.Main.Find(".goods-item .number-input > span").TextContent.Trim().StartsWith("2"));
+        s.Tap(() => s.Main.FindAll(".goods-item")[1].QuerySelector(".delete-btn")); // the apple goes
+        s.Until(() => !s.Main.Markup.Contains("红富士苹果"));
+        Assert.Equal(3, OrderBusiness.Instance.LoadUnFinishedOrder().Items.Count);
+    }
+
+    [Fact] // J3, J8: a member at the start (phone number keyed in), then a sales guide set and cleared in the cart
+    public void J03_member_and_sales_guide()
+    {
+        using var s = Kiosk();
+        s.Click("我是会员");
+        s.Until(() => s.Main.FindAll(".num-key").Count == 12);
+        s.Scan("13800000001");
+        s.Until(() => s.Nav.Uri.EndsWith("/shopping") && s.Main.Markup.Contains("张三"));
+        s.Click("导购");
+        s.Until(() => s.Main.FindAll(".num-key").Count == 12);
+        s.Scan("1002");
+        s.Until(() => s.Main.Markup.Contains("导购：1002"));
+        s.Click("导购：1002");
+        s.Until(() => s.Main.Markup.Contains("是否确定取消导购"));
+        s.Click("确认");
+        s.Until(() => !s.Main.Markup.Contains("导购：1002"));
+        Assert.Equal("C0000001", OrderBusiness.Instance.LoadUnFinishedOrder().Member.DefaultCard.CardNo);
+    }
+
+    [Fact] // J9, J10, J24: pay by payment code through the gateway (a refused code first), the result page, the upload job
+    public void J09_scan_pay_result_and_upload()
+    {
+        using var s = Kiosk();
+        StartSale(s);
+        s.Click("结账");
+        s.Click("扫码支付");
+        s.Scan("134567890123456780");
+        s.Until(() => s.Main.Markup.Contains("付款码无效或已过期"));
+        s.Click("结账");
+        s.Click("扫码支付");
+        s.Scan("134567890123456789");
+        s.Until(() => s.Nav.Uri.Contains("/pay-success/") && s.Main.Markup.Contains("支付成功"));
+        var order = Saved(s.Nav.Uri.Split('/').Last());
+        Assert.Equal((2.9m, "05"), (order.ReceivableAmount, new InitBusiness().GetDb().Table<OrderPay>().Where(p => p.OrderId == order.Id).FirstAsync().Result.No));
+        Assert.False(string.IsNullOrEmpty(order.TradeNo));
+        s.Until(() => s.Nav.Uri.EndsWith("/start"), 10);
+        s.Until(() => Saved(order.Id).UploadStatus == 1, 20); // OrderUploadJob, every 5 s
+    }
+
+    [Fact] // J11: staff cancels the shopper's sale with the staff code
+    public void J11_staff_cancels_the_sale()
+    {
+        using var s = Kiosk();
+        StartSale(s);
+        s.Click("取消交易");
+        s.Scan("renrira:10010001:worker:1001");
+        s.Until(() => s.Main.Markup.Contains("取消交易将清空商品列表"));
+        s.Click("确认");
+        s.Until(() => s.Nav.Uri.EndsWith("/start"));
+        Assert.Null(OrderBusiness.Instance.LoadUnFinishedOrder());
+    }
+
+    [Fact] // J12: the gateway took the money but the kiosk never heard back; staff settles it with the check code
+    public void J12_staff_settles_an_order_paid_at_the_gateway()
+    {
+        using var s = Kiosk();
+        StartSale(s);
+        var order = OrderBusiness.Instance.LoadUnFinishedOrder();
+        var paid = OnLinePayBusiness.Instance.OnLinePay(OnLinePayBusTypeEnum.销售, order.TradeNo, SnowFlakeUtil.GetId().ToString(),
+            "134567890123456789", order.ReceivableAmount, BusinessDataCache.Cache.GetPayMode("05")).Result;
+        Assert.True(paid.BusinessSuccessful);
+        s.Scan("renrira:10010001:auth:1001");
+        s.Until(() => s.Main.Markup.Contains("核销订单完成交易"));
+        s.Click("确认");
+        s.Until(() => s.Nav.Uri.EndsWith("/pay-success/" + order.Id));
+        Assert.Equal(order.TradeNo, Saved(order.Id).TradeNo);
+    }
+
+    [Fact] // J13: after a power loss the sale comes back from its file at the next login
+    public void J13_interrupted_sale_resumes()
+    {
+        using (var s = Kiosk()) StartSale(s);
+        var file = Path.Combine(BusinessConsts.PowerOffOrderFileDataPath, "protectPoweroffOrder");
+        SpinWait.SpinUntil(() => File.Exists(file) && File.ReadAllText(file).Contains("可乐330ml"), 5000);
+        var saved = File.ReadAllText(file);
+        OrderBusiness.Instance.CancelUnFinishedOrder(); // the process is gone; only the file is left
+        Thread.Sleep(500);
+        File.WriteAllText(file, saved);
+        OrderBusiness.Instance.LoadLocalOrder().Wait(); // as LoginPage does at the first login
+        using var again = app.Open("start");
+        again.Until(() => again.Nav.Uri.EndsWith("/shopping") && again.Main.Markup.Contains("可乐330ml"));
+    }
+
+    [Fact] // J17: staff downloads the data again from the menu
+    public void J17_full_download()
+    {
+        using var s = app.Ready("setting");
+        s.Click("下载数据");
+        s.Click("全量下载");
+        s.Until(() => s.Main.Markup.Contains("下载数据完成..."), 60);
+    }
+
+    [Fact] // J18: shift handover: closed, uploaded, back to the menu
+    public void J18_shift_handover()
+    {
+        OrderBusiness.Instance.CancelUnFinishedOrder(); // a sale in progress stops the handover
+        using var s = app.Ready("shift-over");
+        s.Until(() => s.Main.Markup.Contains("确认交班"));
+        s.Click("确认交班");
+        s.Until(() => s.Nav.Uri.EndsWith("/setting"));
+    }
+
+    [Fact] // J19: look up the sales (the paid one shows uploaded) and reprint one
+    public void J19_order_query_and_reprint()
+    {
+        using var s = app.Ready("order-query");
+        s.Click("搜索");
+        s.Until(() => s.Main.Markup.Contains("已上传"));
+        s.Tap(() => s.Main.FindAll("tr").First(r => r.TextContent.Contains("已上传")));
+        s.Until(() => s.Main.Markup.Contains("可乐330ml"));
+        s.Click("补打");
+    }
+
+    [Fact] // J20: a network receipt printer on this machine: test print, then saved for the checkout tickets
+    public void J20_printer_setting_and_test_print()
+    {
+        using var s = app.Ready("printer-setting");
+        s.Click("Net");
+        s.Until(() => s.Main.FindAll(".ipv4-cell").Count == 4);
+        var ip = app.PrinterIp.Split('.');
+        for (var i = 0; i < 4; i++) s.Main.FindAll(".ipv4-cell")[i].Change(ip[i]);
+        s.Click("测试");
+        s.Until(() => { lock (app.Printed) return app.Printed.Any(b => System.Text.Encoding.GetEncoding("GBK").GetString(b).Contains("测试打印")); });
+        s.Click("保存");
+        s.Until(() => s.Nav.Uri.EndsWith("/setting"));
+        Assert.Equal(app.PrinterIp, PrintHelper.GetPrinterTicket(PrintTicketEnum.结账单).Single().PrinterItem.IpAddress);
+    }
+
+    [Fact] // J21: the update check (the server has no newer version)
+    public void J21_upgrade_check()
+    {
+        using var s = app.Ready("setting");
+        s.Click("检查更新");
+        s.Until(() => s.Main.Markup.Contains("当前已是最新版本了"));
+    }
+
+    [Fact] // J22: the log files, opened and read
+    public void J22_read_the_log()
+    {
+        using var s = app.Ready("log");
+        s.Until(() => s.Main.Markup.Contains(DateTime.Now.ToString("yyyy-MM-dd") + ".log"));
+        s.Click(DateTime.Now.ToString("yyyy-MM-dd") + ".log");
+        s.Until(() => s.Main.Markup.Contains("收银员&lt;1001&gt;") || s.Main.Markup.Contains("收银员<1001>"));
+    }
+
+    [Fact] // J23: log out and quit
+    public void J23_exit()
+    {
+        OrderBusiness.Instance.CancelUnFinishedOrder(); // a sale in progress stops the exit
+        using var s = app.Ready("setting");
+        s.Click("退出程序");
+        s.Until(() => s.Main.Markup.Contains("您确定要退出吗"));
+        s.Click("确认");
+        // the logout time is kept in the system_param setting
+        s.Until(() => new InitBusiness().GetDb().Table<Config>().Where(c => c.Keys == "system_param").FirstOrDefaultAsync().Result?.Values.Contains("outTime") == true);
+    }
+}
