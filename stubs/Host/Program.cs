@@ -8,7 +8,14 @@ var app = args.FirstOrDefault(a => !a.StartsWith("--")) ?? "pos";
 var port = int.Parse(Arg("--port", app == "pos" ? "5080" : "5081"));
 var server = Arg("--server", "http://127.0.0.1:5090");
 var data = Arg("--data", null);
-if (data != null) Microsoft.Maui.MauiApplication.AppDataDirectory = Path.GetFullPath(data);
+if (data != null)
+{
+    // On the device the app's logs and order files lie in its own storage: here they go to the app-data folder too.
+    var dir = Microsoft.Maui.MauiApplication.AppDataDirectory = Path.GetFullPath(data);
+    DALLALIN.RENRIRA.Android.Common.LogUtil.BaseDirectory = dir;
+    DALLALIN.RENRIRA.Android.Business.BusinessConsts.OrderFileDataPath = Path.Combine(dir, "data", "fileData", "order");
+    DALLALIN.RENRIRA.Android.Business.BusinessConsts.PowerOffOrderFileDataPath = Path.Combine(dir, "data", "fileData", "powerofforder");
+}
 
 // The app's server settings point at the replacement server on this machine.
 AndroidHost.PointAt(server, int.Parse(Arg("--mqtt-port", "1883")));
