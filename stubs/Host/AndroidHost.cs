@@ -121,7 +121,7 @@ public sealed class AndroidHost
         return MainThread.InvokeOnMainThreadAsync(() => Activity.DispatchKeyEvent(e) || hosted.WebView?.DispatchKeyEvent(e) == true).Result;
     }
 
-    /// <summary>The customer screen: a Presentation the app shows is served at the next port while it shows.</summary>
+    /// <summary>The customer screen: a Presentation the app shows is served at the given port while it shows.</summary>
     public async Task WatchPresentations(int port)
     {
         WebApplication served = null;
