@@ -82,7 +82,6 @@ public enum PrintTicketEnum
     报损单 = 307,
     // 调用方使用的名称（同值别名或新值）
     Checkout = 907,
-    Sell = 910,
     Sale = 911,
     PrintOrder = 912,
     Original = 913,

@@ -193,6 +193,24 @@ public class KioskJobTests(KioskApp app)
         Assert.Equal(app.PrinterIp, PrintHelper.GetPrinterTicket(PrintTicketEnum.结账单).Single().PrinterItem.IpAddress);
     }
 
+    [Fact] // J19, J18 on the saved printer: the reprinted receipt and the shift slip come out of it
+    public void J20b_receipt_and_shift_slip_printed()
+    {
+        bool printed(string text) { lock (app.Printed) return app.Printed.Any(b => System.Text.Encoding.GetEncoding("GBK").GetString(b).Contains(text)); }
+        J19_order_query_and_reprint();
+        using (var s = app.Ready("order-query")) s.Until(() => printed("可乐330ml") && printed("2.9"));
+        using (var s = app.Ready("login")) // the shift closed in J18: a login opens the next one
+        {
+            s.Until(() => s.Main.FindAll("button.login-btn").Any(b => !b.HasAttribute("disabled")));
+            s.Main.FindAll("input")[0].Change("1001");
+            s.Main.FindAll("input")[1].Change("123456");
+            s.Click("登录");
+            s.Until(() => s.Nav.Uri.EndsWith("/setting"));
+        }
+        J18_shift_handover();
+        using (var s = app.Ready("setting")) s.Until(() => printed("交班单") && printed("收银员:1001"));
+    }
+
     [Fact] // J21: the update check (the server has no newer version)
     public void J21_upgrade_check()
     {

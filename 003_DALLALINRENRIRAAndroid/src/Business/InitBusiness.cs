@@ -55,6 +55,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 }
             }
             await InitModules(db);
+            await InitPrintTemplates(db);
         }
 
         /// <summary>

@@ -555,10 +555,10 @@ namespace DALLALIN.RENRIRA.Android.Business
                         //份数
                         for (int i = 0; i < ticketItem.Copies; i++)
                         {
-                            // The content is rebuilt for each copy and always uses the Sell
+                            // The content is rebuilt for each copy and always uses the 结账单
                             // layout, whatever ticket was requested. A null result skips that copy
                             // without the delay.
-                            var content = await GetPrintContents(orderObject, PrintTicketEnum.Sell, pobject);
+                            var content = await GetPrintContents(orderObject, PrintTicketEnum.结账单, pobject);
                             if (content == null)
                             {
                                 LogUtil.Warn("没有设置打印模板");

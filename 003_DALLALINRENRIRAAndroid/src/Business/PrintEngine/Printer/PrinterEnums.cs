@@ -84,9 +84,9 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer
     /// </summary>
     public enum PagerType
     {
-        每行32个字符_58纸 = 0,
-        // 小票设计器使用的名称
-        _32_ = 每行32个字符_58纸, _40_ = 1, _42_ = 2, _48_ = 3, Char32 = _32_, Char40 = _40_, Char42 = _42_, Char48 = _48_,
+        每行32个字符_58纸 = 32,
+        // 小票设计器使用的名称（值为每行字符数）
+        _32_ = 每行32个字符_58纸, _40_ = 40, _42_ = 42, _48_ = 48, Char32 = _32_, Char40 = _40_, Char42 = _42_, Char48 = _48_,
         rollWidth76_ChineseCount32 = 4, rollWidth80_ChineseCount32 = 5, BluetoothCall = 6, StandSecondaryCall = 7, PaperCounter = 8, EightPointColumn = 9
     }
 

@@ -1,0 +1,58 @@
+using DALLALIN.RENRIRA.Android.Business.PrintEngine;
+using DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer;
+using DALLALIN.RENRIRA.Android.Business.PrintEngine.Template;
+using DALLALIN.RENRIRA.Android.Common;
+using DALLALIN.RENRIRA.Android.Model;
+using static DALLALIN.RENRIRA.Android.Business.BusinessConsts.PrintTemplate;
+
+namespace DALLALIN.RENRIRA.Android.Business
+{
+    public partial class InitBusiness
+    {
+        /// <summary>
+        /// 出厂打印模版（pos_config 组 GroupPrintTemplate，键为 {单据}_通用模版_{纸宽}）：没有时写入。
+        /// 未在小票设计里保存模版时，结账单和交班单按它们打印。
+        /// </summary>
+        private static async Task InitPrintTemplates(SQLite.SQLiteAsyncConnection db)
+        {
+            string sale(int width)
+            {
+                PrintItemTemplate item(PrintItemNameEnums code, string title, int w, bool newLine = true) => new PrintItemTemplate
+                {
+                    ItemCode = code, Title = title, Width = w, NewLine = newLine, ItemType = PrintItemType.文本, CutType = PrintItemCutType.折行,
+                    Align = PrintItemAlign.左对齐, FontSize = PrintItemFontSize.一倍长高大
+                };
+                PrintArea area(int sortIndex, string loop, params PrintItemTemplate[] items) => new PrintArea { SortIndex = sortIndex, LoopDataSourceProperty = loop, Items = items.ToList() };
+                var template = new CheckoutPrintTemplate();
+                template.PrintAreas.Add(area(1, "", item(PrintItemNameEnums.门店, "", width), item(PrintItemNameEnums.编号, "单号", width),
+                    item(PrintItemNameEnums.操作员, "收银员", width)));
+                template.PrintAreas.Add(area(4, "Products", item(PrintItemNameEnums.IMEI号_商品明细, "", width), item(PrintItemNameEnums.数量, "", width / 3, false),
+                    item(PrintItemNameEnums.成交价, "", width / 3, false), item(PrintItemNameEnums.成交金额, "", width - width / 3 * 2)));
+                template.PrintAreas.Add(area(5, "", item(PrintItemNameEnums.商品个数, "", width), item(PrintItemNameEnums.应收, "实付", width)));
+                template.PrintAreas.Add(area(6, "PayDetails", item(PrintItemNameEnums.支付方式名称, "", width)));
+                return JsonUtils.Serialize(new SalesOrderTemplate { PrintCharLength = width, Template = template });
+            }
+            string shift(PagerType pager) => JSON.Serialize(new DesignerSurface
+            {
+                PagerType = pager, DataSource = new() { ["默认数据源"] = new() },
+                DesignerControls = new[] { "@单据类型@", "门店:@门店@", "POS:@pos编号@", "收银员:@收银员@", "上机时间:@上机时间@", "交班时间:@交班时间@",
+                    "应上交现金:@应上交现金@", "手工缴款金额:@手工缴款金额@", "差异金额:@差异金额@", "备注:@备注@", "打印时间:@打印时间@" }
+                    .Select(line => new DesignerControls
+                    {
+                        ControlType = ControlType.单行模版,
+                        Template = JSON.Serialize(new R1Parameter { Template = new() { Item1 = new R1Template(null) { Var1 = new VariableItem { Value = line } } } })
+                    }).ToList()
+            });
+            var templates = new Dictionary<string, string>
+            {
+                [结账单_通用模版_58] = sale(32), [结账单_通用模版_76] = sale(40), [结账单_通用模版_80] = sale(42),
+                [交班单_通用模版_58] = shift(PagerType._32_), [交班单_通用模版_80] = shift(PagerType._48_)
+            };
+            foreach (var (key, value) in templates)
+            {
+                if (await db.Table<Config>().Where(c => c.Keys == key).CountAsync() > 0) continue;
+                await db.InsertAsync(new Config { Id = SnowFlakeUtil.GetIdStr(), Group = GroupPrintTemplate, Keys = key, Values = value });
+            }
+        }
+    }
+}
