@@ -193,12 +193,20 @@ public class KioskJobTests(KioskApp app)
         Assert.Equal(app.PrinterIp, PrintHelper.GetPrinterTicket(PrintTicketEnum.结账单).Single().PrinterItem.IpAddress);
     }
 
-    [Fact] // J19, J18 on the saved printer: the reprinted receipt and the shift slip come out of it
+    [Fact] // J9, J19, J18 on the saved printer: the sale's receipt, its reprint and the shift slip come out of it
     public void J20b_receipt_and_shift_slip_printed()
     {
         bool printed(string text) { lock (app.Printed) return app.Printed.Any(b => System.Text.Encoding.GetEncoding("GBK").GetString(b).Contains(text)); }
+        using (var s = Kiosk())
+        {
+            StartSale(s);
+            s.Click("结账");
+            s.Click("扫码支付");
+            s.Scan("134567890123456789");
+            s.Until(() => printed("可乐330ml") && printed("微信 2.90"));
+        }
         J19_order_query_and_reprint();
-        using (var s = app.Ready("order-query")) s.Until(() => printed("可乐330ml") && printed("2.9"));
+        using (var s = app.Ready("order-query")) s.Until(() => printed("(补打)"));
         using (var s = app.Ready("login")) // the shift closed in J18: a login opens the next one
         {
             s.Until(() => s.Main.FindAll("button.login-btn").Any(b => !b.HasAttribute("disabled")));

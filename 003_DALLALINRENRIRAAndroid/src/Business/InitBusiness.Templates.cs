@@ -23,9 +23,13 @@ namespace DALLALIN.RENRIRA.Android.Business
                     Align = PrintItemAlign.左对齐, FontSize = PrintItemFontSize.一倍长高大
                 };
                 PrintArea area(int sortIndex, string loop, params PrintItemTemplate[] items) => new PrintArea { SortIndex = sortIndex, LoopDataSourceProperty = loop, Items = items.ToList() };
+                // 商品循环区须在第 5 个（PrintPage 按下标 4 取它），前面依次为小票头、区域 1 至 3
                 var template = new CheckoutPrintTemplate();
+                template.PrintAreas.Add(area(-1, ""));
                 template.PrintAreas.Add(area(1, "", item(PrintItemNameEnums.门店, "", width), item(PrintItemNameEnums.编号, "单号", width),
                     item(PrintItemNameEnums.操作员, "收银员", width)));
+                template.PrintAreas.Add(area(2, ""));
+                template.PrintAreas.Add(area(3, ""));
                 template.PrintAreas.Add(area(4, "Products", item(PrintItemNameEnums.IMEI号_商品明细, "", width), item(PrintItemNameEnums.数量, "", width / 3, false),
                     item(PrintItemNameEnums.成交价, "", width / 3, false), item(PrintItemNameEnums.成交金额, "", width - width / 3 * 2)));
                 template.PrintAreas.Add(area(5, "", item(PrintItemNameEnums.商品个数, "", width), item(PrintItemNameEnums.应收, "实付", width)));
