@@ -35,7 +35,7 @@ public enum ViceNotifyType
     orderItem = RefreshListAmount,
     updateOrder = RefreshListAmount,
     ActionOrder = RefreshListAmount,
-    SUMMARY = 915,
+    SUMMARY = RefreshListAmount,
     ChangeGiftAmount = 916,
     RefreshListAndGift = 917,
     MEMBER = 918,

@@ -22,7 +22,8 @@ public enum WeightStatusEnum
     ZERO = 待称重,
     WaitLoad = 904,
     NoLoad = 待称重,
-    normal = 称重中,
+    // 各型号秤解析出正重量（稳定读数）时报 normal，称重商品据此取重
+    normal = 稳定,
     UNSTABLE = 称重中,
     UNSTABLE3 = 称重中,
     不稳定 = 称重中,

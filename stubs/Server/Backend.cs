@@ -43,6 +43,8 @@ public partial class Backend
     long seq = 100000000;
     public Func<string, string, Task> Publish = (_, _) => Task.CompletedTask;
     public readonly Dictionary<string, byte[]> Files = new();
+    /// <summary>This server's address (set by ServerHost.Start): download addresses in replies are absolute.</summary>
+    public string BaseUrl = "";
 
     public Backend(JObject seed)
     {
@@ -202,9 +204,19 @@ public partial class Backend
     /// notices: a store notice) and tells the store's terminals.</summary>
     public JObject Admin(string col, JObject row)
     {
-        if (col is not ("mallOrders" or "notices")) throw Fail($"不能添加[{col}]");
+        if (col is not ("mallOrders" or "notices" or "appVersions")) throw Fail($"不能添加[{col}]");
         lock (gate)
         {
+            // a new app version: its package (base64 "package") is served under /files
+            if (col == "appVersions")
+            {
+                var name = "app-" + row.S("versionNum") + ".apk";
+                Files[name] = Convert.FromBase64String(row.S("package") ?? "");
+                row.Remove("package");
+                row["uploadFile"] = "/files/" + name;
+                Col(col).Add(row);
+                return row;
+            }
             row["id"] ??= NewId();
             var store = Col("stores").Rows().FirstOrDefault(s => s.Is("id", row.S("storeId"))) ?? Col("stores").Rows().First();
             row["tenantId"] ??= store["tenantId"];

@@ -145,7 +145,7 @@ public partial class Backend
         {
             var latest = Col("appVersions").Rows().LastOrDefault();
             var newer = latest != null && System.Version.TryParse(latest.S("versionNum"), out var lv) && (!System.Version.TryParse(r.S("versionId"), out var cv) || lv > cv);
-            return new JObject { ["hasNew"] = newer, ["versionNum"] = latest?["versionNum"], ["uploadFile"] = newer ? latest["uploadFile"] : null };
+            return new JObject { ["hasNew"] = newer, ["versionNum"] = latest?["versionNum"], ["uploadFile"] = newer ? BaseUrl + latest.S("uploadFile") : null };
         };
         api["store.config"] = r =>
         {
@@ -218,7 +218,7 @@ public partial class Backend
             Col("storeProducts").Add(sp);
             p["x_ver"] = Version("PRODUCT") + 1;
             DataChanged(r.TenantId, "PRODUCT");
-            return new JObject { ["product"] = Out(p), ["specList"] = new JArray(Out(spec)), ["storeProductList"] = new JArray(Out(sp)) };
+            return new JObject { ["product"] = Out(WithAllCode(p)), ["specList"] = new JArray(Out(spec)), ["storeProductList"] = new JArray(Out(sp)) };
         };
         api["eorder.send"] = r =>
         {

@@ -104,11 +104,11 @@ public partial class Backend
         decimal amount = r.M("rechargeAmount") / 100, giftAmount = r.M("giftAmount") / 100, pre = c.M("totalAmount"), prePoint = m.M("totalPoint");
         if (amount <= 0) throw Fail("充值金额必须大于0");
         AddBalance(m, c, amount + giftAmount, giftAmount);
-        if (gift) AddPoint(m, r.M("giftPoint"));
+        if (gift) AddPoint(m, r.M("giftPoint") / 100); // points travel in hundredths, as amounts in fen
         return NewTrade(r, kind, m, c, new JObject
         {
             ["preAmount"] = Fen(pre), ["rechargeAmount"] = Fen(amount), ["giftAmount"] = Fen(giftAmount), ["aftAmount"] = Fen(c.M("totalAmount")), ["actualAmount"] = r.M("actualAmount"),
-            ["prePoint"] = (int)prePoint, ["giftPoint"] = (int)r.M("giftPoint"), ["aftPoint"] = (int)m.M("totalPoint"), ["rechargeDate"] = Now(),
+            ["prePoint"] = (int)(prePoint * 100), ["giftPoint"] = (int)r.M("giftPoint"), ["aftPoint"] = (int)(m.M("totalPoint") * 100), ["rechargeDate"] = Now(),
             ["payTypeNo"] = r.S("payTypeNo"), ["payTypeName"] = r.S("payTypeName"), ["schemeId"] = r.S("schemeId"), ["rechargeType"] = 1
         });
     }
@@ -138,9 +138,10 @@ public partial class Backend
         var (m, c) = CardOf(r, r.S("cardNo") ?? r.S("mobile"), r.S("memberId"));
         if (r.S("tradeNo") is { } no && Trade("point", no) is { } done) return done;
         CheckPwd(c, m, r.S("passwd"), r.S("isNoPwd") == "1", r.M("totalAmount") / 100);
-        decimal point = r.M("pointValue"), pre = m.M("totalPoint");
+        // points travel in hundredths, as amounts travel in fen (the client sends CardChangePoint * 100 and reads Fen2Yuan back)
+        decimal point = r.M("pointValue") / 100, pre = m.M("totalPoint");
         if (pre < point) throw Fail("会员积分不足");
-        var fields = new JObject { ["totalAmount"] = (int)r.M("totalAmount"), ["prePoint"] = (int)pre, ["pointValue"] = (int)point, ["aftPoint"] = (int)(pre - point) };
+        var fields = new JObject { ["totalAmount"] = (int)r.M("totalAmount"), ["prePoint"] = (int)(pre * 100), ["pointValue"] = (int)(point * 100), ["aftPoint"] = (int)((pre - point) * 100) };
         if (check) { fields["status"] = 0; return fields; }
         AddPoint(m, -point);
         return NewTrade(r, "point", m, c, fields);
@@ -191,14 +192,14 @@ public partial class Backend
         catch (Exception e) when (e is FormatException or System.Security.Cryptography.CryptographicException) { return pwd; }
     }
 
-    static JObject ListRow(JObject m)
+    JObject ListRow(JObject m)
     {
         var c = Cards(m).FirstOrDefault() ?? new JObject();
         return new JObject
         {
             ["id"] = m["id"], ["memberId"] = m["id"], ["tenantId"] = m["tenantId"], ["memberName"] = m["name"], ["memberNo"] = m["no"], ["mobile"] = m["mobile"],
-            ["cardNo"] = c["cardNo"], ["cardFaceNo"] = c["cardFaceNo"], ["cardTypeNo"] = c["cardTypeNo"], ["cardTypeName"] = c["cardTypeName"], ["totalAmount"] = m["totalAmount"],
-            ["totalPoint"] = m.S("totalPoint"), ["levelName"] = m["memberLevelName"], ["openStoreNo"] = m["shopNo"], ["smallChangeAmount"] = m["smallChangeAmount"], ["status"] = m.S("status")
+            ["cardNo"] = c["cardNo"], ["cardFaceNo"] = c["cardFaceNo"], ["cardTypeNo"] = c["cardTypeNo"], ["cardTypeName"] = c["cardTypeName"], ["totalAmount"] = m.M("totalAmount"),
+            ["totalPoint"] = m.S("totalPoint"), ["levelName"] = m["memberLevelName"], ["openStoreNo"] = m["shopNo"], ["openStoreName"] = Col("stores").Rows().FirstOrDefault(s => s.Is("id", m.S("shopId")))?["name"], ["smallChangeAmount"] = m.M("smallChangeAmount"), ["status"] = m.S("status")
         };
     }
 
@@ -206,7 +207,7 @@ public partial class Backend
     {
         api["member.query"] = r =>
         {
-            var m = FindMember(r, r.S("property"), r.S("keyword")) ?? throw Fail("会员不存在");
+            var m = FindMember(r, r.S("property"), r.S("keyword")) ?? throw Fail("不存在此会员"); // the text MemberBusiness.GetMember takes for "no such member"
             if (r.S("checkStatus") == "1" && m.S("status") != "1") throw Fail("会员状态异常");
             return Out(m);
         };
@@ -226,7 +227,7 @@ public partial class Backend
             if (string.IsNullOrEmpty(r.S("mobile")) || Members(r).Any(m => m.Is("mobile", r.S("mobile")))) throw Fail("手机号为空或已注册");
             var m = (JObject)r.D.DeepClone();
             m["id"] = NewId(); m["tenantId"] = r.TenantId; m["no"] ??= "M" + m["id"]; m["status"] = 1; m["joinTime"] = Now();
-            m["shopId"] = r.StoreId; m["shopNo"] = r.StoreNo; m["totalAmount"] = 0; m["totalPoint"] = 0; m["cardList"] = m["cardList"] ?? new JArray();
+            m["shopId"] = r.StoreId; m["shopNo"] = r.StoreNo; m["totalAmount"] = 0; m["totalPoint"] = 0; m["cardList"] = m["cardList"] as JArray ?? new JArray();
             var type = Col("memberCardTypes").Rows().FirstOrDefault(t => t.Is("id", m.S("cardTypeId"))) ?? Col("memberCardTypes").Rows().First(t => t.S("defaultFlag") == "1");
             var card = NewCard(r, m, type, m.S("cardNo"), m.S("password"));
             card["cardMedium"] = string.IsNullOrEmpty(m.S("cardNo")) ? 3 : 1;
@@ -317,12 +318,20 @@ public partial class Backend
         {
             var t = TradeBy("recharge", null, r.S("voucherNo"));
             var (m, c) = CardOf(r, t.S("cardNo"));
-            decimal back = (t.M("rechargeAmount") + t.M("giftAmount")) / 100;
-            var o = Refund(r, t, new JObject { ["rechargeType"] = 2, ["preAmount"] = Fen(c.M("totalAmount")) });
-            AddBalance(m, c, -back, -t.M("giftAmount") / 100);
-            AddPoint(m, -Math.Min(m.M("totalPoint"), t.M("giftPoint")));
-            o["aftAmount"] = Fen(c.M("totalAmount")); o["aftPoint"] = (int)m.M("totalPoint");
-            return o;
+            // the corrected recharge (actualAmount/giftAmount in yuan, as the page sends them) takes the wrong one's place
+            decimal back = (t.M("rechargeAmount") + t.M("giftAmount")) / 100, amount = r.M("actualAmount"), gift = r.M("giftAmount"), pre = c.M("totalAmount"), prePoint = m.M("totalPoint");
+            if (pre - back + amount + gift < 0) throw Fail("会员卡余额不足");
+            Refund(r, t, new JObject { ["rechargeType"] = 2 });
+            AddBalance(m, c, amount + gift - back, gift - t.M("giftAmount") / 100);
+            AddPoint(m, -Math.Min(m.M("totalPoint"), t.M("giftPoint") / 100));
+            var n = NewTrade(r, "recharge", m, c, new JObject
+            {
+                ["preAmount"] = Fen(pre), ["rechargeAmount"] = Fen(amount), ["actualAmount"] = Fen(amount), ["giftAmount"] = Fen(gift), ["aftAmount"] = Fen(c.M("totalAmount")),
+                ["prePoint"] = (int)(prePoint * 100), ["giftPoint"] = 0, ["aftPoint"] = (int)(m.M("totalPoint") * 100), ["rechargeDate"] = Now(),
+                ["payTypeNo"] = r.S("payTypeNo"), ["payTypeName"] = r.S("payTypeName"), ["rechargeType"] = 2
+            });
+            n["tradeNo"] = n["voucherNo"]; // the page keeps it as the new order's voucher number, which a later correction sends back
+            return n;
         };
         api["member.recharge.list"] = r => Page(r, Col("trades").Rows().Where(t => t.Is("kind", "recharge") && (r.S("tradeNo") is not { Length: > 0 } n || t.Is("tradeNo", n)))
             .Select(t => new JObject { ["rechargeNo"] = t["voucherNo"], ["voucherNo"] = t["voucherNo"], ["outTradeNo"] = t["tradeNo"], ["memberId"] = t["memberId"], ["memberName"] = t["name"], ["mobile"] = t["mobile"], ["cardNo"] = t["cardNo"], ["cardFaceNo"] = t["cardFaceNo"], ["chargeAmount"] = t.M("rechargeAmount") / 100, ["giftAmount"] = t.M("giftAmount") / 100, ["preAmount"] = t.M("preAmount") / 100, ["aftAmount"] = t.M("aftAmount") / 100, ["payTypeNo"] = t["payTypeNo"], ["payTypeName"] = t["payTypeName"], ["status"] = t.S("refunded") == "1" ? 2 : 1 }));
@@ -347,10 +356,10 @@ public partial class Backend
         {
             var t = TradeBy("point", r.S("tradeNo"), r.S("voucherNo"));
             var m = MemberById(r, t.S("memberId"));
-            var point = r.M("pointValue") > 0 ? r.M("pointValue") : t.M("pointValue");
-            var o = Refund(r, t, new JObject { ["prePoint"] = (int)m.M("totalPoint"), ["pointValue"] = (int)point });
+            var point = (r.M("pointValue") > 0 ? r.M("pointValue") : t.M("pointValue")) / 100;
+            var o = Refund(r, t, new JObject { ["prePoint"] = (int)(m.M("totalPoint") * 100), ["pointValue"] = (int)(point * 100) });
             AddPoint(m, point);
-            o["aftPoint"] = (int)m.M("totalPoint");
+            o["aftPoint"] = (int)(m.M("totalPoint") * 100);
             return o;
         };
         api["member.point.change"] = r =>
@@ -384,9 +393,10 @@ public partial class Backend
             foreach (var d in r.D.G("details").Rows())
             {
                 var e = Col("elecCoupons").Rows().FirstOrDefault(x => x.Is("couponId", d.S("couponId")) || x.Is("id", d.S("couponId"))) ?? throw Fail($"电子券[{d.S("couponId")}]不存在");
-                if (e.S("status") != "0") throw Fail($"电子券[{e.S("couponNo")}]已使用或失效");
+                // ElecCoupon.Status: 0 not claimed, 1 claimed (usable), 2 redeemed, 3 expired
+                if (e.S("status") != "1") throw Fail($"电子券[{e.S("couponNo")}]已使用或失效");
                 if (d.M("consumAmount") < e.M("leastCost")) throw Fail($"电子券[{e.S("couponNo")}]未达到使用门槛");
-                e["status"] = 1; e["orderNo"] = r.S("orderNo");
+                e["status"] = 2; e["orderNo"] = r.S("orderNo");
                 used.Add(e["couponNo"]);
             }
             return new JObject { ["status"] = "1", ["tradeNo"] = NewNo("EC"), ["orderNo"] = r.S("orderNo"), ["coupons"] = used };
@@ -400,9 +410,10 @@ public partial class Backend
             decimal need = 0, pre = m.M("totalPoint");
             foreach (var p in r.D.G("productList").Rows())
             {
-                var g = Col("memberGifts").Rows().FirstOrDefault(x => x.Is("id", p.S("id")) || x.Is("productId", p.S("productId"))) ?? throw Fail("兑换商品不存在");
-                var q = Math.Max(1, p.M("quantity"));
-                if (g.M("quantity") - g.M("usedQuantity") < q) throw Fail($"[{g.S("name")}]可兑换数量不足");
+                // GiftExchangeProduct: giftId, num; a gift's limitNum 0 is no limit (MemberGiftInfo.ValidQuantity)
+                var g = Col("memberGifts").Rows().FirstOrDefault(x => x.Is("id", p.S("giftId"))) ?? throw Fail("兑换商品不存在");
+                var q = Math.Max(1, p.M("num"));
+                if (g.M("limitNum") > 0 && g.M("limitNum") - g.M("usedQuantity") < q) throw Fail($"[{g.S("name")}]可兑换数量不足");
                 g["usedQuantity"] = g.M("usedQuantity") + q;
                 need += g.M("point") * q;
             }
@@ -460,11 +471,13 @@ public partial class Backend
         {
             var m = MemberById(r, r.S("memberId"));
             var p = Col("timesCountProjects").Rows().FirstOrDefault(x => x.Is("id", r.S("projectId"))) ?? throw Fail("计次项目不存在");
-            var qty = (int)(r.M("rechargeQuantity") + r.M("giftQuantity"));
-            var days = (int)r.M("validiteDays");
+            // a scheme recharge sends only the scheme id: its count and validity come from the scheme
+            var sc = Col("timesCountSchemes").Rows().FirstOrDefault(x => x.Is("id", r.S("schemeId")));
+            int given = sc != null ? (int)sc.M("totalCount") : (int)r.M("rechargeQuantity"), qty = given + (int)r.M("giftQuantity");
+            var days = (int)r.M("validiteDays") is > 0 and var d ? d : (int)(sc?.M("validiteDays") ?? 0);
             var rec = new JObject { ["recordId"] = long.Parse(NewId()), ["memberId"] = m["id"], ["projectId"] = p["id"], ["projectNo"] = p["no"], ["projectName"] = p["name"], ["totalCount"] = qty, ["effectiveCount"] = qty, ["endDate"] = days > 0 ? DateTime.Now.AddDays(days).ToString("yyyy-MM-dd") : "2099-12-31" };
             Col("memberTimes").Add(rec);
-            var t = NewTrade(r, "times", m, null, new JObject { ["projectId"] = p["id"], ["projectName"] = p["name"], ["rechargeQuantity"] = (int)r.M("rechargeQuantity"), ["giftQuantity"] = (int)r.M("giftQuantity"), ["actualAmount"] = r.M("actualAmount"), ["recordId"] = rec["recordId"] });
+            var t = NewTrade(r, "times", m, null, new JObject { ["projectId"] = p["id"], ["projectName"] = p["name"], ["rechargeQuantity"] = given, ["giftQuantity"] = (int)r.M("giftQuantity"), ["actualAmount"] = r.M("actualAmount"), ["recordId"] = rec["recordId"] });
             return t;
         };
         api["member.times.count.project.consume"] = r =>

@@ -23,7 +23,7 @@ public static class ServerHost
     /// <summary>Starts the HTTP endpoints and the broker on 127.0.0.1; mqttPort 0 runs without a broker.</summary>
     public static async Task<WebApplication> Start(int port, int mqttPort, string seedPath)
     {
-        var backend = new Backend(JObject.Parse(File.ReadAllText(seedPath)));
+        var backend = new Backend(JObject.Parse(File.ReadAllText(seedPath))) { BaseUrl = $"http://127.0.0.1:{port}" };
         var gateway = new Gateway(backend);
         MqttServer broker = null;
         if (mqttPort > 0)

@@ -149,14 +149,17 @@ public partial class Backend
         // deposits: an uploaded deposit order, picks against its items, and the reports over both
         api["upload.business.deposit"] = r =>
         {
-            if (Col("deposits").Rows().FirstOrDefault(d => d.Is("clientOrderId", r.S("orderId")) || d.Is("clientTradeNo", r.S("tradeNo"))) is { } done)
+            // one upload per client record (its id); a later record of the same trade keeps the deposit number and adds its items to it
+            if (Col("deposits").Rows().FirstOrDefault(d => d["clientIds"] is JArray a && a.Any(x => (string)x == r.S("id"))) is { } done)
                 return new JObject { ["status"] = "1", ["msg"] = "重复上传", ["serverId"] = done.S("id"), ["depositNo"] = done.S("depositNo") };
             var d = (JObject)r.D.DeepClone();
             d["clientOrderId"] = r.S("orderId"); d["clientTradeNo"] = r.S("tradeNo"); d["id"] = NewId(); d["depositNo"] = r.S("orderNo") ?? NewNo("D");
             d["storeId"] = r.StoreId; d["tenantId"] = r.TenantId; d["depositTime"] = r.S("setDate") ?? Now();
             foreach (var i in d["items"].Rows()) { i["id"] ??= NewId(); i["depositNo"] = d["depositNo"]; i["depositQuantity"] = i.M("depositQuantity") > 0 ? i.M("depositQuantity") : i.M("quantity"); i["receiveQuantity"] = 0; }
+            if (Col("deposits").Rows().FirstOrDefault(x => x.Is("depositNo", d.S("depositNo"))) is { } same) { foreach (var i in d["items"]) ((JArray)same["items"]).Add(i); d = same; }
+            else Col("deposits").Add(d);
             d["totalQuantity"] = d["items"].Rows().Sum(i => i.M("depositQuantity"));
-            Col("deposits").Add(d);
+            ((JArray)(d["clientIds"] ??= new JArray())).Add(r.S("id"));
             return new JObject { ["status"] = "1", ["msg"] = "", ["serverId"] = d.S("id"), ["depositNo"] = d.S("depositNo") };
         };
         IEnumerable<JObject> Deposits(Req r) => Col("deposits").Rows().Where(d => Visible(r, d) && Has(d, r.S("depositNo"), "depositNo") && Has(d, r.S("mobile"), "mobile")
@@ -222,13 +225,23 @@ public partial class Backend
         api["stock.summary.brand"] = r => Summary(r, "brandId", "brandName");
         api["stock.summary.category"] = r => Summary(r, "categoryId", "categoryName");
         // tickets
-        Tickets("product.price.label.list", "product.price.label.get", "priceLabels", "ticketId", "ticketNo", "setMan");
+        // price-label tickets as the till reads them (PriceTicketImportPriceLabel): number, store, times printed (status 1 = printed
+        // before, 0 = not yet), maker; an item carries its ticket and the number of labels asked for
+        api["product.price.label.list"] = r => Page(r, Col("priceLabels").Rows().Where(t => Visible(r, t) && Has(t, r.S("keyword"), "sn", "memo")
+            && (r.S("status") == "1") == (t.M("printNum") > 0) && In(t.S("setDate"), r.S("startDate"), r.S("endDate"))).Select(t =>
+            {
+                var store = Col("stores").Rows().FirstOrDefault(x => x.Is("id", t.S("storeId")));
+                return new JObject { ["id"] = t["id"], ["no"] = t["sn"], ["storeNo"] = store?["code"], ["storeName"] = store?["name"], ["printNum"] = (int)t.M("printNum"), ["createUser"] = t["setMan"], ["createDate"] = t["setDate"] };
+            }));
+        api["product.price.label.get"] = r => Page(r, Col("priceLabels").Rows().Where(t => t.Is("id", r.S("ticketId")))
+            .SelectMany(t => t["items"].Rows().Select(i => { var o = (JObject)i.DeepClone(); o["ticketId"] = t["id"]; return o; })));
         Tickets("product.adjustPrice.list", "product.adjustPrice.detail", "adjustPrices", "ticketId", "ticketNo", "setMan");
         Tickets("purchase.receive.list", "purchase.receive.detail", "purchaseReceipts", "orderId", "orderNo", "performer");
         api["product.price.label.update"] = r =>
         {
             var ids = (r.D.G("id") as JArray ?? new JArray(r.D.G("id"))).Select(J.Str).ToHashSet();
-            foreach (var i in Col("priceLabels").Rows().SelectMany(t => t["items"].Rows()).Where(i => ids.Contains(i.S("id")))) i["printNum"] = i.M("printNum") + 1;
+            // the till sends the ids of the tickets whose labels it printed
+            foreach (var t in Col("priceLabels").Rows().Where(t => ids.Contains(t.S("id")))) t["printNum"] = (int)t.M("printNum") + 1;
             return null;
         };
         // notices

@@ -231,8 +231,8 @@ public class KioskJobTests(KioskApp app)
     public void J22_read_the_log()
     {
         using var s = app.Ready("log");
-        s.Until(() => s.Main.Markup.Contains(DateTime.Now.ToString("yyyy-MM-dd") + ".log"));
-        s.Click(DateTime.Now.ToString("yyyy-MM-dd") + ".log");
+        s.Until(() => s.Main.Markup.Contains(DateTime.Now.ToString("yyyy-MM-dd") + ".csv"));
+        s.Click(DateTime.Now.ToString("yyyy-MM-dd") + ".csv");
         s.Until(() => s.Main.Markup.Contains("收银员&lt;1001&gt;") || s.Main.Markup.Contains("收银员<1001>"));
     }
 

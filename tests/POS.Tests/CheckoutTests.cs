@@ -11,7 +11,7 @@ namespace POS.Tests;
 [Collection("pos")]
 public class CheckoutTests(PosApp app)
 {
-    /// <summary>One cashier screen for these tests: the checkout dialog is shown by the screen that showed the first one.</summary>
+    /// <summary>The cashier screen of the running test.</summary>
     static Screen screen;
 
     static IElement Modal(Screen s, string title) => s.Main.FindAll(".modal-dialog").Last(m => m.QuerySelector(".modal-title")?.TextContent.Trim() == title);
@@ -23,18 +23,17 @@ public class CheckoutTests(PosApp app)
         scope.QuerySelectorAll("div, button").Last(x => x.TextContent.Trim() == text).Click();
     }
 
-    /// <summary>The cashier page with one bottle of water (2.00) in the cart and the checkout dialog open.</summary>
-    async Task<(Screen s, int orders)> Checkout()
+    /// <summary>The cashier page with one bottle of water (2.00) in the cart, the member of the card face number bound
+    /// (when given: 1.80 at the member price), and the checkout dialog open.</summary>
+    async Task<(Screen s, int orders)> Checkout(string member = null)
     {
         await app.FirstRun;
-        var s = screen;
-        if (s == null)
-        {
-            s = screen = app.Open();
-            // the page script's count of shortcut keys (PosApp should set this up for every screen)
-            ((BunitContext)typeof(Screen).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .First(f => f.FieldType == typeof(BunitContext)).GetValue(s)).JSInterop.Setup<int>("getShortcutMaxCount").SetResult(30);
-        }
+        // a fresh screen for each test: a dialog one test leaves open does not take a place in the next one's dialog pool
+        screen?.Dispose();
+        var s = screen = app.Open();
+        // the page script's count of shortcut keys: 30 keep the 结账 key on the panel (PosApp sets 18)
+        ((BunitContext)typeof(Screen).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .First(f => f.FieldType == typeof(BunitContext)).GetValue(s)).JSInterop.Setup<int>("getShortcutMaxCount").SetResult(30);
         // a fresh cashier page (after a sale the page's product list is emptied by the category reload: see the report)
         Thread.Sleep(1000);
         s.Nav.NavigateTo("/report-index");
@@ -43,13 +42,22 @@ public class CheckoutTests(PosApp app)
         var orders = (await OrderBusiness.Instance.Query<OrderObject>("select * from pos_order")).Count;
         s.Click("矿泉水550ml");
         s.Until(() => s.Main.FindAll(".cart-item-wrap").Count > 0);
+        if (member != null)
+        {
+            s.Main.FindAll(".shortcut-item").First(x => x.TextContent.Trim() == "会员").MouseDown();
+            s.Until(() => s.Main.Markup.Contains("会员身份认证"));
+            foreach (var c in member) Press(Modal(s, "会员身份认证"), c.ToString());
+            Press(Modal(s, "会员身份认证"), "确认(Enter)");
+            s.Until(() => s.Main.Markup.Contains("会员优惠") && s.Main.FindAll(".modal-dialog").Count == 0);
+        }
         s.Main.Find(".checkout-key").MouseDown();
-        s.Until(() => s.Main.Markup.Contains("应收："));
+        // the pay modes are drawn once the member's coupons are loaded
+        s.Until(() => s.Main.Markup.Contains("应收：") && s.Main.FindAll(".pay-method-item").Count > 0);
         return (s, orders);
     }
 
     /// <summary>The sale the checkout saved: finished, paid, and uploaded (the server's id is stored back on it).</summary>
-    static OrderObject Saved(Screen s, int before, string payNo)
+    static OrderObject Saved(Screen s, int before, params string[] payNos)
     {
         OrderObject order = null;
         s.Until(() => (order = OrderBusiness.Instance.Query<OrderObject>("select * from pos_order order by createDate desc").Result
@@ -58,11 +66,19 @@ public class CheckoutTests(PosApp app)
         Assert.Equal(OrderStatus.FINISHED, order.OrderStatus);
         Assert.Equal(OrderPaymentStatus.PAID, order.PaymentStatus);
         Assert.False(string.IsNullOrEmpty(order.ServerId));
-        var pays = OrderBusiness.Instance.Query<OrderPay>("select * from pos_order_pay where orderId=?", order.Id).Result;
-        Assert.Equal(payNo, Assert.Single(pays).No);
-        Assert.Equal(1, pays[0].Status);
+        var pays = Pays(order);
+        Assert.Equal(payNos, pays.Select(p => p.No));
+        Assert.All(pays, p => Assert.Equal(1, p.Status));
         return order;
     }
+
+    static List<OrderPay> Pays(OrderObject order) => OrderBusiness.Instance.Query<OrderPay>("select * from pos_order_pay where orderId=? order by orderNo", order.Id).Result;
+
+    /// <summary>A pay-mode tile of the checkout dialog.</summary>
+    static void Tile(Screen s, string name) => Modal(s, "结账").QuerySelectorAll(".pay-method-item").First(x => x.TextContent.Trim() == name).Click();
+
+    /// <summary>The names of the payments the checkout dialog lists as received.</summary>
+    static List<string> Received(Screen s) => Modal(s, "结账").QuerySelectorAll(".received-item .name").Select(x => x.TextContent.Trim()).ToList();
 
     [Fact]
     public async Task C1_C2_cash_refuses_change_of_100_then_gives_change_saves_and_uploads()
@@ -130,9 +146,113 @@ public class CheckoutTests(PosApp app)
         Modal(s, "礼品卡支付").QuerySelectorAll("input")[2].Change("0100010000000002");
         Press(Modal(s, "礼品卡支付"), "确定");
         s.Until(() => Modal(s, "礼品卡支付").TextContent.Contains("卡内余额"));
+        Thread.Sleep(500); // the form settles on the card it found before the cashier types the password
         Modal(s, "礼品卡支付").QuerySelector("input[type=password]").Change("111111");
         Press(Modal(s, "礼品卡支付"), "确定");
         Saved(s, before, "10");
         Assert.Equal(amount - 2.00m, (await MemberBusiness.Instance.QueryGiftCardInfo("0100010000000002")).Amount);
+    }
+
+    [Fact]
+    public async Task C4_a_bank_card_records_part_of_the_amount_and_cash_pays_the_rest()
+    {
+        var (s, before) = await Checkout();
+        Press(Modal(s, "结账"), "清空");
+        Press(Modal(s, "结账"), "1");
+        Tile(s, "银行卡");
+        s.Until(() => Received(s).SequenceEqual(["银行卡"]));
+        Press(Modal(s, "结账"), "完成");
+        var pays = Pays(Saved(s, before, "03", "01"));
+        Assert.Equal([1.00m, 1.00m], pays.Select(p => p.PaidAmount));
+    }
+
+    [Fact]
+    public async Task Full_pay_check_refuses_an_unpaid_order_and_a_card_may_not_pay_more_than_is_due()
+    {
+        var (s, before) = await Checkout();
+        Press(Modal(s, "结账"), "清空");
+        Press(Modal(s, "结账"), "5");
+        Tile(s, "银行卡");
+        s.Until(() => s.Main.Markup.Contains("已满足付款条件，无需再付款"));
+        Assert.Empty(Received(s));
+        Press(Modal(s, "结账"), "清空");
+        Press(Modal(s, "结账"), "完成");
+        s.Until(() => s.Main.Markup.Contains("未付款或未全额付款，请检查"));
+        Press(Modal(s, "结账"), "2");
+        Press(Modal(s, "结账"), "完成");
+        Saved(s, before, "01");
+    }
+
+    [Fact]
+    public async Task C6_member_points_pay_the_order_and_are_taken_off_the_member()
+    {
+        await app.FirstRun;
+        var points = (await MemberBusiness.Instance.GetMember("8800001")).TotalPoint;
+        var (s, before) = await Checkout("8800001");
+        Tile(s, "积分付款");
+        // 100 points are worth 1 yuan: 1.80 takes 180 points
+        s.Until(() => s.Main.Markup.Contains("1.00%"));
+        Modal(s, "积分支付").QuerySelector("input[type=password]").Change("123456");
+        Press(Modal(s, "积分支付"), "确定(Enter)");
+        s.Until(() => Received(s).SequenceEqual(["积分"]));
+        Press(Modal(s, "结账"), "完成");
+        var pay = Pays(Saved(s, before, "08"))[0];
+        Assert.Equal((180m, points, points - 180), (pay.CardChangePoint, pay.CardPrePoint, pay.CardAftPoint));
+        Assert.Equal(points - 180, (await MemberBusiness.Instance.GetMember("8800001")).TotalPoint);
+    }
+
+    [Fact]
+    public async Task C9_the_small_change_wallet_pays_its_balance_and_cash_the_rest()
+    {
+        await app.FirstRun;
+        var wallet = (await MemberBusiness.Instance.GetMember("8800001")).SmallChangeAmount;
+        var (s, before) = await Checkout("8800001");
+        Tile(s, "会员零钱");
+        s.Until(() => s.Main.Markup.Contains("零钱余额"));
+        Press(Modal(s, "会员零钱"), "确定(Enter)");
+        s.Until(() => Received(s).SequenceEqual(["会员零钱"]));
+        Press(Modal(s, "结账"), "完成");
+        var pays = Pays(Saved(s, before, "11", "01"));
+        Assert.Equal([wallet, 1.80m - wallet], pays.Select(p => p.PaidAmount));
+        Assert.Equal(0m, (await MemberBusiness.Instance.GetMember("8800001")).SmallChangeAmount);
+    }
+
+    [Fact]
+    public async Task C10_the_change_under_one_yuan_goes_into_the_members_wallet()
+    {
+        await app.FirstRun;
+        var wallet = (await MemberBusiness.Instance.GetMember("8800001")).SmallChangeAmount;
+        var (s, before) = await Checkout("8800001");
+        Press(Modal(s, "结账"), "清空");
+        Press(Modal(s, "结账"), "2");
+        Press(Modal(s, "结账"), "完成");
+        s.Until(() => s.Main.Markup.Contains("是否将尾数[0.20]存入零钱"));
+        s.Click("存入零钱");
+        var order = Saved(s, before, "01");
+        Assert.Equal((0.20m, 0m), (order.SmallChangeAmount, order.ChangeAmount));
+        Assert.Equal(wallet + 0.20m, (await MemberBusiness.Instance.GetMember("8800001")).SmallChangeAmount);
+    }
+
+    [Fact]
+    public async Task C8_a_money_coupon_pays_its_value_and_is_charged_off_on_the_server()
+    {
+        var (s, before) = await Checkout("8800002");
+        Modal(s, "结账").QuerySelectorAll(".coupon-item").First(x => x.TextContent.Contains("EC0003")).Click();
+        s.Until(() => Received(s).SequenceEqual(["电子券"]));
+        Press(Modal(s, "结账"), "完成");
+        var pays = Pays(Saved(s, before, "07", "01"));
+        Assert.Equal([1.00m, 0.80m], pays.Select(p => p.PaidAmount));
+        Assert.Empty((await MemberBusiness.Instance.ElecCouponList("90002", "EC0003", 1, 1, 10)).list);
+    }
+
+    [Fact]
+    public async Task C8_a_discount_coupon_takes_ten_percent_off_the_member_price_and_is_charged_off()
+    {
+        var (s, before) = await Checkout("8800002");
+        Modal(s, "结账").QuerySelectorAll(".coupon-item").First(x => x.TextContent.Contains("EC0002")).Click();
+        s.Until(() => Modal(s, "结账").TextContent.Contains("应收金额：1.62"));
+        Press(Modal(s, "结账"), "完成");
+        Assert.Equal(1.62m, Saved(s, before, "01").ReceivableAmount);
+        Assert.Empty((await MemberBusiness.Instance.ElecCouponList("90002", "EC0002", 1, 1, 10)).list);
     }
 }

@@ -1,31 +1,38 @@
 using Bunit;
 using DALLALIN.RENRIRA.Android.Business;
 using DALLALIN.RENRIRA.Android.Business.Apis;
+using DALLALIN.RENRIRA.Android.Client.POSForBlazor;
 using DALLALIN.RENRIRA.Android.Model;
 using Newtonsoft.Json.Linq;
 
 namespace POS.Tests;
 
-/// <summary>G1-G6, A8 and M1: the online shop page, store notices and the background jobs against the replacement server and its broker.</summary>
+/// <summary>G1-G7, A8, M1 and M2: the online shop page, store notices and the background jobs against the replacement server and its broker.</summary>
 [Collection("pos")]
 public class OnlineTests(PosApp app)
 {
     /// <summary>Adds a row the way the online shop does (the server tells the store over MQTT) once the app listens.</summary>
     async Task<JObject> Publish(string col, JObject row)
     {
-        await app.FirstRun;
-        var until = DateTime.Now.AddSeconds(60);
-        while (!BusinessConsts.Online && DateTime.Now < until) await Task.Delay(200);
-        await new MqttJob().Execute();
+        await Listening();
         using var http = new HttpClient();
         var reply = await http.PostAsync(BusinessConsts.ApiUrl.Replace("/api", "/admin/" + col), new StringContent(row.ToString()));
         return JObject.Parse(await reply.Content.ReadAsStringAsync());
     }
 
-    static JObject Order(string tradeNo, int status, int returnStatus = 0) => JObject.FromObject(new
+    /// <summary>NetworkJob (ruok) has set the app online and MqttJob has subscribed on the broker.</summary>
+    async Task Listening()
+    {
+        await app.FirstRun;
+        var until = DateTime.Now.AddSeconds(60);
+        while (!BusinessConsts.Online && DateTime.Now < until) await Task.Delay(200);
+        await new MqttJob().Execute();
+    }
+
+    static JObject Order(string tradeNo, int status, int returnStatus = 0, int postWay = 1) => JObject.FromObject(new
     {
         tradeNo, orderType = "1", storeId = "20001", saleDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), name = "测试", phone = "13700000009",
-        orderStatus = status, paymentStatus = 1, returnStatus, agreeStatus = 0, postWay = 1, amount = 7.0, receivableAmount = 7.0, paidAmount = 7.0,
+        orderStatus = status, paymentStatus = 1, returnStatus, agreeStatus = 0, postWay, receiptCode = "8888", amount = 7.0, receivableAmount = 7.0, paidAmount = 7.0,
         items = new[] { new { productId = "70001", specId = "71001", productNo = "000001", productName = "可乐330ml", salePrice = 3.5, price = 3.5, quantity = 2, amount = 7.0, receivableAmount = 7.0, totalReceivableAmount = 7.0 } },
         pays = new[] { new { no = "05", name = "微信", amount = 7.0, inputAmount = 7.0, paidAmount = 7.0 } }
     });
@@ -71,6 +78,7 @@ public class OnlineTests(PosApp app)
         ClickInRow(s, "WT-RETURN", "同意");
         s.Until(() => OrderBusiness.Instance.GetOrderByTradeNo("WT-RETURN").Result.Count == 1);
         Assert.Equal(-7.0m, OrderBusiness.Instance.GetOrderByTradeNo("WT-RETURN").Result[0].PaidAmount);
+        s.Until(() => s.Main.Markup.Contains("退货成功") && s.Main.FindAll(".modal-dialog").Count == 0);
     }
 
     [Fact]
@@ -85,6 +93,118 @@ public class OnlineTests(PosApp app)
         s.Main.Find("img[src*='notice.png']").ParentElement!.Click();
         s.Until(() => s.Main.Markup.Contains("已阅(r)"));
         s.Click("已阅(r)");
-        s.Until(() => new NoticeApi().StoreNoticeList(0).Result.ListData.Count < unread);
+        s.Until(() => new NoticeApi().StoreNoticeList(0).Result.ListData.Count < unread && s.Main.FindAll(".modal-dialog").Count == 0);
+    }
+
+    /// <summary>Types into the input of a dialog field by its label.</summary>
+    static void Fill(Screen s, string label, string value) =>
+        s.Main.Find("#" + s.Main.FindAll(".modal-dialog label").Last(l => l.TextContent.Contains(label)).GetAttribute("for")).Change(value);
+
+    [Fact]
+    public async Task G3_rejecting_a_new_order_with_a_reason_cancels_it_on_the_server()
+    {
+        await app.FirstRun;
+        using var s = OpenShop(app);
+        var order = await Publish("mallOrders", Order("WT-REJECT", 2));
+        ClickInRow(s, "WT-REJECT", "拒单");
+        s.Until(() => s.Main.Markup.Contains("拒单原因"));
+        s.Click("确定");
+        s.Until(() => ServerStatus((string)order["id"]).Result == TakeoutOrderStatus.取消订单);
+        s.Until(() => !s.Main.Markup.Contains("WT-REJECT"));
+    }
+
+    [Fact]
+    public async Task G4_shipping_needs_a_waybill_number_then_the_server_has_it_shipped()
+    {
+        await app.FirstRun;
+        using var s = OpenShop(app);
+        var order = await Publish("mallOrders", Order("WT-SHIP", 3));
+        ClickInRow(s, "WT-SHIP", "发货");
+        s.Until(() => s.Main.Markup.Contains("快递单号"));
+        s.Click("确定");
+        s.Until(() => s.Main.Markup.Contains("请输入快递单号"));
+        Fill(s, "快递单号", "SF1001");
+        s.Click("确定");
+        s.Until(() => ServerStatus((string)order["id"]).Result == TakeoutOrderStatus.已发货);
+        Assert.Equal("SF1001", (await new TakeoutApi().TakeoutOrder((string)order["id"])).ListData[0].ExpressNo);
+    }
+
+    [Fact]
+    public async Task G5_self_pickup_refuses_a_wrong_code_and_completes_with_the_right_one()
+    {
+        await app.FirstRun;
+        using var s = OpenShop(app);
+        var order = await Publish("mallOrders", Order("WT-PICKUP", 11, postWay: 0));
+        // the order message switches the list to 待处理 when it comes: then pick 待自提 until the order shows
+        s.Until(() => s.Main.Markup.Contains("有新的微店订单"));
+        s.Until(() =>
+        {
+            if (s.Main.FindAll("tr").Any(tr => tr.TextContent.Contains("WT-PICKUP") && tr.TextContent.Contains("提货"))) return true;
+            try { s.Main.FindAll(".dropdown-item").First(i => i.TextContent.Trim() == "待自提").Click(); }
+            catch (Bunit.Rendering.UnknownEventHandlerIdException) { } // the list was being re-rendered
+            return false;
+        });
+        ClickInRow(s, "WT-PICKUP", "提货");
+        s.Until(() => s.Main.Markup.Contains("提货码"));
+        Fill(s, "提货码", "1234");
+        s.Click("确定");
+        s.Until(() => s.Main.Markup.Contains("核销码错误"));
+        Fill(s, "提货码", "8888");
+        s.Click("确定");
+        s.Until(() => ServerStatus((string)order["id"]).Result == TakeoutOrderStatus.已完成);
+    }
+
+    [Fact]
+    public async Task G7_the_shop_is_set_to_rest_and_open_again_on_the_server_and_auto_accept_is_kept_locally()
+    {
+        await app.FirstRun;
+        using var s = OpenShop(app);
+        s.Click("网店管理");
+        s.Until(() => s.Main.Markup.Contains("正在营业"));
+        static int Flag() => new TakeoutApi().WeiDianPoiInfo().Result.ListData[0].MallBusinessFlag;
+        s.Click("设置休息");
+        s.Until(() => s.Main.Markup.Contains("门店休息") && Flag() == 0);
+        s.Click("设置营业");
+        s.Until(() => s.Main.Markup.Contains("正在营业") && Flag() == 1);
+        s.Click("开启自动接单");
+        s.Until(() => BusinessDataCache.Cache.GlobalConfigBoolValue("weidian_confirm_auto"));
+        s.Click("关闭自动接单");
+        s.Until(() => !BusinessDataCache.Cache.GlobalConfigBoolValue("weidian_confirm_auto"));
+    }
+
+    [Fact]
+    public async Task M2_the_customer_screen_follows_the_cart_also_when_a_parked_sale_is_recalled()
+    {
+        await app.FirstRun;
+        await SettingBusiness.Instance.SaveConfig(BusinessDataCache.Cache.BuildConfigValue("vicescreen", "vicescreenEnable", "1"));
+        using var vice = new BunitContext();
+        vice.JSInterop.Mode = JSRuntimeMode.Loose;
+        app.Host.AddAppServices(vice.Services);
+        var screen = vice.Render<Secondary>(p => p.Add(x => x.IsSecondary, true));
+        using var s = app.Open();
+        s.Until(() => s.Nav.Uri.EndsWith("/index") && screen.Markup.Contains("总件数"));
+        s.Until(() => s.Main.FindAll(".shortcut-item").Count > 0);
+        s.Click("矿泉水550ml");
+        s.Until(() => screen.Markup.Contains("矿泉水550ml"));
+        s.Click("挂单");
+        s.Until(() => !screen.Markup.Contains("矿泉水550ml"));
+        // the recall button carries the count of parked sales
+        s.Main.FindAll(".cash-total-btn button").First(b => b.TextContent.Contains("取单")).Click();
+        s.Until(() => s.Main.FindAll(".modal-dialog").Any(m => m.TextContent.Contains("提取(Enter)") && m.TextContent.Contains("矿泉水550ml")));
+        s.Click("提取(Enter)");
+        s.Until(() => screen.Markup.Contains("矿泉水550ml"));
+        // leave an empty cart
+        s.Click("挂单");
+        s.Until(() => !screen.Markup.Contains("矿泉水550ml"));
+        await SettingBusiness.Instance.SaveConfig(BusinessDataCache.Cache.BuildConfigValue("vicescreen", "vicescreenEnable", "0"));
+    }
+
+    [Fact]
+    public async Task M1_a_product_added_on_another_till_reaches_this_one_by_the_brokers_data_update_message()
+    {
+        await Listening();
+        await new CommonApi().CreateNewProduct(new() { ["barcode"] = "6909999000001", ["name"] = "推送测试品", ["salePrice"] = "1.5", ["purPrice"] = "1" });
+        using var s = app.Open();
+        s.Until(() => ProductBusiness.Instance.GetCanSaleProduct()?.Any(p => p.BarCode == "6909999000001" && p.Name == "推送测试品") == true);
     }
 }

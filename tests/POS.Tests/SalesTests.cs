@@ -1,5 +1,10 @@
 using Android.Views;
 using Bunit;
+using DALLALIN.RENRIRA.Android.Business;
+using DALLALIN.RENRIRA.Android.Common;
+using DALLALIN.RENRIRA.Android.Model;
+using BootstrapBlazor.Components;
+using DALLALIN.RENRIRA.Android.Model.DataModels;
 
 namespace POS.Tests;
 
@@ -22,6 +27,14 @@ public class SalesTests(PosApp app)
     {
         foreach (var e in KeyCharacterMap.Load(KeyCharacterMap.VirtualKeyboard).GetEvents((code + "\n").ToCharArray()))
             app.Host.Activity.DispatchKeyEvent(e);
+    }
+
+    /// <summary>One key as a cashier presses it (slower than a scanner, so it reaches the shortcut keys).</summary>
+    void Press(Keycode key)
+    {
+        Thread.Sleep(150);
+        app.Host.Activity.DispatchKeyEvent(new KeyEvent(KeyEventActions.Down, key));
+        app.Host.Activity.DispatchKeyEvent(new KeyEvent(KeyEventActions.Up, key));
     }
 
     static List<string> Cart(Screen s) => s.Main.FindAll(".cart-item-wrap").Select(x => string.Join(" ", x.TextContent.Split((char[])null, StringSplitOptions.RemoveEmptyEntries))).ToList();
@@ -129,5 +142,258 @@ public class SalesTests(PosApp app)
         Scan("");
         s.Until(() => Cart(s)[0].Contains("-1") && Cart(s)[0].Contains("-2.00"));
         CancelOrder(s);
+    }
+
+    /// <summary>The serial scale (the stand-in PS1X on its serial port) switched on in the settings for one test.</summary>
+    static async Task Scale(bool on)
+    {
+        await BusinessDataCache.Cache.SaveConfig("steelyard", "SteelyardDeviceParameter", JsonUtils.Serialize(new SteelyardParam { Name = SteelyardBrandEnum.ps1x, Port = SerialScale.Port }));
+        await BusinessDataCache.Cache.SaveConfig("steelyard", "SteelyardEnable", on ? "1" : "0");
+        await BusinessDataCache.Cache.SaveConfig("steelyard", "enableWeightContinue", "0");
+        SerialScale.Offset = 0;
+    }
+
+    [Fact]
+    public async Task B3_a_weighed_product_takes_the_weight_on_the_scale_and_tare_zeroes_it()
+    {
+        await app.FirstRun;
+        await Scale(true);
+        try
+        {
+            SerialScale.Weight = 1.25m;
+            using var s = await Cashier();
+            s.Until(() => s.Main.Find(".weight-box").TextContent.Contains("1.25"));
+            Scan("000005");
+            s.Until(() => Cart(s).Count == 1 && Cart(s)[0].StartsWith("红富士苹果") && Cart(s)[0].Contains(" 1.250 "));
+            Key(s, "去皮");
+            s.Until(() => s.Main.FindAll(".weight-display .warning")[0].TextContent == "0.000");
+            Scan("000006");
+            s.Until(() => s.Main.Markup.Contains("失败！当前秤状态"));
+            CancelOrder(s);
+        }
+        finally { await Scale(false); }
+    }
+
+    [Fact]
+    public async Task B13_rounding_a_weighed_line_makes_its_amount_whole()
+    {
+        await app.FirstRun;
+        await Scale(true);
+        try
+        {
+            SerialScale.Weight = 1.25m;
+            using var s = await Cashier();
+            s.Until(() => s.Main.Find(".weight-box").TextContent.Contains("1.25"));
+            Scan("000005");
+            s.Until(() => Cart(s).Count == 1 && Cart(s)[0].Contains(" 1.250 11.52 14.40"));
+            Key(s, "凑整");
+            s.Until(() => s.Main.Markup.Contains("商品凑整金额"));
+            s.Click("四舍五入取整");
+            Scan("");
+            s.Until(() => Cart(s)[0].Contains(" 1.250 11.20 14.00"));
+            CancelOrder(s);
+        }
+        finally { await Scale(false); }
+    }
+
+    [Fact]
+    public async Task B5_continuous_weighing_sells_what_was_added_to_the_pan()
+    {
+        await app.FirstRun;
+        await Scale(true);
+        try
+        {
+            SerialScale.Weight = 1.25m;
+            using var s = await Cashier();
+            s.Until(() => s.Main.Find(".weight-box").TextContent.Contains("1.25"));
+            // the layout's "More" (the first entry of that name: the cashier keys have one too)
+            s.Main.FindAll("[blazor\\:onclick]").First(x => x.TextContent.Trim() == "更多").Click();
+            s.Until(() => s.Main.FindAll(".item").Any(x => x.TextContent.StartsWith("连续称重")));
+            s.Main.FindAll(".item").First(x => x.TextContent.StartsWith("连续称重")).Click();
+            s.Until(() => s.Main.Markup.Contains("连续称重已开"));
+            Scan("000005");
+            s.Until(() => Cart(s).Count == 1 && Cart(s)[0].Contains(" 1.250 "));
+            SerialScale.Weight = 2m;
+            s.Until(() => s.Main.Find(".weight-box").TextContent.Contains("2.000"));
+            Scan("000005");
+            s.Until(() => Cart(s).Count == 2 && Cart(s)[1].Contains(" 0.750 "));
+            CancelOrder(s);
+        }
+        finally { await Scale(false); }
+    }
+
+    [Fact]
+    public async Task B16_B26_the_order_remark_from_the_more_panel_is_kept_with_the_held_order()
+    {
+        using var s = await Cashier();
+        Scan("6901234567891");
+        s.Until(() => Cart(s).Count == 1);
+        Key(s, "更多");
+        s.Until(() => s.Main.FindAll(".item").Any(x => x.TextContent == "备注"));
+        s.Main.FindAll(".item").First(x => x.TextContent == "备注").Click();
+        s.Until(() => s.Main.FindAll("textarea").Count > 0);
+        s.Main.Find("textarea").Change("送货上门");
+        s.Click("确定");
+        s.Click("挂单");
+        s.Until(() => Cart(s).Count == 0);
+        s.Main.FindAll("button").First(b => b.TextContent.Contains("取单")).Click();
+        s.Until(() => s.Main.Markup.Contains("提取(Enter)") && s.Main.Markup.Contains("送货上门"));
+        Scan("");
+        s.Until(() => Cart(s).Count == 1);
+        CancelOrder(s);
+    }
+
+    [Fact]
+    public async Task B22_training_mode_switched_on_in_settings_shows_on_the_cashier_page()
+    {
+        using var s = await Cashier();
+        void Training(bool on)
+        {
+            s.Nav.NavigateTo("setting-caishierparameter");
+            s.Until(() => s.Main.Markup.Contains("启用练习模式"));
+            var box = s.Main.FindComponents<Checkbox<bool>>().First(c => c.Instance.DisplayText == "启用练习模式");
+            if (box.Instance.Value != on) s.Main.InvokeAsync(() => box.Instance.SetState(on ? CheckboxState.Checked : CheckboxState.UnChecked)).Wait();
+            s.Click("保存");
+            s.Until(() => s.Main.Markup.Contains("保存成功"));
+            s.Nav.NavigateTo("index");
+            s.Until(() => s.Main.FindAll(".shortcut-item").Count > 0);
+        }
+        Training(true);
+        try
+        {
+            s.Until(() => s.Main.Markup.Contains("练习模式"));
+            Scan("6901234567891");
+            s.Until(() => Cart(s).Count == 1);
+            s.Click("挂单");
+            s.Until(() => s.Main.Markup.Contains("练习模式下不允许挂单操作"));
+            CancelOrder(s);
+        }
+        finally { Training(false); }
+        Assert.DoesNotContain("练习模式 </div>", s.Main.Markup);
+    }
+
+    [Fact]
+    public async Task B14_the_salesperson_chosen_is_shown_for_the_order()
+    {
+        using var s = await Cashier();
+        Scan("6901234567891");
+        s.Until(() => Cart(s).Count == 1);
+        Key(s, "导购");
+        s.Until(() => s.Main.Markup.Contains("选择营业员"));
+        Scan("");
+        s.Until(() => s.Main.FindAll(".cash-info-col").First(x => x.TextContent.Contains("导购")).TextContent.Contains("管理员"));
+        CancelOrder(s);
+    }
+
+    /// <summary>A function of the cashier's "More" panel (the keys beyond the shortcut panel).</summary>
+    static void More(Screen s, string name)
+    {
+        Key(s, "更多");
+        s.Until(() => s.Main.FindAll(".item").Any(x => x.TextContent == name));
+        s.Main.FindAll(".item").First(x => x.TextContent == name).Click();
+    }
+
+    [Fact]
+    public async Task B24_B19_the_last_sale_is_reprinted_and_returned_in_full_against_its_receipt()
+    {
+        using var s = await Cashier();
+        Scan("6901234567892");
+        s.Until(() => Cart(s).Count == 1);
+        More(s, "结账");
+        s.Until(() => s.Main.Markup.Contains("应收："));
+        Thread.Sleep(200);
+        s.Main.FindAll(".modal-dialog div, .modal-dialog button").Last(x => x.TextContent.Trim() == "完成").Click();
+        s.Until(() => Cart(s).Count == 0 && s.Main.FindAll(".modal-dialog").Count == 0);
+        var sale = (await OrderBusiness.Instance.Query<OrderObject>("select * from pos_order order by finishDate desc")).First();
+        More(s, "补打");
+        s.Until(() => s.Main.Markup.Contains("补打成功！"));
+
+        Key(s, "退货");
+        s.Until(() => s.Main.Markup.Contains("请输入销售单号"));
+        s.Main.Find("input[placeholder=请输入销售单号]").Change("000");
+        s.Click("查找");
+        s.Until(() => s.Main.Markup.Contains("未找到销售单[000]"));
+        s.Main.Find("input[placeholder=请输入销售单号]").Change(sale.TradeNo);
+        s.Click("查找");
+        s.Until(() => s.Main.Markup.Contains("6901234567892"));
+        Press(Keycode.A);
+        Press(Keycode.E);
+        s.Until(() => s.Main.Markup.Contains("确认退单"));
+        s.Click("确认");
+        s.Until(() => s.Main.Markup.Contains("退货成功"));
+        var refund = (await OrderBusiness.Instance.Query<OrderObject>("select * from pos_order where orgTradeNo = ?", sale.TradeNo)).Single();
+        Assert.Equal(-sale.ReceivableAmount, refund.ReceivableAmount);
+    }
+
+    [Fact]
+    public async Task B21_a_product_out_of_stock_is_refused_when_the_stock_check_is_on()
+    {
+        await app.FirstRun;
+        await BusinessDataCache.Cache.SaveConfig("store", "add_product_check_stock", "1");
+        try
+        {
+            using var s = await Cashier();
+            // 20 loaves in stock (the server's stock.summary.warehouse.extend.signSpec)
+            Scan("6901234567893");
+            s.Until(() => Cart(s).Count == 1 && Cart(s)[0].Contains("1 9.9 9.90"));
+            Key(s, "数量");
+            s.Until(() => s.Main.FindAll(".modal-dialog").Count > 0);
+            Scan("25");
+            s.Until(() => s.Main.Markup.Contains("库存剩余数量为20") && s.Main.Markup.Contains("不允许销售"));
+            s.Click("确认");
+            s.Until(() => s.Main.FindAll(".modal-dialog").Count == 0);
+            Assert.Contains("1 9.9 9.90", Cart(s)[0]);
+            CancelOrder(s);
+        }
+        finally { await BusinessDataCache.Cache.SaveConfig("store", "add_product_check_stock", "0"); }
+    }
+
+    [Fact]
+    public async Task B9_a_product_with_two_specs_asks_for_one_and_the_spec_key_changes_it()
+    {
+        await app.FirstRun;
+        await Scale(true);
+        try
+        {
+            SerialScale.Weight = 1m;
+            using var s = await Cashier();
+            s.Until(() => s.Main.Find(".weight-box").TextContent.Contains("1.000"));
+            s.Click("生鲜");
+            s.Until(() => s.Main.FindAll(".product-item").Any(x => x.TextContent.Contains("香蕉")));
+            s.Main.FindAll(".product-item").First(x => x.TextContent.Contains("香蕉")).Click();
+            s.Until(() => s.Main.Markup.Contains("选择规格：香蕉") && s.Main.FindAll(".specs-items").Count == 2);
+            s.Main.FindAll(".specs-items").First(x => x.TextContent.Contains("精品")).Click();
+            s.Until(() => Cart(s).Count > 0 && Cart(s)[0].StartsWith("香蕉(精品)"));
+            Key(s, "规格");
+            s.Until(() => s.Main.FindAll(".specs-items").Count == 2);
+            s.Main.FindAll(".specs-items").First(x => x.TextContent.Contains("默认")).Click();
+            s.Until(() => Cart(s)[0].StartsWith("香蕉(默认)"));
+            CancelOrder(s);
+        }
+        finally { await Scale(false); }
+    }
+
+    [Fact]
+    public async Task B6_an_unknown_barcode_is_created_on_the_server_and_sold()
+    {
+        await app.FirstRun;
+        // the store's sales setting "quick create on an unknown code" (off in the seed)
+        var quickCreate = new LineSalesSetting { SetKey = "pos_product_quick_create", SetValue = "1" };
+        BusinessDataCache.Cache.SalesSetting.Add(quickCreate);
+        try
+        {
+            using var s = await Cashier();
+            Scan("6912345678901");
+            s.Until(() => s.Main.Markup.Contains("是否新增商品"));
+            s.Click("确认");
+            s.Until(() => s.Main.Markup.Contains("新建商品档案") && s.Main.Markup.Contains("服务端未存在该商品"));
+            IRenderedComponent<BootstrapInput<string>> Field(string label) => s.Main.FindComponents<BootstrapInput<string>>().First(c => c.Instance.DisplayText == label);
+            Field("商品名称：").Find("input").Change("牙刷");
+            Field("零售价：").Find("input").Change("5.5");
+            Scan("");
+            s.Until(() => Cart(s).Count == 1 && Cart(s)[0].StartsWith("牙刷") && Cart(s)[0].Contains("5.50"));
+            CancelOrder(s);
+        }
+        finally { BusinessDataCache.Cache.SalesSetting.Remove(quickCreate); }
     }
 }

@@ -93,13 +93,294 @@ public class SettingsTests(PosApp app)
     }
 
 
+    static void Key(Screen s, string name) => s.Until(() =>
+    {
+        try { s.Main.FindAll(".shortcut-item").First(x => x.TextContent.Trim() == name).MouseDown(); return true; }
+        catch (Exception e) when (e is Bunit.Rendering.UnknownEventHandlerIdException or InvalidOperationException) { return false; }
+    });
+
+    static List<string> Keys(Screen s) => s.Main.FindAll(".shortcut-item").Select(x => x.TextContent.Trim()).ToList();
+
+    [Fact]
+    public async Task J1_a_cashier_key_moved_left_in_menu_settings_moves_on_the_cashier_page()
+    {
+        await app.FirstRun;
+        using var s = app.Open();
+        s.Until(() => s.Nav.Uri.EndsWith("/index") && Keys(s).Count > 0);
+        var before = Keys(s).IndexOf("锁屏");
+        s.Nav.NavigateTo("menusetting");
+        s.Until(() => s.Main.FindAll("button").Any(b => b.TextContent.Trim() == "锁屏"));
+        Press(s, "锁屏");
+        Press(s, "左移");
+        List<string> Menu() => s.Main.FindAll("button").Select(b => b.TextContent.Trim()).ToList();
+        s.Until(() => Menu().IndexOf("锁屏") < Menu().IndexOf("开钱箱"));
+        s.Nav.NavigateTo("index");
+        s.Until(() => Keys(s).Count > 0 && Keys(s).IndexOf("锁屏") == before - 1);
+        var saved = await WorkerBusiness.Instance.Query<Module>("select * from pos_module where name in ('锁屏', '开钱箱') order by orderNo");
+        Assert.Equal(new[] { "锁屏", "开钱箱" }, saved.Select(m => m.Name));
+    }
+
+    [Fact]
+    public async Task J4_order_rounding_set_in_settings_is_applied_at_checkout()
+    {
+        await app.FirstRun;
+        using var s = app.Open();
+        // room for every cashier key, 结账 included (as CheckoutTests)
+        ((BunitContext)typeof(Screen).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .First(f => f.FieldType == typeof(BunitContext)).GetValue(s)!).JSInterop.Setup<int>("getShortcutMaxCount").SetResult(30);
+        Go(s, "setting-maling");
+        s.Until(() => s.Main.Markup.Contains("整单抹零设置"));
+        Tick(s, "抹零");
+        s.Until(() => s.Main.Markup.Contains("向下抹零到元"));
+        Tick(s, "向下抹零到元");
+        Press(s, "保存");
+        s.Until(() => s.Main.Markup.Contains("保存成功"));
+        try
+        {
+            s.Nav.NavigateTo("index");
+            s.Until(() => s.Main.FindAll(".shortcut-item").Count > 0);
+            s.Click("可乐330ml");
+            s.Until(() => s.Main.FindAll(".cart-item-wrap").Count > 0);
+            Key(s, "结账");
+            s.Until(() => s.Main.Markup.Contains("应收："));
+            var receivable = decimal.Parse(System.Text.RegularExpressions.Regex.Match(s.Main.Markup, @"应收金额：\s*([\d.]+)").Groups[1].Value);
+            s.Until(() => s.Main.Markup.Contains($"抹零金额：{receivable - Math.Floor(receivable):0.00}"));
+            Press(s, "返回");
+            s.Until(() => !s.Main.Markup.Contains("应收："));
+            Key(s, "消单");
+            s.Until(() => s.Main.Markup.Contains("确定消单"));
+            s.Click("确认");
+            s.Until(() => s.Main.FindAll(".cart-item-wrap").Count == 0);
+        }
+        finally { await SettingBusiness.Instance.SaveMLConfig(false, false, "", "", false, false); }
+    }
+
+    [Fact]
+    public async Task J11_settings_backed_up_to_the_server_are_restored_from_it()
+    {
+        await app.FirstRun;
+        using var s = app.Open();
+        Go(s, "setting-bakandrestore");
+        s.Until(() => s.Main.Markup.Contains("请输入新备份的名称"));
+        Input(s, "请输入新备份的名称，不输入则默认生成", "测试备份");
+        Press(s, "备份");
+        s.Until(() => s.Main.Markup.Contains("您确定备份吗"));
+        s.Click("确认");
+        s.Until(() => s.Main.FindAll("tr").Count(r => r.TextContent.Contains("ANDROID|测试备份")) == 2);
+        var saved = BusinessDataCache.Cache.GlobalConfigStringValue("malingEnable");
+        await SettingBusiness.Instance.SaveConfig(BusinessDataCache.Cache.BuildConfigValue("maling", "malingEnable", saved == "1" ? "0" : "1"));
+        s.Main.FindAll("tr").Last(r => r.TextContent.Contains("ANDROID|测试备份")).Click();
+        Press(s, "还原");
+        s.Until(() => s.Main.Markup.Contains("确定要原还"));
+        s.Click("确认");
+        s.Until(() => s.Main.Markup.Contains("还原成功"));
+        Assert.Equal(saved, BusinessDataCache.Cache.GlobalConfigStringValue("malingEnable"));
+    }
+
+    [Fact]
+    public async Task J12_the_app_log_is_listed_and_read_in_the_log_files_page()
+    {
+        await app.FirstRun;
+        using var s = app.Open();
+        Go(s, "setting-systemlog");
+        var today = DateTime.Now.ToString("yyyy-MM-dd");
+        s.Until(() => s.Main.Markup.Contains(today + ".csv"));
+        Press(s, "查看");
+        // the first 100 KB of today's log, as the app wrote it
+        s.Until(() => s.Main.FindAll("textarea").Any(t => t.TextContent.StartsWith(today) && t.TextContent.Contains("[INFO]")));
+    }
+
+    [Fact]
+    public async Task A6_exit_is_refused_while_an_order_is_open_and_logs_out_once_it_is_gone()
+    {
+        await app.FirstRun;
+        using var s = app.Open();
+        s.Until(() => s.Nav.Uri.EndsWith("/index") && s.Main.FindAll(".shortcut-item").Count > 0);
+        s.Click("可乐330ml");
+        s.Until(() => s.Main.FindAll(".cart-item-wrap").Count > 0);
+        s.Main.Find("img[src*='exit.png']").Click();
+        s.Until(() => s.Main.Markup.Contains("订单未完成，不允许退出"));
+        Key(s, "消单");
+        s.Until(() => s.Main.Markup.Contains("确定消单"));
+        s.Click("确认");
+        s.Until(() => s.Main.FindAll(".cart-item-wrap").Count == 0);
+        s.Main.Find("img[src*='exit.png']").Click();
+        s.Until(() => s.Main.Markup.Contains("您确定要退出吗"));
+        s.Click("确认");
+        s.Until(() => BusinessDataCache.Cache.GlobalConfigStringValue("system_param")?.Contains(DateTime.Now.ToString("yyyy-MM-dd")) == true);
+    }
+
+    [Fact]
+    public async Task A7_a_newer_version_on_the_server_is_downloaded_and_handed_to_the_package_installer()
+    {
+        await app.FirstRun;
+        var package = System.Text.Encoding.UTF8.GetBytes("apk " + Guid.NewGuid());
+        using (var http = new HttpClient())
+            (await http.PostAsync(BusinessConsts.ApiUrl.Replace("/api", "/admin/appVersions"), new StringContent(
+                $"{{\"versionNum\":\"9.9.{Random.Shared.Next(1000)}\",\"package\":\"{Convert.ToBase64String(package)}\"}}"))).EnsureSuccessStatusCode();
+        using var s = app.Open();
+        Go(s, "setting-index");
+        s.Until(() => s.Main.Markup.Contains("升级"));
+        Press(s, "升级");
+        s.Until(() => s.Main.Markup.Contains("检查到有最新版本v9.9."));
+        s.Click("确认");
+        s.Until(() => Android.Content.Context.StartedActivities.Any(i => i.Type == "application/vnd.android.package-archive"), 60);
+        Assert.Equal(package, File.ReadAllBytes(Path.Combine(Microsoft.Maui.Storage.FileSystem.AppDataDirectory, "com.cyterel.lspos.apk")));
+    }
+
+    [Fact]
+    public async Task A9_a_supervisor_authorises_what_the_cashier_lacks_the_right_for()
+    {
+        await app.FirstRun;
+        using var s = app.Open();
+        void Login(string no, string pw)
+        {
+            s.Nav.NavigateTo("login");
+            s.Until(() => s.Main.Markup.Contains("请输入登录密码") && s.Main.FindAll("input").Count >= 2);
+            s.Main.FindAll("input")[0].Change(no);
+            s.Main.FindAll("input")[1].Change(pw);
+            s.Click("登录");
+            s.Until(() => s.Nav.Uri.EndsWith("/index") && s.Main.FindAll(".shortcut-item").Count > 0);
+        }
+        s.Until(() => s.Nav.Uri.EndsWith("/index"));
+        Login("1002", "888888");
+        try
+        {
+            s.Click("可乐330ml");
+            s.Until(() => s.Main.FindAll(".cart-item-wrap").Count > 0);
+            void Authorise(string no, string pw)
+            {
+                Key(s, "消单");
+                s.Until(() => s.Main.Markup.Contains("授权[取消全单]"));
+                Input(s, "请输入工号/授权码", no); Input(s, "请输入密码", pw);
+                Press(s, "授权(Enter)");
+            }
+            Authorise("1002", "888888");
+            s.Until(() => s.Main.Markup.Contains("授权人[1002]没有该权限"));
+            Press(s, "取消");
+            s.Until(() => !s.Main.Markup.Contains("授权[取消全单]"));
+            Authorise("1001", "123456");
+            s.Until(() => s.Main.Markup.Contains("确定消单"));
+            s.Click("确认");
+            s.Until(() => s.Main.FindAll(".cart-item-wrap").Count == 0);
+        }
+        finally { Login("1001", "123456"); }
+    }
+
+
+    [Fact]
+    public async Task J3_product_style_hiding_prices_is_applied_on_the_cashier_page()
+    {
+        await app.FirstRun;
+        using var s = app.Open();
+        void Style(bool enable, params string[] ticks)
+        {
+            s.Nav.NavigateTo("setting-uistyle");
+            foreach (var t in ticks) { s.Until(() => s.Main.Markup.Contains(t)); Tick(s, t); }
+            Press(s, "保存");
+            s.Until(() => BusinessDataCache.Cache.GlobalConfigBoolValue("ProductStyleEnable", false) == enable);
+            s.Nav.NavigateTo("index");
+            s.Until(() => s.Main.Markup.Contains("可乐330ml"));
+        }
+        s.Until(() => s.Nav.Uri.EndsWith("/index"));
+        Style(true, "启用商品设置", "不显示商品价格");
+        s.Until(() => !s.Main.Markup.Contains("￥3.5"));
+        Style(false, "启用商品设置");
+        s.Until(() => s.Main.Markup.Contains("￥3.5"));
+    }
+
+    [Fact]
+    public async Task J6_the_store_product_archive_lists_the_downloaded_products()
+    {
+        await app.FirstRun;
+        using var s = app.Open();
+        Go(s, "storeProducts");
+        s.Until(() => s.Main.FindAll("tr").Any(r => r.TextContent.Contains("可乐330ml") && r.TextContent.Contains("6901234567890") && r.TextContent.Contains("清泉饮品公司")));
+    }
+
+    [Fact]
+    public async Task A3_a_full_download_brings_back_a_product_lost_locally_and_an_incremental_one_runs()
+    {
+        await app.FirstRun;
+        var product = (await WorkerBusiness.Instance.Query<Product>("select * from pos_product where name = ?", "吐司面包")).Single();
+        await WorkerBusiness.Instance.Execute("delete from pos_product where id = ?", product.Id);
+        using var s = app.Open();
+        Go(s, "setting-index");
+        foreach (var kind in new[] { "全量下载", "增量下载" })
+        {
+            Press(s, "数据下载");
+            s.Until(() => s.Main.Markup.Contains(kind));
+            Press(s, kind);
+            s.Until(() => !s.Main.Markup.Contains(kind), 120);
+        }
+        Assert.Single(await WorkerBusiness.Instance.Query<Product>("select * from pos_product where id = ?", product.Id));
+    }
+
+
+    [Fact]
+    public async Task J2_a_hotkey_set_for_a_cashier_key_runs_that_key_on_the_cashier_page()
+    {
+        await app.FirstRun;
+        using var s = app.Open();
+        Go(s, "setting-hotkey");
+        s.Until(() => s.Main.FindAll("tr").Any(r => r.TextContent.StartsWith("会员")));
+        s.Main.FindAll("tr").First(r => r.TextContent.StartsWith("会员")).Click();
+        s.Main.FindAll("tr").First(r => r.TextContent.StartsWith("会员")).KeyUp(new Microsoft.AspNetCore.Components.Web.KeyboardEventArgs { Key = "F6" });
+        Press(s, "保存");
+        s.Until(() => BusinessDataCache.Cache.HookKeyItems.Any(h => h.Module == "会员" && h.KeyCode == "F6"));
+        s.Nav.NavigateTo("index");
+        s.Until(() => s.Main.FindAll(".shortcut-item").Count > 0);
+        foreach (var action in new[] { Android.Views.KeyEventActions.Down, Android.Views.KeyEventActions.Up })
+            app.Host.Activity.DispatchKeyEvent(new Android.Views.KeyEvent(action, Android.Views.Keycode.F6));
+        s.Until(() => s.Main.Markup.Contains("会员身份认证"));
+    }
+
+
+    [Fact]
+    public async Task J8_hot_selling_products_chosen_by_hand_show_first_on_the_cashier_page()
+    {
+        await app.FirstRun;
+        using var s = app.Open();
+        void Hot(string kind, int enable, Action choose)
+        {
+            s.Nav.NavigateTo("setting-hotsellingproduct");
+            s.Until(() => s.Main.Markup.Contains(kind));
+            Tick(s, kind);
+            choose();
+            Press(s, "保存设置");
+            s.Until(() => BusinessDataCache.Cache.GlobalConfigIntValue("hotSellingProductEnable", 0) == enable);
+            s.Nav.NavigateTo("index");
+        }
+        s.Until(() => s.Nav.Uri.EndsWith("/index"));
+        Hot("自定义热卖商品", 1, () =>
+        {
+            s.Until(() => s.Main.Markup.Contains("清空商品"));
+            Press(s, "选择商品");
+            s.Until(() => s.Main.FindAll(".modal-dialog tr").Any(r => r.TextContent.Contains("吐司面包")));
+            // the row's checkbox (one a row, in the rows' order) is ticked as its script does
+            var dialog = s.Main.FindComponent<DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Dialogs.SelectProductDialog>();
+            var row = dialog.FindAll("tbody tr").ToList().FindIndex(r => r.TextContent.Contains("吐司面包"));
+            var box = dialog.FindComponents<Checkbox<bool>>()[row];
+            s.Main.InvokeAsync(() => box.Instance.SetState(CheckboxState.Checked)).Wait();
+            Press(s, "确定");
+            s.Until(() => s.Main.FindAll("tr").Any(r => r.TextContent.Contains("吐司面包") && r.TextContent.Contains("9.9")));
+        });
+        s.Until(() => s.Main.FindAll(".product-item") is var items && items.Count == 1 && items[0].TextContent.Contains("吐司面包"));
+        Hot("不启用", 0, () => { });
+        s.Until(() => s.Main.FindAll(".product-item").Count > 1);
+    }
+
+
     // a Bootstrap checkbox is clicked by its script, which sets the state; other items take a plain click
     static void Tick(Screen s, string label)
     {
         var box = s.Main.FindComponents<Checkbox<bool>>().FirstOrDefault(c => c.Instance.DisplayText == label);
         if (box != null) { s.Main.InvokeAsync(() => box.Instance.SetState(box.Instance.Value ? CheckboxState.UnChecked : CheckboxState.Checked)).Wait(); return; }
-        var item = s.Main.FindAll("label").First(l => l.TextContent.Trim() == label).ParentElement!;
-        (item.HasAttribute("blazor:onclick") ? item : item.QuerySelectorAll("*").First(e => e.HasAttribute("blazor:onclick"))).Click();
+        var item = s.Main.FindAll("label").FirstOrDefault(l => l.TextContent.Trim() == label)?.ParentElement;
+        if (item != null) { (item.HasAttribute("blazor:onclick") ? item : item.QuerySelectorAll("*").First(e => e.HasAttribute("blazor:onclick"))).Click(); return; }
+        // a radio list item: the span or the item template's text, clicked where its handler sits
+        for (var e = s.Main.FindAll("span, p").First(l => l.TextContent.Trim() == label); e != null; e = e.ParentElement)
+            if ((e.HasAttribute("blazor:onclick") ? e : e.QuerySelector("input[blazor\\:onclick]")) is { } target) { target.Click(); return; }
     }
 
     [Fact]
@@ -139,6 +420,54 @@ public class SettingsTests(PosApp app)
             var receipt = System.Text.Encoding.GetEncoding("GBK").GetString(received.Result);
             Assert.Contains("流水号:0001", receipt);
             Assert.Contains("测试商品3", receipt);
+        }
+        finally { listener.Stop(); }
+    }
+
+    [Fact] // J9 with D5: a network printer set for 会员卡充值 prints the member's recharge receipt
+    public async Task J9_D5_a_printer_set_for_card_recharges_prints_the_recharge_receipt()
+    {
+        await app.FirstRun;
+        var ip = $"127.0.{Random.Shared.Next(1, 250)}.{Random.Shared.Next(2, 250)}";
+        var listener = new TcpListener(IPAddress.Parse(ip), 9100);
+        listener.Start();
+        var received = Task.Run(async () =>
+        {
+            using var c = await listener.AcceptTcpClientAsync();
+            var ms = new MemoryStream();
+            await c.GetStream().CopyToAsync(ms);
+            return ms.ToArray();
+        });
+        try
+        {
+            using var s = app.Open();
+            Go(s, "edit-printer");
+            s.Until(() => s.Main.Markup.Contains("打印机名称"));
+            Tick(s, "网口");
+            s.Until(() => s.Main.FindAll("input.ipv4-cell").Count == 4);
+            foreach (var (cell, part) in s.Main.FindAll("input.ipv4-cell").Zip(ip.Split('.'))) cell.Change(part);
+            s.Main.FindAll("label").First(l => l.TextContent.Trim() == "打印机名称：").ParentElement!.QuerySelector("input")!.Change("充值");
+            Tick(s, "会员卡充值");
+            Press(s, "保存");
+            s.Until(() => s.Nav.Uri.EndsWith("/printer-manager"));
+            s.Nav.NavigateTo("/member-index");
+            s.Until(() => s.Main.Markup.Contains("新增会员"));
+            foreach (var d in "8800001")
+            {
+                Thread.Sleep(120);
+                s.Main.FindAll(".num-key").Last(k => k.TextContent.Trim() == d.ToString()).Click();
+            }
+            s.Click("搜索(Enter)");
+            s.Until(() => s.Main.Markup.Contains("13800000001"));
+            s.Click("充值");
+            s.Until(() => s.Main.FindAll(".tag-list .tag").Count == 3);
+            s.Main.FindAll(".tag-list .tag").Last(e => e.TextContent.Trim() == "100").Click();
+            s.Main.FindAll(".pay-item").Last(e => e.TextContent.Trim() == "现金").Click();
+            s.Click("充值(Enter)");
+            s.Until(() => received.IsCompleted);
+            var receipt = System.Text.Encoding.GetEncoding("GBK").GetString(received.Result);
+            Assert.Contains("会员卡号:", receipt);
+            Assert.Contains("充值金额:100", receipt);
         }
         finally { listener.Stop(); }
     }

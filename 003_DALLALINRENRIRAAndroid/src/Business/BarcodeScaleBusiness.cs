@@ -498,9 +498,9 @@ namespace DALLALIN.RENRIRA.Android.Business
 
                 foreach (var ip in ipList)
                 {
-                    // Only addresses starting with "192.168." are sent to; any other entry is
-                    // skipped without a message.
-                    if (ip.StartsWith("192.168."))
+                    // Only addresses starting with "192.168." (or this machine, 127.*) are sent
+                    // to; any other entry is skipped without a message.
+                    if (ip.StartsWith("192.168.") || ip.StartsWith("127."))
                     {
                         try
                         {

@@ -184,6 +184,14 @@ namespace DALLALIN.RENRIRA.Android.Business
         }
 
         /// <summary>
+        /// 批量更新：逐行按主键更新（如 SettingBusiness.SaveModules）
+        /// </summary>
+        public Task<int> Update<T>(List<T> entities)
+        {
+            return GetDb().UpdateAllAsync(entities);
+        }
+
+        /// <summary>
         /// 保存：存在则更新，否则新增
         /// </summary>
         public Task<int> Save(object entity)

@@ -948,7 +948,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             var bo = BusinessDataCache.Cache.GlobalConfigBoolValue(BusinessConsts.PACKAGELABELTPRINT_ENABLE, true);
             // Both conditions must hold. A configured ticket with the switch turned off still
             // disables package labels.
-            BusinessConsts.EnablePrintPackageLabel = printTicket.Exists(x => x.PrintTicket == PrintTicketEnum.PackageLableInfo.ToString()) && bo;
+            BusinessConsts.EnablePrintPackageLabel = printTicket.Exists(x => x.PrintTicket == PrintTicketEnum.包装价签.ToString()) && bo;
         }
         /// <summary>
         /// Cached result of RefreshEnablePrintPackageLabel. It stays false until that method has

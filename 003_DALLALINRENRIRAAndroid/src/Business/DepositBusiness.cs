@@ -327,7 +327,7 @@ public class DepositBusiness : BaseBusiness
                 _ = Task.Run(async () =>
                 {
                     depositOrder.Items = orderItems;
-                    await PrintHelper.PrintDepositTicket(PrintTicketEnum.TicketDeposit, "寄存单", depositOrder);
+                    await PrintHelper.PrintDepositTicket(PrintTicketEnum.寄存单, "寄存单", depositOrder);
 
                 });
 
@@ -466,7 +466,7 @@ public class DepositBusiness : BaseBusiness
                   // generated above. The print call is not awaited, so its errors are not
                   // observed.
                   depositOrder.OrderNo = order.PickNo;
-                  PrintHelper.PrintDepositTicket(PrintTicketEnum.TicketDeposit, "取货单", depositOrder);
+                  PrintHelper.PrintDepositTicket(PrintTicketEnum.寄存单, "取货单", depositOrder);
               });
                 return true;
             }

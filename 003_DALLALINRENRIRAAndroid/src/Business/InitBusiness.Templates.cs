@@ -11,7 +11,7 @@ namespace DALLALIN.RENRIRA.Android.Business
     {
         /// <summary>
         /// 出厂打印模版（pos_config 组 GroupPrintTemplate，键为 {单据}_通用模版_{纸宽}）：没有时写入。
-        /// 未在小票设计里保存模版时，结账单和交班单按它们打印。
+        /// 未在小票设计里保存模版时，结账单、交班单、会员卡充值和寄存单按它们打印。
         /// </summary>
         private static async Task InitPrintTemplates(SQLite.SQLiteAsyncConnection db)
         {
@@ -36,21 +36,28 @@ namespace DALLALIN.RENRIRA.Android.Business
                 template.PrintAreas.Add(area(6, "PayDetails", item(PrintItemNameEnums.支付方式名称, "", width)));
                 return JsonUtils.Serialize(new SalesOrderTemplate { PrintCharLength = width, Template = template });
             }
-            string shift(PagerType pager) => JSON.Serialize(new DesignerSurface
+            // 设计器模版：每行一个单行控件，数据源缺省为“默认数据源”，列表数据源的行按列表逐条输出
+            DesignerControls row(string line, string source = "默认数据源") => new DesignerControls
             {
-                PagerType = pager, DataSource = new() { ["默认数据源"] = new() },
-                DesignerControls = new[] { "@单据类型@", "门店:@门店@", "POS:@pos编号@", "收银员:@收银员@", "上机时间:@上机时间@", "交班时间:@交班时间@",
-                    "应上交现金:@应上交现金@", "手工缴款金额:@手工缴款金额@", "差异金额:@差异金额@", "备注:@备注@", "打印时间:@打印时间@" }
-                    .Select(line => new DesignerControls
-                    {
-                        ControlType = ControlType.单行模版,
-                        Template = JSON.Serialize(new R1Parameter { Template = new() { Item1 = new R1Template(null) { Var1 = new VariableItem { Value = line } } } })
-                    }).ToList()
+                ControlType = ControlType.单行模版,
+                Template = JSON.Serialize(new R1Parameter { Template = new() { Item1 = new R1Template(null) { DataSourceKey = source, Var1 = new VariableItem { Value = line } } } })
+            };
+            string surface(PagerType pager, IEnumerable<DesignerControls> rows) => JSON.Serialize(new DesignerSurface
+            {
+                PagerType = pager, DataSource = new() { ["默认数据源"] = new() }, DesignerControls = rows.ToList()
             });
+            var shift = new[] { "@单据类型@", "门店:@门店@", "POS:@pos编号@", "收银员:@收银员@", "上机时间:@上机时间@", "交班时间:@交班时间@",
+                "应上交现金:@应上交现金@", "手工缴款金额:@手工缴款金额@", "差异金额:@差异金额@", "备注:@备注@", "打印时间:@打印时间@" }.Select(l => row(l));
+            var recharge = new[] { "会员卡充值", "门店:@门店名称@", "收银员:@收银员名称@", "充值单号:@充值单号@", "会员卡号:@会员卡号@", "会员姓名:@会员姓名@",
+                "支付方式:@支付方式@", "充值金额:@充值金额@", "赠送金额:@赠送金额@", "充值前余额:@充值前余额@", "充值后余额:@充值后余额@", "打印时间:@打印时间@" }.Select(l => row(l));
+            var deposit = new[] { "@单据类型@", "门店:@门店名称@", "寄存单号:@寄存单号@", "顾客:@顾客姓名@ @手机号@", "寄存时间:@寄存时间@", "收银员:@收银员名称@" }
+                .Select(l => row(l)).Append(row("@品名@ @规格@ x@数量@", "商品列表")).Append(row("打印时间:@打印时间@"));
             var templates = new Dictionary<string, string>
             {
                 [结账单_通用模版_58] = sale(32), [结账单_通用模版_76] = sale(40), [结账单_通用模版_80] = sale(42),
-                [交班单_通用模版_58] = shift(PagerType._32_), [交班单_通用模版_80] = shift(PagerType._48_)
+                [交班单_通用模版_58] = surface(PagerType._32_, shift), [交班单_通用模版_80] = surface(PagerType._48_, shift),
+                [会员卡充值_通用模版_58] = surface(PagerType._32_, recharge), [会员卡充值_通用模版_80] = surface(PagerType._48_, recharge),
+                [寄存单_通用模版_58] = surface(PagerType._32_, deposit), [寄存单_通用模版_80] = surface(PagerType._48_, deposit)
             };
             foreach (var (key, value) in templates)
             {

@@ -56,6 +56,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             }
             await InitModules(db);
             await InitPrintTemplates(db);
+            await InitGuestShowDevices(db);
         }
 
         /// <summary>

@@ -1371,10 +1371,22 @@ namespace DALLALIN.RENRIRA.Android.Business
                             //这里即使折扣金额为0
                             promotion.DiscountRate = (coupon.DiscountValue / 100).ToRound(2);
                             promotion.BargainPrice = (orderItem.ReceivableAmount * promotion.DiscountRate).ToRound(2) / orderItem.Quantity;
-                            promotion.DiscountAmount = (orderObject.Amount * promotion.DiscountRate).ToRound(2);
+                            // the line's whole discount at the coupon's price (the item keeps its last promotion's discount)
+                            promotion.DiscountAmount = (orderItem.Amount - promotion.BargainPrice * orderItem.Quantity).ToRound(2);
                             promotion.Enabled = false;
                             orderItem.Promotions.Add(promotion);
                         });
+                        // the order keeps the coupon too: checkout finds it there (not applied twice, charged off before closing)
+                        var orderPromotion = PromotionBusiness.NewPromotion(orderObject, PromotionType.elec_coupon);
+                        orderPromotion.CouponId = coupon.CouponId;
+                        orderPromotion.CouponNo = coupon.CouponNo;
+                        orderPromotion.SourceSign = coupon.SourceSign;
+                        orderPromotion.CouponName = coupon.Name;
+                        orderPromotion.Reason = coupon.Name;
+                        orderPromotion.DiscountRate = (coupon.DiscountValue / 100).ToRound(2);
+                        orderPromotion.DiscountAmount = useItems.Sum(x => x.Promotions.Last().DiscountAmount);
+                        orderPromotion.Enabled = false;
+                        (orderObject.Promotions ??= new List<PromotionOrder>()).Add(orderPromotion);
 
                         var logMsg = $"门店:{BusinessConsts.Store.Name},[{BusinessConsts.Worker.Name}]执行了[优惠券]操作,券号为[{coupon.CouponNo}],折扣为[{coupon.DiscountValue}]";
                         LogUtil.Info(logMsg);

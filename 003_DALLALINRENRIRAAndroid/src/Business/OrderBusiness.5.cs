@@ -52,10 +52,10 @@ namespace DALLALIN.RENRIRA.Android.Business
         /// </summary>
         private async Task SaveDepositOrder(OrderObject orderObject)
         {
-            // The lock serializes deposit saving with other users of asyncLock. It is taken before
-            // the clone and released in finally, so a failure in any step after line 59 still
-            // releases it.
-            await asyncLock.WaitAsync();            
+            // The lock serializes deposit saving. It is taken before the clone and released in
+            // finally, so a failure in any later step still releases it. It is not asyncLock: the
+            // deposit numbers below take asyncLock themselves (GenerateSerialNumber).
+            await depositLock.WaitAsync();            
             // The slip is built from a deep copy, so later changes to the live order do not alter
             // what is saved.
             var order = ObjectCopyUtil.DeepCloneByEmit(orderObject);
@@ -101,6 +101,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 if (orderItems.Count > 0)
                 {
                     var depositOrder = new DepositOrder();
+                    depositOrder.Id = SnowFlakeUtil.GetIdStr();
                     depositOrder.TenantId = BusinessDataCache.Cache.Authc.TenantId;
                     depositOrder.OrderId = order.Id;
                     depositOrder.TradeNo = order.TradeNo;
@@ -146,9 +147,11 @@ namespace DALLALIN.RENRIRA.Android.Business
             }
             finally
             {
-                asyncLock.Release();
+                depositLock.Release();
             }
         }
+
+        private static readonly SemaphoreSlim depositLock = new SemaphoreSlim(1);
 
         /// <summary>
         /// 计算订单积分

@@ -348,7 +348,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                     if (!string.IsNullOrEmpty(gua_order_print) && gua_order_print.Equals("1"))
                     {
 
-                        await PrintHelper.PrintHangCheckoutTicket(PrintTicketEnum.hangCheckout, copyOrderObject, isRePrint);
+                        await PrintHelper.PrintHangCheckoutTicket(PrintTicketEnum.挂单, copyOrderObject, isRePrint);
                     }
                 }));
             }

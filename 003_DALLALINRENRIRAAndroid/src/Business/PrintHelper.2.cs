@@ -497,7 +497,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             {
                 foreach (var data in printJobDatas)
                 {
-                    PrinterQueue.Instance.Enqueue(new Tuple<PrintTicketEnum, object>(PrintTicketEnum.PriceTicketPrint, data));
+                    PrinterQueue.Instance.Enqueue(new Tuple<PrintTicketEnum, object>(PrintTicketEnum.JYCX_T37040, data));
                 }
             }
             // The selection cache is cleared only when there was something to print; the early

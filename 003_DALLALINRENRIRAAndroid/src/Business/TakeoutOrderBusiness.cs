@@ -1074,7 +1074,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 // errors raised while printing.
                 Task.Run(async () =>
                 {
-                    await PrintHelper.PrintTakeoutOrderTicket(PrintTicketEnum.WeChatDelivery, copyOrderObject, takeoutOrder);
+                    await PrintHelper.PrintTakeoutOrderTicket(PrintTicketEnum.微信订单小票, copyOrderObject, takeoutOrder);
                     // The label is printed only after the ticket print has finished, and only when
                     // label printing is enabled.
                     if (OrderBusiness.Instance.EnablePrintWaterLabel()) // 是否打印标签

@@ -457,7 +457,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components
                 // 打印小额充值小票
                 _ = Task.Run(async () =>
                {
-                   await PrintHelper.PrintVipRechargeTicket(PrintTicketEnum.VipRecharge, order);
+                   await PrintHelper.PrintVipRechargeTicket(PrintTicketEnum.会员卡充值, order);
                });
             }
 

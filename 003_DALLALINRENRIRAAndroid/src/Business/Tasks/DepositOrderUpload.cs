@@ -88,10 +88,10 @@ namespace DALLALIN.RENRIRA.Android.Business.Tasks
                         await DoUpload(item);
                     }
                 }
-                else
+                else if (await ExecuteScalar<int>("select count(1) from pos_deposit_order where uploadStatus = ?", (int)UploadStatusEnum.WAIT) == 0)
                 {//3.若上传数量不足，则表明上传已经完成，禁用本任务节省资源消耗
-                    // An empty batch switches the upload flag off; it stays off until other code
-                    // sets UploadDepositData4Order again.
+                    // Switched off only when no deposit waits at all: one whose sale is not
+                    // uploaded yet keeps the flag on until a later pass sends it.
                     BusinessConsts.UploadDepositData4Order = false;
                 }
             }

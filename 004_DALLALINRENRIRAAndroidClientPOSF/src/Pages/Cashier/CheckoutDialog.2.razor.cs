@@ -109,7 +109,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             __builder.OpenComponent<BootstrapBlazor.Components.Button>(64);
             // Each action button runs OnOrderOperateClick with its own ModuleKeyCode; the text
             // field after the label sets the rest of the button's caption.
-            __builder.AddAttribute(65, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>((object) this, (System.Func<System.Threading.Tasks.Task>) (() => OnOrderOperateClick(ModuleKeyCode.BtnOrderClear))));
+            __builder.AddAttribute(65, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>((object) this, (System.Func<System.Threading.Tasks.Task>) (() => OnOrderOperateClick(ModuleKeyCode.OrderDelete))));
             __builder.AddAttribute(66, "ChildContent", (RenderFragment) ((__builder2) =>
             {
                 __builder2.AddMarkupContent(67, "消单");
@@ -118,7 +118,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             __builder.CloseComponent();
             __builder.AddMarkupContent(69, "\r\n                    ");
             __builder.OpenComponent<BootstrapBlazor.Components.Button>(70);
-            __builder.AddAttribute(71, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>((object) this, (System.Func<System.Threading.Tasks.Task>) (() => OnOrderOperateClick(ModuleKeyCode.BtnPendingOrderWait))));
+            __builder.AddAttribute(71, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>((object) this, (System.Func<System.Threading.Tasks.Task>) (() => OnOrderOperateClick(ModuleKeyCode.OrderSuspend))));
             __builder.AddAttribute(72, "ChildContent", (RenderFragment) ((__builder2) =>
             {
                 __builder2.AddMarkupContent(73, "挂单");
@@ -127,7 +127,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             __builder.CloseComponent();
             __builder.AddMarkupContent(75, "\r\n                    ");
             __builder.OpenComponent<BootstrapBlazor.Components.Button>(76);
-            __builder.AddAttribute(77, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>((object) this, (System.Func<System.Threading.Tasks.Task>) (() => OnOrderOperateClick(ModuleKeyCode.BtnInputDiscount))));
+            __builder.AddAttribute(77, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>((object) this, (System.Func<System.Threading.Tasks.Task>) (() => OnOrderOperateClick(ModuleKeyCode.Discount))));
             __builder.AddAttribute(78, "ChildContent", (RenderFragment) ((__builder2) =>
             {
                 __builder2.AddMarkupContent(79, "折扣");
@@ -136,7 +136,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             __builder.CloseComponent();
             __builder.AddMarkupContent(81, "\r\n                    ");
             __builder.OpenComponent<BootstrapBlazor.Components.Button>(82);
-            __builder.AddAttribute(83, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>((object) this, (System.Func<System.Threading.Tasks.Task>) (() => OnOrderOperateClick(ModuleKeyCode.BtnOrderBargain))));
+            __builder.AddAttribute(83, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>((object) this, (System.Func<System.Threading.Tasks.Task>) (() => OnOrderOperateClick(ModuleKeyCode.PriceBargain))));
             __builder.AddAttribute(84, "ChildContent", (RenderFragment) ((__builder2) =>
             {
                 __builder2.AddMarkupContent(85, "议价");

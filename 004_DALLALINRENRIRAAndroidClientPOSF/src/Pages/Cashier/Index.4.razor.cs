@@ -647,9 +647,12 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             switch (action)
             {
                 case TransparentAction.AddProduct:
+                case TransparentAction.Add:
+                case TransparentAction.ADD_PRODUCTSPEC:
                     await AddGridRow4ZeroPrice(product, master);
                     break;
                 case TransparentAction.Modify:
+                case TransparentAction.MODIFY_PRODUCTSPEC:
                     await UpdateGridRow(master, true, true);
                     break;
             }
@@ -793,9 +796,18 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                             { "OnAcceptClick", EventCallback.Factory.Create<TransparentEventArgs>(this, async (TransparentEventArgs args) => {
                                 switch (args.Action)
                                 {
-                                    case TransparentAction.WeightRound:
-                                        decimal quantity = Convert.ToDecimal(args.Data);
-                                        orderItem.Quantity = quantity;
+                                    case TransparentAction.称重凑整:
+                                        // 对话框回传（凑整方式, 重量, 凑整金额, 单价）：按重量计，凑整金额折成单价记为本行议价
+                                        var round = (Tuple<WeightRoundTypeEnum, decimal, decimal, decimal>)args.Data;
+                                        orderItem.Quantity = round.Item2;
+                                        orderItem.Promotions ??= new List<PromotionItem>();
+                                        var promotion = orderItem.Promotions.Find(x => x.PromotionType == PromotionType.BargainPrice);
+                                        if (promotion == null)
+                                            orderItem.Promotions.Add(promotion = PromotionBusiness.NewPromotion(orderItem, PromotionType.BargainPrice));
+                                        promotion.OnlineFlag = 0;
+                                        promotion.Enabled = false;
+                                        promotion.Reason = "凑整";
+                                        promotion.BargainPrice = OrderUtils.ToRound(round.Item3 / round.Item2, 4);
                                         await UpdateGridRow(orderItem, true, true);
                                         break;
                                 }

@@ -535,7 +535,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 
                 if (BusinessConsts.EnableVice == true)
                 {
-                    EventsManager.MsgEvent.Send("vice:order", new Tuple<ViceNotifyType, object?>(ViceNotifyType.SUMMARY, default), null);
+                    EventsManager.MsgEvent.Send("vice:order", new Tuple<ViceNotifyType, object?>(ViceNotifyType.SUMMARY, orderObject), null);
                 }
             }
             catch (Exception e)

@@ -709,8 +709,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     {
                         ["OnAcceptClick"] = EventCallback.Factory.Create<decimal>(this, async(value) =>
                         {
+                            var before = orderItem.Quantity;
                             orderItem.Quantity = value;
-                            await ApplyQuantityChanged(orderItem);
+                            await ApplyQuantityChanged(orderItem, before);
 
                         }),
                         ["Quantity"] =orderItem.Quantity.ToString(),
@@ -727,13 +728,14 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             return isException;
         }
 
-        private async Task ApplyQuantityChanged(OrderItem orderItem)
+        private async Task ApplyQuantityChanged(OrderItem orderItem, decimal? before = null)
         {
             if (orderItem.CashierAction == Model.CashierAction.SALE) //销售
             {
-                //检查库存
+                //检查库存：不允许销售时本行恢复原数量
                 if (!await AllowSaleStock(orderItem.SpecId, orderItem.DisplayName, orderItem.Quantity))
                 {
+                    orderItem.Quantity = before ?? orderItem.Quantity;
                     return;
                 }
             }

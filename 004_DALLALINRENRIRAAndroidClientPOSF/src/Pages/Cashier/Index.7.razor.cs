@@ -307,6 +307,11 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             mainCategorySelected = p.main;
             subCategorys = p.subs;
 
+            // 热卖商品的虚拟分类：商品取自热卖商品（同商品变动后的刷新）
+            if ((subSelectedCategory ?? mainCategorySelected)?.Id == "15638590767")
+            {
+                return LoadHotSellingProductAsync();
+            }
             if (subSelectedCategory != null && !string.IsNullOrWhiteSpace(subSelectedCategory.Id))
             {
                 // CategoryPath is matched with Contains on the id, so products whose path holds
@@ -438,6 +443,12 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     }
                     await Task.CompletedTask;
                 };
+            }
+            // 热键配置的收银界面热键：按下即如点了对应的收银功能键
+            foreach (var hookItem in BusinessDataCache.Cache.HookKeyItems.Where(x => x.Group == HookKeyGroupEnum.CASHIER.ToStr() && !string.IsNullOrWhiteSpace(x.KeyCode)))
+            {
+                var module = BusinessDataCache.Cache.Modules.Find(m => m.KeyCode == hookItem.Module);
+                if (module != null) hookActionStrings[hookItem.KeyCode] = () => InvokeAsync(() => OnMenuMouseDown(module));
             }
             AddShortcutKey(hookActionStrings);
             AddEnterKey(async () =>

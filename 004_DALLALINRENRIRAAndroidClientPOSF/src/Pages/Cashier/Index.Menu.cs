@@ -91,6 +91,24 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     case ModuleKeyCode.去皮:
                         WeightUtils.Instance.PeelSkin();
                         break;
+                    case ModuleKeyCode.规格:
+                        await OnSelectedItem(keyCode, permissionCode, item => SelectSpecForm(item, item.ProductExt, true));
+                        break;
+                    case ModuleKeyCode.备注:
+                        await OpenDescription();
+                        break;
+                    case ModuleKeyCode.补打:
+                        await CheckAuthz(keyCode, permissionCode, async a =>
+                        {
+                            await orderBusiness.PrintLastSaleOrder();
+                            await AlertDialog.ShowInfoMessage("补打成功！");
+                        });
+                        break;
+                    case ModuleKeyCode.连续称重:
+                    case ModuleKeyCode.WEIGHT_CONTINUE:
+                        await OrderBusiness.ChangeWeightContinueSwitch();
+                        await AlertDialog.ShowInfoMessage("连续称重" + (BusinessDataCache.Cache.GlobalConfigBoolValue("enableWeightContinue") ? "已开" : "已关"));
+                        break;
                     case ModuleKeyCode.锁屏:
                         MenuNavigation.NavigateTo("lock");
                         break;
@@ -145,8 +163,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             var quantity = item.Quantity + step;
             if (quantity == decimal.Zero)
                 return;
+            var before = item.Quantity;
             item.Quantity = quantity;
-            await ApplyQuantityChanged(item);
+            await ApplyQuantityChanged(item, before);
         }
 
         /// <summary>

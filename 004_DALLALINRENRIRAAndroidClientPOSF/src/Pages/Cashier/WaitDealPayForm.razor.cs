@@ -123,6 +123,16 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 // Only pays still at Status 0 are processed, so pays already marked successful in
                 // an earlier attempt are not charged again.
                 var waitDealPays = orderObject.Pays.FindAll(x => x.Status == 0).ToList();
+                // only the order's coupon was waiting: it is charged off above, so the order closes
+                if (waitDealPays.Count == 0 && hasCoupon)
+                {
+                    LogUtil.Info("DealWaitPay：优惠券核销成功！");
+                    // the dialog is shown before it closes (each pay above waits as long)
+                    await Task.Delay(500);
+                    await this.Close(DialogResult.Close);
+                    await OnAcceptClick.InvokeAsync();
+                    return;
+                }
                 if (waitDealPays != null && waitDealPays.Count > 0)
                 {
                     var payRet = new Tuple<bool, string>(true, string.Empty);

@@ -325,7 +325,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
                     // printer does not hold up the success message or the closing of the dialog.
                     _ = Task.Run(async () =>
                     {
-                        await PrintHelper.PrintPlusRechargeTicket(PrintTicketEnum.PlusRecharge, newTradeNo.ToString(), order,Scheme,Member);
+                        await PrintHelper.PrintPlusRechargeTicket(PrintTicketEnum.购买PLUS会员, newTradeNo.ToString(), order,Scheme,Member);
 
                     });
                 }

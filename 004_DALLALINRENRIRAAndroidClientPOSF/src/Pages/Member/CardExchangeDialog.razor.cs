@@ -71,7 +71,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
 
                         _ = Task.Run(async () => 
                         {
-                            await PrintHelper.PrintVipCardExchange(PrintTicketEnum.K80_1, Member, cardNo, OrderUtils.ToRound(response.TotalAmount).ToString());
+                            await PrintHelper.PrintVipCardExchange(PrintTicketEnum.会员卡换卡, Member, cardNo, OrderUtils.ToRound(response.TotalAmount).ToString());
                         });
 
                         await CardChanged.InvokeAsync(new MemberCard() { CardNo = response.CardNo });

@@ -701,7 +701,7 @@ public class CardRechargeDialog : BaseDialog<DialogResult>
             _= Task.Run(async () =>
             {
                 //打印充值小票
-                await PrintHelper.PrintVipRechargeTicket(PrintTicketEnum.Member_Recharge, order);
+                await PrintHelper.PrintVipRechargeTicket(PrintTicketEnum.会员卡充值, order);
             });
             // The dialog only closes after a confirmed server recharge.
             await Close(DialogResult.Yes);

@@ -233,7 +233,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
                     await Close(DialogResult.Close);
                     // Fire-and-forget: any print exception is lost and never reaches the user.
                     _ = Task.Run(async () => {
-                        await PrintHelper.PrintVipCardRefund(PrintTicketEnum.VipCardRefundTicket, Member, Card.CardNo, refund.RefundMoney.ToString());
+                        await PrintHelper.PrintVipCardRefund(PrintTicketEnum.会员卡退卡, Member, Card.CardNo, refund.RefundMoney.ToString());
                     });
                 }
             });

@@ -140,7 +140,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
                     // not hold the loading state. Any exception it throws is not surfaced here.
                     _ = Task.Run(async () =>
                      {
-                         await PrintHelper.PrintVipRechargeGift(PrintTicketEnum.会员兑换礼品单, response, listGiftProduct, SelectedGifts, Member);
+                         await PrintHelper.PrintVipRechargeGift(PrintTicketEnum.会员兑换礼品, response, listGiftProduct, SelectedGifts, Member);
                      });
 
                     // Reloads the member and gift list after the exchange. This also replaces

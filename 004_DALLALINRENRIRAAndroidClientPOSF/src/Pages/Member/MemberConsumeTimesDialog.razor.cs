@@ -136,7 +136,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
                 //打印小票                             
                 _ = Task.Run(async () =>
                 {
-                    await PrintHelper.PrintConsumeTimesTicket(PrintTicketEnum.MemberConsumeTimes, response, Description);
+                    await PrintHelper.PrintConsumeTimesTicket(PrintTicketEnum.会员计次消费, response, Description);
                 });
             });
         }

@@ -407,7 +407,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
             //打印小票不要阻塞处理
             _ = Task.Run(async () =>
             {
-                await PrintHelper.PrintVipRechargeErrorTicket(PrintTicketEnum.错充打印, dic);
+                await PrintHelper.PrintVipRechargeErrorTicket(PrintTicketEnum.会员卡错冲小票, dic);
             });
         }
 

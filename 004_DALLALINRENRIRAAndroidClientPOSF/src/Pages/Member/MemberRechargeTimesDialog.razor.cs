@@ -238,7 +238,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
                 // Print errors do not reach this method.
                 _ = Task.Run(async () =>
                 {
-                    await PrintHelper.PrintVipTimesRechargeTicket(PrintTicketEnum.确认待定, order);
+                    await PrintHelper.PrintVipTimesRechargeTicket(PrintTicketEnum.会员计次充值, order);
                 });
             }
 

@@ -215,7 +215,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
 
                         _ = Task.Run(async () =>
                         {
-                            await DALLALIN.RENRIRA.Android.Business.PrintHelper.PrintVipRechargeAmount(PrintTicketEnum.积分兑换储值, response, selectedRadioItem.Text, ExchangePercent, Member);
+                            await DALLALIN.RENRIRA.Android.Business.PrintHelper.PrintVipRechargeAmount(PrintTicketEnum.会员兑换储值, response, selectedRadioItem.Text, ExchangePercent, Member);
                         });
                         await Close(DialogResult.Close);
                     }

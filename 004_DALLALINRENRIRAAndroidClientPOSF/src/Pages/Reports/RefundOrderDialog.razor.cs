@@ -288,8 +288,10 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
             builder.OpenComponent<BootstrapInput<string>>(4);
             builder.AddAttribute(5, "PlaceHolder", "请输入销售单号");
             builder.AddAttribute(6, "Value", Order?.TradeNo ?? "");
+            builder.AddAttribute(6, "ValueChanged", EventCallback.Factory.Create<string>(this, v => searchTradeNo = v));
             builder.CloseComponent();
             builder.OpenComponent<BootstrapBlazor.Components.Button>(7);
+            builder.AddAttribute(8, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, SearchOrder));
             builder.AddAttribute(8, "ChildContent", (RenderFragment)(buttonBuilder =>
             {
                 buttonBuilder.AddContent(0, "查找");
@@ -379,6 +381,28 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
             string allow = BusinessDataCache.Cache.GetLineSalesSetting("order_return_refOrder");
             allowNoOrderRefund = string.IsNullOrEmpty(allow) || !allow.Equals("1");
             return base.OnInitializedAsync();
+        }
+
+        private string searchTradeNo;
+
+        /// <summary>
+        /// 查找：按销售单号取本机的销售单，可退数量、金额置为最大
+        /// </summary>
+        private async Task SearchOrder()
+        {
+            var found = (await OrderBusiness.Instance.Query<OrderObject>("select * from pos_order where tradeNo = ?", searchTradeNo ?? "")).FirstOrDefault();
+            if (found == null || found.OrderStatus == OrderStatus.退货)
+            {
+                await AlertDialog.ShowErrorMessage($"未找到销售单[{searchTradeNo}]");
+                return;
+            }
+            Order = await OrderBusiness.Instance.BuilderOrderObject(found.Id);
+            checkedMapping.Clear();
+            foreach (var item in Order.Items.Where(x => x.RowType != OrderRowType.SuitHead))
+            {
+                refundQuantityMapping[item.Id] = item.UsableRefundQuantity;
+                refundAmountMapping[item.Id] = item.UsableRefundAmount;
+            }
         }
 
         /// <summary>
@@ -1256,7 +1280,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                     }
                     void PrintCheckoutTicket()
                     {
-                        PrintHelper.PrintCheckoutTicket(PrintTicketEnum.RETURN_SALES,returnOrderObject);
+                        PrintHelper.PrintCheckoutTicket(PrintTicketEnum.结账单,returnOrderObject);
                     }
                     #endregion
                     string log = string.Format("门店:{0},[{1}]执行了[退货]操作,更改订单为[{2}]", BusinessConsts.StoreName, BusinessConsts.Worker.Name, returnOrderObject.OrgTradeNo);

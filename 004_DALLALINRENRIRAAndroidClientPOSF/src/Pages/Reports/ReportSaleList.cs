@@ -848,7 +848,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                 {
                     currentSelected.RePrint = true;
 
-                    PrintHelper.PrintCheckoutTicket(PrintTicketEnum.Original, currentSelected);
+                    PrintHelper.PrintCheckoutTicket(PrintTicketEnum.结账单, currentSelected);
                 });
                 return Task.CompletedTask;
             });

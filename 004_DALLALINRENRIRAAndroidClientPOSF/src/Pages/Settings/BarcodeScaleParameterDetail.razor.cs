@@ -931,10 +931,10 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
                 {
                     return false;
                 }
-                // Only addresses starting with "192.168." are accepted. After that prefix check,
-                // IPAddress.TryParse must also succeed. Null, blank and any exception all give
-                // false.
-                if (!str.StartsWith("192.168."))
+                // Only addresses starting with "192.168." (or this machine, 127.*) are accepted.
+                // After that prefix check, IPAddress.TryParse must also succeed. Null, blank and
+                // any exception all give false.
+                if (!str.StartsWith("192.168.") && !str.StartsWith("127."))
                 {
                     return false;
                 }

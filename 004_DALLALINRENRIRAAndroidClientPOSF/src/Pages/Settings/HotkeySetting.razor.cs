@@ -187,6 +187,22 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
             settleHookKeyItems = BusinessDataCache.Cache.HookKeyItems.FindAll(
                 t => t.Group == HookKeyGroupEnum.CHECKOUT.ToStr());
 
+            // 收银功能键：每个收银界面功能键一行（同结算方式），默认热键取功能键的快捷键，保存后收银界面按热键即执行该功能
+            foreach (var module in BusinessDataCache.Cache.Modules.Where(m => m.Area == ModuleArea.fixemain.ToString()).OrderBy(m => m.OrderNo))
+            {
+                if (cashierHookKeyItems.Exists(x => x.Module == module.KeyCode))
+                    continue;
+                cashierHookKeyItems.Add(new HookKeyItem()
+                {
+                    KeyCode = string.Empty,
+                    MenuType = HookKeyTypeEnum.菜单,
+                    Group = HookKeyGroupEnum.CASHIER.ToStr(),
+                    Module = module.KeyCode,
+                    Id = SnowFlakeUtil.GetIdStr(),
+                    DefaultKeyCode = module.Shortcut
+                });
+            }
+
             //结算方式数据
             var payTypes = BusinessDataCache.Cache.PayTypes;
             var tHookKeyItems = new List<HookKeyItem>();

@@ -12,9 +12,9 @@ public partial class MenuSetting
 
     protected override async Task OnInitializedAsync()
     {
-        // Only left-area modules are shown and sorted by OrderNo, then renumbered 0..n-1 and
+        // Only the cashier keys (area fixemain, the cashier page's key panel) are shown and sorted by OrderNo, then renumbered 0..n-1 and
         // saved, so OrderNo matches the list index that MoveLeft and MoveRight rely on.
-        _modules = DALLALIN.RENRIRA.Android.Business.BusinessDataCache.Cache.Modules.Where(t => t.Area == ModuleArea.Left.ToString()).OrderBy(t => t.OrderNo).ToList();
+        _modules = DALLALIN.RENRIRA.Android.Business.BusinessDataCache.Cache.Modules.Where(t => t.Area == ModuleArea.fixemain.ToString()).OrderBy(t => t.OrderNo).ToList();
         var index = 0;
         foreach (var m in _modules)
         {
@@ -58,7 +58,7 @@ public partial class MenuSetting
                 // Only the two swapped modules are saved; the list is then reloaded from the cache
                 // sorted by OrderNo, so the buttons show the new order.
                 await DALLALIN.RENRIRA.Android.Business.SettingBusiness.Instance.SaveModules(new[] { m2, m });
-                _modules = DALLALIN.RENRIRA.Android.Business.BusinessDataCache.Cache.Modules.Where(t => t.Area == ModuleArea.Left.ToString()).OrderBy(t => t.OrderNo).ToList();
+                _modules = DALLALIN.RENRIRA.Android.Business.BusinessDataCache.Cache.Modules.Where(t => t.Area == ModuleArea.fixemain.ToString()).OrderBy(t => t.OrderNo).ToList();
 
                 StateHasChanged();
             }
@@ -92,7 +92,7 @@ public partial class MenuSetting
                 all[m.OrderNo] = m;
 
                 await DALLALIN.RENRIRA.Android.Business.SettingBusiness.Instance.SaveModules(new[] { m2, m });
-                _modules = DALLALIN.RENRIRA.Android.Business.BusinessDataCache.Cache.Modules.Where(t => t.Area == ModuleArea.Left.ToString()).OrderBy(t => t.OrderNo).ToList();
+                _modules = DALLALIN.RENRIRA.Android.Business.BusinessDataCache.Cache.Modules.Where(t => t.Area == ModuleArea.fixemain.ToString()).OrderBy(t => t.OrderNo).ToList();
 
                 StateHasChanged();
             }

@@ -542,7 +542,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
             // sale.
             var printDataModelJson = JsonUtils.Deserialize<OrderItem>(json);
             //发送打印数据
-            var ret = await PrintHelper.PrintTestLabel(labelTempSign == "package_label_template" ? PrintTicketEnum.PackageLabel : PrintTicketEnum.WaterLabel, printDataModelJson, printTemplate);
+            var ret = await PrintHelper.PrintTestLabel(labelTempSign == "package_label_template" ? PrintTicketEnum.包装价签 : PrintTicketEnum.水吧贴杯签, printDataModelJson, printTemplate);
             if (!ret.Item1)
             {
                 await AlertDialog.ShowErrorMessage(ret.Item2);

@@ -1024,7 +1024,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Takeout
 
                         // Flags the ticket as a reprint.
                         order.RePrint = true;
-                        PrintHelper.PrintTakeoutOrderTicket(PrintTicketEnum.MTLocal, order, takeoutOrder);
+                        PrintHelper.PrintTakeoutOrderTicket(PrintTicketEnum.微信订单小票, order, takeoutOrder);
 
                         await AlertDialog.ShowInfoMessage("开始打印小票");
 
@@ -1048,7 +1048,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Takeout
                     }
 
                     order.RePrint = true;
-                    PrintHelper.PrintGroupbyOrderTicket(PrintTicketEnum.MTLocal, order, groupbyOrder);
+                    PrintHelper.PrintGroupbyOrderTicket(PrintTicketEnum.微信订单小票, order, groupbyOrder);
 
                     await AlertDialog.ShowInfoMessage("开始打印小票");
 

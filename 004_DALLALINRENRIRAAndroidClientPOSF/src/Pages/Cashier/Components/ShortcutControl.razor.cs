@@ -88,10 +88,10 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier.Components
             {
                 var moduleEntity = BuildNewModule(ModuleKeyCode.更多, "更多", null, null, BusinessConsts.ShortcutMaxCount);
                 fixeddataSource.Insert(BusinessConsts.ShortcutMaxCount - 1, moduleEntity);
-                // Find returns null when no module has the shortcutcls area, and that null is
-                // still inserted into the list.
+                // Find returns null when no module has the shortcutcls area; then nothing is inserted.
                 var shortcutClsEntity = _clonedataSource.Find(x => x.Area == ModuleArea.shortcutcls.ToString());
-                fixeddataSource.Insert(BusinessConsts.ShortcutMaxCount, shortcutClsEntity);
+                if (shortcutClsEntity != null)
+                    fixeddataSource.Insert(BusinessConsts.ShortcutMaxCount, shortcutClsEntity);
             }
 
             foreach (var entity in fixeddataSource)

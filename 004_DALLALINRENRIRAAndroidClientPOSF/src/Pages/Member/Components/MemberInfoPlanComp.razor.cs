@@ -221,11 +221,11 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member.Components
             {
                 await MemberExchangeGift();
             }
-            else if ((int)ModuleKeyCode.member_invest == module)
+            else if ((int)ModuleKeyCode.计次充值 == module)
             {
                 await TimesRecharge();
             }
-            else if ((int)ModuleKeyCode.member_retail == module)
+            else if ((int)ModuleKeyCode.计次消费 == module)
             {
                 await TimesConsume();
             }

@@ -18,7 +18,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings.Peripheral
         private bool enabled;
 
         /// <summary>
-        /// Choices come only from printers whose ticket type is GPrint, since the drawer is opened
+        /// Choices come only from receipt printers (Ticket_Receipt), since the drawer is opened
         /// through that printer.
         /// </summary>
         private IEnumerable<SelectedItem>? printItems;
@@ -31,7 +31,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings.Peripheral
         protected override async Task OnInitializedAsync()
         {
             printItems = BusinessDataCache.Cache.PrinterItems
-                .Where(t => t.TicketType == PrintTicketType.GPrint.ToString())
+                .Where(t => t.TicketType == PrintTicketType.Ticket_Receipt.ToString())
                 .Select(t => new SelectedItem() { Text = t.Name, Value = t.Id });
             enabled = BusinessDataCache.Cache.GlobalConfigBoolValue("cashboxEnable", false);
             var paramStr = BusinessDataCache.Cache.GlobalConfigStringValue("cashboxParameter");

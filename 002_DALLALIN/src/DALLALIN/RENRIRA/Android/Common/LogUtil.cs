@@ -5,7 +5,7 @@ using NLog.Targets;
 namespace DALLALIN.RENRIRA.Android.Common
 {
     /// <summary>
-    /// 日志（NLog），按天写入 {BaseDirectory}/logs/yyyy-MM-dd.log
+    /// 日志（NLog），按天写入 {BaseDirectory}/logs/yyyy-MM-dd.csv（日志文件页列出 .csv）
     /// </summary>
     public static class LogUtil
     {
@@ -45,7 +45,7 @@ namespace DALLALIN.RENRIRA.Android.Common
                         var config = new LoggingConfiguration();
                         var file = new FileTarget("file")
                         {
-                            FileName = Path.Combine(LogDirectory, "${shortdate}.log"),
+                            FileName = Path.Combine(LogDirectory, "${shortdate}.csv"),
                             Layout = "${longdate} [${level:uppercase=true}] ${message}${onexception:${newline}${exception:format=tostring}}",
                             Encoding = System.Text.Encoding.UTF8,
                             WriteBom = true, // 日志查看按 GBK 读，除非文件带 BOM
