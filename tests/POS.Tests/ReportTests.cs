@@ -91,11 +91,15 @@ public class ReportTests(PosApp app)
         s.Until(() => OrderBusiness.Instance.LoadUnFinishedOrder()?.Id == held.Id);
         s.Click("交班");
         s.Until(() => s.Main.Markup.Contains("订单未完成,不允许交班！"));
-        OrderBusiness.Instance.DeletePowerOffOrderFile();
+        OrderBusiness.Instance.CancelUnFinishedOrder();
         var shift = (await OrderBusiness.Instance.Query<ShiftLog>("select * from pos_shift_log where status=0")).Single();
         var pays = await OrderBusiness.Instance.Query<OrderPay>("select p.* from pos_order_pay p join pos_order o on p.orderId=o.id where o.shiftId=? and p.no='01'", shift.Id);
-        s.Click("交班");
-        s.Until(() => s.Main.Markup.Contains("收款对账") && s.Main.Markup.Contains($"<td>{pays.Sum(p => p.PaidAmount)}</td>"));
+        // pressed again while the refusal above is still closing (the press then does not open the dialog)
+        s.Until(() =>
+        {
+            if (!s.Main.Markup.Contains("收款对账")) { s.Click("交班"); Thread.Sleep(1000); }
+            return s.Main.Markup.Contains("收款对账") && s.Main.Markup.Contains($"<td>{pays.Sum(p => p.PaidAmount)}</td>");
+        });
         s.Click("确认交班");
         // a refund made in this shift (H2) is warned about before the shift is handed over
         s.Until(() => s.Nav.Uri.EndsWith("/login") || s.Main.Markup.Contains("是否继续交班？"));
