@@ -383,33 +383,44 @@ public class SettingsTests(PosApp app)
             if ((e.HasAttribute("blazor:onclick") ? e : e.QuerySelector("input[blazor\\:onclick]")) is { } target) { target.Click(); return; }
     }
 
-    [Fact]
-    public async Task J9_J10_a_network_printer_added_in_settings_receives_the_designed_receipt_test_print()
+    /// <summary>A network printer on this machine: its address, its listener and the bytes of the first print it receives.</summary>
+    static (string Ip, TcpListener Listener, Task<byte[]> Received) NetworkPrinter()
     {
-        await app.FirstRun;
         var ip = $"127.0.{Random.Shared.Next(1, 250)}.{Random.Shared.Next(2, 250)}";
         var listener = new TcpListener(IPAddress.Parse(ip), 9100);
         listener.Start();
-        var received = Task.Run(async () =>
+        return (ip, listener, Task.Run(async () =>
         {
             using var c = await listener.AcceptTcpClientAsync();
             var ms = new MemoryStream();
             await c.GetStream().CopyToAsync(ms);
             return ms.ToArray();
-        });
+        }));
+    }
+
+    /// <summary>Adds a network printer in settings (edit-printer) for one ticket; the page returns to the printer list.</summary>
+    static void AddNetworkPrinter(Screen s, string ip, string name, string ticket)
+    {
+        Go(s, "edit-printer");
+        s.Until(() => s.Main.Markup.Contains("打印机名称"));
+        Tick(s, "网口");
+        s.Until(() => s.Main.FindAll("input.ipv4-cell").Count == 4);
+        foreach (var (cell, part) in s.Main.FindAll("input.ipv4-cell").Zip(ip.Split('.'))) cell.Change(part);
+        s.Main.FindAll("label").First(l => l.TextContent.Trim() == "打印机名称：").ParentElement!.QuerySelector("input")!.Change(name);
+        Tick(s, ticket);
+        Press(s, "保存");
+        s.Until(() => s.Nav.Uri.EndsWith("/printer-manager"));
+    }
+
+    [Fact]
+    public async Task J9_J10_a_network_printer_added_in_settings_receives_the_designed_receipt_test_print()
+    {
+        await app.FirstRun;
+        var (ip, listener, received) = NetworkPrinter();
         try
         {
             using var s = app.Open();
-            Go(s, "edit-printer");
-            s.Until(() => s.Main.Markup.Contains("打印机名称"));
-            Tick(s, "网口");
-            s.Until(() => s.Main.FindAll("input.ipv4-cell").Count == 4);
-            var cells = s.Main.FindAll("input.ipv4-cell");
-            foreach (var (cell, part) in cells.Zip(ip.Split('.'))) cell.Change(part);
-            s.Main.FindAll("label").First(l => l.TextContent.Trim() == "打印机名称：").ParentElement!.QuerySelector("input")!.Change("前台");
-            Tick(s, "结账单");
-            Press(s, "保存");
-            s.Until(() => s.Nav.Uri.EndsWith("/printer-manager"));
+            AddNetworkPrinter(s, ip, "前台", "结账单");
             var printer = (await WorkerBusiness.Instance.Query<PrinterItem>("select * from pos_printer_item where name = ?", "前台")).Single();
             Assert.Equal(ip, printer.IpAddress);
             Assert.Contains(await WorkerBusiness.Instance.Query<PrinterTicket>("select * from pos_printer_ticket"), t => t.PrintTicket == "结账单");
@@ -428,28 +439,11 @@ public class SettingsTests(PosApp app)
     public async Task J9_D5_a_printer_set_for_card_recharges_prints_the_recharge_receipt()
     {
         await app.FirstRun;
-        var ip = $"127.0.{Random.Shared.Next(1, 250)}.{Random.Shared.Next(2, 250)}";
-        var listener = new TcpListener(IPAddress.Parse(ip), 9100);
-        listener.Start();
-        var received = Task.Run(async () =>
-        {
-            using var c = await listener.AcceptTcpClientAsync();
-            var ms = new MemoryStream();
-            await c.GetStream().CopyToAsync(ms);
-            return ms.ToArray();
-        });
+        var (ip, listener, received) = NetworkPrinter();
         try
         {
             using var s = app.Open();
-            Go(s, "edit-printer");
-            s.Until(() => s.Main.Markup.Contains("打印机名称"));
-            Tick(s, "网口");
-            s.Until(() => s.Main.FindAll("input.ipv4-cell").Count == 4);
-            foreach (var (cell, part) in s.Main.FindAll("input.ipv4-cell").Zip(ip.Split('.'))) cell.Change(part);
-            s.Main.FindAll("label").First(l => l.TextContent.Trim() == "打印机名称：").ParentElement!.QuerySelector("input")!.Change("充值");
-            Tick(s, "会员卡充值");
-            Press(s, "保存");
-            s.Until(() => s.Nav.Uri.EndsWith("/printer-manager"));
+            AddNetworkPrinter(s, ip, "充值", "会员卡充值");
             s.Nav.NavigateTo("/member-index");
             s.Until(() => s.Main.Markup.Contains("新增会员"));
             foreach (var d in "8800001")
