@@ -149,7 +149,6 @@ namespace DALLALIN.RENRIRA.Android.Model
     Cut = 902,
     Gift = 903,
     Stockout = 904,
-    StockIn = 905,
     existing = 906,
 
 	}

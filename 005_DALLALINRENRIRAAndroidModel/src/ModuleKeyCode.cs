@@ -1017,5 +1017,6 @@ public enum ModuleKeyCode
     CashierPlusQty = 1349,
     CashierMinusQty = 1350,
     CashierDelItem = 1351,
+    商品标签 = 1352,
 
 }

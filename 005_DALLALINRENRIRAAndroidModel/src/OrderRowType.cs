@@ -12,7 +12,7 @@ public enum OrderRowType
     // 调用方使用的名称（同值别名或新值）
     Normal = 普通,
     Ordinary = 普通,
-    Product = 普通,
+    Product = 捆绑明,
     Goods = 普通,
     SalesItem = 普通,
     AmountSale = 普通,

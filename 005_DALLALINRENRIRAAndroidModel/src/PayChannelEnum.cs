@@ -34,6 +34,6 @@ public enum PayChannelEnum
     会员卡 = 会员卡消费,
     MemberCard = 会员卡消费,
     银豹 = 900,
-    百富ScanPayV3 = 901,
+    百富ScanPayV3 = 聚好付, // 扫码支付弹窗(ScanPayDialogComp)经聚好付网关收款，退款按聚好付通道原路退回
 
 }

@@ -4,6 +4,8 @@
 // or MD5 hex of that string + "&key=" + aes_secret.
 // Reply: {resp_code, resp_msg, result_code, result_msg, order_no, ..., sign} signed the MD5 way with aes_secret.
 // Payment codes are the seed's payer wallets (payPayers); pay_way 1 = WeChat, 2 = Alipay, 3 = UnionPay.
+// A payer with confirmSeconds must type the wallet password: the trade stays USERPAYING (nothing charged) until a QueryOrder
+// at least confirmSeconds after the scan, which charges the wallet then (PYSUCCESS, or PYFAILED when the balance is short).
 using System.Security.Cryptography;
 using System.Text;
 using Newtonsoft.Json.Linq;
@@ -55,7 +57,7 @@ public class Gateway(Backend backend)
             var reply = op switch
             {
                 "BarcodePay" => Pay(req),
-                "QueryOrder" => Order(req.S("out_trade_no")) is { } o ? Result(o, "merchant_code", "out_trade_no", "order_no", "pay_time", "status", "amount", "pay_way") : Refuse("订单不存在"),
+                "QueryOrder" => Order(req.S("out_trade_no")) is { } o ? Result(Confirm(o), "merchant_code", "out_trade_no", "order_no", "pay_time", "status", "amount", "pay_way") : Refuse("订单不存在"),
                 "Refund" => Refund(req),
                 "QueryRefundOrder" => backend.Col("payRefunds").Rows().FirstOrDefault(x => x.Is("out_refund_no", req.S("out_refund_no"))) is { } rf
                     ? Result(rf, "status", "order_no", "out_trade_no", "refund_no", "out_refund_no", "refund_amount", "total_amount", "refund_time") : Refuse("退款单不存在"),
@@ -88,15 +90,30 @@ public class Gateway(Backend backend)
         var payer = backend.Col("payPayers").Rows().FirstOrDefault(p => p.Is("authCode", code));
         if (payer == null) return Refuse("付款码无效或已过期,请刷新后重试", new JObject { ["out_trade_no"] = no, ["status"] = "PYFAILED" });
         var ok = payer.M("balance") >= amount;
+        var waiting = ok && payer.M("confirmSeconds") > 0;
         var rec = new JObject
         {
             ["order_no"] = "G" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + Random.Shared.Next(100, 999), ["out_trade_no"] = no, ["merchant_code"] = req["merchant_code"], ["amount"] = amount,
-            ["auth_code"] = code, ["pay_way"] = PayWay(code), ["pay_time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), ["status"] = ok ? "PYSUCCESS" : "PYFAILED", ["refunded"] = 0
+            ["auth_code"] = code, ["pay_way"] = PayWay(code), ["pay_time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), ["status"] = waiting ? "USERPAYING" : ok ? "PYSUCCESS" : "PYFAILED", ["refunded"] = 0,
+            ["confirm_at"] = waiting ? DateTime.Now.AddSeconds((double)payer.M("confirmSeconds")).Ticks : 0
         };
         backend.Col("payments").Add(rec);
         if (!ok) return Refuse("余额不足", Result(rec, "out_trade_no", "order_no", "status"));
+        if (waiting) { var r = Result(rec, "out_trade_no", "order_no", "status"); r["result_msg"] = "用户支付中,需要输入密码"; return r; }
         payer["balance"] = payer.M("balance") - amount;
         return Result(rec, "out_trade_no", "order_no", "status");
+    }
+
+    /// <summary>A trade waiting for the payer's password is settled once the payer has had confirmSeconds to type it.</summary>
+    JObject Confirm(JObject o)
+    {
+        if (o.S("status") != "USERPAYING" || DateTime.Now.Ticks < (long)o.M("confirm_at")) return o;
+        var payer = backend.Col("payPayers").Rows().First(p => p.Is("authCode", o.S("auth_code")));
+        var ok = payer.M("balance") >= o.M("amount");
+        if (ok) payer["balance"] = payer.M("balance") - o.M("amount");
+        o["status"] = ok ? "PYSUCCESS" : "PYFAILED";
+        o["pay_time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+        return o;
     }
 
     JObject Refund(JObject req)

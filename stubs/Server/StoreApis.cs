@@ -162,7 +162,8 @@ public partial class Backend
             ((JArray)(d["clientIds"] ??= new JArray())).Add(r.S("id"));
             return new JObject { ["status"] = "1", ["msg"] = "", ["serverId"] = d.S("id"), ["depositNo"] = d.S("depositNo") };
         };
-        IEnumerable<JObject> Deposits(Req r) => Col("deposits").Rows().Where(d => Visible(r, d) && Has(d, r.S("depositNo"), "depositNo") && Has(d, r.S("mobile"), "mobile")
+        // a member takes deposited goods back in any store of the tenant (cross-store pickup): the pickup page always searches by deposit number, mobile or card
+        IEnumerable<JObject> Deposits(Req r) => Col("deposits").Rows().Where(d => d.Is("tenantId", r.TenantId) && Has(d, r.S("depositNo"), "depositNo") && Has(d, r.S("mobile"), "mobile")
             && Has(d, r.S("cardNo"), "cardNo") && Has(d, r.S("cardfaceNo"), "cardfaceNo") && Has(d, r.S("tradeNo"), "clientTradeNo"));
         api["deposit.product.list"] = r => Page(r, Deposits(r).Where(d => d["items"].Rows().Any(i => i.M("depositQuantity") > i.M("receiveQuantity"))));
         api["deposit.product.detail"] = r => Page(r, Deposits(r).SelectMany(d => d["items"].Rows().Select(i =>
@@ -214,6 +215,7 @@ public partial class Backend
                     var o = (JObject)p.DeepClone();
                     o["dStoreName"] = Col("stores").Rows().FirstOrDefault(s => s.Is("id", p.S("depositStoreId")))?["name"];
                     o["storeName"] = Col("stores").Rows().FirstOrDefault(s => s.Is("id", p.S("storeId")))?["name"];
+                    o["unitName"] = Col("units").Rows().FirstOrDefault(u => u.Is("id", Col("products").Rows().FirstOrDefault(x => x.Is("id", p.S("productId")))?.S("unitId")))?["name"];
                     return o;
                 }));
         // stock

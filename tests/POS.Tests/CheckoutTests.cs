@@ -255,4 +255,143 @@ public class CheckoutTests(PosApp app)
         Assert.Equal(1.62m, Saved(s, before, "01").ReceivableAmount);
         Assert.Empty((await MemberBusiness.Instance.ElecCouponList("90002", "EC0002", 1, 1, 10)).list);
     }
+
+    [Fact]
+    public async Task C14_a_payer_typing_a_password_keeps_the_till_waiting_until_the_query_finds_it_paid()
+    {
+        var (s, before) = await Checkout();
+        PayCode(s, "135555555555555555");
+        s.Until(() => s.Main.Markup.Contains("请等待支付结果"));
+        var order = Saved(s, before, "05");
+        var log = (await OnLinePayLogBusiness.Instance.QueryPayLogRecord(OnLinePayBusTypeEnum.Sale, order.TradeNo)).Single();
+        Assert.Equal(OnLinePayPayStatusEnum.成功, log.PayStatus);
+    }
+
+    /// <summary>A whole-order button of the checkout dialog (折扣 / 议价): its dialog's keypad takes the value, then 确认.</summary>
+    static void OrderDeal(Screen s, string button, string title, string value)
+    {
+        Modal(s, "结账").QuerySelectorAll("button").First(x => x.TextContent.Trim().StartsWith(button)).Click();
+        s.Until(() => s.Main.FindAll(".modal-title").Any(t => t.TextContent.Trim() == title));
+        foreach (var c in value) Press(Modal(s, title), c.ToString());
+        Press(Modal(s, title), "确认(Enter)");
+        s.Until(() => s.Main.FindAll(".modal-dialog").Count == 1);
+    }
+
+    [Fact]
+    public async Task C11_whole_order_discount_then_bargain_set_the_amount_due_and_the_sale_keeps_them()
+    {
+        var (s, before) = await Checkout();
+        OrderDeal(s, "折扣", "整单折扣", "90");
+        s.Until(() => Modal(s, "结账").TextContent.Contains("应收金额：1.80"));
+        OrderDeal(s, "议价", "整单议价", "1.7");
+        s.Until(() => Modal(s, "结账").TextContent.Contains("应收金额：1.70"));
+        Press(Modal(s, "结账"), "完成");
+        var order = Saved(s, before, "01");
+        Assert.Equal((2.00m, 0.30m, 1.70m), (order.Amount, order.DiscountAmount, order.ReceivableAmount));
+        Assert.Equal([1.70m], Pays(order).Select(p => p.PaidAmount));
+    }
+
+    [Fact]
+    public async Task C12_a_cart_of_50_yuan_and_6_items_takes_both_whole_order_plans_five_off_and_a_chosen_free_gift()
+    {
+        var (s, before) = await Checkout();
+        Modal(s, "结账").QuerySelector(".btn-close").Click();
+        s.Until(() => s.Main.FindAll(".modal-dialog").Count == 0);
+        for (var i = 0; i < 6; i++) { Thread.Sleep(200); s.Click("吐司面包"); }
+        s.Main.Find(".checkout-key").MouseDown();
+        s.Until(() => s.Main.Markup.Contains("满送-全场-买满50元减5元") && s.Main.Markup.Contains("满送-全场-买满6个商品送赠品"));
+        Modal(s, "促销方案").QuerySelectorAll(".promotion-item")[1].Click();
+        Press(Modal(s, "促销方案"), "确定");
+        s.Until(() => s.Main.Markup.Contains("选择赠品"));
+        // the page script ticks a checkbox: it calls the component's [JSInvokable] handler that Checkbox's init handed it
+        var box = Modal(s, "选择赠品").QuerySelectorAll("tr").First(r => r.TextContent.Contains("矿泉水550ml")).QuerySelector("input");
+        var ctx = (BunitContext)typeof(Screen).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .First(f => f.FieldType == typeof(BunitContext)).GetValue(s);
+        var a = ctx.JSInterop.Invocations["init"].Last(x => x.Arguments.Count == 3 && x.Arguments[0] as string == box.Id).Arguments;
+        var checkbox = a[1].GetType().GetProperty("Value").GetValue(a[1]);
+        var click = checkbox.GetType().GetMethod((string)a[2]);
+        s.Main.InvokeAsync(async () => await (dynamic)click.Invoke(checkbox, new object[click.GetParameters().Length])).Wait();
+        Press(Modal(s, "选择赠品"), "确定(Enter)");
+        s.Until(() => s.Main.FindAll(".modal-dialog").Count == 1 && Modal(s, "结账").TextContent.Contains("矿泉水550ml"));
+        Press(Modal(s, "结账"), "完成");
+        var order = Saved(s, before, "01");
+        Assert.Equal(56.40m, order.ReceivableAmount);
+        var gift = (await OrderBusiness.Instance.Query<OrderItem>("select * from pos_order_item where orderId=? and giftQuantity=1", order.Id)).Single();
+        Assert.Equal(("71002", "满6件送赠品"), (gift.SpecId, gift.GiftReason));
+        Assert.Contains(await OrderBusiness.Instance.Query<PromotionOrder>("select * from pos_order_promotion where orderId=?", order.Id), p => p.PromotionSn == "PR0004" && p.DiscountAmount == 5m);
+    }
+
+    [Fact]
+    public async Task Hotkey_set_for_union_pay_in_the_settings_opens_it_in_the_checkout_dialog()
+    {
+        await app.FirstRun;
+        // the last test's screen goes first: the settings page's dialogs (its save runs in a loading dialog) open on this one
+        screen?.Dispose();
+        screen = null;
+        using (var set = app.Open())
+        {
+            set.Until(() => set.Nav.Uri.EndsWith("/index"));
+            set.Nav.NavigateTo("setting-hotkey");
+            set.Until(() => set.Main.FindAll("tr").Any(r => r.TextContent.StartsWith("云闪付")));
+            set.Main.FindAll("tr").First(r => r.TextContent.StartsWith("云闪付")).Click();
+            set.Main.FindAll("tr").First(r => r.TextContent.StartsWith("云闪付")).KeyUp(new Microsoft.AspNetCore.Components.Web.KeyboardEventArgs { Key = "F8" });
+            set.Click("保存");
+            set.Until(() => BusinessDataCache.Cache.HookKeyItems.Any(h => h.Module == "云闪付" && h.KeyCode == "F8"));
+        }
+        var (s, before) = await Checkout();
+        foreach (var action in new[] { Android.Views.KeyEventActions.Down, Android.Views.KeyEventActions.Up })
+            app.Host.Activity.DispatchKeyEvent(new Android.Views.KeyEvent(action, Android.Views.Keycode.F8));
+        s.Until(() => s.Main.FindAll(".modal-title").Any(t => t.TextContent == "扫码支付"));
+        Modal(s, "扫码支付").QuerySelector(".btn-close").Click();
+        s.Until(() => s.Main.FindAll(".modal-dialog").Count == 1);
+        Press(Modal(s, "结账"), "完成");
+        Saved(s, before, "01");
+    }
+
+    /// <summary>Clicks the element showing this text, or the nearest one around it that takes a click (a radio, a tab, a list item).</summary>
+    static void Tap(Screen s, string text) => s.Until(() =>
+    {
+        for (var e = s.Main.FindAll("*").LastOrDefault(x => x.TextContent.Trim() == text); e != null; e = e.ParentElement)
+            if ((e.HasAttribute("blazor:onclick") ? e : e.QuerySelector("[blazor\\:onclick]")) is { } target) { target.Click(); return true; }
+        return false;
+    });
+
+    [Fact]
+    public async Task B23_the_checkout_dialogs_cash_drawer_key_pulses_the_drawer_through_the_receipt_printer()
+    {
+        await app.FirstRun;
+        var drawer = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Parse("127.0.71.9"), 9100);
+        drawer.Start();
+        var pulse = drawer.AcceptTcpClientAsync().ContinueWith(c => { var m = new MemoryStream(); c.Result.GetStream().CopyTo(m); return m.ToArray(); });
+        screen?.Dispose();
+        screen = null;
+        using (var set = app.Open())
+        {
+            // a network receipt printer, and the drawer set to open through it
+            set.Until(() => set.Nav.Uri.EndsWith("/index"));
+            set.Nav.NavigateTo("edit-printer");
+            set.Until(() => set.Main.Markup.Contains("打印机名称"));
+            Tap(set, "网口");
+            set.Until(() => set.Main.FindAll("input.ipv4-cell").Count == 4);
+            foreach (var (cell, part) in set.Main.FindAll("input.ipv4-cell").Zip("127.0.71.9".Split('.'))) cell.Change(part);
+            set.Main.FindAll("label").First(l => l.TextContent.Trim() == "打印机名称：").ParentElement!.QuerySelector("input")!.Change("钱箱打印机");
+            set.Click("保存");
+            set.Until(() => set.Nav.Uri.EndsWith("/printer-manager"));
+            set.Nav.NavigateTo("setting-peripheral-index");
+            Tap(set, "钱箱");
+            set.Until(() => set.Main.FindComponents<BootstrapBlazor.Components.Switch>().Count == 1);
+            set.Main.InvokeAsync(() => set.Main.FindComponent<BootstrapBlazor.Components.Switch>().Instance.ValueChanged.InvokeAsync(true)).Wait();
+            Tap(set, "钱箱打印机");
+            set.Click("保存");
+            set.Until(() => BusinessDataCache.Cache.GlobalConfigBoolValue("cashboxEnable", false));
+        }
+        var (s, before) = await Checkout();
+        Modal(s, "结账").QuerySelectorAll("button").First(x => x.TextContent.Trim().StartsWith("开钱箱")).Click();
+        // ESC p: the printer pulses the drawer
+        Assert.Contains("\u001bp", System.Text.Encoding.ASCII.GetString(await pulse.WaitAsync(TimeSpan.FromSeconds(30))));
+        drawer.Stop();
+        await BusinessDataCache.Cache.SaveConfig("cashbox", "cashboxEnable", "0");
+        Press(Modal(s, "结账"), "完成");
+        Saved(s, before, "01");
+    }
 }

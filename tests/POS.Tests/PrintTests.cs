@@ -328,4 +328,66 @@ public class PrintTests(PosApp app)
         PrintHelper.AdaptiveLayout(one, 48);
         Assert.Equal((10, PrintItemAlign.Left, true), (one[0].Width, one[0].Align, one[0].NewLine));
     }
+
+    [Fact]
+    public async Task K7_the_AI_module_stays_unactivated_and_offers_no_learned_data_to_clear()
+    {
+        await app.FirstRun;
+        await BusinessDataCache.Cache.SaveConfig("aiIndentifyGroup", "aiIndentifyenabled", "1");
+        using var s = app.Open();
+        Go(s, "setting-peripheral-index");
+        s.Until(() => s.Main.Markup.Contains("外设配置"));
+        Tap(s, "AI识别");
+        s.Until(() => s.Main.Markup.Contains("未激活"));
+        Assert.DoesNotContain("清除学习数据", s.Main.Markup);
+        await BusinessDataCache.Cache.SaveConfig("aiIndentifyGroup", "aiIndentifyenabled", "0");
+    }
+
+    [Fact]
+    public async Task B25_a_pre_pack_label_prints_on_the_label_printer_when_a_weighed_line_is_added()
+    {
+        await app.FirstRun;
+        using var printer = new Device(9100);
+        using var s = app.Open();
+        Go(s, "edit-printer");
+        s.Until(() => s.Main.Markup.Contains("打印机名称"));
+        Tap(s, "标签");
+        Tap(s, "网口");
+        s.Until(() => s.Main.FindAll("input.ipv4-cell").Count == 4);
+        TypeIp(s, printer.Ip);
+        Retry(s, () => s.Main.FindAll("label").First(l => l.TextContent.Trim() == "打印机名称：").ParentElement!.QuerySelector("input")!.Change("包装签"));
+        Retry(s, () =>
+        {
+            var box = s.Main.FindComponents<Checkbox<bool>>().First(c => c.Instance.DisplayText == "包装价签（点单即打印）");
+            s.Main.InvokeAsync(() => box.Instance.SetState(CheckboxState.Checked)).Wait();
+        });
+        Press(s, "保存");
+        s.Until(() => s.Nav.Uri.EndsWith("/printer-manager"));
+        s.Nav.NavigateTo("setting-ticketforlabel");
+        s.Until(() => s.Main.Markup.Contains("标签规格"));
+        TickRow(s, "品名");
+        TickRow(s, "价格");
+        Press(s, "保存");
+        s.Until(() => s.Main.Markup.Contains("保存成功"));
+
+        // the scale barcode of 1.25 kg of apples (a product marked for labels) is scanned on the cashier page
+        s.Nav.NavigateTo("index");
+        s.Until(() => s.Main.FindAll(".shortcut-item").Count > 0);
+        foreach (var e in Android.Views.KeyCharacterMap.Load(Android.Views.KeyCharacterMap.VirtualKeyboard).GetEvents("2200005012505\n".ToCharArray()))
+            app.Host.Activity.DispatchKeyEvent(e);
+        s.Until(() => printer.Text.Contains("\"红富士苹果\""));
+        // the line's price: the seed's promotion price of the apple
+        Assert.Contains("价格:11.52", printer.Text);
+        // the cashier's 标签 key (under 更多 here) takes the selected line to the label print page at the line's price
+        Retry(s, () => s.Main.FindAll(".shortcut-item").First(x => x.TextContent.Trim() == "更多").MouseDown());
+        Retry(s, () => s.Main.FindAll(".item").First(x => x.TextContent == "标签").Click());
+        s.Until(() => s.Nav.Uri.EndsWith("/priceticket-index") && s.Main.Markup.Contains("红富士苹果(默认)"));
+        Assert.Matches("红富士苹果[\\s\\S]*11.52", s.Main.Markup);
+        s.Nav.NavigateTo("index");
+        s.Until(() => s.Main.FindAll(".shortcut-item").Count > 0);
+        TicketForPricePrintItem.SelectedProductCache.RemoveAll(p => p.Name == "红富士苹果");
+        Retry(s, () => s.Main.FindAll(".shortcut-item").First(x => x.TextContent.Trim() == "消单").MouseDown());
+        Press(s, "确认");
+        s.Until(() => s.Main.FindAll(".cart-item-wrap").Count == 0);
+    }
 }

@@ -1,3 +1,4 @@
+using IElement = AngleSharp.Dom.IElement;
 using Bunit;
 using DALLALIN.RENRIRA.Android.Business;
 using DALLALIN.RENRIRA.Android.Model;
@@ -44,7 +45,8 @@ public class ReportTests(PosApp app)
         var today = new ReportSaleSummaryStoreParam { begin = DateTime.Today, end = DateTime.Today.AddDays(1).AddSeconds(-1) };
         var store = (await ReportBusiness.Instance.QueryReportSaleSummaryStore(1, 30, today)).Single();
         var items = await OrderBusiness.Instance.Query<OrderItem>("select * from pos_order_item");
-        Assert.Equal(items.Sum(i => i.TotalReceivableAmonut), store.totalReceivableAmount);
+        // sales and refunds (H2) are summed apart, then together
+        Assert.Equal((items.Where(i => i.Quantity >= 0).Sum(i => i.TotalReceivableAmonut), items.Sum(i => i.TotalReceivableAmonut)), (store.totalReceivableAmount, store.subAmount));
         Assert.Equal(store.quantity + store.giftQuantity + store.returnQuantity, store.subQuantity);
         var brands = await ReportBusiness.Instance.QueryReportSaleSummaryBrand(1, 30, new ReportSaleSummaryBrandParam { begin = today.begin, end = today.end });
         Assert.Equal(store.totalReceivableAmount, brands.Item3.totalReceivableAmount);
@@ -185,13 +187,35 @@ public class ReportTests(PosApp app)
     {
         await app.FirstRun;
         using var s = app.Open();
+        Pick(s, "D0001");
+        s.Nav.NavigateTo("report-deposit-index");
+        s.Until(() => s.Main.Markup.Contains("取货记录"));
+        s.Click("取货记录");
+        s.Until(() => s.Main.FindAll("tr").Any(r => r.TextContent.Contains("D0001") && r.TextContent.Contains("可乐330ml")));
+        s.Nav.NavigateTo("index");
+    }
+
+    [Fact]
+    public async Task H9_goods_deposited_in_the_second_store_and_taken_here_are_listed_as_a_cross_store_pickup()
+    {
+        await app.FirstRun;
+        using var s = app.Open();
+        Pick(s, "D0002");
+        s.Nav.NavigateTo("report-deposit-crosspick");
+        s.Until(() => s.Main.FindAll("tr").Any(r => r.QuerySelectorAll("td").Select(td => td.TextContent).Skip(1).Take(3).SequenceEqual(["示例二店", "示例一店", "D0002"]) && r.TextContent.Contains("薯片70g袋6")));
+        s.Nav.NavigateTo("index");
+    }
+
+    /// <summary>F2: the member's deposit of the given number found by the member's mobile, all of it taken back after the member's password.</summary>
+    static void Pick(Screen s, string depositNo)
+    {
         s.Until(() => s.Nav.Uri.EndsWith("/index"));
         More(s, "寄存取货");
         s.Until(() => s.Main.FindAll("input[placeholder='订单号、寄存单号、手机号']").Count == 1);
         s.Main.Find("input[placeholder='订单号、寄存单号、手机号']").Change("13800000001");
         s.Click("搜索");
-        s.Until(() => s.Main.FindAll("tr").Any(r => r.TextContent.Contains("D0001")));
-        s.Main.FindAll("tr").First(r => r.TextContent.Contains("D0001")).Click();
+        s.Until(() => s.Main.FindAll("tr").Any(r => r.TextContent.Contains(depositNo)));
+        s.Main.FindAll("tr").First(r => r.TextContent.Contains(depositNo)).Click();
         s.Until(() => s.Main.FindAll(".modal-dialog input[type=checkbox]").Count == 1);
         Tick(s);
         s.Until(() => !s.Main.FindAll("button").Single(b => b.TextContent.Trim() == "取货").HasAttribute("disabled"));
@@ -203,11 +227,6 @@ public class ReportTests(PosApp app)
         s.Click("确认(Enter)");
         s.Until(() => s.Main.Markup.Contains("取货成功"));
         s.Click("退出");
-        s.Nav.NavigateTo("report-deposit-index");
-        s.Until(() => s.Main.Markup.Contains("取货记录"));
-        s.Click("取货记录");
-        s.Until(() => s.Main.FindAll("tr").Any(r => r.TextContent.Contains("D0001") && r.TextContent.Contains("可乐330ml")));
-        s.Nav.NavigateTo("index");
     }
 
     [Fact]
@@ -273,12 +292,21 @@ public class ReportTests(PosApp app)
         var sale = await CashSale(("薯片70g", 2), ("可乐330ml", 1));
         using var s = app.Open();
         s.Until(() => s.Main.FindAll(".side-item").Count > 0);
+        var refund = Refund(s, sale, 2);
+        var pays = await OrderBusiness.Instance.Query<OrderPay>("select * from pos_order_pay where orderId=?", refund.Id);
+        Assert.Equal(-sale.ReceivableAmount, pays.Sum(p => p.PaidAmount));
+        s.Nav.NavigateTo("index");
+    }
+
+    /// <summary>The whole sale refunded from the sales list (H1 -> RefundOrderDialog); the refund as saved and uploaded.</summary>
+    static OrderObject Refund(Screen s, OrderObject sale, int lines)
+    {
         s.Nav.NavigateTo("report-salelist");
         s.Until(() => s.Main.FindAll("tr").Any(r => r.TextContent.Contains(sale.TradeNo)));
         s.Main.FindAll("tr").First(r => r.TextContent.Contains(sale.TradeNo)).Click();
         s.Until(() => s.Main.FindAll("tr.selected").Any(r => r.TextContent.Contains(sale.TradeNo)));
         s.Main.FindAll("button").First(b => b.TextContent.StartsWith("退单(")).Click();
-        s.Until(() => s.Main.FindAll(".modal-dialog input[type=checkbox]").Count == 2);
+        s.Until(() => s.Main.FindAll(".modal-dialog input[type=checkbox]").Count == lines);
         foreach (var id in s.Main.FindAll(".modal-dialog input[type=checkbox]").Select(x => x.Id).ToList())
         {
             var box = s.Main.FindComponents<BootstrapBlazor.Components.Checkbox<bool>>().First(c => c.Instance.Id == id);
@@ -291,8 +319,123 @@ public class ReportTests(PosApp app)
         OrderObject refund = null;
         s.Until(() => (refund = OrderBusiness.Instance.Query<OrderObject>("select * from pos_order where orgTradeNo=?", sale.TradeNo).Result.SingleOrDefault()) is { UploadStatus: 1 }, 60);
         Assert.Equal(OrderStatus.Refund, refund.OrderStatus);
+        return refund;
+    }
+
+    static IElement Modal(Screen s, string title) => s.Main.FindAll(".modal-dialog").Last(m => m.QuerySelector(".modal-title")?.TextContent.Trim() == title);
+
+    /// <summary>A key of the dialog of the given title, at a cashier's pace (keys closer than 50 ms count as the scanner's).</summary>
+    static void Press(Screen s, string title, string key)
+    {
+        Thread.Sleep(120);
+        Modal(s, title).QuerySelectorAll("div, button").Last(x => x.TextContent.Trim() == key).Click();
+    }
+
+    /// <summary>Keys of the checkout dialog, with the amount typed before a pay-mode tile.</summary>
+    static void Keys(Screen s, string keys, string tile = null)
+    {
+        foreach (var k in keys.Split(' ', StringSplitOptions.RemoveEmptyEntries)) Press(s, "结账", k);
+        if (tile != null) Modal(s, "结账").QuerySelectorAll(".pay-method-item").First(x => x.TextContent.Trim() == tile).Click();
+    }
+
+    /// <summary>A sale of bottles of water on the cashier page (the member bound when given), paid in the checkout dialog by pay; the sale as saved and uploaded.</summary>
+    async Task<OrderObject> Sale(Screen s, int bottles, string member, Action pay)
+    {
+        await app.FirstRun;
+        // the page script's count of shortcut keys: 30 keep the 结账 key on the panel (as in CheckoutTests)
+        ((BunitContext)typeof(Screen).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .First(f => f.FieldType == typeof(BunitContext)).GetValue(s)).JSInterop.Setup<int>("getShortcutMaxCount").SetResult(30);
+        s.Nav.NavigateTo("/report-index");
+        s.Nav.NavigateTo("/index");
+        s.Until(() => s.Main.FindAll(".shortcut-item").Count > 0);
+        var before = (await OrderBusiness.Instance.Query<OrderObject>("select * from pos_order")).Select(o => o.Id).ToHashSet();
+        for (var i = 0; i < bottles; i++) { s.Click("矿泉水550ml"); Thread.Sleep(300); }
+        s.Until(() => s.Main.FindAll(".cart-item-wrap").Count > 0);
+        if (member != null)
+        {
+            s.Main.FindAll(".shortcut-item").First(x => x.TextContent.Trim() == "会员").MouseDown();
+            s.Until(() => s.Main.Markup.Contains("会员身份认证"));
+            foreach (var c in member) Press(s, "会员身份认证", c.ToString());
+            Press(s, "会员身份认证", "确认(Enter)");
+            s.Until(() => s.Main.Markup.Contains("会员优惠") && s.Main.FindAll(".modal-dialog").Count == 0);
+        }
+        s.Main.Find(".checkout-key").MouseDown();
+        s.Until(() => s.Main.Markup.Contains("应收：") && s.Main.FindAll(".pay-method-item").Count > 0);
+        pay();
+        OrderObject order = null;
+        s.Until(() => (order = OrderBusiness.Instance.Query<OrderObject>("select * from pos_order").Result.FirstOrDefault(o => !before.Contains(o.Id)))
+            is { UploadStatus: 1 } && s.Main.FindAll(".modal-dialog").Count == 0, 60);
+        return order;
+    }
+
+    [Fact]
+    public async Task H2_a_sale_paid_by_the_members_wallet_card_and_points_refunded_gives_each_back_on_the_server()
+    {
+        await app.FirstRun;
+        var m = await MemberBusiness.Instance.GetMember("8800001");
+        using var s = app.Open();
+        // three bottles at the member price (5.40): the wallet's balance, 2.00 from the card, the rest in points
+        var sale = await Sale(s, 3, "8800001", () =>
+        {
+            Keys(s, "清空 1", "会员零钱");
+            s.Until(() => s.Main.Markup.Contains("零钱余额"));
+            Press(s, "会员零钱", "确定(Enter)");
+            s.Until(() => s.Main.FindAll(".modal-dialog").Count == 1);
+            Keys(s, "清空 2", "储值卡");
+            s.Until(() => s.Main.FindAll(".modal-dialog").Count == 2 && Modal(s, "会员卡支付").TextContent.Contains("张三"));
+            Modal(s, "会员卡支付").QuerySelector("input[type=password]").Change("123456");
+            Press(s, "会员卡支付", "确定(Enter)");
+            s.Until(() => s.Main.FindAll(".modal-dialog").Count == 1);
+            Keys(s, "清空", "积分付款");
+            s.Until(() => s.Main.FindAll(".modal-dialog").Count == 2);
+            Modal(s, "积分支付").QuerySelector("input[type=password]").Change("123456");
+            Press(s, "积分支付", "确定(Enter)");
+            s.Until(() => s.Main.FindAll(".modal-dialog").Count == 1);
+            Keys(s, "完成");
+        });
+        var paid = await OrderBusiness.Instance.Query<OrderPay>("select * from pos_order_pay where orderId=? order by orderNo", sale.Id);
+        Assert.Equal(["11", "02", "08"], paid.Select(p => p.No));
+        var charged = await MemberBusiness.Instance.GetMember("8800001");
+        Assert.Equal((m.SmallChangeAmount - paid[0].PaidAmount, m.DefaultCard.TotalAmount - paid[1].PaidAmount, m.TotalPoint - paid[2].CardChangePoint),
+            (charged.SmallChangeAmount, charged.DefaultCard.TotalAmount, charged.TotalPoint));
+        var refund = Refund(s, sale, 1);
+        var back = await MemberBusiness.Instance.GetMember("8800001");
+        Assert.Equal((m.SmallChangeAmount, m.DefaultCard.TotalAmount, m.TotalPoint), (back.SmallChangeAmount, back.DefaultCard.TotalAmount, back.TotalPoint));
         var pays = await OrderBusiness.Instance.Query<OrderPay>("select * from pos_order_pay where orderId=?", refund.Id);
         Assert.Equal(-sale.ReceivableAmount, pays.Sum(p => p.PaidAmount));
+        s.Nav.NavigateTo("index");
+    }
+
+    [Fact]
+    public async Task H2_sales_paid_by_bank_card_and_gift_card_and_by_scan_pay_refunded_give_the_gift_card_and_the_payer_their_money_back()
+    {
+        await app.FirstRun;
+        var card = await MemberBusiness.Instance.QueryGiftCardInfo("0100010000000002");
+        using var s = app.Open();
+        // two bottles (4.00): 1.00 by bank card, 3.00 by gift card
+        var sale = await Sale(s, 2, null, () =>
+        {
+            Keys(s, "清空 1", "银行卡");
+            s.Until(() => Modal(s, "结账").TextContent.Contains("银行卡"));
+            Keys(s, "清空", "礼品卡");
+            s.Until(() => s.Main.Markup.Contains("请刷礼品卡或输入礼品卡号"));
+            Modal(s, "礼品卡支付").QuerySelectorAll("input")[2].Change(card.CardNo);
+            Press(s, "礼品卡支付", "确定");
+            s.Until(() => Modal(s, "礼品卡支付").TextContent.Contains("卡内余额"));
+            Thread.Sleep(500);
+            Modal(s, "礼品卡支付").QuerySelector("input[type=password]").Change("111111");
+            Press(s, "礼品卡支付", "确定");
+        });
+        Assert.Equal(card.Amount - 3.00m, (await MemberBusiness.Instance.QueryGiftCardInfo(card.CardNo)).Amount);
+        Refund(s, sale, 1);
+        Assert.Equal(card.Amount, (await MemberBusiness.Instance.QueryGiftCardInfo(card.CardNo)).Amount);
+
+        var scan = await Sale(s, 1, null, () => Keys(s, "清空 1 3 4 5 6 7 8 9 0 1 2 3 4 5 6 7 8 9 完成"));
+        var pay = (await OrderBusiness.Instance.Query<OrderPay>("select * from pos_order_pay where orderId=?", scan.Id)).Single();
+        var back = (await OrderBusiness.Instance.Query<OrderPay>("select * from pos_order_pay where orderId=?", Refund(s, scan, 1).Id)).Single();
+        var trade = await VelviNix.LORRATECApi.QueryRefundOrder(back.PayNo);
+        Assert.True(trade.Item1, trade.Item2);
+        Assert.Equal(("200", pay.PayNo), (trade.Item3.refund_amount, trade.Item3.out_trade_no));
         s.Nav.NavigateTo("index");
     }
 

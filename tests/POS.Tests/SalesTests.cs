@@ -396,4 +396,24 @@ public class SalesTests(PosApp app)
         }
         finally { BusinessDataCache.Cache.SalesSetting.Remove(quickCreate); }
     }
+
+    [Fact]
+    public async Task B4_the_AI_scale_is_not_activated_so_the_cashier_page_offers_no_recognition()
+    {
+        await app.FirstRun;
+        await Scale(true);
+        await BusinessDataCache.Cache.SaveConfig("aiIndentifyGroup", "aiIndentifyenabled", "1");
+        try
+        {
+            SerialScale.Weight = 1.25m;
+            using var s = await Cashier();
+            s.Until(() => s.Main.Markup.Contains("1.250"));
+            Assert.DoesNotContain("AI识别结果", s.Main.Markup);
+        }
+        finally
+        {
+            await BusinessDataCache.Cache.SaveConfig("aiIndentifyGroup", "aiIndentifyenabled", "0");
+            await Scale(false);
+        }
+    }
 }

@@ -136,6 +136,17 @@ public class ServerTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task APayerTypingAPasswordIsPayingUntilQueriedAfterConfirming()
+    {
+        var pay = await Gateway("BarcodePay", new() { ["out_trade_no"] = "P-W", ["amount"] = "200", ["auth_code"] = "135555555555555555", ["body"] = "x" });
+        Assert.Equal(("0", "USERPAYING"), ((string)pay["result_code"], (string)pay["status"]));
+        Assert.Equal("USERPAYING", (string)(await Gateway("QueryOrder", new() { ["out_trade_no"] = "P-W" }))["status"]);
+        Assert.Equal("-1", (string)(await Gateway("Refund", new() { ["out_trade_no"] = "P-W", ["out_refund_no"] = "RF-W", ["refund_amount"] = "200" }))["result_code"]);
+        await Task.Delay(3100);
+        Assert.Equal("PYSUCCESS", (string)(await Gateway("QueryOrder", new() { ["out_trade_no"] = "P-W" }))["status"]);
+    }
+
+    [Fact]
     public async Task NewOnlineOrderIsPublishedAndReceivedOnce()
     {
         using var client = new MqttClientFactory().CreateMqttClient();

@@ -994,6 +994,8 @@ namespace DALLALIN.RENRIRA.Android.Business
                 var _print = this.PrinterItems.FirstOrDefault(o => o.Id == printerTicket.PrinterId);
                 printerTicket.PrinterItem = _print;
             }
+            // 打印机或单据变动后重新判断是否打印包装价签
+            BusinessConsts.RefreshEnablePrintPackageLabel();
         }
 
     }

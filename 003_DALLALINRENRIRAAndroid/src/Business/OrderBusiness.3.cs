@@ -20,6 +20,7 @@ public partial class OrderBusiness:BaseBusiness
         switch (promotion.PromotionType)
         {
             case PromotionType.PartDiscount:
+            case PromotionType.OneTicketDiscount://整单折扣分摊到商品
             case PromotionType.PartRetailAdvancePayment:
             case PromotionType.NoPromotion:
                 // The quantity taking part is what was sold minus what was refunded. A fully
@@ -279,6 +280,7 @@ public partial class OrderBusiness:BaseBusiness
                 promotion.ModifyDate = Common.DateTimeUtil.GetNowFormat();
                 break;
             case PromotionType.Offline:
+            case PromotionType.ordinaryVipReduce://整单促销方案分摊到商品（PromotionBusiness.Calculate）
                 switch (promotion.PromotionPlan)
                 {
                     case "b_t_s_ryx":

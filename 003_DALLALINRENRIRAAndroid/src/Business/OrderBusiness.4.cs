@@ -613,7 +613,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 // order while it changes.
                 OrderObject newOrderObject = ObjectCopyUtil.DeepCloneByEmit<OrderObject>(orderObject);
                 PrintHelper.PrintCheckoutTicket(PrintTicketEnum.结账单, newOrderObject);
-                PrintHelper.PrintOrderLabel(PrintTicketEnum.PrintOrderLabel, newOrderObject, true);
+                PrintHelper.PrintOrderLabel(PrintTicketEnum.水吧贴杯签, newOrderObject, true);
             });
         }
     }

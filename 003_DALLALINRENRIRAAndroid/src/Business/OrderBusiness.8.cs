@@ -561,9 +561,9 @@ namespace DALLALIN.RENRIRA.Android.Business
             {
                 return;
             }
-            if (order.CashierAction == CashierAction.StockIn&&BusinessConsts.EnablePrintPackageLabel)
+            if (order.CashierAction == CashierAction.收银&&BusinessConsts.EnablePrintPackageLabel)
             {
-                PrinterQueue.Instance.Enqueue(new Tuple<PrintTicketEnum, object>(PrintTicketEnum.PrintProductLabel,
+                PrinterQueue.Instance.Enqueue(new Tuple<PrintTicketEnum, object>(PrintTicketEnum.包装价签,
                     item));
             }
         }
@@ -678,7 +678,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             List<PrinterTicket>? printerTickets = BusinessDataCache.Cache.PrinterTickets;
             if (printerTickets != null)
             {
-                if (printerTickets.Exists(x=>x.PrintTicket == PrintTicketEnum.PrintProductWaterLabel.ToString()))
+                if (printerTickets.Exists(x=>x.PrintTicket == PrintTicketEnum.水吧贴杯签.ToString()))
                 {
                     return true;
                 }

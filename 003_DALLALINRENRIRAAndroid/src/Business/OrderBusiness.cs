@@ -87,8 +87,9 @@ namespace DALLALIN.RENRIRA.Android.Business
                     {
                         // Runs even when the write fails, so the in-memory copy is replaced with a
                         // clone. This is the object state when the task runs, not when the method
-                        // was called.
-                        LocalBackOrder = order.DeepCloneByEmit();
+                        // was called. A copy cleared (DeletePowerOffOrderFile) or replaced by a later
+                        // write since this call stays as it is.
+                        if (ReferenceEquals(LocalBackOrder, order)) LocalBackOrder = order.DeepCloneByEmit();
                     }
                 }
             });

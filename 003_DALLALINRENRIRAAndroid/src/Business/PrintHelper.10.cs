@@ -126,14 +126,14 @@ namespace DALLALIN.RENRIRA.Android.Business
             try
             {
                 string? config = null;
-                // Only Package and Weight have a template key. Any other ticket type leaves config
+                // Only 包装价签 and 水吧贴杯签 have a template key. Any other ticket type leaves config
                 // null and takes the warning path.
                 switch (ticket)
                 {
-                    case PrintTicketEnum.Package:
+                    case PrintTicketEnum.包装价签:
                         config = BusinessDataCache.Cache.GlobalConfigStringValue("package_label_template");//打单包装标签
                         break;
-                    case PrintTicketEnum.Weight:
+                    case PrintTicketEnum.水吧贴杯签:
                         config = BusinessDataCache.Cache.GlobalConfigStringValue("water_label_template");//大摆锤打单
                         break;
                 }

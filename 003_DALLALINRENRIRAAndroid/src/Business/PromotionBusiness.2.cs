@@ -33,6 +33,8 @@ public partial class PromotionBusiness
                     decimal discountAmount = 0;
                     foreach (var item in items)
                     {
+                        // A re-applied discount replaces the line's earlier one and starts from the undiscounted price.
+                        if (item.Promotions.RemoveAll(x => x.PromotionType == promotionOrder.PromotionType) > 0) OrderBusiness.Calculate(item, false);
                         var promotion = NewPromotion(item, promotionOrder.PromotionType);
                         item.Promotions.Add(promotion);
                         promotion.OnlineFlag = 0;
@@ -104,6 +106,7 @@ public partial class PromotionBusiness
 
                     promotionOrder.DiscountAmount = discountAmountC;
                     break;
+                case PromotionType.Bargain://整单议价
                 case PromotionType.Manual:
                     var itemsM = orderObject.Items;
 
@@ -202,7 +205,7 @@ public partial class PromotionBusiness
                             var discountPriceM = (amount / quantityM).ToRound(4);//保存4位小数
                             // Any earlier manual promotion on the line is replaced, so re-running
                             // this does not stack discounts.
-                            item.Promotions.RemoveAll(x => x.PromotionType == PromotionType.Manual);
+                            item.Promotions.RemoveAll(x => x.PromotionType == promotionOrder.PromotionType);
                             var promotion = NewPromotion(item, promotionOrder.PromotionType);
                             promotion.OnlineFlag = 0;
                             promotion.Reason = promotionOrder.Reason;

@@ -1081,7 +1081,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                     {
                         _ = Task.Run(async () =>
                         {
-                            await PrintHelper.PrintOrderLabel(PrintTicketEnum.OrderLabel, copyOrderObject, true);
+                            await PrintHelper.PrintOrderLabel(PrintTicketEnum.水吧贴杯签, copyOrderObject, true);
                         });
                     }
                 });

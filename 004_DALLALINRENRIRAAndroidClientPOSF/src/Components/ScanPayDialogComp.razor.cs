@@ -182,8 +182,12 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components
 
         private async Task OnPayFailed(OnlinePayResultVModel payResult)
         {
-            // 支付网关已明确拒绝（无需再查询）：记为支付失败，否则本单再次付款会被当作“正在进行的支付”
-            await OnLinePayLogBusiness.Instance.UpdatePayLogPayStatus(payResult.OnlinePayLogId, OnLinePayPayStatusEnum.失败, payResult.PayMsg);
+            // 支付网关已明确拒绝（无需再查询）：记为支付失败，否则本单再次付款会被当作“正在进行的支付”；
+            // 放弃查询时结果仍未知（IsNeedQuery），保留为支付中，留待手工核销
+            if (!payResult.IsNeedQuery)
+            {
+                await OnLinePayLogBusiness.Instance.UpdatePayLogPayStatus(payResult.OnlinePayLogId, OnLinePayPayStatusEnum.失败, payResult.PayMsg);
+            }
             await AlertDialog.ShowErrorMessage($"{PayMode.Name}支付失败，[{payResult.PayMsg}]");
             var scanRes = this.GetScanPayResult(payResult);
             if (this.OnPayFailedCallback != null)

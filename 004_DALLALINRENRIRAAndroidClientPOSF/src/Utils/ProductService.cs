@@ -11,9 +11,6 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor
         public static ProductService Instance { get; } = new ProductService();
 
         /// <summary>
-        /// 按商品ID取可售商品（保持传入ID的顺序，找不到的跳过）
-        /// </summary>
-        /// <summary>
         /// 按条码、自编码、附加码、助记码或名称查可售商品的ID
         /// </summary>
         public Task<List<string>> GetEntityIdsCodeByText(string text)
@@ -27,6 +24,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor
             return Task.FromResult(ids);
         }
 
+        /// <summary>
+        /// 按商品ID取可售商品（保持传入ID的顺序，找不到的跳过）
+        /// </summary>
         public Task<List<ProductExt>> GetListById(params string[] ids)
         {
             var products = ProductBusiness.Instance.GetPosCanSaleProduct();

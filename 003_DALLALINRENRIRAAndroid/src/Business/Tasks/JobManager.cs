@@ -149,7 +149,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Tasks
                                             await Task.Delay(1000);
                                         }
                                         break;
-                                    case PrintTicketEnum.ORDERITEM_PACKAGE_LABEL:
+                                    case PrintTicketEnum.包装价签:
                                         await PrintHelper.PrintOrderItemPackageLabel(item.Item1, (OrderItem)item.Item2);
                                         await Task.Delay(1000);
                                         break;

@@ -93,6 +93,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             {
                 // Keyboard capture is registered only on the first render.
                 await JSRuntime.InvokeVoidAsync("registerKeyboardNoFocus");
+                // 本单满足的整单促销：选择促销方案/赠品
+                await OpenSelectPromotion(PromotionBusiness.OrderPromotions(orderObject), () => _ = InvokeAsync(RefreshSummary));
             }
 
             await base.OnAfterRenderAsync(firstRender);
@@ -126,7 +128,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             };
             // An extra settle key is included when its module name, module or alias matches one of
             // the listed codes.
-            var otherKeyItems = BusinessDataCache.Cache.HookKeyItems.Where(x => x.Group == HookKeyGroupEnum.SettleKey.ToString()||
+            var otherKeyItems = BusinessDataCache.Cache.HookKeyItems.Where(x => x.Group == HookKeyGroupEnum.CHECKOUT.ToStr()||
             (x.Group==HookKeyGroupEnum.SettleKeyPlus.ToString()&&(plus.Contains(x.ModuleName)|| plus.Contains(x.Module)|| plus.Contains(x.AliasName)))).ToList();
 
             if (otherKeyItems != null && otherKeyItems.Any()) hookKeyItems.AddRange(otherKeyItems);
@@ -292,9 +294,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                 {
                                     /**结算方式快捷键**/
                                     var payModeNo = item.Module;
-                                    // A module matching a pay mode number is treated as a payment
-                                    // before it is checked against the text commands.
-                                    var payModelData = payModeList?.Find(item => item.No == payModeNo);
+                                    // A module matching a pay mode name (as the hotkey settings store it) is
+                                    // treated as a payment before it is checked against the text commands.
+                                    var payModelData = payModeList?.Find(item => item.Name == payModeNo);
                                     if (payModelData != null)
                                     {
                                         await InputValueChange(selectedOrderItem, payModelData);
@@ -329,7 +331,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 }
             }
            
-            AddShortcutKey(keys);
+            // A key comes outside a UI event: it runs on the dialog's render context and the dialog then rerenders.
+            foreach (var k in keys) AddShortcutKey(k.Key, async () => { await k.Value(); StateHasChanged(); });
             // Enter always triggers Finish, apart from the configured keys.
             AddEnterKey(async () =>
             {

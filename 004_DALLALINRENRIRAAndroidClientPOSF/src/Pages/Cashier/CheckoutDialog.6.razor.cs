@@ -452,8 +452,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 
         private async Task DealDiscountCoupon()
         {
-            // A null coupon list is treated as empty, which clears all whole-order discounts
-            // below.
+            // A null coupon list is treated as empty, which clears all discount coupons below.
             var discountCoupons = elecCoupons == null ? new List<ElecCoupon>() : elecCoupons.FindAll(x => x.Selected && x.DiscountType == 2);
             if (discountCoupons.Count > 0)
             {
@@ -472,8 +471,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             {
                 //移除所有的折扣
                 orderObject.Promotions.RemoveAll(x => x.PromotionType == PromotionType.AllDiscount);
-                // Item-level copies of whole-order discounts are removed too, so item prices and
-                // the order total stay in step.
+                // Item-level copies of the discount coupons are removed too, so item prices and
+                // the order total stay in step (a whole-order discount stays).
                 orderObject.Items.ForEach(x => x.Promotions.RemoveAll(y => y.PromotionType == PromotionType.AllDiscount));
                 await UpdateGridAllRow();
             }

@@ -441,6 +441,7 @@ public partial class CheckoutDialog : BaseDialog<DialogResult>, IDisposable
                 break;
             //开钱箱
             case ModuleKeyCode.OpenBox:
+            case ModuleKeyCode.OpenCashBox://结账页[开钱箱]按钮与快捷键
                 await CheckAuthz(module, _permissionCode, async (args) =>
                 {
                     LogUtil.Info("收银员<" + BusinessConsts.Worker.No + ">在订单结账页手动打开钱箱");
@@ -498,6 +499,7 @@ public partial class CheckoutDialog : BaseDialog<DialogResult>, IDisposable
                             {
                                 //删除
                                 case TransparentAction.Delete:
+                                case TransparentAction.Cancel://折扣窗口恢复原价
                                     if (orderObject.Promotions != null)
                                     {
                                         // Delete removes the order-level discount and its per-item
@@ -517,6 +519,7 @@ public partial class CheckoutDialog : BaseDialog<DialogResult>, IDisposable
                                     break;
                                 //更新
                                 case TransparentAction.Accept:
+                                case TransparentAction.Confirm://折扣窗口确认
                                     // The dialog is expected to send a percentage and a reason. A
                                     // different payload type makes this null, and the exception is
                                     // thrown inside the callback.
@@ -626,6 +629,7 @@ public partial class CheckoutDialog : BaseDialog<DialogResult>, IDisposable
                             {
                                 //删除
                                 case TransparentAction.Delete:
+                                case TransparentAction.BargainCancel://议价窗口恢复原价
 
                                     if (orderObject.Promotions != null)
                                     {
@@ -646,6 +650,7 @@ public partial class CheckoutDialog : BaseDialog<DialogResult>, IDisposable
                                     break;
                                 //更新
                                 case TransparentAction.Accept:
+                                case TransparentAction.BargainOK://议价窗口确认
 
                                     // The payload is the bargained total and the reason. Any other
                                     // type fails the same way as in the discount dialog.

@@ -109,6 +109,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         await OrderBusiness.ChangeWeightContinueSwitch();
                         await AlertDialog.ShowInfoMessage("连续称重" + (BusinessDataCache.Cache.GlobalConfigBoolValue("enableWeightContinue") ? "已开" : "已关"));
                         break;
+                    case ModuleKeyCode.商品标签:
+                        await OnSelectedItem(keyCode, permissionCode, item => OpenProductLabel(item));
+                        break;
                     case ModuleKeyCode.锁屏:
                         MenuNavigation.NavigateTo("lock");
                         break;
@@ -191,6 +194,27 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             }
             LogUtil.Info($"无单退货[{order.TradeNo}]，原因：{reason}");
             await RefreshGrid();
+        }
+
+        /// <summary>
+        /// 商品标签（Index.13 工具栏“标 签”）：选中行的商品按本行售价加入条码价签的已选商品（再打1张），打开标签打印页
+        /// </summary>
+        private Task OpenProductLabel(OrderItem item)
+        {
+            if (item.ProductExt == null)
+                return AlertDialog.ShowErrorMessage("请选择商品");
+            var product = item.ProductExt.DeepCloneByEmit();
+            product.SalePrice = item.Price;
+            var exists = TicketForPricePrintItem.SelectedProductCache.Find(t => t.SpecId == product.SpecId);
+            if (exists != null)
+                exists.Ext1 = (exists.Ext1.ToInt(0) + 1).ToStr();
+            else
+            {
+                product.Ext1 = "1";
+                TicketForPricePrintItem.SelectedProductCache.Add(product);
+            }
+            MenuNavigation.NavigateTo("priceticket-index");
+            return Task.CompletedTask;
         }
 
         private Task ShowMore()

@@ -328,7 +328,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 // selected gifts after this form is gone; the close result is Cancel even on
                 // success.
                 await Close(DialogResult.Close);
-                await OnAcceptClick.InvokeAsync(new TransparentEventArgs(TransparentAction.UsePromotionGift, null,
+                await OnAcceptClick.InvokeAsync(new TransparentEventArgs(TransparentAction.SelectItem, null,
                     selectGiftProduct));
             }
         }

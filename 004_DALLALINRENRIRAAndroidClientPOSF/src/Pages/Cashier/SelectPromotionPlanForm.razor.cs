@@ -250,7 +250,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                             // because this loop runs inside Task.Run.
                             await InvokeAsync(async () =>
                             {
-                                await OnAcceptClick.InvokeAsync(new TransparentEventArgs(TransparentAction.ExecutePromotion, null, item.Promotions));
+                                await OnAcceptClick.InvokeAsync(new TransparentEventArgs(TransparentAction.Yes, null, item.Promotions));
                             });
                         }
                         catch (Exception ex)

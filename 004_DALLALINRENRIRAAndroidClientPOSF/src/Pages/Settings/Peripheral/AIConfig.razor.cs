@@ -4,6 +4,8 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using DALLALIN.RENRIRA.Android.Business;
+using DALLALIN.RENRIRA.Android.Business.AISteelyard;
+using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
 using DALLALIN.RENRIRA.Android.Common;
@@ -50,11 +52,28 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings.Peripheral
                 return ;
             await Invoke(async () =>
             {
-            });
+                isActived = AISteelyardUtil.InitSDK();
+            }, () => Task.FromResult(isInitError = true));
+            // 开关的 OnValueChanged 回调之后不会自动刷新，加载结果需主动刷新
+            StateHasChanged();
         }
         private async Task ClearLearnData()
         {
-
+            // 清除全部时回调 AlertResult，清除选中时回调带商品ID的 ConfirmResult
+            AISteelyardnClearData dialog = null;
+            await AlertDialog.ShowDialog<AISteelyardnClearData, DialogResult>(new DialogCompOption()
+            {
+                Title = "清除学习数据",
+                ComponentParamters = new Dictionary<string, object>
+                {
+                    [nameof(AISteelyardnClearData.Response)] = new Func<AlertResult, Task>(async result =>
+                    {
+                        AISteelyardUtil.ClearLearnData((result as ConfirmResult)?.Ids);
+                        await AlertDialog.ShowInfoMessage("清除成功");
+                        await dialog.Close(result.Result);
+                    })
+                }
+            }, d => Task.FromResult(dialog = d));
         }
         private async Task SaveCropRect()
         {
