@@ -149,6 +149,7 @@ namespace DALLALIN.RENRIRA.Android.Model
     Cut = 902,
     Gift = 903,
     Stockout = 904,
+    StockIn = 收银,
     existing = 906,
 
 	}

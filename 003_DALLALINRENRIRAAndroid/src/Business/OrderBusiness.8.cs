@@ -561,7 +561,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             {
                 return;
             }
-            if (order.CashierAction == CashierAction.收银&&BusinessConsts.EnablePrintPackageLabel)
+            if (order.CashierAction == CashierAction.StockIn&&BusinessConsts.EnablePrintPackageLabel)
             {
                 PrinterQueue.Instance.Enqueue(new Tuple<PrintTicketEnum, object>(PrintTicketEnum.包装价签,
                     item));
