@@ -348,14 +348,6 @@ public class CheckoutTests(PosApp app)
         Saved(s, before, "01");
     }
 
-    /// <summary>Clicks the element showing this text, or the nearest one around it that takes a click (a radio, a tab, a list item).</summary>
-    static void Tap(Screen s, string text) => s.Until(() =>
-    {
-        for (var e = s.Main.FindAll("*").LastOrDefault(x => x.TextContent.Trim() == text); e != null; e = e.ParentElement)
-            if ((e.HasAttribute("blazor:onclick") ? e : e.QuerySelector("[blazor\\:onclick]")) is { } target) { target.Click(); return true; }
-        return false;
-    });
-
     [Fact]
     public async Task B23_the_checkout_dialogs_cash_drawer_key_pulses_the_drawer_through_the_receipt_printer()
     {
@@ -371,17 +363,17 @@ public class CheckoutTests(PosApp app)
             set.Until(() => set.Nav.Uri.EndsWith("/index"));
             set.Nav.NavigateTo("edit-printer");
             set.Until(() => set.Main.Markup.Contains("打印机名称"));
-            Tap(set, "网口");
+            PrintTests.Tap(set, "网口");
             set.Until(() => set.Main.FindAll("input.ipv4-cell").Count == 4);
             foreach (var (cell, part) in set.Main.FindAll("input.ipv4-cell").Zip("127.0.71.9".Split('.'))) cell.Change(part);
             set.Main.FindAll("label").First(l => l.TextContent.Trim() == "打印机名称：").ParentElement!.QuerySelector("input")!.Change("钱箱打印机");
             set.Click("保存");
             set.Until(() => set.Nav.Uri.EndsWith("/printer-manager"));
             set.Nav.NavigateTo("setting-peripheral-index");
-            Tap(set, "钱箱");
+            PrintTests.Tap(set, "钱箱");
             set.Until(() => set.Main.FindComponents<BootstrapBlazor.Components.Switch>().Count == 1);
             set.Main.InvokeAsync(() => set.Main.FindComponent<BootstrapBlazor.Components.Switch>().Instance.ValueChanged.InvokeAsync(true)).Wait();
-            Tap(set, "钱箱打印机");
+            PrintTests.Tap(set, "钱箱打印机");
             set.Click("保存");
             set.Until(() => BusinessDataCache.Cache.GlobalConfigBoolValue("cashboxEnable", false));
         }

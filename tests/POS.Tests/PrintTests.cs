@@ -75,7 +75,7 @@ public class PrintTests(PosApp app)
     }
 
     /// <summary>Clicks the element showing this text, or the nearest one around it that takes a click (a radio's input, a tile).</summary>
-    static void Tap(Screen s, string text) => Retry(s, () =>
+    internal static void Tap(Screen s, string text) => Retry(s, () =>
     {
         var e = s.Main.FindAll("*").Last(x => x.TextContent.Trim() == text);
         for (; ; e = e.ParentElement ?? throw new InvalidOperationException(text))
@@ -97,6 +97,30 @@ public class PrintTests(PosApp app)
         var box = s.Main.FindComponents<Checkbox<bool>>().First(c => s.Main.Find("#" + c.Find("input").Id).Closest("tr")?.QuerySelectorAll("td").Any(td => td.TextContent.Trim() == cell) == true);
         s.Main.InvokeAsync(() => box.Instance.SetState(CheckboxState.Checked)).Wait();
     });
+
+    /// <summary>A network label printer on the listener that prints pre-pack labels, added in settings, and the
+    /// pre-pack label template opened with the name and price ticked.</summary>
+    static void AddLabelPrinter(Screen s, Device printer, string name)
+    {
+        Go(s, "edit-printer");
+        s.Until(() => s.Main.Markup.Contains("打印机名称"));
+        Tap(s, "标签");
+        Tap(s, "网口");
+        s.Until(() => s.Main.FindAll("input.ipv4-cell").Count == 4);
+        TypeIp(s, printer.Ip);
+        Retry(s, () => s.Main.FindAll("label").First(l => l.TextContent.Trim() == "打印机名称：").ParentElement!.QuerySelector("input")!.Change(name));
+        Retry(s, () =>
+        {
+            var box = s.Main.FindComponents<Checkbox<bool>>().First(c => c.Instance.DisplayText == "包装价签（点单即打印）");
+            s.Main.InvokeAsync(() => box.Instance.SetState(CheckboxState.Checked)).Wait();
+        });
+        Press(s, "保存");
+        s.Until(() => s.Nav.Uri.EndsWith("/printer-manager"));
+        s.Nav.NavigateTo("setting-ticketforlabel");
+        s.Until(() => s.Main.Markup.Contains("标签规格"));
+        TickRow(s, "品名");
+        TickRow(s, "价格");
+    }
 
     [Fact]
     public async Task I7_I6_I5_I1_price_tags_are_printed_on_the_network_label_printer()
@@ -172,25 +196,7 @@ public class PrintTests(PosApp app)
         await app.FirstRun;
         using var printer = new Device(9100);
         using var s = app.Open();
-        Go(s, "edit-printer");
-        s.Until(() => s.Main.Markup.Contains("打印机名称"));
-        Tap(s, "标签");
-        Tap(s, "网口");
-        s.Until(() => s.Main.FindAll("input.ipv4-cell").Count == 4);
-        TypeIp(s, printer.Ip);
-        Retry(s, () => s.Main.FindAll("label").First(l => l.TextContent.Trim() == "打印机名称：").ParentElement!.QuerySelector("input")!.Change("标签机"));
-        Retry(s, () =>
-        {
-            var box = s.Main.FindComponents<Checkbox<bool>>().First(c => c.Instance.DisplayText == "包装价签（点单即打印）");
-            s.Main.InvokeAsync(() => box.Instance.SetState(CheckboxState.Checked)).Wait();
-        });
-        Press(s, "保存");
-        s.Until(() => s.Nav.Uri.EndsWith("/printer-manager"));
-
-        s.Nav.NavigateTo("setting-ticketforlabel");
-        s.Until(() => s.Main.Markup.Contains("标签规格"));
-        TickRow(s, "品名");
-        TickRow(s, "价格");
+        AddLabelPrinter(s, printer, "标签机");
         Press(s, "测试打印");
         s.Until(() => printer.Text.Contains("价格:3"));
         Assert.Contains("\"测试打印\"", printer.Text);
@@ -349,24 +355,7 @@ public class PrintTests(PosApp app)
         await app.FirstRun;
         using var printer = new Device(9100);
         using var s = app.Open();
-        Go(s, "edit-printer");
-        s.Until(() => s.Main.Markup.Contains("打印机名称"));
-        Tap(s, "标签");
-        Tap(s, "网口");
-        s.Until(() => s.Main.FindAll("input.ipv4-cell").Count == 4);
-        TypeIp(s, printer.Ip);
-        Retry(s, () => s.Main.FindAll("label").First(l => l.TextContent.Trim() == "打印机名称：").ParentElement!.QuerySelector("input")!.Change("包装签"));
-        Retry(s, () =>
-        {
-            var box = s.Main.FindComponents<Checkbox<bool>>().First(c => c.Instance.DisplayText == "包装价签（点单即打印）");
-            s.Main.InvokeAsync(() => box.Instance.SetState(CheckboxState.Checked)).Wait();
-        });
-        Press(s, "保存");
-        s.Until(() => s.Nav.Uri.EndsWith("/printer-manager"));
-        s.Nav.NavigateTo("setting-ticketforlabel");
-        s.Until(() => s.Main.Markup.Contains("标签规格"));
-        TickRow(s, "品名");
-        TickRow(s, "价格");
+        AddLabelPrinter(s, printer, "包装签");
         Press(s, "保存");
         s.Until(() => s.Main.Markup.Contains("保存成功"));
 

@@ -153,16 +153,26 @@ public class SalesTests(PosApp app)
         SerialScale.Offset = 0;
     }
 
-    [Fact]
-    public async Task B3_a_weighed_product_takes_the_weight_on_the_scale_and_tare_zeroes_it()
+    /// <summary>The cashier page with the serial scale switched on and this weight shown from it; the scale is off again after.</summary>
+    async Task Weighing(decimal weight, Action<Screen> steps)
     {
         await app.FirstRun;
         await Scale(true);
         try
         {
-            SerialScale.Weight = 1.25m;
+            SerialScale.Weight = weight;
             using var s = await Cashier();
-            s.Until(() => s.Main.Find(".weight-box").TextContent.Contains("1.25"));
+            s.Until(() => s.Main.Find(".weight-box").TextContent.Contains(weight.ToString("0.000", System.Globalization.CultureInfo.InvariantCulture)));
+            steps(s);
+        }
+        finally { await Scale(false); }
+    }
+
+    [Fact]
+    public async Task B3_a_weighed_product_takes_the_weight_on_the_scale_and_tare_zeroes_it()
+    {
+        await Weighing(1.25m, s =>
+        {
             Scan("000005");
             s.Until(() => Cart(s).Count == 1 && Cart(s)[0].StartsWith("红富士苹果") && Cart(s)[0].Contains(" 1.250 "));
             Key(s, "去皮");
@@ -170,20 +180,14 @@ public class SalesTests(PosApp app)
             Scan("000006");
             s.Until(() => s.Main.Markup.Contains("失败！当前秤状态"));
             CancelOrder(s);
-        }
-        finally { await Scale(false); }
+        });
     }
 
     [Fact]
     public async Task B13_rounding_a_weighed_line_makes_its_amount_whole()
     {
-        await app.FirstRun;
-        await Scale(true);
-        try
+        await Weighing(1.25m, s =>
         {
-            SerialScale.Weight = 1.25m;
-            using var s = await Cashier();
-            s.Until(() => s.Main.Find(".weight-box").TextContent.Contains("1.25"));
             Scan("000005");
             s.Until(() => Cart(s).Count == 1 && Cart(s)[0].Contains(" 1.250 11.52 14.40"));
             Key(s, "凑整");
@@ -192,20 +196,14 @@ public class SalesTests(PosApp app)
             Scan("");
             s.Until(() => Cart(s)[0].Contains(" 1.250 11.20 14.00"));
             CancelOrder(s);
-        }
-        finally { await Scale(false); }
+        });
     }
 
     [Fact]
     public async Task B5_continuous_weighing_sells_what_was_added_to_the_pan()
     {
-        await app.FirstRun;
-        await Scale(true);
-        try
+        await Weighing(1.25m, s =>
         {
-            SerialScale.Weight = 1.25m;
-            using var s = await Cashier();
-            s.Until(() => s.Main.Find(".weight-box").TextContent.Contains("1.25"));
             // the layout's "More" (the first entry of that name: the cashier keys have one too)
             s.Main.FindAll("[blazor\\:onclick]").First(x => x.TextContent.Trim() == "更多").Click();
             s.Until(() => s.Main.FindAll(".item").Any(x => x.TextContent.StartsWith("连续称重")));
@@ -218,8 +216,7 @@ public class SalesTests(PosApp app)
             Scan("000005");
             s.Until(() => Cart(s).Count == 2 && Cart(s)[1].Contains(" 0.750 "));
             CancelOrder(s);
-        }
-        finally { await Scale(false); }
+        });
     }
 
     [Fact]
@@ -351,13 +348,8 @@ public class SalesTests(PosApp app)
     [Fact]
     public async Task B9_a_product_with_two_specs_asks_for_one_and_the_spec_key_changes_it()
     {
-        await app.FirstRun;
-        await Scale(true);
-        try
+        await Weighing(1m, s =>
         {
-            SerialScale.Weight = 1m;
-            using var s = await Cashier();
-            s.Until(() => s.Main.Find(".weight-box").TextContent.Contains("1.000"));
             s.Click("生鲜");
             s.Until(() => s.Main.FindAll(".product-item").Any(x => x.TextContent.Contains("香蕉")));
             s.Main.FindAll(".product-item").First(x => x.TextContent.Contains("香蕉")).Click();
@@ -369,8 +361,7 @@ public class SalesTests(PosApp app)
             s.Main.FindAll(".specs-items").First(x => x.TextContent.Contains("默认")).Click();
             s.Until(() => Cart(s)[0].StartsWith("香蕉(默认)"));
             CancelOrder(s);
-        }
-        finally { await Scale(false); }
+        });
     }
 
     [Fact]
@@ -401,19 +392,11 @@ public class SalesTests(PosApp app)
     public async Task B4_the_AI_scale_is_not_activated_so_the_cashier_page_offers_no_recognition()
     {
         await app.FirstRun;
-        await Scale(true);
         await BusinessDataCache.Cache.SaveConfig("aiIndentifyGroup", "aiIndentifyenabled", "1");
         try
         {
-            SerialScale.Weight = 1.25m;
-            using var s = await Cashier();
-            s.Until(() => s.Main.Markup.Contains("1.250"));
-            Assert.DoesNotContain("AI识别结果", s.Main.Markup);
+            await Weighing(1.25m, s => Assert.DoesNotContain("AI识别结果", s.Main.Markup));
         }
-        finally
-        {
-            await BusinessDataCache.Cache.SaveConfig("aiIndentifyGroup", "aiIndentifyenabled", "0");
-            await Scale(false);
-        }
+        finally { await BusinessDataCache.Cache.SaveConfig("aiIndentifyGroup", "aiIndentifyenabled", "0"); }
     }
 }
