@@ -1,7 +1,7 @@
 // Stand-in for MAUI's Android platform layer: MauiApplication and MauiAppCompatActivity (Microsoft.Maui, Android
 // only), the Android members of Microsoft.Maui.ApplicationModel.Platform, Xamarin.Essentials.Platform, and the part
 // the Android platform plays for MAUI Essentials. When a MauiApplication is created, FileSystem, AppInfo, DeviceInfo,
-// MainThread and MAUI's dispatcher answer for this machine (as they do on a device) instead of throwing; MAUI keeps
+// Vibration (no vibrator here), MainThread and MAUI's dispatcher answer for this machine (as they do on a device) instead of throwing; MAUI keeps
 // their SetCurrent hooks internal, so they are set by reflection.
 using System.Collections.Concurrent;
 using System.Reflection;
@@ -105,6 +105,7 @@ namespace Microsoft.Maui
             SetCurrent(typeof(FileSystem), new HostFileSystem());
             SetCurrent(typeof(AppInfo), new AppName());
             SetCurrent(typeof(DeviceInfo), new HostDevice());
+            SetCurrent(typeof(Vibration), new HostVibration());
             typeof(MainThread).GetMethod("SetCustomImplementation", BindingFlags.Static | BindingFlags.NonPublic)!
                 .Invoke(null, new object[] { (Func<bool>)(() => MainLooper.IsMainThread), (Action<Action>)MainLooper.Post });
             DispatcherProvider.SetCurrent(new MainLooper());
@@ -112,6 +113,15 @@ namespace Microsoft.Maui
 
         static void SetCurrent(Type essentials, object implementation)
             => essentials.GetMethod("SetCurrent", BindingFlags.Static | BindingFlags.NonPublic)!.Invoke(null, new[] { implementation });
+
+        /// <summary>This machine has no vibrator.</summary>
+        sealed class HostVibration : IVibration
+        {
+            public bool IsSupported => false;
+            public void Vibrate() { }
+            public void Vibrate(TimeSpan duration) { }
+            public void Cancel() { }
+        }
 
         sealed class HostFileSystem : IFileSystem
         {

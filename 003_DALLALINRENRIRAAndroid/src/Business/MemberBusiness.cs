@@ -2274,6 +2274,45 @@ namespace DALLALIN.RENRIRA.Android.Business
 
 
         /// <summary>
+        /// 取消息中的会员（会员查询窗体以消息传出已查到的会员）
+        /// </summary>
+        /// <param name="message">事件消息</param>
+        /// <returns>不是会员时返回 null</returns>
+        public Member GetMember(object message)
+        {
+            return message as Member;
+        }
+
+        /// <summary>
+        /// 会员卡状态检查：会员的卡（查询窗体选中的卡，没有正常卡时为第一张卡）不是正常状态时返回提示，正常返回空
+        /// </summary>
+        /// <param name="member"></param>
+        /// <returns></returns>
+        public string CheckMemberStatus(Member member)
+        {
+            var card = member.DefaultCard ?? member.CardList?.FirstOrDefault();
+            if (card == null || card.Status == (int)MemberCardStatusEnum.正常)
+            {
+                return string.Empty;
+            }
+            return $"会员卡状态：{card.StatusDesc}";
+        }
+
+        /// <summary>
+        /// 会员积分规则检查：缓存中没有会员积分规则时从本地库重新加载（会员积分按它计算）
+        /// </summary>
+        /// <param name="keyCode">调用的功能</param>
+        /// <returns></returns>
+        public async Task CheckMemberPointRule(ModuleKeyCode keyCode)
+        {
+            if (BusinessDataCache.Cache.MemberPointRules == null || BusinessDataCache.Cache.MemberPointRules.Count == 0)
+            {
+                LogUtil.Info($"{keyCode}：会员积分规则未加载，重新加载");
+                await BusinessDataCache.Cache.UpdateCache<MemberPointRule>();
+            }
+        }
+
+        /// <summary>
         /// 查询会员信息
         /// </summary>
         /// <param name="value">会员编号、会员卡号、手机号、会员卡条码、会员卡面面号，如果无法明确类型就自动判断</param>

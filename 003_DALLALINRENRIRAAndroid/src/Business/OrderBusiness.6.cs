@@ -3,6 +3,8 @@ namespace DALLALIN.RENRIRA.Android.Business;
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;
 using DALLALIN.RENRIRA.Android.Model.DataModels;
+using DALLALIN.RENRIRA.Android.Model.VModels;
+using DALLALIN.RENRIRA.Android.Model.VModels.Api;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -604,4 +606,43 @@ public partial class OrderBusiness : BaseBusiness
         }
     }
 
+    /// <summary>
+    /// 找零的尾数存入会员零钱包：存入成功后从单据的找零（及现金支付的找零）中扣除，记下存入金额和存入后的零钱余额
+    /// </summary>
+    /// <param name="money">存入金额</param>
+    /// <param name="no">会员编号</param>
+    /// <param name="dto">结账的单据</param>
+    /// <returns>成功时 Success 为零钱存入的应答，失败时 Error 为失败原因</returns>
+    public async Task<CheckoutPayModeResult> ChangeWalletAsync(decimal money, string no, CheckoutPayModeDto dto)
+    {
+        var result = new CheckoutPayModeResult();
+        var orderObject = dto.Order;
+        // 存入失败（接口异常已记日志）时应答为 null，单据不变
+        var resSmall = await MemberBusiness.Instance.MemberChangeAmountSave(orderObject.MemberId, money, orderObject.TradeNo, orderObject.MemberMobileNo);
+        if (resSmall == null)
+        {
+            LogUtil.Error($"会员<{no}>存入会员零钱失败！");
+            result.Error = new Exception("存入会员零钱失败！");
+            return result;
+        }
+
+        //扣除零钱金额
+        orderObject.ChangeAmount -= money;
+        // Pay mode "01" carries the change to give back, so its ChangeAmount is reduced by the
+        // same amount that was taken off the order's ChangeAmount.
+        orderObject.Pays.ForEach(x =>
+        {
+            if (x.No == "01")
+            {
+                x.ChangeAmount -= money;
+            }
+        });
+        orderObject.SmallChangeAmount = money;
+        // Wallet balance after the deposit is the member's balance loaded before the call plus
+        // this amount, e.g. 3.20 + 0.80 = 4.00.
+        orderObject.AftSmallAmount = orderObject.Member.SmallChangeAmount + money;
+        LogUtil.Info(resSmall.Msg);
+        result.Success = new List<MemberSmallChangePayResponse> { resSmall };
+        return result;
+    }
 }

@@ -39,7 +39,8 @@ namespace DALLALIN.RENRIRA.Android.Business
             }
         }
 
-        private OrderBusiness()
+        // 公开：结账窗体存入零钱时自建一个实例（ChangeWalletAsync 不用实例的状态）
+        public OrderBusiness()
         {
 
         }

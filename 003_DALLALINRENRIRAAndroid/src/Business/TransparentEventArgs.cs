@@ -41,5 +41,16 @@ namespace DALLALIN.RENRIRA.Android.Business
         {
             get { return _keyCode; }
         }
+        /// <summary>
+        /// 发送方传来的消息（即 Data，如会员查询窗体查到的会员）
+        /// </summary>
+        public object Message
+        {
+            get { return _data; }
+        }
+        /// <summary>
+        /// 查询的来源（结账会员查询为 CHECKOUT_MEMBER）
+        /// </summary>
+        public AccessType AccessType { get; set; }
     }
 }

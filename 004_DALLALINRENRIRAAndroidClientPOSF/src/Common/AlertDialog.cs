@@ -77,6 +77,11 @@ public class AlertDialog
         });
     }
 
+    /// <summary>
+    /// 提示消息
+    /// </summary>
+    public Task ShowMessage(string msg) => ShowInfoMessage(msg);
+
     public Task ShowInfoMessage(string msg)
     {
         return _messageService.Show(new MessageOption()

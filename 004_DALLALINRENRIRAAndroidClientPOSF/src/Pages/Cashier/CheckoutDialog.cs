@@ -167,52 +167,21 @@ public partial class CheckoutDialog : BaseDialog<DialogResult>, IDisposable
     }
 
     /// <summary>
-    /// 零钱包支付
+    /// 结账窗体的事件：找零尾数存入零钱后（accept）提示存入的金额；单据随后由 CheckoutBySmallChange 最后的 accept 完成结账
     /// </summary>
-    /// <param name="money">交易金额</param>
-    /// <param name="no">会员编码</param>
-    /// <param name="memberId">会员ID</param>
-    private async Task SmallPay(decimal money, string memberId = "", string no = "")
+    private Task OnEvent(TransparentEventArgs args)
     {
-        // Saves the amount into the member's change wallet; a null response means nothing was
-        // stored, and the order is then left untouched.
-        var resSmall =
-            await MemberBusiness.Instance.MemberChangeAmountSave(memberId, money, orderObject.TradeNo, orderObject.MemberMobileNo);
-        // Only null is treated as failure here, so the ?. on Msg in the two lines below always
-        // yields null and the messages carry no server detail.
-        if (resSmall == null)
-        {
-            LogUtil.Error("存入会员零钱失败！" + resSmall?.Msg);
-            await AlertDialog.ShowErrorMessage("存入会员零钱失败！" + resSmall?.Msg);
-            return;
-        }
-
-        //扣除零钱金额
-        orderObject.ChangeAmount -= money;
-        // Pay mode "01" carries the change to give back, so its ChangeAmount is reduced by the
-        // same amount that was taken off the order's ChangeAmount.
-        orderObject.Pays.ForEach(x =>
-        {
-            if (x.No == "01")
-            {
-                x.ChangeAmount -= money;
-            }
-        });
-        orderObject.SmallChangeAmount = money;
-        // Wallet balance after the deposit is the member's balance loaded before the call plus
-        // this amount, e.g. 3.20 + 0.80 = 4.00.
-        orderObject.AftSmallAmount = orderObject.Member.SmallChangeAmount + money;
-        LogUtil.Info(resSmall.Msg);
-        var paySmallChange = $"成功存入会员零钱：{resSmall.ChangeAmount}元";
-        // Pay mode "11" is the wallet spending line; when present, the message also reports how
-        // much of the wallet this order consumed.
-        var smallAmount = orderObject.Pays.Find(x=>x.No=="11");
-        if (smallAmount!=null)
-        {
-            paySmallChange += $"\r\n消费零钱{smallAmount.PaidAmount}元";
-        }
-        await AlertDialog.ShowInfoMessage(paySmallChange);
+        var order = (OrderObject)args.Data;
+        return InvokeAsync(() => AlertDialog.ShowInfoMessage($"成功存入会员零钱：{order.SmallChangeAmount}元"));
     }
+
+    [Inject]
+    private ToastService Toast { get; set; } = default!;
+
+    /// <summary>
+    /// 提示音播放
+    /// </summary>
+    private readonly IAudioManager audioProvider = AudioManager.Current;
 
     private async Task CheckoutBySmallChange()
     {
@@ -260,7 +229,29 @@ public partial class CheckoutDialog : BaseDialog<DialogResult>, IDisposable
                                 if (result == DialogResult.Yes)
                                 {
                                     //存入 走支付判断
-                                    await SmallPay(money, memberId, no);
+                                    await Task.Run(async () =>
+                                    {
+                                        OrderBusiness orderBusiness = new OrderBusiness();
+                                        var orderResult = await orderBusiness.ChangeWalletAsync(money, no, new CheckoutPayModeDto()
+                                        {
+                                            Order = orderObject
+                                        });
+                                        // A successful deposit raises an accept event of its own,
+                                        // in addition to the accept invoked at the end of this
+                                        // method.
+                                        if (orderResult.Success != null && orderResult.Success.Any())
+                                        {
+                                            TransparentEventArgs newArgs = new TransparentEventArgs(TransparentAction.Accept, "accept", orderObject);
+                                            await OnEvent(newArgs);
+                                        }
+
+                                        if (orderResult.Error != null)
+                                        {
+                                            SystemSound.Vibrate();
+                                            await Toast.ShowError($"{orderResult.Error.Message}");
+                                            audioProvider.CreateFromAsset("speech_error.wav")!.Play();//播报错误
+                                        }
+                                    });
                                 }
                             }
                         }

@@ -12,6 +12,7 @@ using DALLALIN.RENRIRA.Android.Model.DataModels;
 using DALLALIN.RENRIRA.Android.Model;
 using BootstrapBlazor.Components;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components;
+using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Services;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared;
 using DALLALIN.RENRIRA.Android.Common;
 using Android.OS;
@@ -231,6 +232,17 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             return isException;
         }
         /// <summary>
+        /// 开单提示框（会员卡状态等）
+        /// </summary>
+        private MsgDialog ApplyMsgDialog => applyMsgDialog ??= new MsgDialog(AlertDialog);
+        private MsgDialog? applyMsgDialog;
+
+        /// <summary>
+        /// 结束开单：消单（确认、授权后清空当前单据）
+        /// </summary>
+        private Task<bool> CancelOrder() => DoDestoryOrder();
+
+        /// <summary>
         /// 加载会员
         /// </summary>
         /// <returns></returns>
@@ -246,14 +258,44 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     ComponentParamters = new Dictionary<string, object>()
                     {
                         ["OnAcceptClick"] = EventCallback.Factory.Create<TransparentEventArgs>(this, async (tranEvtArgs) => {
-                            // SearchVipDialog hands over the member it has already found and checked.
-                            var member = tranEvtArgs.Data as Model.Member;
+                            var member = MemberBusiness.Instance.GetMember(tranEvtArgs.Message);
                             if (member == null)
                             {
-                                await AlertDialog.ShowErrorMessage("会员不存在");
+                                await AlertDialog.ShowMessage("会员不存在");
+                                return;
+                            }
+                            //会员卡状态处理
+                            var memberStatusErrorMsg = MemberBusiness.Instance.CheckMemberStatus(member);
+                            // A non-empty message means the card status blocks normal use; the
+                            // cashier picks continue or end, and the member is not applied on
+                            // either choice.
+                            if (!string.IsNullOrEmpty(memberStatusErrorMsg))
+                            {
+                                await TTSHelper.SpeekTextWithtSystemPlayer(memberStatusErrorMsg, PageRender.Instance);
+                                ApplyMsgDialog.SetContent($"{memberStatusErrorMsg}");
+                                ApplyMsgDialog.ShowClose("继续开单", () =>
+                                    {
+                                        return;
+
+                                    });
+                                ApplyMsgDialog.ShowClose("结束开单", async () =>
+                                    {
+                                        CancelOrder();
+                                        return;
+
+                                    });
+                                ApplyMsgDialog.Show();
+                                return;
+                            }
+                            // A checkout-member lookup is refused while an order already has a
+                            // member being billed.
+                            if (tranEvtArgs.AccessType == AccessType.CHECKOUT_MEMBER)
+                            {
+                                await AlertDialog.ShowMessage("请先结束当前会员开单");
                                 return;
                             }
                             await ApplyMember(member);
+                            await MemberBusiness.Instance.CheckMemberPointRule(ModuleKeyCode.EntryVip);
                         }),
                         ["Param"] = param
                     }

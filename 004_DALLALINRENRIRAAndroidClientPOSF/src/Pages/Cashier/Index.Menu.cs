@@ -55,7 +55,15 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         await CheckAuthz(keyCode, permissionCode, a => DoDestoryOrder());
                         break;
                     case ModuleKeyCode.会员:
-                        await LoadVip();
+                        //已有会员时显示会员详情（可取消会员）
+                        if (orderObject?.Member != null)
+                        {
+                            await ShowVipInfo();
+                        }
+                        else
+                        {
+                            await LoadVip();
+                        }
                         break;
                     case ModuleKeyCode.导购:
                         await CheckAuthz(keyCode, permissionCode, a => SelectSalesForm());
