@@ -105,7 +105,7 @@ namespace Microsoft.Maui
             SetCurrent(typeof(FileSystem), new HostFileSystem());
             SetCurrent(typeof(AppInfo), new AppName());
             SetCurrent(typeof(DeviceInfo), new HostDevice());
-            SetCurrent(typeof(Vibration), new HostVibration());
+            typeof(Vibration).GetMethod("SetDefault", BindingFlags.Static | BindingFlags.NonPublic)!.Invoke(null, new object[] { new HostVibration() });
             typeof(MainThread).GetMethod("SetCustomImplementation", BindingFlags.Static | BindingFlags.NonPublic)!
                 .Invoke(null, new object[] { (Func<bool>)(() => MainLooper.IsMainThread), (Action<Action>)MainLooper.Post });
             DispatcherProvider.SetCurrent(new MainLooper());

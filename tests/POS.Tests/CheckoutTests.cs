@@ -229,7 +229,7 @@ public class CheckoutTests(PosApp app)
         s.Until(() => s.Main.Markup.Contains("是否将尾数[0.20]存入零钱"));
         s.Click("存入零钱");
         var order = Saved(s, before, "01");
-        Assert.Equal((0.20m, 0m), (order.SmallChangeAmount, order.ChangeAmount));
+        Assert.Equal((0.20m, 0m, 0m), (order.SmallChangeAmount, order.ChangeAmount, Pays(order)[0].ChangeAmount));
         Assert.Equal(wallet + 0.20m, (await MemberBusiness.Instance.GetMember("8800001")).SmallChangeAmount);
     }
 

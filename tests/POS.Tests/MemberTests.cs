@@ -90,6 +90,33 @@ public class MemberTests(PosApp app)
     }
 
     [Fact]
+    public async Task B15_a_frozen_card_is_refused_at_the_till_with_its_status_and_the_sale_goes_on_without_the_member()
+    {
+        await app.FirstRun;
+        await new DALLALIN.RENRIRA.Android.Business.Apis.MemberApi().MemberCardManager("C0000002", "", "5"); // D11 冻结
+        try
+        {
+            using var s = app.Open();
+            s.Until(() => s.Nav.Uri.EndsWith("/index") && s.Main.FindAll(".shortcut-item").Count > 0);
+            s.Click("矿泉水550ml");
+            s.Until(() => s.Main.FindAll(".cart-item-wrap").Count == 1);
+            s.Main.FindAll(".shortcut-item").First(x => x.TextContent.Trim() == "会员").MouseDown();
+            s.Until(() => s.Main.Markup.Contains("会员身份认证"));
+            Key(s, "8800002");
+            s.Click("确认(Enter)");
+            s.Until(() => s.Main.Markup.Contains("会员卡状态：冻结") && s.Main.Markup.Contains("结束开单"));
+            s.Click("继续开单");
+            s.Until(() => s.Main.FindAll(".modal-dialog").Count == 0);
+            Assert.DoesNotContain("会员优惠", s.Main.Markup);
+            Assert.Contains("2.00", s.Main.Find(".cart-item-wrap").TextContent);
+        }
+        finally
+        {
+            await new DALLALIN.RENRIRA.Android.Business.Apis.MemberApi().MemberCardManager("C0000002", "", "6");
+        }
+    }
+
+    [Fact]
     public async Task D8_adding_points_shows_in_the_next_query()
     {
         using var s = await Open("8800002");
