@@ -6,6 +6,7 @@ using Android.Views;
 using BootstrapBlazor.Components;
 using Newtonsoft.Json;
 using DALLALIN.RENRIRA.Android.Business;
+using DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor.Platforms.Android;
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;

@@ -56,42 +56,42 @@ namespace DALLALIN.RENRIRA.Android.Model
 	{
 		None,
 		大华TM系列 = 3,
-    // 调用方使用的名称（同值别名或新值）
-    DAHUA_TM = 大华TM系列,
-    MT = 900,
+		// 调用方使用的名称（同值别名或新值）
+		DAHUA_TM = 大华TM系列,
+		MT = 900,
 
 	}
 
 	public enum BarCodeTypeEnum
 	{
 		金额码, 重量码,
-    // 调用方使用的名称（同值别名或新值）
-    the13_bit_barcode = 900,
-    the18_bit_barcode = 901,
+		// 调用方使用的名称（同值别名或新值）
+		the13_bit_barcode = 900,
+		the18_bit_barcode = 901,
 
 	}
 
 	public enum BarcodeScaleStatus
 	{
 		未检测, 在线, 离线,
-    // 调用方使用的名称（同值别名或新值）
-    INIT = 未检测,
-    NORMAL = 在线,
-    Normal = 在线,
-    LINK_FAIL = 离线,
-    Offline = 离线,
+		// 调用方使用的名称（同值别名或新值）
+		INIT = 未检测,
+		NORMAL = 在线,
+		Normal = 在线,
+		LINK_FAIL = 离线,
+		Offline = 离线,
 
 	}
 
 	public enum BargainSource
 	{
 		零价商品, 改价, 改小计,
-    // 调用方使用的名称（同值别名或新值）
-    Price = 912,
-    INPUT = 改价,
-    FromCommonPrice = 零价商品,
-    AddGridRow = 零价商品,
-    Subtotal = 911,
+		// 调用方使用的名称（同值别名或新值）
+		Price = 912,
+		INPUT = 改价,
+		FromCommonPrice = 零价商品,
+		AddGridRow = 零价商品,
+		Subtotal = 911,
 
 	}
 
@@ -101,13 +101,13 @@ namespace DALLALIN.RENRIRA.Android.Model
 		明华RFEYEU010 = 1,
 		龙飞,
 		明泰URFR330,
-    // 调用方使用的名称（同值别名或新值）
-    MHDraw51 = 明华RFEYEU010,
-    LFR60 = 龙飞,
-    LvFei = 龙飞,
-    Braodcard06 = 明泰URFR330,
-    MiaoHong1 = 900,
-    MiaoHong2 = 901,
+		// 调用方使用的名称（同值别名或新值）
+		MHDraw51 = 明华RFEYEU010,
+		LFR60 = 龙飞,
+		LvFei = 龙飞,
+		Braodcard06 = 明泰URFR330,
+		MiaoHong1 = 900,
+		MiaoHong2 = 901,
 
 	}
 
@@ -115,9 +115,9 @@ namespace DALLALIN.RENRIRA.Android.Model
 	{
 		通过收银打印机连接 = 1,
 		通过收银秤连接,
-    // 调用方使用的名称（同值别名或新值）
-    Printer = 通过收银打印机连接,
-    Cashbox = 通过收银秤连接,
+		// 调用方使用的名称（同值别名或新值）
+		Printer = 通过收银打印机连接,
+		Cashbox = 通过收银秤连接,
 
 	}
 
@@ -125,67 +125,67 @@ namespace DALLALIN.RENRIRA.Android.Model
 	{
 		收银 = 1,
 		退货,
-    // 调用方使用的名称（同值别名或新值）
-    SELL = 收银,
-    Sale = 收银,
-    SALE = 收银,
-    Sales = 收银,
-    Collect = 收银,
-    Increment = 收银,
-    Create = 收银,
-    SALEBACK = 退货,
-    Refund = 退货,
-    REFUND = 退货,
-    Return = 退货,
-    RETURN = 退货,
-    Returns = 退货,
-    Returned = 退货,
-    NoOrderReturn = 退货,
-    直接退款 = 退货,
-    OfflineRefund = 退货,
-    ReverseCollect = 900,
-    Cancel = 901,
-    CancelSell = Cancel,
-    Cut = 902,
-    Gift = 903,
-    Stockout = 904,
-    StockIn = 收银,
-    existing = 906,
+		// 调用方使用的名称（同值别名或新值）
+		SELL = 收银,
+		Sale = 收银,
+		SALE = 收银,
+		Sales = 收银,
+		Collect = 收银,
+		Increment = 收银,
+		Create = 收银,
+		SALEBACK = 退货,
+		Refund = 退货,
+		REFUND = 退货,
+		Return = 退货,
+		RETURN = 退货,
+		Returns = 退货,
+		Returned = 退货,
+		NoOrderReturn = 退货,
+		直接退款 = 退货,
+		OfflineRefund = 退货,
+		ReverseCollect = 900,
+		Cancel = 901,
+		CancelSell = Cancel,
+		Cut = 902,
+		Gift = 903,
+		Stockout = 904,
+		StockIn = 收银,
+		existing = 906,
 
 	}
 
 	public enum CashierMenuItemModeEnum
 	{
 		正常收银, 练习模式, 调价模式, 快速盘点, 无单退货, 报损,
-    // 调用方使用的名称（同值别名或新值）
-    Normal = 正常收银,
-    Default = 正常收银,
-    Standard = 正常收银,
-    CashierMode = 正常收银,
-    CashierView = 正常收银,
-    PRACTICE = 练习模式,
-    Practice = 练习模式,
-    Exercise = 练习模式,
-    ExamMode = 练习模式,
-    Trainning = 练习模式,
-    Training = 练习模式,
-    TRAINING = 练习模式,
-    TrainingMode = 练习模式,
-    Train = 练习模式,
-    STOCK = 快速盘点,
-    OnlyStock = 快速盘点,
-    Refund = 无单退货,
-    SingleItem = 900,
-    Weight = 901,
-    Last = 902,
-    Amount = 903,
-    RowTotalPrice = 904,
-    CostPrice = 905,
-    Discount = 906,
-    Gift = 907,
-    Spetial = 908,
-    CartsMode = 909,
-    ProductMode = 910,
+		// 调用方使用的名称（同值别名或新值）
+		Normal = 正常收银,
+		Default = 正常收银,
+		Standard = 正常收银,
+		CashierMode = 正常收银,
+		CashierView = 正常收银,
+		PRACTICE = 练习模式,
+		Practice = 练习模式,
+		Exercise = 练习模式,
+		ExamMode = 练习模式,
+		Trainning = 练习模式,
+		Training = 练习模式,
+		TRAINING = 练习模式,
+		TrainingMode = 练习模式,
+		Train = 练习模式,
+		STOCK = 快速盘点,
+		OnlyStock = 快速盘点,
+		Refund = 无单退货,
+		SingleItem = 900,
+		Weight = 901,
+		Last = 902,
+		Amount = 903,
+		RowTotalPrice = 904,
+		CostPrice = 905,
+		Discount = 906,
+		Gift = 907,
+		Spetial = 908,
+		CartsMode = 909,
+		ProductMode = 910,
 
 	}
 
@@ -202,8 +202,8 @@ namespace DALLALIN.RENRIRA.Android.Model
 	public enum CouponSourceSignEnum
 	{
 		plus, weixin,
-    // 调用方使用的名称（同值别名或新值）
-    XUS = 900,
+		// 调用方使用的名称（同值别名或新值）
+		XUS = 900,
 
 	}
 

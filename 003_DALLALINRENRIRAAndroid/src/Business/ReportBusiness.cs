@@ -764,7 +764,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                     var sqlbuilder = new System.Text.StringBuilder();
                     var args = new List<object> { p.beginTime.ToDateTimeString(), p.endTime.ToDateTimeString() };
 
-                    sqlbuilder.Append(@"select p.promotionType, count(1) as TotalCount, sum(p.discountAmount) as discountAmount from pos_order_item_promotion p inner join pos_order o on p.orderId = o.id 
+                    sqlbuilder.Append(@"select p.promotionType, count(1) as tempTotalCount, sum(p.discountAmount) as discountAmount from pos_order_item_promotion p inner join pos_order o on p.orderId = o.id 
                                 where o.finishDate >= @0 and o.finishDate <= @1 and o.orderStatus != 3 and p.promotionType != '50' ");
 
                     if (p.postWay.ToInt(-1) > -1)
@@ -1367,7 +1367,7 @@ SELECT oi.id, oi.tenantId , oi.productId, oi.barCode
 , SUM(oi.totalDiscountAmount) AS totalDiscountAmount, SUM(oi.totalReceivableAmount) AS totalReceivableAmount
 , SUM(oi.returnAmount) AS returnAmount, SUM(oi.ramount) AS ramount
 , SUM(oi.giftAmount) AS giftAmount, SUM(oi.costAmount) AS costAmount
-, SUM(oi.costgiftAmount) AS costgiftAmount , SUM(oi.totalAmount) AS baseTotalAmount, SUM(oi.quantity) + SUM(oi.giftQuantity) + SUM(oi.returnQuantity) AS subQuantity, SUM(oi.totalReceivableAmount) + SUM(oi.returnAmount) AS subAmount
+, SUM(oi.costgiftAmount) AS costgiftAmount , SUM(oi.totalAmount) AS baseTotalAmount
 , oi.finishDate, oi.rowType
 FROM (
     SELECT  oi.id, oi.tenantId
@@ -1434,7 +1434,7 @@ SUM(oi.quantity) AS quantity
 , SUM(oi.giftAmount) AS giftAmount
 , SUM(oi.costAmount) AS costAmount
 , SUM(oi.costgiftAmount) AS costgiftAmount 
-, SUM(oi.totalAmount) AS baseTotalAmount, SUM(oi.quantity) + SUM(oi.giftQuantity) + SUM(oi.returnQuantity) AS subQuantity, SUM(oi.totalReceivableAmount) + SUM(oi.returnAmount) AS subAmount
+, SUM(oi.totalAmount) AS baseTotalAmount
 FROM (
     SELECT
         SUM(oi.giftQuantity * oi.purPrice) AS costgiftAmount
@@ -1552,7 +1552,7 @@ SELECT oi.id, oi.tenantId , oi.productId, oi.barCode
 , SUM(oi.totalDiscountAmount) AS totalDiscountAmount, SUM(oi.totalReceivableAmount) AS totalReceivableAmount
 , SUM(oi.returnAmount) AS returnAmount, SUM(oi.ramount) AS ramount
 , SUM(oi.giftAmount) AS giftAmount, SUM(oi.costAmount) AS costAmount
-, SUM(oi.costgiftAmount) AS costgiftAmount , SUM(oi.totalAmount) AS baseTotalAmount, SUM(oi.quantity) + SUM(oi.giftQuantity) + SUM(oi.returnQuantity) AS subQuantity, SUM(oi.totalReceivableAmount) + SUM(oi.returnAmount) AS subAmount
+, SUM(oi.costgiftAmount) AS costgiftAmount , SUM(oi.totalAmount) AS baseTotalAmount
 , oi.finishDate, oi.rowType,pc.code as categoryCode
  FROM (
   SELECT  oi.id, oi.tenantId
@@ -1618,7 +1618,7 @@ SUM(oi.quantity) AS quantity
 , SUM(oi.giftAmount) AS giftAmount
 , SUM(oi.costAmount) AS costAmount
 , SUM(oi.costgiftAmount) AS costgiftAmount 
-, SUM(oi.totalAmount) AS baseTotalAmount, SUM(oi.quantity) + SUM(oi.giftQuantity) + SUM(oi.returnQuantity) AS subQuantity, SUM(oi.totalReceivableAmount) + SUM(oi.returnAmount) AS subAmount
+, SUM(oi.totalAmount) AS baseTotalAmount
 FROM (
     SELECT
         SUM(oi.giftQuantity * oi.purPrice) AS costgiftAmount
@@ -1724,7 +1724,7 @@ SELECT oi.id, oi.tenantId , oi.productId, oi.barCode
 , SUM(oi.totalDiscountAmount) AS totalDiscountAmount, SUM(oi.totalReceivableAmount) AS totalReceivableAmount
 , SUM(oi.returnAmount) AS returnAmount, SUM(oi.ramount) AS ramount
 , SUM(oi.giftAmount) AS giftAmount, SUM(oi.costAmount) AS costAmount
-, SUM(oi.costgiftAmount) AS costgiftAmount , SUM(oi.totalAmount) AS baseTotalAmount, SUM(oi.quantity) + SUM(oi.giftQuantity) + SUM(oi.returnQuantity) AS subQuantity, SUM(oi.totalReceivableAmount) + SUM(oi.returnAmount) AS subAmount
+, SUM(oi.costgiftAmount) AS costgiftAmount , SUM(oi.totalAmount) AS baseTotalAmount
 , oi.finishDate, oi.rowType
 FROM (
     SELECT  oi.id, oi.tenantId
@@ -1789,7 +1789,7 @@ SUM(oi.quantity) AS quantity
 , SUM(oi.giftAmount) AS giftAmount
 , SUM(oi.costAmount) AS costAmount
 , SUM(oi.costgiftAmount) AS costgiftAmount 
-, SUM(oi.totalAmount) AS baseTotalAmount, SUM(oi.quantity) + SUM(oi.giftQuantity) + SUM(oi.returnQuantity) AS subQuantity, SUM(oi.totalReceivableAmount) + SUM(oi.returnAmount) AS subAmount
+, SUM(oi.totalAmount) AS baseTotalAmount
 FROM (
     SELECT
         SUM(oi.giftQuantity * oi.purPrice) AS costgiftAmount
@@ -1893,8 +1893,8 @@ SELECT oi.id, oi.tenantId , oi.productId, oi.barCode
 , SUM(oi.totalDiscountAmount) AS totalDiscountAmount, SUM(oi.totalReceivableAmount) AS totalReceivableAmount
 , SUM(oi.returnAmount) AS returnAmount, SUM(oi.ramount) AS ramount
 , SUM(oi.giftAmount) AS giftAmount, SUM(oi.costAmount) AS costAmount
-, SUM(oi.costgiftAmount) AS costgiftAmount , SUM(oi.totalAmount) AS baseTotalAmount, SUM(oi.quantity) + SUM(oi.giftQuantity) + SUM(oi.returnQuantity) AS subQuantity, SUM(oi.totalReceivableAmount) + SUM(oi.returnAmount) AS subAmount
-, oi.finishDate, oi.rowType, su.no AS supplierNo
+, SUM(oi.costgiftAmount) AS costgiftAmount , SUM(oi.totalAmount) AS baseTotalAmount
+, oi.finishDate, oi.rowType
 FROM (
 	SELECT  oi.id, oi.tenantId
 	, oi.productId, oi.barCode, oi.subNo, oi.productName, oi.specId
@@ -1944,8 +1944,7 @@ UNION All
     FROM pos_order_item oi
     WHERE oi.quantity < 0 {where}
     GROUP BY oi.supplierId
-   ) oi
-left join pos_supplier as su on oi.supplierId = su.id";
+   ) oi";
 
 
 
@@ -1961,7 +1960,7 @@ SUM(oi.quantity) AS quantity
 , SUM(oi.giftAmount) AS giftAmount
 , SUM(oi.costAmount) AS costAmount
 , SUM(oi.costgiftAmount) AS costgiftAmount 
-, SUM(oi.totalAmount) AS baseTotalAmount, SUM(oi.quantity) + SUM(oi.giftQuantity) + SUM(oi.returnQuantity) AS subQuantity, SUM(oi.totalReceivableAmount) + SUM(oi.returnAmount) AS subAmount
+, SUM(oi.totalAmount) AS baseTotalAmount
 FROM (
     SELECT
         SUM(oi.giftQuantity * oi.purPrice) AS costgiftAmount
@@ -2009,6 +2008,8 @@ GROUP BY  oi.supplierId
                     querySql.Append(" group by oi.supplierId");
                     ReportSaleSummarySupplierData resultSum = null;
                     var queryResult = await GetDb().Page<ReportSaleSummarySupplierData>(pageIndex, pageSize, querySql.ToString(), args.ToArray());
+                    //供应商编号取自缓存的供应商
+                    queryResult.Items.ForEach(x => x.supplierNo = BusinessDataCache.Cache.Suppliers?.Find(su => su.Id == x.supplierId)?.No);
 
                     resultSum = await FirstOrDefault<ReportSaleSummarySupplierData>(querySqlSum, args.ToArray());
                     return new Tuple<List<ReportSaleSummarySupplierData>, int, ReportSaleSummarySupplierData>(queryResult.Items, (int)queryResult.TotalItems, resultSum);
@@ -2049,7 +2050,7 @@ GROUP BY  oi.supplierId
 	                                        , SUM(oi.totalDiscountAmount) AS totalDiscountAmount, SUM(oi.totalReceivableAmount) AS totalReceivableAmount
 	                                        , SUM(oi.returnAmount) AS returnAmount, SUM(oi.ramount) AS ramount
 	                                        , SUM(oi.giftAmount) AS giftAmount, SUM(oi.costAmount) AS costAmount
-	                                        , SUM(oi.costgiftAmount) AS costgiftAmount , SUM(oi.totalAmount) AS baseTotalAmount, SUM(oi.quantity) + SUM(oi.giftQuantity) + SUM(oi.returnQuantity) AS subQuantity, SUM(oi.totalReceivableAmount) + SUM(oi.returnAmount) AS subAmount
+	                                        , SUM(oi.costgiftAmount) AS costgiftAmount , SUM(oi.totalAmount) AS baseTotalAmount
                                             , oi.finishDate, oi.rowType
                                         FROM (
 	                                        SELECT soi.id, soi.tenantId

@@ -33,7 +33,8 @@ namespace DALLALIN.RENRIRA.Android.Model
 
         public decimal returnQuantity { get; set; }
 
-        public decimal subQuantity { get; set; }
+        //小计数量：销售、赠送、退货数量之和
+        public decimal subQuantity => quantity + giftQuantity + returnQuantity;
 
         public decimal baseTotalAmount {get;set;}
 
@@ -43,7 +44,8 @@ namespace DALLALIN.RENRIRA.Android.Model
 
         public decimal returnAmount { get; set; }
 
-        public decimal subAmount { get; set; }
+        //小计金额：实收与退货金额之和
+        public decimal subAmount => totalReceivableAmount + returnAmount;
 
         public decimal costgiftAmount { get; set; }
     }

@@ -1,3 +1,4 @@
+using DALLALIN.RENRIRA.Android.Common;
 using Newtonsoft.Json;
 using SQLite;
 using System.Collections.Generic;
@@ -203,11 +204,11 @@ namespace DALLALIN.RENRIRA.Android.Model.DataModels
 		public string? Ext3 { get; set; }
 		/// <summary>
 		/// The display text is Reason when Reason is set. Otherwise it is the PromotionType enum
-		/// name, which gives the member name, or the number when the value is undefined.
+		/// name (the first one defined for the value), or the number when the value is undefined.
 		/// </summary>
 		public override string ToString()
 		{
-			return string.Format("{0}", string.IsNullOrEmpty(Reason) ? PromotionType.ToString() : Reason);
+			return string.Format("{0}", string.IsNullOrEmpty(Reason) ? PromotionType.ToName() : Reason);
 		}
 		/// <summary>
 		/// This summary adds the discount amount in brackets, using decimal's default formatting.
@@ -215,7 +216,7 @@ namespace DALLALIN.RENRIRA.Android.Model.DataModels
 		/// </summary>
 		public string ToDescString()
 		{
-			return string.Format("{0}优惠[{1}]", string.IsNullOrEmpty(Reason) ? PromotionType.ToString() : Reason, DiscountAmount);
+			return string.Format("{0}优惠[{1}]", string.IsNullOrEmpty(Reason) ? PromotionType.ToName() : Reason, DiscountAmount);
 		}
 
 		/// <summary>

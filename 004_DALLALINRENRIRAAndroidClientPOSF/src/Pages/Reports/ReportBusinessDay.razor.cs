@@ -83,17 +83,17 @@ public class ReportBusinessDay : BasePage
 
         // Each option's value is the enum's integer value as a string, and "-1" stands for "all".
         // The "all" entries are inserted later, in OnInitializedAsync.
-        postWays = Enum.GetNames(typeof(PostWay)).Select(t => new SelectedItem
+        postWays = typeof(PostWay).ShowNames().Select(t => new SelectedItem
         {
             Text = t.ToStr(),
             Value = (Enum.TryParse(t, out PostWay postWayEnum) ? ((int)postWayEnum).ToString() : "-1")
         }).ToList();
-        orderSources = Enum.GetNames(typeof(OrderSource)).Select(t => new SelectedItem
+        orderSources = typeof(OrderSource).ShowNames().Select(t => new SelectedItem
         {
             Text = t.ToStr(),
             Value = (Enum.TryParse(t, out OrderSource orderSourceEnum) ? ((int)orderSourceEnum).ToString() : "-1")
         }).ToList();
-        orderStatuses = Enum.GetNames(typeof(OrderStatus)).Select(t => new SelectedItem
+        orderStatuses = typeof(OrderStatus).ShowNames().Select(t => new SelectedItem
         {
             Text = t.ToStr(),
             Value = (Enum.TryParse(t, out OrderStatus orderStatusEnum) ? ((int)orderStatusEnum).ToString() : "-1")
@@ -186,7 +186,7 @@ public class ReportBusinessDay : BasePage
                 payQuantitySum, payAmountSum, "数据加载中...");
             row.AddMarkupContent(211, Separator);
             BuildTable(row, 212, "促销方式", "数量", "优惠金额", discountItems,
-                d => d.PromotionType, d => d.TotalCount, d => d.DiscountAmount, d => d.Rate,
+                d => ((PromotionType)d.PromotionType.ToInt()).ToName(), d => d.TotalCount, d => d.DiscountAmount, d => d.Rate,
                 discountQuantitySum, discountAmountSum, "数据加载中...");
         }));
         builder.CloseComponent();

@@ -176,7 +176,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
             builder.OpenComponent<Select<PromotionType>>(50);
             // Every enum name becomes an option and its value is the name itself. None is shown as
             // the "choose a discount method" prompt, so it also acts as the no-filter choice.
-            builder.AddAttribute(51, "Items", Enum.GetNames(typeof(PromotionType)).Select(t => new SelectedItem
+            builder.AddAttribute(51, "Items", typeof(PromotionType).ShowNames().Select(t => new SelectedItem
             {
                 Text = t == "None" ? "请选择优惠方式" : ObjectExtend.ToStr(t),
                 Value = ObjectExtend.ToStr(t)

@@ -78,9 +78,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
         /// fields pass to QuerySaleFlow. "-1" is the fallback if a name fails to parse, and it is
         /// also the value of the "all" entry.
         /// </summary>
-        private List<SelectedItem> postWays = Enum.GetNames(typeof(PostWay)).Select(t => { return new SelectedItem() { Text = $"{t}", Value = Enum.TryParse(t, out PostWay s) ? ((int)s).ToString() : "-1" }; }).ToList();
-        private List<SelectedItem> orderSources = Enum.GetNames(typeof(OrderSource)).Select(t => { return new SelectedItem() { Text = $"{t}", Value = Enum.TryParse(t, out OrderSource s) ? ((int)s).ToString() : "-1" }; }).ToList();
-        private List<SelectedItem> orderStatuses = Enum.GetNames(typeof(OrderStatus)).Select(t => { return new SelectedItem() { Text = $"{t}", Value = Enum.TryParse(t, out OrderStatus s) ? ((int)s).ToString() : "-1" }; }).ToList();
+        private List<SelectedItem> postWays = typeof(PostWay).ShowNames().Select(t => { return new SelectedItem() { Text = $"{t}", Value = Enum.TryParse(t, out PostWay s) ? ((int)s).ToString() : "-1" }; }).ToList();
+        private List<SelectedItem> orderSources = typeof(OrderSource).ShowNames().Select(t => { return new SelectedItem() { Text = $"{t}", Value = Enum.TryParse(t, out OrderSource s) ? ((int)s).ToString() : "-1" }; }).ToList();
+        private List<SelectedItem> orderStatuses = typeof(OrderStatus).ShowNames().Select(t => { return new SelectedItem() { Text = $"{t}", Value = Enum.TryParse(t, out OrderStatus s) ? ((int)s).ToString() : "-1" }; }).ToList();
 
         /// <summary>
         /// 搜索单号
@@ -514,7 +514,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                         builder.OpenElement(341, "td");
                         builder.AddAttribute(342, "style", "background-color:yellow");
                         builder.AddAttribute(343, CssScope);
-                        builder.AddContent(344, order.OrderStatus);
+                        builder.AddContent(344, order.OrderStatus.ToName());
                         builder.CloseElement();
                     }
                     else if (order.OrderStatus == OrderStatus.退款失败)
@@ -523,10 +523,10 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                     }
                     else
                     {
-                        AddCell(builder, 346, order.OrderStatus);
+                        AddCell(builder, 346, order.OrderStatus.ToName());
                     }
-                    AddCell(builder, 349, order.PostWay);
-                    AddCell(builder, 353, order.OrderSource);
+                    AddCell(builder, 349, order.PostWay.ToName());
+                    AddCell(builder, 353, order.OrderSource.ToName());
                     AddCell(builder, 357, order.FinishDate);
                     // An UploadStatus of 0 shows as not uploaded. Any other value shows as
                     // uploaded.

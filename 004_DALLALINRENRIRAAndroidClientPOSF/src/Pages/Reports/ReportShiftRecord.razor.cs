@@ -523,10 +523,10 @@ public class ReportShiftRecord : BasePage
                 decimal totalAmount = 0;
                 foreach (var discount in discounts)
                 {
-                    // The discount "type" is parsed into PromotionType and shown by its enum name.
+                    // The discount "type" is parsed into PromotionType and shown by its first-defined enum name.
                     // A value not defined in the enum throws during rendering.
                     var promotionType = (PromotionType)Enum.Parse(typeof(PromotionType), discount["type"].ToString());
-                    RenderCells(builder, 71, promotionType.ToString(), discount["quantity"], discount["amount"]);
+                    RenderCells(builder, 71, promotionType.ToName(), discount["quantity"], discount["amount"]);
                     totalQuantity += ObjectExtend.ToDecimal(discount["quantity"]);
                     totalAmount += ObjectExtend.ToDecimal(discount["amount"]);
                 }
