@@ -138,7 +138,7 @@ public partial class Backend
             return Out(w);
         };
         api["all.workers.info"] = r => new JArray(Col("workers").Rows().Where(w => w.Is("tenantId", r.TenantId)).Select(Out));
-        api["worker.area.store.lists"] = r => new JArray(Col("stores").Rows().Where(s => s.Is("tenantId", r.TenantId)).Select(s => new JObject { ["no"] = s["code"], ["name"] = s["name"] }));
+        api["worker.area.store.lists"] = r => new JArray(Col("stores").Rows().Where(s => s.Is("tenantId", r.TenantId)).Select(s => new JObject { ["id"] = s["id"], ["no"] = s["code"], ["name"] = s["name"] }));
         api["pos.status.check"] = r => r.Term.S("enabled") == "1";
         api["pos.err.upload"] = r => { Col("errorLogs").Add(r.D); return null; };
         api["server.version.get.new"] = r =>

@@ -60,7 +60,8 @@ public partial class Backend
     {
         if (c.M("totalAmount") + delta < 0) throw Fail("会员卡余额不足");
         c["totalAmount"] = c.M("totalAmount") + delta;
-        c["giftAmount"] = c.M("giftAmount") + gift;
+        c["giftAmount"] = Math.Min(c.M("giftAmount") + gift, c.M("totalAmount"));
+        c["globalAmount"] = c.M("totalAmount") - c.M("giftAmount"); // the balance without gifts (MemberRechargeReversePage, CardRefundDialog)
         m["totalAmount"] = Cards(m).Sum(x => x.M("totalAmount"));
     }
 
@@ -113,22 +114,23 @@ public partial class Backend
         });
     }
 
+    /// <summary>A card payment of totalAmount (fen) that credits the points the sale earns, pointValue (hundredths: the app sends
+    /// points x 100 and reads Fen2Yuan back); with totalAmount 0 it only credits them (OrderBusiness.CalculatePoint), without a password.</summary>
     JObject Pay(Req r, bool check)
     {
         var (m, c) = CardOf(r, r.S("cardNo") ?? r.S("mobile"), r.S("memberId"));
-        decimal amount = r.M("totalAmount") / 100, point = r.M("pointValue");
+        decimal amount = r.M("totalAmount") / 100, point = r.M("pointValue") / 100;
         if (r.S("tradeNo") is { } no && Trade("pay", no) is { } done) return done;
-        CheckPwd(c, m, r.S("passwd"), r.S("isNoPwd") == "1", amount);
+        if (amount > 0) CheckPwd(c, m, r.S("passwd"), r.S("isNoPwd") == "1", amount);
         if (c.M("totalAmount") < amount) throw Fail("会员卡余额不足");
-        if (m.M("totalPoint") < point) throw Fail("会员积分不足");
         var fields = new JObject
         {
-            ["totalAmount"] = Fen(amount), ["pointValue"] = (int)point, ["preAmount"] = Fen(c.M("totalAmount")), ["aftAmount"] = Fen(c.M("totalAmount") - amount),
-            ["prePoint"] = (int)m.M("totalPoint"), ["aftPoint"] = (int)(m.M("totalPoint") - point)
+            ["totalAmount"] = Fen(amount), ["pointValue"] = Fen(point), ["preAmount"] = Fen(c.M("totalAmount")), ["aftAmount"] = Fen(c.M("totalAmount") - amount),
+            ["prePoint"] = Fen(m.M("totalPoint")), ["aftPoint"] = Fen(m.M("totalPoint") + point)
         };
         if (check) { fields["status"] = 0; fields["memberId"] = m["id"]; fields["cardNo"] = c["cardNo"]; fields["cardFaceNo"] = c["cardFaceNo"]; fields["name"] = m["name"]; fields["mobile"] = m["mobile"]; return fields; }
         AddBalance(m, c, -amount);
-        AddPoint(m, -point);
+        AddPoint(m, point);
         m["consumeAmount"] = m.M("consumeAmount") + amount;
         return NewTrade(r, "pay", m, c, fields);
     }
@@ -181,7 +183,7 @@ public partial class Backend
         {
             ["id"] = NewId(), ["tenantId"] = r.TenantId, ["memberId"] = m["id"], ["cardTypeId"] = type["id"], ["cardTypeNo"] = type["no"], ["cardTypeName"] = type["name"],
             ["cardNo"] = cardNo, ["cardFaceNo"] = cardNo, ["isStoredValue"] = type["isStoredValue"], ["isConsumePoint"] = type["isConsumePoint"], ["totalAmount"] = 0,
-            ["status"] = 1, ["mobile"] = m["mobile"], ["CardPwd"] = Plain(pwd), ["shopId"] = r.StoreId, ["shopNo"] = r.StoreNo
+            ["globalAmount"] = 0, ["status"] = 1, ["mobile"] = m["mobile"], ["CardPwd"] = Plain(pwd), ["shopId"] = r.StoreId, ["shopNo"] = r.StoreNo
         };
     }
 
@@ -199,7 +201,7 @@ public partial class Backend
         {
             ["id"] = m["id"], ["memberId"] = m["id"], ["tenantId"] = m["tenantId"], ["memberName"] = m["name"], ["memberNo"] = m["no"], ["mobile"] = m["mobile"],
             ["cardNo"] = c["cardNo"], ["cardFaceNo"] = c["cardFaceNo"], ["cardTypeNo"] = c["cardTypeNo"], ["cardTypeName"] = c["cardTypeName"], ["totalAmount"] = m.M("totalAmount"),
-            ["totalPoint"] = m.S("totalPoint"), ["levelName"] = m["memberLevelName"], ["openStoreNo"] = m["shopNo"], ["openStoreName"] = Col("stores").Rows().FirstOrDefault(s => s.Is("id", m.S("shopId")))?["name"], ["smallChangeAmount"] = m.M("smallChangeAmount"), ["status"] = m.S("status")
+            ["totalPoint"] = m.S("totalPoint"), ["levelName"] = m["memberLevelName"], ["openStoreNo"] = m["shopNo"], ["openStoreName"] = Col("stores").Rows().FirstOrDefault(s => s.Is("id", m.S("shopId")))?["name"], ["smallChangeAmount"] = m.M("smallChangeAmount"), ["status"] = c.S("status")
         };
     }
 
@@ -213,7 +215,7 @@ public partial class Backend
         };
         api["member.list"] = r => Page(r, Members(r).Where(m =>
             (string.IsNullOrEmpty(r.S("keyword")) || (m.S("name") + m.S("mobile") + m.S("no") + string.Concat(Cards(m).Select(c => c.S("cardNo") + c.S("cardFaceNo")))).Contains(r.S("keyword")))
-            && (string.IsNullOrEmpty(r.S("levelId")) || m.Is("memberLevelId", r.S("levelId")))).Select(ListRow));
+            && (string.IsNullOrEmpty(r.S("levelId")) || m.Is("memberLevelId", r.S("levelId")))).Select(ListRow).Where(x => r.S("status") is null or "-1" || x.Is("status", r.S("status"))));
         api["member.list.extend"] = r => Page(r, Members(r).Where(m => FindMember(r, r.S("property"), r.S("keyword")) == m || m.S("mobile")?.EndsWith(r.S("keyword") ?? "\0") == true));
         api["member.verification.code.send"] = r =>
         {
@@ -226,7 +228,7 @@ public partial class Backend
         {
             if (string.IsNullOrEmpty(r.S("mobile")) || Members(r).Any(m => m.Is("mobile", r.S("mobile")))) throw Fail("手机号为空或已注册");
             var m = (JObject)r.D.DeepClone();
-            m["id"] = NewId(); m["tenantId"] = r.TenantId; m["no"] ??= "M" + m["id"]; m["status"] = 1; m["joinTime"] = Now();
+            m["id"] = NewId(); m["tenantId"] = r.TenantId; if (string.IsNullOrEmpty(m.S("no"))) m["no"] = "M" + m["id"]; m["status"] = 1; m["joinTime"] = Now();
             m["shopId"] = r.StoreId; m["shopNo"] = r.StoreNo; m["totalAmount"] = 0; m["totalPoint"] = 0; m["cardList"] = m["cardList"] as JArray ?? new JArray();
             var type = Col("memberCardTypes").Rows().FirstOrDefault(t => t.Is("id", m.S("cardTypeId"))) ?? Col("memberCardTypes").Rows().First(t => t.S("defaultFlag") == "1");
             var card = NewCard(r, m, type, m.S("cardNo"), m.S("password"));
@@ -272,7 +274,7 @@ public partial class Backend
             var (m, c) = CardOf(r, r.S("cardNo"));
             var type = Col("memberCardTypes").Rows().FirstOrDefault(t => t.Is("id", c.S("cardTypeId")));
             var bal = c.M("totalAmount") - c.M("giftAmount");
-            return new JObject { ["status"] = 0, ["isCancel"] = (int)(type?.M("isCancel") ?? 0), ["globalAmount"] = c.M("totalAmount"), ["deductionAmount"] = c.M("giftAmount"), ["refundAmount"] = Math.Max(0, bal) };
+            return new JObject { ["status"] = 0, ["isCancel"] = (int)(type?.M("isCancel") ?? 0), ["globalAmount"] = bal, ["deductionAmount"] = c.M("giftAmount"), ["refundAmount"] = Math.Max(0, bal) };
         };
         api["member.card.cancel"] = r =>
         {
@@ -281,7 +283,7 @@ public partial class Backend
             decimal total = c.M("totalAmount"), refund = Math.Max(0, total - c.M("giftAmount"));
             AddBalance(m, c, -total);
             c["status"] = 5;
-            return new JObject { ["status"] = 0, ["totalAmount"] = total, ["globalAmount"] = total, ["deductitonFee"] = total - refund, ["refundAmount"] = refund, ["subjectId"] = NewId() };
+            return new JObject { ["status"] = 0, ["totalAmount"] = total, ["globalAmount"] = refund, ["deductitonFee"] = total - refund, ["refundAmount"] = refund, ["subjectId"] = NewId() };
         };
         api["member.card.exchange"] = r =>
         {
@@ -289,7 +291,7 @@ public partial class Backend
             CheckPwd(c, m, r.S("password"), false, 0);
             if (Members(r).SelectMany(Cards).Any(x => x.Is("cardNo", r.S("newCardNo")))) throw Fail("新卡号已被使用");
             c["oldCardNo"] = c["cardNo"]; c["cardNo"] = r.S("newCardNo"); c["cardFaceNo"] = r.S("newCardNo");
-            return new JObject { ["status"] = 0, ["cardNo"] = c["cardNo"], ["faceNo"] = c["cardFaceNo"], ["mobile"] = m["mobile"], ["totalAmount"] = c["totalAmount"], ["globalAmount"] = c["totalAmount"], ["giftAmount"] = c.M("giftAmount") };
+            return new JObject { ["status"] = 0, ["cardNo"] = c["cardNo"], ["faceNo"] = c["cardFaceNo"], ["mobile"] = m["mobile"], ["totalAmount"] = c["totalAmount"], ["globalAmount"] = c["globalAmount"], ["giftAmount"] = c.M("giftAmount") };
         };
         api["member.card.change"] = r =>
         {
@@ -340,14 +342,15 @@ public partial class Backend
         api["member.trade.query"] = r => TradeBy("pay", r.S("tradeNo"), r.S("voucherNo"));
         api["member.trade.refund"] = r =>
         {
+            // RefundOrderDialog: totalAmount (fen) goes back onto the card, pointValue (hundredths) are the earned points taken back
             var t = TradeBy("pay", r.S("tradeNo"), null);
             var (m, c) = CardOf(r, t.S("cardNo"));
-            decimal amount = r.M("totalAmount") > 0 ? r.M("totalAmount") : t.M("totalAmount");
+            decimal amount = r.M("totalAmount"), point = Math.Min(r.M("pointValue") / 100, m.M("totalPoint"));
             if (amount > t.M("totalAmount")) throw Fail("退款金额不能大于支付金额");
-            var o = Refund(r, t, new JObject { ["totalAmount"] = (int)amount, ["pointValue"] = (int)r.M("pointValue"), ["preAmount"] = Fen(c.M("totalAmount")) });
+            var o = Refund(r, t, new JObject { ["totalAmount"] = (int)amount, ["pointValue"] = Fen(point), ["preAmount"] = Fen(c.M("totalAmount")), ["prePoint"] = Fen(m.M("totalPoint")) });
             AddBalance(m, c, amount / 100);
-            AddPoint(m, r.M("pointValue"));
-            o["aftAmount"] = Fen(c.M("totalAmount"));
+            AddPoint(m, -point);
+            o["aftAmount"] = Fen(c.M("totalAmount")); o["aftPoint"] = Fen(m.M("totalPoint"));
             return o;
         };
         api["member.point.pay.check"] = r => PointPay(r, true);

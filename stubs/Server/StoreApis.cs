@@ -23,8 +23,9 @@ public partial class Backend
             yield return new JObject
             {
                 ["storeId"] = store["id"], ["storeNo"] = store["code"], ["storeName"] = store["name"], ["warehouseId"] = wh["id"], ["warehouseNo"] = wh["no"], ["warehouseName"] = wh["name"],
-                ["productId"] = p["id"], ["productNo"] = p["no"], ["productName"] = p["name"], ["subNo"] = p["subNo"], ["specId"] = spec["id"], ["specName"] = spec["specification"],
-                ["unitId"] = p["unitId"], ["categoryId"] = p["categoryId"], ["brandId"] = p["brandId"], ["supplierId"] = p["supplierId"], ["quantity"] = q, ["totalQuantity"] = q,
+                // productNo is the barcode (the stock pages head it 条码 and search it as 商品条码/规格码)
+                ["productId"] = p["id"], ["productNo"] = p["barCode"], ["specCode"] = spec["specCode"], ["productName"] = p["name"], ["subNo"] = p["subNo"], ["specId"] = spec["id"], ["specName"] = spec["specification"],
+                ["unitId"] = p["unitId"], ["unitName"] = Col("units").Rows().FirstOrDefault(u => u.Is("id", p.S("unitId")))?["name"], ["categoryId"] = p["categoryId"], ["brandId"] = p["brandId"], ["supplierId"] = p["supplierId"], ["quantity"] = q, ["totalQuantity"] = q,
                 ["costAmount"] = q * spec.M("purPrice"), ["saleAmount"] = q * spec.M("salePrice")
             };
         }
@@ -34,11 +35,11 @@ public partial class Backend
     {
         string Ids(string k) => r.D.G(k) is JArray a ? string.Join(",", a.Select(J.Str)) : r.S(k);
         var specIds = Ids("specIds") ?? Ids("ids"); var productIds = Ids("productIds");
-        return Stock(r).Where(x => (r.S("warehouseId") is not { Length: > 0 } w || x.Is("warehouseId", w))
+        return Stock(r).Where(x => (r.S("warehouseId") is not { Length: > 0 } w || x.Is("warehouseId", w)) && (r.S("storeId") is not { Length: > 0 } st || x.Is("storeId", st))
             && (r.S("specId") is not { Length: > 0 } sp || x.Is("specId", sp)) && (string.IsNullOrEmpty(specIds) || specIds.Split(',').Contains(x.S("specId")))
             && (string.IsNullOrEmpty(productIds) || productIds.Split(',').Contains(x.S("productId")))
             && (r.S("categoryId") is not { Length: > 0 } c || x.Is("categoryId", c)) && (r.S("brandId") is not { Length: > 0 } b || x.Is("brandId", b))
-            && Has(x, r.S("productName"), "productName") && Has(x, r.S("productNo"), "productNo") && Has(x, r.S("subNo"), "subNo")
+            && Has(x, r.S("productName"), "productName") && Has(x, r.S("productNo"), "productNo", "specCode") && Has(x, r.S("subNo"), "subNo")
             && (r.S("isNonzero") != "1" && r.S("isNonzero") != "True" || x.M("quantity") != 0));
     }
 
@@ -71,6 +72,9 @@ public partial class Backend
             .Select(t => { var o = (JObject)t.DeepClone(); o.Remove("items"); o["itemCount"] = t["items"]?.Count() ?? 0; return o; }));
         api[detail] = r => Page(r, Col(col).Rows().Where(t => t.Is("id", r.S(idKey))).SelectMany(t => t["items"].Rows()));
     }
+
+    /// <summary>A deposit's status as ReportDepositHistory shows it: 0 nothing taken, 1 partly taken, 2 all taken.</summary>
+    static int DepositStatus(JObject d) => d["items"].Rows().All(i => i.M("receiveQuantity") >= i.M("depositQuantity")) ? 2 : d["items"].Rows().Any(i => i.M("receiveQuantity") > 0) ? 1 : 0;
 
     JObject MallOrder(Req r) => Col("mallOrders").Rows().FirstOrDefault(o => (o.Is("id", r.S("orderId")) || o.Is("tradeNo", r.S("orderId"))) && Visible(r, o)) ?? throw Fail("订单不存在");
 
@@ -159,6 +163,7 @@ public partial class Backend
             if (Col("deposits").Rows().FirstOrDefault(x => x.Is("depositNo", d.S("depositNo"))) is { } same) { foreach (var i in d["items"]) ((JArray)same["items"]).Add(i); d = same; }
             else Col("deposits").Add(d);
             d["totalQuantity"] = d["items"].Rows().Sum(i => i.M("depositQuantity"));
+            d["status"] = DepositStatus(d);
             ((JArray)(d["clientIds"] ??= new JArray())).Add(r.S("id"));
             return new JObject { ["status"] = "1", ["msg"] = "", ["serverId"] = d.S("id"), ["depositNo"] = d.S("depositNo") };
         };
@@ -183,11 +188,14 @@ public partial class Backend
                 {
                     ["pickId"] = NewId(), ["pickNo"] = r.S("pickNo") ?? NewNo("P"), ["depositId"] = d["id"], ["depositNo"] = d["depositNo"], ["itemDepositId"] = i["id"], ["storeId"] = r.StoreId, ["depositStoreId"] = d["storeId"],
                     ["productId"] = i["productId"], ["productNo"] = i["productNo"], ["productName"] = i["productName"], ["specId"] = i["specId"], ["specName"] = i["specName"], ["memberId"] = d["memberId"], ["memberName"] = d["memberName"],
-                    ["mobile"] = d["mobile"], ["beforeRquantity"] = i.M("depositQuantity") - i.M("receiveQuantity"), ["quantity"] = q, ["afterRquantity"] = i.M("depositQuantity") - i.M("receiveQuantity") - q,
+                                        // as ReportDepositTakeHistory heads them: deposited (aquantity), taken before and after this pickup (before/afterRquantity), left (cquantity)
+                    ["mobile"] = d["mobile"], ["aquantity"] = i.M("depositQuantity"), ["beforeRquantity"] = i.M("receiveQuantity"), ["quantity"] = q, ["afterRquantity"] = i.M("receiveQuantity") + q,
+                    ["cquantity"] = i.M("depositQuantity") - i.M("receiveQuantity") - q,
                     ["workerId"] = r.S("workerId"), ["workerNo"] = r.S("workerNo"), ["workerName"] = r.S("workerName"), ["happendTime"] = r.S("setDate") ?? Now(), ["clientTradeNo"] = r.S("flowTradeNo")
                 });
                 i["receiveQuantity"] = i.M("receiveQuantity") + q;
             }
+            d["status"] = DepositStatus(d);
             return new JObject { ["status"] = "1", ["msg"] = "", ["depositNo"] = d["depositNo"] };
         };
         api["deposit.record.rpt"] = r => Page(r, Col("deposits").Rows().Where(d => Visible(r, d) && In(d.S("depositTime"), r.S("startTime"), r.S("endTime")) && Has(d, r.S("mobile"), "mobile") && Has(d, r.S("tradeNo"), "clientTradeNo", "depositNo") && Has(d, r.S("workerNo"), "workerNo")));
@@ -222,7 +230,7 @@ public partial class Backend
         api["stock.summary.warehouse.extend.signSpec"] = r => StockPage(r, StockFiltered(r));
         api["stock.summary.warehouse.extend"] = r => StockPage(r, StockFiltered(r));
         api["stock.summary.warehouse"] = r => StockPage(r, StockFiltered(r));
-        api["stock.summary.product"] = r => StockPage(r, StockFiltered(r).Where(x => x.Is("storeId", r.S("storeId") ?? r.StoreId) || string.IsNullOrEmpty(r.S("storeId"))));
+        api["stock.summary.product"] = r => StockPage(r, StockFiltered(r));
         api["stock.summary.store"] = r => Summary(r, "storeId", "storeName");
         api["stock.summary.brand"] = r => Summary(r, "brandId", "brandName");
         api["stock.summary.category"] = r => Summary(r, "categoryId", "categoryName");
