@@ -202,6 +202,27 @@ public class CheckoutTests(PosApp app)
     }
 
     [Fact]
+    public async Task C6_a_member_sale_takes_the_points_it_pays_with_and_adds_the_points_its_cash_earns()
+    {
+        await app.FirstRun;
+        var points = (await MemberBusiness.Instance.GetMember("8800003")).TotalPoint;
+        var (s, before) = await Checkout("8800003");
+        Tile(s, "积分付款");
+        // 10 points pay 0.10; the cash 1.70 earns one point (one per yuan, whole points)
+        s.Until(() => s.Main.Markup.Contains("请输入支付积分"));
+        Modal(s, "积分支付").QuerySelector("input[placeholder='请输入支付积分']").Change("10");
+        Modal(s, "积分支付").QuerySelector("input[type=password]").Change("654321");
+        Press(Modal(s, "积分支付"), "确定(Enter)");
+        s.Until(() => Received(s).SequenceEqual(["积分"]));
+        Press(Modal(s, "结账"), "完成");
+        var order = Saved(s, before, "08", "01");
+        var pay = Pays(order)[0];
+        Assert.Equal((10m, points, points - 10), (pay.CardChangePoint, pay.CardPrePoint, pay.CardAftPoint));
+        Assert.Equal((1m, points - 10, points - 9), (order.AddPoint, order.PrePoint, order.AftPoint));
+        Assert.Equal(points - 9, (await MemberBusiness.Instance.GetMember("8800003")).TotalPoint);
+    }
+
+    [Fact]
     public async Task C9_the_small_change_wallet_pays_its_balance_and_cash_the_rest()
     {
         await app.FirstRun;
