@@ -60,6 +60,7 @@ public partial class Backend
             "categoryId" => Col("categories").Rows().FirstOrDefault(b => b.Is("id", g.Key))?["name"],
             _ => g.First()[nameKey]
         };
+        if (key == "categoryId") o["categoryCode"] = Col("categories").Rows().FirstOrDefault(b => b.Is("id", g.Key))?["code"];
         return o;
     }));
 

@@ -247,9 +247,9 @@ public class PrintTests(PosApp app)
         Press(s, "全部下传");
         Press(s, "确认");
         s.Until(() => s.Main.Markup.Contains("完成，共1条"));
-        // PLU (the first 4 of 秤内码 00005), item code 0000005, the promotion price 11.52 in cents, weighed, no shelf life,
+        // PLU (秤内码 0005), item code 0000005, the promotion price 11.52 in cents, weighed, no shelf life,
         // barcode flag 22 (the server's STEELYARD settings)
-        Assert.Contains("!0V0000A0000005001152" + "0" + "000000" + "000" + "22", scale.Text);
+        Assert.Contains("!0V0005A0000005001152" + "0" + "000000" + "000" + "22", scale.Text);
     }
 
     [Fact]

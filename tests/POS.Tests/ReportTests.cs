@@ -396,7 +396,8 @@ public class ReportTests(PosApp app)
         var paid = await OrderBusiness.Instance.Query<OrderPay>("select * from pos_order_pay where orderId=? order by orderNo", sale.Id);
         Assert.Equal(["11", "02", "08"], paid.Select(p => p.No));
         var charged = await MemberBusiness.Instance.GetMember("8800001");
-        Assert.Equal((m.SmallChangeAmount - paid[0].PaidAmount, m.DefaultCard.TotalAmount - paid[1].PaidAmount, m.TotalPoint - paid[2].CardChangePoint),
+        // the points paid with are taken, the points the sale earns are credited with the card payment
+        Assert.Equal((m.SmallChangeAmount - paid[0].PaidAmount, m.DefaultCard.TotalAmount - paid[1].PaidAmount, m.TotalPoint - paid[2].CardChangePoint + sale.AddPoint),
             (charged.SmallChangeAmount, charged.DefaultCard.TotalAmount, charged.TotalPoint));
         var refund = Refund(s, sale, 1);
         var back = await MemberBusiness.Instance.GetMember("8800001");
