@@ -189,7 +189,7 @@ public partial class Backend
                 {
                     ["pickId"] = NewId(), ["pickNo"] = r.S("pickNo") ?? NewNo("P"), ["depositId"] = d["id"], ["depositNo"] = d["depositNo"], ["itemDepositId"] = i["id"], ["storeId"] = r.StoreId, ["depositStoreId"] = d["storeId"],
                     ["productId"] = i["productId"], ["productNo"] = i["productNo"], ["productName"] = i["productName"], ["specId"] = i["specId"], ["specName"] = i["specName"], ["memberId"] = d["memberId"], ["memberName"] = d["memberName"],
-                                        // as ReportDepositTakeHistory heads them: deposited (aquantity), taken before and after this pickup (before/afterRquantity), left (cquantity)
+                    // as ReportDepositTakeHistory heads them: deposited (aquantity), taken before and after this pickup (before/afterRquantity), left (cquantity)
                     ["mobile"] = d["mobile"], ["aquantity"] = i.M("depositQuantity"), ["beforeRquantity"] = i.M("receiveQuantity"), ["quantity"] = q, ["afterRquantity"] = i.M("receiveQuantity") + q,
                     ["cquantity"] = i.M("depositQuantity") - i.M("receiveQuantity") - q,
                     ["workerId"] = r.S("workerId"), ["workerNo"] = r.S("workerNo"), ["workerName"] = r.S("workerName"), ["happendTime"] = r.S("setDate") ?? Now(), ["clientTradeNo"] = r.S("flowTradeNo")
