@@ -292,6 +292,24 @@ public class CheckoutTests(PosApp app)
     }
 
     [Fact]
+    public async Task C11_a_bargain_on_a_cart_with_a_special_price_line_comes_out_at_the_typed_amount()
+    {
+        var (s, before) = await Checkout();
+        Modal(s, "结账").QuerySelector(".btn-close").Click();
+        s.Until(() => s.Main.FindAll(".modal-dialog").Count == 0);
+        foreach (var name in new[] { "可乐330ml", "薯片70g", "吐司面包" }) { Thread.Sleep(200); s.Click(name); }
+        s.Main.Find(".checkout-key").MouseDown();
+        // 2.00 + 2.90 (special price of 3.50) + 5.44 (6.80 at 80%) + 9.90
+        s.Until(() => s.Main.FindAll(".pay-method-item").Count > 0 && Modal(s, "结账").TextContent.Contains("应收金额：20.24"));
+        OrderDeal(s, "议价", "整单议价", "18.5");
+        s.Until(() => Modal(s, "结账").TextContent.Contains("应收金额：18.50"));
+        Press(Modal(s, "结账"), "完成");
+        var order = Saved(s, before, "01");
+        Assert.Equal(18.50m, order.ReceivableAmount);
+        Assert.Equal([18.50m], Pays(order).Select(p => p.PaidAmount));
+    }
+
+    [Fact]
     public async Task C12_a_cart_of_50_yuan_and_6_items_takes_both_whole_order_plans_five_off_and_a_chosen_free_gift()
     {
         var (s, before) = await Checkout();

@@ -789,9 +789,9 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
                 await _refOnlinePayDrawer.Close();
                 await InvokeInLoading(async () =>
                 {
-                    // A deep copy is taken before payment, and the error handler puts it back.
-                    // This way a failed payment does not leave a half-added pay record or
-                    // recalculated totals on the order.
+                    // A deep copy is taken before payment, and the error handler puts it back,
+                    // in the saved cart too. This way a failed payment does not leave a half-added
+                    // pay record or recalculated totals on the order.
                     orderCopyBeforeSettle = ObjectCopyUtil.DeepCloneByEmit(orderObject); 
                     await AddPay(SelectedPayMode, inputVal);
                     // This is reached only when AddPay did not throw. It also runs when
@@ -802,6 +802,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
                 },() =>
                 {
                     orderObject = orderCopyBeforeSettle; 
+                    orderBusiness.WritePowerOffOrderFile(orderObject.Id, orderObject);
                     System.Console.WriteLine("异常结账");
                     return Task.CompletedTask;
                 },null, "支付中，请稍后...");
@@ -830,6 +831,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
                     },() =>
                     {
                         orderObject = orderCopyBeforeSettle;  
+                        orderBusiness.WritePowerOffOrderFile(orderObject.Id, orderObject);
                         return Task.CompletedTask;
                     },null, "核销中，请稍后...");
                 }
@@ -2596,7 +2598,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
             orderObject.Member = null;
             orderObject.IsMember = 0;
             await RefreshMemberInfo();
-            foreach (var item in orderObject.Items)
+            foreach (var item in orderObject.Items.ToList())
             {
                 if (item.Promotions != null)
                 {
@@ -2604,7 +2606,16 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
                     item.Promotions.RemoveAll(x => x.PromotionType == PromotionType.MemberPlusPrice);
                 }
 
-                PromotionEngine.Calculate(orderObject, item);
+                // As in ApplyAllItemVipDiscount, the part a buying limit cut off goes to a split row.
+                var quantity = item.Quantity;
+                var promotionResult = await PromotionEngine.Calculate(orderObject, item);
+                if (promotionResult.Item3 != quantity && promotionResult.Item3 != 0)
+                {
+                    var newOrderItem = orderBusiness.NewOrderItem(orderObject, item.ProductExt, OrderItemJoinType.SplitAdd);
+                    newOrderItem.Quantity = quantity - promotionResult.Item3;
+                    newOrderItem.SplitFlag = true;
+                    await AddGridRow(item.ProductExt, newOrderItem);
+                }
             }
 
             await UpdateGridAllRow();

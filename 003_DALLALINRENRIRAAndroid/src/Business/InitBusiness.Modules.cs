@@ -16,7 +16,8 @@ namespace DALLALIN.RENRIRA.Android.Business
             (ModuleKeyCode.折扣, "折扣", "10008"), (ModuleKeyCode.赠送, "赠送", "10010"), (ModuleKeyCode.会员, "会员", ""),
             (ModuleKeyCode.导购, "导购", ""), (ModuleKeyCode.凑整, "凑整", ""), (ModuleKeyCode.清零, "清零", ""), (ModuleKeyCode.去皮, "去皮", ""),
             (ModuleKeyCode.退货, "退货", "10012"), (ModuleKeyCode.开钱箱, "开钱箱", ""), (ModuleKeyCode.锁屏, "锁屏", ""),
-            (ModuleKeyCode.规格, "规格", ""), (ModuleKeyCode.备注, "备注", ""), (ModuleKeyCode.补打, "补打", ""), (ModuleKeyCode.商品标签, "标签", ""), (ModuleKeyCode.结账, "结账", "")
+            (ModuleKeyCode.规格, "规格", ""), (ModuleKeyCode.备注, "备注", ""), (ModuleKeyCode.补打, "补打", ""), (ModuleKeyCode.商品标签, "标签", ""), (ModuleKeyCode.寄存, "寄存", ""),
+            (ModuleKeyCode.结账, "结账", "")
         };
 
         private static async Task InitModules(SQLite.SQLiteAsyncConnection db)

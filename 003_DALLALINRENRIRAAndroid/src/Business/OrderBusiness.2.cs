@@ -367,9 +367,10 @@ namespace DALLALIN.RENRIRA.Android.Business
 
 
                         // A better attended promotion replaces the applied ones only when no
-                        // order-member or recommend-coupon promotion is present; the price is
-                        // reset first so CalculateItem starts from SalePrice.
-                        if (master.Promotions?.Count(x => x.PromotionType == PromotionType.OrderMember || x.PromotionType == PromotionType.RecommendCoupon) == 0)
+                        // order-member, recommend-coupon or bargain (whole-order bargain share)
+                        // promotion is present; the price is reset first so CalculateItem starts
+                        // from SalePrice.
+                        if (master.Promotions?.Count(x => x.PromotionType == PromotionType.OrderMember || x.PromotionType == PromotionType.RecommendCoupon || x.PromotionType == PromotionType.Bargain) == 0)
                         {
                             master.Promotions = new List<PromotionItem>();
                             master.Price = master.SalePrice;

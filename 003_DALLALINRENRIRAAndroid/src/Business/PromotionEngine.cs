@@ -328,25 +328,18 @@ namespace DALLALIN.RENRIRA.Android.Business
                             // is skipped entirely.
                             if (order.Items.Exists(x => whiteSpecIds.Contains(x.SpecId!)))
                             {
-                                // Quantity already counted against the limit. This is every line
-                                // with the same spec as the item, including the item itself when
-                                // it is in order.Items. It also includes quantities of this
-                                // ticket's entries attended on other lines.
+                                // Quantity already counted against the limit: the quantities of
+                                // this ticket's entries attended on the other lines. The item
+                                // itself (the callers add it to order.Items first) and lines of
+                                // its spec sold at the normal price beyond the limit are not counted.
                                 order.Items.ForEach(or =>
                                 {
-                                    if (or.SpecId == null) return;
-                                    if (or.SpecId == item.SpecId)
+                                    if (or.SpecId == null || or == item) return;
+                                    if (or.AttendPromotions != null)
                                     {
-                                        tempTotalOrderNum += or.Quantity;
-                                    }
-                                    else
-                                    {
-                                        if (or.AttendPromotions != null)
-                                        {
-                                            var promotionItems = or.AttendPromotions.FindAll(x => x.PromotionSn == ticket.Sn && x.PromotionType == PromotionType.ZJTJ);
-                                            if (promotionItems != null && promotionItems.Count > 0)
-                                                promotionItems.ForEach(x => tempTotalOrderNum += or.Quantity);
-                                        }
+                                        var promotionItems = or.AttendPromotions.FindAll(x => x.PromotionSn == ticket.Sn && x.PromotionType == PromotionType.ZJTJ);
+                                        if (promotionItems != null && promotionItems.Count > 0)
+                                            promotionItems.ForEach(x => tempTotalOrderNum += or.Quantity);
                                     }
                                 });
                                 // Daily and total limits need the member's past purchases, which
@@ -399,9 +392,11 @@ namespace DALLALIN.RENRIRA.Android.Business
                                         }
                                         else
                                         {
-                                            // Once the allowance is used up, nothing is priced and
+                                            // Once the allowance is used up, nothing is priced,
+                                            // the special price already applied is taken off and
                                             // effectiveNum is reported as 0.
                                             effectiveNum = 0;
+                                            item.Promotions?.RemoveAll(x => x.PromotionSn == ticket.Sn && x.PromotionType == PromotionType.ZJTJ);
                                             continue;
                                         }
                                     }

@@ -112,6 +112,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     case ModuleKeyCode.商品标签:
                         await OnSelectedItem(keyCode, permissionCode, item => OpenProductLabel(item));
                         break;
+                    case ModuleKeyCode.寄存:
+                        await OnSelectedItem(keyCode, permissionCode, item => OpenDepositForm(item));
+                        break;
                     case ModuleKeyCode.锁屏:
                         MenuNavigation.NavigateTo("lock");
                         break;
@@ -215,6 +218,28 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             }
             MenuNavigation.NavigateTo("priceticket-index");
             return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// 寄存：选中行的寄存数量（不超过销售数量），结账时 OrderBusiness 按它生成会员的寄存单
+        /// </summary>
+        private Task OpenDepositForm(OrderItem item)
+        {
+            return AlertDialog.ShowDialog<Deposit.DepositForm, BootstrapBlazor.Components.DialogResult>(new POSForBlazor.Components.DialogCompOption
+            {
+                Title = "寄存",
+                Size = BootstrapBlazor.Components.Size.Medium,
+                ComponentParamters = new Dictionary<string, object>
+                {
+                    ["orderItem"] = item,
+                    ["OnAcceptClick"] = EventCallback.Factory.Create<TransparentEventArgs>(this, async args =>
+                    {
+                        if (args.Action != TransparentAction.DepositForm_Accept) return;
+                        item.DepositQuantity = (decimal)args.Data;
+                        await UpdateGridRow(item);
+                    })
+                }
+            });
         }
 
         private Task ShowMore()
