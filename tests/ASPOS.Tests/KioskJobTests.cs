@@ -65,6 +65,28 @@ public class KioskJobTests(KioskApp app)
         Assert.Equal(3, OrderBusiness.Instance.LoadUnFinishedOrder().Items.Count);
     }
 
+    [Fact] // J3, J4: a member buys cola past its special-price limit of 5, then the member is taken off
+    public void J03_J04_the_special_price_limit_holds_for_a_member_and_after_the_member_is_cancelled()
+    {
+        using var s = Kiosk();
+        s.Click("我是会员");
+        s.Until(() => s.Main.FindAll(".num-key").Count == 12);
+        s.Scan("13800000001");
+        s.Until(() => s.Nav.Uri.EndsWith("/shopping") && s.Main.Markup.Contains("张三"));
+        for (var i = 1; i <= 6; i++)
+        {
+            s.Scan("6901234567890");
+            s.Until(() => OrderBusiness.Instance.LoadUnFinishedOrder()?.Items.Sum(x => x.Quantity) == i);
+        }
+        OrderObject Order() => OrderBusiness.Instance.LoadUnFinishedOrder();
+        s.Until(() => Order().Items.Select(x => (x.Quantity, x.Price)).SequenceEqual([(5m, 2.9m), (1m, 3.15m)]));
+        s.Click("取消会员");
+        // the page's cart (taking the member off saves no cart): 5 x 2.90 + 3.50
+        string Line(int i) => string.Concat(s.Main.FindAll(".goods-item")[i].TextContent.Where(c => !char.IsWhiteSpace(c)));
+        s.Until(() => s.Main.Markup.Contains("会员登录") && s.Main.FindAll(".goods-item").Count == 2 && Line(0).EndsWith("-5.0+￥14.50") && Line(1).EndsWith("-1.0+￥3.50"));
+        Assert.Contains("￥18.00", s.Main.Markup);
+    }
+
     [Fact] // J3, J8: a member at the start (phone number keyed in), then a sales guide set and cleared in the cart
     public void J03_member_and_sales_guide()
     {
@@ -131,6 +153,29 @@ public class KioskJobTests(KioskApp app)
         s.Click("确认");
         s.Until(() => s.Nav.Uri.EndsWith("/pay-success/" + order.Id));
         Assert.Equal(order.TradeNo, Saved(order.Id).TradeNo);
+    }
+
+    [Fact] // J9, J12: the payment is taken but the sale cannot be saved: the cart, saved too, is back as it was
+    public void J12b_a_checkout_failing_after_the_payment_leaves_the_saved_cart_unsettled()
+    {
+        using (var first = Kiosk()) StartSale(first);
+        // the shopper comes back to the sale: the page takes up the saved cart
+        using var s = app.Open("shopping");
+        s.Until(() => s.Main.Markup.Contains("可乐330ml"));
+        var order = OrderBusiness.Instance.LoadUnFinishedOrder();
+        // a sale already saved under this order's id: saving the paid order fails
+        new InitBusiness().GetDb().InsertAsync(new OrderObject { Id = order.Id, TradeNo = "X" + order.TradeNo }).Wait();
+        s.Click("结账");
+        s.Click("扫码支付");
+        s.Scan("134567890123456789");
+        s.Until(() => s.Main.Markup.Contains("订单保存异常"));
+        Assert.Equal((OrderStatus.New, 0), (OrderBusiness.Instance.LoadUnFinishedOrder().OrderStatus, OrderBusiness.Instance.LoadUnFinishedOrder().Pays.Count));
+        using var again = app.Open("shopping");
+        again.Until(() => again.Main.Markup.Contains("可乐330ml"));
+        again.Click("结账");
+        again.Until(() => again.Main.Markup.Contains("扫码支付"));
+        Assert.DoesNotContain("订单已结账，不能再次结账哦", again.Main.Markup);
+        new InitBusiness().GetDb().DeleteAsync<OrderObject>(order.Id).Wait();
     }
 
     [Fact] // J13: after a power loss the sale comes back from its file at the next login

@@ -84,6 +84,55 @@ public class SalesTests(PosApp app)
     }
 
     [Fact]
+    public async Task B1_B7_cola_scanned_past_its_special_price_limit_of_5_sells_the_rest_at_the_normal_price()
+    {
+        using var s = await Cashier();
+        for (var i = 1; i <= 5; i++)
+        {
+            Scan("6901234567890");
+            s.Until(() => Cart(s).Count == 1 && Cart(s)[0].Contains($"{i} 2.9 {i * 2.9m:0.00}"));
+        }
+        Scan("6901234567890");
+        s.Until(() => Cart(s).Count == 2 && Cart(s)[0].Contains("5 2.9 14.50") && Cart(s)[1].Contains("1 3.5 3.50"));
+        Scan("6901234567890");
+        s.Until(() => Cart(s).Count == 3 && Cart(s)[0].Contains("5 2.9 14.50") && Cart(s)[2].Contains("1 3.5 3.50"));
+        Assert.Equal(21.50m, OrderBusiness.Instance.LoadUnFinishedOrder().ReceivableAmount);
+        CancelOrder(s);
+    }
+
+    [Fact]
+    public async Task F3_the_deposit_key_keeps_part_of_the_selected_line_for_the_member_and_the_checkout_saves_the_deposit()
+    {
+        using var s = await Cashier();
+        Scan("6901234567892");
+        s.Until(() => Cart(s).Count == 1);
+        Key(s, "数量加");
+        s.Until(() => Cart(s)[0].Contains("2 5.44 10.88"));
+        Key(s, "会员");
+        s.Until(() => s.Main.Markup.Contains("会员身份认证"));
+        Scan("13800000001");
+        s.Until(() => s.Main.FindAll(".modal-dialog").Count == 0 && s.Main.Markup.Contains("张三"));
+        More(s, "寄存");
+        s.Until(() => s.Main.FindAll(".modal-title").Any(t => t.TextContent.Trim() == "寄存") && s.Main.FindAll(".num-key").Count > 0);
+        s.Main.FindAll(".num-key").First(k => k.TextContent == "3").Click();
+        s.Click("确定");
+        s.Until(() => s.Main.Markup.Contains("寄存数量不能大于销售数量..."));
+        s.Click("关闭");
+        s.Main.FindAll(".num-key").First(k => k.TextContent == "清空").Click();
+        s.Main.FindAll(".num-key").First(k => k.TextContent == "1").Click();
+        s.Click("确定");
+        s.Until(() => s.Main.FindAll(".modal-dialog").Count == 0);
+        More(s, "结账");
+        s.Until(() => s.Main.Markup.Contains("应收："));
+        Thread.Sleep(200);
+        s.Main.FindAll(".modal-dialog div, .modal-dialog button").Last(x => x.TextContent.Trim() == "完成").Click();
+        s.Until(() => Cart(s).Count == 0 && s.Main.FindAll(".modal-dialog").Count == 0);
+        var sale = (await OrderBusiness.Instance.Query<OrderObject>("select * from pos_order order by finishDate desc")).First();
+        var deposit = (await OrderBusiness.Instance.Query<DepositOrder>("select * from pos_deposit_order where tradeNo=?", sale.TradeNo)).Single();
+        Assert.Equal((1m, "13800000001"), (deposit.TotalQuantity, deposit.Mobile));
+    }
+
+    [Fact]
     public async Task B10_B11_B12_price_discount_and_gift_reprice_the_line()
     {
         using var s = await Cashier();

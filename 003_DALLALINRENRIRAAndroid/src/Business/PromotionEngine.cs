@@ -329,15 +329,16 @@ namespace DALLALIN.RENRIRA.Android.Business
                             if (order.Items.Exists(x => whiteSpecIds.Contains(x.SpecId!)))
                             {
                                 // Quantity already counted against the limit: the quantities of
-                                // this ticket's entries attended on the other lines. The item
-                                // itself (the callers add it to order.Items first) and lines of
-                                // its spec sold at the normal price beyond the limit are not counted.
+                                // this ticket's entries attended on the other lines (also those
+                                // PromotionBusiness.Calculate attends). The item itself (the
+                                // callers add it to order.Items first) and lines of its spec sold
+                                // at the normal price beyond the limit are not counted.
                                 order.Items.ForEach(or =>
                                 {
                                     if (or.SpecId == null || or == item) return;
                                     if (or.AttendPromotions != null)
                                     {
-                                        var promotionItems = or.AttendPromotions.FindAll(x => x.PromotionSn == ticket.Sn && x.PromotionType == PromotionType.ZJTJ);
+                                        var promotionItems = or.AttendPromotions.FindAll(x => x.PromotionSn == ticket.Sn);
                                         if (promotionItems != null && promotionItems.Count > 0)
                                             promotionItems.ForEach(x => tempTotalOrderNum += or.Quantity);
                                     }
