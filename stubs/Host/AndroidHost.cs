@@ -62,12 +62,12 @@ public sealed class AndroidHost
     public BlazorWebView MainWebView => (BlazorWebView)((MauiPage)((Microsoft.Maui.Controls.Window)Activity.MauiWindow).Page).Content;
 
     /// <summary>Serves a BlazorWebView at the address; returns the running server.</summary>
-    public async Task<WebApplication> Serve(BlazorWebView webView, string url)
+    public async Task<WebApplication> Serve(BlazorWebView webView, string url, Action<IServiceCollection> services = null)
     {
         var builder = WebApplication.CreateBuilder(new WebApplicationOptions { ContentRootPath = PackageDirectory, WebRootPath = Path.Combine(PackageDirectory, "wwwroot") });
         builder.WebHost.UseUrls(url).UseStaticWebAssets();
         builder.Logging.SetMinimumLevel(LogLevel.Warning);
-        AddAppServices(builder.Services);
+        (services ?? AddAppServices)(builder.Services);
         var hosted = new HostedWebView(webView, PackageDirectory);
         builder.Services.AddSingleton(hosted);
         builder.Services.AddRazorComponents().AddInteractiveServerComponents(o =>
@@ -121,6 +121,15 @@ public sealed class AndroidHost
         return MainThread.InvokeOnMainThreadAsync(() => Activity.DispatchKeyEvent(e) || hosted.WebView?.DispatchKeyEvent(e) == true).Result;
     }
 
+    /// <summary>The services of the customer screen: the app's, with a key service of its own (its display has no
+    /// keyboard). On the device its web view starts as the app shows it, before the cashier page registers its keys;
+    /// here a browser may open it later, and the start of its pages (BasePage) would clear those registrations.</summary>
+    public void AddCustomerScreenServices(IServiceCollection asp)
+    {
+        AddAppServices(asp);
+        asp.AddSingleton(new DALLALIN.RENRIRA.Android.Client.POSForBlazor.Common.KeyService(new DALLALIN.RENRIRA.Android.Client.POSForBlazor.Platforms.Android.ScanKeyManager()));
+    }
+
     /// <summary>The customer screen: a Presentation the app shows is served at the given port while it shows.</summary>
     public async Task WatchPresentations(int port)
     {
@@ -132,7 +141,7 @@ public sealed class AndroidHost
                 .FirstOrDefault(p => p?.Content is BlazorWebView);
             if (shown != null && served == null)
             {
-                served = await Serve((BlazorWebView)shown.Content, $"http://127.0.0.1:{port}");
+                served = await Serve((BlazorWebView)shown.Content, $"http://127.0.0.1:{port}", AddCustomerScreenServices);
                 Console.WriteLine($"Customer screen: http://127.0.0.1:{port}/");
             }
             else if (shown == null && served != null)

@@ -200,6 +200,29 @@ public class OnlineTests(PosApp app)
     }
 
     [Fact]
+    public async Task M2_K4_the_customer_screen_opened_on_a_cart_shows_it_and_the_scanner_keeps_working()
+    {
+        await app.FirstRun;
+        await SettingBusiness.Instance.SaveConfig(BusinessDataCache.Cache.BuildConfigValue("vicescreen", "vicescreenEnable", "1"));
+        using var s = app.Open();
+        s.Until(() => s.Nav.Uri.EndsWith("/index") && s.Main.FindAll(".shortcut-item").Count > 0);
+        s.Click("矿泉水550ml");
+        s.Until(() => s.Main.FindAll(".cart-item-wrap").Count == 1);
+        // the host's customer screen, opened later than the cashier page (as a browser may open it)
+        using var vice = new BunitContext();
+        vice.JSInterop.Mode = JSRuntimeMode.Loose;
+        app.Host.AddCustomerScreenServices(vice.Services);
+        var screen = vice.Render<Secondary>(p => p.Add(x => x.IsSecondary, true));
+        s.Until(() => screen.Markup.Contains("矿泉水550ml"));
+        foreach (var e in Android.Views.KeyCharacterMap.Load(Android.Views.KeyCharacterMap.VirtualKeyboard).GetEvents("6901234567892\n".ToCharArray()))
+            app.Host.Activity.DispatchKeyEvent(e);
+        s.Until(() => s.Main.FindAll(".cart-item-wrap").Count == 2 && screen.Markup.Contains("薯片70g"));
+        s.Click("挂单");
+        s.Until(() => !screen.Markup.Contains("矿泉水550ml"));
+        await SettingBusiness.Instance.SaveConfig(BusinessDataCache.Cache.BuildConfigValue("vicescreen", "vicescreenEnable", "0"));
+    }
+
+    [Fact]
     public async Task M1_a_product_added_on_another_till_reaches_this_one_by_the_brokers_data_update_message()
     {
         await Listening();

@@ -117,7 +117,6 @@ public class SalesTests(PosApp app)
         s.Main.FindAll(".num-key").First(k => k.TextContent == "3").Click();
         s.Click("确定");
         s.Until(() => s.Main.Markup.Contains("寄存数量不能大于销售数量..."));
-        s.Click("关闭");
         s.Main.FindAll(".num-key").First(k => k.TextContent == "清空").Click();
         s.Main.FindAll(".num-key").First(k => k.TextContent == "1").Click();
         s.Click("确定");

@@ -46,6 +46,8 @@ public class SecondaryIndexPage : BasePage
             await InvokeAsync(StateHasChanged);
         });
 
+        // The cart the cashier has now (the one the cashier page saves), until the next notice.
+        Order = OrderBusiness.Instance.LoadUnFinishedOrder() ?? Order;
         // Both the display switch and the rounding switch are read once at startup. They are not
         // refreshed by "secondary:setting".
         ShowSingleMaling = BusinessDataCache.Cache.GlobalConfigBoolValue("cart_show_single_maling", false);
