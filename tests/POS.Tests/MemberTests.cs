@@ -1,3 +1,4 @@
+using DALLALIN.RENRIRA.Android.Business;
 namespace POS.Tests;
 
 /// <summary>D1 to D16: the member page and its dialogs against the replacement server's members and cards.</summary>
@@ -305,6 +306,23 @@ public class MemberTests(PosApp app)
         s.Click("确认");
         s.Until(() => s.Main.Markup.Contains("购买成功"));
         s.Until(() => s.Main.FindAll(".info-container img.plus-icon").Count == 1);
+    }
+
+    [Fact]
+    public async Task D7_the_second_PLUS_plan_paid_with_the_stored_value_card_is_charged_to_the_card()
+    {
+        var balance = (await MemberBusiness.Instance.GetMember("8800001")).DefaultCard.TotalAmount;
+        using var s = await Open("8800001");
+        s.Click("购买PLUS");
+        s.Until(() => s.Main.Markup.Contains("PLUS年卡"));
+        s.Click("PLUS年卡");
+        s.Until(() => !s.Main.Markup.Contains("该方案已达限购次数"));
+        Pick(s, ".pay-item", "储值卡");
+        s.Until(() => s.Main.FindAll(".modal-title").Any(t => t.TextContent.Trim() == "会员卡支付") && s.Main.FindAll("input[type=password]").Count > 0);
+        s.Main.FindAll("input[type=password]").Last().Change("123456");
+        s.Click("确定(Enter)");
+        s.Until(() => s.Main.Markup.Contains("购买成功"));
+        Assert.Equal(balance - 199m, (await MemberBusiness.Instance.GetMember("8800001")).DefaultCard.TotalAmount);
     }
 
     [Fact]

@@ -2110,7 +2110,8 @@ namespace DALLALIN.RENRIRA.Android.Business
         public Tuple<bool, decimal> GetCardAllowPayAmount(MemberCard card, OrderObject order)
         {
             Tuple<bool, decimal> resultTuple = new Tuple<bool, decimal>(false, 0);
-            if (card == null)
+            // No goods order (a PLUS purchase paid by card): no category limit applies.
+            if (card == null || order == null)
             {
                 return resultTuple;
             }
