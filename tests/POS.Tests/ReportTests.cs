@@ -436,6 +436,9 @@ public class ReportTests(PosApp app)
         var trade = await VelviNix.LORRATECApi.QueryRefundOrder(back.PayNo);
         Assert.True(trade.Item1, trade.Item2);
         Assert.Equal(("200", pay.PayNo), (trade.Item3.refund_amount, trade.Item3.out_trade_no));
+        // H11: the refund's pay log is taken up by the refund order, so it is no abnormal payment
+        var log = (await OrderBusiness.Instance.Query<OnLinePayLog>("select * from pos_online_pay_log where voucheNo=?", back.PayNo)).Single();
+        Assert.Equal((OnLinePayPayStatusEnum.成功, OnlinePayQuoteStatusEnum.已报价), (log.PayStatus, log.QuoteStatus));
         s.Nav.NavigateTo("index");
     }
 

@@ -87,8 +87,10 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                     LogUtil.Error(ex.Message);
                                 }
                             }
-                            // The order is destroyed after the drawer check, because that check
-                            // reads orderObject.OrderStatus.
+                            // The order is destroyed after the drawer check and the checkout log,
+                            // because both read orderObject (its status, amount and number).
+                            string msg = $"门店:{(BusinessConsts.Store.Name)},[{(BusinessConsts.Worker.Name)}]执行了[结账]操作,结账总金额为[{orderObject.ReceivableAmount}]";
+                            WriteBizLog(LogAction.Modify, ModuleKeyCode.MK101, msg, "", tradeNo: orderObject.TradeNo, amount: orderObject.ReceivableAmount);
                             await DestoryOrderObject(true);
                             if (productChangeTask)
                             {
@@ -99,9 +101,6 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                             // The power-off recovery file is deleted only after the order finishes
                             // successfully, so an interrupted checkout can still be restored.
                             orderBusiness.DeletePowerOffOrderFile();
-
-                            string msg = $"门店:{(BusinessConsts.Store.Name)},[{(BusinessConsts.Worker.Name)}]执行了[结账]操作,结账总金额为[{orderObject.ReceivableAmount}]";
-                            WriteBizLog(LogAction.Modify, ModuleKeyCode.MK101, msg, "", tradeNo: orderObject.TradeNo, amount: orderObject.ReceivableAmount);
                         }
                         else
                         {

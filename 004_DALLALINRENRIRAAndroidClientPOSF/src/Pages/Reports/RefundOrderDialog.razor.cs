@@ -1352,6 +1352,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                 {
                     LogUtil.Info(string.Format("订单[{0}]收到聚好付支付({1})退款成功,退款订单ID为[{2}],退款结果:<{3}>", oldPayNo, response.order_no ?? "", "T" + refundPayNo, JsonUtils.Serialize(response)));
                     await OnLinePayLogBusiness.Instance.UpdatePayLogPayStatus(onlinePayLogId, OnLinePayPayStatusEnum.PaySuccess, response.resp_code, refundPayNo, response.out_refund_no);//退款成功
+                    // The refund order takes up the log (its save, unlike a sale's, looks no log
+                    // up by number), so a refund that went through is no abnormal payment.
+                    await OnLinePayLogBusiness.Instance.UpdatePayLogQuoteStatus(new OnlinePayQuoteVModel { OnlinePayLogId = onlinePayLogId, QuotePayNo = refundPayNo, QuoteTradeNo = refundOrderObject.TradeNo });
                 }
             }
             return true;
