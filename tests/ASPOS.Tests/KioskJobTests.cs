@@ -159,6 +159,9 @@ public class KioskJobTests(KioskApp app)
     public void J12b_a_checkout_failing_after_the_payment_leaves_the_saved_cart_unsettled()
     {
         using (var first = Kiosk()) StartSale(first);
+        var file = Path.Combine(BusinessConsts.PowerOffOrderFileDataPath, "protectPoweroffOrder");
+        SpinWait.SpinUntil(() => File.Exists(file) && File.ReadAllText(file).Contains("可乐330ml"), 5000);
+        Thread.Sleep(500);
         // the shopper comes back to the sale: the page takes up the saved cart
         using var s = app.Open("shopping");
         s.Until(() => s.Main.Markup.Contains("可乐330ml"));
