@@ -44,8 +44,15 @@ namespace DALLALIN.RENRIRA.Android.Common
     {
         public static string Port { get; set; } = Environment.GetEnvironmentVariable("SERIAL_SCALE_PORT") ?? "/dev/ttyS0";
 
-        /// <summary>秤盘上的毛重（公斤）</summary>
-        public static decimal Weight { get; set; } = decimal.TryParse(Environment.GetEnvironmentVariable("SERIAL_SCALE_WEIGHT"), out var w) ? w : 0m;
+        /// <summary>秤盘上的毛重（公斤）；环境变量 SERIAL_SCALE_WEIGHT_FILE 指定的文件存在时，每次称重都从该文件重读（运行中改文件即换秤盘上的货）</summary>
+        public static decimal Weight
+        {
+            get => File.Exists(WeightFile) && decimal.TryParse(File.ReadAllText(WeightFile).Trim(), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out var f) ? f : weight;
+            set => weight = value;
+        }
+
+        static decimal weight = decimal.TryParse(Environment.GetEnvironmentVariable("SERIAL_SCALE_WEIGHT"), out var w) ? w : 0m;
+        static readonly string WeightFile = Environment.GetEnvironmentVariable("SERIAL_SCALE_WEIGHT_FILE");
 
         /// <summary>清零、去皮记下的重量，显示净重 = 毛重 - Offset</summary>
         public static decimal Offset { get; set; }

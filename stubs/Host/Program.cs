@@ -24,7 +24,11 @@ AndroidHost.PointAt(server, int.Parse(Arg("--mqtt-port", "1883")));
 Android.Hardware.Display.DisplayManager.PresentationDisplays.Add(new Android.Views.Display(1, "customer"));
 var host = new AndroidHost();
 host.Start(app);
-await host.Serve(host.MainWebView, $"http://127.0.0.1:{port}");
+var web = await host.Serve(host.MainWebView, $"http://127.0.0.1:{port}");
 Console.WriteLine($"{app}: http://127.0.0.1:{port}/");
+// The app's quit finishes its activity: the device then closes the app, its page and its process; SIGTERM and Ctrl+C stop it too.
+host.Activity.Finished += (_, _) => web.Lifetime.StopApplication();
 // port + 2: with the defaults (POS 5080, kiosk 5081) that is 5082, clear of the replacement server's 5090.
-await host.WatchPresentations(port + 2);
+_ = host.WatchPresentations(port + 2);
+await web.WaitForShutdownAsync();
+Environment.Exit(0);

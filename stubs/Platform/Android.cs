@@ -257,6 +257,20 @@ namespace Android.App
         public virtual bool DispatchKeyEvent(Android.Views.KeyEvent e) => false;
 
         public virtual void StartActivityForResult(Intent intent, int requestCode) => StartActivity(intent);
+
+        public bool IsFinishing { get; private set; }
+
+        /// <summary>As Android closes it: paused, then destroyed; the host (the device) learns of it through Finished.</summary>
+        public void FinishAndRemoveTask()
+        {
+            if (IsFinishing) return;
+            IsFinishing = true;
+            OnPause();
+            OnDestroy();
+            Finished?.Invoke(this, System.EventArgs.Empty);
+        }
+
+        public event System.EventHandler Finished;
     }
 
     [System.Flags]

@@ -85,7 +85,9 @@ namespace Microsoft.Maui
         protected override object CreatePlatformView() => new Platform.ContentViewGroup(Android.App.Application.Context, VirtualView);
     }
 
-    sealed class HostApplicationHandler : Handlers.ApplicationHandler
+    /// <summary>As on Android, the app's Quit (MAUI's Terminate command) finishes the activity and removes its task.</summary>
+    sealed class HostApplicationHandler() : Handlers.ApplicationHandler(Mapper, new CommandMapper<IApplication, Handlers.ApplicationHandler>(CommandMapper)
+        { ["Terminate"] = (_, _, _) => EssentialsHost.CurrentActivity?.FinishAndRemoveTask() })
     {
         protected override object CreatePlatformElement() => MauiApplication.Current;
     }

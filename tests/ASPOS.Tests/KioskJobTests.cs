@@ -246,5 +246,7 @@ public class KioskJobTests(KioskApp app)
         s.Click("确认");
         // the logout time is kept in the system_param setting
         s.Until(() => new InitBusiness().GetDb().Table<Config>().Where(c => c.Keys == "system_param").FirstOrDefaultAsync().Result?.Values.Contains("outTime") == true);
+        // the app quits: its activity finishes, as the device then closes it
+        s.Until(() => app.Host.Activity.IsFinishing);
     }
 }

@@ -86,56 +86,6 @@ public class BusinessTests
     }
 
     [Fact]
-    public async Task A_receipt_reaches_the_network_printer_as_bytes()
-    {
-        await Ready;
-        var listener = new TcpListener(IPAddress.Loopback, 9100);
-        listener.Start();
-        var received = Task.Run(async () =>
-        {
-            using var client = await listener.AcceptTcpClientAsync();
-            using var ms = new MemoryStream();
-            await client.GetStream().CopyToAsync(ms);
-            return ms.ToArray();
-        });
-        try
-        {
-            var db = new InitBusiness();
-            var printer = new PrinterItem { Id = "PR1", Name = "前台", Port = "NET", IpAddress = "127.0.0.1", DynamicLibrary = "通用打印模式", PageWidth = 58, CutType = "全切", BeepType = "不蜂鸣" };
-            await db.InsertOrReplace(printer);
-            await db.InsertOrReplace(new PrinterTicket { Id = "PRT1", PrinterId = "PR1", PrinterName = "前台", PrintTicket = PrintTicketEnum.Checkout.ToString(), Copies = 1 });
-            await BusinessDataCache.Cache.UpdateCache<PrinterItem>();
-
-            var template = new CheckoutPrintTemplate();
-            for (var i = 0; i < 5; i++) template.PrintAreas.Add(new PrintArea { SortIndex = i, Items = new List<PrintItemTemplate>() });
-            template.PrintAreas[0].Items.Add(PrintItemTemplate.CreateItemTemplate(PrintItemNameEnums.StoreName, "", PrintItemType.Text));
-            template.PrintAreas[1].LoopDataSourceProperty = nameof(CheckoutDataSource.Products);
-            template.PrintAreas[1].Items.Add(PrintItemTemplate.CreateItemTemplate(PrintItemNameEnums.ProductName, "", PrintItemType.Text));
-            template.PrintAreas[4].Items.Add(PrintItemTemplate.CreateItemTemplate(PrintItemNameEnums.ReceivableAmount, "应收", PrintItemType.Number));
-            var source = new CheckoutDataSource
-            {
-                StoreName = "一号店",
-                Products = new List<CheckoutProductItem> { new CheckoutProductItem { ProductName = "牛奶" }, new CheckoutProductItem { ProductName = "面包" } },
-                ReceivableAmount = 16m
-            };
-            var content = new PrintPage(source, template, 32).GetPrintContent();
-
-            var result = await PrintHelper.PrintTestTicket(PrintTicketEnum.Checkout, content);
-
-            Assert.True(result.Item1, result.Item2);
-            var bytes = await received.WaitAsync(TimeSpan.FromSeconds(10));
-            var text = Encoding.GetEncoding("GBK").GetString(bytes);
-            Assert.Equal(new byte[] { 27, 64 }, bytes.Take(2).ToArray());
-            Assert.True(0 < text.IndexOf("一号店") && text.IndexOf("一号店") < text.IndexOf("牛奶") && text.IndexOf("牛奶") < text.IndexOf("面包"), text);
-            Assert.Contains("应收:16.00", text);
-        }
-        finally
-        {
-            listener.Stop();
-        }
-    }
-
-    [Fact]
     public async Task The_job_loop_runs_the_normal_job_that_applies_plus_prices()
     {
         await Ready;

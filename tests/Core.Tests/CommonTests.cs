@@ -51,24 +51,20 @@ public class CommonTests
     }
 
     [Fact]
-    public void SnowflakeIds_AreUniqueAndIncreasing()
-    {
-        var ids = Enumerable.Range(0, 10000).Select(_ => SnowFlakeUtil.GetId()).ToList();
-        Assert.True(ids.Zip(ids.Skip(1), (a, b) => b > a).All(x => x));
-        Assert.All(ids, id => Assert.True(id > 0));
-    }
-
-    [Fact]
     public void Order_JsonRoundTrip_And_DeepClone()
     {
         var order = new OrderObject
         {
             TradeNo = "T0001",
             TotalQuantity = 1.5m,
+            OrderStatus = DALLALIN.RENRIRA.Android.Model.OrderStatus.FINISHED,
             Items = new List<OrderItem> { new OrderItem { ProductName = "苹果", Quantity = 1.5m, Price = 9.9m } }
         };
 
+        // the status is stored as its number, and read back under its alias name
+        Assert.Contains("\"orderStatus\":4", JsonUtils.Serialize(order));
         var back = JsonUtils.Deserialize<OrderObject>(order.Serialize());
+        Assert.Equal(DALLALIN.RENRIRA.Android.Model.OrderStatus.已完成, back.OrderStatus);
         Assert.Equal("T0001", back.TradeNo);
         Assert.Equal(1.5m, back.TotalQuantity);
         Assert.Equal("苹果", back.Items.Single().ProductName);

@@ -65,17 +65,7 @@ public class ReportTests(PosApp app)
     }
 
     /// <summary>Logs in again after a shift over sent the app to the login page.</summary>
-    static void LogIn(Screen s)
-    {
-        s.Until(() => s.Nav.Uri.EndsWith("/login") && s.Main.Markup.Contains("请输入登录密码") && !s.Main.Markup.Contains("正在同步数据") && !s.Main.Find("input").HasAttribute("disabled"));
-        s.Main.InvokeAsync(() =>
-        {
-            s.Main.FindAll("input")[0].Change("1001");
-            s.Main.FindAll("input")[1].Change("123456");
-        }).Wait();
-        s.Main.InvokeAsync(() => s.Click("登录")).Wait();
-        s.Until(() => s.Nav.Uri.EndsWith("/index"));
-    }
+    static void LogIn(Screen s) => s.LogIn("1001", "123456");
 
     [Fact]
     public async Task L1_L2_H5_H10_shift_over_is_blocked_by_an_unfinished_order_then_saves_uploads_returns_to_login_asks_the_reserve_cash_and_is_listed_and_logged()

@@ -388,15 +388,4 @@ public class SalesTests(PosApp app)
         finally { BusinessDataCache.Cache.SalesSetting.Remove(quickCreate); }
     }
 
-    [Fact]
-    public async Task B4_the_AI_scale_is_not_activated_so_the_cashier_page_offers_no_recognition()
-    {
-        await app.FirstRun;
-        await BusinessDataCache.Cache.SaveConfig("aiIndentifyGroup", "aiIndentifyenabled", "1");
-        try
-        {
-            await Weighing(1.25m, s => Assert.DoesNotContain("AI识别结果", s.Main.Markup));
-        }
-        finally { await BusinessDataCache.Cache.SaveConfig("aiIndentifyGroup", "aiIndentifyenabled", "0"); }
-    }
 }

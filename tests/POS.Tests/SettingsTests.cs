@@ -69,10 +69,10 @@ public class SettingsTests(PosApp app)
         s.Until(() => s.Main.Markup.Contains("锁屏"));
         Press(s, "锁屏");
         s.Until(() => s.Nav.Uri.EndsWith("/lock"));
-        s.Main.Find("input[type=password]").Change("111111");
+        s.Fire(() => s.Main.Find("input[type=password]").Change("111111"));
         Press(s, "解锁");
         s.Until(() => s.Main.Markup.Contains("密码错误"));
-        s.Main.Find("input[type=password]").Change("123456");
+        s.Fire(() => s.Main.Find("input[type=password]").Change("123456"));
         Press(s, "解锁");
         s.Until(() => s.Nav.Uri.EndsWith("/index"));
     }
@@ -208,6 +208,8 @@ public class SettingsTests(PosApp app)
         s.Until(() => s.Main.Markup.Contains("您确定要退出吗"));
         s.Click("确认");
         s.Until(() => BusinessDataCache.Cache.GlobalConfigStringValue("system_param")?.Contains(DateTime.Now.ToString("yyyy-MM-dd")) == true);
+        // the app quits: its activity finishes, as the device then closes it
+        s.Until(() => app.Host.Activity.IsFinishing);
     }
 
     [Fact]
@@ -233,17 +235,7 @@ public class SettingsTests(PosApp app)
     {
         await app.FirstRun;
         using var s = app.Open();
-        void Login(string no, string pw)
-        {
-            s.Nav.NavigateTo("login");
-            s.Until(() => s.Main.Markup.Contains("请输入登录密码") && s.Main.FindAll("input").Count >= 2);
-            s.Main.FindAll("input")[0].Change(no);
-            s.Main.FindAll("input")[1].Change(pw);
-            s.Click("登录");
-            s.Until(() => s.Nav.Uri.EndsWith("/index") && s.Main.FindAll(".shortcut-item").Count > 0);
-        }
-        s.Until(() => s.Nav.Uri.EndsWith("/index"));
-        Login("1002", "888888");
+        s.LogIn("1002", "888888");
         try
         {
             s.Click("可乐330ml");
@@ -264,7 +256,7 @@ public class SettingsTests(PosApp app)
             s.Click("确认");
             s.Until(() => s.Main.FindAll(".cart-item-wrap").Count == 0);
         }
-        finally { Login("1001", "123456"); }
+        finally { s.LogIn("1001", "123456"); }
     }
 
 
