@@ -11,9 +11,11 @@ using DALLALIN.RENRIRA.Android.Business;
 using Android.Views;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.Components.Server.Circuits;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Components.WebView.Maui;
 using Microsoft.Extensions.FileProviders;
+using Microsoft.JSInterop;
 using Microsoft.Maui;
 using Microsoft.Maui.ApplicationModel;
 using MauiPage = Microsoft.Maui.Controls.ContentPage;
@@ -70,6 +72,8 @@ public sealed class AndroidHost
         AddAppServices(builder.Services);
         var hosted = new HostedWebView(webView, PackageDirectory);
         builder.Services.AddSingleton(hosted);
+        var pages = new List<IJSRuntime>();
+        builder.Services.AddScoped<CircuitHandler>(s => new OpenPages(pages, s.GetRequiredService<IJSRuntime>()));
         builder.Services.AddRazorComponents().AddInteractiveServerComponents(o =>
         {
             // One web view, as on the device: a page the browser leaves is gone at once, with its dialog hosts.
@@ -86,6 +90,13 @@ public sealed class AndroidHost
         var root = webView.RootComponents[0].ComponentType;
         web.MapRazorComponents<HostDocument>().AddInteractiveServerRenderMode().AddAdditionalAssemblies(root.Assembly);
         web.MapFallback(c => { c.Response.Redirect("/"); return Task.CompletedTask; });
+        // The app's quit finishes its activity: the device closes its pages, then the app.
+        Activity.Finished += async (_, _) =>
+        {
+            foreach (var page in pages.ToArray())
+                try { await page.InvokeVoidAsync("location.replace", "about:blank").AsTask().WaitAsync(TimeSpan.FromSeconds(2)); } catch (Exception) { }
+            web.Lifetime.StopApplication();
+        };
         await web.StartAsync();
         return web;
     }
@@ -143,6 +154,13 @@ public sealed class AndroidHost
             await Task.Delay(1000);
         }
     }
+}
+
+/// <summary>The pages open in browsers (one per circuit), which the host closes when the app quits.</summary>
+sealed class OpenPages(List<IJSRuntime> pages, IJSRuntime page) : CircuitHandler
+{
+    public override Task OnCircuitOpenedAsync(Circuit circuit, CancellationToken cancellationToken) { lock (pages) pages.Add(page); return Task.CompletedTask; }
+    public override Task OnCircuitClosedAsync(Circuit circuit, CancellationToken cancellationToken) { lock (pages) pages.Remove(page); return Task.CompletedTask; }
 }
 
 /// <summary>The web view being served: its host page split around the root component's element.</summary>

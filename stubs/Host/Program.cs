@@ -26,9 +26,8 @@ var host = new AndroidHost();
 host.Start(app);
 var web = await host.Serve(host.MainWebView, $"http://127.0.0.1:{port}");
 Console.WriteLine($"{app}: http://127.0.0.1:{port}/");
-// The app's quit finishes its activity: the device then closes the app, its page and its process; SIGTERM and Ctrl+C stop it too.
-host.Activity.Finished += (_, _) => web.Lifetime.StopApplication();
 // port + 2: with the defaults (POS 5080, kiosk 5081) that is 5082, clear of the replacement server's 5090.
 _ = host.WatchPresentations(port + 2);
+// Until the app quits (the host then closes its page), or SIGTERM or Ctrl+C stops it; the process ends with it, as on the device.
 await web.WaitForShutdownAsync();
 Environment.Exit(0);
