@@ -69,10 +69,10 @@ public class SettingsTests(PosApp app)
         s.Until(() => s.Main.Markup.Contains("锁屏"));
         Press(s, "锁屏");
         s.Until(() => s.Nav.Uri.EndsWith("/lock"));
-        s.Fire(() => s.Main.Find("input[type=password]").Change("111111"));
+        s.Fire(() => s.Main.FindAll("input[type=password]").FirstOrDefault(), e => e.Change("111111"));
         Press(s, "解锁");
         s.Until(() => s.Main.Markup.Contains("密码错误"));
-        s.Fire(() => s.Main.Find("input[type=password]").Change("123456"));
+        s.Fire(() => s.Main.FindAll("input[type=password]").FirstOrDefault(), e => e.Change("123456"));
         Press(s, "解锁");
         s.Until(() => s.Nav.Uri.EndsWith("/index"));
     }
@@ -368,11 +368,16 @@ public class SettingsTests(PosApp app)
     {
         var box = s.Main.FindComponents<Checkbox<bool>>().FirstOrDefault(c => c.Instance.DisplayText == label);
         if (box != null) { s.Main.InvokeAsync(() => box.Instance.SetState(box.Instance.Value ? CheckboxState.UnChecked : CheckboxState.Checked)).Wait(); return; }
-        var item = s.Main.FindAll("label").FirstOrDefault(l => l.TextContent.Trim() == label)?.ParentElement;
-        if (item != null) { (item.HasAttribute("blazor:onclick") ? item : item.QuerySelectorAll("*").First(e => e.HasAttribute("blazor:onclick"))).Click(); return; }
-        // a radio list item: the span or the item template's text, clicked where its handler sits
-        for (var e = s.Main.FindAll("span, p").First(l => l.TextContent.Trim() == label); e != null; e = e.ParentElement)
-            if ((e.HasAttribute("blazor:onclick") ? e : e.QuerySelector("input[blazor\\:onclick]")) is { } target) { target.Click(); return; }
+        // found again in the latest render if a re-render replaced the handler before the click
+        s.Fire(() =>
+        {
+            var item = s.Main.FindAll("label").FirstOrDefault(l => l.TextContent.Trim() == label)?.ParentElement;
+            if (item != null) return item.HasAttribute("blazor:onclick") ? item : item.QuerySelectorAll("*").First(e => e.HasAttribute("blazor:onclick"));
+            // a radio list item: the span or the item template's text, clicked where its handler sits
+            for (var e = s.Main.FindAll("span, p").First(l => l.TextContent.Trim() == label); e != null; e = e.ParentElement)
+                if ((e.HasAttribute("blazor:onclick") ? e : e.QuerySelector("input[blazor\\:onclick]")) is { } target) return target;
+            return null;
+        }, e => e.Click());
     }
 
     /// <summary>A network printer on this machine: its address, its listener and the bytes of the first print it receives.</summary>
