@@ -292,9 +292,12 @@ public class AlertDialog
         }
         finally
         {
-            // The host goes back into the pool and the z-order counter drops even when the dialog
-            // throws.
-            _queueDialog.Enqueue(dialog);
+            // The host goes back into the pool (unless its page has gone meanwhile) and the z-order
+            // counter drops even when the dialog throws.
+            if (!dialog.IsDisposed)
+            {
+                _queueDialog.Enqueue(dialog);
+            }
             this._dialogIndex--;
         }
     }

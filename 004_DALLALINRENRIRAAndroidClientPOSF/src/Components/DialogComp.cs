@@ -90,8 +90,12 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components
             StateHasChanged();
         }
 
+        /// <summary>Set once the host's page has gone: a dialog still open in it then does not put it back into the pool.</summary>
+        public bool IsDisposed { get; private set; }
+
         public void Dispose()
         {
+            IsDisposed = true;
             AlertDialog.UnRegisterDialog(this);
         }
     }
