@@ -1,8 +1,5 @@
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using DALLALIN.RENRIRA.Android.Business;
-using DALLALIN.RENRIRA.Android.Business.PrintEngine;
 using DALLALIN.RENRIRA.Android.Business.Tasks;
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;

@@ -1,9 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Linq;
-using DALLALIN.RENRIRA.Android.Common;
-using DALLALIN.RENRIRA.Android.Model;
-using DALLALIN.RENRIRA.Android.Model.DataModels;
 using DALLALIN.RENRIRA.Android.Model.VModels.Api;
 using Newtonsoft.Json;
 
@@ -22,5 +17,4 @@ public class ModelTests
         Assert.Contains("\"timestamp\":\"2026-12-13 09:05:06\"", json);
         Assert.Contains("\"app_key\":\"k\"", json);
     }
-
 }

@@ -387,5 +387,4 @@ public class SalesTests(PosApp app)
         }
         finally { BusinessDataCache.Cache.SalesSetting.Remove(quickCreate); }
     }
-
 }
