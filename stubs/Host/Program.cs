@@ -24,7 +24,10 @@ AndroidHost.PointAt(server, int.Parse(Arg("--mqtt-port", "1883")));
 Android.Hardware.Display.DisplayManager.PresentationDisplays.Add(new Android.Views.Display(1, "customer"));
 var host = new AndroidHost();
 host.Start(app);
-await host.Serve(host.MainWebView, $"http://127.0.0.1:{port}");
+var web = await host.Serve(host.MainWebView, $"http://127.0.0.1:{port}");
 Console.WriteLine($"{app}: http://127.0.0.1:{port}/");
 // port + 2: with the defaults (POS 5080, kiosk 5081) that is 5082, clear of the replacement server's 5090.
-await host.WatchPresentations(port + 2);
+_ = host.WatchPresentations(port + 2);
+// Until the app quits (the host then closes its page), or SIGTERM or Ctrl+C stops it; the process ends with it, as on the device.
+await web.WaitForShutdownAsync();
+Environment.Exit(0);
