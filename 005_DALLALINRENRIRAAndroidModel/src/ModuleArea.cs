@@ -16,6 +16,6 @@ public enum ModuleArea
     fixemain = 903,
     shortcutcls = 902,
     Left = 900,
-    System = 901,
+    System = fixemain,
 
 }

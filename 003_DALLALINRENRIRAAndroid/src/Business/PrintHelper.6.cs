@@ -40,7 +40,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             // "False", like the other flags.
             hashtable.Add("@重打标识@", ((bool)shiftOrder.RePrint).ToString());
             hashtable.Add("@收银员@", $"{shiftOrder.WorkNo}-{shiftOrder.WorkName}");
-            hashtable.Add("@备注@", shiftOrder.Memo);
+            hashtable.Add("@备注@", shiftOrder.Memo ?? string.Empty);
             hashtable.Add("@打印时间@", DateTimeUtil.GetNowFormat());
             hashtable.Add("@盲交标识@", (shiftOrder.ShiftBlindFlag == 1).ToString());
 

@@ -13,16 +13,16 @@ public enum HookKeyGroupEnum
     通用 = 3,
     会员 = 4,
     // 调用方使用的名称（同值别名或新值）
-    Cashier = 903,
+    Cashier = 收银,
     CASHIER = 收银,
-    Sale = 902,
+    Sale = 收银,
     FuncKey = 907,
     CashierFeatureButton = 908,
-    Settle = 901,
+    Settle = 收银结账,
     SettleKey = 906,
     SettleKeyPlus = 905,
     CHECKOUT = 收银结账,
-    Base = 904,
+    Base = 通用,
     single = 900,
 
 }

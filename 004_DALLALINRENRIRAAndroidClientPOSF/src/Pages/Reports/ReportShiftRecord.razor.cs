@@ -149,11 +149,12 @@ public class ReportShiftRecord : BasePage
                 // 查询详情
                 var detail = await ReportBusiness.Instance.QueryShiftTicketDetail(item.Id, item.ShiftId);
                 ticketDetail = detail;
-                // The sale and refund pay lists are copied onto the selected list item.
-                // PrintTicket prints currentSelected, so the reprinted slip includes these lists
-                // only after the item has been selected here.
+                // The sale and refund pay lists and the cash detail are copied onto the selected
+                // list item. PrintTicket prints currentSelected, so the reprinted slip includes
+                // them only after the item has been selected here.
                 currentSelected.SalePays = ticketDetail.PayList;
                 currentSelected.RefundPays = ticketDetail.ReturnPayList;
+                currentSelected.TicketCash = ticketDetail.cashDetail;
                 StateHasChanged();
             });
         }

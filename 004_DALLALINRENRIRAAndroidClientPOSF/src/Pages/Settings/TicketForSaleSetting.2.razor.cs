@@ -333,7 +333,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
                     footer.OpenElement(773, "textarea");
                     footer.AddAttribute(774, "class", "form-control");
                     footer.AddAttribute(775, CssScope);
-                    footer.AddContent(776, txtFootMsg);
+                    footer.AddAttribute(776, "value", BindConverter.FormatValue(txtFootMsg));
+                    footer.AddAttribute(777, "onchange", EventCallback.Factory.CreateBinder(this, v => txtFootMsg = v, txtFootMsg));
+                    footer.SetUpdatesAttributeName("value");
                     footer.CloseElement();
                 });
             });
@@ -399,6 +401,16 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
             PagerType.Char42 => "80mm(42字符)",
             PagerType.Char48 => "80mm(48字符)",
             _ => ""
+        };
+
+        /// <summary>
+        /// 纸宽（毫米）：设计按它保存，打印时按打印机的纸宽（58/76/80）取回。
+        /// </summary>
+        private static int GetPaperWidth(PagerType type) => type switch
+        {
+            PagerType.Char32 => 58,
+            PagerType.Char40 => 76,
+            _ => 80
         };
 
         /// <summary>

@@ -49,12 +49,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
 
         private void InitUI(bool isInit)
         {
-            string sizeStr = ObjectExtend.ToStr(tickParamer.TickSize);
-            // Takes the two characters after the first underscore of the size text as the paper
-            // width. Without an underscore, IndexOf returns -1 and the first two characters are
-            // used. Text too short for two characters throws, and so does anything that is not
-            // numeric.
-            int size = Convert.ToInt32(sizeStr.Substring(sizeStr.IndexOf("_") + 1, 2));
+            // The paper width in mm (58, 76 or 80), as the print side looks the design up.
+            int size = GetPaperWidth(tickParamer.TickSize);
             // There is one saved template per receipt type, tenant and width, so each paper size
             // keeps its own layout. The key reads Print_<结账单>_<tenant>_<size>, the key the checkout print reads.
             string gloabkey = string.Format("Print_{0}_{1}_{2}", ObjectExtend.ToStr(PrintTicketEnum.结账单), BusinessConsts.TenantId, size);

@@ -337,9 +337,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
                 // before it is serialized and saved.
                 await RefreshPaint();
                 //保存模板
-                var printsize = Convert.ToInt32(tickParamer.TickSize.ToString().Substring(tickParamer.TickSize.ToString().IndexOf('_') + 1, 2));
-                // The template key combines ticket kind, tenant and paper size, so each paper
-                // width keeps its own saved layout; SaveTicket, ResetTicket and the load path must
+                var printsize = GetPaperWidth(tickParamer.TickSize);
+                // The template key combines ticket kind, tenant and paper width in mm (the
+                // printer's width the print side looks it up by); SaveTicket, ResetTicket and the load path must
                 // build it the same way.
                 var key = string.Format("Print_{0}_{1}_{2}", PrintTicketEnum.结账单.ToStr(), BusinessConsts.TenantId, printsize);
                 Config config = new Config()
@@ -377,7 +377,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
             {
                 return;
             }
-            var printsize = Convert.ToInt32(tickParamer.TickSize.ToString().Substring(tickParamer.TickSize.ToString().IndexOf('_') + 1, 2));
+            var printsize = GetPaperWidth(tickParamer.TickSize);
             var key = string.Format("Print_{0}_{1}_{2}", PrintTicketEnum.结账单.ToStr(), BusinessConsts.TenantId, printsize);
             // Reset stores an empty string under the same key rather than deleting it, so loading
             // must treat an empty value as "use the default layout".
@@ -398,10 +398,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
             {
                 await RefreshPaint();
                 //构建打印机数据对象
-                var type = tickParamer.TickSize.ToString();
-                // Parsed from the enum name the same way as in SaveTicket; PrintPage is given this
-                // nominal width, not PrintCharLength.
-                var printsize = Convert.ToInt32(type.Substring(type.IndexOf('_') + 1, 2));
+                // PrintPage is given the characters per line, as the checkout print gives it.
+                var printsize = (int)tickParamer.TickSize;
                 var printPage = new PrintPage(InitData(tickParamer), tickParamer.Template, printsize);
                 var printContent = printPage.GetPrintContent();
 

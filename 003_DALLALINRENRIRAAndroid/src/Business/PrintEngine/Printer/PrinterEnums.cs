@@ -87,7 +87,7 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer
         每行32个字符_58纸 = 32,
         // 小票设计器使用的名称（值为每行字符数）
         _32_ = 每行32个字符_58纸, _40_ = 40, _42_ = 42, _48_ = 48, Char32 = _32_, Char40 = _40_, Char42 = _42_, Char48 = _48_,
-        rollWidth76_ChineseCount32 = 4, rollWidth80_ChineseCount32 = 5, BluetoothCall = 6, StandSecondaryCall = 7, PaperCounter = 8, EightPointColumn = 9
+        rollWidth76_ChineseCount32 = 4, rollWidth80_ChineseCount32 = 5, BluetoothCall = _40_, StandSecondaryCall = _48_, PaperCounter = _42_, EightPointColumn = _32_
     }
 
     /// <summary>
