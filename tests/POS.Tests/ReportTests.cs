@@ -11,7 +11,7 @@ namespace POS.Tests;
 public class ReportTests(PosApp app)
 {
     /// <summary>A cash sale of the given products, paid in full, finished through OrderBusiness.</summary>
-    static Task<OrderObject> CashSale(params (string name, decimal qty)[] lines) => CashSale(0, lines);
+    internal static Task<OrderObject> CashSale(params (string name, decimal qty)[] lines) => CashSale(0, lines);
 
     /// <summary>The same, with part of the first line deposited at checkout (F3).</summary>
     static async Task<OrderObject> CashSale(decimal deposit, params (string name, decimal qty)[] lines)

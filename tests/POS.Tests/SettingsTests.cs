@@ -6,6 +6,7 @@ using DALLALIN.RENRIRA.Android.Business;
 using DALLALIN.RENRIRA.Android.Business.Utils;
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;
+using DALLALIN.RENRIRA.Android.Model.DataModels;
 
 namespace POS.Tests;
 
@@ -159,6 +160,8 @@ public class SettingsTests(PosApp app)
     public async Task J11_settings_backed_up_to_the_server_are_restored_from_it()
     {
         await app.FirstRun;
+        var key = new HookKeyItem { Id = SnowFlakeUtil.GetIdStr(), Group = "收银", Module = "lockscreen", KeyCode = "F7", MenuType = HookKeyTypeEnum.菜单 };
+        await SettingBusiness.Instance.UpdateHookKeys([key]);
         using var s = app.Open();
         Go(s, "setting-bakandrestore");
         s.Until(() => s.Main.Markup.Contains("请输入新备份的名称"));
@@ -169,11 +172,13 @@ public class SettingsTests(PosApp app)
         s.Until(() => s.Main.FindAll("tr").Count(r => r.TextContent.Contains("ANDROID|测试备份")) == 2);
         var saved = BusinessDataCache.Cache.GlobalConfigStringValue("malingEnable");
         await SettingBusiness.Instance.SaveConfig(BusinessDataCache.Cache.BuildConfigValue("maling", "malingEnable", saved == "1" ? "0" : "1"));
+        await SettingBusiness.Instance.UpdateHookKeys([new HookKeyItem { Id = key.Id, Group = key.Group, Module = key.Module, KeyCode = "F8", MenuType = key.MenuType }]);
         s.Main.FindAll("tr").Last(r => r.TextContent.Contains("ANDROID|测试备份")).Click();
         Press(s, "还原");
         s.Until(() => s.Main.Markup.Contains("确定要原还"));
         s.Click("确认");
         s.Until(() => s.Main.Markup.Contains("还原成功"));
+        Assert.Equal("F7", BusinessDataCache.Cache.HookKeyItems.Single(k => k.Id == key.Id).KeyCode);
         Assert.Equal(saved, BusinessDataCache.Cache.GlobalConfigStringValue("malingEnable"));
     }
 
@@ -435,6 +440,20 @@ public class SettingsTests(PosApp app)
         finally { listener.Stop(); }
     }
 
+    /// <summary>The member page with member 8800001 found by the keypad.</summary>
+    static void FindMember(Screen s)
+    {
+        s.Nav.NavigateTo("/member-index");
+        s.Until(() => s.Main.Markup.Contains("新增会员"));
+        foreach (var d in "8800001")
+        {
+            Thread.Sleep(120);
+            s.Main.FindAll(".num-key").Last(k => k.TextContent.Trim() == d.ToString()).Click();
+        }
+        s.Click("搜索(Enter)");
+        s.Until(() => s.Main.Markup.Contains("13800000001"));
+    }
+
     [Fact] // J9 with D5: a network printer set for 会员卡充值 prints the member's recharge receipt
     public async Task J9_D5_a_printer_set_for_card_recharges_prints_the_recharge_receipt()
     {
@@ -444,15 +463,7 @@ public class SettingsTests(PosApp app)
         {
             using var s = app.Open();
             AddNetworkPrinter(s, ip, "充值", "会员卡充值");
-            s.Nav.NavigateTo("/member-index");
-            s.Until(() => s.Main.Markup.Contains("新增会员"));
-            foreach (var d in "8800001")
-            {
-                Thread.Sleep(120);
-                s.Main.FindAll(".num-key").Last(k => k.TextContent.Trim() == d.ToString()).Click();
-            }
-            s.Click("搜索(Enter)");
-            s.Until(() => s.Main.Markup.Contains("13800000001"));
+            FindMember(s);
             s.Click("充值");
             s.Until(() => s.Main.FindAll(".tag-list .tag").Count == 3);
             s.Main.FindAll(".tag-list .tag").Last(e => e.TextContent.Trim() == "100").Click();
@@ -464,5 +475,65 @@ public class SettingsTests(PosApp app)
             Assert.Contains("充值金额:100", receipt);
         }
         finally { listener.Stop(); }
+    }
+
+    [Fact] // J9 with D9: the generic 会员兑换储值 template prints the exchange with its figures on an 80 mm printer
+    public async Task J9_D9_a_printer_set_for_stored_value_exchanges_prints_the_exchange_slip()
+    {
+        await app.FirstRun;
+        var (ip, listener, received) = NetworkPrinter();
+        try
+        {
+            using var s = app.Open();
+            AddNetworkPrinter(s, ip, "兑换", "会员兑换储值");
+            FindMember(s);
+            s.Click("兑换储值");
+            s.Until(() => s.Main.Markup.Contains("兑换比率"));
+            s.Main.Find("input[placeholder='请输入兑换积分']").Change("100");
+            s.Main.Find("input[placeholder='请输入密码']").Change("123456");
+            s.Click("兑换(Enter)");
+            s.Until(() => s.Main.Markup.Contains("确认使用100积分兑换储值"));
+            s.Click("确认");
+            s.Until(() => received.IsCompleted);
+            var slip = System.Text.Encoding.GetEncoding("GBK").GetString(received.Result);
+            Assert.Contains("会员兑换储值", slip);
+            Assert.Contains("兑换积分:100", slip);
+            Assert.Contains("兑换金额:1", slip);
+            Assert.DoesNotMatch("@\\p{IsCJKUnifiedIdeographs}+@", slip);
+        }
+        finally { listener.Stop(); }
+    }
+
+    [Fact] // J10: an 80 mm (42 characters) design prints a sale on an 80 mm printer, each item row within 42 characters
+    public async Task J10_an_80_mm_design_prints_the_sale_on_an_80_mm_printer_within_its_width()
+    {
+        await app.FirstRun;
+        var (ip, listener, received) = NetworkPrinter();
+        try
+        {
+            using var s = app.Open();
+            AddNetworkPrinter(s, ip, "80毫米", "结账单");
+            s.Nav.NavigateTo("setting-ticketforsale");
+            s.Until(() => s.Main.Markup.Contains("打印测试"));
+            Tick(s, "80mm(42字符)");
+            Press(s, "保存设置");
+            s.Until(() => s.Main.Markup.Contains("保存成功"));
+            var sale = await ReportTests.CashSale(("可乐330ml", 2));
+            await PrintHelper.PrintCheckoutTicket(PrintTicketEnum.结账单, sale);
+            s.Until(() => received.IsCompleted);
+            var gbk = System.Text.Encoding.GetEncoding("GBK");
+            var lines = gbk.GetString(received.Result).Split('\n');
+            // the design's own rows (the factory receipt has neither)
+            Assert.Contains(lines, l => l.Contains("流水号:"));
+            Assert.Contains(lines, l => l.Contains("品名/条码") && l.Contains("小计"));
+            Assert.Contains(lines, l => l.Contains("可乐330ml"));
+            // the item rows (after the printer's mode codes) fill no more than the 42 characters
+            Assert.All(lines.Where(l => l.Contains("6901234567890") || l.Contains("可乐330ml")), l => Assert.InRange(gbk.GetByteCount(l[6..].TrimEnd()), 1, 42));
+        }
+        finally
+        {
+            listener.Stop();
+            await SettingBusiness.Instance.DeletePrinterItem(BusinessDataCache.Cache.PrinterItems.Single(p => p.Name == "80毫米"));
+        }
     }
 }

@@ -338,9 +338,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
                 await RefreshPaint();
                 //保存模板
                 var printsize = GetPaperWidth(tickParamer.TickSize);
-                // The template key combines ticket kind, tenant and paper width in mm (the
-                // printer's width the print side looks it up by); SaveTicket, ResetTicket and the load path must
-                // build it the same way.
+                // The template key combines ticket kind, tenant and paper width in mm, the
+                // printer's width the print side looks it up by; SaveTicket, ResetTicket and the
+                // load path must build it the same way.
                 var key = string.Format("Print_{0}_{1}_{2}", PrintTicketEnum.结账单.ToStr(), BusinessConsts.TenantId, printsize);
                 Config config = new Config()
                 {
