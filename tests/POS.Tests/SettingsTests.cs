@@ -504,7 +504,7 @@ public class SettingsTests(PosApp app)
         finally { listener.Stop(); }
     }
 
-    [Fact] // J10: an 80 mm (42 characters) design prints a sale on an 80 mm printer, each item row within 42 characters
+    [Fact] // J10: an 80 mm (42 characters) design with its footer prints a sale on an 80 mm printer, each item row within 42 characters
     public async Task J10_an_80_mm_design_prints_the_sale_on_an_80_mm_printer_within_its_width()
     {
         await app.FirstRun;
@@ -516,6 +516,7 @@ public class SettingsTests(PosApp app)
             s.Nav.NavigateTo("setting-ticketforsale");
             s.Until(() => s.Main.Markup.Contains("打印测试"));
             Tick(s, "80mm(42字符)");
+            s.Main.Find("textarea").Change("欢迎再次光临本店");
             Press(s, "保存设置");
             s.Until(() => s.Main.Markup.Contains("保存成功"));
             var sale = await ReportTests.CashSale(("可乐330ml", 2));
@@ -523,8 +524,9 @@ public class SettingsTests(PosApp app)
             s.Until(() => received.IsCompleted);
             var gbk = System.Text.Encoding.GetEncoding("GBK");
             var lines = gbk.GetString(received.Result).Split('\n');
-            // the design's own rows (the factory receipt has neither)
+            // the design's own rows (the factory receipt has none of them) and its footer
             Assert.Contains(lines, l => l.Contains("流水号:"));
+            Assert.Contains(lines, l => l.Contains("欢迎再次光临本店"));
             Assert.Contains(lines, l => l.Contains("品名/条码") && l.Contains("小计"));
             Assert.Contains(lines, l => l.Contains("可乐330ml"));
             // the item rows (after the printer's mode codes) fill no more than the 42 characters

@@ -102,7 +102,7 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine
             [PrintItemNameEnums.Plus优惠] = "PlusConsume", [PrintItemNameEnums.会员零钱] = "SmallChangeAmount", [PrintItemNameEnums.会员零钱剩余] = "SmallChangeAmountResidue",
             [PrintItemNameEnums.会员手机号] = "MemberPhone", [PrintItemNameEnums.优惠券面额] = "CouponName", [PrintItemNameEnums.微信支付] = "TickQrCode",
             [PrintItemNameEnums.支付宝支付] = "TickQrCode", [PrintItemNameEnums.联系人电话] = "Phone", [PrintItemNameEnums.送货地址] = "Address",
-            [PrintItemNameEnums.小票打印时间] = "PrintTime", [PrintItemNameEnums.批发备注] = "Remark",
+            [PrintItemNameEnums.小票打印时间] = "PrintTime", [PrintItemNameEnums.批发备注] = "Remark", [PrintItemNameEnums.扫码领取] = "TickFootMsg",
         };
 
         public virtual PrintPage PrintPage
