@@ -387,10 +387,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
             //刷新会员
             await LoadMember();
 
-            // 充值后重置数据，以充许多次充值
-            await ResetData();
-
-            // 打印充值小票
+            // 打印充值小票（取重置前的金额、赠送与备注）
             var dic = new Dictionary<string, object>()
             {
                 {"memberName", Member.Name},
@@ -409,6 +406,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
             {
                 await PrintHelper.PrintVipRechargeErrorTicket(PrintTicketEnum.会员卡错冲小票, dic);
             });
+
+            // 充值后重置数据，以充许多次充值
+            await ResetData();
         }
 
         /// <summary>
