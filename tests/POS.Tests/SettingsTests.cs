@@ -494,7 +494,7 @@ public class SettingsTests(PosApp app)
             s.Click("兑换(Enter)");
             s.Until(() => s.Main.Markup.Contains("确认使用100积分兑换储值"));
             s.Click("确认");
-            s.Until(() => received.IsCompleted);
+            s.Until(() => received.IsCompleted && s.Main.FindAll(".modal-dialog").Count == 0);
             var slip = System.Text.Encoding.GetEncoding("GBK").GetString(received.Result);
             Assert.Contains("会员兑换储值", slip);
             Assert.Contains("兑换积分:100", slip);
