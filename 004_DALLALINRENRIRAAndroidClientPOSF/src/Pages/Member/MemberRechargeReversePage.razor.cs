@@ -393,7 +393,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
                 {"memberName", Member.Name},
                 {"phone", Member.Mobile},
                 {"cardNo", response.CardNo},
-                {"remark", Description},
+                {"remark", Description ?? string.Empty},
                 {"amount", Amount},
                 {"giftAmount", GiftAmount},
                 {"preAmount", DecimalUtils.Fen2Yuan(response.PreAmount.ToDecimal())},
