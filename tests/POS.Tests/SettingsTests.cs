@@ -518,7 +518,7 @@ public class SettingsTests(PosApp app)
             Tick(s, "80mm(42字符)");
             s.Main.Find("textarea").Change("欢迎再次光临本店");
             Press(s, "保存设置");
-            s.Until(() => s.Main.Markup.Contains("保存成功"));
+            s.Until(() => s.Main.Markup.Contains("保存成功") && s.Main.FindAll(".modal-dialog").Count == 0);
             var sale = await ReportTests.CashSale(("可乐330ml", 2));
             await PrintHelper.PrintCheckoutTicket(PrintTicketEnum.结账单, sale);
             s.Until(() => received.IsCompleted);
