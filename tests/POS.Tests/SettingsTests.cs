@@ -407,8 +407,18 @@ public class SettingsTests(PosApp app)
         s.Until(() => s.Main.Markup.Contains("打印机名称"));
         Tick(s, "网口");
         s.Until(() => s.Main.FindAll("input.ipv4-cell").Count == 4);
-        foreach (var (cell, part) in s.Main.FindAll("input.ipv4-cell").Zip(ip.Split('.'))) cell.Change(part);
-        s.Main.FindAll("label").First(l => l.TextContent.Trim() == "打印机名称：").ParentElement!.QuerySelector("input")!.Change(name);
+        // typed again while the page's data load re-renders it (its boxes then lose the values)
+        AngleSharp.Dom.IElement Name() => s.Main.FindAll("label").First(l => l.TextContent.Trim() == "打印机名称：").ParentElement!.QuerySelector("input")!;
+        s.Until(() =>
+        {
+            try
+            {
+                foreach (var (cell, part) in s.Main.FindAll("input.ipv4-cell").Zip(ip.Split('.'))) cell.Change(part);
+                Name().Change(name);
+            }
+            catch (Bunit.Rendering.UnknownEventHandlerIdException) { }
+            return Name().GetAttribute("value") == name && string.Join(".", s.Main.FindAll("input.ipv4-cell").Select(c => c.GetAttribute("value"))) == ip;
+        });
         Tick(s, ticket);
         Press(s, "保存");
         s.Until(() => s.Nav.Uri.EndsWith("/printer-manager"));
