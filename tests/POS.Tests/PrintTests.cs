@@ -182,10 +182,14 @@ public class PrintTests(PosApp app)
                 Thread.Sleep(300);
                 return s.Main.Markup.Contains(ticket);
             });
-            // the ticket's lines are picked once its details have loaded: the button is enabled then
-            s.Until(() => s.Main.FindAll("button").Any(b => b.TextContent.Trim() == "确定引入" && !b.HasAttribute("disabled")));
-            Press(s, "确定引入");
-            s.Until(() => s.Main.Markup.Contains($"已选商品数量：{count}"));
+            // the ticket's lines are picked once its details have loaded (the button is enabled then); pressed again
+            // while the lines' selection is still loading (请选择引入商品)
+            s.Until(() =>
+            {
+                if (!s.Main.Markup.Contains($"已选商品数量：{count}") && s.Main.FindAll("button").Any(b => b.TextContent.Trim() == "确定引入" && !b.HasAttribute("disabled"))) Press(s, "确定引入");
+                Thread.Sleep(300);
+                return s.Main.Markup.Contains($"已选商品数量：{count}");
+            });
         }
         foreach (var name in new[] { "薯片70g(默认)", "可乐330ml(默认)", "矿泉水550ml(默认)" }) Assert.Contains(name, s.Main.Markup);
     }
