@@ -218,7 +218,7 @@ public partial class Backend
                 }));
         foreach (var name in new[] { "headquarters.cross.pick.rpt", "store.cross.pick.rpt" })
             api[name] = r => Page(r, Col("picks").Rows().Where(p => !p.Is("storeId", p.S("depositStoreId")) && (name[0] == 'h' || p.Is("storeId", r.StoreId) || p.Is("depositStoreId", r.StoreId))
-                && (r.S("dStoreId") is not { Length: > 0 } ds || p.Is("depositStoreId", ds)) && (r.S("pStoreId") is not { Length: > 0 } ps || p.Is("storeId", ps)) && In(p.S("happendTime"), r.S("startTime"), r.S("endTime")))
+                && (r.S("dStoreId") is null or "" or "0" || p.Is("depositStoreId", r.S("dStoreId"))) && (r.S("pStoreId") is null or "" or "0" || p.Is("storeId", r.S("pStoreId"))) && In(p.S("happendTime"), r.S("startTime"), r.S("endTime")))
                 .Select(p =>
                 {
                     var o = (JObject)p.DeepClone();
