@@ -17,10 +17,10 @@ public class CheckoutTests(PosApp app)
     static IElement Modal(Screen s, string title) => s.Main.FindAll(".modal-dialog").Last(m => m.QuerySelector(".modal-title")?.TextContent.Trim() == title);
 
     /// <summary>A key of a dialog's keypad, at a cashier's pace (keys closer than 50 ms count as the scanner's).</summary>
-    static void Press(IElement scope, string text)
+    static void Press(Screen s, string title, string text)
     {
         Thread.Sleep(120);
-        scope.QuerySelectorAll("div, button").Last(x => x.TextContent.Trim() == text).Click();
+        s.Click(() => Modal(s, title).QuerySelectorAll("div, button").Last(x => x.TextContent.Trim() == text));
     }
 
     /// <summary>The cashier page with one bottle of water (2.00) in the cart, the member of the card face number bound
@@ -44,13 +44,13 @@ public class CheckoutTests(PosApp app)
         s.Until(() => s.Main.FindAll(".cart-item-wrap").Count > 0);
         if (member != null)
         {
-            s.Main.FindAll(".shortcut-item").First(x => x.TextContent.Trim() == "会员").MouseDown();
+            s.Fire(() => s.Main.FindAll(".shortcut-item").First(x => x.TextContent.Trim() == "会员"), e => e.MouseDown());
             s.Until(() => s.Main.Markup.Contains("会员身份认证"));
-            foreach (var c in member) Press(Modal(s, "会员身份认证"), c.ToString());
-            Press(Modal(s, "会员身份认证"), "确认(Enter)");
+            foreach (var c in member) Press(s, "会员身份认证", c.ToString());
+            Press(s, "会员身份认证", "确认(Enter)");
             s.Until(() => s.Main.Markup.Contains("会员优惠") && s.Main.FindAll(".modal-dialog").Count == 0);
         }
-        s.Main.Find(".checkout-key").MouseDown();
+        s.Fire(() => s.Main.Find(".checkout-key"), e => e.MouseDown());
         // the pay modes are drawn once the member's coupons are loaded
         s.Until(() => s.Main.Markup.Contains("应收：") && s.Main.FindAll(".pay-method-item").Count > 0);
         return (s, orders);
@@ -75,7 +75,7 @@ public class CheckoutTests(PosApp app)
     static List<OrderPay> Pays(OrderObject order) => OrderBusiness.Instance.Query<OrderPay>("select * from pos_order_pay where orderId=? order by orderNo", order.Id).Result;
 
     /// <summary>A pay-mode tile of the checkout dialog.</summary>
-    static void Tile(Screen s, string name) => Modal(s, "结账").QuerySelectorAll(".pay-method-item").First(x => x.TextContent.Trim() == name).Click();
+    static void Tile(Screen s, string name) => s.Click(() => Modal(s, "结账").QuerySelectorAll(".pay-method-item").First(x => x.TextContent.Trim() == name));
 
     /// <summary>The names of the payments the checkout dialog lists as received.</summary>
     static List<string> Received(Screen s) => Modal(s, "结账").QuerySelectorAll(".received-item .name").Select(x => x.TextContent.Trim()).ToList();
@@ -84,14 +84,13 @@ public class CheckoutTests(PosApp app)
     public async Task C1_C2_cash_refuses_change_of_100_then_gives_change_saves_and_uploads()
     {
         var (s, before) = await Checkout();
-        var dialog = Modal(s, "结账");
-        Press(dialog, "清空");
-        foreach (var k in new[] { "2", "0", "0" }) Press(dialog, k);
-        Press(dialog, "完成");
+        Press(s, "结账", "清空");
+        foreach (var k in new[] { "2", "0", "0" }) Press(s, "结账", k);
+        Press(s, "结账", "完成");
         s.Until(() => s.Main.Markup.Contains("找零金额不能大于100"));
-        Press(Modal(s, "结账"), "清空");
-        foreach (var k in new[] { "2", "0" }) Press(Modal(s, "结账"), k);
-        Press(Modal(s, "结账"), "完成");
+        Press(s, "结账", "清空");
+        foreach (var k in new[] { "2", "0" }) Press(s, "结账", k);
+        Press(s, "结账", "完成");
         var order = Saved(s, before, "01");
         Assert.Equal(2.00m, order.ReceivableAmount);
         Assert.Equal(18.00m, order.ChangeAmount);
@@ -100,9 +99,9 @@ public class CheckoutTests(PosApp app)
     /// <summary>The customer's payment code keyed into the checkout's amount box, then 完成.</summary>
     static void PayCode(Screen s, string code)
     {
-        Press(Modal(s, "结账"), "清空");
-        foreach (var c in code) Press(Modal(s, "结账"), c.ToString());
-        Press(Modal(s, "结账"), "完成");
+        Press(s, "结账", "清空");
+        foreach (var c in code) Press(s, "结账", c.ToString());
+        Press(s, "结账", "完成");
     }
 
     [Fact]
@@ -111,7 +110,7 @@ public class CheckoutTests(PosApp app)
         var (s, before) = await Checkout();
         PayCode(s, "134567890123450000");
         s.Until(() => s.Main.Markup.Contains("付款码无效"));
-        Modal(s, "扫码支付").QuerySelector(".btn-close").Click();
+        s.Click(() => Modal(s, "扫码支付").QuerySelector(".btn-close"));
         s.Until(() => s.Main.FindAll(".modal-dialog").Count == 1);
         PayCode(s, "134567890123456789");
         Saved(s, before, "05");
@@ -123,13 +122,13 @@ public class CheckoutTests(PosApp app)
         await app.FirstRun;
         var balance = (await MemberBusiness.Instance.GetMember("8800001")).DefaultCard.TotalAmount;
         var (s, before) = await Checkout();
-        Modal(s, "结账").QuerySelectorAll(".pay-method-item").First(x => x.TextContent.Trim() == "储值卡").Click();
+        s.Click(() => Modal(s, "结账").QuerySelectorAll(".pay-method-item").First(x => x.TextContent.Trim() == "储值卡"));
         s.Until(() => s.Main.Markup.Contains("手机号、卡号、付款码"));
         s.Main.Find("input[placeholder='手机号、卡号、付款码']").Change("8800001");
-        Press(Modal(s, "会员卡支付"), "查询");
+        Press(s, "会员卡支付", "查询");
         s.Until(() => Modal(s, "会员卡支付").TextContent.Contains("张三"));
         Modal(s, "会员卡支付").QuerySelector("input[type=password]").Change("123456");
-        Press(Modal(s, "会员卡支付"), "确定(Enter)");
+        Press(s, "会员卡支付", "确定(Enter)");
         var order = Saved(s, before, "02");
         Assert.Equal("C0000001", order.MemberNo);
         Assert.Equal(balance - 2.00m, (await MemberBusiness.Instance.GetMember("8800001")).DefaultCard.TotalAmount);
@@ -141,14 +140,14 @@ public class CheckoutTests(PosApp app)
         await app.FirstRun;
         var amount = (await MemberBusiness.Instance.QueryGiftCardInfo("0100010000000002")).Amount;
         var (s, before) = await Checkout();
-        Modal(s, "结账").QuerySelectorAll(".pay-method-item").First(x => x.TextContent.Trim() == "礼品卡").Click();
+        s.Click(() => Modal(s, "结账").QuerySelectorAll(".pay-method-item").First(x => x.TextContent.Trim() == "礼品卡"));
         s.Until(() => s.Main.Markup.Contains("请刷礼品卡或输入礼品卡号"));
         Modal(s, "礼品卡支付").QuerySelectorAll("input")[2].Change("0100010000000002");
-        Press(Modal(s, "礼品卡支付"), "确定");
+        Press(s, "礼品卡支付", "确定");
         s.Until(() => Modal(s, "礼品卡支付").TextContent.Contains("卡内余额"));
         Thread.Sleep(500); // the form settles on the card it found before the cashier types the password
         Modal(s, "礼品卡支付").QuerySelector("input[type=password]").Change("111111");
-        Press(Modal(s, "礼品卡支付"), "确定");
+        Press(s, "礼品卡支付", "确定");
         Saved(s, before, "10");
         Assert.Equal(amount - 2.00m, (await MemberBusiness.Instance.QueryGiftCardInfo("0100010000000002")).Amount);
     }
@@ -157,11 +156,11 @@ public class CheckoutTests(PosApp app)
     public async Task C4_a_bank_card_records_part_of_the_amount_and_cash_pays_the_rest()
     {
         var (s, before) = await Checkout();
-        Press(Modal(s, "结账"), "清空");
-        Press(Modal(s, "结账"), "1");
+        Press(s, "结账", "清空");
+        Press(s, "结账", "1");
         Tile(s, "银行卡");
         s.Until(() => Received(s).SequenceEqual(["银行卡"]));
-        Press(Modal(s, "结账"), "完成");
+        Press(s, "结账", "完成");
         var pays = Pays(Saved(s, before, "03", "01"));
         Assert.Equal([1.00m, 1.00m], pays.Select(p => p.PaidAmount));
     }
@@ -170,16 +169,16 @@ public class CheckoutTests(PosApp app)
     public async Task Full_pay_check_refuses_an_unpaid_order_and_a_card_may_not_pay_more_than_is_due()
     {
         var (s, before) = await Checkout();
-        Press(Modal(s, "结账"), "清空");
-        Press(Modal(s, "结账"), "5");
+        Press(s, "结账", "清空");
+        Press(s, "结账", "5");
         Tile(s, "银行卡");
         s.Until(() => s.Main.Markup.Contains("已满足付款条件，无需再付款"));
         Assert.Empty(Received(s));
-        Press(Modal(s, "结账"), "清空");
-        Press(Modal(s, "结账"), "完成");
+        Press(s, "结账", "清空");
+        Press(s, "结账", "完成");
         s.Until(() => s.Main.Markup.Contains("未付款或未全额付款，请检查"));
-        Press(Modal(s, "结账"), "2");
-        Press(Modal(s, "结账"), "完成");
+        Press(s, "结账", "2");
+        Press(s, "结账", "完成");
         Saved(s, before, "01");
     }
 
@@ -193,9 +192,9 @@ public class CheckoutTests(PosApp app)
         // 100 points are worth 1 yuan: 1.80 takes 180 points
         s.Until(() => s.Main.Markup.Contains("1.00%"));
         Modal(s, "积分支付").QuerySelector("input[type=password]").Change("123456");
-        Press(Modal(s, "积分支付"), "确定(Enter)");
+        Press(s, "积分支付", "确定(Enter)");
         s.Until(() => Received(s).SequenceEqual(["积分"]));
-        Press(Modal(s, "结账"), "完成");
+        Press(s, "结账", "完成");
         var pay = Pays(Saved(s, before, "08"))[0];
         Assert.Equal((180m, points, points - 180), (pay.CardChangePoint, pay.CardPrePoint, pay.CardAftPoint));
         Assert.Equal(points - 180, (await MemberBusiness.Instance.GetMember("8800001")).TotalPoint);
@@ -212,9 +211,9 @@ public class CheckoutTests(PosApp app)
         s.Until(() => s.Main.Markup.Contains("请输入支付积分"));
         Modal(s, "积分支付").QuerySelector("input[placeholder='请输入支付积分']").Change("10");
         Modal(s, "积分支付").QuerySelector("input[type=password]").Change("654321");
-        Press(Modal(s, "积分支付"), "确定(Enter)");
+        Press(s, "积分支付", "确定(Enter)");
         s.Until(() => Received(s).SequenceEqual(["积分"]));
-        Press(Modal(s, "结账"), "完成");
+        Press(s, "结账", "完成");
         var order = Saved(s, before, "08", "01");
         var pay = Pays(order)[0];
         Assert.Equal((10m, points, points - 10), (pay.CardChangePoint, pay.CardPrePoint, pay.CardAftPoint));
@@ -230,9 +229,9 @@ public class CheckoutTests(PosApp app)
         var (s, before) = await Checkout("8800001");
         Tile(s, "会员零钱");
         s.Until(() => s.Main.Markup.Contains("零钱余额"));
-        Press(Modal(s, "会员零钱"), "确定(Enter)");
+        Press(s, "会员零钱", "确定(Enter)");
         s.Until(() => Received(s).SequenceEqual(["会员零钱"]));
-        Press(Modal(s, "结账"), "完成");
+        Press(s, "结账", "完成");
         var pays = Pays(Saved(s, before, "11", "01"));
         Assert.Equal([wallet, 1.80m - wallet], pays.Select(p => p.PaidAmount));
         Assert.Equal(0m, (await MemberBusiness.Instance.GetMember("8800001")).SmallChangeAmount);
@@ -244,9 +243,9 @@ public class CheckoutTests(PosApp app)
         await app.FirstRun;
         var wallet = (await MemberBusiness.Instance.GetMember("8800001")).SmallChangeAmount;
         var (s, before) = await Checkout("8800001");
-        Press(Modal(s, "结账"), "清空");
-        Press(Modal(s, "结账"), "2");
-        Press(Modal(s, "结账"), "完成");
+        Press(s, "结账", "清空");
+        Press(s, "结账", "2");
+        Press(s, "结账", "完成");
         s.Until(() => s.Main.Markup.Contains("是否将尾数[0.20]存入零钱"));
         s.Click("存入零钱");
         var order = Saved(s, before, "01");
@@ -258,9 +257,9 @@ public class CheckoutTests(PosApp app)
     public async Task C8_a_money_coupon_pays_its_value_and_is_charged_off_on_the_server()
     {
         var (s, before) = await Checkout("8800002");
-        Modal(s, "结账").QuerySelectorAll(".coupon-item").First(x => x.TextContent.Contains("EC0003")).Click();
+        s.Click(() => Modal(s, "结账").QuerySelectorAll(".coupon-item").First(x => x.TextContent.Contains("EC0003")));
         s.Until(() => Received(s).SequenceEqual(["电子券"]));
-        Press(Modal(s, "结账"), "完成");
+        Press(s, "结账", "完成");
         var pays = Pays(Saved(s, before, "07", "01"));
         Assert.Equal([1.00m, 0.80m], pays.Select(p => p.PaidAmount));
         Assert.Empty((await MemberBusiness.Instance.ElecCouponList("90002", "EC0003", 1, 1, 10)).list);
@@ -270,9 +269,9 @@ public class CheckoutTests(PosApp app)
     public async Task C8_a_discount_coupon_takes_ten_percent_off_the_member_price_and_is_charged_off()
     {
         var (s, before) = await Checkout("8800002");
-        Modal(s, "结账").QuerySelectorAll(".coupon-item").First(x => x.TextContent.Contains("EC0002")).Click();
+        s.Click(() => Modal(s, "结账").QuerySelectorAll(".coupon-item").First(x => x.TextContent.Contains("EC0002")));
         s.Until(() => Modal(s, "结账").TextContent.Contains("应收金额：1.62"));
-        Press(Modal(s, "结账"), "完成");
+        Press(s, "结账", "完成");
         Assert.Equal(1.62m, Saved(s, before, "01").ReceivableAmount);
         Assert.Empty((await MemberBusiness.Instance.ElecCouponList("90002", "EC0002", 1, 1, 10)).list);
     }
@@ -291,10 +290,10 @@ public class CheckoutTests(PosApp app)
     /// <summary>A whole-order button of the checkout dialog (折扣 / 议价): its dialog's keypad takes the value, then 确认.</summary>
     static void OrderDeal(Screen s, string button, string title, string value)
     {
-        Modal(s, "结账").QuerySelectorAll("button").First(x => x.TextContent.Trim().StartsWith(button)).Click();
+        s.Click(() => Modal(s, "结账").QuerySelectorAll("button").First(x => x.TextContent.Trim().StartsWith(button)));
         s.Until(() => s.Main.FindAll(".modal-title").Any(t => t.TextContent.Trim() == title));
-        foreach (var c in value) Press(Modal(s, title), c.ToString());
-        Press(Modal(s, title), "确认(Enter)");
+        foreach (var c in value) Press(s, title, c.ToString());
+        Press(s, title, "确认(Enter)");
         s.Until(() => s.Main.FindAll(".modal-dialog").Count == 1);
     }
 
@@ -306,7 +305,7 @@ public class CheckoutTests(PosApp app)
         s.Until(() => Modal(s, "结账").TextContent.Contains("应收金额：1.80"));
         OrderDeal(s, "议价", "整单议价", "1.7");
         s.Until(() => Modal(s, "结账").TextContent.Contains("应收金额：1.70"));
-        Press(Modal(s, "结账"), "完成");
+        Press(s, "结账", "完成");
         var order = Saved(s, before, "01");
         Assert.Equal((2.00m, 0.30m, 1.70m), (order.Amount, order.DiscountAmount, order.ReceivableAmount));
         Assert.Equal([1.70m], Pays(order).Select(p => p.PaidAmount));
@@ -316,15 +315,15 @@ public class CheckoutTests(PosApp app)
     public async Task C11_a_bargain_on_a_cart_with_a_special_price_line_comes_out_at_the_typed_amount()
     {
         var (s, before) = await Checkout();
-        Modal(s, "结账").QuerySelector(".btn-close").Click();
+        s.Click(() => Modal(s, "结账").QuerySelector(".btn-close"));
         s.Until(() => s.Main.FindAll(".modal-dialog").Count == 0);
         foreach (var name in new[] { "可乐330ml", "薯片70g", "吐司面包" }) { Thread.Sleep(200); s.Click(name); }
-        s.Main.Find(".checkout-key").MouseDown();
+        s.Fire(() => s.Main.Find(".checkout-key"), e => e.MouseDown());
         // 2.00 + 2.90 (special price of 3.50) + 5.44 (6.80 at 80%) + 9.90
         s.Until(() => s.Main.FindAll(".pay-method-item").Count > 0 && Modal(s, "结账").TextContent.Contains("应收金额：20.24"));
         OrderDeal(s, "议价", "整单议价", "18.5");
         s.Until(() => Modal(s, "结账").TextContent.Contains("应收金额：18.50"));
-        Press(Modal(s, "结账"), "完成");
+        Press(s, "结账", "完成");
         var order = Saved(s, before, "01");
         Assert.Equal(18.50m, order.ReceivableAmount);
         Assert.Equal([18.50m], Pays(order).Select(p => p.PaidAmount));
@@ -334,13 +333,13 @@ public class CheckoutTests(PosApp app)
     public async Task C12_a_cart_of_50_yuan_and_6_items_takes_both_whole_order_plans_five_off_and_a_chosen_free_gift()
     {
         var (s, before) = await Checkout();
-        Modal(s, "结账").QuerySelector(".btn-close").Click();
+        s.Click(() => Modal(s, "结账").QuerySelector(".btn-close"));
         s.Until(() => s.Main.FindAll(".modal-dialog").Count == 0);
         for (var i = 0; i < 6; i++) { Thread.Sleep(200); s.Click("吐司面包"); }
-        s.Main.Find(".checkout-key").MouseDown();
+        s.Fire(() => s.Main.Find(".checkout-key"), e => e.MouseDown());
         s.Until(() => s.Main.Markup.Contains("满送-全场-买满50元减5元") && s.Main.Markup.Contains("满送-全场-买满6个商品送赠品"));
-        Modal(s, "促销方案").QuerySelectorAll(".promotion-item")[1].Click();
-        Press(Modal(s, "促销方案"), "确定");
+        s.Click(() => Modal(s, "促销方案").QuerySelectorAll(".promotion-item")[1]);
+        Press(s, "促销方案", "确定");
         s.Until(() => s.Main.Markup.Contains("选择赠品"));
         // the page script ticks a checkbox: it calls the component's [JSInvokable] handler that Checkbox's init handed it
         var box = Modal(s, "选择赠品").QuerySelectorAll("tr").First(r => r.TextContent.Contains("矿泉水550ml")).QuerySelector("input");
@@ -350,9 +349,9 @@ public class CheckoutTests(PosApp app)
         var checkbox = a[1].GetType().GetProperty("Value").GetValue(a[1]);
         var click = checkbox.GetType().GetMethod((string)a[2]);
         s.Main.InvokeAsync(async () => await (dynamic)click.Invoke(checkbox, new object[click.GetParameters().Length])).Wait();
-        Press(Modal(s, "选择赠品"), "确定(Enter)");
+        Press(s, "选择赠品", "确定(Enter)");
         s.Until(() => s.Main.FindAll(".modal-dialog").Count == 1 && Modal(s, "结账").TextContent.Contains("矿泉水550ml"));
-        Press(Modal(s, "结账"), "完成");
+        Press(s, "结账", "完成");
         var order = Saved(s, before, "01");
         Assert.Equal(56.40m, order.ReceivableAmount);
         var gift = (await OrderBusiness.Instance.Query<OrderItem>("select * from pos_order_item where orderId=? and giftQuantity=1", order.Id)).Single();
@@ -372,8 +371,8 @@ public class CheckoutTests(PosApp app)
             set.Until(() => set.Nav.Uri.EndsWith("/index"));
             set.Nav.NavigateTo("setting-hotkey");
             set.Until(() => set.Main.FindAll("tr").Any(r => r.TextContent.StartsWith("云闪付")));
-            set.Main.FindAll("tr").First(r => r.TextContent.StartsWith("云闪付")).Click();
-            set.Main.FindAll("tr").First(r => r.TextContent.StartsWith("云闪付")).KeyUp(new Microsoft.AspNetCore.Components.Web.KeyboardEventArgs { Key = "F8" });
+            set.Click(() => set.Main.FindAll("tr").First(r => r.TextContent.StartsWith("云闪付")));
+            set.Fire(() => set.Main.FindAll("tr").First(r => r.TextContent.StartsWith("云闪付")), e => e.KeyUp(new Microsoft.AspNetCore.Components.Web.KeyboardEventArgs { Key = "F8" }));
             set.Click("保存");
             set.Until(() => BusinessDataCache.Cache.HookKeyItems.Any(h => h.Module == "云闪付" && h.KeyCode == "F8"));
         }
@@ -381,9 +380,9 @@ public class CheckoutTests(PosApp app)
         foreach (var action in new[] { Android.Views.KeyEventActions.Down, Android.Views.KeyEventActions.Up })
             app.Host.Activity.DispatchKeyEvent(new Android.Views.KeyEvent(action, Android.Views.Keycode.F8));
         s.Until(() => s.Main.FindAll(".modal-title").Any(t => t.TextContent == "扫码支付"));
-        Modal(s, "扫码支付").QuerySelector(".btn-close").Click();
+        s.Click(() => Modal(s, "扫码支付").QuerySelector(".btn-close"));
         s.Until(() => s.Main.FindAll(".modal-dialog").Count == 1);
-        Press(Modal(s, "结账"), "完成");
+        Press(s, "结账", "完成");
         Saved(s, before, "01");
     }
 
@@ -417,12 +416,12 @@ public class CheckoutTests(PosApp app)
             set.Until(() => BusinessDataCache.Cache.GlobalConfigBoolValue("cashboxEnable", false));
         }
         var (s, before) = await Checkout();
-        Modal(s, "结账").QuerySelectorAll("button").First(x => x.TextContent.Trim().StartsWith("开钱箱")).Click();
+        s.Click(() => Modal(s, "结账").QuerySelectorAll("button").First(x => x.TextContent.Trim().StartsWith("开钱箱")));
         // ESC p: the printer pulses the drawer
         Assert.Contains("\u001bp", System.Text.Encoding.ASCII.GetString(await pulse.WaitAsync(TimeSpan.FromSeconds(30))));
         drawer.Stop();
         await BusinessDataCache.Cache.SaveConfig("cashbox", "cashboxEnable", "0");
-        Press(Modal(s, "结账"), "完成");
+        Press(s, "结账", "完成");
         Saved(s, before, "01");
     }
 }

@@ -11,7 +11,7 @@ public class MemberTests(PosApp app)
         foreach (var d in digits)
         {
             Thread.Sleep(120);
-            s.Main.FindAll(".num-key").Last(k => k.TextContent.Trim() == d.ToString()).Click();
+            s.Click(() => s.Main.FindAll(".num-key").Last(k => k.TextContent.Trim() == d.ToString()));
         }
     }
 
@@ -57,7 +57,7 @@ public class MemberTests(PosApp app)
     }
 
     /// <summary>The last element of a kind showing a text, e.g. a pay mode or a recharge amount tag.</summary>
-    static void Pick(Screen s, string css, string text) => s.Main.FindAll(css).Last(e => e.TextContent.Trim() == text).Click();
+    static void Pick(Screen s, string css, string text) => s.Click(() => s.Main.FindAll(css).Last(e => e.TextContent.Trim() == text));
 
     static decimal Num(Screen s, string label) => decimal.TryParse(Row(s, label), out var d) ? d : -1;
 
@@ -101,7 +101,7 @@ public class MemberTests(PosApp app)
             s.Until(() => s.Nav.Uri.EndsWith("/index") && s.Main.FindAll(".shortcut-item").Count > 0);
             s.Click("矿泉水550ml");
             s.Until(() => s.Main.FindAll(".cart-item-wrap").Count == 1);
-            s.Main.FindAll(".shortcut-item").First(x => x.TextContent.Trim() == "会员").MouseDown();
+            s.Fire(() => s.Main.FindAll(".shortcut-item").First(x => x.TextContent.Trim() == "会员"), e => e.MouseDown());
             s.Until(() => s.Main.Markup.Contains("会员身份认证"));
             Key(s, "8800002");
             s.Click("确认(Enter)");
@@ -173,7 +173,7 @@ public class MemberTests(PosApp app)
 
         s.Click("储值错冲");
         s.Until(() => s.Main.FindAll("tr").Any(r => r.TextContent.Contains("C0000001")));
-        s.Main.FindAll("tr").Last(r => r.TextContent.Contains("C0000001")).Click();
+        s.Click(() => s.Main.FindAll("tr").Last(r => r.TextContent.Contains("C0000001")));
         s.Main.FindAll("input")[0].Change("50");
         Pick(s, ".pay-item", "现金");
         s.Click("确认修改");
@@ -302,7 +302,7 @@ public class MemberTests(PosApp app)
         Form("赵六六");
         s.Click("保存");
         s.Until(() => s.Main.FindAll(".member-card-item").Count == 2);
-        s.Main.FindAll(".member-card-item").Single(c => !c.TextContent.Contains("8800099")).Click();
+        s.Click(() => s.Main.FindAll(".member-card-item").Single(c => !c.TextContent.Contains("8800099")));
         s.Click("确认(Enter)");
         s.Until(() => Row(s, "态：") == "正常" && Row(s, "姓名") == "赵六六");
     }
@@ -371,7 +371,7 @@ public class MemberTests(PosApp app)
         }
         Open();
         s.Until(() => s.Main.Markup.Contains("现金收款"));
-        s.Main.FindAll(".num-key-ok").Last().Click();
+        s.Click(() => s.Main.FindAll(".num-key-ok").Last());
         s.Until(() => s.Main.Markup.Contains("单号:"));
         s.Until(() => s.Main.FindAll(".modal-dialog").Count == 0);
         Open();

@@ -49,7 +49,7 @@ public class OnlineTests(PosApp app)
     static void ClickInRow(Screen s, string tradeNo, string button)
     {
         s.Until(() => s.Main.FindAll("tr").Any(tr => tr.TextContent.Contains(tradeNo) && tr.TextContent.Contains(button)));
-        s.Main.FindAll("tr").First(tr => tr.TextContent.Contains(tradeNo)).QuerySelectorAll("button").First(b => b.TextContent.Trim() == button).Click();
+        s.Click(() => s.Main.FindAll("tr").First(tr => tr.TextContent.Contains(tradeNo)).QuerySelectorAll("button").First(b => b.TextContent.Trim() == button));
     }
 
     static async Task<TakeoutOrderStatus> ServerStatus(string id) => (await new TakeoutApi().TakeoutOrder(id)).ListData[0].OrderStatus;
@@ -90,7 +90,7 @@ public class OnlineTests(PosApp app)
         s.Until(() => s.Main.Markup.Contains("收到新的门店通知"));
         var unread = (await new NoticeApi().StoreNoticeList(0)).ListData.Count;
         Assert.True(unread > 0);
-        s.Main.Find("img[src*='notice.png']").ParentElement!.Click();
+        s.Click(() => s.Main.Find("img[src*='notice.png']").ParentElement!);
         s.Until(() => s.Main.Markup.Contains("已阅(r)"));
         s.Click("已阅(r)");
         s.Until(() => new NoticeApi().StoreNoticeList(0).Result.ListData.Count < unread && s.Main.FindAll(".modal-dialog").Count == 0);
@@ -189,7 +189,7 @@ public class OnlineTests(PosApp app)
         s.Click("挂单");
         s.Until(() => !screen.Markup.Contains("矿泉水550ml"));
         // the recall button carries the count of parked sales
-        s.Main.FindAll(".cash-total-btn button").First(b => b.TextContent.Contains("取单")).Click();
+        s.Click(() => s.Main.FindAll(".cash-total-btn button").First(b => b.TextContent.Contains("取单")));
         s.Until(() => s.Main.FindAll(".modal-dialog").Any(m => m.TextContent.Contains("提取(Enter)") && m.TextContent.Contains("矿泉水550ml")));
         s.Click("提取(Enter)");
         s.Until(() => screen.Markup.Contains("矿泉水550ml"));

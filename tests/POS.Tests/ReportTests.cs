@@ -103,7 +103,7 @@ public class ReportTests(PosApp app)
         {
             LogIn(s);
             s.Until(() => s.Main.Markup.Contains("备用金") && s.Main.FindAll(".num-key").Count > 0);
-            foreach (var k in new[] { "5", "0" }) { Thread.Sleep(120); s.Main.FindAll(".num-key").Last(x => x.TextContent.Trim() == k).Click(); }
+            foreach (var k in new[] { "5", "0" }) { Thread.Sleep(120); s.Click(() => s.Main.FindAll(".num-key").Last(x => x.TextContent.Trim() == k)); }
             s.Click("确认(Enter)");
             s.Until(() => !BusinessConsts.IsNewShift);
         }
@@ -117,7 +117,7 @@ public class ReportTests(PosApp app)
         // H5: the ticket is listed in the shift records, with its detail on selection
         s.Nav.NavigateTo("report-shiftrecord");
         s.Until(() => s.Main.FindAll("tr").Any(r => r.TextContent.Contains(ticket.No)));
-        s.Main.FindAll("tr").First(r => r.TextContent.Contains(ticket.No)).Click();
+        s.Click(() => s.Main.FindAll("tr").First(r => r.TextContent.Contains(ticket.No)));
         s.Until(() => s.Main.Markup.Contains("收银员:"));
         // H10: the operation log holds the shift over with its amount
         s.Nav.NavigateTo("report-log-index/2");
@@ -137,9 +137,9 @@ public class ReportTests(PosApp app)
     static void More(Screen s, string entry)
     {
         s.Until(() => s.Main.FindAll(".side-item").Count > 0);
-        s.Main.FindAll(".side-item").Single(x => x.TextContent.Trim() == "更多").Click();
+        s.Click(() => s.Main.FindAll(".side-item").Single(x => x.TextContent.Trim() == "更多"));
         s.Until(() => s.Main.FindAll(".list .item").Any(x => x.TextContent == entry));
-        s.Main.FindAll(".list .item").Single(x => x.TextContent == entry).Click();
+        s.Click(() => s.Main.FindAll(".list .item").Single(x => x.TextContent == entry));
     }
 
     [Fact]
@@ -205,7 +205,7 @@ public class ReportTests(PosApp app)
         s.Main.Find("input[placeholder='订单号、寄存单号、手机号']").Change("13800000001");
         s.Click("搜索");
         s.Until(() => s.Main.FindAll("tr").Any(r => r.TextContent.Contains(depositNo)));
-        s.Main.FindAll("tr").First(r => r.TextContent.Contains(depositNo)).Click();
+        s.Click(() => s.Main.FindAll("tr").First(r => r.TextContent.Contains(depositNo)));
         s.Until(() => s.Main.FindAll(".modal-dialog input[type=checkbox]").Count == 1);
         Tick(s);
         s.Until(() => !s.Main.FindAll("button").Single(b => b.TextContent.Trim() == "取货").HasAttribute("disabled"));
@@ -253,7 +253,7 @@ public class ReportTests(PosApp app)
         var after = await Stock();
         Assert.Equal(before - 2, (decimal)after["quantity"]);
         s.Until(() => s.Main.FindAll(".side-item").Count > 0);
-        s.Main.FindAll(".side-item").Single(x => x.TextContent.Trim() == "库存").Click();
+        s.Click(() => s.Main.FindAll(".side-item").Single(x => x.TextContent.Trim() == "库存"));
         s.Until(() => s.Main.FindAll("tr").Any(r => r.TextContent.Contains("可乐330ml") && r.QuerySelectorAll("td").Any(td => td.TextContent == after["quantity"].ToString())));
         s.Nav.NavigateTo("index");
     }
@@ -269,7 +269,7 @@ public class ReportTests(PosApp app)
         s.Until(() => s.Main.FindAll(".side-item").Count > 0);
         s.Nav.NavigateTo("report-errorpay");
         s.Until(() => s.Main.FindAll("tr").Any(r => r.TextContent.Contains(tradeNo) && r.TextContent.Contains("查询")));
-        s.Main.FindAll("tr").First(r => r.TextContent.Contains(tradeNo)).QuerySelector("button").Click();
+        s.Click(() => s.Main.FindAll("tr").First(r => r.TextContent.Contains(tradeNo)).QuerySelector("button"));
         s.Until(() => s.Main.Markup.Contains("查询成功，该订单用户已支付成功！"));
         Assert.Equal(OnLinePayPayStatusEnum.成功, (await OnLinePayLogBusiness.Instance.Get(pay.OnlinePayLogId, true)).PayStatus);
         s.Nav.NavigateTo("index");
@@ -293,16 +293,16 @@ public class ReportTests(PosApp app)
     {
         s.Nav.NavigateTo("report-salelist");
         s.Until(() => s.Main.FindAll("tr").Any(r => r.TextContent.Contains(sale.TradeNo)));
-        s.Main.FindAll("tr").First(r => r.TextContent.Contains(sale.TradeNo)).Click();
+        s.Click(() => s.Main.FindAll("tr").First(r => r.TextContent.Contains(sale.TradeNo)));
         s.Until(() => s.Main.FindAll("tr.selected").Any(r => r.TextContent.Contains(sale.TradeNo)));
-        s.Main.FindAll("button").First(b => b.TextContent.StartsWith("退单(")).Click();
+        s.Click(() => s.Main.FindAll("button").First(b => b.TextContent.StartsWith("退单(")));
         s.Until(() => s.Main.FindAll(".modal-dialog input[type=checkbox]").Count == lines);
         foreach (var id in s.Main.FindAll(".modal-dialog input[type=checkbox]").Select(x => x.Id).ToList())
         {
             var box = s.Main.FindComponents<BootstrapBlazor.Components.Checkbox<bool>>().First(c => c.Instance.Id == id);
             box.InvokeAsync(box.Instance.TriggerClick).Wait();
         }
-        s.Main.FindAll(".modal-dialog button").First(b => b.TextContent.StartsWith("确定")).Click();
+        s.Click(() => s.Main.FindAll(".modal-dialog button").First(b => b.TextContent.StartsWith("确定")));
         s.Until(() => s.Main.Markup.Contains("确认退单"));
         s.Click("确认");
         s.Until(() => s.Main.Markup.Contains("退货成功"));
@@ -318,14 +318,14 @@ public class ReportTests(PosApp app)
     static void Press(Screen s, string title, string key)
     {
         Thread.Sleep(120);
-        Modal(s, title).QuerySelectorAll("div, button").Last(x => x.TextContent.Trim() == key).Click();
+        s.Click(() => Modal(s, title).QuerySelectorAll("div, button").Last(x => x.TextContent.Trim() == key));
     }
 
     /// <summary>Keys of the checkout dialog, with the amount typed before a pay-mode tile.</summary>
     static void Keys(Screen s, string keys, string tile = null)
     {
         foreach (var k in keys.Split(' ', StringSplitOptions.RemoveEmptyEntries)) Press(s, "结账", k);
-        if (tile != null) Modal(s, "结账").QuerySelectorAll(".pay-method-item").First(x => x.TextContent.Trim() == tile).Click();
+        if (tile != null) s.Click(() => Modal(s, "结账").QuerySelectorAll(".pay-method-item").First(x => x.TextContent.Trim() == tile));
     }
 
     /// <summary>A sale of bottles of water on the cashier page (the member bound when given), paid in the checkout dialog by pay; the sale as saved and uploaded.</summary>
@@ -343,13 +343,13 @@ public class ReportTests(PosApp app)
         s.Until(() => s.Main.FindAll(".cart-item-wrap").Count > 0);
         if (member != null)
         {
-            s.Main.FindAll(".shortcut-item").First(x => x.TextContent.Trim() == "会员").MouseDown();
+            s.Fire(() => s.Main.FindAll(".shortcut-item").First(x => x.TextContent.Trim() == "会员"), e => e.MouseDown());
             s.Until(() => s.Main.Markup.Contains("会员身份认证"));
             foreach (var c in member) Press(s, "会员身份认证", c.ToString());
             Press(s, "会员身份认证", "确认(Enter)");
             s.Until(() => s.Main.Markup.Contains("会员优惠") && s.Main.FindAll(".modal-dialog").Count == 0);
         }
-        s.Main.Find(".checkout-key").MouseDown();
+        s.Fire(() => s.Main.Find(".checkout-key"), e => e.MouseDown());
         s.Until(() => s.Main.Markup.Contains("应收：") && s.Main.FindAll(".pay-method-item").Count > 0);
         pay();
         OrderObject order = null;

@@ -39,7 +39,7 @@ public class SalesTests(PosApp app)
 
     static List<string> Cart(Screen s) => s.Main.FindAll(".cart-item-wrap").Select(x => string.Join(" ", x.TextContent.Split((char[])null, StringSplitOptions.RemoveEmptyEntries))).ToList();
 
-    static void Key(Screen s, string name) => s.Main.FindAll(".shortcut-item").First(x => x.TextContent.Trim() == name).MouseDown();
+    static void Key(Screen s, string name) => s.Fire(() => s.Main.FindAll(".shortcut-item").First(x => x.TextContent.Trim() == name), e => e.MouseDown());
 
     static void CancelOrder(Screen s)
     {
@@ -114,17 +114,17 @@ public class SalesTests(PosApp app)
         s.Until(() => s.Main.FindAll(".modal-dialog").Count == 0 && s.Main.Markup.Contains("张三"));
         More(s, "寄存");
         s.Until(() => s.Main.FindAll(".modal-title").Any(t => t.TextContent.Trim() == "寄存") && s.Main.FindAll(".num-key").Count > 0);
-        s.Main.FindAll(".num-key").First(k => k.TextContent == "3").Click();
+        s.Click(() => s.Main.FindAll(".num-key").First(k => k.TextContent == "3"));
         s.Click("确定");
         s.Until(() => s.Main.Markup.Contains("寄存数量不能大于销售数量..."));
-        s.Main.FindAll(".num-key").First(k => k.TextContent == "清空").Click();
-        s.Main.FindAll(".num-key").First(k => k.TextContent == "1").Click();
+        s.Click(() => s.Main.FindAll(".num-key").First(k => k.TextContent == "清空"));
+        s.Click(() => s.Main.FindAll(".num-key").First(k => k.TextContent == "1"));
         s.Click("确定");
         s.Until(() => s.Main.FindAll(".modal-dialog").Count == 0);
         More(s, "结账");
         s.Until(() => s.Main.Markup.Contains("应收："));
         Thread.Sleep(200);
-        s.Main.FindAll(".modal-dialog div, .modal-dialog button").Last(x => x.TextContent.Trim() == "完成").Click();
+        s.Click(() => s.Main.FindAll(".modal-dialog div, .modal-dialog button").Last(x => x.TextContent.Trim() == "完成"));
         s.Until(() => Cart(s).Count == 0 && s.Main.FindAll(".modal-dialog").Count == 0);
         var sale = (await OrderBusiness.Instance.Query<OrderObject>("select * from pos_order order by finishDate desc")).First();
         var deposit = (await OrderBusiness.Instance.Query<DepositOrder>("select * from pos_deposit_order where tradeNo=?", sale.TradeNo)).Single();
@@ -160,7 +160,7 @@ public class SalesTests(PosApp app)
         s.Until(() => Cart(s).Count == 1);
         s.Click("挂单");
         s.Until(() => Cart(s).Count == 0);
-        s.Main.FindAll("button").First(b => b.TextContent.Contains("取单")).Click();
+        s.Click(() => s.Main.FindAll("button").First(b => b.TextContent.Contains("取单")));
         s.Until(() => s.Main.Markup.Contains("提取(Enter)"));
         Scan("");
         s.Until(() => Cart(s).Count == 1 && Cart(s)[0].Contains("矿泉水550ml"));
@@ -253,9 +253,9 @@ public class SalesTests(PosApp app)
         await Weighing(1.25m, s =>
         {
             // the layout's "More" (the first entry of that name: the cashier keys have one too)
-            s.Main.FindAll("[blazor\\:onclick]").First(x => x.TextContent.Trim() == "更多").Click();
+            s.Click(() => s.Main.FindAll("[blazor\\:onclick]").First(x => x.TextContent.Trim() == "更多"));
             s.Until(() => s.Main.FindAll(".item").Any(x => x.TextContent.StartsWith("连续称重")));
-            s.Main.FindAll(".item").First(x => x.TextContent.StartsWith("连续称重")).Click();
+            s.Click(() => s.Main.FindAll(".item").First(x => x.TextContent.StartsWith("连续称重")));
             s.Until(() => s.Main.Markup.Contains("连续称重已开"));
             Scan("000005");
             s.Until(() => Cart(s).Count == 1 && Cart(s)[0].Contains(" 1.250 "));
@@ -275,13 +275,13 @@ public class SalesTests(PosApp app)
         s.Until(() => Cart(s).Count == 1);
         Key(s, "更多");
         s.Until(() => s.Main.FindAll(".item").Any(x => x.TextContent == "备注"));
-        s.Main.FindAll(".item").First(x => x.TextContent == "备注").Click();
+        s.Click(() => s.Main.FindAll(".item").First(x => x.TextContent == "备注"));
         s.Until(() => s.Main.FindAll("textarea").Count > 0);
         s.Main.Find("textarea").Change("送货上门");
         s.Click("确定");
         s.Click("挂单");
         s.Until(() => Cart(s).Count == 0);
-        s.Main.FindAll("button").First(b => b.TextContent.Contains("取单")).Click();
+        s.Click(() => s.Main.FindAll("button").First(b => b.TextContent.Contains("取单")));
         s.Until(() => s.Main.Markup.Contains("提取(Enter)") && s.Main.Markup.Contains("送货上门"));
         Scan("");
         s.Until(() => Cart(s).Count == 1);
@@ -335,7 +335,7 @@ public class SalesTests(PosApp app)
     {
         Key(s, "更多");
         s.Until(() => s.Main.FindAll(".item").Any(x => x.TextContent == name));
-        s.Main.FindAll(".item").First(x => x.TextContent == name).Click();
+        s.Click(() => s.Main.FindAll(".item").First(x => x.TextContent == name));
     }
 
     [Fact]
@@ -347,7 +347,7 @@ public class SalesTests(PosApp app)
         More(s, "结账");
         s.Until(() => s.Main.Markup.Contains("应收："));
         Thread.Sleep(200);
-        s.Main.FindAll(".modal-dialog div, .modal-dialog button").Last(x => x.TextContent.Trim() == "完成").Click();
+        s.Click(() => s.Main.FindAll(".modal-dialog div, .modal-dialog button").Last(x => x.TextContent.Trim() == "完成"));
         s.Until(() => Cart(s).Count == 0 && s.Main.FindAll(".modal-dialog").Count == 0);
         var sale = (await OrderBusiness.Instance.Query<OrderObject>("select * from pos_order order by finishDate desc")).First();
         More(s, "补打");
@@ -400,13 +400,13 @@ public class SalesTests(PosApp app)
         {
             s.Click("生鲜");
             s.Until(() => s.Main.FindAll(".product-item").Any(x => x.TextContent.Contains("香蕉")));
-            s.Main.FindAll(".product-item").First(x => x.TextContent.Contains("香蕉")).Click();
+            s.Click(() => s.Main.FindAll(".product-item").First(x => x.TextContent.Contains("香蕉")));
             s.Until(() => s.Main.Markup.Contains("选择规格：香蕉") && s.Main.FindAll(".specs-items").Count == 2);
-            s.Main.FindAll(".specs-items").First(x => x.TextContent.Contains("精品")).Click();
+            s.Click(() => s.Main.FindAll(".specs-items").First(x => x.TextContent.Contains("精品")));
             s.Until(() => Cart(s).Count > 0 && Cart(s)[0].StartsWith("香蕉(精品)"));
             Key(s, "规格");
             s.Until(() => s.Main.FindAll(".specs-items").Count == 2);
-            s.Main.FindAll(".specs-items").First(x => x.TextContent.Contains("默认")).Click();
+            s.Click(() => s.Main.FindAll(".specs-items").First(x => x.TextContent.Contains("默认")));
             s.Until(() => Cart(s)[0].StartsWith("香蕉(默认)"));
             CancelOrder(s);
         });

@@ -173,7 +173,7 @@ public class SettingsTests(PosApp app)
         var saved = BusinessDataCache.Cache.GlobalConfigStringValue("malingEnable");
         await SettingBusiness.Instance.SaveConfig(BusinessDataCache.Cache.BuildConfigValue("maling", "malingEnable", saved == "1" ? "0" : "1"));
         await SettingBusiness.Instance.UpdateHookKeys([new HookKeyItem { Id = key.Id, Group = key.Group, Module = key.Module, KeyCode = "F8", MenuType = key.MenuType }]);
-        s.Main.FindAll("tr").Last(r => r.TextContent.Contains("ANDROID|测试备份")).Click();
+        s.Click(() => s.Main.FindAll("tr").Last(r => r.TextContent.Contains("ANDROID|测试备份")));
         Press(s, "还原");
         s.Until(() => s.Main.Markup.Contains("确定要原还"));
         s.Click("确认");
@@ -203,13 +203,13 @@ public class SettingsTests(PosApp app)
         s.Until(() => s.Nav.Uri.EndsWith("/index") && s.Main.FindAll(".shortcut-item").Count > 0);
         s.Click("可乐330ml");
         s.Until(() => s.Main.FindAll(".cart-item-wrap").Count > 0);
-        s.Main.Find("img[src*='exit.png']").Click();
+        s.Click(() => s.Main.Find("img[src*='exit.png']"));
         s.Until(() => s.Main.Markup.Contains("订单未完成，不允许退出"));
         Key(s, "消单");
         s.Until(() => s.Main.Markup.Contains("确定消单"));
         s.Click("确认");
         s.Until(() => s.Main.FindAll(".cart-item-wrap").Count == 0);
-        s.Main.Find("img[src*='exit.png']").Click();
+        s.Click(() => s.Main.Find("img[src*='exit.png']"));
         s.Until(() => s.Main.Markup.Contains("您确定要退出吗"));
         s.Click("确认");
         s.Until(() => BusinessDataCache.Cache.GlobalConfigStringValue("system_param")?.Contains(DateTime.Now.ToString("yyyy-MM-dd")) == true);
@@ -321,8 +321,8 @@ public class SettingsTests(PosApp app)
         using var s = app.Open();
         Go(s, "setting-hotkey");
         s.Until(() => s.Main.FindAll("tr").Any(r => r.TextContent.StartsWith("会员")));
-        s.Main.FindAll("tr").First(r => r.TextContent.StartsWith("会员")).Click();
-        s.Main.FindAll("tr").First(r => r.TextContent.StartsWith("会员")).KeyUp(new Microsoft.AspNetCore.Components.Web.KeyboardEventArgs { Key = "F6" });
+        s.Click(() => s.Main.FindAll("tr").First(r => r.TextContent.StartsWith("会员")));
+        s.Fire(() => s.Main.FindAll("tr").First(r => r.TextContent.StartsWith("会员")), e => e.KeyUp(new Microsoft.AspNetCore.Components.Web.KeyboardEventArgs { Key = "F6" }));
         Press(s, "保存");
         s.Until(() => BusinessDataCache.Cache.HookKeyItems.Any(h => h.Module == "会员" && h.KeyCode == "F6"));
         s.Nav.NavigateTo("index");
@@ -455,7 +455,7 @@ public class SettingsTests(PosApp app)
         foreach (var d in "8800001")
         {
             Thread.Sleep(120);
-            s.Main.FindAll(".num-key").Last(k => k.TextContent.Trim() == d.ToString()).Click();
+            s.Click(() => s.Main.FindAll(".num-key").Last(k => k.TextContent.Trim() == d.ToString()));
         }
         s.Click("搜索(Enter)");
         s.Until(() => s.Main.Markup.Contains("13800000001"));
@@ -473,8 +473,8 @@ public class SettingsTests(PosApp app)
             FindMember(s);
             s.Click("充值");
             s.Until(() => s.Main.FindAll(".tag-list .tag").Count == 3);
-            s.Main.FindAll(".tag-list .tag").Last(e => e.TextContent.Trim() == "100").Click();
-            s.Main.FindAll(".pay-item").Last(e => e.TextContent.Trim() == "现金").Click();
+            s.Click(() => s.Main.FindAll(".tag-list .tag").Last(e => e.TextContent.Trim() == "100"));
+            s.Click(() => s.Main.FindAll(".pay-item").Last(e => e.TextContent.Trim() == "现金"));
             s.Click("充值(Enter)");
             s.Until(() => received.IsCompleted);
             var receipt = System.Text.Encoding.GetEncoding("GBK").GetString(received.Result);
