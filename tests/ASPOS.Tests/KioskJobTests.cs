@@ -244,7 +244,16 @@ public class KioskJobTests(KioskApp app)
     [Fact] // J9, J19, J18 on the saved printer: the sale's receipt, its reprint and the shift slip come out of it
     public void J20b_receipt_and_shift_slip_printed()
     {
-        bool printed(string text) { lock (app.Printed) return app.Printed.Any(b => System.Text.Encoding.GetEncoding("GBK").GetString(b).Contains(text)); }
+        List<string> texts() { lock (app.Printed) return app.Printed.Select(b => System.Text.Encoding.GetEncoding("GBK").GetString(b)).ToList(); }
+        bool printed(string text) => texts().Any(t => t.Contains(text));
+        using (var s = app.Ready("login")) // the shift closed in J18: a login opens the next one, which takes the sale
+        {
+            s.Until(() => s.Main.FindAll("button.login-btn").Any(b => !b.HasAttribute("disabled")));
+            s.Main.FindAll("input")[0].Change("1001");
+            s.Main.FindAll("input")[1].Change("123456");
+            s.Click("登录");
+            s.Until(() => s.Nav.Uri.EndsWith("/setting"));
+        }
         using (var s = Kiosk())
         {
             StartSale(s);
@@ -255,16 +264,12 @@ public class KioskJobTests(KioskApp app)
         }
         J19_order_query_and_reprint();
         using (var s = app.Ready("order-query")) s.Until(() => printed("(补打)"));
-        using (var s = app.Ready("login")) // the shift closed in J18: a login opens the next one
-        {
-            s.Until(() => s.Main.FindAll("button.login-btn").Any(b => !b.HasAttribute("disabled")));
-            s.Main.FindAll("input")[0].Change("1001");
-            s.Main.FindAll("input")[1].Change("123456");
-            s.Click("登录");
-            s.Until(() => s.Nav.Uri.EndsWith("/setting"));
-        }
+        // the receipts' lines fit the 80 mm paper's 42 characters (GBK bytes; the font commands ESC/FS ! n left out)
+        foreach (var line in texts().Where(t => t.Contains("可乐330ml")).SelectMany(t => t.Split('\n')))
+            Assert.True(System.Text.Encoding.GetEncoding("GBK").GetByteCount(System.Text.RegularExpressions.Regex.Replace(line, "\u001b@|[\u001b\u001c]!.", "")) <= 42, line);
         J18_shift_handover();
-        using (var s = app.Ready("setting")) s.Until(() => printed("交班单") && printed("收银员:1001"));
+        // the slip's 收款对账: one line for the pay mode with its count and amount, then the total
+        using (var s = app.Ready("setting")) s.Until(() => printed("交班单") && printed("收银员:1001") && printed("微信 1 2.90") && printed("合计：  2.90"));
     }
 
     [Fact] // J21: the update check (the server has no newer version)

@@ -538,6 +538,8 @@ public class SettingsTests(PosApp app)
             Assert.Contains(lines, l => l.Contains("可乐330ml"));
             // the item rows (after the printer's mode codes) fill no more than the 42 characters
             Assert.All(lines.Where(l => l.Contains("6901234567890") || l.Contains("可乐330ml")), l => Assert.InRange(gbk.GetByteCount(l[6..].TrimEnd()), 1, 42));
+            // and so does every line as sent, padding included: a longer row goes on in a new line
+            Assert.All(lines, l => Assert.InRange(gbk.GetByteCount(System.Text.RegularExpressions.Regex.Replace(l, "\u001b@|[\u001b\u001c]!.", "")), 0, 42));
         }
         finally
         {

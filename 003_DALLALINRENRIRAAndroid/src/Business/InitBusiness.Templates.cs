@@ -17,9 +17,9 @@ namespace DALLALIN.RENRIRA.Android.Business
         {
             string sale(int width)
             {
-                PrintItemTemplate item(PrintItemNameEnums code, string title, int w, bool newLine = true) => new PrintItemTemplate
+                PrintItemTemplate item(PrintItemNameEnums code, string title, int w, bool newLine = true, PrintItemType type = PrintItemType.文本) => new PrintItemTemplate
                 {
-                    ItemCode = code, Title = title, Width = w, NewLine = newLine, ItemType = PrintItemType.文本, CutType = PrintItemCutType.折行,
+                    ItemCode = code, Title = title, Width = w, NewLine = newLine, ItemType = type, CutType = PrintItemCutType.折行,
                     Align = PrintItemAlign.左对齐, FontSize = PrintItemFontSize.一倍长高大
                 };
                 PrintArea area(int sortIndex, string loop, params PrintItemTemplate[] items) => new PrintArea { SortIndex = sortIndex, LoopDataSourceProperty = loop, Items = items.ToList() };
@@ -34,6 +34,9 @@ namespace DALLALIN.RENRIRA.Android.Business
                     item(PrintItemNameEnums.成交价, "", width / 3, false), item(PrintItemNameEnums.成交金额, "", width - width / 3 * 2)));
                 template.PrintAreas.Add(area(5, "", item(PrintItemNameEnums.商品个数, "", width), item(PrintItemNameEnums.应收, "实付", width)));
                 template.PrintAreas.Add(area(6, "PayDetails", item(PrintItemNameEnums.支付方式名称, "", width)));
+                // 会员区：空项不打印，非会员销售没有姓名，积分为数值项，0 即为空
+                template.PrintAreas.Add(area(7, "", item(PrintItemNameEnums.会员姓名, "会员姓名", width),
+                    item(PrintItemNameEnums.本次积分, "本次积分", width, type: PrintItemType.Number), item(PrintItemNameEnums.剩余积分, "剩余积分", width, type: PrintItemType.Number)));
                 return JsonUtils.Serialize(new SalesOrderTemplate { PrintCharLength = width, Template = template });
             }
             // 设计器模版：每行一个单行控件，数据源缺省为“默认数据源”，列表数据源的行按列表逐条输出
@@ -51,8 +54,10 @@ namespace DALLALIN.RENRIRA.Android.Business
             {
                 PagerType = pager, DataSource = new() { ["默认数据源"] = new() }, DesignerControls = rows.ToList()
             });
-            var shift = new[] { "@单据类型@", "门店:@门店@", "POS:@pos编号@", "收银员:@收银员@", "上机时间:@上机时间@", "交班时间:@交班时间@",
-                "应上交现金:@应上交现金@", "手工缴款金额:@手工缴款金额@", "差异金额:@差异金额@", "备注:@备注@", "打印时间:@打印时间@" }.Select(l => row(l));
+            // 收款对账：每种收款方式一行（收款方式 笔数 金额），最后一行为合计
+            var shift = rows("@单据类型@", "门店:@门店@", "POS:@pos编号@", "收银员:@收银员@", "上机时间:@上机时间@", "交班时间:@交班时间@")
+                .Append(row("@收款方式@ @笔数@ @收款金额@", "收款对账"))
+                .Concat(rows("应上交现金:@应上交现金@", "手工缴款金额:@手工缴款金额@", "差异金额:@差异金额@", "备注:@备注@", "打印时间:@打印时间@"));
             var recharge = new[] { "会员卡充值", "门店:@门店名称@", "收银员:@收银员名称@", "充值单号:@充值单号@", "会员卡号:@会员卡号@", "会员姓名:@会员姓名@",
                 "支付方式:@支付方式@", "充值金额:@充值金额@", "赠送金额:@赠送金额@", "充值前余额:@充值前余额@", "充值后余额:@充值后余额@", "打印时间:@打印时间@" }.Select(l => row(l));
             var deposit = new[] { "@单据类型@", "门店:@门店名称@", "寄存单号:@寄存单号@", "顾客:@顾客姓名@ @手机号@", "寄存时间:@寄存时间@", "收银员:@收银员名称@" }

@@ -41,8 +41,11 @@ public sealed class PrintPage
 
     public BasePrintTemplate PrintFormatMaster { get; set; }
 
+    private readonly int pageWidth;
+
     public PrintPage(BaseDataSource dataSource, BasePrintTemplate printTemplate, int pageWidth, bool throwExceptionWhenNoPrintItem)
     {
+        this.pageWidth = pageWidth;
         DataSource = dataSource;
         PrintFormatMaster = printTemplate;
         ThrowExceptionWhenNoPrintItem = throwExceptionWhenNoPrintItem;
@@ -179,7 +182,7 @@ public sealed class PrintPage
     }
 
     /// <summary>
-    /// 生成打印内容：打印项排成表格后，每行文本为一行，条码/二维码/图片单独成行
+    /// 生成打印内容：打印项排成表格后，每行文本为一行（超出每行字符数的部分另起一行），条码/二维码/图片单独成行
     /// </summary>
     public List<PrintContent> GetPrintContent() => GetPrintContent(out _);
 
@@ -222,7 +225,17 @@ public sealed class PrintPage
             }
             if (line.Length > 0)
             {
-                contents.Add(new PrintContent { Format = RowFormat.None, Content = line, AlignStyle = AlignStyle.居左, FontStyle = fontStyle });
+                // 超出每行字符数的部分另起一行（倍宽字体每字占两列），行尾补齐的空格不发送
+                int width = fontStyle == FontStyle.倍宽字体 || fontStyle == FontStyle.倍宽倍高 ? pageWidth / 2 : pageWidth;
+                List<string> parts = line.ToString().CutBRightStringArray(width);
+                for (int i = 0; i < parts.Count; i++)
+                {
+                    string text = parts[i].TrimEnd(' ');
+                    if (i == 0 || text.Length > 0)
+                    {
+                        contents.Add(new PrintContent { Format = RowFormat.None, Content = new StringBuilder(text), AlignStyle = AlignStyle.居左, FontStyle = fontStyle });
+                    }
+                }
             }
         }
         return contents;
