@@ -32,17 +32,11 @@ public enum MalingEnums
     向下抹零到100元 = 11,
     // 调用方使用的名称（同值别名或新值）
     Round = 四舍五入到元,
-    四舍五入取元 = 四舍五入到元,
-    Trunc = 向下抹零到元,
     全舍去 = 向下抹零到元,
     TruncPlus = 向上抹零到元,
-    全进位 = 向上抹零到元,
     Mantissa2Round = 四舍五入到角,
     Mantissa2Trunc = 向下抹零到角,
-    Mantissa2TruncPlus = 向上抹零到角,
     Mantissa0_5Trunc = 向下抹零到5角,
-    Mantissa0_1_5Trunc = 向上抹零到5角,
-    Mantissa5Trunc = 向下抹零到5元,
     Mantissa10Trunc = 向下抹零到10元,
     Mantissa100Trunc = 向下抹零到100元,
 

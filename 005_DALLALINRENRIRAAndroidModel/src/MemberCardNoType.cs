@@ -21,7 +21,6 @@ public enum MemberCardNoType
     Mobile = 手机号,
     Cellphone = 手机号,
     SurfaceCode = 卡面号,
-    CardFaceNo = 卡面号,
     memberNo = 会员编号,
 
 }

@@ -40,8 +40,6 @@ public enum MqttNotifyTypeEnum
     // 调用方使用的名称（同值别名或新值）
     Null = None,
     StoreNotifyMsg = 门店消息通知,
-    WeidianOrderNotify = 微店订单通知,
-    TakeoutOrderNotify = 美团订单通知,
     P30Voice = 900,
 
 }

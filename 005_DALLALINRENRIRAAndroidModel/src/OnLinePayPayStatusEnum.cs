@@ -18,7 +18,6 @@ public enum OnLinePayPayStatusEnum
     Success = 成功,
     PaySucc = 成功,
     已支付 = 成功,
-    Succeed = 成功,
     支付失败 = 失败,
     PayFail = 失败,
     FaildPay = 失败,

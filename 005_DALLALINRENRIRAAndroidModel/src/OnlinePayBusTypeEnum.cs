@@ -26,16 +26,7 @@ public enum OnLinePayBusTypeEnum
     ASPosPayment = 销售,
     B = 销售,
     C = 销售,
-    储值卡充值 = 会员充值,
     在线商城储值卡充值 = 901,
-    BusMemberRech = 会员充值,
-    Refund = 销售退款,
-    退款汇总 = 销售退款,
-    PayForMemberRechargeForTimes = 会员计次充值,
-    MemberRechargePLUS = 购买PLUS会员,
-    MemberSmallRecharge = 会员小额充值,
-    GiftCardSaleOrder = 购买礼品卡,
-    ExchangeProduct = 换货退款,
     会员卡支付 = 900,
 
 }

@@ -15,22 +15,13 @@ public enum PriceTypeEnum
     成本价 = 7,
     // 调用方使用的名称（同值别名或新值）
     Ordinary = 零售价,
-    LS_PRICE = 最低售价,
     LsPrice = 零售价,
     SALE_PRICE = 零售价,
     SalePrice = 零售价,
-    VIP_PRICE = 会员价,
-    VipPrice = 会员价,
     MemberPrice = 900,
     PUR_PRICE = 进价,
     PurPrice = 进价,
-    MinPrice = 最低售价,
-    POST_PRICE = 配送价,
-    PostPrice = 配送价,
-    PF_PRICE = 批发价,
     BatchPrice = 批发价,
     OTHER_PRICE = 外送价,
-    OtherPrice = 外送价,
-    RATE_PRICE = 成本价,
 
 }

@@ -225,7 +225,7 @@ public partial class Backend
             var topic = $"notify/ls/{store.S("tenantId")}/{store.S("code")}";
             // subType 1: new orders, 11: return applications
             if (col == "mallOrders")
-                Notify(topic, "WeidianOrderNotify", row.S("returnStatus") == "1" ? "11" : "1", new JArray(new JObject { ["id"] = row["id"], ["status"] = row.S("orderStatus") ?? "2" }).ToString(Formatting.None));
+                Notify(topic, "微店订单通知", row.S("returnStatus") == "1" ? "11" : "1", new JArray(new JObject { ["id"] = row["id"], ["status"] = row.S("orderStatus") ?? "2" }).ToString(Formatting.None));
             else { row["readFlag"] ??= 0; row["recipientId"] ??= NewId(); row["sendTime"] ??= Now(); Notify(topic, "StoreNotifyMsg", "", row.S("theme") ?? "门店通知"); }
             return row;
         }

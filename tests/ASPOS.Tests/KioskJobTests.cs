@@ -172,7 +172,7 @@ public class KioskJobTests(KioskApp app)
         s.Click("扫码支付");
         s.Scan("134567890123456789");
         s.Until(() => s.Main.Markup.Contains("订单保存异常"));
-        Assert.Equal((OrderStatus.New, 0), (OrderBusiness.Instance.LoadUnFinishedOrder().OrderStatus, OrderBusiness.Instance.LoadUnFinishedOrder().Pays.Count));
+        Assert.Equal((OrderStatus.等待付款, 0), (OrderBusiness.Instance.LoadUnFinishedOrder().OrderStatus, OrderBusiness.Instance.LoadUnFinishedOrder().Pays.Count));
         using var again = app.Open("shopping");
         again.Until(() => again.Main.Markup.Contains("可乐330ml"));
         again.Click("结账");

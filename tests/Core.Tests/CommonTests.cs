@@ -57,7 +57,7 @@ public class CommonTests
         {
             TradeNo = "T0001",
             TotalQuantity = 1.5m,
-            OrderStatus = DALLALIN.RENRIRA.Android.Model.OrderStatus.FINISHED,
+            OrderStatus = DALLALIN.RENRIRA.Android.Model.OrderStatus.已完成,
             Items = new List<OrderItem> { new OrderItem { ProductName = "苹果", Quantity = 1.5m, Price = 9.9m } }
         };
 

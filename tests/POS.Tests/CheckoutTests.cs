@@ -63,7 +63,7 @@ public class CheckoutTests(PosApp app)
         s.Until(() => (order = OrderBusiness.Instance.Query<OrderObject>("select * from pos_order order by createDate desc").Result
             is { } l && l.Count > before ? l[0] : null) is { UploadStatus: 1 }, 60);
         s.Until(() => s.Main.FindAll(".cart-item-wrap").Count == 0 && s.Main.FindAll(".modal-dialog").Count == 0);
-        Assert.Equal(OrderStatus.FINISHED, order.OrderStatus);
+        Assert.Equal(OrderStatus.已完成, order.OrderStatus);
         Assert.Equal(OrderPaymentStatus.PAID, order.PaymentStatus);
         Assert.False(string.IsNullOrEmpty(order.ServerId));
         var pays = Pays(order);

@@ -59,6 +59,10 @@ public class ReportTests(PosApp app)
         s.Until(() => s.Main.Markup.Contains("示例一店") && s.Main.Markup.Contains($"<td>{store.subAmount}</td>"));
         s.Nav.NavigateTo("report-productsale");
         s.Until(() => s.Main.Markup.Contains(sale.TradeNo) && s.Main.Markup.Contains("可乐330ml"));
+        // H3: 搜索 with the 优惠方式 select left at 请选择优惠方式 lists the sales, one made after the page opened too
+        var later = await CashSale(("薯片70g", 1));
+        s.Click("搜索");
+        s.Until(() => s.Main.Markup.Contains(later.TradeNo));
         s.Nav.NavigateTo("report-payflow-index/1");
         s.Until(() => s.Main.Markup.Contains(sale.TradeNo) && s.Main.Markup.Contains("销售"));
         s.Nav.NavigateTo("index");
@@ -308,7 +312,7 @@ public class ReportTests(PosApp app)
         s.Until(() => s.Main.Markup.Contains("退货成功"));
         OrderObject refund = null;
         s.Until(() => (refund = OrderBusiness.Instance.Query<OrderObject>("select * from pos_order where orgTradeNo=?", sale.TradeNo).Result.SingleOrDefault()) is { UploadStatus: 1 }, 60);
-        Assert.Equal(OrderStatus.Refund, refund.OrderStatus);
+        Assert.Equal(OrderStatus.已退单, refund.OrderStatus);
         return refund;
     }
 

@@ -195,7 +195,7 @@ public class SalesTests(PosApp app)
     /// <summary>The serial scale (the stand-in PS1X on its serial port) switched on in the settings for one test.</summary>
     static async Task Scale(bool on)
     {
-        await BusinessDataCache.Cache.SaveConfig("steelyard", "SteelyardDeviceParameter", JsonUtils.Serialize(new SteelyardParam { Name = SteelyardBrandEnum.ps1x, Port = SerialScale.Port }));
+        await BusinessDataCache.Cache.SaveConfig("steelyard", "SteelyardDeviceParameter", JsonUtils.Serialize(new SteelyardParam { Name = SteelyardBrandEnum.顶尖PS1X, Port = SerialScale.Port }));
         await BusinessDataCache.Cache.SaveConfig("steelyard", "SteelyardEnable", on ? "1" : "0");
         await BusinessDataCache.Cache.SaveConfig("steelyard", "enableWeightContinue", "0");
         SerialScale.Offset = 0;

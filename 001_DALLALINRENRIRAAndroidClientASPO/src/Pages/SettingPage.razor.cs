@@ -74,7 +74,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
                 var order = OrderBusiness.Instance.LoadUnFinishedOrder();
                 // Exit is blocked only by an unfinished order that has items; an empty or finished
                 // order does not block it.
-                ThrowMsgExIF(order != null && !order.Items.IsNullOrEmpty() && order.OrderStatus != OrderStatus.Finish, "订单未完成，不允许退出！");
+                ThrowMsgExIF(order != null && !order.Items.IsNullOrEmpty() && order.OrderStatus != OrderStatus.已完成, "订单未完成，不允许退出！");
                 var result = await AlertDialog.ShowConfirm("您确定要退出吗？", "操作提示", true, true, Size.Small);
                 if (result == DialogResult.Yes)
                 {

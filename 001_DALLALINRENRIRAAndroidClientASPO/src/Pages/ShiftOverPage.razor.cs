@@ -54,7 +54,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
 
             // A cart only blocks the handover when it has at least one item and is not yet paid;
             // an empty or fully paid leftover order is ignored.
-            if (unFinishedOrder is { Items: not null } && !unFinishedOrder.Items.IsNullOrEmpty() && unFinishedOrder.OrderStatus != OrderStatus.PAY_FINISH)
+            if (unFinishedOrder is { Items: not null } && !unFinishedOrder.Items.IsNullOrEmpty() && unFinishedOrder.OrderStatus != OrderStatus.已完成)
             {
                 await AlertDialog.ShowErrorMessage("订单未完成,不允许交班！");
                 return;
@@ -82,7 +82,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
             // null ShiftId can match.
             var orders = await OrderBusiness.Instance.Query<OrderObject>();
             List<OrderObject>? orderObjects = orders
-                .Where(x => x.OrderStatus == OrderStatus.REFUND_ORDER && x.ShiftId == service.Shift?.Id)
+                .Where(x => x.OrderStatus == OrderStatus.已退单 && x.ShiftId == service.Shift?.Id)
                 .ToList();
 
             // Pending refunds do not block the handover. The cashier is asked to confirm, and any

@@ -734,7 +734,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
         private async Task BeforeSettle()
         {
             ThrowMsgExIF(orderObject == null, "还没有点单哦...");
-            ThrowMsgExIF(orderObject.OrderStatus == OrderStatus.BillPaid || orderObject.OrderStatus == OrderStatus.Success,
+            ThrowMsgExIF(orderObject.OrderStatus == OrderStatus.已支付 || orderObject.OrderStatus == OrderStatus.已完成,
                 "订单已结账，不能再次结账哦");
             ThrowMsgExIF(orderObject.Items.IsNullOrEmpty(), "请选择要购买的商品");
             // A zero or negative total cannot be settled, so an all-gift order stops here.
@@ -1013,12 +1013,12 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
         private async Task DoIncrement(OrderItem item)
         {
             this.selectedOrderItem = item;
-            ThrowMsgExIF(orderObject.OrderStatus == OrderStatus.BillPaid || orderObject.OrderStatus == OrderStatus.Success, "订单已结账");
+            ThrowMsgExIF(orderObject.OrderStatus == OrderStatus.已支付 || orderObject.OrderStatus == OrderStatus.已完成, "订单已结账");
 
             ThrowMsgExIF(selectedOrderItem == null, "您没有选择要操作的商品");
             ThrowMsgExIF(selectedOrderItem.GiftQuantity > 0, "您没有选择要操作的商品");
-            ThrowMsgExIF(selectedOrderItem.RowType == OrderRowType.PackageLine, "套餐明细不能单独修改数量");
-            ThrowMsgExIF(selectedOrderItem.JoinType == OrderItemJoinType.ScanLabelCode, "扫描金额码的商品不允许修改数量");
+            ThrowMsgExIF(selectedOrderItem.RowType == OrderRowType.捆绑明, "套餐明细不能单独修改数量");
+            ThrowMsgExIF(selectedOrderItem.JoinType == OrderItemJoinType.扫描金额码, "扫描金额码的商品不允许修改数量");
 
             // Stock is checked for the new quantity before it changes, so a refusal leaves the row
             // untouched.
@@ -1086,11 +1086,11 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
         {
             this.selectedOrderItem = item;
             ThrowMsgExIF(selectedOrderItem == null, "您没有选择要操作的商品");
-            ThrowMsgExIF(orderObject.OrderStatus == OrderStatus.BillPaid || orderObject.OrderStatus == OrderStatus.Success,
+            ThrowMsgExIF(orderObject.OrderStatus == OrderStatus.已支付 || orderObject.OrderStatus == OrderStatus.已完成,
                 "订单已结账");
             ThrowMsgExIF(selectedOrderItem.GiftQuantity > 0, "已赠送的商品记录不可更改数量");
-            ThrowMsgExIF(selectedOrderItem.RowType == OrderRowType.PackageLine, "套餐明细不能单独修改数量");
-            ThrowMsgExIF(selectedOrderItem.JoinType == OrderItemJoinType.ScanLabelCode, "扫描金额码的商品不允许修改数量"); //扫描金额码的商品不允许修改数量
+            ThrowMsgExIF(selectedOrderItem.RowType == OrderRowType.捆绑明, "套餐明细不能单独修改数量");
+            ThrowMsgExIF(selectedOrderItem.JoinType == OrderItemJoinType.扫描金额码, "扫描金额码的商品不允许修改数量"); //扫描金额码的商品不允许修改数量
 
             var decrementItems = orderBusiness.QuantityMinus(orderObject, selectedOrderItem);
             var isNeedUpdateAll = false;
@@ -1135,11 +1135,11 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
         private async Task DoDelete(OrderItem item)
         {
             this.selectedOrderItem = item;
-            ThrowMsgExIF(orderObject.OrderStatus == OrderStatus.BillPaid || orderObject.OrderStatus == OrderStatus.Success,
+            ThrowMsgExIF(orderObject.OrderStatus == OrderStatus.已支付 || orderObject.OrderStatus == OrderStatus.已完成,
                 "订单已结账");
 
             ThrowMsgExIF(selectedOrderItem == null, "您没有选择要操作的商品");
-            ThrowMsgExIF(selectedOrderItem.RowType == OrderRowType.PackageLine, "不允许单独删除套餐明细");
+            ThrowMsgExIF(selectedOrderItem.RowType == OrderRowType.捆绑明, "不允许单独删除套餐明细");
 
             // Before removing the row, picks the neighbour to select afterwards: the next row when
             // deleting the first row, otherwise the previous one. Nothing is selected when the
@@ -1185,7 +1185,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
                 // numbered 1, 2, 3 and so on.
                 foreach (var row in orderObject.Items)
                 {
-                    if (row.RowType != OrderRowType.PackageLine)
+                    if (row.RowType != OrderRowType.捆绑明)
                     {
                         orderNo++;
                         row.OrderNo = orderNo;
@@ -1279,7 +1279,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
                         decimal singelSum = 0;
                         if (it.IsPlusPrice == 1)
                         {
-                            if (it.Promotions.Exists(x => x.PromotionType == PromotionType.MemberPlusPrice))
+                            if (it.Promotions.Exists(x => x.PromotionType == PromotionType.PLUS会员价优惠))
                             {
                                 singelSum += it.TotalReceivableAmonut;
                                 sumQuota += it.TotalReceivableAmonut;
@@ -1312,7 +1312,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
                     else
                     {
                         //超限制，该商品走会员折扣的流程
-                        item.Promotions.RemoveAll(x => x.PromotionType == PromotionType.MemberPlusPrice);
+                        item.Promotions.RemoveAll(x => x.PromotionType == PromotionType.PLUS会员价优惠);
                         item.IsPlusPrice = 0;
                         OrderBusiness.Calculate(item, false);
                         item.ExceedPlus = true;
@@ -1457,14 +1457,14 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
             var objItem = orderObject.Items.Find(x => x.ProductId == orderItem.ProductId);
             if (objItem == null) //新增的行
             {
-                if (orderItem.RowType != OrderRowType.PackageLine)
+                if (orderItem.RowType != OrderRowType.捆绑明)
                 {
                     await AddGridRow(orderItem.ProductExt, orderItem);
                 }
             }
             else
             {
-                if (orderItem.RowType == OrderRowType.PackageLine)
+                if (orderItem.RowType == OrderRowType.捆绑明)
                 {
                     orderItem.DiscountAmount = 0;
                 }
@@ -1710,7 +1710,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
                     {
                         // A row with any promotion other than member discount stops bundling
                         // entirely.
-                        if (master.Promotions.Exists(x => x.PromotionType != PromotionType.MemberDiscount))
+                        if (master.Promotions.Exists(x => x.PromotionType != PromotionType.会员等级优惠))
                         {
                             return;
                         }
@@ -1737,7 +1737,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
                                     {
                                         if (item.Promotions != null)
                                         {
-                                            if (item.Promotions.Exists(x => x.PromotionType != PromotionType.MemberDiscount))
+                                            if (item.Promotions.Exists(x => x.PromotionType != PromotionType.会员等级优惠))
                                             {
                                                 return;
                                             }
@@ -1845,7 +1845,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
                 master.Quantity = quantity;
             }
 
-            if (joinType == OrderItemJoinType.ScanLabelCode)
+            if (joinType == OrderItemJoinType.扫描金额码)
             {
                 master.LabelAmount = labelAmount;
             }
@@ -2004,7 +2004,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
                         //称料金额
                         var newOrderItem =
                             orderBusiness.NewOrderItem(orderObject, p,
-                                OrderItemJoinType.ScanLabelCode);
+                                OrderItemJoinType.扫描金额码);
                         if (newOrderItem != null)
                         {
                             newOrderItem.LabelAmount = realPayAmount;
@@ -2044,7 +2044,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
                                 var p1 = ObjectCopyUtil.DeepCloneByEmit(p);
                                 var orderItem =
                                     orderBusiness.NewOrderItem(orderObject, p1,
-                                        OrderItemJoinType.ScanLabelCode);
+                                        OrderItemJoinType.扫描金额码);
                                 orderItem.Quantity = realQuantity;
                                 orderItem.LabelAmount = realPayAmount;
                                 await AddGridRow(p, orderItem); //添加到购物车列表中
@@ -2090,13 +2090,13 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
                             }
                             else
                             {
-                                await AddGridRowWithQuantity(p, realQuantity, OrderItemJoinType.ScanLabelCode,
+                                await AddGridRowWithQuantity(p, realQuantity, OrderItemJoinType.扫描金额码,
                                     realPayAmount); //添加到购物车列表中
                             }
                         }
                         else
                         {
-                            await AddGridRowWithQuantity(p, realQuantity, OrderItemJoinType.ScanFreeCode, 0);
+                            await AddGridRowWithQuantity(p, realQuantity, OrderItemJoinType.扫描数量码, 0);
                         }
                     }
                 }
@@ -2140,7 +2140,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
                             break;
                     }
 
-                    await AddGridRowWithQuantity(p, realQuantity, OrderItemJoinType.ScanFreeCode, 0);
+                    await AddGridRowWithQuantity(p, realQuantity, OrderItemJoinType.扫描数量码, 0);
                 }
             }
             else
@@ -2237,8 +2237,8 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
                     var orderItem =
                         orderBusiness.NewOrderItem(orderObject, p1,
                             barcodeType == "12"
-                                ? OrderItemJoinType.ScanLabelCode
-                                : OrderItemJoinType.ScanFreeCode);
+                                ? OrderItemJoinType.扫描金额码
+                                : OrderItemJoinType.扫描数量码);
                     orderItem.Quantity = realQuantity;
                     orderItem.LabelAmount = realPayAmount;
                     await AddGridRow(p, orderItem); //添加到购物车列表中
@@ -2293,7 +2293,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
                 else
                 {
                     await AddGridRowWithQuantity(p, realQuantity,
-                        barcodeType == "12" ? OrderItemJoinType.ScanLabelCode : OrderItemJoinType.ScanFreeCode,
+                        barcodeType == "12" ? OrderItemJoinType.扫描金额码 : OrderItemJoinType.扫描数量码,
                         realPayAmount);
                 }
             }
@@ -2602,8 +2602,8 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
             {
                 if (item.Promotions != null)
                 {
-                    item.Promotions.RemoveAll(x => x.PromotionType == PromotionType.MemberDiscount);
-                    item.Promotions.RemoveAll(x => x.PromotionType == PromotionType.MemberPlusPrice);
+                    item.Promotions.RemoveAll(x => x.PromotionType == PromotionType.会员等级优惠);
+                    item.Promotions.RemoveAll(x => x.PromotionType == PromotionType.PLUS会员价优惠);
                 }
 
                 // As in ApplyAllItemVipDiscount, the part a buying limit cut off goes to a split row.
@@ -2850,7 +2850,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
             {
                 foreach (var item in orderObject.Items)
                 {
-                    if (item.RowType != OrderRowType.PackageLine)
+                    if (item.RowType != OrderRowType.捆绑明)
                     {
                         builder.OpenComponent<GoodsInfoComp>(29);
                         builder.AddAttribute(30, "OrderItem", item);

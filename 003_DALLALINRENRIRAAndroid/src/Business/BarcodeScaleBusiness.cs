@@ -223,7 +223,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 {
                     BarCodeScaleBrandEnum barcodeScaleBrandType = default(BarCodeScaleBrandEnum);
                     // An unrecognized brand name leaves the enum at its default value.
-                    // GetBarcodeScale then throws for anything other than DAHUA_TM, and that lands
+                    // GetBarcodeScale then throws for anything other than 大华TM系列, and that lands
                     // in the catch below, so the null branch after it never runs.
                     Enum.TryParse(item.BrandName, out barcodeScaleBrandType);
                     barcodeScale = GetBarcodeScale(barcodeScaleBrandType);
@@ -408,7 +408,7 @@ namespace DALLALIN.RENRIRA.Android.Business
 
         private IBarcodeScale GetBarcodeScale(BarCodeScaleBrandEnum type)
         {
-            if (type == BarCodeScaleBrandEnum.DAHUA_TM)
+            if (type == BarCodeScaleBrandEnum.大华TM系列)
             {
                 return new DahuaTMBarcodeScale();
             }

@@ -54,10 +54,10 @@ public class DepositBusiness : BaseBusiness
                     throw new MessageException($"请输入查询条件");
                 }
 
-                // Sales already in DepositPay status match the query but are then rejected by the
-                // SaleCompleted check, so they end in a status error rather than "not found".
-                int completeOrder = (int)OrderStatus.SaleCompleted;
-                int depositPay = (int)OrderStatus.DepositPay;
+                // Sales already in 已支付 status match the query but are then rejected by the
+                // 已完成 check, so they end in a status error rather than "not found".
+                int completeOrder = (int)OrderStatus.已完成;
+                int depositPay = (int)OrderStatus.已支付;
                 StringBuilder strSql = new StringBuilder();
                 strSql.Append(@"SELECT * FROM pos_order where (memberMobileNo = @0 or cardFaceNo = @1 or tradeNo=@2) ");
                 strSql.Append($@" and (orderStatus = {completeOrder} or orderStatus = {depositPay}) ");
@@ -78,11 +78,11 @@ public class DepositBusiness : BaseBusiness
                 {
                     throw new MessageException("没有查询到可寄存订单信息");
                 }
-                else if (orderObject.OrderStatus == OrderStatus.Drawback)
+                else if (orderObject.OrderStatus == OrderStatus.已退单)
                 {
                     throw new MessageException("已退单不能寄存，请确认！");
                 }
-                else if (orderObject.OrderStatus != OrderStatus.SaleCompleted)
+                else if (orderObject.OrderStatus != OrderStatus.已完成)
                 {
                     throw new MessageException($"订单状态为[{orderObject.OrderStatus.ToStr()}]，不能寄存！");
                 }
@@ -108,7 +108,7 @@ public class DepositBusiness : BaseBusiness
 
                 List<OrderItem>? rerundItems = null;
                 strSql = new StringBuilder();
-                strSql.Append($@"SELECT * FROM pos_order where orgTradeNo=@0 and orderStatus = {(int)OrderStatus.Drawback} ");
+                strSql.Append($@"SELECT * FROM pos_order where orgTradeNo=@0 and orderStatus = {(int)OrderStatus.已退单} ");
                 List<OrderObject> orderRerundObjs = await Query<OrderObject>(strSql.ToString(), orderObject.TradeNo);
                 if (orderRerundObjs.Count > 0)
                 {

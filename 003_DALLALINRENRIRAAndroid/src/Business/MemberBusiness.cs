@@ -227,7 +227,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                     return new Tuple<bool, string, decimal>(false, "订单不存在", 0);
                 }
                 //如果是退货订单 不计算
-                if (order.CashierAction == CashierAction.Returns)
+                if (order.CashierAction == CashierAction.退货)
                 {
                     return new Tuple<bool, string, decimal>(false, "退货不计算积分", 0);
                 }
@@ -753,7 +753,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 {
                     //除去让利，捆绑
                     items = items.FindAll(x => (x.Promotions == null ||
-                    ((!x.Promotions.Exists(y => y.PromotionType == PromotionType.member_discount) || x.Promotions.Exists(y => y.PromotionType == PromotionType.openmembercard))
+                    ((!x.Promotions.Exists(y => y.PromotionType == PromotionType.会员等级优惠) || x.Promotions.Exists(y => y.PromotionType == PromotionType.openmembercard))
                     )));
                 }
                 if (proFullFlag == 0)
@@ -770,7 +770,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                     !x.Promotions.Exists(y => y.PromotionType == PromotionType.proprice ||
                     y.PromotionType == PromotionType.comprice ||
                     y.PromotionType == PromotionType.special_price ||
-                    y.PromotionType == PromotionType.manual_adjust_price)));
+                    y.PromotionType == PromotionType.单品议价)));
                 }
                 else if (goodsSetFlag == 1)
                 {
@@ -846,7 +846,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             Dictionary<string, object>? result = null;
             List<ElecCouponCheckDetail> details = new List<ElecCouponCheckDetail>();
             //订单中的优惠券
-            var coupons = order.Promotions?.FindAll(x => x.PromotionType == PromotionType.elec_coupon && !string.IsNullOrEmpty(x.CouponId));
+            var coupons = order.Promotions?.FindAll(x => x.PromotionType == PromotionType.优惠券 && !string.IsNullOrEmpty(x.CouponId));
             if (coupons != null && coupons.Count > 0)
             {
                 coupons.ForEach(x =>
@@ -1015,7 +1015,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                             var allNormalUseItems = useItems;
                             if (coupon.CanUseForBargin == 0)
                             {
-                                allNormalUseItems = allNormalUseItems.FindAll(x => x.Promotions == null || x.Promotions.Count == 0 || !x.Promotions.Exists(t => t.PromotionType == PromotionType.proprice || t.PromotionType == PromotionType.barginprice));
+                                allNormalUseItems = allNormalUseItems.FindAll(x => x.Promotions == null || x.Promotions.Count == 0 || !x.Promotions.Exists(t => t.PromotionType == PromotionType.proprice || t.PromotionType == PromotionType.单品议价));
                             }
                             if (coupon.CanUseForDiscount == 0)
                             {
@@ -1023,11 +1023,11 @@ namespace DALLALIN.RENRIRA.Android.Business
                             }
                             if (coupon.CanUseForMemberDiscount == 0)
                             {
-                                allNormalUseItems = allNormalUseItems.FindAll(x => x.Promotions == null || x.Promotions.Count == 0 || !x.Promotions.Exists(t => t.PromotionType == PromotionType.member_discount || t.PromotionType == PromotionType.openmembercard));
+                                allNormalUseItems = allNormalUseItems.FindAll(x => x.Promotions == null || x.Promotions.Count == 0 || !x.Promotions.Exists(t => t.PromotionType == PromotionType.会员等级优惠 || t.PromotionType == PromotionType.openmembercard));
                             }
                             if (coupon.CanUseForPromotion == 0)
                             {
-                                allNormalUseItems = allNormalUseItems.FindAll(x => x.Promotions == null || x.Promotions.Count == 0 || !x.Promotions.Exists(t => t.PromotionType == PromotionType.whole_promotion));
+                                allNormalUseItems = allNormalUseItems.FindAll(x => x.Promotions == null || x.Promotions.Count == 0 || !x.Promotions.Exists(t => t.PromotionType == PromotionType.线上促销));
                             }
                             if (allNormalUseItems != null && allNormalUseItems.Count > 0)
                             {
@@ -1254,7 +1254,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 useItems = orderObject.Items.FindAll(x => x.RowType != OrderRowType.ProductGiveaway && x.TotalReceivableRemoveCouponLeastCost > 0 && (coupon.DiscountType == 1 || x.ForeDiscount == 1));
                 if (coupon.CanUseForBargin == 0)
                 {
-                    useItems = useItems.FindAll(x => x.Promotions == null || x.Promotions.Count == 0 || !x.Promotions.Exists(t => t.PromotionType == PromotionType.proprice || t.PromotionType == PromotionType.barginprice));
+                    useItems = useItems.FindAll(x => x.Promotions == null || x.Promotions.Count == 0 || !x.Promotions.Exists(t => t.PromotionType == PromotionType.proprice || t.PromotionType == PromotionType.单品议价));
                 }
                 if (coupon.CanUseForDiscount == 0)
                 {
@@ -1262,11 +1262,11 @@ namespace DALLALIN.RENRIRA.Android.Business
                 }
                 if (coupon.CanUseForMemberDiscount == 0)
                 {
-                    useItems = useItems.FindAll(x => x.Promotions == null || x.Promotions.Count == 0 || !x.Promotions.Exists(t => t.PromotionType == PromotionType.member_discount || t.PromotionType == PromotionType.openmembercard));
+                    useItems = useItems.FindAll(x => x.Promotions == null || x.Promotions.Count == 0 || !x.Promotions.Exists(t => t.PromotionType == PromotionType.会员等级优惠 || t.PromotionType == PromotionType.openmembercard));
                 }
                 if (coupon.CanUseForPromotion == 0)
                 {
-                    useItems = useItems.FindAll(x => x.Promotions == null || x.Promotions.Count == 0 || !x.Promotions.Exists(t => t.PromotionType == PromotionType.whole_promotion));
+                    useItems = useItems.FindAll(x => x.Promotions == null || x.Promotions.Count == 0 || !x.Promotions.Exists(t => t.PromotionType == PromotionType.线上促销));
                 }
                 var fitRange = coupon.FitRange;
                 switch (fitRange)
@@ -1344,14 +1344,14 @@ namespace DALLALIN.RENRIRA.Android.Business
                          */
                         if (orderObject.Promotions != null)
                         {
-                            if (orderObject.Promotions.Exists(x => x.PromotionType == PromotionType.elec_coupon))
+                            if (orderObject.Promotions.Exists(x => x.PromotionType == PromotionType.优惠券))
                             {
-                                orderObject.Promotions.RemoveAll(x => x.PromotionType == PromotionType.elec_coupon);
+                                orderObject.Promotions.RemoveAll(x => x.PromotionType == PromotionType.优惠券);
                                 foreach (var item in orderObject.Items)
                                 {
                                     if (useItems.Contains(item))
                                     {
-                                        item.Promotions.RemoveAll(y => y.PromotionType == PromotionType.elec_coupon);
+                                        item.Promotions.RemoveAll(y => y.PromotionType == PromotionType.优惠券);
                                         OrderBusiness.Calculate(item, false);
                                     }
                                 }
@@ -1360,7 +1360,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                         }
                         useItems.ForEach(orderItem =>
                         {
-                            var promotion = PromotionBusiness.NewPromotion(orderItem, PromotionType.elec_coupon);
+                            var promotion = PromotionBusiness.NewPromotion(orderItem, PromotionType.优惠券);
                             promotion.CouponId = coupon.CouponId;
                             promotion.CouponNo = coupon.CouponNo;
                             promotion.SourceSign = coupon.SourceSign;
@@ -1377,7 +1377,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                             orderItem.Promotions.Add(promotion);
                         });
                         // the order keeps the coupon too: checkout finds it there (not applied twice, charged off before closing)
-                        var orderPromotion = PromotionBusiness.NewPromotion(orderObject, PromotionType.elec_coupon);
+                        var orderPromotion = PromotionBusiness.NewPromotion(orderObject, PromotionType.优惠券);
                         orderPromotion.CouponId = coupon.CouponId;
                         orderPromotion.CouponNo = coupon.CouponNo;
                         orderPromotion.SourceSign = coupon.SourceSign;
@@ -1538,9 +1538,9 @@ namespace DALLALIN.RENRIRA.Android.Business
                 {
                     if (item.Promotions != null)
                     {
-                        if (item.Promotions.Exists(x => x.PromotionType == PromotionType.elec_coupon))
+                        if (item.Promotions.Exists(x => x.PromotionType == PromotionType.优惠券))
                         {
-                            item.Promotions.RemoveAll(x => x.PromotionType == PromotionType.elec_coupon);
+                            item.Promotions.RemoveAll(x => x.PromotionType == PromotionType.优惠券);
                             OrderBusiness.Calculate(item, false);
                         }
                     }
@@ -1616,7 +1616,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                                         var tempReceivable = (item.ReceivableAmount - tempShareAmount);
                                         var discountRate = tempReceivable / item.ReceivableAmount;
                                         var discountPrice = (item.SalePrice * discountRate).ToRound(2);
-                                        var promotion = PromotionBusiness.NewPromotion(item, PromotionType.elec_coupon);
+                                        var promotion = PromotionBusiness.NewPromotion(item, PromotionType.优惠券);
                                         promotion.OnlineFlag = 0;
                                         promotion.CouponId = scoupon.CouponId;
                                         promotion.CouponNo = scoupon.CouponNo;

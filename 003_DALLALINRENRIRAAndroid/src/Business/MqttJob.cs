@@ -191,9 +191,9 @@ namespace DALLALIN.RENRIRA.Android.Business
                             DownloadDataBusiness dataBusiness = new DownloadDataBusiness();
                             await dataBusiness.StartDownloadForIncrement(msg);
                             break;
-                        case MqttNotifyTypeEnum.TakeoutOrderNotify:
+                        case MqttNotifyTypeEnum.美团订单通知:
                             break;
-                        case MqttNotifyTypeEnum.WeidianOrderNotify:
+                        case MqttNotifyTypeEnum.微店订单通知:
                             switch (msg.SubType)
                             {
                                 case "1":

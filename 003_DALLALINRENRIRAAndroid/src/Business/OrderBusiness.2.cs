@@ -35,7 +35,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 master.SuitAddPrice = 0;
                 master.SuitQuantity = 0;
                 master.SuitAmount = 0;
-                master.RowType = OrderRowType.Normal;
+                master.RowType = OrderRowType.普通;
                 master.DiscountAmount = 0;
                 master.Underline = 1;
 
@@ -67,7 +67,7 @@ namespace DALLALIN.RENRIRA.Android.Business
 
                 // Return lines always carry a negative quantity: 0 becomes -1, and 3 becomes -3. A
                 // value that is already negative would be flipped to positive.
-                if (master.CashierAction == CashierAction.Returned)
+                if (master.CashierAction == CashierAction.退货)
                 {
                     if (master.Quantity == 0)
                     {
@@ -263,15 +263,15 @@ namespace DALLALIN.RENRIRA.Android.Business
                 //判断有没赠送对象
 
 
-                if (master.Promotions != null && master.Promotions.Exists(x => x.PromotionType == PromotionType.Gift))
+                if (master.Promotions != null && master.Promotions.Exists(x => x.PromotionType == PromotionType.赠送))
                 {
                     LogUtil.Info($"已经赠送，重新修改赠送对象");
-                    _gift = master.Promotions.Find(x => x.PromotionType == PromotionType.Gift);
+                    _gift = master.Promotions.Find(x => x.PromotionType == PromotionType.赠送);
                 }
                 else
                 {
                     LogUtil.Info($"新建赠送对象");
-                    _gift = PromotionBusiness.NewPromotion(master, PromotionType.Gift);
+                    _gift = PromotionBusiness.NewPromotion(master, PromotionType.赠送);
                     // Assumes Promotions is not null here; the Exists check above treats null as
                     // having no gift and then adds to it.
                     master.Promotions.Add(_gift);
@@ -296,9 +296,9 @@ namespace DALLALIN.RENRIRA.Android.Business
                 master.GiftReason = string.Empty;
                 if (master.Promotions != null)
                 {
-                    if (master.Promotions.Exists(x => x.PromotionType == PromotionType.Gift))
+                    if (master.Promotions.Exists(x => x.PromotionType == PromotionType.赠送))
                     {
-                        master.Promotions.RemoveAll(x => x.PromotionType == PromotionType.Gift);
+                        master.Promotions.RemoveAll(x => x.PromotionType == PromotionType.赠送);
                     }
                  
                 }
@@ -310,12 +310,12 @@ namespace DALLALIN.RENRIRA.Android.Business
             if (Math.Abs(master.GiftQuantity) > decimal.Zero && master.Promotions != null)
             {
                 //主商品赠品动作与其他促销动作互斥
-                master.Promotions.RemoveAll(x => x.PromotionType != PromotionType.Gift);
+                master.Promotions.RemoveAll(x => x.PromotionType != PromotionType.赠送);
             }
 
             if (master.ProductExt != null && master.ProductExt.PlusFlag)
             {
-                if (master.Promotions.Exists(x => x.PromotionType == PromotionType.PlusMemberPrice))
+                if (master.Promotions.Exists(x => x.PromotionType == PromotionType.PLUS会员价优惠))
                 {
                     master.IsPlusPrice = 1;
                 }
@@ -370,7 +370,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                         // order-member, recommend-coupon or bargain (whole-order bargain share)
                         // promotion is present; the price is reset first so CalculateItem starts
                         // from SalePrice.
-                        if (master.Promotions?.Count(x => x.PromotionType == PromotionType.OrderMember || x.PromotionType == PromotionType.RecommendCoupon || x.PromotionType == PromotionType.Bargain) == 0)
+                        if (master.Promotions?.Count(x => x.PromotionType == PromotionType.OrderMember || x.PromotionType == PromotionType.RecommendCoupon || x.PromotionType == PromotionType.单品议价) == 0)
                         {
                             master.Promotions = new List<PromotionItem>();
                             master.Price = master.SalePrice;
@@ -384,7 +384,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             }
 
             // Sub rows do not recalculate flavors; only non-sub rows own them.
-            if (master.Flavors != null && master.RowType != OrderRowType.Sub)
+            if (master.Flavors != null && master.RowType != OrderRowType.捆绑明)
             {
                 //计算子菜谱
                 master.Flavors.ForEach(x =>
@@ -454,7 +454,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             }
             //退货增强
 
-            if (master.CashierAction == CashierAction.Returned && master.JoinType == OrderItemJoinType.Merge)
+            if (master.CashierAction == CashierAction.退货 && master.JoinType == OrderItemJoinType.Merge)
             {
                 // The amount is replaced by the negative label amount unless the scale price or an
                 // online promotion governs the line.
@@ -511,7 +511,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             //计算折扣后价格
             master.DiscountPrice = master.Price;
             //计算抹零金额
-            master.MalingAmount = master.Promotions == null || master.Promotions.Count == 0 ? decimal.Zero : master.Promotions.FindAll(x => x.PromotionType == PromotionType.MalingDiscount).Sum(x => x.DiscountAmount);
+            master.MalingAmount = master.Promotions == null || master.Promotions.Count == 0 ? decimal.Zero : master.Promotions.FindAll(x => x.PromotionType == PromotionType.抹零分摊).Sum(x => x.DiscountAmount);
 
             ((BaseEntity)master).ModifyUser = BusinessConsts.Worker.No;
             ((BaseEntity)master).ModifyDate = DateTimeUtil.GetNowFormat();
@@ -544,7 +544,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             if (orderItem.Promotions != null)
             {
                 // A member promotion on the item also skips weight pricing.
-                return orderItem.Promotions.Exists(t => t.PromotionType == PromotionType.Member);
+                return orderItem.Promotions.Exists(t => t.PromotionType == PromotionType.会员等级优惠);
             }
 
             return false;

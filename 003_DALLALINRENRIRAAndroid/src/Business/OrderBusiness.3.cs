@@ -19,10 +19,10 @@ public partial class OrderBusiness:BaseBusiness
     {
         switch (promotion.PromotionType)
         {
-            case PromotionType.PartDiscount:
-            case PromotionType.OneTicketDiscount://整单折扣分摊到商品
+            case PromotionType.单品折扣:
+            case PromotionType.整单折扣://整单折扣分摊到商品
             case PromotionType.PartRetailAdvancePayment:
-            case PromotionType.NoPromotion:
+            case PromotionType.None:
                 // The quantity taking part is what was sold minus what was refunded. A fully
                 // refunded line gives 0, which makes Amount and the bargain total 0.
                 decimal quantity = (master.Quantity - master.RefundQuantity);
@@ -59,7 +59,7 @@ public partial class OrderBusiness:BaseBusiness
                 promotion.ModifyUser = BusinessConsts.Worker.No;
                 promotion.ModifyDate = Common.DateTimeUtil.GetNowFormat();
                 break;
-            case PromotionType.ScanPayment:
+            case PromotionType.单品议价:
             case PromotionType.CustomerOrder:
                 decimal quantity2 = (master.Quantity - master.RefundQuantity);
                 LogUtil.Info($"参与议价的数量<{quantity2}>,议价金额<{promotion.BargainPrice}>");
@@ -90,7 +90,7 @@ public partial class OrderBusiness:BaseBusiness
                 if (totalDiscount < 0)
                     totalDiscount *= -1;
 
-                if (promotion.PromotionType == PromotionType.ScanPayment)
+                if (promotion.PromotionType == PromotionType.单品议价)
                 {
                     // Compares the absolute gap between Amount and DiscountAmount with the
                     // ReceivableAmount already on the promotion, which is the value from an
@@ -121,7 +121,7 @@ public partial class OrderBusiness:BaseBusiness
                     // any other action adds it, so the sign follows the cashier action.
                     if (!string.IsNullOrWhiteSpace(promotion.Ext1))
                     {
-                        if (master.CashierAction == CashierAction.Refund)
+                        if (master.CashierAction == CashierAction.退货)
                         {
                             promotion.DiscountAmount -= promotion.Ext1.ToDecimal();
                         }
@@ -142,7 +142,7 @@ public partial class OrderBusiness:BaseBusiness
                 promotion.ModifyUser = BusinessConsts.Worker.No;
                 promotion.ModifyDate = Common.DateTimeUtil.GetNowFormat();
                 break;
-            case PromotionType.SingleCent:
+            case PromotionType.单品抹零:
                 // Rounding off starts from the line's stored Amount rather than quantity × price.
                 promotion.Amount = master.Amount;
                 promotion.Price = master.Price;
@@ -175,7 +175,7 @@ public partial class OrderBusiness:BaseBusiness
                 promotion.ModifyUser = BusinessConsts.Worker.No;
                 promotion.ModifyDate = Common.DateTimeUtil.GetNowFormat();
                 break;
-            case PromotionType.LevelDiscount:
+            case PromotionType.会员等级优惠:
                 decimal quantity3 = (master.Quantity - master.RefundQuantity);
                 LogUtil.Info($"参与等级优惠的数量<{quantity3}>,优惠价格<{promotion.BargainPrice}>");
 
@@ -201,7 +201,7 @@ public partial class OrderBusiness:BaseBusiness
                 promotion.ModifyUser = BusinessConsts.Worker.No;
                 promotion.ModifyDate = Common.DateTimeUtil.GetNowFormat();
                 break;
-            case PromotionType.PlusPrice:
+            case PromotionType.PLUS会员价优惠:
                 decimal quantity4 = (master.Quantity - master.RefundQuantity);
                 LogUtil.Info($"参与PLUS会员价优惠的数量<{quantity4}>,优惠价格<{promotion.BargainPrice}>");
 
@@ -370,7 +370,7 @@ public partial class OrderBusiness:BaseBusiness
                         // subtracts it and any other action adds it.
                         if (!string.IsNullOrWhiteSpace(promotion.Ext1))
                         {
-                            if (master.CashierAction == CashierAction.Refund)
+                            if (master.CashierAction == CashierAction.退货)
                             {
                                 promotion.DiscountAmount -= promotion.Ext1.ToDecimal();
                             }

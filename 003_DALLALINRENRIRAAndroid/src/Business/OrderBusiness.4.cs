@@ -52,7 +52,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             //订单单品折扣券
             decimal itemPromotionTotalDiscount = orderObject.Promotions.FindAll(x => !string.IsNullOrEmpty(x.CouponId) && x.SourceSign == CouponSourceSignEnum.XUS.ToString()).Sum(x => x.DiscountAmount);
             //商品加价
-            decimal itemPlusDiscountAmount = orderObject.Items.FindAll(x => x.IsPlusPrice == 1).Sum(y => y.Promotions.FindAll(z => z.PromotionType == PromotionType.PLUS_PRICE).Sum(z => z.DiscountAmount));
+            decimal itemPlusDiscountAmount = orderObject.Items.FindAll(x => x.IsPlusPrice == 1).Sum(y => y.Promotions.FindAll(z => z.PromotionType == PromotionType.PLUS会员价优惠).Sum(z => z.DiscountAmount));
             // This sums three things: order-level coupon pays of type "07", item-level coupon
             // promotions, and plus-price promotions on plus-price items. All are rounded together
             // to 2 places.
@@ -327,7 +327,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             {
                 switch (item.RowType)
                 {
-                    case OrderRowType.Goods:
+                    case OrderRowType.普通:
                         item.OrderNo = no;
                         break;
                     case OrderRowType.Combo:
@@ -436,7 +436,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                                                         // considered, and the newest by finish date is
                                                         // picked. If none is found, the method throws.
                                                         string sqlText = "select * from pos_order where finishDate > @0 and orderStatus = @1 order by finishDate desc LIMIT 1";
-                                                        OrderObject lastOrder = (await Query<OrderObject>(sqlText, DateTime.Now.AddDays(-3).ToString("yyyy-MM-dd HH:mm:ss"), (int)OrderStatus.FINISHED)).FirstOrDefault();
+                                                        OrderObject lastOrder = (await Query<OrderObject>(sqlText, DateTime.Now.AddDays(-3).ToString("yyyy-MM-dd HH:mm:ss"), (int)OrderStatus.已完成)).FirstOrDefault();
                                                         if (lastOrder != null)
                                                         {
 
@@ -500,18 +500,18 @@ namespace DALLALIN.RENRIRA.Android.Business
 
             if (orderObject.CashierAction == CashierAction.SALEBACK)
             {
-                orderObject.OrderStatus = OrderStatus.REFUNDED;
+                orderObject.OrderStatus = OrderStatus.已退单;
             }
             else
             {
-                orderObject.OrderStatus = OrderStatus.FINISHED;
+                orderObject.OrderStatus = OrderStatus.已完成;
             }
             orderObject.PaymentStatus = OrderPaymentStatus.PAID;
 
 
             // Practice mode plays the sound and prints a ticket, then returns before points,
             // coupon charge-off and saving, so nothing is stored.
-            if (BusinessConsts.CashierMenuItemMode == CashierMenuItemModeEnum.PRACTICE)
+            if (BusinessConsts.CashierMenuItemMode == CashierMenuItemModeEnum.练习模式)
             {
 
                 await PlayMedia(orderObject);
@@ -534,7 +534,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             // DISCOUNT promotion. If it fails, the order is not saved.
             foreach (var item in orderObject.Items)
             {
-                if (item.Promotions.Find(x => x.PromotionType == PromotionType.DISCOUNT) != null)
+                if (item.Promotions.Find(x => x.PromotionType == PromotionType.单品折扣) != null)
                 {
                     if (ElecCouponChargeOff(orderObject))
                     {

@@ -288,19 +288,19 @@ namespace DALLALIN.RENRIRA.Android.Business
             var paidAll = tempAll;
             // Co rows are left out of every order-level sum and every per-line check. They count
             // only toward ItemCount, which compares against all rows.
-            tempAll = orderObject.Items.FindAll(x => x.RowType != OrderRowType.Co).Sum(x => x.TotalDiscountAmount);
+            tempAll = orderObject.Items.FindAll(x => x.RowType != OrderRowType.捆绑明).Sum(x => x.TotalDiscountAmount);
             if (orderObject.DiscountAmount != tempAll)
                 return new Tuple<bool, string>(false, "订单优惠金额<discountAmount>错误");
             // Receivable is the sum of non-Co line receivables plus freight, rounded to 2 places
             // before an exact decimal comparison. The other order sums are compared unrounded.
-            tempAll = ToRound(orderObject.Items.FindAll(x => x.RowType != OrderRowType.Co).Sum(x => x.TotalReceivableAmonut) + orderObject.FreightAmount, 2);
+            tempAll = ToRound(orderObject.Items.FindAll(x => x.RowType != OrderRowType.捆绑明).Sum(x => x.TotalReceivableAmonut) + orderObject.FreightAmount, 2);
             if (orderObject.ReceivableAmount != tempAll)
                 return new Tuple<bool, string>(false, "订单应收金额<receivableAmount>错误");
             // ReceivedAmount must equal the paid sum already checked above, so the two fields
             // always agree when this check passes.
             if (orderObject.ReceivedAmount != paidAll)
                 return new Tuple<bool, string>(false, "订单已收金额<receivedAmount>错误");
-            tempAll = orderObject.Items.FindAll(x => x.RowType != OrderRowType.Co).Sum(x => x.TotalAmount);
+            tempAll = orderObject.Items.FindAll(x => x.RowType != OrderRowType.捆绑明).Sum(x => x.TotalAmount);
             if (orderObject.Amount != tempAll)
                 return new Tuple<bool, string>(false, "订单消费金额<totalAmount>错误");
 
@@ -308,10 +308,10 @@ namespace DALLALIN.RENRIRA.Android.Business
             // lines (WeightFlag 1) count one each. Example: 1.5 + 2 units plus two weighed lines
             // gives ceil(3.5) + 2 = 6. On a refund the weighed count is negated, so the expected
             // total becomes 4 - 2 = 2 when the unit quantities sum to 3.5 as negatives.
-            var quantityInt = (decimal)Math.Ceiling(orderObject.Items.FindAll(x => x.RowType != OrderRowType.Co && x.WeightFlag == 0).Sum(m => m.Quantity));
+            var quantityInt = (decimal)Math.Ceiling(orderObject.Items.FindAll(x => x.RowType != OrderRowType.捆绑明 && x.WeightFlag == 0).Sum(m => m.Quantity));
             //称重类的商品只按商品进行统计，不计算数量
-            var weightCnt = orderObject.Items.Count(x => x.RowType != OrderRowType.Co && x.WeightFlag == 1);
-            if (orderObject.CashierAction == CashierAction.Refund)
+            var weightCnt = orderObject.Items.Count(x => x.RowType != OrderRowType.捆绑明 && x.WeightFlag == 1);
+            if (orderObject.CashierAction == CashierAction.退货)
                 weightCnt = 0 - weightCnt;
             if (orderObject.TotalQuantity != (quantityInt + weightCnt))
                 return new Tuple<bool, string>(false, "订单商品总数<totalQuantity>错误");
@@ -322,7 +322,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             //再次校验订单明细
             foreach (var item in orderObject.Items)
             {
-                if (item.RowType != OrderRowType.Co)
+                if (item.RowType != OrderRowType.捆绑明)
                 {
                     var productName = item.ProductName + item.SpecName; //此处根据需求计算，可能是：产品+规格，也可能是：产品-款号
 

@@ -510,7 +510,7 @@ public partial class OrderBusiness : BaseBusiness
                 PromotionItem promotionItem = null;
                 foreach (OrderItem item in orderObject.Items)
                 {
-                    foreach (var item2 in item.Promotions.FindAll(x => x.PromotionType == Model.PromotionType.Coupon))
+                    foreach (var item2 in item.Promotions.FindAll(x => x.PromotionType == Model.PromotionType.优惠券))
                     {
                         // Every coupon id is collected, but only the last coupon promotion seen
                         // supplies the fields of the order-level promotion.
@@ -523,7 +523,7 @@ public partial class OrderBusiness : BaseBusiness
                     string couponIds = JsonUtils.Serialize(couponIdList);
                     LogUtil.Info("订单[" + orderObject.TradeNo + "]开始核销优惠券" + couponIds);
 
-                    PromotionOrder promotionOrderInfo = PromotionBusiness.NewPromotion(orderObject, Model.PromotionType.Coupon);
+                    PromotionOrder promotionOrderInfo = PromotionBusiness.NewPromotion(orderObject, Model.PromotionType.优惠券);
                     promotionOrderInfo.OnlineFlag = promotionItem.OnlineFlag;
                     promotionOrderInfo.Reason = promotionItem.Reason;
                     promotionOrderInfo.Amount = promotionItem.Amount;

@@ -475,9 +475,9 @@ namespace DALLALIN.RENRIRA.Android.Business
                 orderObject.Items[index] = orderItem;
                 // Suit leaf rows follow the main row. Their quantity is main quantity ×
                 // SuitQuantity, and their extra amount is main quantity × SuitAddPrice, rounded.
-                if (orderItem.RowType == OrderRowType.suitMain)
+                if (orderItem.RowType == OrderRowType.捆绑主)
                 {
-                    foreach (var suit in orderObject.Items.FindAll(x => x.ParentId == orderItem.Id && x.RowType == OrderRowType.suitLeaf))
+                    foreach (var suit in orderObject.Items.FindAll(x => x.ParentId == orderItem.Id && x.RowType == OrderRowType.捆绑明))
                     {
                         suit.SuitAmount = ToRound(orderItem.Quantity * suit.SuitAddPrice);
                         suit.Quantity = orderItem.Quantity * suit.SuitQuantity;
@@ -550,16 +550,16 @@ namespace DALLALIN.RENRIRA.Android.Business
                 {
                     // An existing item price adjustment is reused rather than a second one being
                     // added, so the rounding replaces any earlier adjusted price.
-                    if (orderItem.Promotions.Exists(x => x.PromotionType == PromotionType.ItemAdjustPrice))
+                    if (orderItem.Promotions.Exists(x => x.PromotionType == PromotionType.单品议价))
                     {
-                        promotion = orderItem.Promotions.Find(x => x.PromotionType == PromotionType.ItemAdjustPrice);
+                        promotion = orderItem.Promotions.Find(x => x.PromotionType == PromotionType.单品议价);
                         promotion.CreateUser = BusinessConsts.Worker.No;
                         promotion.CreateDate = DateTimeUtil.GetNowFormat();
                     }
                 }
                 if (promotion == null)
                 {
-                    promotion = PromotionBusiness.NewPromotion(orderItem, PromotionType.ItemAdjustPrice);
+                    promotion = PromotionBusiness.NewPromotion(orderItem, PromotionType.单品议价);
                     orderItem.Promotions.Add(promotion);
                 }
 

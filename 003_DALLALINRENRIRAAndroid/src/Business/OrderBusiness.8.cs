@@ -250,7 +250,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                     vipPriceDiscount = item.MinPrice;
                 }
 
-                PromotionItem promotion = PromotionBusiness.NewPromotion(item, PromotionType.Member);
+                PromotionItem promotion = PromotionBusiness.NewPromotion(item, PromotionType.会员等级优惠);
                 promotion.OnlineFlag = 0;
                 promotion.Reason = $"会员等级优惠<{memberLevel.Name}>";
                 promotion.BargainPrice = vipPriceDiscount;
@@ -281,7 +281,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                     vipPriceDiscount = item.MinPrice;
                 }
 
-                PromotionItem promotion = PromotionBusiness.NewPromotion(item, PromotionType.PlusMemberPrice);
+                PromotionItem promotion = PromotionBusiness.NewPromotion(item, PromotionType.PLUS会员价优惠);
                 promotion.OnlineFlag = 0;
                 promotion.Reason = $"PLUS会员价优惠<{member.Name}>";
                 promotion.BargainPrice = vipPriceDiscount;
@@ -305,7 +305,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                     vipBatchPriceDiscount = item.MinPrice;
                 }
 
-                PromotionItem promotion = PromotionBusiness.NewPromotion(item, PromotionType.Member);
+                PromotionItem promotion = PromotionBusiness.NewPromotion(item, PromotionType.会员等级优惠);
                 promotion.OnlineFlag = 0;
                 promotion.Reason = $"会员等级优惠<{memberLevel.Name}>";
                 promotion.BargainPrice = vipBatchPriceDiscount;
@@ -411,7 +411,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             if (addDisVal == "1")
             {
                 // 叠加：先删掉之前的会员等级优惠,再次叠加
-                item.Promotions.RemoveAll(x => x.PromotionType == PromotionType.Member);
+                item.Promotions.RemoveAll(x => x.PromotionType == PromotionType.会员等级优惠);
             }
             else
             {
@@ -428,7 +428,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 vipPriceDiscount = item.MinPrice;
             }
 
-            PromotionItem promotion = PromotionBusiness.NewPromotion(item, PromotionType.Member);
+            PromotionItem promotion = PromotionBusiness.NewPromotion(item, PromotionType.会员等级优惠);
             promotion.OnlineFlag = 0;
             promotion.Reason = $"会员等级优惠<{memberLevel.Name}>";
             promotion.BargainPrice = vipPriceDiscount;
@@ -471,11 +471,11 @@ namespace DALLALIN.RENRIRA.Android.Business
 
                 #region 存在的套包明细
 
-                if (orderItem.RowType == OrderRowType.SuitMain)
+                if (orderItem.RowType == OrderRowType.捆绑主)
                 {
                     var suitItems = orderObject.Items.FindAll(f =>
                         f.ProductId == orderItem.ProductId &&
-                        f.RowType == OrderRowType.SuitChildren);
+                        f.RowType == OrderRowType.捆绑明);
                     foreach (var suitItem in suitItems)
                     {
                         // Suit children follow the main quantity. For example, main quantity 3

@@ -244,7 +244,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 switch (busType)
                 {
                     case OnLinePayBusTypeEnum.前台:
-                    case OnLinePayBusTypeEnum.储值卡充值:
+                    case OnLinePayBusTypeEnum.会员充值:
                     case OnLinePayBusTypeEnum.在线商城储值卡充值:
                     case OnLinePayBusTypeEnum.在线商城前台:
                         var pay = payType.FirstOrDefault(x => x.LocalFlag == 0 && x.Sign == sign.ToString());
@@ -385,7 +385,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                         aveAmount = amount - Math.Round(amount, 0, MidpointRounding.AwayFromZero);
                         break;
                     }
-                case MalingEnums.Trunc:
+                case MalingEnums.向下抹零到元:
                     {
                         // Floor, not truncation, so a negative amount moves further from zero:
                         // -3.20 floors to -4 and gives 0.80.
@@ -416,7 +416,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                         aveAmount = amount - Math.Floor(amount * 10) / 10;
                         break;
                     }
-                case MalingEnums.Mantissa2TruncPlus:
+                case MalingEnums.向上抹零到角:
                     {
                         // Ceiling at one tenth. 12.31 becomes 12.4 and waives -0.09, while 12.30
                         // stays and waives 0.
@@ -443,7 +443,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                         }
                         break;
                     }
-                case MalingEnums.Mantissa0_1_5Trunc:
+                case MalingEnums.向上抹零到5角:
                     {
                         aveAmount = Math.Floor(amount);
                         // The comparison is strict, so a fraction of exactly .5 falls to the else
@@ -468,7 +468,7 @@ namespace DALLALIN.RENRIRA.Android.Business
 
                         break;
                     }
-                case MalingEnums.Mantissa5Trunc:
+                case MalingEnums.向下抹零到5元:
                     {
                         aveAmount = Math.Floor(amount);
 
@@ -557,7 +557,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                         item.SuitAddPrice = 0;
                         item.SuitQuantity = 0;
                         item.SuitAmount = 0;
-                        item.RowType = OrderRowType.Normal;
+                        item.RowType = OrderRowType.普通;
                         item.DiscountAmount = 0;
                         item.Underline = 1;
                         item.Flavor = 0;
@@ -682,7 +682,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             orderItem.CreateDate = DateTimeUtil.GetNowFormat();
 
             //行类型初始为商品
-            orderItem.RowType = OrderRowType.Normal;
+            orderItem.RowType = OrderRowType.普通;
 
             orderItem.PosNo = BusinessDataCache.Cache.Authc.PosNo;
 
@@ -794,7 +794,7 @@ namespace DALLALIN.RENRIRA.Android.Business
         /// <param name="orderObject"></param>
         public void RestoreOnlinePayToInit(OrderObject orderObject)
         {
-            if (orderObject.Pays != null && orderObject.OrderStatus == OrderStatus.New)
+            if (orderObject.Pays != null && orderObject.OrderStatus == OrderStatus.等待付款)
             {
                 // Online pays (pay numbers 04 and 05) of an unpaid new order are reset in the log
                 // from status 1 back to 0, so their transactions can be picked up again. Other
@@ -802,7 +802,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 var onlinePays = orderObject.Pays.FindAll(t => t.No == "04" || t.No == "05");
                 if (onlinePays.Count > 0)
                 {
-                    if (orderObject.Pays != null && orderObject.OrderStatus == OrderStatus.New)
+                    if (orderObject.Pays != null && orderObject.OrderStatus == OrderStatus.等待付款)
                     {
                         var pays = orderObject.Pays.FindAll(t => t.No == "04" || t.No == "05");
                         if (pays.Count > 0)
@@ -852,7 +852,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             orderObject.Weather = string.Empty;
             orderObject.SaleDate = DateTimeUtil.GetNowFormat();
             orderObject.PostWay = PostWay.SelfLift;
-            orderObject.OrderStatus = OrderStatus.New;
+            orderObject.OrderStatus = OrderStatus.等待付款;
             orderObject.PaymentStatus = OrderPaymentStatus.None;
             orderObject.Items = new List<OrderItem>();
             orderObject.Pays = new List<OrderPay>();

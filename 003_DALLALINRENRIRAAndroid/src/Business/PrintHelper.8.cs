@@ -257,7 +257,7 @@ namespace DALLALIN.RENRIRA.Android.Business
 
             //进行数据转换
             string cashierName = string.Empty;
-            if (BusinessConsts.CashierMenuItemMode == CashierMenuItemModeEnum.Practice)
+            if (BusinessConsts.CashierMenuItemMode == CashierMenuItemModeEnum.练习模式)
             {
                 cashierName = "!练习!";
             }
@@ -302,7 +302,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                     // the whole order; printLabelNum is a decimal and may show decimals.
                     label["#商品序号#"] = string.Format("[{0}/{1}]", k, printLabelNum);
                     label["#订单序号#"] = order.OrderNo;
-                    if (BusinessConsts.CashierMenuItemMode == CashierMenuItemModeEnum.Practice)
+                    if (BusinessConsts.CashierMenuItemMode == CashierMenuItemModeEnum.练习模式)
                     {
                         //练习打印时，订单号二维码设置为999，方便收银服务端识别订单删除
                         label["#订单序号#"] = "999";

@@ -117,7 +117,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 }
                 else
                 {
-                    if (BusinessConsts.CashierMenuItemMode == CashierMenuItemModeEnum.ExamMode)
+                    if (BusinessConsts.CashierMenuItemMode == CashierMenuItemModeEnum.练习模式)
                     {
                         orderVarValues.Add("@单据类型@", "结账单(练习模式)");
                     }
@@ -392,12 +392,12 @@ namespace DALLALIN.RENRIRA.Android.Business
                         orderVarValues_list2.Add(orderVarValues_);
                     }
 
-                    if (orderObject.Items.Count > 0 && orderObject.Items.Exists(x => x.Promotions != null && x.Promotions.Count > 0 && x.Promotions.FindAll(y => y.PromotionType !=  PromotionType.Plus
+                    if (orderObject.Items.Count > 0 && orderObject.Items.Exists(x => x.Promotions != null && x.Promotions.Count > 0 && x.Promotions.FindAll(y => y.PromotionType !=  PromotionType.PLUS会员价优惠
                                                                                                                                                                       && y.PromotionType != PromotionType.Weige).Count > 0))
                     {
                         foreach (OrderItem item in orderObject.Items)
                         {
-                           foreach (PromotionItem promotion in item.Promotions.FindAll(x=>x.PromotionType != PromotionType.Plus && x.PromotionType != PromotionType.Weige))
+                           foreach (PromotionItem promotion in item.Promotions.FindAll(x=>x.PromotionType != PromotionType.PLUS会员价优惠 && x.PromotionType != PromotionType.Weige))
                            {
                                 Dictionary<string, string> orderVarValues_ = new Dictionary<string, string>();
 

@@ -265,7 +265,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             dataSource.Add("@门店名称@", BusinessConsts.Store.PrintName);
             dataSource.Add("@门店地址@", BusinessConsts.Store.Address);
             dataSource.Add("@门店电话@", BusinessConsts.Store.OrderTel);
-            if (orderObject.OrderStatus == OrderStatus.Refund)
+            if (orderObject.OrderStatus == OrderStatus.已退单)
             {
                 dataSource.Add("@单据类型@", "退款单");
             }
@@ -296,7 +296,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                     isPickUp = "true";
                     // A refund still fills in the pickup details, but the flag stays "false", so
                     // the template can hide that section.
-                    if (orderObject.OrderStatus == OrderStatus.Refund)
+                    if (orderObject.OrderStatus == OrderStatus.已退单)
                     {
                         isPickUp = "false";
                     }
@@ -308,7 +308,7 @@ namespace DALLALIN.RENRIRA.Android.Business
 
                 case PostWay.HomeDelivery:
                     isDelivery = "true";
-                    if (orderObject.OrderStatus == OrderStatus.Refund)
+                    if (orderObject.OrderStatus == OrderStatus.已退单)
                     {
                         isDelivery = "false";
                     }
@@ -332,7 +332,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             dataSource.Add("@商品总数@", orderObject.TotalQuantity.ToRound().ToString());
             // For a refund the total is the quantity of the takeout items. The key is removed
             // first because Add would throw on the key already added above.
-            if (orderObject.OrderStatus == OrderStatus.Refund)
+            if (orderObject.OrderStatus == OrderStatus.已退单)
             {
                 dataSource.Remove("@商品总数@");
                 dataSource.Add("@商品总数@", takeoutOrder.Items.Sum(x => x.Quantity).ToRound().ToString());

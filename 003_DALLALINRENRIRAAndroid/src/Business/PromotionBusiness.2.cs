@@ -24,11 +24,11 @@ public partial class PromotionBusiness
         {
             switch (promotionOrder.PromotionType)
             {
-                case PromotionType.OneTicketDiscount:
+                case PromotionType.整单折扣:
                     // Only lines that are not Product rows and have ForeDiscount set get the
                     // ticket discount. Each line's bargain price is its Price times the rate,
                     // rounded to 2 decimals.
-                    var items = orderObject.Items.FindAll(x => x.RowType != OrderRowType.Product && x.ForeDiscount == 1);
+                    var items = orderObject.Items.FindAll(x => x.RowType != OrderRowType.捆绑明 && x.ForeDiscount == 1);
                     var rate = promotionOrder.DiscountRate;
                     decimal discountAmount = 0;
                     foreach (var item in items)
@@ -55,11 +55,11 @@ public partial class PromotionBusiness
                     promotionOrder.DiscountAmount = discountAmount;
                     break;
                 
-                case PromotionType.OneTicket:
+                case PromotionType.整单议价:
                     var itemsC = orderObject.Items;
-                    // Lines already carrying OneTicketReduct are excluded so the two order
+                    // Lines already carrying 整单立减 are excluded so the two order
                     // discounts do not stack.
-                    itemsC = orderObject.Items.FindAll(x => !x.Promotions.Exists(y => y.PromotionType == PromotionType.OneTicketReduct) && x.RowType != OrderRowType.Product);
+                    itemsC = orderObject.Items.FindAll(x => !x.Promotions.Exists(y => y.PromotionType == PromotionType.整单立减) && x.RowType != OrderRowType.捆绑明);
                     // A setting of "0" limits the discount to lines flagged ForeDiscount.
                     if (BusinessDataCache.Cache.GetLineSalesSetting("allow_order_bargin_for_bandiscount_product")=="0")
                     {
@@ -106,7 +106,7 @@ public partial class PromotionBusiness
 
                     promotionOrder.DiscountAmount = discountAmountC;
                     break;
-                case PromotionType.Bargain://整单议价
+                case PromotionType.单品议价://整单议价
                 case PromotionType.Manual:
                     var itemsM = orderObject.Items;
 
@@ -120,18 +120,18 @@ public partial class PromotionBusiness
                         allow_manual_discount_for_product = "1";
                     }
                     //可能优惠单品数量
-                    var discount = orderObject.Items.FindAll(x => x.Promotions.Exists(y => y.PromotionType == PromotionType.OneTicketReduct));
+                    var discount = orderObject.Items.FindAll(x => x.Promotions.Exists(y => y.PromotionType == PromotionType.整单立减));
                     decimal discounts = 0;
                     if (discount != null && discount.Count > 0)
                     {
                         //剔除已经在整单优惠减过的金额
                         discounts = discount.Sum(x => x.DiscountAmount);
                     }
-                    // This subtracts what lines with OneTicketReduct already discount. Those lines
+                    // This subtracts what lines with 整单立减 already discount. Those lines
                     // are also excluded from itemsM below.
                     promotionOrder.DiscountAmount = promotionOrder.DiscountAmount - discounts;
 
-                    itemsM = orderObject.Items.FindAll(x => !x.Promotions.Exists(y => y.PromotionType == PromotionType.OneTicketReduct) && x.RowType != OrderRowType.Product);
+                    itemsM = orderObject.Items.FindAll(x => !x.Promotions.Exists(y => y.PromotionType == PromotionType.整单立减) && x.RowType != OrderRowType.捆绑明);
                     // A setting of "0" limits the manual price cut to lines flagged ForeBargain.
                     if (BusinessDataCache.Cache.GetLineSalesSetting("allow_order_bargin_for_banbargin_product") == "0")
                     {
@@ -298,7 +298,7 @@ public partial class PromotionBusiness
                             foreach (var item in itemList)
                             {
                                 discountCount++;
-                                if (item.RowType != OrderRowType.Product)
+                                if (item.RowType != OrderRowType.捆绑明)
                                 {
                                     decimal amount = 0;
                                     // The last line takes what is left, not its rounded share, so

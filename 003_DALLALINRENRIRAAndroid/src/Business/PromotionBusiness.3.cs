@@ -52,11 +52,11 @@ namespace DALLALIN.RENRIRA.Android.Business
                         // from this line, so stale prices do not stay applied.
                         if (item.Promotions != null)
                         {
-                            item.Promotions.RemoveAll(x => x.PromotionType == PromotionType.Promotion && x.PromotionPlan == ticket.Type);
+                            item.Promotions.RemoveAll(x => x.PromotionType == PromotionType.线上促销 && x.PromotionPlan == ticket.Type);
                         }
                         if (item.AttendPromotions != null)
                         {
-                            item.AttendPromotions.RemoveAll(x => x.PromotionType == PromotionType.Promotion && x.PromotionPlan == ticket.Type);
+                            item.AttendPromotions.RemoveAll(x => x.PromotionType == PromotionType.线上促销 && x.PromotionPlan == ticket.Type);
                         }
                         continue;
                     }
@@ -111,7 +111,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                                     {
                                         temp.AttendPromotions = new List<PromotionItem>();
                                     }
-                                    temp.AttendPromotions.RemoveAll(x => x.PromotionType == PromotionType.Promotion
+                                    temp.AttendPromotions.RemoveAll(x => x.PromotionType == PromotionType.线上促销
                                                                          && x.PromotionPlan == ticket.Type);
                                     decimal tempBargainPrice = bargainPrice;//原始价
                                     // The price never goes below the item's minimum price. It is
@@ -122,7 +122,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                                     }
                                     if (tempBargainPrice < item.SalePrice)
                                     {
-                                        var tempPromotionItem = NewPromotion(item, PromotionType.Promotion);
+                                        var tempPromotionItem = NewPromotion(item, PromotionType.线上促销);
                                         tempPromotionItem.Enabled = true;
                                         tempPromotionItem.PromotionId = promotionId;
                                         tempPromotionItem.PromotionMode = ticket.Mode;
@@ -155,12 +155,12 @@ namespace DALLALIN.RENRIRA.Android.Business
                                 {
                                     if (temp.AttendPromotions != null)
                                     {
-                                        temp.AttendPromotions.RemoveAll(x => x.PromotionType == PromotionType.Promotion
+                                        temp.AttendPromotions.RemoveAll(x => x.PromotionType == PromotionType.线上促销
                                                                             && x.PromotionId == ticket.Id);
                                     }
                                     if (temp.Promotions != null)
                                     {
-                                        temp.Promotions.RemoveAll(x => x.PromotionType == PromotionType.Promotion
+                                        temp.Promotions.RemoveAll(x => x.PromotionType == PromotionType.线上促销
                                                                            && x.PromotionId == ticket.Id);
                                     }
                                 }
@@ -195,7 +195,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                             {
                                 continue;
                             }
-                            var attendProductDiscountPromotion = NewPromotion(item, PromotionType.Promotion);
+                            var attendProductDiscountPromotion = NewPromotion(item, PromotionType.线上促销);
                             attendProductDiscountPromotion.Enabled = true;
                             attendProductDiscountPromotion.PromotionId = promotionId;
                             attendProductDiscountPromotion.PromotionMode = ticket.Mode;
@@ -230,7 +230,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                             {
                                 continue;
                             }
-                            var attendBrandDiscountPromotion = NewPromotion(item, PromotionType.Promotion);
+                            var attendBrandDiscountPromotion = NewPromotion(item, PromotionType.线上促销);
                             attendBrandDiscountPromotion.Enabled = true;
                             attendBrandDiscountPromotion.PromotionId = promotionId;
                             attendBrandDiscountPromotion.PromotionMode = ticket.Mode;
@@ -265,7 +265,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                             {
                                 continue;
                             }
-                            var attendCategoryDiscountPromotion = NewPromotion(item, PromotionType.Promotion);
+                            var attendCategoryDiscountPromotion = NewPromotion(item, PromotionType.线上促销);
                             attendCategoryDiscountPromotion.Enabled = true;
                             attendCategoryDiscountPromotion.PromotionId = promotionId;
                             attendCategoryDiscountPromotion.PromotionMode = ticket.Mode;
@@ -297,7 +297,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                             {
                                 continue;
                             }
-                            var attendGlobalDiscountPromotion = NewPromotion(item, PromotionType.Promotion);
+                            var attendGlobalDiscountPromotion = NewPromotion(item, PromotionType.线上促销);
                             attendGlobalDiscountPromotion.Enabled = true;
                             attendGlobalDiscountPromotion.PromotionId = promotionId;
                             attendGlobalDiscountPromotion.PromotionMode = ticket.Mode;
@@ -410,7 +410,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                             {
                                 continue;
                             }
-                            var attendPointProductDiscountPromotion = NewPromotion(item, PromotionType.Promotion);
+                            var attendPointProductDiscountPromotion = NewPromotion(item, PromotionType.线上促销);
                             attendPointProductDiscountPromotion.Enabled = result;
                             attendPointProductDiscountPromotion.PromotionId = promotionId;
                             attendPointProductDiscountPromotion.PromotionMode = ticket.Mode;
@@ -452,7 +452,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                             {
                                 continue;
                             }
-                            var attendCategoryBrandDiscountPromotion = NewPromotion(item, PromotionType.Promotion);
+                            var attendCategoryBrandDiscountPromotion = NewPromotion(item, PromotionType.线上促销);
                             attendCategoryBrandDiscountPromotion.Enabled = true;
                             attendCategoryBrandDiscountPromotion.PromotionId = promotionId;
                             attendCategoryBrandDiscountPromotion.PromotionMode = ticket.Mode;
@@ -570,11 +570,11 @@ namespace DALLALIN.RENRIRA.Android.Business
                                         {
                                             if (oi.AttendPromotions != null && oi.AttendPromotions.Count > 0)
                                             {
-                                                oi.AttendPromotions.RemoveAll(x => x.PromotionType == PromotionType.Promotion);
+                                                oi.AttendPromotions.RemoveAll(x => x.PromotionType == PromotionType.线上促销);
                                             }
                                             if (oi.Promotions != null && oi.Promotions.Count > 0)
                                             {
-                                                oi.Promotions.RemoveAll(x => x.PromotionType == PromotionType.Promotion);
+                                                oi.Promotions.RemoveAll(x => x.PromotionType == PromotionType.线上促销);
                                             }
                                         }
                                         foreach (var tempItem in even)
@@ -583,7 +583,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                                             {
                                                 tempItem.AttendPromotions = new List<PromotionItem>();
                                             }
-                                            tempItem.AttendPromotions.RemoveAll(x => x.PromotionType == PromotionType.Promotion
+                                            tempItem.AttendPromotions.RemoveAll(x => x.PromotionType == PromotionType.线上促销
                                                                        && x.PromotionPlan == ticket.Type);
                                             //进行价格设置
                                             decimal tempPrice = price;
@@ -594,7 +594,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                                             if (tempPrice < tempItem.SalePrice)
                                             {
 
-                                                var attendPromotion = NewPromotion(tempItem, PromotionType.Promotion);
+                                                var attendPromotion = NewPromotion(tempItem, PromotionType.线上促销);
                                                 attendPromotion.Enabled = true;
                                                 attendPromotion.PromotionId = promotionId;
                                                 attendPromotion.PromotionMode = ticket.Mode;
@@ -629,11 +629,11 @@ namespace DALLALIN.RENRIRA.Android.Business
                                     {
                                         if (oi.AttendPromotions != null && oi.AttendPromotions.Count > 0)
                                         {
-                                            oi.AttendPromotions.RemoveAll(x => x.PromotionType == PromotionType.Promotion);
+                                            oi.AttendPromotions.RemoveAll(x => x.PromotionType == PromotionType.线上促销);
                                         }
                                         if (oi.Promotions != null && oi.Promotions.Count > 0)
                                         {
-                                            oi.Promotions.RemoveAll(x => x.PromotionType == PromotionType.Promotion);
+                                            oi.Promotions.RemoveAll(x => x.PromotionType == PromotionType.线上促销);
                                         }
                                     }
                                 }
@@ -732,11 +732,11 @@ namespace DALLALIN.RENRIRA.Android.Business
                                         {
                                             if (oi.AttendPromotions != null && oi.AttendPromotions.Count > 0)
                                             {
-                                                oi.AttendPromotions.RemoveAll(x => x.PromotionType == PromotionType.Promotion);
+                                                oi.AttendPromotions.RemoveAll(x => x.PromotionType == PromotionType.线上促销);
                                             }
                                             if (oi.Promotions != null && oi.Promotions.Count > 0)
                                             {
-                                                oi.Promotions.RemoveAll(x => x.PromotionType == PromotionType.Promotion);
+                                                oi.Promotions.RemoveAll(x => x.PromotionType == PromotionType.线上促销);
                                             }
                                         }
                                         foreach (var tempItem in even)
@@ -745,7 +745,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                                             {
                                                 tempItem.AttendPromotions = new List<PromotionItem>();
                                             }
-                                            tempItem.AttendPromotions.RemoveAll(x => x.PromotionType == PromotionType.Promotion
+                                            tempItem.AttendPromotions.RemoveAll(x => x.PromotionType == PromotionType.线上促销
                                                                        && x.PromotionPlan == ticket.Type);
                                             //进行价格设置
                                             decimal tempPrice = price;
@@ -755,7 +755,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                                             }
                                             if (tempPrice < tempItem.SalePrice)
                                             {
-                                                var attendPromotion = NewPromotion(tempItem, PromotionType.Promotion);
+                                                var attendPromotion = NewPromotion(tempItem, PromotionType.线上促销);
                                                 attendPromotion.Enabled = true;
                                                 attendPromotion.PromotionId = promotionId;
                                                 attendPromotion.PromotionMode = ticket.Mode;
@@ -785,11 +785,11 @@ namespace DALLALIN.RENRIRA.Android.Business
                                     {
                                         if (oi.AttendPromotions != null && oi.AttendPromotions.Count > 0)
                                         {
-                                            oi.AttendPromotions.RemoveAll(x => x.PromotionType == PromotionType.Promotion);
+                                            oi.AttendPromotions.RemoveAll(x => x.PromotionType == PromotionType.线上促销);
                                         }
                                         if (oi.Promotions != null && oi.Promotions.Count > 0)
                                         {
-                                            oi.Promotions.RemoveAll(x => x.PromotionType == PromotionType.Promotion);
+                                            oi.Promotions.RemoveAll(x => x.PromotionType == PromotionType.线上促销);
                                         }
                                     }
                                 }
@@ -886,11 +886,11 @@ namespace DALLALIN.RENRIRA.Android.Business
                                             {
                                                 if (oi.AttendPromotions != null && oi.AttendPromotions.Count > 0)
                                                 {
-                                                    oi.AttendPromotions.RemoveAll(x => x.PromotionType == PromotionType.Promotion);
+                                                    oi.AttendPromotions.RemoveAll(x => x.PromotionType == PromotionType.线上促销);
                                                 }
                                                 if (oi.Promotions != null && oi.Promotions.Count > 0)
                                                 {
-                                                    oi.Promotions.RemoveAll(x => x.PromotionType == PromotionType.Promotion);
+                                                    oi.Promotions.RemoveAll(x => x.PromotionType == PromotionType.线上促销);
                                                 }
                                             }
 
@@ -900,7 +900,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                                                 {
                                                     tempItem.AttendPromotions = new List<PromotionItem>();
                                                 }
-                                                tempItem.AttendPromotions.RemoveAll(x => x.PromotionType == PromotionType.Promotion
+                                                tempItem.AttendPromotions.RemoveAll(x => x.PromotionType == PromotionType.线上促销
                                                                            && x.PromotionPlan == ticket.Type);
                                                 //进行价格设置
                                                 decimal tempPrice = price;
@@ -911,7 +911,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                                                 if (tempPrice < tempItem.SalePrice)
                                                 {
 
-                                                    var attendPromotion = NewPromotion(tempItem, PromotionType.Promotion);
+                                                    var attendPromotion = NewPromotion(tempItem, PromotionType.线上促销);
                                                     attendPromotion.Enabled = true;
                                                     attendPromotion.PromotionId = promotionId;
                                                     attendPromotion.PromotionMode = ticket.Mode;
@@ -941,11 +941,11 @@ namespace DALLALIN.RENRIRA.Android.Business
                                         {
                                             if (oi.AttendPromotions != null && oi.AttendPromotions.Count > 0)
                                             {
-                                                oi.AttendPromotions.RemoveAll(x => x.PromotionType == PromotionType.Promotion);
+                                                oi.AttendPromotions.RemoveAll(x => x.PromotionType == PromotionType.线上促销);
                                             }
                                             if (oi.Promotions != null && oi.Promotions.Count > 0)
                                             {
-                                                oi.Promotions.RemoveAll(x => x.PromotionType == PromotionType.Promotion);
+                                                oi.Promotions.RemoveAll(x => x.PromotionType == PromotionType.线上促销);
                                             }
                                         }
                                     }

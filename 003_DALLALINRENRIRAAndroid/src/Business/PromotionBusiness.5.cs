@@ -18,7 +18,7 @@ namespace DALLALIN.RENRIRA.Android.Business
 				if (ticket.Type is not ("a_f_s_singlensm" or "a_f_s_quantitygiftproduct") || !CheckPromotionEffect(order, ticket))
 					continue;
 				// 赠品行不计入满额
-				var items = order.Items.FindAll(x => x.RowType != OrderRowType.Product && x.JoinType != OrderItemJoinType.PromotionGift && CheckProductBlack(entity.ProductBlacks, x.SpecId));
+				var items = order.Items.FindAll(x => x.RowType != OrderRowType.捆绑明 && x.JoinType != OrderItemJoinType.PromotionGift && CheckProductBlack(entity.ProductBlacks, x.SpecId));
 				var gift = ticket.Type == "a_f_s_quantitygiftproduct";
 				// 满额按应收金额，满件按数量
 				var total = gift ? items.Sum(x => x.Quantity) : items.Sum(x => x.ReceivableAmount);

@@ -10,7 +10,7 @@ namespace DALLALIN.RENRIRA.Android.Business
         /// <summary>
         /// 生成订单项促销单
         /// </summary>
-        public static PromotionItem NewPromotion(OrderItem orderItem, PromotionType promotionType = PromotionType.Invalid)
+        public static PromotionItem NewPromotion(OrderItem orderItem, PromotionType promotionType = PromotionType.None)
         {
             // Builds a discount record for one order line. TenantId, OrderId and TradeNo come from
             // the line, and ItemId ties the record to that line. When no type is passed it
@@ -41,7 +41,7 @@ namespace DALLALIN.RENRIRA.Android.Business
         /// <summary>
         /// 生成订单促销单
         /// </summary>
-        public static PromotionOrder NewPromotion(OrderObject orderObject, PromotionType promotionType = PromotionType.Invalid)
+        public static PromotionOrder NewPromotion(OrderObject orderObject, PromotionType promotionType = PromotionType.None)
         {
             // Builds a discount record for the whole order. OrderId is taken from the order's own
             // Id, and no item or online flag is set here.

@@ -494,7 +494,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                                         {
                                             // If the cheapest line holds more, it is split. It
                                             // keeps Quantity - a2 at its own price, and a new
-                                            // PROMOTIONAL line carries a2. Example: quantity 5
+                                            // 系统自动添加 line carries a2. Example: quantity 5
                                             // with a2 = 2 leaves 3 on the old line and 2 on the
                                             // new one.
                                             firstItem.Quantity -= a2;
@@ -502,7 +502,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                                             // The split only goes ahead if GenerateOrderItem
                                             // succeeds. If it fails, the old line keeps its
                                             // reduced quantity and no new line is added.
-                                            var newoi2 = OrderBusiness.Instance.NewOrderItem(order, pe!, OrderItemJoinType.PROMOTIONAL);
+                                            var newoi2 = OrderBusiness.Instance.NewOrderItem(order, pe!, OrderItemJoinType.系统自动添加);
                                             newoi2.Quantity = a2;
                                             var generate2 = OrderBusiness.Instance.GenerateOrderItem(order, pe!, newoi2);
                                             if (generate2.Item1)
@@ -546,7 +546,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                                                 {
                                                     doubles[i].Quantity -= a2;
                                                     var pe = doubles[i].ProductExt;
-                                                    var newoi2 = OrderBusiness.Instance.NewOrderItem(order, pe!, OrderItemJoinType.PROMOTIONAL);
+                                                    var newoi2 = OrderBusiness.Instance.NewOrderItem(order, pe!, OrderItemJoinType.系统自动添加);
                                                     newoi2.Quantity = a2;
                                                     var generate2 = OrderBusiness.Instance.GenerateOrderItem(order, pe!, newoi2);
                                                     if (generate2.Item1)
@@ -673,7 +673,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                                             {
                                                 firstItem.Quantity -= a2;
                                                 var pe = firstItem.ProductExt;
-                                                var newoi2 = OrderBusiness.Instance.NewOrderItem(order, pe!, OrderItemJoinType.PROMOTIONAL);
+                                                var newoi2 = OrderBusiness.Instance.NewOrderItem(order, pe!, OrderItemJoinType.系统自动添加);
                                                 newoi2.Quantity = a2;
                                                 var generate2 = OrderBusiness.Instance.GenerateOrderItem(order, pe!, newoi2);
                                                 if (generate2.Item1)
@@ -706,7 +706,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                                                     {
                                                         doubles[i].Quantity -= a2;
                                                         var pe = doubles[i].ProductExt;
-                                                        var newoi2 = OrderBusiness.Instance.NewOrderItem(order, pe!, OrderItemJoinType.PROMOTIONAL);
+                                                        var newoi2 = OrderBusiness.Instance.NewOrderItem(order, pe!, OrderItemJoinType.系统自动添加);
                                                         newoi2.Quantity = a2;
                                                         var generate2 = OrderBusiness.Instance.GenerateOrderItem(order, pe!, newoi2);
                                                         if (generate2.Item1)
@@ -815,7 +815,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                                             {
                                                 firstItem.Quantity -= a2;
                                                 var pe = firstItem.ProductExt;
-                                                var newoi2 = OrderBusiness.Instance.NewOrderItem(order, pe!, OrderItemJoinType.PROMOTIONAL);
+                                                var newoi2 = OrderBusiness.Instance.NewOrderItem(order, pe!, OrderItemJoinType.系统自动添加);
                                                 newoi2.Quantity = a2;
                                                 var generate2 = OrderBusiness.Instance.GenerateOrderItem(order, pe!, newoi2);
                                                 if (generate2.Item1)
@@ -848,7 +848,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                                                     {
                                                         doubles[i].Quantity -= a2;
                                                         var pe = doubles[i].ProductExt;
-                                                        var newoi2 = OrderBusiness.Instance.NewOrderItem(order, pe!, OrderItemJoinType.PROMOTIONAL);
+                                                        var newoi2 = OrderBusiness.Instance.NewOrderItem(order, pe!, OrderItemJoinType.系统自动添加);
                                                         newoi2.Quantity = a2;
                                                         var generate2 = OrderBusiness.Instance.GenerateOrderItem(order, pe!, newoi2);
                                                         if (generate2.Item1)

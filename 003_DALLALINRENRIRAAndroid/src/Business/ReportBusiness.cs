@@ -306,7 +306,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                             where.Append(string.Format(" And ip.promotionType = {0} ", 0));
                         }
                     }
-                    if (promotionType != PromotionType.none)
+                    if (promotionType != PromotionType.None)
                     {
                         where.Append(string.Format(" And ip.promotionType = {0} ", (int)promotionType));
                     }
@@ -347,7 +347,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                                 // quantity is negative. A quantity of exactly 0 counts as a sale.
                                 string satleType = ""; //赠送>销售>退货
 
-                                if (x.promotionType == PromotionType.gift)
+                                if (x.promotionType == PromotionType.赠送)
                                 {
                                     satleType = "赠送";
                                 }
@@ -2132,10 +2132,10 @@ GROUP BY  oi.supplierId
                         switch (tradeWay)
                         {
                             case "销售":
-                                iOrderStatus = (int)global::DALLALIN.RENRIRA.Android.Model.OrderStatus.NORMAL;
+                                iOrderStatus = (int)global::DALLALIN.RENRIRA.Android.Model.OrderStatus.已完成;
                                 break;
                             case "退货":
-                                iOrderStatus = (int)global::DALLALIN.RENRIRA.Android.Model.OrderStatus.BACK;
+                                iOrderStatus = (int)global::DALLALIN.RENRIRA.Android.Model.OrderStatus.已退单;
                                 break;
                         }
                     }
@@ -2205,7 +2205,7 @@ GROUP BY  oi.supplierId
                         item.cardNo = MemberBusiness.Instance.GetMemberCardNoShow(item.cardFaceNo, item.cardNo);
                         item.memberMobileNo = MemberBusiness.Instance.GetMemberCardNoShow(null, null, item.memberMobileNo);
                         // 销售方式：与上面按 tradeWay 过滤时同样以订单状态区分销售/退货
-                        item.tradeType = item.orderStatus == ((int)global::DALLALIN.RENRIRA.Android.Model.OrderStatus.BACK).ToString() ? "退货" : "销售";
+                        item.tradeType = item.orderStatus == ((int)global::DALLALIN.RENRIRA.Android.Model.OrderStatus.已退单).ToString() ? "退货" : "销售";
                     }
                     return new Tuple<List<ReportPayFlowTradeData>, int, ReportPayFlowTradeSummaryData>(queryResult.Items, (int)queryResult.TotalItems, resultSummaryRow);
                 }

@@ -515,7 +515,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             // cases the payment status is set to paid.
             if (orderObject.CashierAction == CashierAction.ReverseCollect)
             {
-                orderObject.OrderStatus = OrderStatus.Refund;
+                orderObject.OrderStatus = OrderStatus.已退单;
             }
             else
             {
@@ -559,7 +559,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             LogUtil.Info($"微店订单<{orderObject.TradeNo}> 稽核结果{JsonUtils.Serialize(resCheck)}");
             if (orderObject.CashierAction == CashierAction.ReverseCollect)
             {
-                orderObject.OrderStatus = OrderStatus.Refund;
+                orderObject.OrderStatus = OrderStatus.已退单;
             }
             else
             {
@@ -598,7 +598,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                     // Slave rows of a bundle are left out of every order-level total, so only
                     // master and ordinary rows count toward the order amounts.
                     decimal discountAmount = orderObject.Items
-                        .FindAll(x => x.RowType != OrderRowType.SlaveOrder)
+                        .FindAll(x => x.RowType != OrderRowType.捆绑明)
                         .Sum(x => x.TotalDiscountAmount);
                     if (orderObject.DiscountAmount != discountAmount)
                     {
@@ -629,7 +629,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                     // The receivable sum is rounded to 2 places before comparing. The other
                     // order-level sums are compared unrounded.
                     decimal receivableAmount = OrderUtils.ToRound(orderObject.Items
-                        .FindAll(x => x.RowType != OrderRowType.SlaveOrder)
+                        .FindAll(x => x.RowType != OrderRowType.捆绑明)
                         .Sum(x => x.TotalReceivableAmonut), 2);
                     if (orderObject.ReceivableAmount != receivableAmount)
                     {
@@ -647,7 +647,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 }
                 {
                     decimal totalAmount = orderObject.Items
-                        .FindAll(x => x.RowType != OrderRowType.SlaveOrder)
+                        .FindAll(x => x.RowType != OrderRowType.捆绑明)
                         .Sum(x => x.TotalAmount);
                     if (orderObject.Amount != totalAmount)
                     {
@@ -660,9 +660,9 @@ namespace DALLALIN.RENRIRA.Android.Business
                     // with quantities 2 and 3 plus two weighed rows give a total of 7. In a
                     // reverse collection the weighed rows count as minus one each.
                     decimal sumQty = orderObject.Items
-                        .FindAll(x => x.RowType != OrderRowType.SlaveOrder && x.WeightFlag == 0)
+                        .FindAll(x => x.RowType != OrderRowType.捆绑明 && x.WeightFlag == 0)
                         .Sum(m => m.Quantity);
-                    int weightCount = orderObject.Items.Count(x => x.RowType != OrderRowType.SlaveOrder && x.WeightFlag == 1);
+                    int weightCount = orderObject.Items.Count(x => x.RowType != OrderRowType.捆绑明 && x.WeightFlag == 1);
                     if (orderObject.CashierAction == CashierAction.ReverseCollect)
                     {
                         weightCount = 0 - weightCount;
@@ -786,7 +786,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 {
                     // Product types 2 and 8 become master rows even when no bundled items are
                     // configured for them.
-                    item.RowType = OrderRowType.MasterOrder;
+                    item.RowType = OrderRowType.捆绑主;
 
                     var bindingList = product.BindingList;
                     if (bindingList != null && bindingList.Count > 0)
@@ -795,7 +795,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                         foreach (var bindingPro in bindingList)
                         {
                             var newItem = OrderBusiness.Instance.NewOrderItem(orderObject, bindingPro, OrderItemJoinType.UnitPriceJoin); // 绑定商品不促销不积分
-                            newItem.RowType = OrderRowType.SlaveOrder;
+                            newItem.RowType = OrderRowType.捆绑明;
                             newItem.SuitQuantity = bindingPro.SlaveNum;
                             newItem.SuitAddPrice = 0;
                             newItem.SuitAmount = 0;

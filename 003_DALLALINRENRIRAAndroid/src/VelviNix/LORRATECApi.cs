@@ -114,7 +114,7 @@ namespace VelviNix
             {
                 // Refund settings always come from the refund summary configuration, whatever
                 // business type the original payment used.
-                Tuple<bool, string, PaymentParameter> payParameter = OrderBusiness.Instance.GetPayParameter(PayParameterSignEnum.VelviNix, OnLinePayBusTypeEnum.退款汇总);
+                Tuple<bool, string, PaymentParameter> payParameter = OrderBusiness.Instance.GetPayParameter(PayParameterSignEnum.VelviNix, OnLinePayBusTypeEnum.销售退款);
                 if (!payParameter.Item1)
                     return Tuple.Create(false, payParameter.Item2, (RefundResult)null);
                 Dictionary<string, object> d = JsonUtils.Deserialize<Dictionary<string, object>>(payParameter.Item3.Body);
@@ -156,7 +156,7 @@ namespace VelviNix
                 Tuple<bool, string> validateHuifuSn = new Tuple<bool, string>(!string.IsNullOrEmpty(out_refund_no), "聚好付退款查询失败,请重新尝试退款!");
                 if (!validateHuifuSn.Item1)
                     return Tuple.Create(false, validateHuifuSn.Item2, (QueryRefundOrderResult)null, 2);
-                Tuple<bool, string, PaymentParameter> payParameter = OrderBusiness.Instance.GetPayParameter(PayParameterSignEnum.VelviNix, OnLinePayBusTypeEnum.退款汇总);
+                Tuple<bool, string, PaymentParameter> payParameter = OrderBusiness.Instance.GetPayParameter(PayParameterSignEnum.VelviNix, OnLinePayBusTypeEnum.销售退款);
                 if (!payParameter.Item1)
                     return Tuple.Create(false, payParameter.Item2, (QueryRefundOrderResult)null, 1);
                 Dictionary<string, object> param = JsonUtils.Deserialize<Dictionary<string, object>>(payParameter.Item3.Body);

@@ -126,7 +126,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components
             await base.OnInitializedAsync();
             await ChangeCard();
             await LoadMemberSmallRecharge();
-            if (BusType == OnLinePayBusTypeEnum.ExchangeProduct)
+            if (BusType == OnLinePayBusTypeEnum.换货退款)
             {
                 CanUpdatePaidAmount = false;
             }
@@ -397,7 +397,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components
                 Title = "扫码支付",
                 ComponentParamters = new Dictionary<string, object>()
                 {
-                    { "BusType",OnLinePayBusTypeEnum.MemberSmallRecharge },
+                    { "BusType",OnLinePayBusTypeEnum.会员小额充值 },
                     { "BusNo",request.TradeNo },
                     { "PayNo",payNo },
                     { "PayAmount",this.SmallRecharge.RechargeAmount },

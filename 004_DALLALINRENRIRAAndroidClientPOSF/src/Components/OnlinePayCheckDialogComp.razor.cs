@@ -416,11 +416,11 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components
                     builder.CloseElement();
 
                     builder.OpenElement(72, "td");
-                    builder.AddContent(73, log.PayStatus.ToName());
+                    builder.AddContent(73, log.PayStatus);
                     builder.CloseElement();
 
                     builder.OpenElement(74, "td");
-                    builder.AddContent(75, log.QuoteStatus.ToName());
+                    builder.AddContent(75, log.QuoteStatus);
                     builder.CloseElement();
 
                     builder.OpenElement(76, "td");

@@ -188,7 +188,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared
         }
         protected void CheckTrainingMode()
         {
-            if (BusinessConsts.CashierMenuItemMode == CashierMenuItemModeEnum.TRAINING)
+            if (BusinessConsts.CashierMenuItemMode == CashierMenuItemModeEnum.练习模式)
             {
                 ThrowMsgEx("练习模式下不能执行当前操作");
             }

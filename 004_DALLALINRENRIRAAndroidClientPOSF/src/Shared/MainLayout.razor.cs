@@ -340,12 +340,12 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared
             NotifyStatus = true;
             if (DALLALIN.RENRIRA.Android.Business.BusinessDataCache.Cache.GlobalConfigBoolValue("training_mode_enable", false))
             {
-                DALLALIN.RENRIRA.Android.Business.BusinessConsts.CashierMenuItemMode = DALLALIN.RENRIRA.Android.Model.CashierMenuItemModeEnum.Train;
+                DALLALIN.RENRIRA.Android.Business.BusinessConsts.CashierMenuItemMode = DALLALIN.RENRIRA.Android.Model.CashierMenuItemModeEnum.练习模式;
                 DALLALIN.RENRIRA.Android.Common.LogUtil.Info("练习模式已开启！");
             }
             else
             {
-                DALLALIN.RENRIRA.Android.Business.BusinessConsts.CashierMenuItemMode = DALLALIN.RENRIRA.Android.Model.CashierMenuItemModeEnum.Standard;
+                DALLALIN.RENRIRA.Android.Business.BusinessConsts.CashierMenuItemMode = DALLALIN.RENRIRA.Android.Model.CashierMenuItemModeEnum.正常收银;
             }
             DALLALIN.RENRIRA.Android.Model.VModels.VersionObject version = await DALLALIN.RENRIRA.Android.Business.SettingBusiness.Instance.GetVersionObject();
             IsNewVersion = version.hasNew;
@@ -496,7 +496,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared
             // An unfinished order that has items and is not completed blocks the handover. An
             // order with no items does not.
             OrderObject curOrder = DALLALIN.RENRIRA.Android.Business.OrderBusiness.Instance.LoadUnFinishedOrder();
-            if (curOrder != null && !DALLALIN.RENRIRA.Android.Common.IEnumerableExtend.IsNullOrEmpty(curOrder.Items) && curOrder.OrderStatus != OrderStatus.Completed)
+            if (curOrder != null && !DALLALIN.RENRIRA.Android.Common.IEnumerableExtend.IsNullOrEmpty(curOrder.Items) && curOrder.OrderStatus != OrderStatus.已完成)
             {
                 await AlertDialog.ShowErrorMessage("订单未完成,不允许交班！");
                 return;
@@ -624,7 +624,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared
             OrderObject curOrder = DALLALIN.RENRIRA.Android.Business.OrderBusiness.Instance.LoadUnFinishedOrder();
             // Same unfinished-order rule as shift handover: an order with items that is not
             // completed prevents exit.
-            if (curOrder != null && !DALLALIN.RENRIRA.Android.Common.IEnumerableExtend.IsNullOrEmpty(curOrder.Items) && curOrder.OrderStatus != OrderStatus.Completed)
+            if (curOrder != null && !DALLALIN.RENRIRA.Android.Common.IEnumerableExtend.IsNullOrEmpty(curOrder.Items) && curOrder.OrderStatus != OrderStatus.已完成)
             {
                 await AlertDialog.ShowErrorMessage("订单未完成，不允许退出！");
                 return;

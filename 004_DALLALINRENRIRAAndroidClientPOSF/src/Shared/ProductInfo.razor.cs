@@ -99,22 +99,22 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared
                     case PriceTypeEnum.SalePrice:
                         salePrice = product.SalePrice;
                         break;
-                    case PriceTypeEnum.PostPrice:
+                    case PriceTypeEnum.配送价:
                         salePrice = product.PostPrice;
                         break;
                     case PriceTypeEnum.PurPrice:
                         salePrice = product.PurPrice;
                         break;
-                    case PriceTypeEnum.MinPrice:
+                    case PriceTypeEnum.最低售价:
                         salePrice = product.MinPrice;
                         break;
                     case PriceTypeEnum.BatchPrice:
                         salePrice = product.BatchPrice;
                         break;
-                    case PriceTypeEnum.OtherPrice:
+                    case PriceTypeEnum.外送价:
                         salePrice = product.OtherPrice;
                         break;
-                    case PriceTypeEnum.VipPrice:
+                    case PriceTypeEnum.会员价:
                         salePrice = product.VipPrice;
                         break;
                     case PriceTypeEnum.MemberPrice:

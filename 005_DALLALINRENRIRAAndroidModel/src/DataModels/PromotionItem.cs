@@ -208,7 +208,7 @@ namespace DALLALIN.RENRIRA.Android.Model.DataModels
 		/// </summary>
 		public override string ToString()
 		{
-			return string.Format("{0}", string.IsNullOrEmpty(Reason) ? PromotionType.ToName() : Reason);
+			return string.Format("{0}", string.IsNullOrEmpty(Reason) ? PromotionType.ToString() : Reason);
 		}
 		/// <summary>
 		/// This summary adds the discount amount in brackets, using decimal's default formatting.
@@ -216,7 +216,7 @@ namespace DALLALIN.RENRIRA.Android.Model.DataModels
 		/// </summary>
 		public string ToDescString()
 		{
-			return string.Format("{0}优惠[{1}]", string.IsNullOrEmpty(Reason) ? PromotionType.ToName() : Reason, DiscountAmount);
+			return string.Format("{0}优惠[{1}]", string.IsNullOrEmpty(Reason) ? PromotionType.ToString() : Reason, DiscountAmount);
 		}
 
 		/// <summary>

@@ -572,7 +572,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Tasks
                     discountRate = order.DiscountRate,
                     postWay = order.PostWay,
                     orderSource = order.OrderSource,
-                    orderStatus = order.OrderStatus == OrderStatus.取消 ? OrderStatus.挂单 : order.OrderStatus,
+                    orderStatus = order.OrderStatus == OrderStatus.已取消 ? OrderStatus.挂单 : order.OrderStatus,
                     paymentStatus = order.PaymentStatus,
                     orgTradeNo = order.OrgTradeNo,
                     refundCause = order.RefundCause,

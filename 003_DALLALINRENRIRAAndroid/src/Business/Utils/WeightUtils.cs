@@ -82,7 +82,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
         /// <summary>
         /// Starts as notenable, so listeners see that state until StartEngine runs.
         /// </summary>
-        private WeightStatusEnum _status = WeightStatusEnum.notenable;
+        private WeightStatusEnum _status = WeightStatusEnum.未启用;
         /// <summary>
         /// 电子秤状态
         /// </summary>
@@ -207,7 +207,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                 // is opened.
                 if (BusinessDataCache.Cache.GlobalConfigBoolValue("SteelyardEnable", false) == false)
                 {
-                    Status = WeightStatusEnum.notenable;
+                    Status = WeightStatusEnum.未启用;
                     return false;
                 }
                 // Loads the jin flag before any frame can arrive, so the first Weight set already
@@ -218,7 +218,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                 // CloseEngine first.
                 StartingFlag = true;
                 // Reported as zero until the first parsed frame says otherwise.
-                Status = WeightStatusEnum.zero;
+                Status = WeightStatusEnum.待称重;
 
                 // Loaded only on the first start. CloseEngine does not clear it, so later config
                 // edits to the device parameters are not picked up by a restart.
@@ -234,7 +234,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                 int dbgRate = 1000;
                 switch (steelyardParam.Name)
                 {
-                    case SteelyardBrandEnum.ps1x:
+                    case SteelyardBrandEnum.顶尖PS1X:
                         serialPort = new SerialPortExtension();
                         // Removing before adding keeps one subscription even if the same handler
                         // was attached before.
@@ -265,14 +265,14 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                             LogUtil.Info("打开顶尖PS1X端口失败");
                         }
                         break;
-                    case SteelyardBrandEnum.cas_PingZheng:
-                    case SteelyardBrandEnum.cas_PRPlus:
+                    case SteelyardBrandEnum.凯士PRPLUS216:
+                    case SteelyardBrandEnum.凯士PRPLUS404:
                         serialPort = new SerialPortExtension();
                         serialPort.ReceiveDataEvent -= CasReceiveDataEvent;
                         serialPort.ReceiveDataEvent += CasReceiveDataEvent;
                         // Both CAS models share one handler. The reader is chosen by model, and
                         // CasReceiveDataEvent later tells the two frame lengths apart by Name.
-                        result = serialPort.Open(steelyardParam.Port, steelyardParam.Baud.ToString(), "8", "1", "0", "None", steelyardParam.Name == SteelyardBrandEnum.cas_PingZheng ? SteelyardReadUtil.CasPRPLUS404Reader : SteelyardReadUtil.CasPRPLUS216Reader);
+                        result = serialPort.Open(steelyardParam.Port, steelyardParam.Baud.ToString(), "8", "1", "0", "None", steelyardParam.Name == SteelyardBrandEnum.凯士PRPLUS216 ? SteelyardReadUtil.CasPRPLUS404Reader : SteelyardReadUtil.CasPRPLUS216Reader);
                         // CAS models get no timer. They push weight themselves, so no silence
                         // timeout applies to them.
                         if (result)
@@ -286,7 +286,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                         }
                         break;
 
-                    case SteelyardBrandEnum.pby:
+                    case SteelyardBrandEnum.顶尖PBX:
                         serialPort = new SerialPortExtension();
                         serialPort.ReceiveDataEvent -= PBXReceiveDataEvent;
                         serialPort.ReceiveDataEvent += PBXReceiveDataEvent;
@@ -311,8 +311,8 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                             LogUtil.Info("打开顶尖PBX一秤主动发端口失败");
                         }
                         break;
-                    case SteelyardBrandEnum.pbxz:
-                    case SteelyardBrandEnum.yt:
+                    case SteelyardBrandEnum.顶尖PBX一秤主动发:
+                    case SteelyardBrandEnum.映拓:
                         serialPort = new SerialPortExtension();
                         serialPort.ReceiveDataEvent -= PBXReceiveDataEvent;
                         serialPort.ReceiveDataEvent += PBXReceiveDataEvent;
@@ -337,7 +337,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                             LogUtil.Info("打开顶尖PBX端口失败");
                         }
                         break;
-                    case SteelyardBrandEnum.dhAcs:
+                    case SteelyardBrandEnum.大华ACS:
                         serialPort = new SerialPortExtension();
                         serialPort.ReceiveDataEvent -= DHACSReceiveDataEvent;
                         serialPort.ReceiveDataEvent += DHACSReceiveDataEvent;
@@ -385,7 +385,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                             LogUtil.Info("打开大华ACS-A系列端口失败");
                         }
                         break;
-                    case SteelyardBrandEnum.dhDb:
+                    case SteelyardBrandEnum.大华地磅:
                         serialPort = new SerialPortExtension();
                         serialPort.ReceiveDataEvent -= DHDBReceiveDataEvent;
                         serialPort.ReceiveDataEvent += DHDBReceiveDataEvent;
@@ -407,7 +407,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                             LogUtil.Info("打开大华ACS-A系列端口失败");
                         }
                         break;
-                    case SteelyardBrandEnum.dhAcs_30_Ab:
+                    case SteelyardBrandEnum.大华ACS一30Ab:
                         serialPort = new SerialPortExtension();
                         serialPort.ReceiveDataEvent -= DHACS30AbReceiveDataEvent;
                         serialPort.ReceiveDataEvent += DHACS30AbReceiveDataEvent;
@@ -429,7 +429,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                             LogUtil.Info("打开大华ACS一30Ab系列端口失败");
                         }
                         break;
-                    case SteelyardBrandEnum.dhTcs_Ab:
+                    case SteelyardBrandEnum.大华TCS一300Ab:
                         serialPort = new SerialPortExtension();
                         serialPort.ReceiveDataEvent -= DHTCS300AbReceiveDataEvent;
                         serialPort.ReceiveDataEvent += DHTCS300AbReceiveDataEvent;
@@ -451,7 +451,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                             LogUtil.Info("打开大华TCS一300Ab系列端口失败");
                         }
                         break;
-                    case SteelyardBrandEnum.adsp:
+                    case SteelyardBrandEnum.耐克斯ADSP:
                         serialPort = new SerialPortExtension();
                         serialPort.ReceiveDataEvent -= ADSPReceiveDataEvent;
                         serialPort.ReceiveDataEvent += ADSPReceiveDataEvent;
@@ -501,7 +501,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                             LogUtil.Info("打开映拓端口失败");
                         }
                         break;
-                    case SteelyardBrandEnum.jiyutcs:
+                    case SteelyardBrandEnum.建宇tcs一15:
                         serialPort = new SerialPortExtension();
                         serialPort.ReceiveDataEvent -= JYTCSReceiveDataEvent;
                         serialPort.ReceiveDataEvent += JYTCSReceiveDataEvent;
@@ -523,7 +523,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                             LogUtil.Info("打开建宇tcs一15系列端口失败");
                         }
                         break;
-                    case SteelyardBrandEnum.dbg:
+                    case SteelyardBrandEnum.迪宝G系列:
                         serialPort = new SerialPortExtension();
                         serialPort.ReceiveDataEvent -= DBACSGReceiveDataEvent;
                         serialPort.ReceiveDataEvent += DBACSGReceiveDataEvent;
@@ -578,7 +578,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                 // closing. Adding a model means adding it in both places.
                 switch (steelyardParam.Name)
                 {
-                    case SteelyardBrandEnum.ps1x:
+                    case SteelyardBrandEnum.顶尖PS1X:
                         if (this.timer != null)
                         {
                             this.timer?.Stop();
@@ -591,8 +591,8 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                             this.serialPort = null;
                         }
                         break;
-                    case SteelyardBrandEnum.cas_PingZheng:
-                    case SteelyardBrandEnum.cas_PRPlus:
+                    case SteelyardBrandEnum.凯士PRPLUS216:
+                    case SteelyardBrandEnum.凯士PRPLUS404:
                         // CAS models had no timer, so only the port is closed.
                         if (this.serialPort != null)
                         {
@@ -601,8 +601,8 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                             this.serialPort = null;
                         }
                         break;
-                    case SteelyardBrandEnum.pbxz:
-                    case SteelyardBrandEnum.yt:
+                    case SteelyardBrandEnum.顶尖PBX一秤主动发:
+                    case SteelyardBrandEnum.映拓:
                         {
                             if (this.timer != null)
                             {
@@ -618,7 +618,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                             }
                         }
                         break;
-                    case SteelyardBrandEnum.pby:
+                    case SteelyardBrandEnum.顶尖PBX:
                     // ytxy was subscribed with YTReceiveDataEvent but is closed here together with
                     // pby, removing PBXReceiveDataEvent.
                     case SteelyardBrandEnum.ytxy:
@@ -637,7 +637,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                             }
                         }
                         break;
-                    case SteelyardBrandEnum.dhDb:
+                    case SteelyardBrandEnum.大华地磅:
                         if (this.timer != null)
                         {
                             this.timer?.Stop();
@@ -651,7 +651,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                             this.serialPort = null;
                         }
                         break;
-                    case SteelyardBrandEnum.dhAcs:
+                    case SteelyardBrandEnum.大华ACS:
                         if (this.timer != null)
                         {
                             this.timer?.Stop();
@@ -665,7 +665,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                             this.serialPort = null;
                         }
                         break;
-                    case SteelyardBrandEnum.dhAcs_30_Ab:
+                    case SteelyardBrandEnum.大华ACS一30Ab:
                         if (this.timer != null)
                         {
                             this.timer?.Stop();
@@ -679,7 +679,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                             this.serialPort = null;
                         }
                         break;
-                    case SteelyardBrandEnum.dhTcs_Ab:
+                    case SteelyardBrandEnum.大华TCS一300Ab:
                         if (this.timer != null)
                         {
                             this.timer?.Stop();
@@ -707,7 +707,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                             this.serialPort = null;
                         }
                         break;
-                    case SteelyardBrandEnum.jiyutcs:
+                    case SteelyardBrandEnum.建宇tcs一15:
                         if (this.timer != null)
                         {
                             this.timer?.Stop();
@@ -721,7 +721,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                             this.serialPort = null;
                         }
                         break;
-                    case SteelyardBrandEnum.dbg:
+                    case SteelyardBrandEnum.迪宝G系列:
                         if (this.timer != null)
                         {
                             this.timer?.Stop();
@@ -735,7 +735,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                             this.serialPort = null;
                         }
                         break;
-                    case SteelyardBrandEnum.adsp:
+                    case SteelyardBrandEnum.耐克斯ADSP:
                         if (this.timer != null)
                         {
                             this.timer?.Stop();
@@ -787,7 +787,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                 // incoming bytes.
                 switch (steelyardParam.Name)
                 {
-                    case SteelyardBrandEnum.ps1x:
+                    case SteelyardBrandEnum.顶尖PS1X:
                         if (serialPort != null)
                         {
                             serialPort.Send(new byte[] { 0x05 });
@@ -808,7 +808,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                             ps1xQueryTimes++;
                         }
                         break;
-                    case SteelyardBrandEnum.adsp:
+                    case SteelyardBrandEnum.耐克斯ADSP:
                         if (serialPort != null)
                         {
                             //主动发16进制的 13
@@ -823,8 +823,8 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                             ps1xQueryTimes++;
                         }
                         break;
-                    case SteelyardBrandEnum.pbxz:
-                    case SteelyardBrandEnum.yt:
+                    case SteelyardBrandEnum.顶尖PBX一秤主动发:
+                    case SteelyardBrandEnum.映拓:
                         {
                             if (serialPort != null)
                             {
@@ -843,7 +843,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                         }
                         break;
 
-                    case SteelyardBrandEnum.dbg:
+                    case SteelyardBrandEnum.迪宝G系列:
                         {
                             if (serialPort != null)
                             {
@@ -860,7 +860,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                             }
                         }
                         break;
-                    case SteelyardBrandEnum.pby:
+                    case SteelyardBrandEnum.顶尖PBX:
                         {
                             // pby sends nothing on a tick. The scale pushes frames itself, so the
                             // tick only measures how long it has been silent.
@@ -874,7 +874,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                             ps1xQueryTimes++;
                         }
                         break;
-                    case SteelyardBrandEnum.dhAcs:
+                    case SteelyardBrandEnum.大华ACS:
                         {
                             if (serialPort != null)
                             {
@@ -894,7 +894,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                     case SteelyardBrandEnum.dhAcs_30_A:
                     // Both models push frames, so they share the silence-only branch and its log
                     // text.
-                    case SteelyardBrandEnum.jiyutcs:
+                    case SteelyardBrandEnum.建宇tcs一15:
                         {
                             if (ps1xQueryTimes >= ps1xMaxErrorTimes)
                             {
@@ -906,7 +906,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                             ps1xQueryTimes++;
                         }
                         break;
-                    case SteelyardBrandEnum.dhDb:
+                    case SteelyardBrandEnum.大华地磅:
                         {
                             if (ps1xQueryTimes >= ps1xMaxErrorTimes)
                             {
@@ -918,7 +918,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                             ps1xQueryTimes++;
                         }
                         break;
-                    case SteelyardBrandEnum.dhAcs_30_Ab:
+                    case SteelyardBrandEnum.大华ACS一30Ab:
                         {
                             if (ps1xQueryTimes >= ps1xMaxErrorTimes)
                             {
@@ -931,7 +931,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                         }
                         break;
 
-                    case SteelyardBrandEnum.dhTcs_Ab:
+                    case SteelyardBrandEnum.大华TCS一300Ab:
                         {
                             if (ps1xQueryTimes >= ps1xMaxErrorTimes)
                             {
@@ -1133,7 +1133,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                     {
                         if (netWeight == 0.000m)
                         {
-                            Status = WeightStatusEnum.zero;
+                            Status = WeightStatusEnum.待称重;
                             flag = false;
                         }
                     }
@@ -1434,7 +1434,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
 
                 if (weight == 0.000M)
                 {
-                    Status = WeightStatusEnum.zero;
+                    Status = WeightStatusEnum.待称重;
                 }
                 else if (weight < 0.000M)
                 {
@@ -1508,7 +1508,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
 
                 if (weight == 0.000M)
                 {
-                    Status = WeightStatusEnum.zero;
+                    Status = WeightStatusEnum.待称重;
                 }
                 else if (weight < 0.000M)
                 {
@@ -1588,7 +1588,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
 
                 if (weight == 0.000M)
                 {
-                    Status = WeightStatusEnum.zero;
+                    Status = WeightStatusEnum.待称重;
                 }
                 else if (weight < 0.000M)
                 {
@@ -1626,7 +1626,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                 Console.WriteLine("weight=======>" + weightString);
                 if (weight == 0.000M)
                 {
-                    Status = WeightStatusEnum.zero;
+                    Status = WeightStatusEnum.待称重;
                 }
                 else if (weight < 0.000M)
                 {
@@ -1725,7 +1725,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
 
                 if (weight == 0.000M)
                 {
-                    Status = WeightStatusEnum.zero;
+                    Status = WeightStatusEnum.待称重;
                 }
                 else if (weight < 0.000M)
                 {
@@ -1801,7 +1801,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
 
                 if (weight == 0.000M)
                 {
-                    Status = WeightStatusEnum.zero;
+                    Status = WeightStatusEnum.待称重;
                 }
                 else if (weight < 0.000M)
                 {
@@ -1875,7 +1875,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
 
                 if (weight == 0.000M)
                 {
-                    Status = WeightStatusEnum.zero;
+                    Status = WeightStatusEnum.待称重;
                 }
                 else if (weight < 0.000M)
                 {
@@ -2019,7 +2019,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
 
                     if (newResult == 0.000M)
                     {
-                        Status = WeightStatusEnum.zero;
+                        Status = WeightStatusEnum.待称重;
                     }
                     else if (newResult < 0.000M)
                     {
@@ -2320,7 +2320,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
 
                 if (newResult == 0.000M)
                 {
-                    Status = WeightStatusEnum.zero;
+                    Status = WeightStatusEnum.待称重;
                 }
                 else if (newResult < 0.000M)
                 {
@@ -2488,11 +2488,11 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                 serialBytes = serialBytes.Concat(recvData).ToArray();
             }
 
-            // Parsed only when the buffer length matches exactly: 25 bytes for cas_PingZheng, 7
-            // for cas_PRPlus. A longer buffer waits for the next 0x0A 0x0D chunk.
+            // Parsed only when the buffer length matches exactly: 25 bytes for 凯士PRPLUS216, 7
+            // for 凯士PRPLUS404. A longer buffer waits for the next 0x0A 0x0D chunk.
             switch (steelyardParam.Name)
             {
-                case SteelyardBrandEnum.cas_PingZheng:
+                case SteelyardBrandEnum.凯士PRPLUS216:
                     {
 
                         if (serialBytes.Length != 25)
@@ -2503,7 +2503,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
 
                     }
                     break;
-                case SteelyardBrandEnum.cas_PRPlus:
+                case SteelyardBrandEnum.凯士PRPLUS404:
                     {
                         if (serialBytes.Length != 7)
                         {
@@ -2531,7 +2531,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                 weight = Math.Round(weight / 1000, 3);
                 if (weight == 0.000M)
                 {
-                    Status = WeightStatusEnum.zero;
+                    Status = WeightStatusEnum.待称重;
                 }
                 else if (weight < 0.000M)
                 {
@@ -2561,7 +2561,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                 decimal weight = weightString.ToDecimal();
                 if (weight == 0.000M)
                 {
-                    Status = WeightStatusEnum.zero;
+                    Status = WeightStatusEnum.待称重;
                 }
                 else if (weight < 0.000M)
                 {
@@ -2698,7 +2698,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
 
                         if (newResult == 0.000M)
                         {
-                            Status = WeightStatusEnum.zero;
+                            Status = WeightStatusEnum.待称重;
                         }
                         else if (newResult < 0.000M)
                         {
@@ -2891,7 +2891,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                 {
                     switch (steelyardParam.Name)
                     {
-                        case SteelyardBrandEnum.ps1x:
+                        case SteelyardBrandEnum.顶尖PS1X:
                             // The poll timer is stopped so that queries do not interleave with the
                             // command bytes, and restarted afterwards. The timer is only created
                             // by StartEngine, so it must have run for this model.
@@ -2899,31 +2899,31 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                             _clearZeroResult = ClearZeroPs1x();
                             timer.Start();
                             break;
-                        case SteelyardBrandEnum.adsp:
+                        case SteelyardBrandEnum.耐克斯ADSP:
                             timer.Stop();
                             // The ADSP result is not assigned here. The field only turns true if
                             // the reply was parsed in the meantime.
                             ClearZeroADSP();
                             timer.Start();
                             break;
-                        case SteelyardBrandEnum.pby:
-                        case SteelyardBrandEnum.pbxz:
-                        case SteelyardBrandEnum.yt:
+                        case SteelyardBrandEnum.顶尖PBX:
+                        case SteelyardBrandEnum.顶尖PBX一秤主动发:
+                        case SteelyardBrandEnum.映拓:
                             timer.Stop();
                             // The PBX result is left to the reply handler too, so the return value
                             // reflects whatever reply arrived during the sends.
                             ClearZeroPBX();
                             timer.Start();
                             break;
-                        case SteelyardBrandEnum.dhAcs:
+                        case SteelyardBrandEnum.大华ACS:
                             // These models get no zero command and always report false.
                             _clearZeroResult = false;
                             break;
-                        case SteelyardBrandEnum.dhAcs_30_Ab:
-                        case SteelyardBrandEnum.dhDb:
-                        case SteelyardBrandEnum.dhTcs_Ab:
-                        case SteelyardBrandEnum.dbg:
-                        case SteelyardBrandEnum.jiyutcs:
+                        case SteelyardBrandEnum.大华ACS一30Ab:
+                        case SteelyardBrandEnum.大华地磅:
+                        case SteelyardBrandEnum.大华TCS一300Ab:
+                        case SteelyardBrandEnum.迪宝G系列:
+                        case SteelyardBrandEnum.建宇tcs一15:
                             _clearZeroResult = false;
                             break;
                         case SteelyardBrandEnum.ytxy:
@@ -2964,34 +2964,34 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                 {
                     switch (steelyardParam.Name)
                     {
-                        case SteelyardBrandEnum.ps1x:
+                        case SteelyardBrandEnum.顶尖PS1X:
                             // Same timer pause as ClearZero, for the same reason.
                             timer.Stop();
                             _peelSkinResult = PeelSkinPs1x();
                             timer.Start();
                             break;
-                        case SteelyardBrandEnum.adsp:
+                        case SteelyardBrandEnum.耐克斯ADSP:
                             timer.Stop();
                             _peelSkinResult = PeelSkinADSP();
                             timer.Start();
                             break;
-                        case SteelyardBrandEnum.pby:
-                        case SteelyardBrandEnum.pbxz:
-                        case SteelyardBrandEnum.yt:
+                        case SteelyardBrandEnum.顶尖PBX:
+                        case SteelyardBrandEnum.顶尖PBX一秤主动发:
+                        case SteelyardBrandEnum.映拓:
                             timer.Stop();
                             _peelSkinResult = PeelSkinPBX();
                             timer.Start();
                             break;
-                        case SteelyardBrandEnum.dhAcs:
+                        case SteelyardBrandEnum.大华ACS:
                             // No tare command is sent for these models. The result is always
                             // false.
                             _peelSkinResult = false;
                             break;
-                        case SteelyardBrandEnum.dhAcs_30_Ab:
-                        case SteelyardBrandEnum.dhDb:
-                        case SteelyardBrandEnum.dhTcs_Ab:
-                        case SteelyardBrandEnum.dbg:
-                        case SteelyardBrandEnum.jiyutcs:
+                        case SteelyardBrandEnum.大华ACS一30Ab:
+                        case SteelyardBrandEnum.大华地磅:
+                        case SteelyardBrandEnum.大华TCS一300Ab:
+                        case SteelyardBrandEnum.迪宝G系列:
+                        case SteelyardBrandEnum.建宇tcs一15:
                             _peelSkinResult = false;
                             break;
                         case SteelyardBrandEnum.ytxy:

@@ -234,7 +234,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 }
                 // On a return line the quantity can be negative, which makes the derived unit
                 // price negative. It is flipped back so the price passed on is always positive.
-                if(orderItem.CashierAction == CashierAction.Return && discountedValue < 0)
+                if(orderItem.CashierAction == CashierAction.退货 && discountedValue < 0)
                 {
                     discountedValue *= -1;
                 }

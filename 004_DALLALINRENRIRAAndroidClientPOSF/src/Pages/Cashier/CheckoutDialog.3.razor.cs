@@ -61,7 +61,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             {
                 // Package component rows are excluded so a package is counted once, not once per
                 // component.
-                if (item.RowType != OrderRowType.PackageItem)
+                if (item.RowType != OrderRowType.捆绑明)
                 {
                     totalNumber += item.Quantity;
                 }
@@ -527,7 +527,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             orderItem.DiscountAmount = orderItem.DiscountAmount;
 
             // Package component rows never show a discount of their own.
-            if (orderItem.RowType == OrderRowType.PackageItem)
+            if (orderItem.RowType == OrderRowType.捆绑明)
             {
                 orderItem.DiscountAmount = decimal.Zero;
             }
@@ -539,7 +539,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             // quantity 3 gives 3.33. A zero quantity makes the decimal division throw.
             decimal promotionPrice = OrderBusiness.ToRound(addAmount / newItem.Quantity, 2);
 
-            var newPromotionItem = PromotionBusiness.NewPromotion(newItem, PromotionType.Plan);
+            var newPromotionItem = PromotionBusiness.NewPromotion(newItem, PromotionType.线上促销);
             newItem.Promotions.Add(newPromotionItem);
 
             newPromotionItem.Enabled = true;
@@ -631,7 +631,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                 {
                                     // Only sales and member-right rows carry the gift quantity.
                                     // Every generated row is still recalculated and appended.
-                                    if (l.RowType == OrderRowType.SalesItem || l.RowType == OrderRowType.MemberRightItem)
+                                    if (l.RowType == OrderRowType.普通 || l.RowType == OrderRowType.MemberRightItem)
                                     {
                                         l.GiftQuantity = giftNum;
                                         l.GiftReason = "买满多少个商品送低价商品";
@@ -682,7 +682,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                     }
                                     foreach (var m in newResult.Item3)
                                     {
-                                        if (m.RowType == OrderRowType.SalesItem || m.RowType == OrderRowType.MemberRightItem)
+                                        if (m.RowType == OrderRowType.普通 || m.RowType == OrderRowType.MemberRightItem)
                                         {
                                             m.GiftQuantity = leftQuick;
                                             m.GiftReason = "买满多少个商品送低价商品";

@@ -184,7 +184,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 
                                 if (orderObject == null)
                                     return;
-                                if (orderObject.OrderStatus != OrderStatus.Pending)
+                                if (orderObject.OrderStatus != OrderStatus.等待付款)
                                 {
                                     await AlertDialog.ShowErrorMessage("订单状态非法，不能进行付款");
                                     return;
@@ -238,7 +238,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                 {
                                     // Practice mode and CancelSell skip the online code payment
                                     // and fall through to the checks below.
-                                    if (BusinessConsts.CashierMenuItemMode != CashierMenuItemModeEnum.Practice && orderObject.CashierAction != CashierAction.CancelSell)
+                                    if (BusinessConsts.CashierMenuItemMode != CashierMenuItemModeEnum.练习模式 && orderObject.CashierAction != CashierAction.CancelSell)
                                     {
                                         amountText = "0.00";
                                         //重新计算金额
@@ -285,7 +285,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                 }
 
                                 //练习模式直接就return 保存订单
-                                if (BusinessConsts.CashierMenuItemMode == CashierMenuItemModeEnum.Practice)
+                                if (BusinessConsts.CashierMenuItemMode == CashierMenuItemModeEnum.练习模式)
                                 {
                                     await DoCheckOut();
                                     LogUtil.Info("练习模式下订单" + orderObject.TradeNo + "不执行实际扣款！");
@@ -298,7 +298,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 
 
                                 //如果有卡券优惠转会员储值就需要刷储值核销扣减券码
-                                bool existsTryPlayCoupon = orderObject.Promotions.Exists(x => x.PromotionType == PromotionType.Coupon && !string.IsNullOrEmpty(x.CouponId));
+                                bool existsTryPlayCoupon = orderObject.Promotions.Exists(x => x.PromotionType == PromotionType.优惠券 && !string.IsNullOrEmpty(x.CouponId));
 
                                 LastPayTickCount = Environment.TickCount;
 
@@ -471,7 +471,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     return;
                 }
 
-                if (BusinessConsts.CashierMenuItemMode == CashierMenuItemModeEnum.Practice)
+                if (BusinessConsts.CashierMenuItemMode == CashierMenuItemModeEnum.练习模式)
                 {
                     await AlertDialog.ShowErrorMessage("当前为练习模式！");
                     LogUtil.Info("练习模式下不执行会员充值！");
@@ -587,7 +587,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                                     // Only barcode rows get the chosen quantity and the
                                                     // gift pricing. Every generated row is still
                                                     // calculated and added to the order.
-                                                    if (item.RowType == OrderRowType.Barcode || item.RowType == OrderRowType.SingleBarcode)
+                                                    if (item.RowType == OrderRowType.普通 || item.RowType == OrderRowType.普通)
                                                     {
                                                         item.Quantity = promotionGiftProduct.Quantity;
                                                         switch (promotionOrder.PromotionPlan)
@@ -818,7 +818,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 if (_orderObject != null)
                 {
                     // When an order arrives already finished, this dialog closes.
-                    if (_orderObject.OrderStatus == OrderStatus.Finished)
+                    if (_orderObject.OrderStatus == OrderStatus.已完成)
                         await OnCancel();
                 }
 

@@ -43,7 +43,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         await AlertDialog.ShowErrorMessage("支付金额必须大于零"); return false;
                     }
                 }
-                if (orderObject.CashierAction == CashierAction.RETURN)
+                if (orderObject.CashierAction == CashierAction.退货)
                 {
                     // Returns accept only cash and stored-value card refunds; every other mode
                     // stops here.
@@ -55,7 +55,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 LogUtil.Info("支付操作，方式<" + mode.No + ">" + mode.Name);
                 if (mode.No == "01" || mode.No == "02")
                 {
-                    if (orderObject.CashierAction == CashierAction.RETURN)
+                    if (orderObject.CashierAction == CashierAction.退货)
                     {
                         //现金找零不能大于100
                         if (!BusinessDataCache.Cache.GlobalConfigBoolValue("checkout_allow_change_amount_gt_100", false) && mode.No == "01" && (inputAmount + unReceivedAmount) >= 100)
@@ -568,7 +568,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             orderPay.Amount = cpToAmt; //订单金额
             orderPay.InputAmount = cpToAmt;//输入金额
                                            /*销售、退货时，支付金额一致*/
-            if (orderObject.CashierAction == CashierAction.RETURN)
+            if (orderObject.CashierAction == CashierAction.退货)
             {
                 // PaidAmount is set from ChangeAmount before ChangeAmount is zeroed below, so on a
                 // new OrderPay it reads the type's default value at this point. Moving the zeroing
@@ -638,7 +638,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
         /// <returns></returns>
         private bool AddPayType(PayMode? mode, decimal amount)
         {
-            if (orderObject.CashierAction == CashierAction.RETURN)
+            if (orderObject.CashierAction == CashierAction.退货)
             {
                 amount = 0 - amount;
             }
@@ -716,7 +716,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     CalculateOrderPays();
                     orderPay.ChangeAmount = orderObject.ChangeAmount;//优惠找零
                                                                      //重新设置相关付款项的值
-                    if (orderObject.CashierAction == CashierAction.RETURN)
+                    if (orderObject.CashierAction == CashierAction.退货)
                     {
                         orderPay.PaidAmount = orderPay.InputAmount + orderPay.ChangeAmount;//订单支付
                     }

@@ -394,7 +394,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
         private async Task<bool> BeforeAddPayType()
         {
             //检测订单对象的真确性
-            if (orderObject.OrderStatus != OrderStatus.Init)
+            if (orderObject.OrderStatus != OrderStatus.等待付款)
             {
                 // Payments may only be added while the order is still in its initial state.
                 await AlertDialog.ShowErrorMessage("订单状态非法，不能进行付款");
@@ -470,10 +470,10 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             else
             {
                 //移除所有的折扣
-                orderObject.Promotions.RemoveAll(x => x.PromotionType == PromotionType.AllDiscount);
+                orderObject.Promotions.RemoveAll(x => x.PromotionType == PromotionType.优惠券);
                 // Item-level copies of the discount coupons are removed too, so item prices and
                 // the order total stay in step (a whole-order discount stays).
-                orderObject.Items.ForEach(x => x.Promotions.RemoveAll(y => y.PromotionType == PromotionType.AllDiscount));
+                orderObject.Items.ForEach(x => x.Promotions.RemoveAll(y => y.PromotionType == PromotionType.优惠券));
                 await UpdateGridAllRow();
             }
         }

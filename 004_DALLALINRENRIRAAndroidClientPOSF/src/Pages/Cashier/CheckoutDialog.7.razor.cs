@@ -69,13 +69,13 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                     case PromotionType.整单折扣:
                                         isdel = AllowFullPromotionForDiscount == "1";
                                         break;
-                                    case PromotionType.商品折扣:
+                                    case PromotionType.单品折扣:
                                         isdel = AllowFullPromotionForBargin == "1";
                                         break;
-                                    case PromotionType.会员折扣:
+                                    case PromotionType.会员等级优惠:
                                         isdel = AllowFullPromotionForVip == "1" || AllowFullPromotionForMember == "1";
                                         break;
-                                    case PromotionType.优惠方案:
+                                    case PromotionType.线上促销:
                                         isdel = AllowFullPromotionForPromotion == "1";
                                         break;
                                     default:
@@ -323,7 +323,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     await AddDefaultZeroPay();
                 }
                 // Cancelled orders skip small-change settlement.
-                if (orderObject.OrderStatus != OrderStatus.Cancelled)
+                if (orderObject.OrderStatus != OrderStatus.已取消)
                 {
                     await CheckoutBySmallChange();
                 }
@@ -352,7 +352,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     // negative remainder.
                     unReceivedAmount = receivableAmount > received ? receivableAmount - received : 0.00M;
 
-                    if (orderObject.CashierAction == CashierAction.Return)
+                    if (orderObject.CashierAction == CashierAction.退货)
                     {
                         // For returns and for exchanges with a negative receivable, the remainder
                         // is flipped negative to indicate money owed to the customer.

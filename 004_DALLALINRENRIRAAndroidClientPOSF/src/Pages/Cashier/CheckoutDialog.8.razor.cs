@@ -112,7 +112,7 @@ public partial class CheckoutDialog : BaseDialog<DialogResult>, IDisposable
                     var smallPrices = remainMoney.ToString().Split('.');
                     // Returns, and exchanges whose receivable is negative, flip the sign, so any
                     // balance of zero or more then counts as enough.
-                    if (this.orderObject.CashierAction == CashierAction.Return)
+                    if (this.orderObject.CashierAction == CashierAction.退货)
                     {
                         remainMoney = 0 - remainMoney;
                     }

@@ -63,9 +63,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             }
             #endregion
 
-            // The adjustment is recorded as a UserAdjust promotion copying the source promotion's
+            // The adjustment is recorded as a 单品议价 promotion copying the source promotion's
             // identity, schedule and scope.
-            PromotionOrder pm = PromotionBusiness.NewPromotion(orderObject.orderObject, PromotionType.UserAdjust);
+            PromotionOrder pm = PromotionBusiness.NewPromotion(orderObject.orderObject, PromotionType.单品议价);
             pm.OnlineFlag = 1;
             pm.Reason = pro.Reason;
             pm.Enabled = true;

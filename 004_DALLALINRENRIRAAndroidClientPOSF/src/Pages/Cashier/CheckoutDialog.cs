@@ -311,7 +311,7 @@ public partial class CheckoutDialog : BaseDialog<DialogResult>, IDisposable
             //挂单
             case ModuleKeyCode.OrderSuspend:
                 //练习模式下禁止挂单
-                if (BusinessConsts.CashierMenuItemMode == CashierMenuItemModeEnum.Trainning)
+                if (BusinessConsts.CashierMenuItemMode == CashierMenuItemModeEnum.练习模式)
                 {
                     await AlertDialog.ShowErrorMessage("练习模式不能使用此功能！");
                     break;
@@ -350,7 +350,7 @@ public partial class CheckoutDialog : BaseDialog<DialogResult>, IDisposable
                             foreach (var item in orderObject.Items)
                             {
                                 // A single coupon-promoted item is enough to block the bargain.
-                                if (item.Promotions.Exists(x => x.PromotionType == PromotionType.CouponPromotion))
+                                if (item.Promotions.Exists(x => x.PromotionType == PromotionType.优惠券))
                                 {
                                     isGo = false;
                                     await AlertDialog.ShowErrorMessage("当前订单中包含促销商品,不允许做整单议价");
@@ -396,7 +396,7 @@ public partial class CheckoutDialog : BaseDialog<DialogResult>, IDisposable
                         {
                             foreach (var item in orderObject.Items)
                             {
-                                if (item.Promotions.Exists(x => x.PromotionType == PromotionType.CouponPromotion))
+                                if (item.Promotions.Exists(x => x.PromotionType == PromotionType.优惠券))
                                 {
                                     coupons.Add(item);
                                 }
@@ -496,12 +496,12 @@ public partial class CheckoutDialog : BaseDialog<DialogResult>, IDisposable
                                         // Delete removes the order-level discount and its per-item
                                         // copies together, so no item keeps a discount the order
                                         // no longer has.
-                                        if (orderObject.Promotions.Exists(x => x.PromotionType == PromotionType.CouponDiscount))
+                                        if (orderObject.Promotions.Exists(x => x.PromotionType == PromotionType.整单折扣))
                                         {
-                                            orderObject.Promotions.RemoveAll(x => x.PromotionType == PromotionType.CouponDiscount);
+                                            orderObject.Promotions.RemoveAll(x => x.PromotionType == PromotionType.整单折扣);
                                             orderObject.Items.ForEach(x =>
                                             {
-                                                x.Promotions.RemoveAll(y => y.PromotionType == PromotionType.CouponDiscount);
+                                                x.Promotions.RemoveAll(y => y.PromotionType == PromotionType.整单折扣);
                                             });
 
                                             await UpdateGridAllRow();
@@ -523,19 +523,19 @@ public partial class CheckoutDialog : BaseDialog<DialogResult>, IDisposable
                                     PromotionOrder? currPromotion = null;
                                     if (orderObject.Promotions != null)
                                     {
-                                        if (orderObject.Promotions.Exists(x => x.PromotionType == PromotionType.CouponDiscount))
+                                        if (orderObject.Promotions.Exists(x => x.PromotionType == PromotionType.整单折扣))
                                         {
-                                            currPromotion = orderObject.Promotions.Find(x => x.PromotionType == PromotionType.CouponDiscount);
+                                            currPromotion = orderObject.Promotions.Find(x => x.PromotionType == PromotionType.整单折扣);
                                         }
                                         else
                                         {
-                                            currPromotion = PromotionBusiness.NewPromotion(orderObject, PromotionType.CouponDiscount);
+                                            currPromotion = PromotionBusiness.NewPromotion(orderObject, PromotionType.整单折扣);
                                             orderObject.Promotions.Add(currPromotion);
                                         }
                                     }
                                     else
                                     {
-                                        currPromotion = PromotionBusiness.NewPromotion(orderObject, PromotionType.CouponDiscount);
+                                        currPromotion = PromotionBusiness.NewPromotion(orderObject, PromotionType.整单折扣);
                                         orderObject.Promotions.Add(currPromotion);
                                     }
 
@@ -626,12 +626,12 @@ public partial class CheckoutDialog : BaseDialog<DialogResult>, IDisposable
                                     {
                                         // Delete clears the bargain at both the order and the item
                                         // level, mirroring the discount dialog.
-                                        if (orderObject.Promotions.Exists(x => x.PromotionType == PromotionType.Bargain))
+                                        if (orderObject.Promotions.Exists(x => x.PromotionType == PromotionType.单品议价))
                                         {
-                                            orderObject.Promotions.RemoveAll(x => x.PromotionType == PromotionType.Bargain);
+                                            orderObject.Promotions.RemoveAll(x => x.PromotionType == PromotionType.单品议价);
                                             orderObject.Items.ForEach(x =>
                                             {
-                                                x.Promotions.RemoveAll(y => y.PromotionType == PromotionType.Bargain);
+                                                x.Promotions.RemoveAll(y => y.PromotionType == PromotionType.单品议价);
                                             });
 
                                             await UpdateGridAllRow();
@@ -654,19 +654,19 @@ public partial class CheckoutDialog : BaseDialog<DialogResult>, IDisposable
                                     {
                                         // At most one bargain promotion per order; repeated
                                         // bargains overwrite it.
-                                        if (orderObject.Promotions.Exists(x => x.PromotionType == PromotionType.Bargain))
+                                        if (orderObject.Promotions.Exists(x => x.PromotionType == PromotionType.单品议价))
                                         {
-                                            currPromotion = orderObject.Promotions.Find(x => x.PromotionType == PromotionType.Bargain);
+                                            currPromotion = orderObject.Promotions.Find(x => x.PromotionType == PromotionType.单品议价);
                                         }
                                         else
                                         {
-                                            currPromotion = PromotionBusiness.NewPromotion(orderObject, PromotionType.Bargain);
+                                            currPromotion = PromotionBusiness.NewPromotion(orderObject, PromotionType.单品议价);
                                             orderObject.Promotions.Add(currPromotion);
                                         }
                                     }
                                     else
                                     {
-                                        currPromotion = PromotionBusiness.NewPromotion(orderObject, PromotionType.Bargain);
+                                        currPromotion = PromotionBusiness.NewPromotion(orderObject, PromotionType.单品议价);
                                         orderObject.Promotions.Add(currPromotion);
                                     }
 

@@ -170,7 +170,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
         }
         string discountValue = "";
 
-        PromotionType _source = PromotionType.HYDJ;
+        PromotionType _source = PromotionType.会员等级优惠;
 
         /// <summary>
         /// 启用快捷键

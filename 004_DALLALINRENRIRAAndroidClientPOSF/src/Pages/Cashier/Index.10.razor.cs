@@ -56,7 +56,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         // An order submitted in offline refund mode is marked Bad before
                         // finishing, so it is never Succ and the cash drawer timer below is
                         // skipped for it.
-                        if (orderObject.CashierAction == CashierAction.OfflineRefund)
+                        if (orderObject.CashierAction == CashierAction.退货)
                         {
                             //无单退货
                             orderObject.OrderStatus = OrderStatus.Bad;  //无上笔交易，该操作作为无单退货
@@ -68,7 +68,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         {
                             await RefreshGrid(true);
                             //执行钱箱指令
-                            if (BusinessDataCache.Cache.GlobalConfigBoolValue("checkout_mode_enable", false) && orderObject != null && orderObject.OrderStatus == OrderStatus.Succ)
+                            if (BusinessDataCache.Cache.GlobalConfigBoolValue("checkout_mode_enable", false) && orderObject != null && orderObject.OrderStatus == OrderStatus.已完成)
                             {
                                 int time = BusinessDataCache.Cache.GlobalConfigIntValue("checkout_number_value", 0);
                                 // A setting of 0 fires the drawer timer after 1 ms rather than
@@ -136,14 +136,14 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             {
                 // An order that has already been completed or refunded is replaced before the
                 // refund cause is written, so the cause lands on a fresh order.
-                if (orderObject.OrderStatus == OrderStatus.Succ || orderObject.OrderStatus == OrderStatus.Bad)
+                if (orderObject.OrderStatus == OrderStatus.已完成 || orderObject.OrderStatus == OrderStatus.Bad)
                 {
                     await DestoryOrderObject(true);
                 }
                 // The dialog's KeyCode is used as the refund reason, and it is shown to the
                 // cashier in the prompt below.
                 orderObject.RefundCause = args.KeyCode;
-                orderObject.CashierAction = CashierAction.OfflineRefund;
+                orderObject.CashierAction = CashierAction.退货;
                 BusinessConsts.CashierMenuItemMode = CashierMenuItemModeEnum.CartsMode;
                 await AlertDialog.ShowInfoMessage($"请点单，当前操作为无单退货:{orderObject.RefundCause}");
                 await InvokeAsync(StateHasChanged);

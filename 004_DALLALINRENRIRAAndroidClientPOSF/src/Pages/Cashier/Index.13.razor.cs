@@ -518,7 +518,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             {
                 // Clicking an already selected row clears the selection. A refund row stays
                 // selected instead.
-                if (args.Item.CashierAction == CashierAction.Refund)
+                if (args.Item.CashierAction == CashierAction.退货)
                 {
                     selectedRow = new TableRow(seaOrderItem);
                     selectedOrderItem = seaOrderItem;
@@ -615,7 +615,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             {
                 DiscountInfo = "员工赠送：" + giveawayNum,
                 DiscountMoney = giveawayNum,
-                DiscountType = (int)PromotionType.OrderDisc
+                DiscountType = (int)PromotionType.整单折扣
             });
             await PromotionOrderBack(lotteryOrder);
         }
@@ -681,7 +681,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 EventsManager.MsgEvent.Send("product:change");
                 // Refund lines are left out of the quantity total. A full refund therefore gives
                 // 0, not a negative number.
-                orderObject.Quantity = orderObject.Items.Where(x => x.CashierAction != CashierAction.Refund).Sum(x => x.Quantity);
+                orderObject.Quantity = orderObject.Items.Where(x => x.CashierAction != CashierAction.退货).Sum(x => x.Quantity);
             }
             catch (Exception ex)
             {
@@ -721,7 +721,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         // action and its quantity is negated, so 3 becomes -3. Running this twice
                         // would flip the quantities back to positive.
                         orderObject.RefundCause = model.Value;
-                        orderObject.CashierAction = Model.CashierAction.Refund;
+                        orderObject.CashierAction = Model.CashierAction.退货;
 
                         orderObject.Items?.ForEach(x=> {
                             x.CashierAction = orderObject.CashierAction;
@@ -758,7 +758,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
         private async Task RefundItemSort()
         {
             //退货项目排序布局
-            var refundItems = orderObject.Items.Where(x => x.CashierAction == CashierAction.Refund).Select(x => x).ToList();
+            var refundItems = orderObject.Items.Where(x => x.CashierAction == CashierAction.退货).Select(x => x).ToList();
             if (refundItems.Count > 0)
             {
                 // Refund lines are written back in their original relative order into the slots
@@ -766,7 +766,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 // stops as soon as every refund line has been placed.
                 for (int i = 0; i < orderObject.Items.Count; i++)
                 {
-                    if (orderObject.Items[i].CashierAction == CashierAction.Refund)
+                    if (orderObject.Items[i].CashierAction == CashierAction.退货)
                     {
                         orderObject.Items[i] = refundItems[0];
                         refundItems.RemoveAt(0);
@@ -846,7 +846,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         var newValue = Convert.ToInt32(model.Value);
                         // In refund mode the typed quantity is negated, so 2 becomes -2. A refund
                         // order then stays all negative.
-                        if (orderObject.CashierAction == CashierAction.Refund)
+                        if (orderObject.CashierAction == CashierAction.退货)
                         {
                             newValue = -newValue;
                         }
@@ -910,7 +910,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         var quantity = Convert.ToDecimal(model.Value);
                         // The refund negation here follows the global menu mode, not the order's
                         // own action as in OpenQuantityDialog.
-                        if (BusinessConsts.CashierMenuItemMode == CashierMenuItemModeEnum.Refund)
+                        if (BusinessConsts.CashierMenuItemMode == CashierMenuItemModeEnum.无单退货)
                         {
                             quantity = -quantity;
                         }
@@ -948,7 +948,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 return;
             }
 
-            if (selectedOrderItem.CashierAction == CashierAction.Gift || selectedOrderItem.CashierAction == CashierAction.Refund)
+            if (selectedOrderItem.CashierAction == CashierAction.Gift || selectedOrderItem.CashierAction == CashierAction.退货)
             {
                 await CurrentToast.Show("赠送或退货情况下,不允许修改数量");
                 return;
@@ -1058,7 +1058,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 return;
             }
 
-            if (Convert.ToInt32(selectedOrderItem.CashierAction).IsIn((int)CashierAction.Gift, (int)CashierAction.Refund))
+            if (Convert.ToInt32(selectedOrderItem.CashierAction).IsIn((int)CashierAction.Gift, (int)CashierAction.退货))
             {
                 await CurrentToast.Show("赠送或退货的商品,不支持再次赠送操作");
                 return;
@@ -1192,10 +1192,10 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                             if (totalMoneyWave != 0)
                             {
                                 //有差价
-                                var promotionCostInfo = selectedOrderItem.Promotions?.Find(x => x.PromotionType == PromotionType.ProductChangePrice);
+                                var promotionCostInfo = selectedOrderItem.Promotions?.Find(x => x.PromotionType == PromotionType.单品议价);
                                 if (promotionCostInfo == null)
                                 {
-                                    promotionCostInfo = promotionBusiness.NewPromotion(selectedOrderItem, PromotionType.ProductChangePrice);
+                                    promotionCostInfo = promotionBusiness.NewPromotion(selectedOrderItem, PromotionType.单品议价);
                                     selectedOrderItem.Promotions.Add(promotionCostInfo);
                                 }
                                 else
@@ -1212,13 +1212,13 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                 // (OnlineFlag 0).
                                 promotionCostInfo.Enabled = false;
                                 // When there is a price gap, every other promotion on the line is
-                                // removed. Only the ProductChangePrice record stays, and it
+                                // removed. Only the 单品议价 record stays, and it
                                 // carries the old sale price as its reason.
-                                selectedOrderItem.Promotions.RemoveAll(x => x.PromotionType != PromotionType.ProductChangePrice);
+                                selectedOrderItem.Promotions.RemoveAll(x => x.PromotionType != PromotionType.单品议价);
                             }
                             else
                             {
-                                selectedOrderItem.Promotions.RemoveAll(x => x.PromotionType == PromotionType.ProductChangePrice);
+                                selectedOrderItem.Promotions.RemoveAll(x => x.PromotionType == PromotionType.单品议价);
                             }
                         }
 
@@ -1315,7 +1315,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             {
                 // When a lottery order has coupons, the first coupon's amount replaces the
                 // member-card amount. The card payment is then not re-added.
-                var coupons = lotteryOrder.Promotions.Where(x => x.DiscountType == (int)PromotionType.Coupon).ToList();
+                var coupons = lotteryOrder.Promotions.Where(x => x.DiscountType == (int)PromotionType.优惠券).ToList();
                 if (coupons.Count > 0)
                 {
                     customerMoney = coupons[0].DiscountMoney;
@@ -1438,7 +1438,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             }
 
             // The quantity total leaves refund lines out, the same as after OrderComplete.
-            orderObject.Quantity = orderObject.Items.Where(x => x.CashierAction != CashierAction.Refund).Sum(x => x.Quantity);
+            orderObject.Quantity = orderObject.Items.Where(x => x.CashierAction != CashierAction.退货).Sum(x => x.Quantity);
             _ = InvokeAsync(StateHasChanged);
         }
         #endregion
@@ -1662,13 +1662,13 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 
             // IsEnabled changes the live order before it decides anything. It sets Enabled to 2,
             // marks the first item as a gift, recalculates that item and keeps only its
-            // ProductGift promotions. These changes stay even when the method returns false.
+            // 赠送 promotions. These changes stay even when the method returns false.
             orderObject.Enabled = 2;
 
             var promotionItem = orderObject.Items[0];
             promotionItem.CashierAction = CashierAction.Gift;
             OrderBusiness.Calculate(promotionItem);
-            promotionItem.Promotions = promotionItem.Promotions.Where(x => x.PromotionType == PromotionType.ProductGift).Select(x => x).ToList();
+            promotionItem.Promotions = promotionItem.Promotions.Where(x => x.PromotionType == PromotionType.赠送).Select(x => x).ToList();
 
             // The gift check runs on a throwaway order with the sentinel Id -666 that holds only
             // the first item. This keeps the trial promotion run apart from the order being
@@ -1700,7 +1700,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 ProductActivityNo = "",
                 LinkedPlanId = ""
             };
-            var promotion = promotionBusiness.NewPromotion(order_.Items[0], PromotionType.ProductGift);
+            var promotion = promotionBusiness.NewPromotion(order_.Items[0], PromotionType.赠送);
             promotion.Data = promotionGiven;
 
             var x_ = promotionBusiness.ProductGiftPromotionOperate(order_, promotion);
@@ -1785,7 +1785,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             if (!result) return;
             // Going back to the original price drops only the change-price promotion and puts
             // SalePrice back. Other promotions remain on the line.
-            selectedOrderItem.Promotions.RemoveAll(x => x.PromotionType == PromotionType.ProductChangePrice);
+            selectedOrderItem.Promotions.RemoveAll(x => x.PromotionType == PromotionType.单品议价);
             selectedOrderItem.Price = selectedOrderItem.SalePrice;
             OrderBusiness.Calculate(selectedOrderItem);
             promotionBusiness.ProductChangePrice(selectedOrderItem);

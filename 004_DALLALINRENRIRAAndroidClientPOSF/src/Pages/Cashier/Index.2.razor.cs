@@ -46,7 +46,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         // lets later checks rely on selectedOrderItem being set.
                         var continueAction = true;
 
-                        if (continueAction && orderObject.OrderStatus == OrderStatus.ORDER_COMPLETED || orderObject.OrderStatus == OrderStatus.CHECKOUT_COMPLETED)
+                        if (continueAction && orderObject.OrderStatus == OrderStatus.已完成 || orderObject.OrderStatus == OrderStatus.已完成)
                         {
                             continueAction = false;
                             result = "订单已结账";
@@ -66,14 +66,14 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         }
 
                         //套餐的明细项不允许修改数量
-                        if (continueAction && selectedOrderItem!.RowType == OrderRowType.SetmealDetail)
+                        if (continueAction && selectedOrderItem!.RowType == OrderRowType.捆绑明)
                         {
                             continueAction = false;
                             result = "套餐明细不能单独修改数量";
                         }
 
                         //扫描金额码 的商品不允许修改数量
-                        if (continueAction && selectedOrderItem!.JoinType == OrderItemJoinType.ScanAmountCode)
+                        if (continueAction && selectedOrderItem!.JoinType == OrderItemJoinType.扫描金额码)
                         {
                             continueAction = false;
                             result = "扫描金额码的商品不允许修改数量";
@@ -129,7 +129,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                             result = "订单项selectedOrderItem不能为空";
                         }
 
-                        if (continueAction && orderObject.OrderStatus == OrderStatus.ORDER_COMPLETED || orderObject.OrderStatus == OrderStatus.CHECKOUT_COMPLETED)
+                        if (continueAction && orderObject.OrderStatus == OrderStatus.已完成 || orderObject.OrderStatus == OrderStatus.已完成)
                         {
                             continueAction = false;
                             result = "订单已结账";
@@ -149,14 +149,14 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         }
 
                         //套餐的明细项不允许修改数量
-                        if (continueAction && selectedOrderItem!.RowType == OrderRowType.SetmealDetail)
+                        if (continueAction && selectedOrderItem!.RowType == OrderRowType.捆绑明)
                         {
                             continueAction = false;
                             result = "套餐明细不能单独修改数量";
                         }
 
                         //扫描金额码 的商品不允许修改数量
-                        if (continueAction && selectedOrderItem!.JoinType == OrderItemJoinType.ScanAmountCode)
+                        if (continueAction && selectedOrderItem!.JoinType == OrderItemJoinType.扫描金额码)
                         {
                             continueAction = false;
                             result = "扫描金额码的商品不允许修改数量";
@@ -192,7 +192,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     {
                         var continueAction = true;
 
-                        if (continueAction && orderObject.OrderStatus == OrderStatus.ORDER_COMPLETED || orderObject.OrderStatus == OrderStatus.CHECKOUT_COMPLETED)
+                        if (continueAction && orderObject.OrderStatus == OrderStatus.已完成 || orderObject.OrderStatus == OrderStatus.已完成)
                         {
                             continueAction = false;
                             result = "订单已结账";
@@ -205,7 +205,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         }
 
                         //套餐的明细项不允许修改数量
-                        if (continueAction && selectedOrderItem!.RowType == OrderRowType.SetmealDetail)
+                        if (continueAction && selectedOrderItem!.RowType == OrderRowType.捆绑明)
                         {
                             continueAction = false;
                             result = "不允许单独更改套餐明细数量";
@@ -219,7 +219,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         }
 
                         //扫描金额码 的商品不允许修改数量
-                        if (continueAction && selectedOrderItem!.JoinType == OrderItemJoinType.ScanAmountCode)
+                        if (continueAction && selectedOrderItem!.JoinType == OrderItemJoinType.扫描金额码)
                         {
                             continueAction = false;
                             result = "扫描金额码的商品不允许修改数量";
@@ -239,7 +239,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         #region 套改单前的判断条件
                         var continueAction = true;
 
-                        if (continueAction && orderObject.OrderStatus == OrderStatus.ORDER_COMPLETED || orderObject.OrderStatus == OrderStatus.CHECKOUT_COMPLETED)
+                        if (continueAction && orderObject.OrderStatus == OrderStatus.已完成 || orderObject.OrderStatus == OrderStatus.已完成)
                         {
                             continueAction = false;
                             result = "订单已结账";
@@ -266,7 +266,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         }
 
                         //套餐的明细项不允许修改数量
-                        if (continueAction && selectedOrderItem!.RowType == OrderRowType.SetmealDetail)
+                        if (continueAction && selectedOrderItem!.RowType == OrderRowType.捆绑明)
                         {
                             continueAction = false;
                             result = "不允许单独更改套餐明细数量";
@@ -353,7 +353,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 
                         // These parentheses make the status test apply only while continueAction
                         // is still true.
-                        if (continueAction && (orderObject.OrderStatus == OrderStatus.ORDER_COMPLETED || orderObject.OrderStatus == OrderStatus.CHECKOUT_COMPLETED))
+                        if (continueAction && (orderObject.OrderStatus == OrderStatus.已完成 || orderObject.OrderStatus == OrderStatus.已完成))
                         {
                             continueAction = false;
                             result = "订单已结账，可以继续收银";
@@ -404,7 +404,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         #region 删菜前的判断条件
                         var continueAction = true;
 
-                        if (continueAction && orderObject.OrderStatus == OrderStatus.ORDER_COMPLETED || orderObject.OrderStatus == OrderStatus.CHECKOUT_COMPLETED)
+                        if (continueAction && orderObject.OrderStatus == OrderStatus.已完成 || orderObject.OrderStatus == OrderStatus.已完成)
                         {
                             continueAction = false;
                             result = "订单已结账";
@@ -416,7 +416,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                             result = "您没有选择要操作的商品";
                         }
                         //不允许单独删除套餐明细
-                        if (continueAction && selectedOrderItem!.RowType == OrderRowType.SetmealDetail)
+                        if (continueAction && selectedOrderItem!.RowType == OrderRowType.捆绑明)
                         {
                             continueAction = false;
                             result = "不允许单独删除套餐明细";
@@ -432,7 +432,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                 if (r == DialogResult.Yes)
                                 {
                                     //如果电子秤可以称重
-                                    if (WeightUtils.Instance.Status == WeightStatusEnum.CAN_WEIGHT)
+                                    if (WeightUtils.Instance.Status == WeightStatusEnum.待称重)
                                     {
                                         // The scale reading must equal the line's total weight
                                         // exactly. For example, 1.250 on the scale against 1.250
@@ -489,9 +489,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                         else if (itemCount >= Convert.ToInt32(orderItem.Quantity))
                                         {
                                             /*面议商品删除*/
-                                            if (String.IsNullOrWhiteSpace(orderItem.SpecId) && orderItem.RowType != OrderRowType.SetmealDetail)
+                                            if (String.IsNullOrWhiteSpace(orderItem.SpecId) && orderItem.RowType != OrderRowType.捆绑明)
                                             {
-                                                var prolen = orderObject.OrderItems.Where(it => it.ProductId == orderItem.ProductId && it.RowType == OrderRowType.Ordinary).ToList().Count;
+                                                var prolen = orderObject.OrderItems.Where(it => it.ProductId == orderItem.ProductId && it.RowType == OrderRowType.普通).ToList().Count;
                                                 if (prolen > 1)
                                                 {
                                                     orderObject.OrderItems.Remove(orderItem);
@@ -587,9 +587,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                         else if (itemCount >= Convert.ToInt32(selectedOrderItem.Quantity))
                                         {
                                             /*面议商品删除*/
-                                            if (String.IsNullOrWhiteSpace(selectedOrderItem.SpecId) && selectedOrderItem.RowType != OrderRowType.SetmealDetail)
+                                            if (String.IsNullOrWhiteSpace(selectedOrderItem.SpecId) && selectedOrderItem.RowType != OrderRowType.捆绑明)
                                             {
-                                                var prolen = orderObject.OrderItems.Where(it => it.ProductId == selectedOrderItem.ProductId && it.RowType == OrderRowType.Ordinary).ToList().Count;
+                                                var prolen = orderObject.OrderItems.Where(it => it.ProductId == selectedOrderItem.ProductId && it.RowType == OrderRowType.普通).ToList().Count;
                                                 if (prolen > 1)
                                                 {
                                                     orderObject.OrderItems.Remove(selectedOrderItem);
@@ -674,7 +674,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     {
                         var continueAction = true;
 
-                        if (continueAction && orderObject.OrderStatus == OrderStatus.ORDER_COMPLETED || orderObject.OrderStatus == OrderStatus.CHECKOUT_COMPLETED)
+                        if (continueAction && orderObject.OrderStatus == OrderStatus.已完成 || orderObject.OrderStatus == OrderStatus.已完成)
                         {
                             continueAction = false;
                             result = "订单已结账";
@@ -694,7 +694,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                             result = "商品禁止折扣";
                         }
 
-                        if (continueAction && selectedOrderItem!.RowType == OrderRowType.SetmealDetail)
+                        if (continueAction && selectedOrderItem!.RowType == OrderRowType.捆绑明)
                         {
                             continueAction = false;
                             result = "不允许对套餐明细折扣";
@@ -710,7 +710,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         // setting is exactly "0". A missing or empty setting allows it.
                         if (continueAction && selectedOrderItem!.Promotions != null)
                         {
-                            if (selectedOrderItem.Promotions.Exists(x => x.PromotionType == PromotionType.VipDiscount))
+                            if (selectedOrderItem.Promotions.Exists(x => x.PromotionType == PromotionType.会员等级优惠))
                             {
                                 string allowVipDiscount = BusinessDataCache.Cache.GetLineSalesSetting("allow_discount_for_vipdiscount_product");
                                 if (!string.IsNullOrEmpty(allowVipDiscount) && allowVipDiscount.Equals("0"))
@@ -725,7 +725,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         // blocks a manual discount on a promoted line.
                         if (continueAction && selectedOrderItem!.Promotions != null)
                         {
-                            if (selectedOrderItem.Promotions.Exists(x => x.PromotionType == PromotionType.Promotion))
+                            if (selectedOrderItem.Promotions.Exists(x => x.PromotionType == PromotionType.线上促销))
                             {
                                 string allowPromotioned = BusinessDataCache.Cache.GetLineSalesSetting("allow_discount_for_promotioned_product");
                                 if (!string.IsNullOrEmpty(allowPromotioned) && allowPromotioned.Equals("0"))
@@ -747,7 +747,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     {
                         var continueAction = true;
 
-                        if (continueAction && orderObject.OrderStatus == OrderStatus.ORDER_COMPLETED || orderObject.OrderStatus == OrderStatus.CHECKOUT_COMPLETED)
+                        if (continueAction && orderObject.OrderStatus == OrderStatus.已完成 || orderObject.OrderStatus == OrderStatus.已完成)
                         {
                             continueAction = false;
                             result = "订单已结账";
@@ -767,7 +767,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 
                         if (continueAction && selectedOrderItem!.Promotions != null)
                         {
-                            if (selectedOrderItem.Promotions.Exists(x => x.PromotionType == PromotionType.Promotion))
+                            if (selectedOrderItem.Promotions.Exists(x => x.PromotionType == PromotionType.线上促销))
                             {
                                 // Bargaining reuses the discount setting for promoted products, so
                                 // one switch governs both a manual discount and a price change.
@@ -780,7 +780,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                             }
                         }
 
-                        if (continueAction && selectedOrderItem!.RowType == OrderRowType.SetmealDetail)
+                        if (continueAction && selectedOrderItem!.RowType == OrderRowType.捆绑明)
                         {
                             continueAction = false;
                             result = "不允许对套餐明细改价";
@@ -802,7 +802,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     {
                         var continueAction = true;
 
-                        if (continueAction && orderObject.OrderStatus == OrderStatus.ORDER_COMPLETED || orderObject.OrderStatus == OrderStatus.CHECKOUT_COMPLETED)
+                        if (continueAction && orderObject.OrderStatus == OrderStatus.已完成 || orderObject.OrderStatus == OrderStatus.已完成)
                         {
                             continueAction = false;
                             result = "订单已结账";
@@ -828,7 +828,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                             result = "您没有选择要操作的商品";
                         }
 
-                        if (continueAction && selectedOrderItem!.RowType == OrderRowType.SetmealDetail)
+                        if (continueAction && selectedOrderItem!.RowType == OrderRowType.捆绑明)
                         {
                             continueAction = false;
                             result = "不允许赠送套餐明细";
@@ -843,7 +843,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 case ModuleKeyCode.vip://会员
                     // An open order with a member shows that member's details without a permission
                     // check. Any other state goes through CheckAuthz for the member key.
-                    if (orderObject != null && orderObject.OrderStatus != OrderStatus.ORDER_COMPLETED && orderObject.OrderStatus != OrderStatus.CHECKOUT_COMPLETED && orderObject.Member != null)
+                    if (orderObject != null && orderObject.OrderStatus != OrderStatus.已完成 && orderObject.OrderStatus != OrderStatus.已完成 && orderObject.Member != null)
                     {
                         await ShowVipInfo();
                     }
@@ -876,7 +876,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     {
                         #region 订单备注前的判断条件
                         var continueAction = true;
-                        if (continueAction && orderObject.OrderStatus == OrderStatus.ORDER_COMPLETED || orderObject.OrderStatus == OrderStatus.CHECKOUT_COMPLETED)
+                        if (continueAction && orderObject.OrderStatus == OrderStatus.已完成 || orderObject.OrderStatus == OrderStatus.已完成)
                         {
                             continueAction = false;
                             result = "订单已结账";
@@ -956,7 +956,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                             await AlertDialog.ShowErrorMessage("未启用电子秤");
                         }
 
-                        if (continueAction && (orderObject.OrderStatus == OrderStatus.ORDER_COMPLETED || orderObject.OrderStatus == OrderStatus.CHECKOUT_COMPLETED))
+                        if (continueAction && (orderObject.OrderStatus == OrderStatus.已完成 || orderObject.OrderStatus == OrderStatus.已完成))
                         {
                             continueAction = false;
                             await AlertDialog.ShowErrorMessage("订单已结账，可以继续收银");
@@ -974,7 +974,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     {
                         var continueAction = true;
 
-                        if (continueAction && orderObject.OrderStatus == OrderStatus.ORDER_COMPLETED || orderObject.OrderStatus == OrderStatus.CHECKOUT_COMPLETED)
+                        if (continueAction && orderObject.OrderStatus == OrderStatus.已完成 || orderObject.OrderStatus == OrderStatus.已完成)
                         {
                             continueAction = false;
                             result = "订单已结账";
@@ -988,7 +988,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 
                         // Only whole set-meal rows are refused, so ordinary lines and set-meal
                         // details both pass.
-                        if (continueAction && selectedOrderItem!.RowType == OrderRowType.Setmeal)
+                        if (continueAction && selectedOrderItem!.RowType == OrderRowType.捆绑主)
                         {
                             continueAction = false;
                             result = "只能对套餐明细设置做法";
@@ -1020,7 +1020,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         var continueAction = true;
                         // The two status values are tested in reverse order here, which gives the
                         // same result as the other cases.
-                        if (continueAction && orderObject.OrderStatus == OrderStatus.CHECKOUT_COMPLETED || orderObject.OrderStatus == OrderStatus.ORDER_COMPLETED)
+                        if (continueAction && orderObject.OrderStatus == OrderStatus.已完成 || orderObject.OrderStatus == OrderStatus.已完成)
                         {
                             continueAction = false;
                             result = "订单已结账";
@@ -1030,7 +1030,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                             continueAction = false;
                             result = "您没有选择要操作的商品";
                         }
-                        if (continueAction && selectedOrderItem!.RowType == OrderRowType.SetmealDetail)
+                        if (continueAction && selectedOrderItem!.RowType == OrderRowType.捆绑明)
                         {
                             continueAction = false;
                             result = "不允许对套餐明细更换规格";
@@ -1104,7 +1104,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 case ModuleKeyCode.salesInfo:
                     // Existing sales staff on the open order, or on the selected line, are shown
                     // without a permission check. Otherwise permission is needed to assign them.
-                    if ((orderObject != null && orderObject.OrderStatus != OrderStatus.CHECKOUT_COMPLETED && orderObject.OrderStatus != OrderStatus.ORDER_COMPLETED && !string.IsNullOrWhiteSpace(orderObject.SalesCode)) || (selectedOrderItem != null && !string.IsNullOrWhiteSpace(selectedOrderItem.SalesCode)))
+                    if ((orderObject != null && orderObject.OrderStatus != OrderStatus.已完成 && orderObject.OrderStatus != OrderStatus.已完成 && !string.IsNullOrWhiteSpace(orderObject.SalesCode)) || (selectedOrderItem != null && !string.IsNullOrWhiteSpace(selectedOrderItem.SalesCode)))
                     {
                         //展示导购员回调
                         await ShowSalesInfo();

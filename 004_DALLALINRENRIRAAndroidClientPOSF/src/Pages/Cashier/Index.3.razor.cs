@@ -41,7 +41,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 //先过滤掉禁用的商品
                 List<ProductExt> productList = new();
 
-                if (BusinessConsts.CashierMenuItemMode == CashierMenuItemModeEnum.STOCK)
+                if (BusinessConsts.CashierMenuItemMode == CashierMenuItemModeEnum.快速盘点)
                 {
                     productList = ProductBusiness.Instance.GetCanSaleProduct();
                     if(productList != null)
@@ -442,14 +442,14 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     weightRoundPrice = price;
                     // An order already cashiering or paid is destroyed first, so the scale item
                     // starts a new order instead of joining a settled one.
-                    if (orderObject.OrderStatus == OrderStatus.Cashiering || orderObject.OrderStatus == OrderStatus.Payed)
+                    if (orderObject.OrderStatus == OrderStatus.Cashiering || orderObject.OrderStatus == OrderStatus.已支付)
                     {
                         await DestoryOrderObject(true, true);
                     }
                     //使用的深表copy
                     ProductExt p1 = ObjectCopyUtil.DeepCloneByEmit(p);
 
-                    OrderItem orderItem = orderBusiness.NewOrderItem(orderObject, p1, barcodeType == "12" ? OrderItemJoinType.steelyard12 : OrderItemJoinType.steelyard7);
+                    OrderItem orderItem = orderBusiness.NewOrderItem(orderObject, p1, barcodeType == "12" ? OrderItemJoinType.扫描金额码 : OrderItemJoinType.扫描数量码);
                     orderItem.Quantity = realWeight;
                     orderItem.LabelAmount = realMoney;
                     await AddGridRow(p, orderItem);
@@ -483,7 +483,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 }
                 else//单价不变 直接加商品
                 {
-                    await AddGridRow(p, realWeight, barcodeType == "12" ? OrderItemJoinType.steelyard12 : OrderItemJoinType.steelyard7, realMoney);
+                    await AddGridRow(p, realWeight, barcodeType == "12" ? OrderItemJoinType.扫描金额码 : OrderItemJoinType.扫描数量码, realMoney);
                 }
                 #endregion
             }

@@ -106,7 +106,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                             {
                                 // A missing order, or one already in a paid state, is replaced by
                                 // a fresh order before any line is added to it.
-                                if (this.orderObject == null || this.orderObject.OrderStatus == OrderStatus.Pay || this.orderObject.OrderStatus == OrderStatus.WxPay)
+                                if (this.orderObject == null || this.orderObject.OrderStatus == OrderStatus.已支付 || this.orderObject.OrderStatus == OrderStatus.已支付)
                                 {
                                     await DestoryOrderObject(forced: true, newOrder: true);
                                 }
@@ -177,7 +177,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         // With no special price, the label amount is kept on the new line and the
                         // cashier has to set the price through the weight bargain dialog, which
                         // needs P013 permission.
-                        if (this.orderObject == null || this.orderObject.OrderStatus == OrderStatus.Pay || this.orderObject.OrderStatus == OrderStatus.WxPay)
+                        if (this.orderObject == null || this.orderObject.OrderStatus == OrderStatus.已支付 || this.orderObject.OrderStatus == OrderStatus.已支付)
                         {
                             await DestoryOrderObject(forced: true, newOrder: true);
                         }
@@ -262,7 +262,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     {
                         this.selectedOrderItem.AttendPromotions = null;
 
-                        this.selectedOrderItem.Promotions.RemoveAll(x => x.PromotionType == PromotionType.ModifyProductPrice);
+                        this.selectedOrderItem.Promotions.RemoveAll(x => x.PromotionType == PromotionType.单品议价);
 
                         await UpdateGridRow(this.selectedOrderItem, true, true);
                     }
@@ -316,7 +316,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 // A null result means the dialog was cancelled, so nothing is added to the order.
                 if (model != null)
                 {
-                    await DoProductClick(new Tuple<ProductExt, OrderItemJoinType>(model, OrderItemJoinType.QuickCreate));
+                    await DoProductClick(new Tuple<ProductExt, OrderItemJoinType>(model, OrderItemJoinType.触摸点击));
                 }
             }
             else
@@ -373,7 +373,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 
                     // With no open lines, the refund dialog opens directly so the cashier can pick
                     // an original order.
-                    if (this.orderObject.OrderStatus == OrderStatus.Open && this.orderObject.ItemCount >0)
+                    if (this.orderObject.OrderStatus == OrderStatus.等待付款 && this.orderObject.ItemCount >0)
                     {
                         if (!string.IsNullOrEmpty(confRefundOrder) && confRefundOrder.Equals("1")) 
                         {
@@ -390,8 +390,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     break;
                 // An order already in return mode with open lines is not restarted; the cashier is
                 // only told that a return is in progress.
-                case CashierAction.Return:
-                    if (this.orderObject.OrderStatus == OrderStatus.Open && this.orderObject.ItemCount > 0)
+                case CashierAction.退货:
+                    if (this.orderObject.OrderStatus == OrderStatus.等待付款 && this.orderObject.ItemCount > 0)
                     {
                         await AlertDialog.ShowInfoMessage("您正在进行退货操作...");
                     }
@@ -437,7 +437,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                             // A closed order with a negative receivable is an
                                             // unfinished return, so a new refund is refused until
                                             // that one is settled.
-                                            if (orderObject.OrderStatus == OrderStatus.Close && orderObject.ReceivableAmount < 0)
+                                            if (orderObject.OrderStatus == OrderStatus.已取消 && orderObject.ReceivableAmount < 0)
                                             {
                                                 await AlertDialog.ShowInfoMessage("当前存在未完成的退货【" + orderObject.TradeNo + "】");
                                                 return;
@@ -689,7 +689,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                         var discountRate = (data.Item1 / 100).ToRound(2);
                                         var reason = data.Item2;
 
-                                        var selectDiscountPromotion = orderItem.Promotions.Find(x => x.PromotionType == PromotionType.ProductAdjustPrice);
+                                        var selectDiscountPromotion = orderItem.Promotions.Find(x => x.PromotionType == PromotionType.单品折扣);
 
                                         // By default the discount is taken from the current Price.
                                         // When "allow_manual_discount_for_product" is "1", any
@@ -711,10 +711,10 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                             return;
                                         }
 
-                                        // A fresh ProductAdjustPrice promotion is added after the
+                                        // A fresh 单品折扣 promotion is added after the
                                         // checks. When the setting is off, an earlier one is not
                                         // removed first.
-                                        selectDiscountPromotion = PromotionBusiness.NewPromotion(orderItem, PromotionType.ProductAdjustPrice);
+                                        selectDiscountPromotion = PromotionBusiness.NewPromotion(orderItem, PromotionType.单品折扣);
 
                                         orderItem.Promotions.Add(selectDiscountPromotion);                                       
                                         selectDiscountPromotion.OnlineFlag = 0;
@@ -746,9 +746,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                     case TransparentAction.Cancel:
                                         if (orderItem.Promotions != null)
                                         {
-                                            if (orderItem.Promotions.Exists(x => x.PromotionType == PromotionType.ProductAdjustPrice))
+                                            if (orderItem.Promotions.Exists(x => x.PromotionType == PromotionType.单品折扣))
                                             {
-                                                orderItem.Promotions.RemoveAll(x => x.PromotionType == PromotionType.ProductAdjustPrice);                                                
+                                                orderItem.Promotions.RemoveAll(x => x.PromotionType == PromotionType.单品折扣);                                                
                                             }
                                         }
 
@@ -801,9 +801,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                         var round = (Tuple<WeightRoundTypeEnum, decimal, decimal, decimal>)args.Data;
                                         orderItem.Quantity = round.Item2;
                                         orderItem.Promotions ??= new List<PromotionItem>();
-                                        var promotion = orderItem.Promotions.Find(x => x.PromotionType == PromotionType.BargainPrice);
+                                        var promotion = orderItem.Promotions.Find(x => x.PromotionType == PromotionType.单品议价);
                                         if (promotion == null)
-                                            orderItem.Promotions.Add(promotion = PromotionBusiness.NewPromotion(orderItem, PromotionType.BargainPrice));
+                                            orderItem.Promotions.Add(promotion = PromotionBusiness.NewPromotion(orderItem, PromotionType.单品议价));
                                         promotion.OnlineFlag = 0;
                                         promotion.Enabled = false;
                                         promotion.Reason = "凑整";
@@ -862,7 +862,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                             { "OnAcceptClick", EventCallback.Factory.Create<TransparentEventArgs>(this, async (TransparentEventArgs args) => {
                                 if (args.Data is Worker)
                                 {
-                                    if (this.orderObject == null || this.orderObject.OrderStatus == OrderStatus.Pay || this.orderObject.OrderStatus == OrderStatus.WxPay)
+                                    if (this.orderObject == null || this.orderObject.OrderStatus == OrderStatus.已支付 || this.orderObject.OrderStatus == OrderStatus.已支付)
                                     {
                                         await DestoryOrderObject(forced: true, newOrder: true);
                                     }

@@ -304,8 +304,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 }
 
                 // Paid or prepaid orders cannot be cancelled here.
-                if (orderObject.OrderStatus == OrderStatus.Payed
-                    || orderObject.OrderStatus == OrderStatus.Prepayed)
+                if (orderObject.OrderStatus == OrderStatus.已支付
+                    || orderObject.OrderStatus == OrderStatus.已支付)
                 {
                     await AlertDialog.ShowInfoMessage($"订单已结账");
                     return false;
@@ -456,7 +456,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                             // Package detail rows are skipped here and in the quantity count
                             // below, so a package is counted once through its parent row and not
                             // again through its components.
-                            if (item.RowType != OrderRowType.PackageDetail)
+                            if (item.RowType != OrderRowType.捆绑明)
                             {
                                 // A line's own rounding adjustment is negated and added to its
                                 // receivable amount, so the displayed total is the sum of per-line
@@ -476,7 +476,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     decimal quantity = 0;
                     foreach (var item in orderObject.Items)
                     {
-                        if (item.RowType != OrderRowType.PackageDetail)
+                        if (item.RowType != OrderRowType.捆绑明)
                         {
                             quantity += item.Quantity;
                         }
@@ -484,8 +484,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     numberCount = OrderBusiness.ToRound(quantity).ToString();
 
                     var payableAmount = displayAmount;
-                    if (orderObject.OrderStatus == OrderStatus.Payed
-                        || orderObject.OrderStatus == OrderStatus.Prepayed)
+                    if (orderObject.OrderStatus == OrderStatus.已支付
+                        || orderObject.OrderStatus == OrderStatus.已支付)
                     {
                         // For an exchange the received amount replaces the paid amount, so the
                         // rounding difference below is taken against what was actually received.
@@ -553,8 +553,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             var isException = false;
             try
             {
-                if (orderObject!.OrderStatus == OrderStatus.Payed
-                    || orderObject.OrderStatus == OrderStatus.Prepayed)
+                if (orderObject!.OrderStatus == OrderStatus.已支付
+                    || orderObject.OrderStatus == OrderStatus.已支付)
                 {
                     await AlertDialog.ShowErrorMessage($"订单已结账");
                     return false;
@@ -678,8 +678,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                     // A paid order on screen is discarded without starting a new
                                     // one, because the recalled order replaces it. An unpaid order
                                     // with lines is parked first so it is not lost.
-                                    if (orderObject!.OrderStatus == OrderStatus.Payed
-                                        || orderObject.OrderStatus == OrderStatus.Prepayed)
+                                    if (orderObject!.OrderStatus == OrderStatus.已支付
+                                        || orderObject.OrderStatus == OrderStatus.已支付)
                                     {
                                         await DestoryOrderObject(true,false);
                                     }

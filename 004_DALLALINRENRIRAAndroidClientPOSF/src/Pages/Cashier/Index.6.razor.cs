@@ -95,9 +95,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                             await AddGridRow4Spec(product, weight, joinType, weightContinueFlag);
                         }
                     }
-                    else if (weightStatus == Model.WeightStatusEnum.UNSTABLE || weightStatus == Model.WeightStatusEnum.UNSTABLE3
+                    else if (weightStatus == Model.WeightStatusEnum.UNSTABLE || weightStatus == Model.WeightStatusEnum.称重中
                         || weightStatus == Model.WeightStatusEnum.STABLIZE
-                        || (weightStatus == Model.WeightStatusEnum.ZERO && allowEditQuantityForWeight == "1"))
+                        || (weightStatus == Model.WeightStatusEnum.待称重 && allowEditQuantityForWeight == "1"))
                     {
                         //配置允许手工修改数量
                         if (!string.IsNullOrEmpty(allowEditQuantityForWeight) && allowEditQuantityForWeight.Equals("0"))
@@ -313,7 +313,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
         private async Task ApplyMember(Model.Member member)
         {
             //当前订单已结款或已取消时重置订单
-            if (orderObject == null || orderObject.OrderStatus == OrderStatus.CHECKOUT || orderObject.OrderStatus == OrderStatus.CANCEL)
+            if (orderObject == null || orderObject.OrderStatus == OrderStatus.已完成 || orderObject.OrderStatus == OrderStatus.已取消)
             {
                 await DestoryOrderObject(true, true);
             }
@@ -419,7 +419,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         decimal singleItemPrice = 0;
                         if (orderItemss.IsPlusPrice == 1)//plus价格
                         {
-                            if (orderItemss.Promotions.Exists(x => x.PromotionType == PromotionType.PLUS_MEMBER_PRICE))
+                            if (orderItemss.Promotions.Exists(x => x.PromotionType == PromotionType.PLUS会员价优惠))
                             {
                                 singleItemPrice += orderItemss.TotalReceivableAmonut;
                                 totalCountPrice += orderItemss.TotalReceivableAmonut;
@@ -456,7 +456,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     {
                         // Over the quota the item loses its plus promotion, is marked as over, and
                         // gets the normal member price instead.
-                        item.Promotions.RemoveAll(x => x.PromotionType == PromotionType.PLUS_MEMBER_PRICE);
+                        item.Promotions.RemoveAll(x => x.PromotionType == PromotionType.PLUS会员价优惠);
                         item.IsPlusPrice = 0;
                         //重新计算当前商品原价价格
                         OrderBusiness.Calculate(item);
@@ -482,8 +482,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             {
                 if (orderItem.Promotions != null)
                 {
-                    orderItem.Promotions.RemoveAll(x => x.PromotionType == PromotionType.MEMBER_PRICE);
-                    orderItem.Promotions.RemoveAll(x => x.PromotionType == PromotionType.PLUS_MEMBER_PRICE);
+                    orderItem.Promotions.RemoveAll(x => x.PromotionType == PromotionType.会员等级优惠);
+                    orderItem.Promotions.RemoveAll(x => x.PromotionType == PromotionType.PLUS会员价优惠);
                 }
                 // The result is not awaited, so promotions are recalculated without waiting for
                 // the outcome.
@@ -696,7 +696,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                 // e.g. scale 1.2, other rows 0.7, quantity 0.5.
                                 decimal qua = weight - totalWeight;
 
-                                if (orderItem.CashierAction == Model.CashierAction.REFUND)
+                                if (orderItem.CashierAction == Model.CashierAction.退货)
                                 {
                                     // Refund rows keep the weight as a negative quantity.
                                     orderItem.Quantity = decimal.Zero - qua;
@@ -719,7 +719,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         }
                         else
                         {
-                            if (orderItem.CashierAction == Model.CashierAction.REFUND)
+                            if (orderItem.CashierAction == Model.CashierAction.退货)
                             {
                                 orderItem.Quantity = decimal.Zero - weight;
                             }
@@ -808,7 +808,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 await AddGridRow(product, newItem);
             }
             //重新打秤签
-            if (orderItem.CashierAction != CashierAction.REFUND)
+            if (orderItem.CashierAction != CashierAction.退货)
             {
                 // A new scale label is printed for sale rows only, after the quantity changes.
                 orderBusiness.PrintItemLabel(orderObject, orderItem);

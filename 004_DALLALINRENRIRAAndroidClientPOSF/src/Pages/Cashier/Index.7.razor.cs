@@ -47,9 +47,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                         //撤销议价
                                         if (orderItem.Promotions != null)
                                         {
-                                            if (orderItem.Promotions.Exists(x => x.PromotionType == PromotionType.BargainPrice))
+                                            if (orderItem.Promotions.Exists(x => x.PromotionType == PromotionType.单品议价))
                                             {
-                                                orderItem.Promotions.RemoveAll(x => x.PromotionType == PromotionType.BargainPrice);
+                                                orderItem.Promotions.RemoveAll(x => x.PromotionType == PromotionType.单品议价);
                                                 // Undoing the bargain puts the unit price back to
                                                 // the sale price and drops the reason. If there was
                                                 // no bargain promotion, the row is still refreshed
@@ -94,26 +94,26 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                                 PromotionItem promotion = null;
                                                 if (orderItem.Promotions != null)
                                                 {
-                                                    if (orderItem.Promotions.Exists(x => x.PromotionType == PromotionType.BargainPrice))
+                                                    if (orderItem.Promotions.Exists(x => x.PromotionType == PromotionType.单品议价))
                                                     {
                                                         // An existing bargain promotion is reused and
                                                         // restamped with the current worker and time, so an
                                                         // item holds at most one bargain entry and a second
                                                         // bargain replaces the first.
-                                                        promotion = orderItem.Promotions.Find(x => x.PromotionType == PromotionType.BargainPrice);
+                                                        promotion = orderItem.Promotions.Find(x => x.PromotionType == PromotionType.单品议价);
                                                         promotion.CreateUser = BusinessConsts.Worker.No;
                                                         promotion.CreateDate = DateTimeUtil.GetNowFormat();
                                                     }
                                                     else
                                                     {
-                                                        promotion = PromotionBusiness.NewPromotion(orderItem, PromotionType.BargainPrice);
+                                                        promotion = PromotionBusiness.NewPromotion(orderItem, PromotionType.单品议价);
                                                         orderItem.Promotions.Add(promotion);
                                                     }
                                                 }
                                                 else
                                                 {
                                                     //商品促销还不存在，新建议价信息
-                                                    promotion = PromotionBusiness.NewPromotion(orderItem, PromotionType.BargainPrice);
+                                                    promotion = PromotionBusiness.NewPromotion(orderItem, PromotionType.单品议价);
                                                     orderItem.Promotions.Add(promotion);
                                                 }
                                                 // The agreed price, reason and receivable amount are
@@ -230,12 +230,12 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
         {
             switch (BusinessConsts.CashierMenuItemMode)
             {
-                case CashierMenuItemModeEnum.Training:
+                case CashierMenuItemModeEnum.练习模式:
                 case CashierMenuItemModeEnum.Spetial:
                     // Training and special modes both fall back to the configured training flag:
                     // Training if it is on, Normal otherwise. Any other mode is kept as it is.
                     BusinessConsts.CashierMenuItemMode = (BusinessDataCache.Cache.GlobalConfigBoolValue("training_mode_enable", false))
-                        ? CashierMenuItemModeEnum.Training
+                        ? CashierMenuItemModeEnum.练习模式
                         : CashierMenuItemModeEnum.Normal;
                     break;
             }
@@ -258,7 +258,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
         {
             // Callers should abort the feature when this returns true; the error message has
             // already been shown.
-            if (BusinessConsts.CashierMenuItemMode == CashierMenuItemModeEnum.Training)
+            if (BusinessConsts.CashierMenuItemMode == CashierMenuItemModeEnum.练习模式)
             {
                 await AlertDialog.ShowErrorMessage("练习模式不能使用此功能！");
                 return true;
@@ -542,7 +542,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 if (this.orderObject == null ||
                     this.orderObject.Items.Count == 0 ||
                     string.IsNullOrWhiteSpace(this.SearchText) ||
-                    this.orderObject.OrderStatus == OrderStatus.Sale ||
+                    this.orderObject.OrderStatus == OrderStatus.等待付款 ||
                     this.orderObject.OrderStatus == OrderStatus.Suspend)
                 {
                     var categoryPath = string.Empty;
@@ -619,7 +619,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     //取当前收银员负责分类下的商品
                     List<ProductExt> prods = new List<ProductExt>();
 
-                    if (BusinessConsts.CashierMenuItemMode == CashierMenuItemModeEnum.OnlyStock)//库存商品模式
+                    if (BusinessConsts.CashierMenuItemMode == CashierMenuItemModeEnum.快速盘点)//库存商品模式
                     {
                         prods = DALLALIN.RENRIRA.Android.Business.ProductBusiness.Instance.GetCanSaleProduct();//获取所有销售商品
                         if (prods != null)

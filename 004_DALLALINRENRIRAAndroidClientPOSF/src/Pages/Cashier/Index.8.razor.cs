@@ -34,7 +34,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     if (master.Promotions != null)
                     {
                         //改动价不允许转换
-                        if (master.Promotions.Exists(x => x.PromotionType != Model.PromotionType.ModifyPrice))
+                        if (master.Promotions.Exists(x => x.PromotionType != Model.PromotionType.单品议价))
                         {
                             // Any promotion other than a price change blocks the conversion. An
                             // item with no promotions, or with only price changes, goes on.
@@ -78,7 +78,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                         if (conOrderItem.Promotions != null)
                                         {
                                             //改动价则不允许交换
-                                            if (conOrderItem.Promotions.Exists(x => x.PromotionType != Model.PromotionType.ModifyPrice))
+                                            if (conOrderItem.Promotions.Exists(x => x.PromotionType != Model.PromotionType.单品议价))
                                             {
                                                 // A blocking promotion on any slave row ends the
                                                 // conversion. By that point SlaveNum has already
@@ -342,7 +342,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 {
                     // Parent rows get no display number, so numbering carries on across child and
                     // plain rows only.
-                    if (item.RowType != OrderRowType.Parent)
+                    if (item.RowType != OrderRowType.捆绑主)
                     {
                         order++;
                         item.OrderNo = order;
@@ -374,7 +374,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             {
                 master.Quantity = quantity;
             }
-            if (joinType == OrderItemJoinType.Label)
+            if (joinType == OrderItemJoinType.扫描金额码)
             {
                 master.LabelAmount = labelAmount;
 
@@ -496,7 +496,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 return false;
             }
             //检查订单是否已结账（防止重复结账）
-            if (orderObject.OrderStatus == OrderStatus.CheckOuted || orderObject.OrderStatus == OrderStatus.CheckOutedByOrder)
+            if (orderObject.OrderStatus == OrderStatus.已完成 || orderObject.OrderStatus == OrderStatus.已完成)
             {
                 await AlertDialog.ShowErrorMessage("订单已结账，不能再次结账哦");
                 return false;

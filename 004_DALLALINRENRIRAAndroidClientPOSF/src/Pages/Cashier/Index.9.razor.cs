@@ -146,7 +146,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             builder.AddAttribute(13, CssScope);
             // A no-order return shows its own banner. The banner is added independently of the
             // completed-order block, so both can appear together.
-            if (orderObject != null && orderObject.CashierAction == CashierAction.NoOrderReturn)
+            if (orderObject != null && orderObject.CashierAction == CashierAction.退货)
             {
                 builder.AddMarkupContent(14, "<div class=\"complete-tip\" b-fn8u680q3w>无单退货</div>");
             }
@@ -156,14 +156,14 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 // Practice mode replaces the completed text and adds a second banner lower down
                 // (top 22%). The order state does not need to be completed for that banner to
                 // show.
-                if (BusinessConsts.CashierMenuItemMode == CashierMenuItemModeEnum.Practice)
+                if (BusinessConsts.CashierMenuItemMode == CashierMenuItemModeEnum.练习模式)
                 {
                     completeTip = "测试版";
                     builder.AddMarkupContent(15, "<div class=\"complete-tip\" style=\"top: 22%\" b-fn8u680q3w> 练习模式 </div>");
                 }
                 // The due, paid and change panel appears only once the order is completed. Before
                 // that these amounts are not shown at all.
-                if (orderObject.OrderStatus == OrderStatus.Completed)
+                if (orderObject.OrderStatus == OrderStatus.已完成)
                 {
                     builder.OpenElement(16, "div");
                     builder.AddAttribute(17, "class", "complete-tip");
@@ -511,7 +511,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 
             // A no-order return replaces the AI panel with an exit button. The AI results are
             // therefore never shown during that mode, even if AIHashInited is true.
-            if (orderObject?.CashierAction == CashierAction.NoOrderReturn)
+            if (orderObject?.CashierAction == CashierAction.退货)
             {
                 builder.OpenElement(227, "div");
                 builder.AddAttribute(228, "class", "not-order-return-container");

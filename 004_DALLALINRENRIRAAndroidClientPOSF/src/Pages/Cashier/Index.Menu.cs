@@ -150,7 +150,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
         /// </summary>
         private async Task OnSelectedItem(ModuleKeyCode keyCode, string permissionCode, Func<OrderItem, Task> action, Func<OrderItem, AuthVModel, Task> authAction = null)
         {
-            if (orderObject == null || orderObject.OrderStatus == OrderStatus.Finished)
+            if (orderObject == null || orderObject.OrderStatus == OrderStatus.已完成)
             {
                 await AlertDialog.ShowErrorMessage("订单已结账");
                 return;

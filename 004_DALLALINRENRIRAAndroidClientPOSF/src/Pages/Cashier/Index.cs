@@ -22,7 +22,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
         {
             // A missing, confirmed or cancelled order cannot take new rows, so it is replaced
             // before adding.
-            if (orderObject == null || orderObject.OrderStatus is OrderStatus.Confirmed or OrderStatus.Cancellation) await DestoryOrderObject(true, true);
+            if (orderObject == null || orderObject.OrderStatus is OrderStatus.Confirmed or OrderStatus.已取消) await DestoryOrderObject(true, true);
 
             // 清除称重计时器
             try
@@ -157,7 +157,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 // not sold by amount, has no gift quantity, is not a split row, is not in
                 // continuous weighing and has the line setting switched on.
                 if (selectedOrderItem != null && selectedOrderItem.WeightFlag == 1 && selectedOrderItem.WeightWay == 1 &&
-                    selectedOrderItem.RowType != OrderRowType.AmountSale && selectedOrderItem.GiftQuantity == 0 &&
+                    selectedOrderItem.RowType != OrderRowType.普通 && selectedOrderItem.GiftQuantity == 0 &&
                     !selectedOrderItem.SplitFlag && !orderBusiness.WeightContinueSwitch() &&
                     BusinessDataCache.Cache.GetLineSalesSetting("weight_round_open_auto") == "1")
                 {

@@ -63,7 +63,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             {
                 // Only a completed order is destroyed on leaving; an unfinished one is left as it
                 // is.
-                if (orderObject != null && orderObject.OrderStatus == OrderStatus.完成)
+                if (orderObject != null && orderObject.OrderStatus == OrderStatus.已完成)
                     await DestoryOrderObject(true, true);
             }
             catch (Exception ex)

@@ -230,7 +230,7 @@ public class OrderDiscountDialogForm : BaseDialog<DialogResult>
 
     #region 交互事件方法
 
-    private PromotionType _source = PromotionType.店铺活动_整单折扣;
+    private PromotionType _source = PromotionType.整单折扣;
     private BaseParameter selectedReason;
 
 
@@ -311,17 +311,17 @@ public class OrderDiscountDialogForm : BaseDialog<DialogResult>
             decimal bargainprice = 0;
             if (a.Promotions is not null && a.Promotions.Any())
             {
-                var p = a.Promotions.FirstOrDefault(x => (int)x.PromotionType == (int)PromotionType.店铺活动_整单折扣);
+                var p = a.Promotions.FirstOrDefault(x => (int)x.PromotionType == (int)PromotionType.整单折扣);
                 if (p is not null)
                 {
                     bargainprice = OrderUtils.ToRound(p.BargainPrice, 2);
                     //销售低于商品设置最低售价
                     if (bargainprice < a.MinPrice && salePrice0 == "1")
                     {
-                        orderObject.Promotions.RemoveAll(x => x.PromotionType == PromotionType.店铺活动_整单折扣);
+                        orderObject.Promotions.RemoveAll(x => x.PromotionType == PromotionType.整单折扣);
                         orderObject.Items.ForEach(x =>
                         {
-                            x.Promotions?.RemoveAll(y => y.PromotionType == PromotionType.店铺活动_整单折扣);
+                            x.Promotions?.RemoveAll(y => y.PromotionType == PromotionType.整单折扣);
                         });
                         await AlertDialog.ShowErrorMessage(
                             $"商品{a.ProductName}整单折扣后的售价金额为{bargainprice}\r\n商品最低售价<{a.MinPrice}>");
@@ -341,7 +341,7 @@ public class OrderDiscountDialogForm : BaseDialog<DialogResult>
         {
             foreach (var a in orderObject.Items)
             {
-                if (a.Promotions is not null && a.Promotions.Exists(x => x.PromotionType == PromotionType.本品促销_统一促销))
+                if (a.Promotions is not null && a.Promotions.Exists(x => x.PromotionType == PromotionType.线上促销))
                 {
                     orderItemsList.Add(a);
                 }

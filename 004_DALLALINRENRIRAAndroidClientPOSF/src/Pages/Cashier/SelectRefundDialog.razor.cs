@@ -56,7 +56,7 @@ public class SelectRefundDialog : BaseDialog<DialogResult>
         string reason = selectedReason == null ? "" : selectedReason.Name;
         // The callback is awaited before closing, so the caller handles the refund while the
         // dialog is still open.
-        await OnAcceptClick.InvokeAsync(new TransparentEventArgs(TransparentAction.退货, reason, CashierAction.直接退款));
+        await OnAcceptClick.InvokeAsync(new TransparentEventArgs(TransparentAction.退货, reason, CashierAction.退货));
         // Closing with No even after accepting keeps the outcome on the callback alone; the refund
         // is already handed off by this point.
         await Close(DialogResult.No);

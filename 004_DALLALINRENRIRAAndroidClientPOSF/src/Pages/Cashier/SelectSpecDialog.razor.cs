@@ -103,7 +103,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         v = spec.SalePrice;
                         break;
 
-                    case PriceTypeEnum.POST_PRICE:
+                    case PriceTypeEnum.配送价:
                         v = spec.PostPrice;
                         break;
 
@@ -111,11 +111,11 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         v = spec.PurPrice;
                         break;
 
-                    case PriceTypeEnum.LS_PRICE:
+                    case PriceTypeEnum.最低售价:
                         v = spec.MinPrice;
                         break;
 
-                    case PriceTypeEnum.PF_PRICE:
+                    case PriceTypeEnum.批发价:
                         v = spec.BatchPrice;
                         break;
 
@@ -123,17 +123,17 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         v = spec.OtherPrice;
                         break;
 
-                    case PriceTypeEnum.VIP_PRICE:
+                    case PriceTypeEnum.会员价:
                         v = spec.VipPrice;
                         break;
 
-                    case PriceTypeEnum.RATE_PRICE:
+                    case PriceTypeEnum.成本价:
                         v = spec.SalePrice;
                         break;
                 }
                 // PriceType is printed by its enum member name, for example SALE_PRICE：12.50.
                 showItemDetail.Price = $"{this.PriceType}：{v}";
-                if (this.PriceType == PriceTypeEnum.POST_PRICE)
+                if (this.PriceType == PriceTypeEnum.配送价)
                 {
                     var postpriceAuth = BusinessDataCache.Cache.WorkerPriceAuth("postprice", "select", "price");
                     if (!postpriceAuth)

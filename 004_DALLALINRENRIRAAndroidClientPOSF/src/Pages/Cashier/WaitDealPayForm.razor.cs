@@ -101,7 +101,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 _canClose = false;
 
                 //验证小程序优惠券
-                var hasCoupon = orderObject.Promotions.Exists(x => x.PromotionType == PromotionType.ElectrCoupon && !string.IsNullOrEmpty(x.CouponId));
+                var hasCoupon = orderObject.Promotions.Exists(x => x.PromotionType == PromotionType.优惠券 && !string.IsNullOrEmpty(x.CouponId));
 
                 // The up-front coupon check runs only when no "07" pay already carries a coupon
                 // id, because that pay is settled in the loop below. A blank OrderPay is passed,
@@ -233,7 +233,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 List<string> couponIdList = new List<string>();
                 // Coupon ids come from both electronic-coupon promotions and "07" pays, so one
                 // charge-off call covers both sources. Duplicates are not removed.
-                var promotionCoupons = order.Promotions.FindAll(x => x.PromotionType == PromotionType.ElectrCoupon && !string.IsNullOrEmpty(x.CouponId))
+                var promotionCoupons = order.Promotions.FindAll(x => x.PromotionType == PromotionType.优惠券 && !string.IsNullOrEmpty(x.CouponId))
                         .ConvertAll<string>(x => x.CouponId);
                 couponIdList.AddRange(promotionCoupons);
 

@@ -96,7 +96,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             try
             {
                 // Unstable readings are skipped, so the amounts only follow settled weights.
-                if (WeightUtils.Instance.Status == WeightStatusEnum.不稳定)
+                if (WeightUtils.Instance.Status == WeightStatusEnum.称重中)
                 {
                     return;
                 }
@@ -133,12 +133,12 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             {
                 case WeightRoundTypeEnum.四舍五入取整:
                     {
-                        maling = OrderBusiness.CalculateMaling(MalingEnums.四舍五入取元, receivableAmount);
+                        maling = OrderBusiness.CalculateMaling(MalingEnums.四舍五入到元, receivableAmount);
                         break;
                     }
                 case WeightRoundTypeEnum.向上取整:
                     {
-                        maling = OrderBusiness.CalculateMaling(MalingEnums.全进位, receivableAmount);
+                        maling = OrderBusiness.CalculateMaling(MalingEnums.向上抹零到元, receivableAmount);
                         break;
                     }
                 case WeightRoundTypeEnum.向下取整:
@@ -196,7 +196,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             if (enableDiscount && OrderItem!.Promotions != null)
             {
 
-                if (OrderItem!.Promotions.Exists(x => x.PromotionType == PromotionType.单品促销))
+                if (OrderItem!.Promotions.Exists(x => x.PromotionType == PromotionType.线上促销))
                 {
                     var allowSetting = BusinessDataCache.Cache.GetLineSalesSetting("allow_discount_for_promotioned_product");
                     // Only an explicit "0" blocks repricing of items with a single-item promotion.
@@ -288,7 +288,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
         {
             Thread.Sleep(200);
             //最后确认是不是稳定状态，不是则弹框提示错误，是则传递数据回去
-            if (WeightUtils.Instance.Status != WeightStatusEnum.稳定 && WeightUtils.Instance.Status != WeightStatusEnum.超重 && WeightUtils.Instance.Status != WeightStatusEnum.不稳定)
+            if (WeightUtils.Instance.Status != WeightStatusEnum.稳定 && WeightUtils.Instance.Status != WeightStatusEnum.超载 && WeightUtils.Instance.Status != WeightStatusEnum.称重中)
             {
                 await AlertDialog.ShowInfoMessage($"失败！当前秤状态：{WeightUtils.Instance.Status}");
                 return;

@@ -34,7 +34,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 
         BaseParameter selectedReason;
         string bargainValue = "";
-        private PromotionType _source = PromotionType.Bargain;
+        private PromotionType _source = PromotionType.单品议价;
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
@@ -196,7 +196,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             // Only reached after BeforeBargain passes. For return orders the sign is flipped so
             // the amount handed back matches the order's sign.
             decimal amount = bargainValue.ToDecimal();
-            if (orderObject.CashierAction == CashierAction.Return)
+            if (orderObject.CashierAction == CashierAction.退货)
             {
                 amount *= -1;
             }
@@ -236,7 +236,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 
             decimal disAmount = 0;
 
-            var bargain = PromotionBusiness.NewPromotion(orderObject, PromotionType.Bargain);
+            var bargain = PromotionBusiness.NewPromotion(orderObject, PromotionType.单品议价);
             // This is a trial bargain promotion, left disabled, that exists only so Calculate can
             // spread the typed total over the items; the per-item results are then checked below.
             bargain.OnlineFlag = 0; bargain.BargainPrice = bargainAmount; bargain.Reason = "店铺活动-整单议价"; bargain.Enabled = false;
@@ -258,7 +258,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 // Items carrying a Vip promotion are not checked against their minimum price.
                 // Their DiscountAmount is summed into disAmount and used in the equality check
                 // further down.
-                if (item.Promotions.Exists(x => x.PromotionType == PromotionType.Vip))
+                if (item.Promotions.Exists(x => x.PromotionType == PromotionType.会员等级优惠))
                 {
                     disAmount += item.DiscountAmount;
                     continue;
@@ -273,7 +273,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 decimal barainValue = 0;
                 if (item.Promotions != null && item.Promotions.Any())
                 {
-                    var bgitem = item.Promotions.FirstOrDefault(x => x.PromotionType == PromotionType.Bargain);
+                    var bgitem = item.Promotions.FirstOrDefault(x => x.PromotionType == PromotionType.单品议价);
 
                     if (bgitem != null)
                     {
@@ -283,8 +283,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         // promotion behind on the order or on any of its items.
                         if (barainValue < item.MinPrice && orderSalePriceLessThanMinPrice && orderObject.CashierAction == CashierAction.Sale)
                         {
-                            orderObject.Promotions.RemoveAll(x => x.PromotionType == PromotionType.Bargain);
-                            orderObject.Items.ForEach(x => x.Promotions.RemoveAll(y => y.PromotionType == PromotionType.Bargain));
+                            orderObject.Promotions.RemoveAll(x => x.PromotionType == PromotionType.单品议价);
+                            orderObject.Items.ForEach(x => x.Promotions.RemoveAll(y => y.PromotionType == PromotionType.单品议价));
                             var message = $"商品{item.ProductName}整单议价后的售价金额为{barainValue}\r\n商品最低售价<{item.MinPrice}>";
 
                             await AlertDialog.ShowErrorMessage(message);
@@ -296,7 +296,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 
             // Return orders work with negative amounts, so the typed value takes the same sign
             // before it is compared with the order amount and the thresholds.
-            if (orderObject.CashierAction == CashierAction.Return)
+            if (orderObject.CashierAction == CashierAction.退货)
             {
                 bargainAmount *= -1;
             }
@@ -333,7 +333,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             {
                 foreach (var item in orderObject.Items)
                 {
-                    if (item.Promotions.Exists(x => x.PromotionType == PromotionType.Promotion))
+                    if (item.Promotions.Exists(x => x.PromotionType == PromotionType.线上促销))
                     {
                         await AlertDialog.ShowErrorMessage($"当前订单中包含促销商品,不允许做整单议价");
                         return false;
@@ -363,8 +363,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                          PermissionUtils.GetModulePermission(ModuleKeyCode.Cashier_OrderSpecialDiscount), cursalePrice, 0, async auth =>
                          {
                              this.auth = auth;
-                             orderObject.Promotions.RemoveAll(x => x.PromotionType == PromotionType.Bargain);
-                             orderObject.Items.ForEach(x => x.Promotions.RemoveAll(y => y.PromotionType == PromotionType.Bargain));
+                             orderObject.Promotions.RemoveAll(x => x.PromotionType == PromotionType.单品议价);
+                             orderObject.Items.ForEach(x => x.Promotions.RemoveAll(y => y.PromotionType == PromotionType.单品议价));
                              OrderBusiness.Calculate(orderObject);
                              await OnAccept();
                          });

@@ -437,7 +437,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Deposit
                 cardWay = MemberBusiness.JudgeCardWay(BusinessConsts.TenantId, keyword);
                 switch (cardWay)
                 {
-                    case MemberCardNoType.CardFaceNo:
+                    case MemberCardNoType.卡面号:
                         valid = true;
                         cardFaceNo = keyword;
                         break;

@@ -66,7 +66,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Dialogs
             refInvalidOrers = await OrderBusiness.Instance.Query<OrderObject>();
             // Only refunded orders from the shift being closed count. Any other dialog answer than
             // Yes aborts the handover.
-            refInvalidOrers = refInvalidOrers?.Where(x => x.OrderStatus == OrderStatus.已退款 && x.ShiftId == service.Shift?.Id)?.ToList();
+            refInvalidOrers = refInvalidOrers?.Where(x => x.OrderStatus == OrderStatus.已退单 && x.ShiftId == service.Shift?.Id)?.ToList();
             if (refInvalidOrers != null && refInvalidOrers.Any())
             {
                 var confirm = await AlertDialog.ShowConfirm("当前交班订单中存在需要核销退款的订单，可能导致后台收银数据统计误差（可前往交易查询-销售流水 查看待核销的退款单），是否继续交班？", "提示", true, true, Size.Small, "确认", "取消");

@@ -231,7 +231,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
                 Title = "扫码支付",
                 ComponentParamters = new Dictionary<string, object>
                 {
-                    ["BusType"] = OnLinePayBusTypeEnum.MemberRechargePLUS,
+                    ["BusType"] = OnLinePayBusTypeEnum.购买PLUS会员,
                     ["BusNo"] = order.TradeNo,
                     ["PayNo"] = payNo,
                     ["PayAmount"] = order.PaidAmount,
@@ -264,7 +264,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
                 {
                     ["Member"]=Member,
                     ["Card"]=Card,
-                    ["BusType"] = OnLinePayBusTypeEnum.MemberRechargePLUS,
+                    ["BusType"] = OnLinePayBusTypeEnum.购买PLUS会员,
                     ["BusNo"] = order.TradeNo,
                     ["PayNo"] = payNo,
                     ["PayAmount"] = order.PaidAmount,

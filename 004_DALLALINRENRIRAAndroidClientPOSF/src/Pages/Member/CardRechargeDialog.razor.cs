@@ -388,7 +388,7 @@ public class CardRechargeDialog : BaseDialog<DialogResult>
             string payNo = BusinessConsts.StoreNo + "_" + request.TradeNo;
             // A pay log is written on both paths, including non-scan ones, and the branches below
             // set it to success or failure.
-            string payLogId = await OnLinePayLogBusiness.Instance.SaveNewPayLog(OnLinePayBusTypeEnum.BusMemberRech,
+            string payLogId = await OnLinePayLogBusiness.Instance.SaveNewPayLog(OnLinePayBusTypeEnum.会员充值,
                 request.TradeNo, payNo, this.rechargeAmount, this.giftPoint, "",
                 PayChannelEnum.银豹, request.PayTypeNo, request.PayTypeName, ObjectExtend.ToStr(DateTime.Now),
                 "会员卡充值");
@@ -402,7 +402,7 @@ public class CardRechargeDialog : BaseDialog<DialogResult>
                         Title = "扫码支付",
                         ComponentParamters = new Dictionary<string, object?>
                         {
-                            {nameof(ScanPayDialogComp.BusType), OnLinePayBusTypeEnum.BusMemberRech},
+                            {nameof(ScanPayDialogComp.BusType), OnLinePayBusTypeEnum.会员充值},
                             {nameof(ScanPayDialogComp.BusNo), request.TradeNo},
                             {nameof(ScanPayDialogComp.PayNo), payNo},
                             {nameof(ScanPayDialogComp.PayAmount), rechargeAmount},
@@ -723,7 +723,7 @@ public class CardRechargeDialog : BaseDialog<DialogResult>
                 Size = Size.Large,
                 ComponentParamters = new Dictionary<string, object?>()
                         {
-                            {nameof(OnlinePayCheckDialogComp.BusType), OnLinePayBusTypeEnum.BusMemberRech },
+                            {nameof(OnlinePayCheckDialogComp.BusType), OnLinePayBusTypeEnum.会员充值 },
                             {nameof(OnlinePayCheckDialogComp.Amount), rechargeAmount },
                             {nameof(OnlinePayCheckDialogComp.TradeNo), busNo },
                             {

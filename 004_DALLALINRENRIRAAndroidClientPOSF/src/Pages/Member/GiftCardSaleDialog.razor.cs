@@ -119,7 +119,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
                 Title = "扫码支付",
                 ComponentParamters = new Dictionary<string, object?>
                 {
-                    ["BusType"] = OnLinePayBusTypeEnum.GiftCardSaleOrder,
+                    ["BusType"] = OnLinePayBusTypeEnum.购买礼品卡,
                     ["BusNo"] = order.TradeNo,
                     ["PayNo"] = payNo,
                     ["PayAmount"] = order.PaidAmount,

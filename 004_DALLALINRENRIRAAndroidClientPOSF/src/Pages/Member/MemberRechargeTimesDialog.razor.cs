@@ -165,7 +165,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
                         Title = "扫码支付",
                         ComponentParamters = new Dictionary<string, object?>
                         {
-                            ["BusType"] = OnLinePayBusTypeEnum.PayForMemberRechargeForTimes,
+                            ["BusType"] = OnLinePayBusTypeEnum.会员计次充值,
                             ["BusNo"] = request.TradeNo,
                             ["PayNo"] = payNo,
                             ["PayAmount"] = ReceivableAmount,

@@ -367,7 +367,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.PriceTicket
                 // adds the item; going from "690" to "6901" only filters the list.
                 if (this.products.Count == 1 && sv.Length - this.lastSearchText.Length > 1)
                 {
-                    await DoProductClick(Tuple.Create(this.products.First(), OrderItemJoinType.Scanner));
+                    await DoProductClick(Tuple.Create(this.products.First(), OrderItemJoinType.扫描条码));
                     this.searchText = string.Empty;
                 }
             }

@@ -192,11 +192,11 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                     builder.AddContent(15, "订单，暂不支持退货操作");
                     builder.CloseElement();
                 }
-                else if (Order.OrderStatus == OrderStatus.Refund)
+                else if (Order.OrderStatus == OrderStatus.已退单)
                 {
                     builder.AddMarkupContent(16, "<tr>已退单不能再次进行退单，请确认！</tr>");
                 }
-                else if (Order.OrderStatus != OrderStatus.Completed)
+                else if (Order.OrderStatus != OrderStatus.已完成)
                 {
                     builder.AddMarkupContent(17, "<tr>当前订单状态不支持退单！</tr>");
                 }
@@ -391,7 +391,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
         private async Task SearchOrder()
         {
             var found = (await OrderBusiness.Instance.Query<OrderObject>("select * from pos_order where tradeNo = ?", searchTradeNo ?? "")).FirstOrDefault();
-            if (found == null || found.OrderStatus == OrderStatus.退货)
+            if (found == null || found.OrderStatus == OrderStatus.已退单)
             {
                 await AlertDialog.ShowErrorMessage($"未找到销售单[{searchTradeNo}]");
                 return;
@@ -432,7 +432,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
         private async Task ToIndexRefund()
         {
             //练习模式下无法退货
-            if (BusinessConsts.CashierMenuItemMode == CashierMenuItemModeEnum.Exercise)
+            if (BusinessConsts.CashierMenuItemMode == CashierMenuItemModeEnum.练习模式)
             {
                 await AlertDialog.ShowErrorMessage("练习模式下不执行无单退货！");
                 return;
@@ -446,7 +446,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
 
             // The reason is optional here. An empty string is passed when none is chosen.
             var resone = reasonControl.SelectedReason?.Name ?? "";
-            await OnAcceptClick.InvokeAsync(new TransparentEventArgs(TransparentAction.RefundNotOrder, resone, CashierAction.Refund));
+            await OnAcceptClick.InvokeAsync(new TransparentEventArgs(TransparentAction.RefundNotOrder, resone, CashierAction.退货));
             // The callback runs before the dialog closes with Yes, so the caller handles the
             // no-order return.
             await Close(DialogResult.Yes);
@@ -508,10 +508,10 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                 // it back to the sale.
                 returnOrderObject.OrderNo = orgOrderObject.OrderNo;
 
-                returnOrderObject.CashierAction = CashierAction.Refund;
+                returnOrderObject.CashierAction = CashierAction.退货;
                 returnOrderObject.OrgTradeNo = orgOrderObject.TradeNo;
 
-                returnOrderObject.OrderStatus = OrderStatus.Refund;
+                returnOrderObject.OrderStatus = OrderStatus.已退单;
                 returnOrderObject.PaymentStatus = OrderPaymentStatus.Refund;
                 // Read at save time. If no reason is chosen, it is an empty string.
                 returnOrderObject.RefundCause = reasonControl?.SelectedReason?.Name ?? "";
@@ -550,7 +550,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                         // New Ids are generated so the return rows never collide with the sale
                         // rows. OrgItemId keeps the link that CalculatePay uses.
                         newOrderItem.Id = SnowFlakeUtil.GetIdStr();
-                        newOrderItem.CashierAction = CashierAction.Refund;
+                        newOrderItem.CashierAction = CashierAction.退货;
                         newOrderItem.RefundQuantity = 0;
                         newOrderItem.RefundAmount = 0;
                         newOrderItem.ItemPayList = new List<OrderItemPay>();
@@ -620,7 +620,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                         oldOrderItem.RefundAmount += refundAmount;
 
                         //套餐
-                        if (oldOrderItem.RowType == OrderRowType.Suit)
+                        if (oldOrderItem.RowType == OrderRowType.捆绑主)
                         {
                             // Suit children are matched by both ParentId and Group, so children of
                             // another suit with the same parent are not mixed in.
@@ -928,8 +928,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                                     if (exception != null)
                                     {
                                         // A failure does not stop the loop. The order is marked
-                                        // RETURNFAILED, saved, and the success receipt is skipped.
-                                        returnOrderObject.OrderStatus = OrderStatus.RETURNFAILED;
+                                        // 退单失败, saved, and the success receipt is skipped.
+                                        returnOrderObject.OrderStatus = OrderStatus.退单失败;
                                         await OnLinePayLogBusiness.Instance.UpdatePayLogPayStatus(onLinePayLogId, OnLinePayPayStatusEnum.PayFail, exception.Message);
                                         LogUtil.Error(string.Format("订单[{0}]退款[{1}]退积分失败，原因{2}", returnOrderObject.TradeNo, p.PaidAmount, exception.Message));
                                         await AlertDialog.ShowInfoMessage("会员卡退款失败:" + exception.Message);
@@ -983,7 +983,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                                 }
                                 if (exception != null)
                                 {
-                                    returnOrderObject.OrderStatus = OrderStatus.RETURNFAILED;
+                                    returnOrderObject.OrderStatus = OrderStatus.退单失败;
                                     await OnLinePayLogBusiness.Instance.UpdatePayLogPayStatus(onLinePayLogId, OnLinePayPayStatusEnum.PayFail, exception.Message);
 
                                     LogUtil.Error(string.Format("订单[{0}]礼品卡退款[{1}]失败，原因{2}", returnOrderObject.TradeNo, p.PaidAmount, exception.Message));
@@ -1042,7 +1042,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                                 if (exception != null)
                                 {
 
-                                    returnOrderObject.OrderStatus = OrderStatus.RETURNFAILED;
+                                    returnOrderObject.OrderStatus = OrderStatus.退单失败;
                                     await OnLinePayLogBusiness.Instance.UpdatePayLogPayStatus(onLinePayLogId, OnLinePayPayStatusEnum.PayFail, exception.Message);
 
                                     LogUtil.Error(string.Format("订单[{0}]退款[{1}]退积分失败，原因{2}", returnOrderObject.TradeNo, p.PaidAmount, exception.Message));
@@ -1085,7 +1085,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                                 }
                                 if (exception != null)
                                 {
-                                    returnOrderObject.OrderStatus = OrderStatus.RETURNFAILED;
+                                    returnOrderObject.OrderStatus = OrderStatus.退单失败;
                                     await OnLinePayLogBusiness.Instance.UpdatePayLogPayStatus(onLinePayLogId, OnLinePayPayStatusEnum.PayFail, exception.Message);
 
                                     LogUtil.Error(string.Format("订单[{0}]会员零钱退款[{1}]失败，原因{2}", returnOrderObject.TradeNo, p.PaidAmount, exception.Message));
@@ -1102,7 +1102,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                                 var refundResult = await LORRATECRefundTyepCommon(refundNo, "支付宝", tenderedAmt, refundMoney, p, returnOrderObject);
                                 if (!refundResult)
                                 {
-                                    returnOrderObject.OrderStatus = OrderStatus.RETURNFAILED;
+                                    returnOrderObject.OrderStatus = OrderStatus.退单失败;
                                 }
                             }
                             break;
@@ -1113,7 +1113,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                                 var refundResult = await LORRATECRefundTyepCommon(refundNo, "微信", tenderedAmt, refundMoney, p, returnOrderObject);
                                 if (!refundResult)
                                 {
-                                    returnOrderObject.OrderStatus = OrderStatus.RETURNFAILED;
+                                    returnOrderObject.OrderStatus = OrderStatus.退单失败;
                                 }
                             }
                             break;
@@ -1124,7 +1124,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                                 var refundResult = await LORRATECRefundTyepCommon(refundNo, "银联云闪付", tenderedAmt, refundMoney, p, returnOrderObject);
                                 if (!refundResult)
                                 {
-                                    returnOrderObject.OrderStatus = OrderStatus.RETURNFAILED;
+                                    returnOrderObject.OrderStatus = OrderStatus.退单失败;
                                 }
                             }
                             else
@@ -1186,7 +1186,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                             exception = ex;
                         }
                         // A points failure is logged and shown, but the order is not marked
-                        // RETURNFAILED.
+                        // 退单失败.
                         if (exception != null)
                         {
                             await OnLinePayLogBusiness.Instance.UpdatePayLogPayStatus(onLinePayLogId, OnLinePayPayStatusEnum.PayFail, exception.Message);
@@ -1255,7 +1255,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                 var isSuccess = true;
                 // Any failed service refund above marks the order as failed. That blocks the
                 // receipt and shows a failure message.
-                if (returnOrderObject.OrderStatus == OrderStatus.RETURNFAILED)
+                if (returnOrderObject.OrderStatus == OrderStatus.退单失败)
                 {
                     isSuccess = false;
                 }

@@ -186,7 +186,7 @@ public class ReportBusinessDay : BasePage
                 payQuantitySum, payAmountSum, "数据加载中...");
             row.AddMarkupContent(211, Separator);
             BuildTable(row, 212, "促销方式", "数量", "优惠金额", discountItems,
-                d => ((PromotionType)d.PromotionType.ToInt()).ToName(), d => d.TotalCount, d => d.DiscountAmount, d => d.Rate,
+                d => ((PromotionType)d.PromotionType.ToInt()).ToString(), d => d.TotalCount, d => d.DiscountAmount, d => d.Rate,
                 discountQuantitySum, discountAmountSum, "数据加载中...");
         }));
         builder.CloseComponent();

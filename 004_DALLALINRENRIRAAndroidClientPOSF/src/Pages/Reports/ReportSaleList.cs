@@ -279,7 +279,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                             AddRemarkRow(builder, 140, Additional.Item1 + "促" + Additional.Item2 + promotion.Reason);
                         }
 
-                        foreach (PromotionItem promotion in item.Promotions.FindAll(x => x.PromotionType == PromotionType.折扣 || x.PromotionType == PromotionType.单品折扣))
+                        foreach (PromotionItem promotion in item.Promotions.FindAll(x => x.PromotionType == PromotionType.单品折扣 || x.PromotionType == PromotionType.单品折扣))
                         {
                             string tag = promotion.PromotionType == PromotionType.单品折扣 ? "单折" : "折";
                             string text = Additional.Item1 + tag + Additional.Item2 + promotion.Reason;
@@ -509,24 +509,24 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                     AddCell(builder, 330, order.Amount);
                     AddCell(builder, 334, order.DiscountAmount);
                     AddCell(builder, 338, order.ReceivableAmount);
-                    if (order.OrderStatus == OrderStatus.退货)
+                    if (order.OrderStatus == OrderStatus.已退单)
                     {
                         builder.OpenElement(341, "td");
                         builder.AddAttribute(342, "style", "background-color:yellow");
                         builder.AddAttribute(343, CssScope);
-                        builder.AddContent(344, order.OrderStatus.ToName());
+                        builder.AddContent(344, order.OrderStatus);
                         builder.CloseElement();
                     }
-                    else if (order.OrderStatus == OrderStatus.退款失败)
+                    else if (order.OrderStatus == OrderStatus.退单失败)
                     {
                         builder.AddMarkupContent(345, "<td style=\"background-color:red\" b-f6a16bzs6r>退款失败</td>");
                     }
                     else
                     {
-                        AddCell(builder, 346, order.OrderStatus.ToName());
+                        AddCell(builder, 346, order.OrderStatus);
                     }
-                    AddCell(builder, 349, order.PostWay.ToName());
-                    AddCell(builder, 353, order.OrderSource.ToName());
+                    AddCell(builder, 349, order.PostWay);
+                    AddCell(builder, 353, order.OrderSource);
                     AddCell(builder, 357, order.FinishDate);
                     // An UploadStatus of 0 shows as not uploaded. Any other value shows as
                     // uploaded.
@@ -712,7 +712,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                         };
                     }),
                     ["Amount"] = order.ReceivableAmount,
-                    ["BusType"] = OnLinePayBusTypeEnum.Refund,
+                    ["BusType"] = OnLinePayBusTypeEnum.销售退款,
                     ["IsRefund"] = true,
                     ["TradeNo"] = order.TradeNo
                 }
@@ -866,7 +866,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
             }
 
             // Return orders, with status 退货, cannot be returned again.
-            if (currentSelected.OrderStatus == OrderStatus.退货)
+            if (currentSelected.OrderStatus == OrderStatus.已退单)
             {
                 await AlertDialog.ShowErrorMessage("当前订单为退款单，请选择销售单");
                 return;

@@ -527,7 +527,7 @@ public class ReportShiftRecord : BasePage
                     // The discount "type" is parsed into PromotionType and shown by its first-defined enum name.
                     // A value not defined in the enum throws during rendering.
                     var promotionType = (PromotionType)Enum.Parse(typeof(PromotionType), discount["type"].ToString());
-                    RenderCells(builder, 71, promotionType.ToName(), discount["quantity"], discount["amount"]);
+                    RenderCells(builder, 71, promotionType.ToString(), discount["quantity"], discount["amount"]);
                     totalQuantity += ObjectExtend.ToDecimal(discount["quantity"]);
                     totalAmount += ObjectExtend.ToDecimal(discount["amount"]);
                 }

@@ -432,7 +432,7 @@ public partial class CashierParameterSetting: Shared.BasePage
         {
             // Switches the process-wide cashier menu into training mode. The setting takes effect
             // without a restart.
-            BusinessConsts.CashierMenuItemMode = CashierMenuItemModeEnum.TrainingMode;
+            BusinessConsts.CashierMenuItemMode = CashierMenuItemModeEnum.练习模式;
             LogUtil.Info("练习模式已开启！");
         }
         else

@@ -531,7 +531,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Takeout
             // called.
             if (order.OrderStatus != TakeoutOrderStatus.待接单)
             {
-                await AlertDialog.ShowErrorMessage($"[{order.OrderStatus.ToName()}]订单不允许接单");
+                await AlertDialog.ShowErrorMessage($"[{order.OrderStatus.ToString()}]订单不允许接单");
                 return;
             }
 
@@ -870,7 +870,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Takeout
                     OrderObject orderObject = orderResult.Item3;
 
                     // Marks the record as a finished return, so it is not saved as a new sale.
-                    orderObject.CashierAction = CashierAction.Return;
+                    orderObject.CashierAction = CashierAction.退货;
                     orderObject.OrderStatus = OrderStatus.HandOrder;
                     orderObject.PaymentStatus = OrderPaymentStatus.Finished;
 
@@ -907,7 +907,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Takeout
 
                     foreach (OrderItem item in orderObject.Items)
                     {
-                        item.CashierAction = CashierAction.Return;
+                        item.CashierAction = CashierAction.退货;
 
                         // Refund counters are zeroed because the return record carries the
                         // negative quantities directly.
@@ -1032,7 +1032,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Takeout
                 }
                 else
                 {
-                    await AlertDialog.ShowInfoMessage($"[{takeoutOrder.OrderStatus.ToName()}]单据不允许补打");
+                    await AlertDialog.ShowInfoMessage($"[{takeoutOrder.OrderStatus.ToString()}]单据不允许补打");
                 }
             }
             else if (currentSelected is GroupbyOrder groupbyOrder)
@@ -1109,7 +1109,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Takeout
                 }
                 else
                 {
-                    await AlertDialog.ShowErrorMessage($"[{takeoutOrder.OrderStatus.ToName()}]单据不允许补单");
+                    await AlertDialog.ShowErrorMessage($"[{takeoutOrder.OrderStatus.ToString()}]单据不允许补单");
                 }
             }
             else if (currentSelected is GroupbyOrder groupbyOrder)
@@ -1151,7 +1151,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Takeout
                 }
                 else
                 {
-                    await AlertDialog.ShowErrorMessage($"[{groupbyOrder.GroupOrderStatus.ToName()}]单据不允许补单");
+                    await AlertDialog.ShowErrorMessage($"[{groupbyOrder.GroupOrderStatus.ToString()}]单据不允许补单");
                 }
             }
         }

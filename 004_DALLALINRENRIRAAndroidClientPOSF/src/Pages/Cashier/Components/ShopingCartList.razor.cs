@@ -241,12 +241,12 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier.Components
             }
 
             //会员优惠
-            if (item.Promotions.Exists(x => x.PromotionType == PromotionType.Member || x.PromotionType == PromotionType.PlusMember))
+            if (item.Promotions.Exists(x => x.PromotionType == PromotionType.会员等级优惠 || x.PromotionType == PromotionType.PLUS会员价优惠))
             {
-                foreach (PromotionItem promotion in item.Promotions.FindAll(x => x.PromotionType == PromotionType.Member || x.PromotionType == PromotionType.PlusMember))
+                foreach (PromotionItem promotion in item.Promotions.FindAll(x => x.PromotionType == PromotionType.会员等级优惠 || x.PromotionType == PromotionType.PLUS会员价优惠))
                 {
                     string memberTitle = "会员优惠";
-                    if (promotion.PromotionType == PromotionType.PlusMember)
+                    if (promotion.PromotionType == PromotionType.PLUS会员价优惠)
                     {
                         memberTitle = "plus会员优惠";
                     }
@@ -287,12 +287,12 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier.Components
             //折扣
             if (item.Promotions != null)
             {
-                if (item.Promotions.Exists(x => x.PromotionType == PromotionType.Discount || x.PromotionType == PromotionType.SingleDiscount))
+                if (item.Promotions.Exists(x => x.PromotionType == PromotionType.单品折扣 || x.PromotionType == PromotionType.单品折扣))
                 {
-                    foreach (PromotionItem promotion in item.Promotions.FindAll(x => x.PromotionType == PromotionType.Discount || x.PromotionType == PromotionType.SingleDiscount))
+                    foreach (PromotionItem promotion in item.Promotions.FindAll(x => x.PromotionType == PromotionType.单品折扣 || x.PromotionType == PromotionType.单品折扣))
                     {
                         string discountTag = Additional("折");
-                        if (promotion.PromotionType == PromotionType.SingleDiscount)
+                        if (promotion.PromotionType == PromotionType.单品折扣)
                         {
                             discountTag = Additional("单折");
                         }

@@ -164,7 +164,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier.Components
                 {
                     switch (_weightStatus)
                     {
-                        case WeightStatusEnum.NoLoad:
+                        case WeightStatusEnum.待称重:
                             weightStatusColor = "#00C000";
                             break;
 

@@ -137,9 +137,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings.Peripheral
             }
             builder.CloseElement();
             builder.CloseElement();
-            // The setup hint is tied only to the DHACS value. It shows even when the scale is
+            // The setup hint is tied only to the 大华ACS value. It shows even when the scale is
             // switched off.
-            if (!steelyardBrand.IsNullOrWhiteSpace() && steelyardBrand == SteelyardBrandEnum.DHACS.ToStr())
+            if (!steelyardBrand.IsNullOrWhiteSpace() && steelyardBrand == SteelyardBrandEnum.大华ACS.ToStr())
             {
                 builder.AddMarkupContent(69, "<div class=\"m-set-form-item\" b-x7mwuc8u9c>\r\n                    提示：调整称串口通讯模式为RS232-2，具体操作如下<br b-x7mwuc8u9c>\r\n                    1、按【清除】+【6】 进入通讯设置<br b-x7mwuc8u9c>\r\n                    2、按【2】，点击【累计】完成设置\r\n                </div>");
             }
@@ -325,7 +325,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings.Peripheral
                              await WeightUtils.Instance.StartEngine();
                          }
                          break;
-                     case SteelyardBrandEnum.PBXYiCheng:
+                     case SteelyardBrandEnum.顶尖PBX一秤主动发:
                          var serialPort14 = new SerialPortExtension();
                          try
                          {
@@ -378,7 +378,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings.Peripheral
                              await WeightUtils.Instance.StartEngine();
                          }
                          break;
-                     case SteelyardBrandEnum.DBG:
+                     case SteelyardBrandEnum.迪宝G系列:
                          var serialPort16 = new SerialPortExtension();
                          try
                          {
@@ -480,8 +480,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings.Peripheral
                          break;
                      // These two enum values share one handshake. Success needs a chunk that
                      // contains both byte values checked below.
-                     case SteelyardBrandEnum.DHACS1A:
-                     case SteelyardBrandEnum.DHACS1A_30AB:
+                     case SteelyardBrandEnum.大华ACS一A系列:
+                     case SteelyardBrandEnum.大华ACS一30Ab:
                          var serialPort15 = new SerialPortExtension();
                          try
                          {
@@ -584,7 +584,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings.Peripheral
                          break;
                      // The check is the same as the ACS-1A branches, with an 800 ms wait after
                      // opening.
-                     case SteelyardBrandEnum.DHTCS1A_300Ab:
+                     case SteelyardBrandEnum.大华TCS一300Ab:
                          var serialPort22 = new SerialPortExtension();
                          try
                          {
@@ -635,7 +635,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings.Peripheral
                      // PBX and DHKeHu share one request byte and one reader. Success needs the
                      // first byte of a received chunk to equal 1. A matching byte later in the
                      // chunk does not count.
-                     case SteelyardBrandEnum.PBX:
+                     case SteelyardBrandEnum.顶尖PBX:
                      case SteelyardBrandEnum.DHKeHu:
                          var serialPort8 = new SerialPortExtension();
                          try
@@ -684,7 +684,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings.Peripheral
                              await WeightUtils.Instance.StartEngine();
                          }
                          break;
-                     case SteelyardBrandEnum.DHACS:
+                     case SteelyardBrandEnum.大华ACS:
                          var serialPort13 = new SerialPortExtension();
                          try
                          {
@@ -735,7 +735,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings.Peripheral
                              await WeightUtils.Instance.StartEngine();
                          }
                          break;
-                     case SteelyardBrandEnum.ADSP:
+                     case SteelyardBrandEnum.耐克斯ADSP:
                          var serialPort7 = new SerialPortExtension();
                          try
                          {
@@ -783,8 +783,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings.Peripheral
                              await WeightUtils.Instance.StartEngine();
                          }
                          break;
-                     case SteelyardBrandEnum.CasPRPLUS_kalixiPRPLUS:
-                     case SteelyardBrandEnum.CasPRPLUS_CasPRPLUS:
+                     case SteelyardBrandEnum.凯士PRPLUS216:
+                     case SteelyardBrandEnum.凯士PRPLUS404:
                          // The confirm dialog runs before the engine is closed, so the engine
                          // keeps the port while the user reads the instructions. The user is asked
                          // to empty the pan, confirm, and then place an item, so that the scale
@@ -823,7 +823,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings.Peripheral
                                       else
                                       {
                                           bytes = bytes.Concat(receivedBytes).ToArray();
-                                          if (param.Name == SteelyardBrandEnum.CasPRPLUS_kalixiPRPLUS)
+                                          if (param.Name == SteelyardBrandEnum.凯士PRPLUS216)
                                           {
                                               // A frame counts only when the buffer is exactly 25
                                               // bytes. At 24 it waits for more, and above 25 it
@@ -838,7 +838,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings.Peripheral
                                                   isSucc1 = true;
                                               }
                                           }
-                                          else if (param.Name == SteelyardBrandEnum.CasPRPLUS_CasPRPLUS)
+                                          else if (param.Name == SteelyardBrandEnum.凯士PRPLUS404)
                                           {
                                               // The CasPRPLUS variant expects a 7-byte frame. The
                                               // same exact-length rule applies: the buffer must
@@ -855,7 +855,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings.Peripheral
                              // The reader depends on the variant and must match the frame length
                              // checked in the handler above. If one is changed without the other,
                              // every test reports failure.
-                             serialPort2.Open(port, baud.ToString(), "8", "1", "0", "None", param.Name == SteelyardBrandEnum.CasPRPLUS_kalixiPRPLUS ? SteelyardReadUtil.CasPRPLUS404Reader : SteelyardReadUtil.CasPRPLUS216Reader);
+                             serialPort2.Open(port, baud.ToString(), "8", "1", "0", "None", param.Name == SteelyardBrandEnum.凯士PRPLUS216 ? SteelyardReadUtil.CasPRPLUS404Reader : SteelyardReadUtil.CasPRPLUS216Reader);
                              // Five seconds leaves time for the user to place an item after
                              // confirming, so the scale can send a complete frame.
                              await Task.Delay(5000);

@@ -1,5 +1,3 @@
-using System.Reflection;
-
 namespace DALLALIN.RENRIRA.Android.Common
 {
     /// <summary>
@@ -18,21 +16,11 @@ namespace DALLALIN.RENRIRA.Android.Common
         }
 
         /// <summary>
-        /// 枚举值的显示名：同值的成员中最先定义的那个（模型里为调用方加的同值别名都写在原有成员之后）
-        /// </summary>
-        public static string ToName(this Enum value)
-        {
-            var field = value.GetType().GetFields(BindingFlags.Public | BindingFlags.Static)
-                .OrderBy(f => f.MetadataToken).FirstOrDefault(f => Equals(f.GetValue(null), value));
-            return field?.Name ?? value.ToString();
-        }
-
-        /// <summary>
-        /// 页面列出的枚举名：每个值一个（ToName），不含为调用方新加的值（900 起）
+        /// 页面列出的枚举名：每个值一个，不含为调用方新加的值（900 起）
         /// </summary>
         public static string[] ShowNames(this Type enumType)
         {
-            return Enum.GetValues(enumType).Cast<Enum>().Where(v => Convert.ToInt64(v) < 900).Select(v => v.ToName()).Distinct().ToArray();
+            return Enum.GetValues(enumType).Cast<Enum>().Where(v => Convert.ToInt64(v) < 900).Select(v => v.ToString()).Distinct().ToArray();
         }
     }
 }
