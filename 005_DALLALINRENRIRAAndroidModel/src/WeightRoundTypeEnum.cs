@@ -8,9 +8,5 @@ public enum WeightRoundTypeEnum
     四舍五入取整 = 0,
     向上取整 = 1,
     向下取整 = 2,
-    不处理 = 3,
-    // 调用方使用的名称（同值别名或新值）
-    Default = 四舍五入取整,
-    IGoods = 900,
-
+    不处理 = 3
 }
