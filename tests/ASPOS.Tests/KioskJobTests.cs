@@ -210,7 +210,8 @@ public class KioskJobTests(KioskApp app)
     {
         OrderBusiness.Instance.CancelUnFinishedOrder(); // a sale in progress stops the handover
         using var s = app.Ready("shift-over");
-        s.Until(() => s.Main.Markup.Contains("确认交班"));
+        // the key is enabled once the shift's figures are loaded (a press before that would load them twice at once)
+        s.Until(() => s.Main.FindAll("button").Any(b => b.TextContent.Trim() == "确认交班" && !b.HasAttribute("disabled")));
         s.Click("确认交班");
         s.Until(() => s.Nav.Uri.EndsWith("/setting"));
     }
