@@ -28,11 +28,7 @@ public class SettingsTests(PosApp app)
     });
 
     // the input is found again when a re-render replaced its handler in between
-    static void Input(Screen s, string placeholder, string value) => s.Until(() =>
-    {
-        try { s.Main.Find($"input[placeholder='{placeholder}']").Change(value); return true; }
-        catch (Bunit.Rendering.UnknownEventHandlerIdException) { return false; }
-    });
+    static void Input(Screen s, string placeholder, string value) => s.Fire(() => s.Main.Find($"input[placeholder='{placeholder}']"), e => e.Change(value));
 
     [Fact]
     public async Task J7_change_password_refuses_a_wrong_old_password_and_changes_it_on_server_and_locally()
