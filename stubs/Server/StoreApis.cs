@@ -273,7 +273,7 @@ public partial class Backend
         Step("mall.order.refuse", "1", ["2"], -1, (r, o) => { o["backCause"] = r.S("refuseCause"); return null; });
         Step("mall.order.delivery", "1", ["3"], 4, (r, o) => { o["expressName"] = r.S("expressName"); o["expressNo"] = r.S("expressNo"); o["deliveryWorkerNo"] = r.S("deliverWorkerNo"); return null; });
         Step("mall.store.grouporder.delivery", "0", ["1"], 2, (r, o) => { o["expressName"] = r.S("expressName"); o["expressNo"] = r.S("expressNo"); return null; }, "groupOrderStatus");
-        Func<Req, JObject, int?> code = (r, o) => o.S("receiptCode") is { } c && c != r.S("receiptCode") ? throw Fail("核销码错误") : null;
+        Func<Req, JObject, int?> code = (r, o) => o.S("deliveryCode") is { } c && c != r.S("receiptCode") ? throw Fail("核销码错误") : null;
         Step("mall.store.order.confirm.receipt", "0", ["4", "11"], 5, code);
         Step("mall.store.grouporder.confirm.receipt", "0", ["1", "2"], 3, code, "groupOrderStatus");
         // A return application is first confirmed (1: agreed, applyStatus 4; 2: refused), then an agreed one is refunded.

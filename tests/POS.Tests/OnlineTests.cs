@@ -32,7 +32,7 @@ public class OnlineTests(PosApp app)
     static JObject Order(string tradeNo, int status, int returnStatus = 0, int postWay = 1) => JObject.FromObject(new
     {
         tradeNo, orderType = "1", storeId = "20001", saleDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), name = "测试", phone = "13700000009",
-        orderStatus = status, paymentStatus = 1, returnStatus, agreeStatus = 0, postWay, receiptCode = "8888", amount = 7.0, receivableAmount = 7.0, paidAmount = 7.0,
+        orderStatus = status, paymentStatus = 1, returnStatus, agreeStatus = 0, postWay, deliveryCode = "8888", amount = 7.0, receivableAmount = 7.0, paidAmount = 7.0,
         items = new[] { new { productId = "70001", specId = "71001", productNo = "000001", productName = "可乐330ml", salePrice = 3.5, price = 3.5, quantity = 2, amount = 7.0, receivableAmount = 7.0, totalReceivableAmount = 7.0 } },
         pays = new[] { new { no = "05", name = "微信", amount = 7.0, inputAmount = 7.0, paidAmount = 7.0 } }
     });

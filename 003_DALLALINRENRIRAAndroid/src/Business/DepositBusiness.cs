@@ -462,10 +462,9 @@ public class DepositBusiness : BaseBusiness
 
                 _ = Task.Factory.StartNew(() =>
               {
-                  // The ticket shows order.PickNo from the incoming order, not the PickNo just
-                  // generated above. The print call is not awaited, so its errors are not
-                  // observed.
-                  depositOrder.OrderNo = order.PickNo;
+                  // The ticket shows the PickNo just generated above as its 寄存单号. The print
+                  // call is not awaited, so its errors are not observed.
+                  depositOrder.OrderNo = depositOrder.PickNo;
                   PrintHelper.PrintDepositTicket(PrintTicketEnum.寄存单, "取货单", depositOrder);
               });
                 return true;
