@@ -2,6 +2,7 @@ using Bunit;
 using DALLALIN.RENRIRA.Android.Business;
 using DALLALIN.RENRIRA.Android.Business.Apis;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor;
+using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;
 using Newtonsoft.Json.Linq;
 
@@ -177,12 +178,15 @@ public class OnlineTests(PosApp app)
     {
         await app.FirstRun;
         await SettingBusiness.Instance.SaveConfig(BusinessDataCache.Cache.BuildConfigValue("vicescreen", "vicescreenEnable", "1"));
+        // the caption in the font chosen at 设置 → 外设 → 副屏
+        await SettingBusiness.Instance.SaveConfig(BusinessDataCache.Cache.BuildConfigValue("vicescreen", "vicescreenParameter",
+            JsonUtils.Serialize(new ViceSettingParam { ShowCaption = true, Font = SystemFont.小字 })));
         using var vice = new BunitContext();
         vice.JSInterop.Mode = JSRuntimeMode.Loose;
         app.Host.AddAppServices(vice.Services);
         var screen = vice.Render<Secondary>(p => p.Add(x => x.IsSecondary, true));
         using var s = app.Open();
-        s.Until(() => s.Nav.Uri.EndsWith("/index") && screen.Markup.Contains("总件数"));
+        s.Until(() => s.Nav.Uri.EndsWith("/index") && screen.Markup.Contains("总件数") && screen.Markup.Contains("marquee-word font-small"));
         s.Until(() => s.Main.FindAll(".shortcut-item").Count > 0);
         s.Click("矿泉水550ml");
         s.Until(() => screen.Markup.Contains("矿泉水550ml"));

@@ -24,7 +24,7 @@ public class SecondaryIndexPage : BasePage
     private OrderItem? CurOrderItem { get; set; }
     private int LunboInterval { get; set; } = 3;
     private string TollTxt { get; set; } = string.Empty;
-    private SystemFont SystemFont { get; set; } = SystemFont.Big;
+    private SystemFont SystemFont { get; set; } = SystemFont.大字;
     private decimal discountAmount;
     private List<string> AdImgs { get; set; } = new();
     private bool ShowSingleMaling { get; set; }
@@ -87,19 +87,19 @@ public class SecondaryIndexPage : BasePage
 
     private string GetFontStyle()
     {
-        // Unknown font values fall back to the same class as the default SystemFont.Big.
+        // Unknown font values fall back to the same class as the default SystemFont.大字.
         return SystemFont switch
         {
-            SystemFont.Small => "font-small",
-            SystemFont.SmallBold => "font-small-bold",
-            SystemFont.Normal => "font-normal",
-            SystemFont.NormalBold => "font-normal-bold",
-            SystemFont.Big => "font-big",
-            SystemFont.BigBold => "font-big-bold",
-            SystemFont.BigBig => "font-big-big",
-            SystemFont.BigBigBold => "font-big-big-bold",
-            SystemFont.Large => "font-large",
-            SystemFont.LargeBold => "font-large-bold",
+            SystemFont.小字 => "font-small",
+            SystemFont.小字加粗 => "font-small-bold",
+            SystemFont.正常 => "font-normal",
+            SystemFont.正常加粗 => "font-normal-bold",
+            SystemFont.大字 => "font-big",
+            SystemFont.大字加粗 => "font-big-bold",
+            SystemFont.超大 => "font-big-big",
+            SystemFont.超大加粗 => "font-big-big-bold",
+            SystemFont.巨无霸 => "font-large",
+            SystemFont.巨无霸加粗 => "font-large-bold",
             _ => "font-big",
         };
     }
