@@ -55,6 +55,8 @@ public partial class Backend
             var codes = mods?.Type == JTokenType.String && (string)mods == "*" ? Col("permissionCodes") : mods ?? new JArray();
             foreach (var c in codes) Col("workerModules").Add(new JObject { ["id"] = NewId(), ["tenantId"] = w["tenantId"], ["userId"] = w["id"], ["moduleNo"] = c });
         }
+        // the seed's pictures (base64 "content"), served under /files
+        foreach (var f in Col("files").Rows()) Files[f.S("name")] = Convert.FromBase64String(f.S("content"));
         RegisterDownloads(); RegisterCommon(); RegisterMember(); RegisterStore();
     }
 
