@@ -17,7 +17,7 @@ public class PrintTests(PosApp app)
 
     /// <summary>A network printer or barcode scale on this machine: keeps the bytes of each connection and answers each
     /// record a scale is sent (ended by 0x03).</summary>
-    sealed class Device : IDisposable
+    internal sealed class Device : IDisposable
     {
         readonly TcpListener _listener;
         readonly List<byte[]> _received = new();

@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using IElement = AngleSharp.Dom.IElement;
 using Bunit;
 using DALLALIN.RENRIRA.Android.Business;
@@ -77,6 +78,10 @@ public class ReportTests(PosApp app)
         await app.FirstRun;
         var sale = await CashSale(("可乐330ml", 1));
         using var s = app.Open();
+        // a network printer for the shift slip (交班单)
+        using var printer = new PrintTests.Device(9100);
+        SettingsTests.AddNetworkPrinter(s, printer.Ip, "交班", "交班单");
+        s.Nav.NavigateTo("index");
         s.Until(() => s.Main.FindAll(".side-item").Count > 0);
         // an unfinished order with an item, kept as the cashier page keeps its cart (after the page has restored and saved its own empty one)
         s.Until(() => s.Main.FindAll(".shortcut-item").Count > 0);
@@ -123,6 +128,18 @@ public class ReportTests(PosApp app)
         s.Until(() => s.Main.FindAll("tr").Any(r => r.TextContent.Contains(ticket.No)));
         s.Click(() => s.Main.FindAll("tr").First(r => r.TextContent.Contains(ticket.No)));
         s.Until(() => s.Main.Markup.Contains("收银员:"));
+        // its reprint lists the pay-mode rows and 合计 (收款对账) as the slip printed at 交班
+        s.Click("补打");
+        s.Until(() => printer.Text.Contains("交班单-补打"));
+        var slips = printer.Text.Split("交班单-补打");
+        string Pays(string slip) => Regex.Match(slip, "交班时间:.*\n([\\s\\S]*)应上交现金").Groups[1].Value;
+        var rows = await OrderBusiness.Instance.Query<ShiftOverTicketPay>("select * from pos_shiftover_ticket_pay where ticketId=?", ticket.Id);
+        Assert.Contains($"合计：  {rows.Sum(r => r.Amount):0.00} ", Pays(slips[1]));
+        Assert.Contains("现金 ", Pays(slips[1]));
+        Assert.Equal(Pays(slips[0]), Pays(slips[1]));
+        // each line as sent fills no more than the 48 characters of the paper
+        Assert.All(slips[1].Split('\n'), l => Assert.InRange(System.Text.Encoding.GetEncoding("GBK").GetByteCount(Regex.Replace(l, "\u001b@|[\u001b\u001c]!.", "")), 0, 48));
+        await SettingBusiness.Instance.DeletePrinterItem(BusinessDataCache.Cache.PrinterItems.Single(p => p.Name == "交班"));
         // H10: the operation log holds the shift over with its amount
         s.Nav.NavigateTo("report-log-index/2");
         s.Until(() => s.Main.FindAll("tr").Any(r => r.TextContent.Contains($"执行了[交班]操作,交班金额为[{ticket.ShiftAmount}]")));

@@ -397,7 +397,7 @@ public class SettingsTests(PosApp app)
     }
 
     /// <summary>Adds a network printer in settings (edit-printer) for one ticket; the page returns to the printer list.</summary>
-    static void AddNetworkPrinter(Screen s, string ip, string name, string ticket)
+    internal static void AddNetworkPrinter(Screen s, string ip, string name, string ticket)
     {
         Go(s, "edit-printer");
         s.Until(() => s.Main.Markup.Contains("打印机名称"));

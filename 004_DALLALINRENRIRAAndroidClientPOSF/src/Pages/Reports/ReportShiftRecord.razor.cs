@@ -149,9 +149,11 @@ public class ReportShiftRecord : BasePage
                 // 查询详情
                 var detail = await ReportBusiness.Instance.QueryShiftTicketDetail(item.Id, item.ShiftId);
                 ticketDetail = detail;
-                // The sale and refund pay lists and the cash detail are copied onto the selected
-                // list item. PrintTicket prints currentSelected, so the reprinted slip includes
-                // them only after the item has been selected here.
+                // The shift's pay-mode list (收款对账), the sale and refund pay lists and the cash
+                // detail are copied onto the selected list item. PrintTicket prints
+                // currentSelected, so the reprinted slip includes them only after the item has
+                // been selected here.
+                currentSelected.Pays = ticketDetail.shiftPayList;
                 currentSelected.SalePays = ticketDetail.PayList;
                 currentSelected.RefundPays = ticketDetail.ReturnPayList;
                 currentSelected.TicketCash = ticketDetail.cashDetail;
