@@ -180,11 +180,35 @@ public class SalesTests(PosApp app)
     }
 
     [Fact]
-    public async Task B20_a_return_without_receipt_turns_the_lines_negative()
+    public async Task B20_a_return_without_receipt_from_an_empty_till_is_paid_out_and_one_with_lines_turns_them_negative()
     {
         using var s = await Cashier();
+        // from the empty till: 退货, its 无单退货 key (the first reason chosen)
+        void NoOrderReturn()
+        {
+            Key(s, "退货");
+            s.Until(() => s.Main.Markup.Contains("请输入销售单号"));
+            s.Click(() => s.Main.FindAll("button").FirstOrDefault(b => b.TextContent.StartsWith("无单退货")));
+            s.Until(() => s.Main.FindAll(".complete-tip").Any(x => x.TextContent == "无单退货") && s.Main.Markup.Contains("退出无单退货"));
+        }
+        NoOrderReturn();
+        Scan("6901234567892");
+        s.Until(() => Cart(s).Count == 1 && Cart(s)[0].StartsWith("薯片70g(默认) -1 "));
+        var amount = decimal.Parse(Cart(s)[0].Split(' ').Last());
+        More(s, "结账");
+        s.Until(() => s.Main.Markup.Contains("应收："));
+        Thread.Sleep(200);
+        s.Click(() => s.Main.FindAll(".modal-dialog div, .modal-dialog button").Last(x => x.TextContent.Trim() == "完成"));
+        s.Until(() => Cart(s).Count == 0 && s.Main.FindAll(".modal-dialog").Count == 0);
+        var refund = (await OrderBusiness.Instance.Query<OrderObject>("select * from pos_order order by finishDate desc")).First();
+        Assert.True(amount < 0);
+        Assert.Equal(amount, refund.ReceivableAmount);
+        // 退出无单退货 goes back to a sale: the next line rung is sold
+        NoOrderReturn();
+        s.Click("退出无单退货");
+        s.Until(() => !s.Main.Markup.Contains("退出无单退货"));
         Scan("6901234567891");
-        s.Until(() => Cart(s).Count == 1);
+        s.Until(() => Cart(s).Count == 1 && !Cart(s)[0].Contains("-"));
         Key(s, "退货");
         s.Until(() => s.Main.Markup.Contains("选择退款原因"));
         Scan("");

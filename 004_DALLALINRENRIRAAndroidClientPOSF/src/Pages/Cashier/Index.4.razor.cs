@@ -498,6 +498,15 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                    {
                                        var refundTradeNo = args.Data as string;
                                    }
+                                   // 无单退货 turns the current (empty) order into a no-order return
+                                   // with the chosen reason, as SelectRefundReason does.
+                                   else if (args.Action == TransparentAction.RefundNotOrder)
+                                   {
+                                       await CheckAuthz(ModuleKeyCode.P011, PermissionUtils.GetModulePermission(ModuleKeyCode.P011), async (a) =>
+                                       {
+                                           await OpenRefund(args.KeyCode, orderObject);
+                                       });
+                                   }
 
                                })
                              }
