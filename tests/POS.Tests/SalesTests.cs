@@ -366,7 +366,11 @@ public class SalesTests(PosApp app)
     public async Task B24_B19_the_last_sale_is_reprinted_and_returned_in_full_against_its_receipt()
     {
         using var s = await Cashier();
-        Scan("6901234567892");
+        using var printer = new PrintTests.Device(9100);
+        SettingsTests.AddNetworkPrinter(s, printer.Ip, "小票", "结账单");
+        s.Nav.NavigateTo("index");
+        s.Until(() => s.Main.FindAll(".shortcut-item").Count > 0);
+        Scan("6901234567890");
         s.Until(() => Cart(s).Count == 1);
         More(s, "结账");
         s.Until(() => s.Main.Markup.Contains("应收："));
@@ -374,8 +378,14 @@ public class SalesTests(PosApp app)
         s.Click(() => s.Main.FindAll(".modal-dialog div, .modal-dialog button").Last(x => x.TextContent.Trim() == "完成"));
         s.Until(() => Cart(s).Count == 0 && s.Main.FindAll(".modal-dialog").Count == 0);
         var sale = (await OrderBusiness.Instance.Query<OrderObject>("select * from pos_order order by finishDate desc")).First();
+        s.Until(() => printer.Text.Contains("实付:"));
         More(s, "补打");
-        s.Until(() => s.Main.Markup.Contains("补打成功！"));
+        s.Until(() => s.Main.Markup.Contains("补打成功！") && printer.Text.Contains("(补打)"));
+        // the reprint (the sale read back from the database) prints the amounts as the first print: 成交价, 成交金额, 实付 and the pay row with two decimals
+        var prints = printer.Text.Split("\u001b@")[1..].Select(p => p[p.IndexOf("单号:")..].TrimEnd()).ToList();
+        Assert.Equal(prints[0], prints[1]);
+        Assert.Matches($"1 +\\d+\\.\\d\\d +{sale.ReceivableAmount:0.00}\n[\\s\\S]*实付:{sale.ReceivableAmount:0.00}\n[\\s\\S]*现金 {sale.ReceivableAmount:0.00}\n", prints[1]);
+        await SettingBusiness.Instance.DeletePrinterItem(BusinessDataCache.Cache.PrinterItems.Single(p => p.Name == "小票"));
 
         Key(s, "退货");
         s.Until(() => s.Main.Markup.Contains("请输入销售单号"));
@@ -384,7 +394,7 @@ public class SalesTests(PosApp app)
         s.Until(() => s.Main.Markup.Contains("未找到销售单[000]"));
         s.Main.Find("input[placeholder=请输入销售单号]").Change(sale.TradeNo);
         s.Click("查找");
-        s.Until(() => s.Main.Markup.Contains("6901234567892"));
+        s.Until(() => s.Main.Markup.Contains("6901234567890"));
         Press(Keycode.A);
         Press(Keycode.E);
         s.Until(() => s.Main.Markup.Contains("确认退单"));

@@ -240,9 +240,9 @@ namespace DALLALIN.RENRIRA.Android.Business
                         BarCode = x.BarCode,
                         Number = x.WeightFlag == 1 ? noPrintQtyPrice ? "--" : x.Quantity.ToString() + kgUnit : x.Quantity.ToString() + kgUnit,
                         OldPrice = x.WeightFlag == 1 ? noPrintQtyPrice ? "--" : x.SalePrice.ToString() : x.SalePrice.ToString(),
-                        Price = x.WeightFlag == 1 ? noPrintQtyPrice ? "--" : priceNoDiscount ? x.SalePrice.ToString() : x.Price.ToString() : x.Price.ToString(),
+                        Price = x.WeightFlag == 1 ? noPrintQtyPrice ? "--" : priceNoDiscount ? DecimalUtils.ToRound(x.SalePrice, 2).ToString() : DecimalUtils.ToRound(x.Price, 2).ToString() : DecimalUtils.ToRound(x.Price, 2).ToString(),
                         ProductName = orderNo + x.ProductName + spec + unit + discount + gift,
-                        Total = extTotal == 0 ? x.TotalReceivableAmonut : sour + extTotal,
+                        Total = DecimalUtils.ToRound(extTotal == 0 ? x.TotalReceivableAmonut : sour + extTotal, 2),
                         FlavorNames = x.CheckoutFlavorNames
                     });
 
@@ -262,7 +262,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             }
             if (orderObject.ChangeAmount > 0)
             {
-                payItems.Add(new CheckoutPayItems() { PaymentName = $"找零 {orderObject.ChangeAmount}" });
+                payItems.Add(new CheckoutPayItems() { PaymentName = $"找零 {DecimalUtils.ToRound(orderObject.ChangeAmount, 2)}" });
             }
 
             List<VipSurplusAmountResidueItems> cardBalance = new List<VipSurplusAmountResidueItems>();
@@ -550,7 +550,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 ProductCount = $"共{orderObject.TotalQuantity}件商品",
                 Products = productItems,
                 ProductSum = OrderUtils.ToRound(orderObject.Items.Sum(x => x.Quantity), 2),
-                ReceivableAmount = orderObject.ReceivableAmount,
+                ReceivableAmount = DecimalUtils.ToRound(orderObject.ReceivableAmount, 2),
                 Remark = orderObject.Remark ?? "",
                 CashierNo = "",
                 SaleAmount = orderObject.Amount,
