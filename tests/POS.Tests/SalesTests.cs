@@ -180,11 +180,35 @@ public class SalesTests(PosApp app)
     }
 
     [Fact]
-    public async Task B20_a_return_without_receipt_turns_the_lines_negative()
+    public async Task B20_a_return_without_receipt_from_an_empty_till_is_paid_out_and_one_with_lines_turns_them_negative()
     {
         using var s = await Cashier();
+        // from the empty till: 退货, its 无单退货 key (the first reason chosen)
+        void NoOrderReturn()
+        {
+            Key(s, "退货");
+            s.Until(() => s.Main.Markup.Contains("请输入销售单号"));
+            s.Click(() => s.Main.FindAll("button").FirstOrDefault(b => b.TextContent.StartsWith("无单退货")));
+            s.Until(() => s.Main.FindAll(".complete-tip").Any(x => x.TextContent == "无单退货") && s.Main.Markup.Contains("退出无单退货"));
+        }
+        NoOrderReturn();
+        Scan("6901234567892");
+        s.Until(() => Cart(s).Count == 1 && Cart(s)[0].StartsWith("薯片70g(默认) -1 "));
+        var amount = decimal.Parse(Cart(s)[0].Split(' ').Last());
+        More(s, "结账");
+        s.Until(() => s.Main.Markup.Contains("应收："));
+        Thread.Sleep(200);
+        s.Click(() => s.Main.FindAll(".modal-dialog div, .modal-dialog button").Last(x => x.TextContent.Trim() == "完成"));
+        s.Until(() => Cart(s).Count == 0 && s.Main.FindAll(".modal-dialog").Count == 0);
+        var refund = (await OrderBusiness.Instance.Query<OrderObject>("select * from pos_order order by finishDate desc")).First();
+        Assert.True(amount < 0);
+        Assert.Equal(amount, refund.ReceivableAmount);
+        // 退出无单退货 goes back to a sale: the next line rung is sold
+        NoOrderReturn();
+        s.Click("退出无单退货");
+        s.Until(() => !s.Main.Markup.Contains("退出无单退货"));
         Scan("6901234567891");
-        s.Until(() => Cart(s).Count == 1);
+        s.Until(() => Cart(s).Count == 1 && !Cart(s)[0].Contains("-"));
         Key(s, "退货");
         s.Until(() => s.Main.Markup.Contains("选择退款原因"));
         Scan("");
@@ -342,7 +366,11 @@ public class SalesTests(PosApp app)
     public async Task B24_B19_the_last_sale_is_reprinted_and_returned_in_full_against_its_receipt()
     {
         using var s = await Cashier();
-        Scan("6901234567892");
+        using var printer = new PrintTests.Device(9100);
+        SettingsTests.AddNetworkPrinter(s, printer.Ip, "小票", "结账单");
+        s.Nav.NavigateTo("index");
+        s.Until(() => s.Main.FindAll(".shortcut-item").Count > 0);
+        Scan("6901234567890");
         s.Until(() => Cart(s).Count == 1);
         More(s, "结账");
         s.Until(() => s.Main.Markup.Contains("应收："));
@@ -350,8 +378,14 @@ public class SalesTests(PosApp app)
         s.Click(() => s.Main.FindAll(".modal-dialog div, .modal-dialog button").Last(x => x.TextContent.Trim() == "完成"));
         s.Until(() => Cart(s).Count == 0 && s.Main.FindAll(".modal-dialog").Count == 0);
         var sale = (await OrderBusiness.Instance.Query<OrderObject>("select * from pos_order order by finishDate desc")).First();
+        s.Until(() => printer.Text.Contains("实付:"));
         More(s, "补打");
-        s.Until(() => s.Main.Markup.Contains("补打成功！"));
+        s.Until(() => s.Main.Markup.Contains("补打成功！") && printer.Text.Contains("(补打)"));
+        // the reprint (the sale read back from the database) prints the amounts as the first print: 成交价, 成交金额, 实付 and the pay row with two decimals
+        var prints = printer.Text.Split("\u001b@")[1..].Select(p => p[p.IndexOf("单号:")..].TrimEnd()).ToList();
+        Assert.Equal(prints[0], prints[1]);
+        Assert.Matches($"1 +\\d+\\.\\d\\d +{sale.ReceivableAmount:0.00}\n[\\s\\S]*实付:{sale.ReceivableAmount:0.00}\n[\\s\\S]*现金 {sale.ReceivableAmount:0.00}\n", prints[1]);
+        await SettingBusiness.Instance.DeletePrinterItem(BusinessDataCache.Cache.PrinterItems.Single(p => p.Name == "小票"));
 
         Key(s, "退货");
         s.Until(() => s.Main.Markup.Contains("请输入销售单号"));
@@ -360,7 +394,7 @@ public class SalesTests(PosApp app)
         s.Until(() => s.Main.Markup.Contains("未找到销售单[000]"));
         s.Main.Find("input[placeholder=请输入销售单号]").Change(sale.TradeNo);
         s.Click("查找");
-        s.Until(() => s.Main.Markup.Contains("6901234567892"));
+        s.Until(() => s.Main.Markup.Contains("6901234567890"));
         Press(Keycode.A);
         Press(Keycode.E);
         s.Until(() => s.Main.Markup.Contains("确认退单"));
