@@ -234,7 +234,7 @@ public class KioskJobTests(KioskApp app)
         s.Click("Net");
         s.Until(() => s.Main.FindAll(".ipv4-cell").Count == 4);
         var ip = app.PrinterIp.Split('.');
-        for (var i = 0; i < 4; i++) s.Main.FindAll(".ipv4-cell")[i].Change(ip[i]);
+        for (var i = 0; i < 4; i++) s.Type(() => s.Main.FindAll(".ipv4-cell")[i], ip[i]);
         s.Click("测试");
         s.Until(() => { lock (app.Printed) return app.Printed.Any(b => System.Text.Encoding.GetEncoding("GBK").GetString(b).Contains("测试打印")); });
         s.Click("保存");
@@ -250,8 +250,8 @@ public class KioskJobTests(KioskApp app)
         using (var s = app.Ready("login")) // the shift closed in J18: a login opens the next one, which takes the sale
         {
             s.Until(() => s.Main.FindAll("button.login-btn").Any(b => !b.HasAttribute("disabled")));
-            s.Main.FindAll("input")[0].Change("1001");
-            s.Main.FindAll("input")[1].Change("123456");
+            s.Type(() => s.Main.FindAll("input")[0], "1001");
+            s.Type(() => s.Main.FindAll("input")[1], "123456");
             s.Click("登录");
             s.Until(() => s.Nav.Uri.EndsWith("/setting"));
         }

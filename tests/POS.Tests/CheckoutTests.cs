@@ -124,10 +124,10 @@ public class CheckoutTests(PosApp app)
         var (s, before) = await Checkout();
         s.Click(() => Modal(s, "结账").QuerySelectorAll(".pay-method-item").First(x => x.TextContent.Trim() == "储值卡"));
         s.Until(() => s.Main.Markup.Contains("手机号、卡号、付款码"));
-        s.Main.Find("input[placeholder='手机号、卡号、付款码']").Change("8800001");
+        s.Type(() => s.Main.Find("input[placeholder='手机号、卡号、付款码']"), "8800001");
         Press(s, "会员卡支付", "查询");
         s.Until(() => Modal(s, "会员卡支付").TextContent.Contains("张三"));
-        Modal(s, "会员卡支付").QuerySelector("input[type=password]").Change("123456");
+        s.Type(() => Modal(s, "会员卡支付").QuerySelector("input[type=password]"), "123456");
         Press(s, "会员卡支付", "确定(Enter)");
         var order = Saved(s, before, "02");
         Assert.Equal("C0000001", order.MemberNo);
@@ -142,11 +142,11 @@ public class CheckoutTests(PosApp app)
         var (s, before) = await Checkout();
         s.Click(() => Modal(s, "结账").QuerySelectorAll(".pay-method-item").First(x => x.TextContent.Trim() == "礼品卡"));
         s.Until(() => s.Main.Markup.Contains("请刷礼品卡或输入礼品卡号"));
-        Modal(s, "礼品卡支付").QuerySelectorAll("input")[2].Change("0100010000000002");
+        s.Type(() => Modal(s, "礼品卡支付").QuerySelectorAll("input")[2], "0100010000000002");
         Press(s, "礼品卡支付", "确定");
         s.Until(() => Modal(s, "礼品卡支付").TextContent.Contains("卡内余额"));
         Thread.Sleep(500); // the form settles on the card it found before the cashier types the password
-        Modal(s, "礼品卡支付").QuerySelector("input[type=password]").Change("111111");
+        s.Type(() => Modal(s, "礼品卡支付").QuerySelector("input[type=password]"), "111111");
         Press(s, "礼品卡支付", "确定");
         Saved(s, before, "10");
         Assert.Equal(amount - 2.00m, (await MemberBusiness.Instance.QueryGiftCardInfo("0100010000000002")).Amount);
@@ -191,7 +191,7 @@ public class CheckoutTests(PosApp app)
         Tile(s, "积分付款");
         // 100 points are worth 1 yuan: 1.80 takes 180 points
         s.Until(() => s.Main.Markup.Contains("1.00%"));
-        Modal(s, "积分支付").QuerySelector("input[type=password]").Change("123456");
+        s.Type(() => Modal(s, "积分支付").QuerySelector("input[type=password]"), "123456");
         Press(s, "积分支付", "确定(Enter)");
         s.Until(() => Received(s).SequenceEqual(["积分"]));
         Press(s, "结账", "完成");
@@ -209,8 +209,8 @@ public class CheckoutTests(PosApp app)
         Tile(s, "积分付款");
         // 10 points pay 0.10; the cash 1.70 earns one point (one per yuan, whole points)
         s.Until(() => s.Main.Markup.Contains("请输入支付积分"));
-        Modal(s, "积分支付").QuerySelector("input[placeholder='请输入支付积分']").Change("10");
-        Modal(s, "积分支付").QuerySelector("input[type=password]").Change("654321");
+        s.Type(() => Modal(s, "积分支付").QuerySelector("input[placeholder='请输入支付积分']"), "10");
+        s.Type(() => Modal(s, "积分支付").QuerySelector("input[type=password]"), "654321");
         Press(s, "积分支付", "确定(Enter)");
         s.Until(() => Received(s).SequenceEqual(["积分"]));
         Press(s, "结账", "完成");
@@ -403,8 +403,8 @@ public class CheckoutTests(PosApp app)
             set.Until(() => set.Main.Markup.Contains("打印机名称"));
             PrintTests.Tap(set, "网口");
             set.Until(() => set.Main.FindAll("input.ipv4-cell").Count == 4);
-            foreach (var (cell, part) in set.Main.FindAll("input.ipv4-cell").Zip("127.0.71.9".Split('.'))) cell.Change(part);
-            set.Main.FindAll("label").First(l => l.TextContent.Trim() == "打印机名称：").ParentElement!.QuerySelector("input")!.Change("钱箱打印机");
+            foreach (var (i, part) in "127.0.71.9".Split('.').Index()) set.Type(() => set.Main.FindAll("input.ipv4-cell")[i], part);
+            set.Type(() => set.Main.FindAll("label").First(l => l.TextContent.Trim() == "打印机名称：").ParentElement!.QuerySelector("input")!, "钱箱打印机");
             set.Click("保存");
             set.Until(() => set.Nav.Uri.EndsWith("/printer-manager"));
             set.Nav.NavigateTo("setting-peripheral-index");

@@ -61,7 +61,7 @@ public class MemberTests(PosApp app)
 
     static decimal Num(Screen s, string label) => decimal.TryParse(Row(s, label), out var d) ? d : -1;
 
-    static void Input(Screen s, string placeholder, string value, int nth = 0) => s.Main.FindAll($"input[placeholder='{placeholder}']")[nth].Change(value);
+    static void Input(Screen s, string placeholder, string value, int nth = 0) => s.Type(() => s.Main.FindAll($"input[placeholder='{placeholder}']")[nth], value);
 
     [Fact]
     public async Task D1_query_shows_the_card_and_an_unknown_card_gives_the_server_message()
@@ -125,8 +125,8 @@ public class MemberTests(PosApp app)
         var before = Points();
         s.Click("积分调整");
         s.Until(() => s.Main.Markup.Contains("请输入调整积分"));
-        s.Main.Find("input[placeholder='请输入调整积分']").Change("50");
-        s.Main.Find("input[placeholder='请输入调整原因']").Change("活动");
+        s.Type(() => s.Main.Find("input[placeholder='请输入调整积分']"), "50");
+        s.Type(() => s.Main.Find("input[placeholder='请输入调整原因']"), "活动");
         s.Click("调整(Enter)");
         s.Until(() => s.Main.Markup.Contains("确认[增加]50积分"));
         s.Click("确认");
@@ -143,9 +143,9 @@ public class MemberTests(PosApp app)
         s.Until(() => s.Main.Markup.Contains("原密码"));
         void Fill(string old)
         {
-            s.Main.Find("input[placeholder='原密码']").Change(old);
-            s.Main.Find("input[placeholder='新密码']").Change("112233");
-            s.Main.Find("input[placeholder='确认密码']").Change("112233");
+            s.Type(() => s.Main.Find("input[placeholder='原密码']"), old);
+            s.Type(() => s.Main.Find("input[placeholder='新密码']"), "112233");
+            s.Type(() => s.Main.Find("input[placeholder='确认密码']"), "112233");
             s.Click("保存 (Enter)");
         }
         Fill("000000");
@@ -174,7 +174,7 @@ public class MemberTests(PosApp app)
         s.Click("储值错冲");
         s.Until(() => s.Main.FindAll("tr").Any(r => r.TextContent.Contains("C0000001")));
         s.Click(() => s.Main.FindAll("tr").Last(r => r.TextContent.Contains("C0000001")));
-        s.Main.FindAll("input")[0].Change("50");
+        s.Type(() => s.Main.FindAll("input")[0], "50");
         Pick(s, ".pay-item", "现金");
         s.Click("确认修改");
         s.Until(() => s.Main.Markup.Contains("修改后"));
@@ -211,8 +211,8 @@ public class MemberTests(PosApp app)
         var id = row.QuerySelector("input[type=checkbox]").Id;
         var check = s.Main.FindComponents<BootstrapBlazor.Components.Checkbox<bool>>().First(c => c.Instance.Id == id);
         check.InvokeAsync(check.Instance.TriggerClick).Wait();
-        s.Main.FindAll("tr").Last(r => r.TextContent.Contains("薯片70g")).QuerySelector("input[type=number]").Change("2");
-        s.Main.Find("input[type=password]").Change("123456");
+        s.Type(() => s.Main.FindAll("tr").Last(r => r.TextContent.Contains("薯片70g")).QuerySelector("input[type=number]"), "2");
+        s.Type(() => s.Main.Find("input[type=password]"), "123456");
         s.Click("确认兑换");
         s.Until(() => s.Main.Markup.Contains("确认使用400积分兑换礼品"));
         s.Click("确认");
@@ -240,7 +240,7 @@ public class MemberTests(PosApp app)
         s.Nav.NavigateTo("/index"); // a new member page, as from the cashier page
         s.Nav.NavigateTo("/member-index-module/140/C0000002");
         s.Until(() => s.Main.FindAll("tr").Any(r => r.TextContent.Contains("洗车")));
-        s.Main.FindAll("tr").Last(r => r.TextContent.Contains("洗车")).QuerySelector("input").Change("2");
+        s.Type(() => s.Main.FindAll("tr").Last(r => r.TextContent.Contains("洗车")).QuerySelector("input"), "2");
         s.Click("确认(Enter)");
         s.Until(() => s.Main.Markup.Contains("剩余次数:8"));
     }
@@ -346,7 +346,7 @@ public class MemberTests(PosApp app)
         s.Until(() => !s.Main.Markup.Contains("该方案已达限购次数"));
         Pick(s, ".pay-item", "储值卡");
         s.Until(() => s.Main.FindAll(".modal-title").Any(t => t.TextContent.Trim() == "会员卡支付") && s.Main.FindAll("input[type=password]").Count > 0);
-        s.Main.FindAll("input[type=password]").Last().Change("123456");
+        s.Type(() => s.Main.FindAll("input[type=password]").Last(), "123456");
         s.Click("确定(Enter)");
         s.Until(() => s.Main.Markup.Contains("购买成功"));
         Assert.Equal(balance - 199m, (await MemberBusiness.Instance.GetMember("8800001")).DefaultCard.TotalAmount);

@@ -98,7 +98,7 @@ public class OnlineTests(PosApp app)
 
     /// <summary>Types into the input of a dialog field by its label.</summary>
     static void Fill(Screen s, string label, string value) =>
-        s.Main.Find("#" + s.Main.FindAll(".modal-dialog label").Last(l => l.TextContent.Contains(label)).GetAttribute("for")).Change(value);
+        s.Type(() => s.Main.Find("#" + s.Main.FindAll(".modal-dialog label").Last(l => l.TextContent.Contains(label)).GetAttribute("for")), value);
 
     [Fact]
     public async Task G3_rejecting_a_new_order_with_a_reason_cancels_it_on_the_server()

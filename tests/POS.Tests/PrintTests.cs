@@ -87,7 +87,7 @@ public class PrintTests(PosApp app)
 
     static void TypeIp(Screen s, string ip) => Retry(s, () =>
     {
-        foreach (var (cell, part) in s.Main.FindAll("input.ipv4-cell").Zip(ip.Split('.'))) cell.Change(part);
+        foreach (var (i, part) in ip.Split('.').Index()) s.Type(() => s.Main.FindAll("input.ipv4-cell")[i], part);
     });
 
     /// <summary>Ticks the checkbox in the table row that has a cell with this text.</summary>
@@ -108,7 +108,7 @@ public class PrintTests(PosApp app)
         Tap(s, "网口");
         s.Until(() => s.Main.FindAll("input.ipv4-cell").Count == 4);
         TypeIp(s, printer.Ip);
-        Retry(s, () => s.Main.FindAll("label").First(l => l.TextContent.Trim() == "打印机名称：").ParentElement!.QuerySelector("input")!.Change(name));
+        Retry(s, () => s.Type(() => s.Main.FindAll("label").First(l => l.TextContent.Trim() == "打印机名称：").ParentElement!.QuerySelector("input")!, name));
         Retry(s, () =>
         {
             var box = s.Main.FindComponents<Checkbox<bool>>().First(c => c.Instance.DisplayText == "包装价签（点单即打印）");
@@ -153,7 +153,7 @@ public class PrintTests(PosApp app)
         s.Until(() => s.Main.Markup.Contains("已选商品数量：1"));
         Press(s, "批量设置打印数");
         s.Until(() => s.Main.Markup.Contains("确认批量修改"));
-        Retry(s, () => s.Main.Find(".modal input").Change("2"));
+        Retry(s, () => s.Type(() => s.Main.Find(".modal input"), "2"));
         Press(s, "确认批量修改");
         Press(s, "打印");
         s.Until(() => s.Main.Markup.Contains("本次打印2张"));
@@ -173,7 +173,7 @@ public class PrintTests(PosApp app)
             Tap(s, kind);
             s.Until(() => s.Main.FindAll(".modal input.datetime-picker-input").Count > 0);
             // the dialog lists today's tickets; the server's are older
-            Retry(s, () => s.Main.Find(".modal input.datetime-picker-input").Change("2000-01-01 00:00:00"));
+            Retry(s, () => s.Type(() => s.Main.Find(".modal input.datetime-picker-input"), "2000-01-01 00:00:00"));
             // the status choice can be lost to a re-render on a cold start: chosen again with each query
             s.Until(() =>
             {
@@ -232,13 +232,13 @@ public class PrintTests(PosApp app)
         Go(s, "setting-barcodescale-detail");
         s.Until(() => s.Main.Markup.Contains("条码秤名称"));
         Tap(s, "大华TM系列");
-        Retry(s, () => s.Main.Find("input[placeholder='条码秤名称']").Change("1号秤"));
+        Retry(s, () => s.Type(() => s.Main.Find("input[placeholder='条码秤名称']"), "1号秤"));
         TypeIp(s, scale.Ip);
         Press(s, "测试地址");
         s.Until(() => s.Main.Markup.Contains($"[{scale.Ip}]连接正常"));
         Press(s, "调价商品");
         s.Until(() => s.Main.Markup.Contains("选择调价单"));
-        Retry(s, () => s.Main.Find(".modal input.datetime-picker-input").Change("2000-01-01 00:00:00"));
+        Retry(s, () => s.Type(() => s.Main.Find(".modal input.datetime-picker-input"), "2000-01-01 00:00:00"));
         Press(s, "查询");
         s.Until(() => s.Main.Markup.Contains("AP0002"));
         TickRow(s, "AP0002");
@@ -268,7 +268,7 @@ public class PrintTests(PosApp app)
         Tap(s, "网口");
         s.Until(() => s.Main.FindAll("input.ipv4-cell").Count == 4);
         TypeIp(s, printer.Ip);
-        Retry(s, () => s.Main.FindAll("label").First(l => l.TextContent.Trim() == "打印机名称：").ParentElement!.QuerySelector("input")!.Change("收银台"));
+        Retry(s, () => s.Type(() => s.Main.FindAll("label").First(l => l.TextContent.Trim() == "打印机名称：").ParentElement!.QuerySelector("input")!, "收银台"));
         Press(s, "保存");
         s.Until(() => s.Nav.Uri.EndsWith("/printer-manager"));
 

@@ -158,7 +158,7 @@ public class ReportTests(PosApp app)
         s.Until(() => s.Nav.Uri.EndsWith("/index"));
         More(s, "新建寄存");
         s.Until(() => s.Main.FindAll("input[placeholder='小票号/手机号']").Count == 1);
-        s.Main.Find("input[placeholder='小票号/手机号']").Change(sale.TradeNo);
+        s.Type(() => s.Main.Find("input[placeholder='小票号/手机号']"), sale.TradeNo);
         s.Click("查找");
         s.Until(() => s.Main.Markup.Contains("订单编号：" + sale.TradeNo) && s.Main.FindAll(".modal-dialog input[type=checkbox]").Count == 1);
         Tick(s);
@@ -206,7 +206,7 @@ public class ReportTests(PosApp app)
         s.Until(() => s.Nav.Uri.EndsWith("/index"));
         More(s, "寄存取货");
         s.Until(() => s.Main.FindAll("input[placeholder='订单号、寄存单号、手机号']").Count == 1);
-        s.Main.Find("input[placeholder='订单号、寄存单号、手机号']").Change("13800000001");
+        s.Type(() => s.Main.Find("input[placeholder='订单号、寄存单号、手机号']"), "13800000001");
         s.Click("搜索");
         s.Until(() => s.Main.FindAll("tr").Any(r => r.TextContent.Contains(depositNo)));
         s.Click(() => s.Main.FindAll("tr").First(r => r.TextContent.Contains(depositNo)));
@@ -217,7 +217,7 @@ public class ReportTests(PosApp app)
         s.Until(() => s.Main.Markup.Contains("确认取货？"));
         s.Click("确认");
         s.Until(() => s.Main.Markup.Contains("请输入会员密码"));
-        s.Main.Find("input[placeholder='请输入会员密码']").Change("123456");
+        s.Type(() => s.Main.Find("input[placeholder='请输入会员密码']"), "123456");
         s.Click("确认(Enter)");
         s.Until(() => s.Main.Markup.Contains("取货成功"));
         s.Click("退出");
@@ -377,12 +377,12 @@ public class ReportTests(PosApp app)
             s.Until(() => s.Main.FindAll(".modal-dialog").Count == 1);
             Keys(s, "清空 2", "储值卡");
             s.Until(() => s.Main.FindAll(".modal-dialog").Count == 2 && Modal(s, "会员卡支付").TextContent.Contains("张三"));
-            Modal(s, "会员卡支付").QuerySelector("input[type=password]").Change("123456");
+            s.Type(() => Modal(s, "会员卡支付").QuerySelector("input[type=password]"), "123456");
             Press(s, "会员卡支付", "确定(Enter)");
             s.Until(() => s.Main.FindAll(".modal-dialog").Count == 1);
             Keys(s, "清空", "积分付款");
             s.Until(() => s.Main.FindAll(".modal-dialog").Count == 2);
-            Modal(s, "积分支付").QuerySelector("input[type=password]").Change("123456");
+            s.Type(() => Modal(s, "积分支付").QuerySelector("input[type=password]"), "123456");
             Press(s, "积分支付", "确定(Enter)");
             s.Until(() => s.Main.FindAll(".modal-dialog").Count == 1);
             Keys(s, "完成");
@@ -414,11 +414,11 @@ public class ReportTests(PosApp app)
             s.Until(() => Modal(s, "结账").TextContent.Contains("银行卡"));
             Keys(s, "清空", "礼品卡");
             s.Until(() => s.Main.Markup.Contains("请刷礼品卡或输入礼品卡号"));
-            Modal(s, "礼品卡支付").QuerySelectorAll("input")[2].Change(card.CardNo);
+            s.Type(() => Modal(s, "礼品卡支付").QuerySelectorAll("input")[2], card.CardNo);
             Press(s, "礼品卡支付", "确定");
             s.Until(() => Modal(s, "礼品卡支付").TextContent.Contains("卡内余额"));
             Thread.Sleep(500);
-            Modal(s, "礼品卡支付").QuerySelector("input[type=password]").Change("111111");
+            s.Type(() => Modal(s, "礼品卡支付").QuerySelector("input[type=password]"), "111111");
             Press(s, "礼品卡支付", "确定");
         });
         Assert.Equal(card.Amount - 3.00m, (await MemberBusiness.Instance.QueryGiftCardInfo(card.CardNo)).Amount);

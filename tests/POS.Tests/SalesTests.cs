@@ -277,7 +277,7 @@ public class SalesTests(PosApp app)
         s.Until(() => s.Main.FindAll(".item").Any(x => x.TextContent == "备注"));
         s.Click(() => s.Main.FindAll(".item").First(x => x.TextContent == "备注"));
         s.Until(() => s.Main.FindAll("textarea").Count > 0);
-        s.Main.Find("textarea").Change("送货上门");
+        s.Type(() => s.Main.Find("textarea"), "送货上门");
         s.Click("确定");
         s.Click("挂单");
         s.Until(() => Cart(s).Count == 0);
@@ -355,10 +355,10 @@ public class SalesTests(PosApp app)
 
         Key(s, "退货");
         s.Until(() => s.Main.Markup.Contains("请输入销售单号"));
-        s.Main.Find("input[placeholder=请输入销售单号]").Change("000");
+        s.Type(() => s.Main.Find("input[placeholder=请输入销售单号]"), "000");
         s.Click("查找");
         s.Until(() => s.Main.Markup.Contains("未找到销售单[000]"));
-        s.Main.Find("input[placeholder=请输入销售单号]").Change(sale.TradeNo);
+        s.Type(() => s.Main.Find("input[placeholder=请输入销售单号]"), sale.TradeNo);
         s.Click("查找");
         s.Until(() => s.Main.Markup.Contains("6901234567892"));
         Press(Keycode.A);
@@ -427,8 +427,8 @@ public class SalesTests(PosApp app)
             s.Click("确认");
             s.Until(() => s.Main.Markup.Contains("新建商品档案") && s.Main.Markup.Contains("服务端未存在该商品"));
             IRenderedComponent<BootstrapInput<string>> Field(string label) => s.Main.FindComponents<BootstrapInput<string>>().First(c => c.Instance.DisplayText == label);
-            Field("商品名称：").Find("input").Change("牙刷");
-            Field("零售价：").Find("input").Change("5.5");
+            s.Type(() => Field("商品名称：").Find("input"), "牙刷");
+            s.Type(() => Field("零售价：").Find("input"), "5.5");
             Scan("");
             s.Until(() => Cart(s).Count == 1 && Cart(s)[0].StartsWith("牙刷") && Cart(s)[0].Contains("5.50"));
             CancelOrder(s);

@@ -27,8 +27,8 @@ public class SettingsTests(PosApp app)
         catch (Exception e) when (e is Bunit.Rendering.UnknownEventHandlerIdException or InvalidOperationException) { return false; }
     });
 
-    // the input is found again when a re-render replaced its handler in between
-    static void Input(Screen s, string placeholder, string value) => s.Fire(() => s.Main.Find($"input[placeholder='{placeholder}']"), e => e.Change(value));
+    // typed again when a re-render dropped it
+    static void Input(Screen s, string placeholder, string value) => s.Type(() => s.Main.Find($"input[placeholder='{placeholder}']"), value);
 
     [Fact]
     public async Task J7_change_password_refuses_a_wrong_old_password_and_changes_it_on_server_and_locally()
@@ -66,10 +66,10 @@ public class SettingsTests(PosApp app)
         s.Until(() => s.Main.Markup.Contains("锁屏"));
         Press(s, "锁屏");
         s.Until(() => s.Nav.Uri.EndsWith("/lock"));
-        s.Fire(() => s.Main.FindAll("input[type=password]").FirstOrDefault(), e => e.Change("111111"));
+        s.Type(() => s.Main.FindAll("input[type=password]").FirstOrDefault(), "111111");
         Press(s, "解锁");
         s.Until(() => s.Main.Markup.Contains("密码错误"));
-        s.Fire(() => s.Main.FindAll("input[type=password]").FirstOrDefault(), e => e.Change("123456"));
+        s.Type(() => s.Main.FindAll("input[type=password]").FirstOrDefault(), "123456");
         Press(s, "解锁");
         s.Until(() => s.Nav.Uri.EndsWith("/index"));
     }
@@ -492,8 +492,8 @@ public class SettingsTests(PosApp app)
             FindMember(s);
             s.Click("兑换储值");
             s.Until(() => s.Main.Markup.Contains("兑换比率"));
-            s.Main.Find("input[placeholder='请输入兑换积分']").Change("100");
-            s.Main.Find("input[placeholder='请输入密码']").Change("123456");
+            s.Type(() => s.Main.Find("input[placeholder='请输入兑换积分']"), "100");
+            s.Type(() => s.Main.Find("input[placeholder='请输入密码']"), "123456");
             s.Click("兑换(Enter)");
             s.Until(() => s.Main.Markup.Contains("确认使用100积分兑换储值"));
             s.Click("确认");
@@ -519,7 +519,7 @@ public class SettingsTests(PosApp app)
             s.Nav.NavigateTo("setting-ticketforsale");
             s.Until(() => s.Main.Markup.Contains("打印测试"));
             Tick(s, "80mm(42字符)");
-            s.Main.Find("textarea").Change("欢迎再次光临本店");
+            s.Type(() => s.Main.Find("textarea"), "欢迎再次光临本店");
             Press(s, "保存设置");
             s.Until(() => s.Main.Markup.Contains("保存成功") && s.Main.FindAll(".modal-dialog").Count == 0);
             var sale = await ReportTests.CashSale(("可乐330ml", 2));
