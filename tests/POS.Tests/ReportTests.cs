@@ -105,6 +105,8 @@ public class ReportTests(PosApp app)
         // a refund made in this shift (H2) is warned about before the shift is handed over
         s.Until(() => s.Nav.Uri.EndsWith("/login") || s.Main.Markup.Contains("是否继续交班？"));
         if (!s.Nav.Uri.EndsWith("/login")) s.Click("确认");
+        // the app prints the slip and uploads before it returns to the login page itself
+        s.Until(() => s.Nav.Uri.EndsWith("/login"));
         // L2: the store asks for the reserve cash when a new shift starts
         var reserve = new LineSalesSetting { SetKey = "allow_reservefund", SetValue = "1" };
         BusinessDataCache.Cache.SalesSetting.Add(reserve);
