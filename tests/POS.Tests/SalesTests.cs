@@ -121,12 +121,7 @@ public class SalesTests(PosApp app)
         s.Click(() => s.Main.FindAll(".num-key").First(k => k.TextContent == "1"));
         s.Click("确定");
         s.Until(() => s.Main.FindAll(".modal-dialog").Count == 0);
-        More(s, "结账");
-        s.Until(() => s.Main.Markup.Contains("应收："));
-        Thread.Sleep(200);
-        s.Click(() => s.Main.FindAll(".modal-dialog div, .modal-dialog button").Last(x => x.TextContent.Trim() == "完成"));
-        s.Until(() => Cart(s).Count == 0 && s.Main.FindAll(".modal-dialog").Count == 0);
-        var sale = (await OrderBusiness.Instance.Query<OrderObject>("select * from pos_order order by finishDate desc")).First();
+        var sale = await PayInCash(s);
         var deposit = (await OrderBusiness.Instance.Query<DepositOrder>("select * from pos_deposit_order where tradeNo=?", sale.TradeNo)).Single();
         Assert.Equal((1m, "13800000001"), (deposit.TotalQuantity, deposit.Mobile));
     }
@@ -195,12 +190,7 @@ public class SalesTests(PosApp app)
         Scan("6901234567892");
         s.Until(() => Cart(s).Count == 1 && Cart(s)[0].StartsWith("薯片70g(默认) -1 "));
         var amount = decimal.Parse(Cart(s)[0].Split(' ').Last());
-        More(s, "结账");
-        s.Until(() => s.Main.Markup.Contains("应收："));
-        Thread.Sleep(200);
-        s.Click(() => s.Main.FindAll(".modal-dialog div, .modal-dialog button").Last(x => x.TextContent.Trim() == "完成"));
-        s.Until(() => Cart(s).Count == 0 && s.Main.FindAll(".modal-dialog").Count == 0);
-        var refund = (await OrderBusiness.Instance.Query<OrderObject>("select * from pos_order order by finishDate desc")).First();
+        var refund = await PayInCash(s);
         Assert.True(amount < 0);
         Assert.Equal(amount, refund.ReceivableAmount);
         // 退出无单退货 goes back to a sale: the next line rung is sold
@@ -362,6 +352,17 @@ public class SalesTests(PosApp app)
         s.Click(() => s.Main.FindAll(".item").First(x => x.TextContent == name));
     }
 
+    /// <summary>结账 with the cash that the checkout offers (完成), then the order it saved.</summary>
+    static async Task<OrderObject> PayInCash(Screen s)
+    {
+        More(s, "结账");
+        s.Until(() => s.Main.Markup.Contains("应收："));
+        Thread.Sleep(200);
+        s.Click(() => s.Main.FindAll(".modal-dialog div, .modal-dialog button").Last(x => x.TextContent.Trim() == "完成"));
+        s.Until(() => Cart(s).Count == 0 && s.Main.FindAll(".modal-dialog").Count == 0);
+        return (await OrderBusiness.Instance.Query<OrderObject>("select * from pos_order order by finishDate desc")).First();
+    }
+
     [Fact]
     public async Task B24_B19_the_last_sale_is_reprinted_and_returned_in_full_against_its_receipt()
     {
@@ -372,12 +373,7 @@ public class SalesTests(PosApp app)
         s.Until(() => s.Main.FindAll(".shortcut-item").Count > 0);
         Scan("6901234567890");
         s.Until(() => Cart(s).Count == 1);
-        More(s, "结账");
-        s.Until(() => s.Main.Markup.Contains("应收："));
-        Thread.Sleep(200);
-        s.Click(() => s.Main.FindAll(".modal-dialog div, .modal-dialog button").Last(x => x.TextContent.Trim() == "完成"));
-        s.Until(() => Cart(s).Count == 0 && s.Main.FindAll(".modal-dialog").Count == 0);
-        var sale = (await OrderBusiness.Instance.Query<OrderObject>("select * from pos_order order by finishDate desc")).First();
+        var sale = await PayInCash(s);
         s.Until(() => printer.Text.Contains("实付:"));
         More(s, "补打");
         s.Until(() => s.Main.Markup.Contains("补打成功！") && printer.Text.Contains("(补打)"));
