@@ -282,6 +282,26 @@ public class SettingsTests(PosApp app)
         s.Until(() => s.Main.Markup.Contains("￥3.5"));
     }
 
+    [Fact] // J3 with issue 39: the product font chosen sets the size and weight of the tiles' names
+    public async Task J3_the_product_font_chosen_in_settings_sizes_the_product_names()
+    {
+        await app.FirstRun;
+        using var s = app.Open();
+        Go(s, "setting-uistyle");
+        s.Until(() => s.Main.Markup.Contains("启用商品设置"));
+        Tick(s, "启用商品设置");
+        try
+        {
+            s.Click(() => s.Main.FindAll(".dropdown-item").LastOrDefault(e => e.TextContent.Trim() == "巨无霸加粗"));
+            Press(s, "保存");
+            s.Until(() => BusinessDataCache.Cache.GlobalConfigBoolValue("ProductStyleEnable", false));
+            s.Nav.NavigateTo("index");
+            // 35px against the 16px base, bold
+            s.Until(() => s.Main.FindAll(".product-item .name").FirstOrDefault()?.GetAttribute("style") == "font-size:2.1875rem; font-weight:bold");
+        }
+        finally { await SettingBusiness.Instance.SaveConfig(BusinessDataCache.Cache.BuildConfigValue("productStyle", "ProductStyleEnable", "0")); }
+    }
+
     [Fact]
     public async Task J6_the_store_product_archive_lists_the_downloaded_products()
     {

@@ -27,7 +27,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared
         private int fontSize = 16;// 商品字体大小
         private string showProductImageStyle = "fill"; // 图片显示风格fill/contain
         private Alignment alignment = Alignment.Left;
-        private SystemFont systemFont = SystemFont.Second;
+        private SystemFont systemFont = SystemFont.正常;
         [Parameter]
         public List<ProductExt> Products { get; set; }
         [Parameter]
@@ -650,24 +650,24 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared
             var fontSize = this.fontSize;
             switch (font)
             {
-                case SystemFont.Kaiti:
-                case SystemFont.KaitiBold:
+                case SystemFont.小字:
+                case SystemFont.小字加粗:
                     fontSize = 12;
                     break;
-                case SystemFont.Second:
-                case SystemFont.SecondBold:
+                case SystemFont.正常:
+                case SystemFont.正常加粗:
                     fontSize = 16;
                     break;
-                case SystemFont.Third:
-                case SystemFont.ThirdBold:
+                case SystemFont.大字:
+                case SystemFont.大字加粗:
                     fontSize = 20;
                     break;
-                case SystemFont.Fourth:
-                case SystemFont.FourthBold:
+                case SystemFont.超大:
+                case SystemFont.超大加粗:
                     fontSize = 26;
                     break;
-                case SystemFont.Fifth:
-                case SystemFont.FifthBold:
+                case SystemFont.巨无霸:
+                case SystemFont.巨无霸加粗:
                     fontSize = 35;
                     break;
             }

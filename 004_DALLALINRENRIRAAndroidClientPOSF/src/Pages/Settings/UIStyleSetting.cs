@@ -33,7 +33,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
         private string keyword;
         private TreeData selectedTreeData;
 
-        private string fontStyle = SystemFont.LargeFont.ToStr();
+        private string fontStyle = SystemFont.大字.ToStr();
         private int rows = 5;
         private int columns = 5;
         private string productOrderByType = ProductOrderByType.PriceAsc.ToStr();
@@ -438,9 +438,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
             if (productStyleEnable)
             {
                 var param = new ProductStyleParam();
-                SystemFont font = SystemFont.LargeFont;
+                SystemFont font = SystemFont.大字;
                 // When parsing fails, Enum.TryParse assigns default(SystemFont), the zero value,
-                // to the out variable. That replaces the LargeFont initializer, so the initializer
+                // to the out variable. That replaces the 大字 initializer, so the initializer
                 // is not a fallback. The same holds for the ImageType and ProductOrderByType
                 // parses below. imageStyle is null until a saved parameter is loaded, so in that
                 // case its parse fails.

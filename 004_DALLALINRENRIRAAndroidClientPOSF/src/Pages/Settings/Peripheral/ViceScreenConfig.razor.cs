@@ -22,7 +22,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings.Peripheral
         ViceSettingParam Setting { get; set; } = new ViceSettingParam
         {
             PicLunboInterval = 3,
-            Font = SystemFont.黑体,
+            Font = SystemFont.大字,
             ShowProductImage = false,
             ShowCaption = false,
         };
