@@ -175,6 +175,27 @@ public class SalesTests(PosApp app)
     }
 
     [Fact]
+    public async Task B2_tiles_tapped_are_sold_and_stay_listed_after_the_checkout_and_food_shows_its_drinks_row()
+    {
+        using var s = await Cashier();
+        List<string> Tiles() => s.Main.FindAll(".product-item .name").Select(x => x.TextContent.Trim()).ToList();
+        // 食品 (selected first) has the row of its sub-categories: 饮料
+        s.Until(() => s.Main.FindAll(".big-category-list").Skip(1).Any(r => r.TextContent.Trim() == "饮料"));
+        s.Click("可乐330ml");
+        s.Until(() => Cart(s).Count == 1);
+        s.Click("吐司面包");
+        s.Until(() => Cart(s).Count == 2);
+        await PayInCash(s);
+        // the list reloaded after the checkout still shows 食品's goods, and a tile tapped adds its line
+        s.Until(() => Tiles().Contains("矿泉水550ml") && Tiles().Contains("吐司面包"));
+        s.Click("矿泉水550ml");
+        s.Until(() => Cart(s).Count == 1 && Cart(s)[0].StartsWith("矿泉水550ml"));
+        s.Click("饮料");
+        s.Until(() => Tiles().SequenceEqual(new[] { "可乐330ml", "矿泉水550ml" }));
+        CancelOrder(s);
+    }
+
+    [Fact]
     public async Task B20_a_return_without_receipt_from_an_empty_till_is_paid_out_and_one_with_lines_turns_them_negative()
     {
         using var s = await Cashier();
