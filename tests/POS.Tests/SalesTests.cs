@@ -412,13 +412,17 @@ public class SalesTests(PosApp app)
         s.Type(() => s.Main.Find("input[placeholder=请输入销售单号]"), sale.TradeNo);
         s.Click("查找");
         s.Until(() => s.Main.Markup.Contains("6901234567890"));
+        // the return reasons (refundReason): the one tapped is saved with the return
+        s.Until(() => s.Main.FindAll(".reason-item").Select(r => r.TextContent).SequenceEqual(new[] { "商品破损", "顾客不满意" }));
+        s.Click("顾客不满意");
+        s.Until(() => s.Main.Find(".reason-item.selected").TextContent == "顾客不满意");
         Press(Keycode.A);
         Press(Keycode.E);
         s.Until(() => s.Main.Markup.Contains("确认退单"));
         s.Click("确认");
         s.Until(() => s.Main.Markup.Contains("退货成功"));
         var refund = (await OrderBusiness.Instance.Query<OrderObject>("select * from pos_order where orgTradeNo = ?", sale.TradeNo)).Single();
-        Assert.Equal(-sale.ReceivableAmount, refund.ReceivableAmount);
+        Assert.Equal((-sale.ReceivableAmount, "顾客不满意"), (refund.ReceivableAmount, refund.RefundCause));
     }
 
     [Fact]
