@@ -10,11 +10,12 @@ var server = Arg("--server", "http://127.0.0.1:5090");
 var data = Arg("--data", null);
 if (data != null)
 {
-    // On the device the app's logs and order files lie in its own storage: here they go to the app-data folder too.
+    // On the device the app's logs, order files and print images lie in its own storage: here they go to the app-data folder too.
     var dir = Microsoft.Maui.MauiApplication.AppDataDirectory = Path.GetFullPath(data);
     DALLALIN.RENRIRA.Android.Common.LogUtil.BaseDirectory = dir;
     DALLALIN.RENRIRA.Android.Business.BusinessConsts.OrderFileDataPath = Path.Combine(dir, "data", "fileData", "order");
     DALLALIN.RENRIRA.Android.Business.BusinessConsts.PowerOffOrderFileDataPath = Path.Combine(dir, "data", "fileData", "powerofforder");
+    DALLALIN.RENRIRA.Android.Business.BusinessConsts.PrintImgPath = Path.Combine(dir, "images", "printImg");
 }
 
 // The app's server settings point at the replacement server on this machine.

@@ -51,7 +51,7 @@ public partial class Backend
                 var rows = Col(col).Rows().Where(x => Visible(r, x));
                 if (col == "products") rows = rows.Select(WithAllCode);
                 // pictures are downloaded from this server: their storageAddress is its absolute address
-                if (col == "adverts") rows = rows.Select(x => { var c = (JObject)x.DeepClone(); c["storageAddress"] = BaseUrl + x.S("storageAddress"); return c; });
+                if (col is "adverts" or "printImages") rows = rows.Select(x => { var c = (JObject)x.DeepClone(); c["storageAddress"] = BaseUrl + x.S("storageAddress"); return c; });
                 // promotion detail lists come per page of tickets: promotionTicketIds "id1,id2"
                 if (r.S("promotionTicketIds") is { } ids) rows = rows.Where(x => ids.Split(',').Contains(x.S("promotionId")));
                 if (col == "promotionProducts") rows = rows.Where(x => x.S("status") != "2");
