@@ -175,6 +175,27 @@ public class SalesTests(PosApp app)
     }
 
     [Fact]
+    public async Task B2_tiles_tapped_are_sold_and_stay_listed_after_the_checkout_and_food_shows_its_drinks_row()
+    {
+        using var s = await Cashier();
+        List<string> Tiles() => s.Main.FindAll(".product-item .name").Select(x => x.TextContent.Trim()).ToList();
+        // 食品 (selected first) has the row of its sub-categories: 饮料
+        s.Until(() => s.Main.FindAll(".big-category-list").Skip(1).Any(r => r.TextContent.Trim() == "饮料"));
+        s.Click("可乐330ml");
+        s.Until(() => Cart(s).Count == 1);
+        s.Click("吐司面包");
+        s.Until(() => Cart(s).Count == 2);
+        await PayInCash(s);
+        // the list reloaded after the checkout still shows 食品's goods, and a tile tapped adds its line
+        s.Until(() => Tiles().Contains("矿泉水550ml") && Tiles().Contains("吐司面包"));
+        s.Click("矿泉水550ml");
+        s.Until(() => Cart(s).Count == 1 && Cart(s)[0].StartsWith("矿泉水550ml"));
+        s.Click("饮料");
+        s.Until(() => Tiles().SequenceEqual(new[] { "可乐330ml", "矿泉水550ml" }));
+        CancelOrder(s);
+    }
+
+    [Fact]
     public async Task B20_a_return_without_receipt_from_an_empty_till_is_paid_out_and_one_with_lines_turns_them_negative()
     {
         using var s = await Cashier();
@@ -391,13 +412,17 @@ public class SalesTests(PosApp app)
         s.Type(() => s.Main.Find("input[placeholder=请输入销售单号]"), sale.TradeNo);
         s.Click("查找");
         s.Until(() => s.Main.Markup.Contains("6901234567890"));
+        // the return reasons (refundReason): the one tapped is saved with the return
+        s.Until(() => s.Main.FindAll(".reason-item").Select(r => r.TextContent).SequenceEqual(new[] { "商品破损", "顾客不满意" }));
+        s.Click("顾客不满意");
+        s.Until(() => s.Main.Find(".reason-item.selected").TextContent == "顾客不满意");
         Press(Keycode.A);
         Press(Keycode.E);
         s.Until(() => s.Main.Markup.Contains("确认退单"));
         s.Click("确认");
         s.Until(() => s.Main.Markup.Contains("退货成功"));
         var refund = (await OrderBusiness.Instance.Query<OrderObject>("select * from pos_order where orgTradeNo = ?", sale.TradeNo)).Single();
-        Assert.Equal(-sale.ReceivableAmount, refund.ReceivableAmount);
+        Assert.Equal((-sale.ReceivableAmount, "顾客不满意"), (refund.ReceivableAmount, refund.RefundCause));
     }
 
     [Fact]
