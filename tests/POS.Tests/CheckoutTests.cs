@@ -74,22 +74,31 @@ public class CheckoutTests(PosApp app)
 
     static List<OrderPay> Pays(OrderObject order) => OrderBusiness.Instance.Query<OrderPay>("select * from pos_order_pay where orderId=? order by orderNo", order.Id).Result;
 
+    /// <summary>清空, then the text keyed into the checkout dialog's amount box, each key once the box shows the keys before
+    /// it (a key pressed while the dialog still works on the last one could overtake it).</summary>
+    internal static void Amount(Screen s, string text)
+    {
+        for (var i = 0; i <= text.Length; i++)
+        {
+            Press(s, "结账", i == 0 ? "清空" : text[i - 1].ToString());
+            s.Until(() => (Modal(s, "结账").QuerySelector("input.mid-amount-right")?.GetAttribute("value") ?? "") == text[..i]);
+        }
+    }
+
     /// <summary>A pay-mode tile of the checkout dialog.</summary>
     static void Tile(Screen s, string name) => s.Click(() => Modal(s, "结账").QuerySelectorAll(".pay-method-item").First(x => x.TextContent.Trim() == name));
 
     /// <summary>The names of the payments the checkout dialog lists as received.</summary>
-    static List<string> Received(Screen s) => Modal(s, "结账").QuerySelectorAll(".received-item .name").Select(x => x.TextContent.Trim()).ToList();
+    internal static List<string> Received(Screen s) => Modal(s, "结账").QuerySelectorAll(".received-item .name").Select(x => x.TextContent.Trim()).ToList();
 
     [Fact]
     public async Task C1_C2_cash_refuses_change_of_100_then_gives_change_saves_and_uploads()
     {
         var (s, before) = await Checkout();
-        Press(s, "结账", "清空");
-        foreach (var k in new[] { "2", "0", "0" }) Press(s, "结账", k);
+        Amount(s, "200");
         Press(s, "结账", "完成");
         s.Until(() => s.Main.Markup.Contains("找零金额不能大于100"));
-        Press(s, "结账", "清空");
-        foreach (var k in new[] { "2", "0" }) Press(s, "结账", k);
+        Amount(s, "20");
         Press(s, "结账", "完成");
         var order = Saved(s, before, "01");
         Assert.Equal(2.00m, order.ReceivableAmount);
@@ -97,10 +106,9 @@ public class CheckoutTests(PosApp app)
     }
 
     /// <summary>The customer's payment code keyed into the checkout's amount box, then 完成.</summary>
-    static void PayCode(Screen s, string code)
+    internal static void PayCode(Screen s, string code)
     {
-        Press(s, "结账", "清空");
-        foreach (var c in code) Press(s, "结账", c.ToString());
+        Amount(s, code);
         Press(s, "结账", "完成");
     }
 
@@ -156,8 +164,7 @@ public class CheckoutTests(PosApp app)
     public async Task C4_a_bank_card_records_part_of_the_amount_and_cash_pays_the_rest()
     {
         var (s, before) = await Checkout();
-        Press(s, "结账", "清空");
-        Press(s, "结账", "1");
+        Amount(s, "1");
         Tile(s, "银行卡");
         s.Until(() => Received(s).SequenceEqual(["银行卡"]));
         Press(s, "结账", "完成");
@@ -169,15 +176,14 @@ public class CheckoutTests(PosApp app)
     public async Task Full_pay_check_refuses_an_unpaid_order_and_a_card_may_not_pay_more_than_is_due()
     {
         var (s, before) = await Checkout();
-        Press(s, "结账", "清空");
-        Press(s, "结账", "5");
+        Amount(s, "5");
         Tile(s, "银行卡");
         s.Until(() => s.Main.Markup.Contains("已满足付款条件，无需再付款"));
         Assert.Empty(Received(s));
-        Press(s, "结账", "清空");
+        Amount(s, "");
         Press(s, "结账", "完成");
         s.Until(() => s.Main.Markup.Contains("未付款或未全额付款，请检查"));
-        Press(s, "结账", "2");
+        Amount(s, "2");
         Press(s, "结账", "完成");
         Saved(s, before, "01");
     }
@@ -243,8 +249,7 @@ public class CheckoutTests(PosApp app)
         await app.FirstRun;
         var wallet = (await MemberBusiness.Instance.GetMember("8800001")).SmallChangeAmount;
         var (s, before) = await Checkout("8800001");
-        Press(s, "结账", "清空");
-        Press(s, "结账", "2");
+        Amount(s, "2");
         Press(s, "结账", "完成");
         s.Until(() => s.Main.Markup.Contains("是否将尾数[0.20]存入零钱"));
         s.Click("存入零钱");

@@ -344,11 +344,11 @@ public class ReportTests(PosApp app)
         s.Click(() => Modal(s, title).QuerySelectorAll("div, button").Last(x => x.TextContent.Trim() == key));
     }
 
-    /// <summary>Keys of the checkout dialog, with the amount typed before a pay-mode tile.</summary>
-    static void Keys(Screen s, string keys, string tile = null)
+    /// <summary>The amount keyed into the checkout dialog (as CheckoutTests.Amount keys it), then a pay-mode tile.</summary>
+    static void Keys(Screen s, string amount, string tile)
     {
-        foreach (var k in keys.Split(' ', StringSplitOptions.RemoveEmptyEntries)) Press(s, "结账", k);
-        if (tile != null) s.Click(() => Modal(s, "结账").QuerySelectorAll(".pay-method-item").First(x => x.TextContent.Trim() == tile));
+        CheckoutTests.Amount(s, amount);
+        s.Click(() => Modal(s, "结账").QuerySelectorAll(".pay-method-item").First(x => x.TextContent.Trim() == tile));
     }
 
     /// <summary>A sale of bottles of water on the cashier page (the member bound when given), paid in the checkout dialog by pay; the sale as saved and uploaded.</summary>
@@ -362,8 +362,12 @@ public class ReportTests(PosApp app)
         s.Nav.NavigateTo("/index");
         s.Until(() => s.Main.FindAll(".shortcut-item").Count > 0);
         var before = (await OrderBusiness.Instance.Query<OrderObject>("select * from pos_order")).Select(o => o.Id).ToHashSet();
-        for (var i = 0; i < bottles; i++) { s.Click("矿泉水550ml"); Thread.Sleep(300); }
-        s.Until(() => s.Main.FindAll(".cart-item-wrap").Count > 0);
+        // each bottle once the page counts the one before it (总数量)
+        for (var i = 1; i <= bottles; i++)
+        {
+            s.Click("矿泉水550ml");
+            s.Until(() => s.Main.FindAll(".cash-total-num").Any(n => n.TextContent.Trim() == i.ToString()));
+        }
         if (member != null)
         {
             s.Fire(() => s.Main.FindAll(".shortcut-item").First(x => x.TextContent.Trim() == "会员"), e => e.MouseDown());
@@ -390,21 +394,21 @@ public class ReportTests(PosApp app)
         // three bottles at the member price (5.40): the wallet's balance, 2.00 from the card, the rest in points
         var sale = await Sale(s, 3, "8800001", () =>
         {
-            Keys(s, "清空 1", "会员零钱");
+            Keys(s, "1", "会员零钱");
             s.Until(() => s.Main.Markup.Contains("零钱余额"));
             Press(s, "会员零钱", "确定(Enter)");
             s.Until(() => s.Main.FindAll(".modal-dialog").Count == 1);
-            Keys(s, "清空 2", "储值卡");
+            Keys(s, "2", "储值卡");
             s.Until(() => s.Main.FindAll(".modal-dialog").Count == 2 && Modal(s, "会员卡支付").TextContent.Contains("张三"));
             s.Type(() => Modal(s, "会员卡支付").QuerySelector("input[type=password]"), "123456");
             Press(s, "会员卡支付", "确定(Enter)");
             s.Until(() => s.Main.FindAll(".modal-dialog").Count == 1);
-            Keys(s, "清空", "积分付款");
+            Keys(s, "", "积分付款");
             s.Until(() => s.Main.FindAll(".modal-dialog").Count == 2);
             s.Type(() => Modal(s, "积分支付").QuerySelector("input[type=password]"), "123456");
             Press(s, "积分支付", "确定(Enter)");
             s.Until(() => s.Main.FindAll(".modal-dialog").Count == 1);
-            Keys(s, "完成");
+            Press(s, "结账", "完成");
         });
         var paid = await OrderBusiness.Instance.Query<OrderPay>("select * from pos_order_pay where orderId=? order by orderNo", sale.Id);
         Assert.Equal(["11", "02", "08"], paid.Select(p => p.No));
@@ -429,9 +433,9 @@ public class ReportTests(PosApp app)
         // two bottles (4.00): 1.00 by bank card, 3.00 by gift card
         var sale = await Sale(s, 2, null, () =>
         {
-            Keys(s, "清空 1", "银行卡");
-            s.Until(() => Modal(s, "结账").TextContent.Contains("银行卡"));
-            Keys(s, "清空", "礼品卡");
+            Keys(s, "1", "银行卡");
+            s.Until(() => CheckoutTests.Received(s).SequenceEqual(["银行卡"]));
+            Keys(s, "", "礼品卡");
             s.Until(() => s.Main.Markup.Contains("请刷礼品卡或输入礼品卡号"));
             s.Type(() => Modal(s, "礼品卡支付").QuerySelectorAll("input")[2], card.CardNo);
             Press(s, "礼品卡支付", "确定");
@@ -444,7 +448,7 @@ public class ReportTests(PosApp app)
         Refund(s, sale, 1);
         Assert.Equal(card.Amount, (await MemberBusiness.Instance.QueryGiftCardInfo(card.CardNo)).Amount);
 
-        var scan = await Sale(s, 1, null, () => Keys(s, "清空 1 3 4 5 6 7 8 9 0 1 2 3 4 5 6 7 8 9 完成"));
+        var scan = await Sale(s, 1, null, () => CheckoutTests.PayCode(s, "134567890123456789"));
         var pay = (await OrderBusiness.Instance.Query<OrderPay>("select * from pos_order_pay where orderId=?", scan.Id)).Single();
         var back = (await OrderBusiness.Instance.Query<OrderPay>("select * from pos_order_pay where orderId=?", Refund(s, scan, 1).Id)).Single();
         var trade = await VelviNix.LORRATECApi.QueryRefundOrder(back.PayNo);

@@ -224,7 +224,8 @@ public class SalesTests(PosApp app)
         {
             SerialScale.Weight = weight;
             using var s = await Cashier();
-            s.Until(() => s.Main.Find(".weight-box").TextContent.Contains(weight.ToString("0.000", System.Globalization.CultureInfo.InvariantCulture)));
+            // the page draws the weight box once the scale has started, after the page itself
+            s.Until(() => s.Main.FindAll(".weight-box").Any(b => b.TextContent.Contains(weight.ToString("0.000", System.Globalization.CultureInfo.InvariantCulture))));
             steps(s);
         }
         finally { await Scale(false); }
