@@ -86,7 +86,7 @@ public class CheckoutTests(PosApp app)
     }
 
     /// <summary>A pay-mode tile of the checkout dialog.</summary>
-    static void Tile(Screen s, string name) => s.Click(() => Modal(s, "结账").QuerySelectorAll(".pay-method-item").First(x => x.TextContent.Trim() == name));
+    internal static void Tile(Screen s, string name) => s.Click(() => Modal(s, "结账").QuerySelectorAll(".pay-method-item").First(x => x.TextContent.Trim() == name));
 
     /// <summary>The names of the payments the checkout dialog lists as received.</summary>
     internal static List<string> Received(Screen s) => Modal(s, "结账").QuerySelectorAll(".received-item .name").Select(x => x.TextContent.Trim()).ToList();

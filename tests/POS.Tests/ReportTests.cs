@@ -348,7 +348,7 @@ public class ReportTests(PosApp app)
     static void Keys(Screen s, string amount, string tile)
     {
         CheckoutTests.Amount(s, amount);
-        s.Click(() => Modal(s, "结账").QuerySelectorAll(".pay-method-item").First(x => x.TextContent.Trim() == tile));
+        CheckoutTests.Tile(s, tile);
     }
 
     /// <summary>A sale of bottles of water on the cashier page (the member bound when given), paid in the checkout dialog by pay; the sale as saved and uploaded.</summary>
