@@ -180,10 +180,10 @@ public class SelectTempOrderForm : BaseDialog<DialogResult>
                 builder.OpenElement(60, "td");
                 builder.AddAttribute(61, CssScope);
                 builder.OpenElement(62, "div");
-                // The red "提取" cell takes back the currently selected order; the row's own click
-                // also fires and selects this row first.
+                // The red "提取" cell takes back this row's order: its click comes before the row's
+                // own click, so it selects this row itself first.
                 builder.AddAttribute(63, "onclick",
-                    EventCallback.Factory.Create<MouseEventArgs>(this, new Func<MouseEventArgs, Task>(Accept)));
+                    EventCallback.Factory.Create<MouseEventArgs>(this, new Func<MouseEventArgs, Task>(async e => { await ClickRow(item); await Accept(e); })));
                 builder.AddAttribute(64, "style", "color:red;");
                 builder.AddAttribute(65, CssScope);
                 builder.AddMarkupContent(66, "提取");
