@@ -173,6 +173,21 @@ public class CheckoutTests(PosApp app)
     }
 
     [Fact]
+    public async Task C4_a_bank_card_payment_taken_off_by_its_delete_key_leaves_the_order_to_cash()
+    {
+        var (s, before) = await Checkout();
+        Amount(s, "1");
+        Tile(s, "银行卡");
+        s.Until(() => Received(s).SequenceEqual(["银行卡"]));
+        s.Click(() => Modal(s, "结账").QuerySelector(".received-item .delete-btn"));
+        s.Until(() => Received(s).Count == 0 && Modal(s, "结账").QuerySelector(".received-header .amount").TextContent == "0.00");
+        Assert.Contains("未收：2.00", string.Concat(Modal(s, "结账").QuerySelector(".mid-header-card").TextContent.Split()));
+        Amount(s, "2");
+        Press(s, "结账", "完成");
+        Saved(s, before, "01");
+    }
+
+    [Fact]
     public async Task Full_pay_check_refuses_an_unpaid_order_and_a_card_may_not_pay_more_than_is_due()
     {
         var (s, before) = await Checkout();

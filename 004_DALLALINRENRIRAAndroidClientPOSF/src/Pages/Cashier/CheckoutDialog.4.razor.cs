@@ -868,6 +868,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     //电子券支付
                     //此处可以执行订单删除优惠券支付后逻辑
                 }
+                // MyChange takes the pays off the order and its lines and frees a coupon they used.
+                await MyChange(new MsgEventArgs(nameof(OnPayItemDeleted)) { Data = payList });
                 await RefreshSummary();
             });
         }
