@@ -461,13 +461,14 @@ public class SalesTests(PosApp app)
         try
         {
             using var s = await Cashier();
-            // 20 loaves in stock (the server's stock.summary.warehouse.extend.signSpec)
+            // 20 loaves in stock (the server's stock.summary.warehouse.extend.signSpec), less any an earlier test sold
+            // (B2) once its upload is in, so the count shown is not fixed
             Scan("6901234567893");
             s.Until(() => Cart(s).Count == 1 && Cart(s)[0].Contains("1 9.9 9.90"));
             Key(s, "数量");
             s.Until(() => s.Main.FindAll(".modal-dialog").Count > 0);
             Scan("25");
-            s.Until(() => s.Main.Markup.Contains("库存剩余数量为20") && s.Main.Markup.Contains("不允许销售"));
+            s.Until(() => s.Main.Markup.Contains("库存剩余数量为") && s.Main.Markup.Contains("库存不足，不允许销售"));
             s.Click("确认");
             s.Until(() => s.Main.FindAll(".modal-dialog").Count == 0);
             Assert.Contains("1 9.9 9.90", Cart(s)[0]);
