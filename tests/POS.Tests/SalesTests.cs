@@ -161,6 +161,33 @@ public class SalesTests(PosApp app)
         s.Until(() => Cart(s).Count == 1 && Cart(s)[0].Contains("矿泉水550ml"));
         CancelOrder(s);
     }
+
+    [Fact]
+    public async Task B17_B18_the_take_key_of_the_second_held_order_retrieves_that_order()
+    {
+        using var s = await Cashier();
+        Scan("6901234567891");
+        s.Until(() => Cart(s).Count == 1);
+        s.Click("挂单");
+        s.Until(() => Cart(s).Count == 0);
+        // the held orders are listed newest first by their time in whole seconds
+        Thread.Sleep(1100);
+        Scan("6901234567890");
+        s.Until(() => Cart(s).Count == 1);
+        s.Click("挂单");
+        s.Until(() => Cart(s).Count == 0);
+        s.Click(() => s.Main.FindAll("button").First(b => b.TextContent.Contains("取单")));
+        s.Until(() => s.Main.Markup.Contains("提取(Enter)"));
+        s.Click(() => s.Main.FindAll("td > div").Where(d => d.TextContent.Trim() == "提取").ElementAtOrDefault(1));
+        s.Until(() => Cart(s).Count == 1);
+        Assert.Contains("矿泉水550ml", Cart(s)[0]);
+        CancelOrder(s);
+        s.Click(() => s.Main.FindAll("button").First(b => b.TextContent.Contains("取单")));
+        s.Until(() => s.Main.Markup.Contains("提取(Enter)"));
+        Scan("");
+        s.Until(() => Cart(s).Count == 1 && Cart(s)[0].Contains("可乐330ml"));
+        CancelOrder(s);
+    }
     [Fact]
     public async Task B15_the_member_found_by_mobile_gets_the_member_price()
     {
@@ -434,13 +461,14 @@ public class SalesTests(PosApp app)
         try
         {
             using var s = await Cashier();
-            // 20 loaves in stock (the server's stock.summary.warehouse.extend.signSpec)
+            // 20 loaves in stock (the server's stock.summary.warehouse.extend.signSpec), less any an earlier test sold
+            // (B2) once its upload is in, so the count shown is not fixed
             Scan("6901234567893");
             s.Until(() => Cart(s).Count == 1 && Cart(s)[0].Contains("1 9.9 9.90"));
             Key(s, "数量");
             s.Until(() => s.Main.FindAll(".modal-dialog").Count > 0);
             Scan("25");
-            s.Until(() => s.Main.Markup.Contains("库存剩余数量为20") && s.Main.Markup.Contains("不允许销售"));
+            s.Until(() => s.Main.Markup.Contains("库存剩余数量为") && s.Main.Markup.Contains("库存不足，不允许销售"));
             s.Click("确认");
             s.Until(() => s.Main.FindAll(".modal-dialog").Count == 0);
             Assert.Contains("1 9.9 9.90", Cart(s)[0]);
