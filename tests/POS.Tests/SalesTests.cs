@@ -469,6 +469,7 @@ public class SalesTests(PosApp app)
             s.Until(() => s.Main.FindAll(".modal-dialog").Count > 0);
             Scan("25");
             s.Until(() => s.Main.Markup.Contains("库存剩余数量为") && s.Main.Markup.Contains("库存不足，不允许销售"));
+            Assert.InRange(int.Parse(System.Text.RegularExpressions.Regex.Match(s.Main.Markup, @"库存剩余数量为(\d+)").Groups[1].Value), 19, 20);
             s.Click("确认");
             s.Until(() => s.Main.FindAll(".modal-dialog").Count == 0);
             Assert.Contains("1 9.9 9.90", Cart(s)[0]);
