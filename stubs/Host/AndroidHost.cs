@@ -2,8 +2,9 @@
 // part and no more: it creates the app's MainApplication and MainActivity and calls them as Android does, then serves
 // the BlazorWebView of the page the activity shows (its host page and root components) to a browser over ASP.NET Core
 // interactive server rendering on 127.0.0.1, with the services that MauiProgram registered (each singleton is the
-// app's own instance). Key presses in the page reach MainActivity.DispatchKeyEvent as Android delivers them, and a
-// Presentation that the app shows on the second display is served the same way at its own address.
+// app's own instance). Key presses in the page reach MainActivity.DispatchKeyEvent as Android delivers them; a key that
+// the app itself dispatches to its activity (its on-screen keypads) is typed into the page's focused element, as the
+// device's web view types it. A Presentation that the app shows on the second display is served the same way at its own address.
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Android.Runtime;
@@ -34,6 +35,9 @@ public sealed class AndroidHost
     public MauiApplication Application { get; private set; }
     public MauiAppCompatActivity Activity { get; private set; }
     public string PackageDirectory { get; private set; }
+
+    /// <summary>The browser key being handed to the activity: the page has it already.</summary>
+    KeyEvent _pageKey;
 
     /// <summary>Points the app's server settings (backend, upload, payment gateway, MQTT broker) at a server on this machine.</summary>
     public static void PointAt(string server, int mqttPort)
@@ -74,6 +78,10 @@ public sealed class AndroidHost
         builder.Services.AddSingleton(hosted);
         var pages = new List<IJSRuntime>();
         builder.Services.AddScoped<CircuitHandler>(s => new OpenPages(pages, s.GetRequiredService<IJSRuntime>()));
+        // The activity's keys end at the main page's web view, as on the device: its listeners, then the page, where a key
+        // the page did not send (the app's on-screen keys) is typed into the focused element.
+        if (webView == MainWebView)
+            Activity.KeyToPage = e => e != _pageKey && (hosted.WebView?.DispatchKeyEvent(e) == true || TypeIn(pages, e));
         builder.Services.AddRazorComponents().AddInteractiveServerComponents(o =>
         {
             // One web view, as on the device: a page the browser leaves is gone at once, with its dialog hosts.
@@ -129,7 +137,15 @@ public sealed class AndroidHost
         if (code == Keycode.Unknown) return false;
         var meta = (q["s"] == "1" ? MetaKeyStates.ShiftOn : 0) | (q["l"] == "1" ? MetaKeyStates.CapsLockOn : 0);
         var e = new KeyEvent(0, 0, q["a"] == "1" ? KeyEventActions.Up : KeyEventActions.Down, code, 0, meta);
-        return MainThread.InvokeOnMainThreadAsync(() => Activity.DispatchKeyEvent(e) || hosted.WebView?.DispatchKeyEvent(e) == true).Result;
+        return MainThread.InvokeOnMainThreadAsync(() => Activity.DispatchKeyEvent(_pageKey = e) || hosted.WebView?.DispatchKeyEvent(e) == true).Result;
+    }
+
+    /// <summary>A key typed into the focused element of the open pages: true when a page is open.</summary>
+    static bool TypeIn(List<IJSRuntime> pages, KeyEvent e)
+    {
+        var (code, key) = KeyCodes.To(e);
+        foreach (var page in pages.ToArray()) _ = page.InvokeVoidAsync("__hostKey", e.Action == KeyEventActions.Up, code, key);
+        return pages.Count > 0;
     }
 
     /// <summary>The services of the customer screen: the app's, with a key service of its own (its display has no
@@ -204,6 +220,7 @@ public sealed class HostedWebView
         <script>
         (function () {
             function send(e, a) {
+                if (!e.isTrusted) return;
                 var x = new XMLHttpRequest();
                 x.open('POST', '/__key?a=' + a + '&c=' + encodeURIComponent(e.code) + '&k=' + encodeURIComponent(e.key)
                     + '&s=' + (e.shiftKey ? 1 : 0) + '&l=' + (e.getModifierState && e.getModifierState('CapsLock') ? 1 : 0), false);
@@ -212,6 +229,19 @@ public sealed class HostedWebView
             }
             document.addEventListener('keydown', function (e) { send(e, 0); }, true);
             document.addEventListener('keyup', function (e) { send(e, 1); }, true);
+            // A key the app typed (its on-screen keys), as the device's web view types it into the focused element: keydown,
+            // then what the key does there (a character is inserted, Backspace deletes before the caret, Tab moves focus on), keyup.
+            window.__hostKey = function (up, code, key) {
+                var el = document.activeElement || document.body;
+                if (!el.dispatchEvent(new KeyboardEvent(up ? 'keyup' : 'keydown', { code: code, key: key, bubbles: true, cancelable: true })) || up) return;
+                if (key.length === 1) document.execCommand('insertText', false, key);
+                else if (key === 'Backspace') document.execCommand('delete');
+                else if (key === 'Tab') {
+                    var all = Array.prototype.filter.call(document.querySelectorAll('input, select, textarea, button, a[href], [tabindex]'),
+                        function (f) { return f.tabIndex >= 0 && !f.disabled && f.getClientRects().length > 0; });
+                    (all[all.indexOf(el) + 1] || all[0] || el).focus();
+                }
+            };
         })();
         </script>
         """;
@@ -244,7 +274,7 @@ public sealed class HostDocument : IComponent
     }
 }
 
-/// <summary>The Android key code of a browser key (KeyboardEvent.code, with .key for the rest).</summary>
+/// <summary>The Android key code of a browser key (KeyboardEvent.code, with .key for the rest), and the browser key of an Android key.</summary>
 static class KeyCodes
 {
     static readonly Dictionary<string, Keycode> Named = new()
@@ -253,6 +283,16 @@ static class KeyCodes
         ["Equal"] = Keycode.Equals, ["BracketLeft"] = Keycode.LeftBracket, ["BracketRight"] = Keycode.RightBracket,
         ["Quote"] = Keycode.Apostrophe, ["Backquote"] = Keycode.Grave, ["NumpadDecimal"] = Keycode.NumpadDot,
     };
+
+    /// <summary>The browser key (KeyboardEvent.code and .key) of an Android key: digits, letters and keys that type no character.</summary>
+    public static (string Code, string Key) To(KeyEvent e)
+    {
+        var k = e.KeyCode;
+        if (k >= Keycode.Num0 && k <= Keycode.Num9) return ("Digit" + (k - Keycode.Num0), (k - Keycode.Num0).ToString());
+        if (k >= Keycode.A && k <= Keycode.Z) return ("Key" + k, e.IsShiftPressed != e.IsCapsLockOn ? k.ToString() : k.ToString().ToLowerInvariant());
+        var code = Named.FirstOrDefault(n => n.Value == k).Key ?? k.ToString();
+        return (code, code);
+    }
 
     public static Keycode From(string code, string key)
     {

@@ -253,8 +253,11 @@ namespace Android.App
         public virtual void OnWindowFocusChanged(bool hasFocus) { }
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Android.Content.PM.Permission[] grantResults) { }
 
-        /// <summary>No view of this host consumes keys: the page in the browser has already received the key.</summary>
-        public virtual bool DispatchKeyEvent(Android.Views.KeyEvent e) => false;
+        /// <summary>As on Android, a key ends at the focused view, the page's web view, which types it into the page's
+        /// focused element: the host that shows the page does that part through <see cref="KeyToPage"/>; false without one.</summary>
+        public virtual bool DispatchKeyEvent(Android.Views.KeyEvent e) => KeyToPage?.Invoke(e) ?? false;
+
+        public System.Func<Android.Views.KeyEvent, bool> KeyToPage { get; set; }
 
         public virtual void StartActivityForResult(Intent intent, int requestCode) => StartActivity(intent);
 

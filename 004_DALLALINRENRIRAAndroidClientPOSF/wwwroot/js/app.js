@@ -21,6 +21,10 @@ window.registerKeyboardNoFocus = function () {
             el.setAttribute('inputmode', 'none');
         }
     });
+    // A tap on a keypad key leaves the focus in the input, where the key it sends is typed.
+    document.addEventListener('mousedown', function (e) {
+        if (e.target.closest && e.target.closest('.keyborard')) e.preventDefault();
+    });
 };
 
 function pad(n) { return (n < 10 ? '0' : '') + n; }
