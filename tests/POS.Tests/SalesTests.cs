@@ -325,6 +325,18 @@ public class SalesTests(PosApp app)
     }
 
     [Fact]
+    public async Task B26_a_panel_of_18_keys_ends_with_more_and_the_checkout_key_and_more_lists_none_of_its_keys()
+    {
+        using var s = await Cashier();
+        var keys = s.Main.FindAll(".shortcut-item").Select(x => x.TextContent.Trim()).ToList();
+        Assert.Equal(["更多", "结账"], keys.TakeLast(2));
+        Assert.Contains("checkout-key", s.Main.FindAll(".shortcut-item").Last().ClassList);
+        Key(s, "更多");
+        s.Until(() => s.Main.FindAll(".list .item").Count > 0);
+        Assert.Empty(s.Main.FindAll(".list .item").Select(x => x.TextContent).Intersect(keys));
+    }
+
+    [Fact]
     public async Task B22_training_mode_switched_on_in_settings_shows_on_the_cashier_page()
     {
         using var s = await Cashier();
@@ -377,7 +389,7 @@ public class SalesTests(PosApp app)
     /// <summary>结账 with the cash that the checkout offers (完成), then the order it saved.</summary>
     static async Task<OrderObject> PayInCash(Screen s)
     {
-        More(s, "结账");
+        Key(s, "结账");
         s.Until(() => s.Main.Markup.Contains("应收："));
         Thread.Sleep(200);
         s.Click(() => s.Main.FindAll(".modal-dialog div, .modal-dialog button").Last(x => x.TextContent.Trim() == "完成"));

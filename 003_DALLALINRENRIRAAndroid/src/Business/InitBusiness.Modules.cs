@@ -8,6 +8,7 @@ namespace DALLALIN.RENRIRA.Android.Business
         /// <summary>
         /// 收银功能键（pos_module，区域 fixemain）的出厂设置：没有任何行时写入，此后由菜单设置维护。
         /// 权限码取自 PermissionUtils 的收银权限（为空则不校验）。
+        /// 末行结账另存一行区域 shortcutcls：功能键放不下时，快捷面板把它固定在「更多」之后。
         /// </summary>
         private static readonly (ModuleKeyCode Key, string Name, string Permission)[] DefaultCashierModules =
         {
@@ -24,10 +25,12 @@ namespace DALLALIN.RENRIRA.Android.Business
         {
             if (await db.Table<Module>().CountAsync() > 0) return;
             var order = 0;
-            await db.InsertAllAsync(DefaultCashierModules.Select(m => new Module
+            var rows = DefaultCashierModules.Select(m => (Area: ModuleArea.fixemain, m, OrderNo: ++order)).ToList();
+            rows.Add((ModuleArea.shortcutcls, DefaultCashierModules[^1], order));
+            await db.InsertAllAsync(rows.Select(r => new Module
             {
-                Id = SnowFlakeUtil.GetId().ToString(), Area = ModuleArea.fixemain.ToString(), KeyCode = m.Key.ToString(), Name = m.Name,
-                Alias = m.Name, PermissionCode = m.Permission, OrderNo = ++order, Enable = 1, FontSize = ModuleFont.Default.ToString()
+                Id = SnowFlakeUtil.GetId().ToString(), Area = r.Area.ToString(), KeyCode = r.m.Key.ToString(), Name = r.m.Name,
+                Alias = r.m.Name, PermissionCode = r.m.Permission, OrderNo = r.OrderNo, Enable = 1, FontSize = ModuleFont.Default.ToString()
             }));
         }
     }

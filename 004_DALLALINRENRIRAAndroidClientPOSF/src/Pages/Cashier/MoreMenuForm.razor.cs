@@ -44,6 +44,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             // are listed here. With a count of 5, modules 1–4 are skipped and this list starts at
             // the fifth. With too few modules, the list is empty.
             DataSource = modules.Skip(BusinessConsts.ShortcutMaxCount - 1).ToList();
+            // The key the panel shows right after 更多 (the shortcutcls module, e.g. 结账) is not listed again.
+            var pinned = BusinessDataCache.Cache.Modules.Find(x => x.Area == ModuleArea.shortcutcls.ToString());
+            DataSource.RemoveAll(x => x.KeyCode == pinned?.KeyCode);
             await base.OnInitializedAsync();
         }
 
