@@ -151,12 +151,8 @@ public class SalesTests(PosApp app)
     public async Task B17_B18_a_held_order_is_retrieved()
     {
         using var s = await Cashier();
-        Scan("6901234567891");
-        s.Until(() => Cart(s).Count == 1);
-        s.Click("挂单");
-        s.Until(() => Cart(s).Count == 0);
-        s.Click(() => s.Main.FindAll("button").First(b => b.TextContent.Contains("取单")));
-        s.Until(() => s.Main.Markup.Contains("提取(Enter)"));
+        Hold(s, "6901234567891");
+        TakeOrders(s);
         Scan("");
         s.Until(() => Cart(s).Count == 1 && Cart(s)[0].Contains("矿泉水550ml"));
         CancelOrder(s);
@@ -166,27 +162,35 @@ public class SalesTests(PosApp app)
     public async Task B17_B18_the_take_key_of_the_second_held_order_retrieves_that_order()
     {
         using var s = await Cashier();
-        Scan("6901234567891");
-        s.Until(() => Cart(s).Count == 1);
-        s.Click("挂单");
-        s.Until(() => Cart(s).Count == 0);
+        Hold(s, "6901234567891");
         // the held orders are listed newest first by their time in whole seconds
         Thread.Sleep(1100);
-        Scan("6901234567890");
-        s.Until(() => Cart(s).Count == 1);
-        s.Click("挂单");
-        s.Until(() => Cart(s).Count == 0);
-        s.Click(() => s.Main.FindAll("button").First(b => b.TextContent.Contains("取单")));
-        s.Until(() => s.Main.Markup.Contains("提取(Enter)"));
+        Hold(s, "6901234567890");
+        TakeOrders(s);
         s.Click(() => s.Main.FindAll("td > div").Where(d => d.TextContent.Trim() == "提取").ElementAtOrDefault(1));
         s.Until(() => Cart(s).Count == 1);
         Assert.Contains("矿泉水550ml", Cart(s)[0]);
         CancelOrder(s);
-        s.Click(() => s.Main.FindAll("button").First(b => b.TextContent.Contains("取单")));
-        s.Until(() => s.Main.Markup.Contains("提取(Enter)"));
+        TakeOrders(s);
         Scan("");
         s.Until(() => Cart(s).Count == 1 && Cart(s)[0].Contains("可乐330ml"));
         CancelOrder(s);
+    }
+
+    /// <summary>A one-line order held (挂单), leaving the till empty.</summary>
+    void Hold(Screen s, string barcode)
+    {
+        Scan(barcode);
+        s.Until(() => Cart(s).Count == 1);
+        s.Click("挂单");
+        s.Until(() => Cart(s).Count == 0);
+    }
+
+    /// <summary>The held orders listed (取单).</summary>
+    static void TakeOrders(Screen s)
+    {
+        s.Click(() => s.Main.FindAll("button").First(b => b.TextContent.Contains("取单")));
+        s.Until(() => s.Main.Markup.Contains("提取(Enter)"));
     }
     [Fact]
     public async Task B15_the_member_found_by_mobile_gets_the_member_price()
@@ -344,8 +348,8 @@ public class SalesTests(PosApp app)
         s.Click("确定");
         s.Click("挂单");
         s.Until(() => Cart(s).Count == 0);
-        s.Click(() => s.Main.FindAll("button").First(b => b.TextContent.Contains("取单")));
-        s.Until(() => s.Main.Markup.Contains("提取(Enter)") && s.Main.Markup.Contains("送货上门"));
+        TakeOrders(s);
+        s.Until(() => s.Main.Markup.Contains("送货上门"));
         Scan("");
         s.Until(() => Cart(s).Count == 1);
         CancelOrder(s);
