@@ -78,6 +78,10 @@ public class ReportTests(PosApp app)
         await app.FirstRun;
         var sale = await CashSale(("可乐330ml", 1));
         using var s = app.Open();
+        // a cash return in the shift (H2)
+        s.Until(() => s.Main.FindAll(".side-item").Count > 0);
+        Refund(s, await CashSale(("薯片70g", 1)), 1);
+        s.Nav.NavigateTo("index");
         // a network printer for the shift slip (交班单)
         using var printer = new PrintTests.Device(9100);
         SettingsTests.AddNetworkPrinter(s, printer.Ip, "交班", "交班单");
@@ -101,6 +105,9 @@ public class ReportTests(PosApp app)
             if (!s.Main.Markup.Contains("收款对账")) { s.Click("交班"); Thread.Sleep(1000); }
             return s.Main.Markup.Contains("收款对账") && s.Main.Markup.Contains($"<td>{pays.Sum(p => p.PaidAmount)}</td>");
         });
+        // the cash to hand in is the shift's cash (the 现金 row: sales net of the cash paid back, and 充值) and the float
+        decimal Cell(string label) => decimal.Parse(s.Main.FindAll("tr").First(r => r.QuerySelector("td")?.TextContent.Trim() == label).QuerySelectorAll("td").Last().TextContent);
+        Assert.Equal(Cell("现金") + Cell("备用金："), Cell("应上交现金："));
         s.Click("确认交班");
         // a refund made in this shift (H2) is warned about before the shift is handed over
         s.Until(() => s.Nav.Uri.EndsWith("/login") || s.Main.Markup.Contains("是否继续交班？"));

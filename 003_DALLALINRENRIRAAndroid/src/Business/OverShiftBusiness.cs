@@ -529,7 +529,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                         {
                             consumeCash = item.PaidAmount;
                         }
-                        else if (item.OrderStatus == OrderStatus.已取消)
+                        else if (item.OrderStatus == OrderStatus.已退单)
                         {
                             consumeCashRefund = item.PaidAmount;
                         }
@@ -589,7 +589,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                         {
                             consumeCash = item.PaidAmount;
                         }
-                        else if (item.OrderStatus == OrderStatus.已取消)
+                        else if (item.OrderStatus == OrderStatus.已退单)
                         {
                             consumeCashRefund = item.PaidAmount;
                         }
