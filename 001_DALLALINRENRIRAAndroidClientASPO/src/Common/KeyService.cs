@@ -82,6 +82,9 @@ public class KeyService : IDisposable
 
     public async Task OnKeyInputFinished()
     {
+        // Reset comes before the drain, so keys that arrive while the handler runs restart the
+        // timer and form the next burst.
+        ResumeSetting();
         var keys = GetInputKeysList();
         // The two branches make the same call: any non-empty burst goes to the current handler,
         // while an empty burst is only reset.
@@ -99,9 +102,6 @@ public class KeyService : IDisposable
                 await _curKeyInputCallback.Invoke(keys);
             }
         }
-        // Reset comes after the handler finishes, so keys that arrive while the handler runs stay
-        // queued for the next burst.
-        ResumeSetting();
     }
 
     private List<InputKey> GetInputKeysList()
