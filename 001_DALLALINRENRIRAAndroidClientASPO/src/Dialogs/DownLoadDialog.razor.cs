@@ -29,7 +29,24 @@ public class DownLoadDialog : BaseDialog<DialogResult>
     /// <summary>
     ///  信息
     /// </summary>
-    private  string Message => MessageDetails.JoinString( Environment.NewLine); 
+    private  string Message
+    {
+        get
+        {
+            lock (MessageDetails)
+            {
+                return MessageDetails.JoinString( Environment.NewLine);
+            }
+        }
+    }
+
+    private void AddMessage(string msg)
+    {
+        lock (MessageDetails)
+        {
+            MessageDetails.Add(msg);
+        }
+    }
 
     private bool IsBegin { get; set; }
     private int Progress { get; set; }
@@ -61,20 +78,22 @@ public class DownLoadDialog : BaseDialog<DialogResult>
 
         // The cache is loaded only when the download reports success; a failed download leaves the
         // old cache untouched.
+        var isDownloaded = false;
         var result = await Invoke(async () =>
         {
             //1 下载数据
-            if (await Task.Run(() => DownloadData(isDownAll)) && IsCachedData)
+            isDownloaded = await Task.Run(() => DownloadData(isDownAll));
+            if (isDownloaded && IsCachedData)
             {
                 //2 加载缓存数据
-                MessageDetails.Add($"加载数据开始...");
+                AddMessage($"加载数据开始...");
                 await BusinessDataCache.LoadCache(MessageNotify);
-                MessageDetails.Add($"加载数据结束...");
+                AddMessage($"加载数据结束...");
             }
         });
 
         //是自动下载且下载成功，关闭模态窗口
-        if (result && IsAutoDownload)
+        if (result && isDownloaded && IsAutoDownload)
         {
             // On failure in auto mode the dialog stays open with the error in the log and no
             // buttons to press.
@@ -96,22 +115,22 @@ public class DownLoadDialog : BaseDialog<DialogResult>
         // Stays false if the completion callback never runs, so a service that ends without
         // calling it counts as a failure.
         var isDownLoadSuccess = false;
-        MessageDetails.Add($"下载数据开始...");
+        AddMessage($"下载数据开始...");
         await BusinessDataService.DownloadData(isDownAll, UpdateProgressAsync, async (isOk, msg) =>
         {
             // Success is judged only by an empty message; the isOk flag passed in is not read.
             isDownLoadSuccess = StringExtend.IsNullOrEmpty(msg);
             if (!isDownLoadSuccess)
             {
-                MessageDetails.Add(msg);
-                MessageDetails.Add($"下载数据失败...");
+                AddMessage(msg);
+                AddMessage($"下载数据失败...");
             }
             else
             {
                 // The final 100% line is written here, since progress reports may stop short of
                 // it.
-                MessageDetails.Add($"正在下载数据，当前进度：100%");
-                MessageDetails.Add($"下载数据完成...");
+                AddMessage($"正在下载数据，当前进度：100%");
+                AddMessage($"下载数据完成...");
             }
 
             await InvokeAsync(StateHasChanged);
@@ -126,7 +145,7 @@ public class DownLoadDialog : BaseDialog<DialogResult>
     /// </summary>
     private  async void UpdateProgressAsync(int progress)
     {
-        MessageDetails.Add($"正在下载数据，当前进度：{progress}%");
+        AddMessage($"正在下载数据，当前进度：{progress}%");
         await InvokeAsync(StateHasChanged);
     }
 
@@ -135,7 +154,7 @@ public class DownLoadDialog : BaseDialog<DialogResult>
         // Blank messages are dropped so they add no empty lines to the log.
         if (!msg.IsNullOrWhiteSpace())
         {
-            MessageDetails.Add(msg);
+            AddMessage(msg);
             await InvokeAsync(StateHasChanged);
         }
     }
@@ -147,7 +166,7 @@ public class DownLoadDialog : BaseDialog<DialogResult>
     {
         if (!msg.IsNullOrWhiteSpace())
         {
-            MessageDetails.Add($"正在加载{msg}数据");
+            AddMessage($"正在加载{msg}数据");
             InvokeAsync(StateHasChanged);
         }
     }
