@@ -23,6 +23,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Platforms.Android
             var req = new HttpRequestMessage(new HttpMethod("GET"), url);
 
             var response = await _client.SendAsync(req, HttpCompletionOption.ResponseHeadersRead);
+            response.EnsureSuccessStatusCode();
 
             var allLength = response.Content.Headers.ContentLength;
 
@@ -36,7 +37,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Platforms.Android
                 while ((length = await stream.ReadAsync(buffer, 0, buffer.Length)) != 0)
                 {
                     readLength += length;
-                    action(readLength, allLength.Value);
+                    action(readLength, allLength ?? readLength);
                     fileStream.Write(buffer, 0, length);
                 }
             }
