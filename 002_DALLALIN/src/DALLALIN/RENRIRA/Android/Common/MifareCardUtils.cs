@@ -144,10 +144,12 @@ public class MifareCardUtils
             for (int i = 0; i < 16; i++)
             {
                 //加载密钥
-                Mwrf32.rf_load_key(handle, 0, i, key);
+                if (Mwrf32.rf_load_key(handle, 0, i, key) != 0)
+                    return new Tuple<int, string>(-1, "加载密钥失败");
 
                 //认证验证
-                Mwrf32.rf_authentication(handle, 0, i);
+                if (Mwrf32.rf_authentication(handle, 0, i) != 0)
+                    return new Tuple<int, string>(-1, "验证扇区密码失败");
 
                 for (var j = 0; j < 4; j ++)
                 {
@@ -166,7 +168,8 @@ public class MifareCardUtils
                         string tenantIdAndDate = tenantId;
                         Array.Copy(Encoding.Default.GetBytes(tenantIdAndDate), 0, data, 4, tenantIdAndDate.Length);
 
-                        Mwrf32.rf_write(handle, i * 4 + j, data);
+                        if (Mwrf32.rf_write(handle, i * 4 + j, data) != 0)
+                            return new Tuple<int, string>(-1, "写卡失败");
 
                         var rsdata = new byte[16];
                         Mwrf32.rf_read(handle, i * 4 + j, rsdata);
@@ -221,7 +224,8 @@ public class MifareCardUtils
                                 result += dataBytes[x % 4, x / 4].ToString("X2");
                             }
 
-                            Mwrf32.rf_write(handle, i * 4 + j, subData);
+                            if (Mwrf32.rf_write(handle, i * 4 + j, subData) != 0)
+                                return new Tuple<int, string>(-1, "写卡失败");
                             byte[] dataCheck = new byte[16];
                             Mwrf32.rf_read(handle, i * 4 + j, dataCheck);
                         }
@@ -255,7 +259,8 @@ public class MifareCardUtils
                                 result += dataBytes[x % 4, x / 4].ToString("X2");
                             }
 
-                            Mwrf32.rf_write(handle, i * 4 + j, subData);
+                            if (Mwrf32.rf_write(handle, i * 4 + j, subData) != 0)
+                                return new Tuple<int, string>(-1, "写卡失败");
                             byte[] dataCheck = new byte[16];
                             Mwrf32.rf_read(handle, i * 4 + j, dataCheck);
                         }
