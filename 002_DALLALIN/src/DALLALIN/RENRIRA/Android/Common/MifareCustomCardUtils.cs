@@ -70,10 +70,12 @@ public class MifareCustomCardUtils
             for (int i = 0; i < 16; i++)
             {
                 //加载密钥
-                Mwrf32.rf_load_key(handle, 0, i, lit);
+                if (Mwrf32.rf_load_key(handle, 0, i, lit) != 0)
+                    return new Tuple<int, string>(-1, "加载密钥失败");
 
                 //认证验证
-                Mwrf32.rf_authentication(handle, 0, i);
+                if (Mwrf32.rf_authentication(handle, 0, i) != 0)
+                    return new Tuple<int, string>(-1, "验证扇区密码失败");
 
                 for (var j = 0; j < 3; j++)
                 {
@@ -91,14 +93,16 @@ public class MifareCustomCardUtils
                         string tenantIdAndDate = tenantId + expiryDateString;
                         Array.Copy(Encoding.Default.GetBytes(tenantIdAndDate), 0, data, 4, tenantIdAndDate.Length);
 
-                        Mwrf32.rf_write(handle, i * 4 + j, data);
+                        if (Mwrf32.rf_write(handle, i * 4 + j, data) != 0)
+                            return new Tuple<int, string>(-1, "写入卡数据失败");
 
                         Mwrf32.rf_read(handle, i * 4 + j, rsdata);
                         LogManager.GetCurrentClassLogger().Info("read:" + Encoding.Default.GetString(rsdata));
                     }
                     else if (i == 1)
                     {
-                        Mwrf32.rf_write(handle, i * 4 + j, initBytes);
+                        if (Mwrf32.rf_write(handle, i * 4 + j, initBytes) != 0)
+                            return new Tuple<int, string>(-1, "写入卡数据失败");
 
                         rsdata = new byte[16];
                         Mwrf32.rf_read(handle, i * 4 + j, rsdata);
@@ -113,6 +117,7 @@ public class MifareCustomCardUtils
                 if (is_write != 0)
                 {
                     LogManager.GetCurrentClassLogger().Info($"rf_changeb3 error!");
+                    return new Tuple<int, string>(-1, "修改密钥失败");
                 }
                 else
                 {
@@ -148,10 +153,12 @@ public class MifareCustomCardUtils
             for (int i = 0; i < 16; i++)
             {
                 //加载密钥
-                Mwrf32.rf_load_key(handle, 0, i, key);
+                if (Mwrf32.rf_load_key(handle, 0, i, key) != 0)
+                    return new Tuple<int, string>(-1, "加载密钥失败");
 
                 //认证验证
-                Mwrf32.rf_authentication(handle, 0, i);
+                if (Mwrf32.rf_authentication(handle, 0, i) != 0)
+                    return new Tuple<int, string>(-1, "验证扇区密码失败");
 
                 for (var j = 0; j < 4; j++)
                 {
@@ -169,7 +176,8 @@ public class MifareCustomCardUtils
                         string tenantIdAndDate = tenantId + expiryDateString;
                         Array.Copy(Encoding.Default.GetBytes(tenantIdAndDate), 0, data, 4, tenantIdAndDate.Length);
 
-                        Mwrf32.rf_write(handle, i * 4 + j, data);
+                        if (Mwrf32.rf_write(handle, i * 4 + j, data) != 0)
+                            return new Tuple<int, string>(-1, "写入卡数据失败");
 
                         var rsdata = new byte[16];
                         Mwrf32.rf_read(handle, i * 4 + j, rsdata);
@@ -179,14 +187,16 @@ public class MifareCustomCardUtils
                         byte[] dataCard = Enumerable.Repeat((byte)0, 16).ToArray();
                         Array.Copy(Encoding.Default.GetBytes(card), 0, dataCard, 0, card.Length);
 
-                        Mwrf32.rf_write(handle, i * 4 + j, dataCard);
+                        if (Mwrf32.rf_write(handle, i * 4 + j, dataCard) != 0)
+                            return new Tuple<int, string>(-1, "写入卡数据失败");
                         byte[] dataCheck = new byte[16];
                         Mwrf32.rf_read(handle, i * 4 + j, dataCheck);
                     }
                 }
 
 
-                Mwrf32.rf_changeb3(handle, i, card_key_a, 0, 0, 0, 1, 0, card_key_b);
+                if (Mwrf32.rf_changeb3(handle, i, card_key_a, 0, 0, 0, 1, 0, card_key_b) != 0)
+                    return new Tuple<int, string>(-1, "修改密钥失败");
             }
         }
         else
