@@ -267,6 +267,14 @@ namespace DALLALIN.RENRIRA.Android.Common
                     break;
                 }
                 bList.Add((byte)recIn);
+                if (bList.Count == 2 && bList[1] != (byte)0xAA)
+                {
+                    bList.RemoveAt(0);
+                }
+                if (bList[0] != (byte)0x55)
+                {
+                    bList.Clear();
+                }
             } while (bList.Count <= 1 || (bList[0] != (byte)0x55 || bList[1] != (byte)0xAA || bList.Count != 10));
             return bList.ToArray();
         }
