@@ -347,9 +347,10 @@ namespace DALLALIN.RENRIRA.Android.Common
         public static int GetInt(object obj, int defaulVale)
         {
             int iReturn = defaulVale;
-            // TryParse sets the out value to 0 on failure, so a non-numeric object gives 0, not
-            // defaulVale; only null yields the default.
-            int.TryParse(obj != null ? obj.ToString() : defaulVale.ToString(), out iReturn);
+            // TryParse sets the out value to 0 on failure, so defaulVale is restored when the
+            // text is not a valid integer.
+            if (!int.TryParse(obj != null ? obj.ToString() : defaulVale.ToString(), out iReturn))
+                iReturn = defaulVale;
             return iReturn;
         }
 
@@ -372,7 +373,8 @@ namespace DALLALIN.RENRIRA.Android.Common
         public static double GetDouble(object obj, double defaulVale)
         {
             double dbReturn = defaulVale;
-            double.TryParse(obj != null ? obj.ToString() : defaulVale.ToString(), out dbReturn);
+            if (!double.TryParse(obj != null ? obj.ToString() : defaulVale.ToString(), out dbReturn))
+                dbReturn = defaulVale;
             return dbReturn;
         }
 
@@ -424,7 +426,8 @@ namespace DALLALIN.RENRIRA.Android.Common
         public static decimal GetDecimal(object obj, decimal defaulVale)
         {
             decimal dbReturn = defaulVale;
-            decimal.TryParse(obj != null ? obj.ToString() : defaulVale.ToString(), out dbReturn);
+            if (!decimal.TryParse(obj != null ? obj.ToString() : defaulVale.ToString(), out dbReturn))
+                dbReturn = defaulVale;
             return dbReturn;
         }
        
