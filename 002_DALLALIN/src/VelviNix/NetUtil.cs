@@ -56,8 +56,8 @@ namespace VelviNix
                         httpRequest.WithHeader("UserAgent", defaultUserAgent);
                     }
                 }
-                httpRequest.WithTimeout(timeOut);
-                var postContent = new StringContent(body, Encoding.UTF8);
+                httpRequest.WithTimeout(TimeSpan.FromMilliseconds(timeOut));
+                var postContent = new StringContent(body, Encoding.UTF8, "application/x-www-form-urlencoded");
                 // A non-success status from Flurl is thrown as an exception and lands in the
                 // generic catch.
                 var httpResponse = await httpRequest.PostAsync(postContent);
@@ -129,8 +129,8 @@ namespace VelviNix
                         httpRequest.WithHeader("UserAgent", defaultUserAgent);
                     }
                 }
-                httpRequest.WithTimeout(timeOut);
-                var postContent = new StringContent(body, Encoding.UTF8);
+                httpRequest.WithTimeout(TimeSpan.FromMilliseconds(timeOut));
+                var postContent = new StringContent(body, Encoding.UTF8, "application/x-www-form-urlencoded");
                 var httpResponse = await httpRequest.PostAsync(postContent);
                 var responseMessage = httpResponse.ResponseMessage;
                 statusCode = responseMessage.StatusCode;
