@@ -407,7 +407,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
         {
             if (BusinessDataCache.Cache.Authc == null || string.IsNullOrWhiteSpace(BusinessConsts.StoreId))
             {
-                return null!;
+                return Task.FromResult<string?>(null);
             }
 
             var signal = new
