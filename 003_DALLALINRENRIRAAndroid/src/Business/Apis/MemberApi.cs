@@ -384,18 +384,18 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
 
         public Task<BasePagerResponseData<MemberCardRechargeRecordInfo>> MemberRechargeRecordList(long memberId, int pageNumber, int pageSize,string tradeNo="")
         {
-            // memberId, pageNumber and pageSize are accepted as parameters but are not sent. The
-            // request always asks for page 0 with 10 rows and filters only on tradeNo and status
-            // 1.
+            // The request filters on memberId, tradeNo and status 1, and asks for the page given by
+            // pageNumber and pageSize.
             var request = new
             {
+                memberId = memberId,
                 storeId = BusinessConsts.StoreId,
                 terminalType= BusinessConsts.CurrentTerminalType,
                 posNo = BusinessDataCache.Cache.Authc.PosNo,
                 worker = BusinessConsts.Worker.No,
                 status = 1,
-                pageNumber= 0,
-                pageSize=10,
+                pageNumber= pageNumber,
+                pageSize=pageSize,
                 tradeNo=tradeNo,
 
             };
