@@ -461,6 +461,8 @@ namespace DALLALIN.RENRIRA.Android.Business
 
             private BarcodeScaleItem barCodeScale;
 
+            private bool allSent;
+
             private void SendGoods(List<BarCodeScaleGoods> goods)
             {
                 foreach (BarCodeScaleGoods goodsItem in goods)
@@ -495,6 +497,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 }
 
                 List<string> ipList = barCodeScale.IpAddress.Split(",", StringSplitOptions.RemoveEmptyEntries).Distinct().ToList();
+                allSent = true;
 
                 foreach (var ip in ipList)
                 {
@@ -512,6 +515,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                             if (!tcpClient.Connect(5000))
                             {
                                 EventsManager.MsgEvent.Send("barcodescale_status:notify", $"传秤-{ip}:{barCodeScale.Port}无法连接");
+                                allSent = false;
                                 continue;
                             }
 
@@ -528,6 +532,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                                 data.Add(3);
                                 if (tcpClient.SendWaitReply(data.ToArray(), 5000, 5000).IsNullOrEmpty())
                                 {
+                                    allSent = false;
                                     var good = goods.Find(t => t.productId == key);
                                     if (good != null)
                                     {
@@ -541,6 +546,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                         }
                         catch (Exception ex)
                         {
+                            allSent = false;
                             LogUtil.Error("传秤失败！", ex);
                             EventsManager.MsgEvent.Send("barcodescale_status:notify", $"传秤-{ip}:{barCodeScale.Port}异常，{ex.Message}");
                         }
@@ -592,6 +598,13 @@ namespace DALLALIN.RENRIRA.Android.Business
                 barCodeScale = item;
                 List<BarCodeScaleGoods> goods = new List<BarCodeScaleGoods>();
                 List<string> seqList = new List<string>();
+                products.ForEach(p =>
+                {
+                    if (!string.IsNullOrEmpty(p.SteelyardCode))
+                    {
+                        seqList.Add(p.SteelyardCode.PadLeft(4, '0').Substring(0, 4));
+                    }
+                });
                 int m = 0;
                 products.ForEach(product =>
                 {
@@ -599,8 +612,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                     string seq = product.SteelyardCode;
 
                     // Products without a steelyard code get the next free sequence number starting
-                    // at 0001. seqList is never filled here, so the Contains checks never match,
-                    // and numbering simply follows list order.
+                    // at 0001, skipping numbers already used by steelyard codes in this batch.
                     if (string.IsNullOrEmpty(seq))
                     {
                         int num = ++m;
@@ -645,10 +657,9 @@ namespace DALLALIN.RENRIRA.Android.Business
 
                 SendGoods(goods);
 
-                // This returns true whenever SendGoods does not throw, even if some scales could
-                // not be reached or some records got no reply. The caller then records those
-                // products as transmitted.
-                return true;
+                // This returns false if some scales could not be reached or some records got no
+                // reply, so the caller does not record those products as transmitted.
+                return allSent;
             }
 
             public bool UploadHotKeys(List<ProductExt> products)
