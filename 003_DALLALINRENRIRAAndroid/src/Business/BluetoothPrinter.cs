@@ -74,8 +74,12 @@ namespace DALLALIN.RENRIRA.Android.Business
             {
                 return;
             }
-            // Assumes a device was found in the constructor; if it was not, this line throws.
-            _socket = _currentDevice!.CreateRfcommSocketToServiceRecord(UUID);
+            // Needs a device found in the constructor; without one no socket is opened.
+            if (_currentDevice is null)
+            {
+                return;
+            }
+            _socket = _currentDevice.CreateRfcommSocketToServiceRecord(UUID);
             await _socket.ConnectAsync();
         }
 
@@ -113,9 +117,9 @@ namespace DALLALIN.RENRIRA.Android.Business
             {
                 LogUtil.Error(ex, "检查蓝牙权限错误");
             }
-            // Also returns true when the request is denied or throws, so callers go on to attempt
+            // Returns false when the request is denied or throws, so callers do not attempt
             // the connection.
-            return true;
+            return false;
         }
 
         /// <summary>
