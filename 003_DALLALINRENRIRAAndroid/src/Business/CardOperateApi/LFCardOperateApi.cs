@@ -215,10 +215,7 @@ namespace DALLALIN.RENRIRA.Android.Business.CardOperateApi
             try
             {
                 var reader = InitReader(port, baud);
-                if (!reader.Item1)
-                {
-                    res = new Tuple<bool, string>(false, reader.Item2);
-                }
+                res = new Tuple<bool, string>(reader.Item1, reader.Item2);
 
             }
             catch (Exception ex)
