@@ -435,7 +435,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 {
                     // This keyword match is case-sensitive string Contains and reads Name,
                     // ShortName, BarCode, SubNo and Rem on every item.
-                    items = items.Where(p => p.Name.Contains(keyword) || p.ShortName.Contains(keyword) || p.BarCode.Contains(keyword) || p.SubNo.Contains(keyword) || p.Rem.Contains(keyword));
+                    items = items.Where(p => p.Name.Contains(keyword) || (p.ShortName?.Contains(keyword) ?? false) || p.BarCode.Contains(keyword) || (p.SubNo?.Contains(keyword) ?? false) || (p.Rem?.Contains(keyword) ?? false));
                 }
                 var count = items.Count();
 
