@@ -70,6 +70,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 // makes every later total skip the hide check. This lasts until RefreshInstance
                 // resets both flags.
                 var guestShowUtils = new GuestShowUtils(_spPortName, _spBaudRate, _spStopBits, _spDataBits, config);
+                param = config;
                 enableKx = true;
                 isTest = true;
                 return guestShowUtils;
@@ -207,12 +208,13 @@ namespace DALLALIN.RENRIRA.Android.Business
             string data, GuestShowItem config)
         {
             var result = true;
+            SerialPort sp = null;
             try
             {
                 // Uses the static param and ignores the config argument. Writes a form feed first,
                 // then the mode command for the display type. Any other display type leaves the
                 // mode empty, so nothing extra is sent.
-                var sp = new SerialPort(param.Port, param.Parameter.Baud, false, null);
+                sp = new SerialPort(param.Port, param.Parameter.Baud, false, null);
                 sp.Write('\f'.ToString());
 
                 string modeCmd = string.Empty;
@@ -250,15 +252,18 @@ namespace DALLALIN.RENRIRA.Android.Business
                     }
                 }
 
-                if(sp != null)
-                {
-                    sp.Close();
-                }
             }
             catch(Exception ex)
             {
                 result = false;
                 logger.Error(ex, "客显显示异常");
+            }
+            finally
+            {
+                if(sp != null)
+                {
+                    sp.Close();
+                }
             }
             return result;
         }
