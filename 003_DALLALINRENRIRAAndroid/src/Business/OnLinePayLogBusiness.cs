@@ -272,9 +272,9 @@ public class OnLinePayLogBusiness : BaseBusiness
         {
             if (queryResult.status == VelviNix.OrderStaus.PYSUCCESS)
             {
-                // Argument order makes out_trade_no the voucher number and order_no the trade
-                // number on the log.
-                await UpdatePayLogPayStatus(log.Id, OnLinePayPayStatusEnum.成功, "支付成功", queryResult.out_trade_no, queryResult.order_no);
+                // Argument order makes out_trade_no the voucher number; the trade number on the
+                // log is kept.
+                await UpdatePayLogPayStatus(log.Id, OnLinePayPayStatusEnum.成功, "支付成功", queryResult.out_trade_no);
                 memberPayResult = VelviNixSuccess(queryResult, log);
                 trade_success = true;
             }
