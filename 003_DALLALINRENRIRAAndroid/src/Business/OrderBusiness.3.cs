@@ -360,10 +360,10 @@ public partial class OrderBusiness:BaseBusiness
                         }
                         else
                         {
-                            // The rate for these plans divides by master.Price, while the zero
-                            // check is on SalePrice. master.Price still holds the pre-promotion
+                            // The rate for these plans divides by SalePrice, the same value the
+                            // zero check uses. master.Price still holds the pre-promotion
                             // price here because it is only overwritten further down.
-                            promotion.DiscountRate = (promotion.BargainPrice / master.Price).ToDiscountPrice();
+                            promotion.DiscountRate = (promotion.BargainPrice / master.SalePrice).ToDiscountPrice();
                         }
 
                         // Ext1, when set, carries an extra discount for these plans. A refund
@@ -380,8 +380,8 @@ public partial class OrderBusiness:BaseBusiness
                             }
                         }
 
-                        // The price is overwritten only after Amount and the rate have read the
-                        // old value. Moving this line earlier would change both.
+                        // The price is overwritten only after Amount has read the
+                        // old value. Moving this line earlier would change it.
                         master.Price = promotion.BargainPrice;
 
                         promotion.ReceivableAmount = promotion.Amount - promotion.DiscountAmount;
