@@ -167,6 +167,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 // they already had.
                 if (orderObject.CashierAction == CashierAction.SELL)
                 {
+                    orderObject.IsMember = 0;
                     if (orderObject.Pays != null && orderObject.Pays.Count > 0)
                     {
                         var vipPay = orderObject.Pays.FirstOrDefault(x => x.No == "02");
