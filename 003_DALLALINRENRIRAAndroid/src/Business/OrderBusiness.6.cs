@@ -281,10 +281,10 @@ public partial class OrderBusiness : BaseBusiness
                         decimal shareAmount;
                         OrderItemPay orderItemPay;
                         shareAmount = default;
-                        // The counter includes binding rows, so the remainder is only forced onto
-                        // the line if the last row of Items is not a binding row; otherwise
-                        // rounding leftovers stay unassigned.
-                        if (i >= orderObject.Items.Count)
+                        // The remainder is forced onto the last non-binding line of Items, so
+                        // rounding leftovers are always assigned even when binding rows come
+                        // last.
+                        if (itemInfo == orderObject.Items.FindLast(x => x.RowType != OrderRowType.Binding))
                         {
                             // The final line absorbs rounding leftovers. Example: 10.00 split over
                             // three equal lines gives 3.33, 3.33, then 10.00 - 6.66 = 3.34.
