@@ -33,8 +33,11 @@ namespace DALLALIN.RENRIRA.Android.Business
                 // PayCount is taken from the Pays list before saving, so it matches the pay rows
                 // inserted below.
                 refund.PayCount = refund.Pays.Count;
-                refund.SalesCode = source.SalesCode;
-                refund.SalesName = source.SalesName;
+                if (source != null)
+                {
+                    refund.SalesCode = source.SalesCode;
+                    refund.SalesName = source.SalesName;
+                }
 
                 // A single timestamp is taken once and shared by the order, promotions, lines,
                 // flavors, line pays and pays, so all saved rows carry the same FinishDate.
@@ -145,6 +148,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             }
             catch (Exception ex)
             {
+                isException = true;
                 WriteOrder2File(refund.Id, JsonUtils.Serialize(refund), true);
                 LogUtil.Error(ex, "订单保存异常");
             }
