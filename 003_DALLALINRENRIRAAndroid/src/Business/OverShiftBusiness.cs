@@ -79,12 +79,12 @@ namespace DALLALIN.RENRIRA.Android.Business
 
         /// <summary>
         /// Reloads the figures rather than using ones shown earlier, so the saved ticket reflects
-        /// the database at the moment of handover. Load errors are logged and not rethrown here. An
-        /// unreadable shift therefore shows up as _shift being null.
+        /// the database at the moment of handover. Load errors, including a failed summary, are
+        /// rethrown here. With no open shift, _shift stays null.
         /// </summary>
         public async Task<ShiftOverTicket> OverShift(string memo, decimal amount)
         {
-            await LoadShiftInfo();
+            await LoadShiftInfo(true);
             if (_shift == null)
             {
                 throw new Exception("没有班次，无法交班");
@@ -332,6 +332,8 @@ namespace DALLALIN.RENRIRA.Android.Business
                 _shift = null;
                 _amount = 0;
                 _shiftPayList = new List<ShiftOverTicketPay>();
+                PayList = new List<ShiftOverTicketPay>();
+                ReturnPayList = new List<ShiftOverTicketPay>();
                 LogUtil.Info("准备读取交班数据");
                 try
                 {
@@ -373,18 +375,19 @@ namespace DALLALIN.RENRIRA.Android.Business
                         // iterates without a null check, and it sets ConsumeCash, which
                         // TakeoutSalesSum then adds onto. Each summary adds its cash into
                         // TotalCash and its takings into _amount.
-                        await PosSalesSum(shiftId);
+                        var sumResults = new List<Tuple<bool, string>>();
+                        sumResults.Add(await PosSalesSum(shiftId));
                         await CardAmountDestorySum(shiftId);
-                        await TakeoutSalesSum(shiftId);
-                        await SmallChangeAmountSum(shiftId);
-                        await CardRechargeSum(shiftId);
-                        await PlusRechargeSum(shiftId);
-                        await TimeRechargeSum(shiftId);
-                        await GiftCardSaleSum(shiftId);
-                        await SaleProductSum(shiftId);
-                        await ProductCategorySum(shiftId);
-                        await SaleStyleSum(shiftId);
-                        await OrderDiscountSum(shiftId);
+                        sumResults.Add(await TakeoutSalesSum(shiftId));
+                        sumResults.Add(await SmallChangeAmountSum(shiftId));
+                        sumResults.Add(await CardRechargeSum(shiftId));
+                        sumResults.Add(await PlusRechargeSum(shiftId));
+                        sumResults.Add(await TimeRechargeSum(shiftId));
+                        sumResults.Add(await GiftCardSaleSum(shiftId));
+                        sumResults.Add(await SaleProductSum(shiftId));
+                        sumResults.Add(await ProductCategorySum(shiftId));
+                        sumResults.Add(await SaleStyleSum(shiftId));
+                        sumResults.Add(await OrderDiscountSum(shiftId));
 
                         //重新生成交班明细
                         List<ShiftOverTicketPay> shiftOverTicketPaies = new List<ShiftOverTicketPay>();
@@ -440,6 +443,11 @@ namespace DALLALIN.RENRIRA.Android.Business
                             target.Amount = _orderPayList.FindAll(x => x.PayModeNo.Equals(target.PayModeNo)).Sum(g => g.Amount);
                         }
                         OrderPayList_item = shiftOverTicketPaiesItem;
+                        var failedSum = sumResults.FirstOrDefault(r => r != null && !string.IsNullOrEmpty(r.Item2));
+                        if (forceError && failedSum != null)
+                        {
+                            throw new Exception(failedSum.Item2);
+                        }
                     }
                     LogUtil.Info("交班数据读取完毕");
                 }
