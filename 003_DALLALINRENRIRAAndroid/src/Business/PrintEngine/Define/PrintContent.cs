@@ -21,8 +21,17 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine.Define
         /// <summary>
         /// 打印内容
         /// </summary>
-        [JsonProperty(PropertyName = "content")]
         public StringBuilder Content { get; set; }
+
+        /// <summary>
+        /// 打印内容（序列化用文本）
+        /// </summary>
+        [JsonProperty(PropertyName = "content")]
+        private string ContentText
+        {
+            get { return Content == null ? null : Content.ToString(); }
+            set { Content = value == null ? null : new StringBuilder(value); }
+        }
 
         /// <summary>
         /// 打印图片路径
