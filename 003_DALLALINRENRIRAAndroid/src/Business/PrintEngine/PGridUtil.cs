@@ -231,9 +231,9 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine
                     curValue = StringExpand.PadBLeft(curValue, byteLen, padBlCharater);
                     break;
                 case PrintItemAlign.Spacing:
-                    // Spacing splits at the first colon only; any text after a second colon is
-                    // dropped from the output.
-                    string[] vals = curValue.Split(':');
+                    // Spacing splits at the first colon only; any text after it, including further
+                    // colons, stays in the value.
+                    string[] vals = curValue.Split(new[] { ':' }, 2);
                     if (vals.Length > 1)
                     {
                         vals[0] = vals[0] + ":";
@@ -350,17 +350,24 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine
         /// <param name="itemValue"></param>
         public void AddPrtItem(PGrid prtGrid, PrintItemTemplate detailInfo, object itemValue)
         {
+            PrintItemType? itemType = detailInfo?.ItemType;
             try
             {
                 //默认打印项值为空
                 if (!detailInfo.IsPrintEmpty && IsEmpty(itemValue, detailInfo))
                 {
+                    if (detailInfo.NewLine == true)
+                    {
+                        _currentRows.ForEach((Action<PRow>)(row => row.Rs = 30));
+                        prtGrid.Rl.AddRange(_currentRows);
+                        _currentRows.Clear();
+                    }
                     return;
                 }
                 if (IsPrintEsc(detailInfo))
                 {
-                    // This changes the shared template's type for good, so later uses of this
-                    // template also render as a command.
+                    // This changes the shared template's type for this call only; the original
+                    // type is restored when the call ends.
                     detailInfo.ItemType = PrintItemType.PrintEsc;
                 }
                 List<string> listPrtValue = GetPrtItemValue(detailInfo, itemValue);
@@ -401,6 +408,13 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine
                 // Any failure drops only this item and is logged; the rows already pending stay in
                 // place.
                 DALLALIN.RENRIRA.Android.Common.LogUtil.Error($"PGridUtil->AddPrtItem error", ex);
+            }
+            finally
+            {
+                if (itemType.HasValue)
+                {
+                    detailInfo.ItemType = itemType.Value;
+                }
             }
         }
 
