@@ -66,10 +66,10 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer
                     dsList.Add(dataSource);
                 }
             }
-            // Exists looks across every row, but the value itself is read from the first row only.
+            // Exists looks across every row, and the value itself is read from the first row that contains it.
             if (var != null && dsList.Exists(x => x.ContainsKey(var.Value)))
             {
-                string argValue = dsList[0][var.Value];
+                string argValue = dsList.Find(x => x.ContainsKey(var.Value))[var.Value];
                 // The comparison ignores case, so "False" and "FALSE" also hide the part. Any
                 // other text, including empty, keeps it shown.
                 if ("false".Equals(argValue.ToLower()))
@@ -131,7 +131,7 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer
                         R2Template r2Template1 = r2Parameter.Template.Item1;
                         bool parse1 = ParseCondition(r2Template1.Condition, r2Template1.DataSourceKey, args);
                         R2Template r2Template2 = r2Parameter.Template.Item2;
-                        bool parse2 = ParseCondition(r2Template2.Condition, r2Template1.DataSourceKey, args);
+                        bool parse2 = ParseCondition(r2Template2.Condition, r2Template2.DataSourceKey, args);
                         // The row is kept if either column shows. A hidden column keeps its width
                         // with empty content, so the other column stays in place.
                         if (parse1 || parse2)
