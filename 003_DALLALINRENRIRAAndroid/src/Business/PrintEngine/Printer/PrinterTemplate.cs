@@ -1119,14 +1119,17 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer
                 pc.BitmapFile = string.Empty;
                 printers.Add(pc);
             }
-            // Only None, Barcode, QRCode and Bitmap entries are handled. Entries of any other
-            // format are dropped. Handled entries are changed in place: Content is replaced and,
-            // for images, BitmapFile too.
+            // Only None, Line, Column, Grid, Barcode, QRCode and Bitmap entries are handled.
+            // Entries of any other format are dropped. Handled entries are changed in place:
+            // Content is replaced and, for images, BitmapFile too.
             foreach (var printContent in printContents)
             {
                 switch (printContent.Format)
                 {
                     case RowFormat.None:
+                    case RowFormat.Line:
+                    case RowFormat.Column:
+                    case RowFormat.Grid:
                         StringBuilder content = new StringBuilder();
                         content.Append(ParseFontStyle(printContent.FontStyle, command));
                         if (printContent.Format == RowFormat.Grid)
@@ -1169,7 +1172,9 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer
                                 tmp.Append(ParseEscPosCommand(command.BarcodeHeightCommand.Replace("n", "100")));
                                 var list = System.Text.Encoding.GetEncoding("GBK").GetBytes(printContent.Content.ToString().Trim());
                                 //获取条码类型
-                                Tuple<int, string> tuple = ParseNumber2Code(printContent.Content.ToString().Trim());
+                                Tuple<int, string> tuple = (list.Length == 0 || IsNumber(printContent.Content.ToString().Trim()))
+                                    ? ParseNumber2Code(printContent.Content.ToString().Trim())
+                                    : new Tuple<int, string>(list.Length + 2, "{B" + printContent.Content.ToString().Trim());
                                 tmp.Append(ParseEscPosCommand(command.BarcodeCommand.Replace("m", "73").Replace("n", tuple.Item1.ToString())));
                                 tmp.AppendLine(tuple.Item2);
                             }
@@ -1315,6 +1320,9 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer
                 switch (printContent.Format)
                 {
                     case RowFormat.None:
+                    case RowFormat.Line:
+                    case RowFormat.Column:
+                    case RowFormat.Grid:
                         StringBuilder content = new StringBuilder();
                         content.Append(ParseFontStyle(printContent.FontStyle, command));
                         if (printContent.Format == RowFormat.Grid)
@@ -1354,7 +1362,9 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer
                                 tmp.Append(ParseEscPosCommand(command.BarcodeHeightCommand.Replace("n", "100")));
                                 var list = System.Text.Encoding.GetEncoding("GBK").GetBytes(printContent.Content.ToString().Trim());
                                 //获取条码类型
-                                Tuple<int, string> tuple = ParseNumber2Code(printContent.Content.ToString().Trim());
+                                Tuple<int, string> tuple = (list.Length == 0 || IsNumber(printContent.Content.ToString().Trim()))
+                                    ? ParseNumber2Code(printContent.Content.ToString().Trim())
+                                    : new Tuple<int, string>(list.Length + 2, "{B" + printContent.Content.ToString().Trim());
                                 tmp.Append(ParseEscPosCommand(command.BarcodeCommand.Replace("m", "73").Replace("n", tuple.Item1.ToString())));
                                 tmp.AppendLine(tuple.Item2);
                             }
@@ -1611,7 +1621,7 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer
         {
             int width = bmp.Width;
             int height = bmp.Height;
-            byte[] data = new byte[(width * height) / 8 + 1000];
+            byte[] data = new byte[Math.Max((width * height) / 8 + 1000, 3 + (height + 23) / 24 * (width * 3 + 6))];
             int k = 0;
             //设置行距
             data[k++] = 0x1B;
