@@ -19,9 +19,8 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer
         private static NLog.Logger logger = NLog.LogManager.GetCurrentClassLogger();
 
         /// <summary>
-        /// Returns one byte array per piece of content, in input order. Errors are logged and cut
-        /// the list short without being thrown, so callers cannot tell a partial result from a full
-        /// one.
+        /// Returns one byte array per piece of content, in input order. Errors are logged and then
+        /// rethrown to the caller.
         /// </summary>
         private static List<byte[]> BuildPrintByteData(PrinterObject pobj, List<PrintContent> content)
         {
@@ -95,6 +94,7 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer
             catch (Exception ex)
             {
                 logger.Error(ex, "串口打印异常");
+                throw;
             }
             return result;
         }
@@ -144,9 +144,8 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer
 
                 try
                 {
-                    // BuildPrintByteData catches its own errors, so this always reports success.
-                    // The failure branch below is reached only by exceptions thrown outside that
-                    // method.
+                    // BuildPrintByteData logs and rethrows its errors, so a failure in it reaches
+                    // the failure branch below.
                     dResult = new Tuple<bool, string, List<byte[]>>(true, "打印成功", BuildPrintByteData(pobj, content));
                 }
                 catch
