@@ -405,9 +405,9 @@ namespace DALLALIN.RENRIRA.Android.Business
                     List<PrinterContent> dataItems = ObjectCopyUtil.DeepCloneByEmit(template.ContentList);
                     foreach (var item in dataItems)
                     {
-                        // The pattern is greedy. A text holding two placeholders, such as "#A# x
-                        // #B#", yields one match running from the first '#' to the last.
-                        MatchCollection matchCollection1 = Regex.Matches(item.Text, @"#(.*)#");
+                        // The pattern is lazy. A text holding two placeholders, such as "#A# x
+                        // #B#", yields one match per placeholder.
+                        MatchCollection matchCollection1 = Regex.Matches(item.Text, @"#(.*?)#");
                         for (int i = 0; i < matchCollection1.Count; i++)
                         {
                             string match = matchCollection1[i].ToString();
@@ -723,7 +723,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                     // character is never split across rows.
                     if (strlen + 2 > length)
                     {
-                        return i - 1;
+                        return Math.Max(i, 1);
                     }
                     else
                     {
@@ -736,7 +736,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 }
                 if (strlen == length)
                 {
-                    return i;
+                    return i + 1;
                 }
             }
             return str.Length;
