@@ -425,9 +425,9 @@ namespace DALLALIN.RENRIRA.Android.Business
             dic.Add("@会员号@", MemberBusiness.Instance.GetMemberCardNoShow(member.DefaultCard.CardFaceNo, member.DefaultCard.CardNo, member.Mobile));//会员号
             dic.Add("@打印时间@", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
             dic.Add("@会员姓名@", member.Name);
-            // The cancelled-card field uses the same default-card display as the member number
-            // field, so both print the same value.
-            dic.Add("@会员注销卡号@", MemberBusiness.Instance.GetMemberCardNoShow(member.DefaultCard.CardFaceNo, member.DefaultCard.CardNo, member.Mobile));//会员号
+            // The cancelled-card field shows the card passed in for this refund, by its face number
+            // when the member's card list holds it.
+            dic.Add("@会员注销卡号@", MemberBusiness.Instance.GetMemberCardNoShow(member.CardList?.Find(x => x.CardNo == cardNo)?.CardFaceNo, cardNo, member.Mobile));//会员号
             // The refund amount is printed exactly as the caller passed it, with no formatting or
             // rounding.
             dic.Add("@退款金额@", amount);
