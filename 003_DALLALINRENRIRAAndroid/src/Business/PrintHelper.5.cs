@@ -61,7 +61,7 @@ namespace DALLALIN.RENRIRA.Android.Business
 
             foreach (PlusMemberRechargePays pay in response.Pays)
             {
-                variableValue.Add("@支付方式@", pay.Name);
+                variableValue["@支付方式@"] = variableValue.TryGetValue("@支付方式@", out var payNames) ? payNames + "," + pay.Name : pay.Name;
             }
             variableValue.Add("@支付项目@", scheme.DetailName);
             variableValue.Add("@支付金额@", StringUtils.GetString(response.PaidAmount));
