@@ -294,9 +294,13 @@ namespace DALLALIN.RENRIRA.Android.Business
                 }
 
                 // Area 8 is dropped when no payment has No "10" (the same code used for gift cards
-                // below). Pays must be non-null here.
+                // below). Pays are loaded here when the order arrived without them.
                 if (item.SortIndex == 8)
                 {
+                    if (orderObject.Pays == null)
+                    {
+                        orderObject.Pays = await OrderBusiness.Instance.Query<OrderPay>(x => x.OrderId == orderObject.Id);
+                    }
                     var payobj = orderObject.Pays.Find(x => x.No == "10");
                     if (payobj == null)
                     {
@@ -404,7 +408,7 @@ namespace DALLALIN.RENRIRA.Android.Business
 
             #endregion
             List<GiftCardItems> giftCards = new List<GiftCardItems>();
-            if (orderObject.Pays.Exists(x => x.No == "10"))
+            if (orderObject.Pays != null && orderObject.Pays.Exists(x => x.No == "10"))
             {
 
                 var cardPays = orderObject.Pays.Where(x => x.No == "10").ToList();
@@ -504,7 +508,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             {
                 saleNames += ",";
             }
-            orderObject.Items.ForEach(x =>
+            orderObject.Items?.ForEach(x =>
             {
                 if (!string.IsNullOrWhiteSpace(x.SalesName))
                 {
@@ -549,7 +553,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 PrintTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
                 ProductCount = $"共{orderObject.TotalQuantity}件商品",
                 Products = productItems,
-                ProductSum = OrderUtils.ToRound(orderObject.Items.Sum(x => x.Quantity), 2),
+                ProductSum = OrderUtils.ToRound(orderObject.Items?.Sum(x => x.Quantity) ?? 0, 2),
                 ReceivableAmount = DecimalUtils.ToRound(orderObject.ReceivableAmount, 2),
                 Remark = orderObject.Remark ?? "",
                 CashierNo = "",
