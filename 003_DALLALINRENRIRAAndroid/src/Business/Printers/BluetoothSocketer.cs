@@ -291,9 +291,9 @@ namespace DALLALIN.RENRIRA.Android.Business.Printers
             {
                 LogUtil.Error(e, $"检查蓝牙权限错误");
             }
-            // Reached on denial or exception and still returns true, so callers proceed to
-            // Bluetooth calls even without a grant.
-            return true;
+            // Reached on denial or exception, so callers do not proceed to Bluetooth calls
+            // without a grant.
+            return false;
         }
     }
 }
