@@ -265,6 +265,10 @@ namespace DALLALIN.RENRIRA.Android.Business
                 ProductCacheIsOk = false;
                 long startTimestamp = Stopwatch.GetTimestamp();
                 List<ProductExt>? products = await CacheProductExt();
+                if (products == null)
+                {
+                    return;
+                }
                 // The whole list is swapped in before any special or PLUS prices are recalculated
                 // on it. For a short time, readers can see items whose SpecialPrice equals
                 // SalePrice.
@@ -479,13 +483,14 @@ namespace DALLALIN.RENRIRA.Android.Business
             catch (Exception exsql)
             {
                 LogUtil.Error($"缓存销售商品数据发生异常:{exsql}");
+                return null;
             }
             finally
             {
                 LogUtil.Info($"组装缓存商品数据，耗时<{watch.ElapsedMilliseconds}>");
             }
-            // realDic is read even after an exception, so a query that fails partway still yields
-            // a partial list, or an empty one. It never yields null.
+            // realDic is read only when the queries and assembly complete. After an exception the
+            // method returns null instead of a partial list.
             List<ProductExt> productExlist = realDic.Values.ToList();
             //这里拼接商品规格编码
             productExlist.ForEach(s =>
@@ -958,6 +963,11 @@ namespace DALLALIN.RENRIRA.Android.Business
                 //有跨天时段
                 var start = Convert.ToDateTime($"{calTime.ToString("yyyy-MM-dd")} {ticket.StartTime}");
                 var end = Convert.ToDateTime($"{calTime.AddDays(1).ToString("yyyy-MM-dd")} {ticket.EndTime}");
+                if (calTime.CompareTo(end.AddDays(-1)) <= 0)
+                {
+                    start = start.AddDays(-1);
+                    end = end.AddDays(-1);
+                }
                 if (calTime.CompareTo(start) < 0 || calTime.CompareTo(end) > 0)
                 {
                     //促销方案不在有效期
@@ -1042,18 +1052,17 @@ namespace DALLALIN.RENRIRA.Android.Business
                 var nowDate = now.ToString("yyyy-MM-dd");
                 var nowTime = now.ToString("HH:mm:ss");
                 var ticketCon = new StringBuilder();
-                ticketCon.Append(" where (status == 0 || status == 1) ");
+                ticketCon.Append(" where (status = 0 or status = 1) ");
                 ticketCon.Append(" and startDate <= ? and endDate >= ? ");
-                ticketCon.Append(" and startTime <= ? and endTime >= ? ");
-                // The weekday and day of month are written directly into the SQL and must equal
-                // the whole stored field. A ticket that lists several days, such as "1,3", does
-                // not pass this filter. Sunday is also written here as 0, not 7.
-                ticketCon.Append(" and (dayType = 'N' or (dayType ='W' and validWeek = " + now.DayOfWeek.ToString("d") + ") " +
-                    "or (dayType ='M' and validMonth = " + now.Day.ToString() + "));");
+                ticketCon.Append(" and ((startTime <= endTime and startTime <= ? and endTime >= ?) or (startTime > endTime and (startTime <= ? or endTime >= ?))) ");
+                // The weekday (Sunday as 7) and day of month are written directly into the SQL and
+                // matched against each entry of the comma-separated stored field, such as "1,3".
+                ticketCon.Append(" and (dayType = 'N' or (dayType ='W' and instr(',' || validWeek || ',', '," + (now.DayOfWeek == DayOfWeek.Sunday ? 7 : (int)now.DayOfWeek) + ",') > 0) " +
+                    "or (dayType ='M' and instr(',' || validMonth || ',', '," + now.Day.ToString() + ",') > 0));");
 
                 List<PromotionTicket>? ticketList = null;
                 //方案列表
-                ticketList = await Query<PromotionTicket>($"select * from pos_promotion_ticket {ticketCon}", nowDate, nowDate, nowTime, nowTime);
+                ticketList = await Query<PromotionTicket>($"select * from pos_promotion_ticket {ticketCon}", nowDate, nowDate, nowTime, nowTime, nowTime, nowTime);
                 if (ticketList != null && ticketList.Count > 0)
                 {
                     //存储方案映射
