@@ -201,8 +201,8 @@ public partial class PromotionBusiness
                             var quantityM = item.Quantity - item.RefundQuantity;
                             // The unit discount is kept to 4 decimals so that quantity times price
                             // stays close to the share. A zero remaining quantity (fully refunded)
-                            // throws here.
-                            var discountPriceM = (amount / quantityM).ToRound(4);//保存4位小数
+                            // gets no unit discount.
+                            var discountPriceM = quantityM == 0 ? 0 : (amount / quantityM).ToRound(4);//保存4位小数
                             // Any earlier manual promotion on the line is replaced, so re-running
                             // this does not stack discounts.
                             item.Promotions.RemoveAll(x => x.PromotionType == promotionOrder.PromotionType);
@@ -374,12 +374,11 @@ public partial class PromotionBusiness
                                         item.AttendPromotions = ObjectCopyUtil.DeepCloneByEmit<List<PromotionItem>>(item.Promotions.FindAll(x => x.PromotionType == promotion.PromotionType));
 
                                         // This uses full Quantity, not Quantity minus
-                                        // RefundQuantity. Other promotions are removed only when
-                                        // none of them differ from ordinaryVipReduce, so as
-                                        // written this RemoveAll matches nothing.
+                                        // RefundQuantity. Other promotions are removed when any
+                                        // of them differ from ordinaryVipReduce.
                                         if ((discountPrice * item.Quantity) > item.DiscountAmount)
                                         {
-                                            if (!item.Promotions.Exists(x => x.PromotionType != PromotionType.ordinaryVipReduce))
+                                            if (item.Promotions.Exists(x => x.PromotionType != PromotionType.ordinaryVipReduce))
                                             {
                                                 item.Promotions.RemoveAll(x => x.PromotionType != promotionOrder.PromotionType);
                                             }
