@@ -91,6 +91,12 @@ namespace DALLALIN.RENRIRA.Android.Business
             {
                 DateTime start = Convert.ToDateTime(string.Format("{0} {1}",now.ToString("yyyy-MM-dd"),ticket.StartTime));
                 DateTime end =  Convert.ToDateTime(string.Format("{0} {1}",now.AddDays(1).ToString("yyyy-MM-dd"),ticket.EndTime));
+                //凌晨时段属于前一天开始的时段
+                if (now.CompareTo(start) < 0)
+                {
+                    start = start.AddDays(-1);
+                    end = end.AddDays(-1);
+                }
                 if (now.CompareTo(start) < 0 || now.CompareTo(end) > 0)
                 {
                     return false;
