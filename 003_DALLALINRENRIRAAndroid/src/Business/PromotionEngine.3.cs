@@ -230,9 +230,9 @@ namespace DALLALIN.RENRIRA.Android.Business
                             .Where(x => x.CategoryId == categoryId || pathList.Contains(x.CategoryId))
                             .Sum(x => x.Quantity);
 
-                        // Quantity is compared against LowerAmountLimit here, while the tiers
+                        // Quantity is compared against LowerQuantity here, while the tiers
                         // below are picked by LowerQuantityLimit.
-                        if (totalQuantity >= ticket.LowerAmountLimit)
+                        if (totalQuantity >= ticket.LowerQuantity)
                         {
                             //满足品类规则
                             var periodRules = ticket.Categories.Where(x => x.LowerQuantityLimit <= totalQuantity)
@@ -423,8 +423,8 @@ namespace DALLALIN.RENRIRA.Android.Business
                         var attendProducts = order.OrderItemList.Where(x => blackSpecIds.Contains(x.SpecId) == false)
                             .Where(x => x.TotalAmount > 0 && x.TotalReceivableAmonut > 0).ToList();
 
-                        // The quantity branch passes type 0, the same as the amount branch.
-                        PromotionApi.Instance.FillPromotionOrder(attendProducts, ticket, promotionId, 0,
+                        // The quantity branch passes type 1, unlike the amount branch.
+                        PromotionApi.Instance.FillPromotionOrder(attendProducts, ticket, promotionId, 1,
                             periodRules,
                             giftProducts, 0);
                     }
