@@ -115,11 +115,11 @@ public partial class PromotionEngine
                                        p.AttendPromotions != null
                                        && p.AttendPromotions.Exists(x => x.PromotionType == PromotionType.PromotionContract &&
                                                              x.PromotionPlan == ticket.Type) == false
-                                   )).ForEach(x =>
+                                   ) || ReferenceEquals(p, item)).ForEach(x =>
             {
                 // The validators ignore the line x and always look at the whole order, so each
-                // pass yields the same result; only whether at least one line lacks this type
-                // matters.
+                // pass yields the same result; only whether at least one line lacks this type,
+                // or is the current line, matters.
                 if (result == false)
                 {
                     // 已满足阈值，直接返回，不继续验证
@@ -135,8 +135,8 @@ public partial class PromotionEngine
             });
 
 
-            // False when every line already carries a contract entry of this type, because the
-            // loop body never runs.
+            // False when every line already carries a contract entry of this type and the current
+            // line is not in the order, because the loop body never runs.
             return result;
 
             // 协议类别阈值
@@ -273,9 +273,12 @@ public partial class PromotionEngine
                                     x.CategoryId == cate.CategoryId)
                                 .ForEach(x =>
                                 {
-                                    // With no existing-entry check here, each call on this path
-                                    // appends another entry to every matching line.
+                                    // Lines that already carry a contract entry of this type are
+                                    // skipped, so no second entry is appended to them.
                                     x.AttendPromotions ??= new List<PromotionItem>();
+                                    if (x.AttendPromotions.Exists(p => p.PromotionType == PromotionType.PromotionContract
+                                                                       && p.PromotionPlan == ticket.Type))
+                                        return;
                                     // On this path PlanMainId is the CategoryId, while the other
                                     // path stores cate.Id.
                                     x.AttendPromotions.Add(new PromotionItem()
