@@ -294,7 +294,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                     {
                         if (saleType.Equals("销售"))
                         {
-                            where.Append(string.Format(" And oi.quantity > {0} And ip.promotionType <> {1}", 0, 0));
+                            where.Append(string.Format(" And oi.quantity > {0} And (ip.promotionType IS NULL OR ip.promotionType <> {1})", 0, 0));
 
                         }
                         else if (saleType.Equals("退货"))
@@ -854,9 +854,9 @@ namespace DALLALIN.RENRIRA.Android.Business
                     string endDate = end.ToString("yyyy-MM-dd HH:mm:ss");
                     var sqlbuilder = new System.Text.StringBuilder();
                     var args = new List<object>();
-                    // The count query joins pay rows without grouping, so it counts ticket and pay
-                    // row pairs, not tickets. The list at 821 groups by ticket id.
-                    string sqlCount = @"select COUNT(*) FROM[pos_shiftover_ticket] t 
+                    // The count query joins pay rows without grouping, so it counts distinct
+                    // ticket ids: one per ticket, as the list at 821 groups by ticket id.
+                    string sqlCount = @"select COUNT(DISTINCT t.id) FROM[pos_shiftover_ticket] t 
                                    LEFT JOIN [pos_shiftover_ticket_pay] p on p.ticketId = t.id ";
                     // shiftAmount is the sum of a ticket's pay amounts. A ticket with no pay rows
                     // still appears, with a NULL sum.
@@ -1052,7 +1052,7 @@ where oi1.productType in (2,8) and  r1.shiftId = @0 and r1.shiftId = @0
                             // the grouping key. Sales from every sub-category are rolled up under
                             // the category that segment names. For example, paths "A,B" and "A,C"
                             // both add into key "A".
-                            var path = item["path"].ToString().Split(',')[0];
+                            var path = (item["path"]?.ToString() ?? string.Empty).Split(',')[0];
 
                             if (categoryMap.ContainsKey(path))
                             {
@@ -1388,7 +1388,7 @@ FROM (
         , SUM(oi.ramount) AS ramount
 	    ,SUM(oi.giftAmount) AS giftAmount
         , 0 AS returnGiftAmount
-        , (oi.quantity * oi.purPrice) AS costAmount
+        , SUM(oi.quantity * oi.purPrice) AS costAmount
 	    , oi.finishDate, oi.rowType AS rowType
     FROM pos_order_item oi
     WHERE oi.quantity >= 0 {where}
@@ -1451,7 +1451,7 @@ FROM (
         , SUM(oi.ramount) AS ramount
 	    ,SUM(oi.giftAmount) AS giftAmount
         , 0 AS returnGiftAmount
-        , (oi.quantity * oi.purPrice) AS costAmount
+        , SUM(oi.quantity * oi.purPrice) AS costAmount
     FROM pos_order_item oi
     WHERE oi.quantity >= 0 {where}
     GROUP BY oi.productId, oi.specId 
@@ -1573,7 +1573,7 @@ SELECT oi.id, oi.tenantId , oi.productId, oi.barCode
 , SUM(oi.ramount) AS ramount
 ,SUM(oi.giftAmount) AS giftAmount
 , 0 AS returnGiftAmount
-, (oi.quantity * oi.purPrice) AS costAmount
+, SUM(oi.quantity * oi.purPrice) AS costAmount
 , oi.finishDate, oi.rowType AS rowType
 FROM pos_order_item oi
 WHERE oi.quantity >= 0 {where}
@@ -1635,7 +1635,7 @@ FROM (
         , SUM(oi.ramount) AS ramount
 	    ,SUM(oi.giftAmount) AS giftAmount
         , 0 AS returnGiftAmount
-        , (oi.quantity * oi.purPrice) AS costAmount
+        , SUM(oi.quantity * oi.purPrice) AS costAmount
     FROM pos_order_item oi
     WHERE oi.quantity >= 0 {where}
     GROUP BY oi.categoryId
@@ -1745,7 +1745,7 @@ FROM (
 , SUM(oi.ramount) AS ramount
 ,SUM(oi.giftAmount) AS giftAmount
 , 0 AS returnGiftAmount
-, (oi.quantity * oi.purPrice) AS costAmount
+, SUM(oi.quantity * oi.purPrice) AS costAmount
 , oi.finishDate, oi.rowType AS rowType
     FROM pos_order_item oi
     WHERE oi.quantity >= 0 {where}
@@ -1806,7 +1806,7 @@ FROM (
         , SUM(oi.ramount) AS ramount
 	    ,SUM(oi.giftAmount) AS giftAmount
         , 0 AS returnGiftAmount
-        , (oi.quantity * oi.purPrice) AS costAmount
+        , SUM(oi.quantity * oi.purPrice) AS costAmount
     FROM pos_order_item oi
     WHERE oi.quantity >= 0 {where}
     GROUP BY oi.productId, oi.specId 
@@ -1914,7 +1914,7 @@ FROM (
     , SUM(oi.ramount) AS ramount
 	,SUM(oi.giftAmount) AS giftAmount
     , 0 AS returnGiftAmount
-    , (oi.quantity * oi.purPrice) AS costAmount
+    , SUM(oi.quantity * oi.purPrice) AS costAmount
 	, oi.finishDate, oi.rowType AS rowType
     FROM pos_order_item oi
     WHERE oi.quantity >= 0 {where}
@@ -1977,7 +1977,7 @@ FROM (
         , SUM(oi.ramount) AS ramount
 	    ,SUM(oi.giftAmount) AS giftAmount
         , 0 AS returnGiftAmount
-        , (oi.quantity * oi.purPrice) AS costAmount
+        , SUM(oi.quantity * oi.purPrice) AS costAmount
     FROM pos_order_item oi
     WHERE oi.quantity >= 0 {where}
     GROUP BY  oi.supplierId
