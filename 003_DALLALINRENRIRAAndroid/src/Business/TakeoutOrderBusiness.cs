@@ -253,6 +253,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             catch (Exception ex)
             {
                 LogUtil.Error(ex, tips + "操作异常");
+                return new Tuple<bool, string, OrderObject?>(false, tips + "操作异常", null);
             }
             return new Tuple<bool, string, OrderObject?>(true, "", newOrder);
         }
@@ -379,6 +380,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             catch (Exception ex)
             {
                 LogUtil.Error(ex, tips + "操作异常");
+                return new Tuple<bool, string, OrderObject?>(false, tips + "操作异常", null);
             }
             return new Tuple<bool, string, OrderObject?>(true, "", newOrder);
         }
@@ -788,7 +790,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                     // configured for them.
                     item.RowType = OrderRowType.捆绑主;
 
-                    var bindingList = product.BindingList;
+                    var bindingList = product?.BindingList;
                     if (bindingList != null && bindingList.Count > 0)
                     {
                         decimal qty = item.Quantity;
