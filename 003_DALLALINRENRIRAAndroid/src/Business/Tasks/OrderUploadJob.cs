@@ -91,11 +91,16 @@ namespace DALLALIN.RENRIRA.Android.Business.Tasks
                 {
                     foreach (var order in list)
                     {
-                        // Orders without a tenant are logged and skipped without touching
-                        // UploadErrors, so they keep their place in the sort and stay pending.
+                        // Orders without a tenant are logged, counted in UploadErrors and skipped,
+                        // so they move later in the sort and stay pending.
                         if (string.IsNullOrWhiteSpace(order.TenantId))
                         {
                             LogUtil.Error($"订单租户ID为空！{JsonUtils.Serialize(order)}");
+                            order.UploadErrors++;
+                            lock (_lock)
+                            {
+                                OrderBusiness.Instance.Update(order);
+                            }
                             continue;
                         }
                         // Uploads run one at a time; each DoUpload saves its own result before the
