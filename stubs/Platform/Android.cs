@@ -166,10 +166,12 @@ namespace Android.Content
         public Android.Net.Uri Data { get; private set; }
         public string Type { get; private set; }
         public ActivityFlags Flags { get; private set; }
+        public string Package { get; private set; }
 
         public Intent SetData(Android.Net.Uri data) { Data = data; return this; }
         public Intent SetDataAndType(Android.Net.Uri data, string type) { Data = data; Type = type; return this; }
         public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
+        public Intent SetPackage(string packageName) { Package = packageName; return this; }
         public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
 
         /// <summary>No other app is installed here to handle an intent.</summary>

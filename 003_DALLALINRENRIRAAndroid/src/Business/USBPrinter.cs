@@ -57,7 +57,9 @@ namespace DALLALIN.RENRIRA.Android.Business
                     // Action string must match ACTION_USB_PERMISSION in UsbPrintBroadcastReceiver
                     // or the result is never received.
                     var intent = new Intent("com.usb.printer.USB_PERMISSION");
-                    PendingIntent pendingIntent = PendingIntent.GetBroadcast(_context, 0, intent, 0);
+                    intent.SetPackage(_context.PackageName);
+                    var flags = OperatingSystem.IsAndroidVersionAtLeast(31) ? PendingIntentFlags.Mutable : (PendingIntentFlags)0;
+                    PendingIntent pendingIntent = PendingIntent.GetBroadcast(_context, 0, intent, flags);
                     _usbManager.RequestPermission(_usbDevice, pendingIntent);
                 }
                 return hasPermission;
