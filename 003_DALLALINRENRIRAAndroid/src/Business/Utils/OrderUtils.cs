@@ -384,10 +384,10 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                 }
 
                 int printEan13LastNum = 9;
-                // The check digit is computed only for exactly 12 characters. The 18-length
-                // layout, an over-long value or a flag that is not two characters always ends in
-                // 9.
-                if (printBarcodeStringBuilder.ToString().Length == 12)
+                // The check digit is computed only for exactly 12 characters, or 17 with the
+                // 18-length layout. An over-long value or a flag that is not two characters always
+                // ends in 9.
+                if (printBarcodeStringBuilder.ToString().Length == 12 || (barcodeLength == 18 && printBarcodeStringBuilder.ToString().Length == 17))
                 {
                     printEan13LastNum = OrderUtils.CalculateEAN13LastNum(printBarcodeStringBuilder.ToString());
                 }
