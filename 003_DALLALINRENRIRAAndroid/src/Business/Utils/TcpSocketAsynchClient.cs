@@ -57,9 +57,12 @@ public class TcpSocketAsynchClient
     {
         if (_client != null)
         {
-            // Shutdown before Close flushes both directions; Close must only run while the socket
-            // is still open.
-            _client.Client.Shutdown(SocketShutdown.Both);
+            // Shutdown before Close flushes both directions; Shutdown only runs while the socket
+            // is still connected.
+            if (_client.Connected)
+            {
+                _client.Client.Shutdown(SocketShutdown.Both);
+            }
             _client.Close();
             _client.Dispose();
         }
