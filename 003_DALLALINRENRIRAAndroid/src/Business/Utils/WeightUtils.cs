@@ -1378,9 +1378,10 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                 return;
             }
             var weightData = recvData.Skip(Array.FindIndex(recvData, x => x == 0x77)).ToArray();
-            // The whole chunk is appended even when it does not start at 0x77. A frame is only
-            // found when the buffer itself begins with 0x77.
-            serialBytes = serialBytes.Concat(recvData).ToArray();
+            // An empty buffer takes the chunk from its first 0x77 on (whole when it has none); a
+            // started frame takes the whole chunk. A frame is only found when the buffer itself
+            // begins with 0x77.
+            serialBytes = serialBytes.Concat(serialBytes.Length == 0 ? weightData : recvData).ToArray();
             // Frame: 13 bytes, byte 0 = 0x77, byte 12 = 0x0A. Bytes beyond 13 in the same buffer
             // are discarded with it.
             if (serialBytes.Length >= 13 && serialBytes[0] == 0x77 && serialBytes[12] == 0x0A)
@@ -1458,14 +1459,13 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
             {
                 return;
             }
-            // Any chunk containing 0x02 restarts the buffer with the whole chunk, including bytes
-            // before the 0x02.
+            // Any chunk containing 0x02 restarts the buffer with the chunk from the 0x02 on.
             if (recvData.Contains<byte>(0x02))
             {
                 serialBytes = null;
                 serialBytes = new byte[] { };
                 var weightData = recvData.Skip(Array.FindIndex(recvData, x => x == 0x02)).ToArray();
-                serialBytes = serialBytes.Concat(recvData).ToArray();
+                serialBytes = serialBytes.Concat(weightData).ToArray();
             }
             else
             {
@@ -1538,13 +1538,13 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
             {
                 return;
             }
-            // Any chunk containing 0x0A (LF) restarts the buffer with that whole chunk.
+            // Any chunk containing 0x0A (LF) restarts the buffer with that chunk from the 0x0A on.
             if (recvData.Contains<byte>(0x0A))
             {
                 serialBytes = null;
                 serialBytes = new byte[] { };
                 var weightData = recvData.Skip(Array.FindIndex(recvData, x => x == 0x0A)).ToArray();
-                serialBytes = serialBytes.Concat(recvData).ToArray();
+                serialBytes = serialBytes.Concat(weightData).ToArray();
             }
             else
             {
@@ -1659,7 +1659,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                 serialBytes = null;
                 serialBytes = new byte[] { };
                 var weightData = recvData.Skip(Array.FindIndex(recvData, x => x == 0x0A)).ToArray();
-                serialBytes = serialBytes.Concat(recvData).ToArray();
+                serialBytes = serialBytes.Concat(weightData).ToArray();
             }
             else
             {
@@ -2685,10 +2685,10 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                             case "001":
                                 newResult = weight / 2;  //转为双公斤
                                 break;
-                            case "0x2":
+                            case "010":
                                 newResult = weight * 0.454m; //公斤
                                 break;
-                            case "0x4":
+                            case "100":
                                 newResult = weight * 0.028m;
                                 break;
                             default:
