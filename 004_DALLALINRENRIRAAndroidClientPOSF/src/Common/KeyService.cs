@@ -47,6 +47,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Common
         /// 输入的键盘队列
         /// </summary>
         ConcurrentQueue<InputKey> _inputKeys = new();
+        readonly object _keyLock = new();
 
         /// <summary>
         /// 构造键盘输入服务
@@ -159,9 +160,14 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Common
             }
 
             // Clearing _lastTick and stopping the timer here means a tick that fires before the
-            // next keystroke does nothing. This runs only if the callbacks above complete, because
-            // an exception skips it and is caught by OnTimerExecute.
-            ResumeSetting();
+            // next keystroke does nothing; keys that arrived while the callbacks ran keep the timer
+            // going and form the next burst. This runs only if the callbacks above complete,
+            // because an exception skips it and is caught by OnTimerExecute.
+            lock (_keyLock)
+            {
+                if (_inputKeys.IsEmpty)
+                    ResumeSetting();
+            }
         }
 
         /// <summary>
@@ -211,12 +217,15 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Common
 
             // Each keystroke overwrites the flag and the timestamp, so only the most recent key
             // decides whether the burst ends early and when the quiet interval starts.
-            _isFunctionKey = key.IsFunctionKey;
-            _lastTick = Stopwatch.GetTimestamp();
-            _inputKeys.Enqueue(key);
-            // Enabling the timer that is already running does not reset it, so ticks keep coming
-            // every _interval ms until ResumeSetting stops them.
-            _timer.Enabled = true;
+            lock (_keyLock)
+            {
+                _isFunctionKey = key.IsFunctionKey;
+                _lastTick = Stopwatch.GetTimestamp();
+                _inputKeys.Enqueue(key);
+                // Enabling the timer that is already running does not reset it, so ticks keep coming
+                // every _interval ms until ResumeSetting stops them.
+                _timer.Enabled = true;
+            }
         }
 
         /// <summary>
