@@ -67,6 +67,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components
         /// </summary>
         private string PayNoNew { get; set; }
 
+        private bool memberApplied = false;
+
         private string keyword = string.Empty;
         private string Keyword { get => keyword; set => keyword = disabledPrintMemberWhenMemberPay ? keyword : value; }
 
@@ -163,6 +165,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components
                         if((await AlertDialog.ShowConfirm("会员消费将重新计算促销及应收金额！","操作提示")) == DialogResult.Yes)
                         {
                             await OnApplyMemberCallback(Member);
+                            memberApplied = true;
                             await Close(DialogResult.Close);
                             return;
                         }
@@ -202,6 +205,10 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components
                 if (!string.IsNullOrWhiteSpace(Keyword) && Member == null)
                 {
                     await QueryMember(keyword);
+                    if (memberApplied)
+                    {
+                        return;
+                    }
                 }
 
                 await CheckData();
