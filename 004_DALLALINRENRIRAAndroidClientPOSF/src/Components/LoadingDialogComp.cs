@@ -52,8 +52,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components
                 }));
                 __builder2.CloseComponent();
             }));
-            // tipModal is set only after the first render, so Show called earlier skips the modal
-            // but still marks it visible.
+            // tipModal is set only after the first render, so Show called earlier only stores the
+            // message and leaves the overlay not visible.
             __builder.AddComponentReferenceCapture(16, (__value) =>
             {
                 this.tipModal = (Modal)__value;
@@ -84,10 +84,13 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components
             if (!tipModalVisible)
             {
                 tipMsg = msg; 
-                tipModalVisible = true;
-                // Awaiting a null Task from the conditional call throws, so tipModal must be set
-                // before Show runs.
-                await tipModal?.Show();
+                // Before the first render tipModal is null, so the modal is opened and marked
+                // visible only once the reference exists.
+                if (tipModal != null)
+                {
+                    tipModalVisible = true;
+                    await tipModal.Show();
+                }
                 StateHasChanged();
             }
             else
