@@ -172,7 +172,10 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components
                     var scanPay = OnLinePayLogBusiness.Instance.TransPaylog2ScanPay(log);
                     var vm = await this.OnCheckSuccessCallback(scanPay);
                     await OnLinePayLogBusiness.Instance.UpdatePayLogQuoteStatus(vm);
+                    await DoQuery();
                 }
+                await AlertDialog.ShowInfoMessage($"核销成功");
+                await this.InvokeAsync(StateHasChanged);
             }
             else
             {
@@ -212,7 +215,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components
                     };
                     var vm = await this.OnCheckSuccessCallback(scanPay);
                     await OnLinePayLogBusiness.Instance.UpdatePayLogQuoteStatus(vm);
-
+                    await DoQuery();
                 }
             }
             else
@@ -236,6 +239,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components
                     var scanPay = OnLinePayLogBusiness.Instance.TransPaylog2ScanPay(log);
                     var vm = await this.OnCheckSuccessCallback(scanPay);
                     await OnLinePayLogBusiness.Instance.UpdatePayLogQuoteStatus(vm);
+                    await DoQuery();
                 }
             }
             else
