@@ -287,12 +287,16 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 }
             }
             var numbers = orderItem.Quantity;
-            if(selectedType.Text== BargainSource.Subtotal.ToString() && orderItem.CashierAction == CashierAction.Sales)
+            if(selectedType.Text== BargainSource.Subtotal.ToString())
             {
-                // For sales lines the subtotal is checked as a unit price against MinPrice. Return
-                // lines skip this check.
+                // The subtotal is turned into a unit price for the rate below; on a return line
+                // it is flipped back to positive. Only sales lines are checked against MinPrice.
                 value = OrderUtils.ToRound(value / numbers, 4);
-                if (value < orderItem.MinPrice)
+                if (orderItem.CashierAction == CashierAction.退货 && value < 0)
+                {
+                    value *= -1;
+                }
+                if (orderItem.CashierAction == CashierAction.Sales && value < orderItem.MinPrice)
                 {
                     await AlertDialog.ShowErrorMessage($"小计金额不能小于商品最低小计<{orderItem.MinPrice* orderItem.Quantity}>");
                     return false;
