@@ -49,9 +49,10 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     if (pay.No == "07" && !string.IsNullOrEmpty(pay.CouponId))
                     {
                         pay.Coupon.Selected = false;
-                        // Find returns null when no matching coupon is loaded, and setting
-                        // Selected on it would then throw.
-                        this.elecCoupons.Find(x => x.CouponId == pay.CouponId).Selected = false;
+                        // Find returns null when no matching coupon is loaded; there is then
+                        // nothing to unselect.
+                        var elecCoupon = this.elecCoupons.Find(x => x.CouponId == pay.CouponId);
+                        if (elecCoupon != null) elecCoupon.Selected = false;
                     }
                     await PayItemChange(pay);
                 }
