@@ -193,7 +193,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             __builder.AddContent(127, receivedAmount);
             __builder.CloseElement();
             // The clear-all button appears only when at least one payment has been recorded.
-            if (!IEnumerableExtend.IsNullOrEmpty<DALLALIN.RENRIRA.Android.Model.DataModels.OrderPay>((System.Collections.Generic.IEnumerable<DALLALIN.RENRIRA.Android.Model.DataModels.OrderPay>) orderObject.Pays))
+            if (!IEnumerableExtend.IsNullOrEmpty<DALLALIN.RENRIRA.Android.Model.DataModels.OrderPay>((System.Collections.Generic.IEnumerable<DALLALIN.RENRIRA.Android.Model.DataModels.OrderPay>) orderObject?.Pays))
             {
                 __builder.OpenElement(128, "div");
                 __builder.AddAttribute(129, "class", "delete-btn");
@@ -211,7 +211,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             __builder.AddAttribute(135, "class", "received-list");
             __builder.AddAttribute(136, "b-ci9h269rpt");
             // With no payments recorded, the list renders empty and no rows appear.
-            if (orderObject.Pays != null)
+            if (orderObject?.Pays != null)
             {
                 foreach (OrderPay pay in orderObject.Pays)
                 {
