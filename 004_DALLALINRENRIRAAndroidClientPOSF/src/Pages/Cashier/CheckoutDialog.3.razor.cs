@@ -249,7 +249,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                             try
                             {
                                 ModuleKeyCode hookModuleKeyCode = 0;
-                                bool blool = Enum.TryParse(item.Module, out hookModuleKeyCode);
+                                bool blool = item.Module != null && Enum.IsDefined(typeof(ModuleKeyCode), item.Module) && Enum.TryParse(item.Module, out hookModuleKeyCode);
                                 if (blool)
                                 {
                                     switch (hookModuleKeyCode)
