@@ -110,10 +110,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             var now = DateTime.Now;
             var span = now.Subtract(lastInput);
             // A keystroke arriving less than 50 ms after the previous one is treated as scanner
-            // input, and cash is then not added on accept. TimeSpan.Milliseconds is only the
-            // millisecond component of the gap. A gap of 1.02 s gives 20, so it also counts as a
-            // scan.
-            _scaningFlag = span.Milliseconds < 50;
+            // input, and cash is then not added on accept. The whole gap is measured, so a gap
+            // of 1.02 s does not count as a scan.
+            _scaningFlag = span.TotalMilliseconds < 50;
             lastInput = now;
             if (orderObject != null)
             {
@@ -170,6 +169,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         }
                     case "accept":
                         {
+                            bool ownsAccept = false;
                             try
                             {
                                 var inputVal = amountText;
@@ -192,8 +192,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 
                                 // The flag is checked first without the lock, then again inside
                                 // it. Only one accept gets past this point at a time. The finally
-                                // block below clears the flag on every exit path, including the
-                                // early returns.
+                                // block below clears the flag on every exit path of the call that
+                                // set it.
                                 if (isAccepting)
                                     return;
                                 lock (_lock)
@@ -202,6 +202,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                         return;
                                     LastPayTickCount = 0;
                                     isAccepting = true;
+                                    ownsAccept = true;
                                 }
 
                                 var amount = TryConvertUtil.ToDecimal(amountText);
@@ -319,7 +320,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                             }
                             finally
                             {
-                                isAccepting = false;
+                                if (ownsAccept)
+                                    isAccepting = false;
                             }
                         }
                     default:
