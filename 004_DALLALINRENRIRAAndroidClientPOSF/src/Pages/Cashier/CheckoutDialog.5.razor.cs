@@ -180,9 +180,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         {
                             decimal csLimit = limitPayRst.Item2;
                             // Earlier card payments count against the limit. With a limit of 500
-                            // and 300 already paid, at most 200 is charged. This replaces
-                            // payAmount outright, so the remaining limit can exceed the amount
-                            // due.
+                            // and 300 already paid, at most 200 is charged. The remaining limit
+                            // only caps payAmount and never raises it above the amount due.
                             if (existCardPay)
                             {
                                 decimal hisCardPayTotal = orderObject.Pays.FindAll(x => x.No == "02").Sum(y => y.PaidAmount);
@@ -193,7 +192,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                 }
                                 else
                                 {
-                                    payAmount = csLimit - hisCardPayTotal;
+                                    payAmount = Math.Min(payAmount, csLimit - hisCardPayTotal);
                                 }
                             }
                             else
