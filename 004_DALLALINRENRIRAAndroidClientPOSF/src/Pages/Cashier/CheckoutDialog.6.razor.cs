@@ -456,7 +456,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             var discountCoupons = elecCoupons == null ? new List<ElecCoupon>() : elecCoupons.FindAll(x => x.Selected && x.DiscountType == 2);
             if (discountCoupons.Count > 0)
             {
-                discountCoupons.ForEach(async coupon =>
+                foreach (var coupon in discountCoupons)
                 {
                     // A coupon already present in the order's promotions is not applied again.
                     var exists = orderObject.Promotions.FirstOrDefault(x => coupon.CouponNo == x.CouponNo);
@@ -465,7 +465,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         MemberBusiness.Instance.ApplyDiscountCoupon(orderObject, coupon);
                         await UpdateGridAllRow();
                     }
-                });
+                }
             }
             else
             {
