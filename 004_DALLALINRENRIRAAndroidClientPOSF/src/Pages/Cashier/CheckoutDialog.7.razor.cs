@@ -97,9 +97,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         }
                     }
                 }
-                // This uses the isdel value left by the last line examined, not a per-order value.
+                // Each order was already decided per line while it was collected.
                 // The collected orders are removed from the caller's list in place.
-                if (!isdel || AllowFullPromotionForDiscountProduct == "0") 
+                if (promotionOrders.Count > 0) 
                 {
                     promotionOrders.ForEach(x =>
                     {
@@ -382,7 +382,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         if (smallPayMode)
                         {
                             var payMode = OrderBusiness.GetPayMode("11", false);
-                            var unReceivedAmountToArray = unReceivedAmount.ToString().Split('.');
+                            var unReceivedAmountToArray = unReceivedAmount.ToString("F2").Split('.');
                             var smallChangeAmount = orderObject.Member.SmallChangeAmount;
                             if (payMode is not null)
                             {
