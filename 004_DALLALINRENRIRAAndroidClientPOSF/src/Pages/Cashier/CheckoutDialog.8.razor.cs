@@ -109,7 +109,7 @@ public partial class CheckoutDialog : BaseDialog<DialogResult>, IDisposable
                     decimal remainMoney = needMoney > payMoney ? needMoney - payMoney : 0.00m;
                     // Splits the outstanding amount at the decimal point so the fractional part
                     // can be tried on its own when the wallet cannot cover the whole amount.
-                    var smallPrices = remainMoney.ToString().Split('.');
+                    var smallPrices = remainMoney.ToString("F2").Split('.');
                     // Returns, and exchanges whose receivable is negative, flip the sign, so any
                     // balance of zero or more then counts as enough.
                     if (this.orderObject.CashierAction == CashierAction.退货)
@@ -127,8 +127,8 @@ public partial class CheckoutDialog : BaseDialog<DialogResult>, IDisposable
                     else if (smallPrices.Length > 1)
                     {
                         // The digits after the point are read as a number and divided by 100, e.g.
-                        // "35" gives 0.35. The digit count is not checked, so "5" gives 0.05 and
-                        // "355" gives 3.55.
+                        // "35" gives 0.35. The amount is written with two decimals, so 0.5 gives
+                        // "50".
                         var cent = TryConvertUtil.ToDecimal(smallPrices[1], 0.00M) / 100;
                         var usableCent = memberSmall >= cent ? cent : 0.00m;
                         if (usableCent > 0.00m)
@@ -289,7 +289,7 @@ public partial class CheckoutDialog : BaseDialog<DialogResult>, IDisposable
                     if (z.NO == y.NO)
                     {
                         OrderItem orderItem = y;
-                        orderItem.ProcessResult = orderItem.ProcessResult;
+                        orderItem.ProcessResult = z.ProcessResult;
                     }
                 }));
                 decimal num = x.ProcessResultItemWithRemainList.Sum((OrderItem y) => y.ProcessResult);
@@ -321,9 +321,9 @@ public partial class CheckoutDialog : BaseDialog<DialogResult>, IDisposable
         decimal finalAmount = 1M;
         if (!orderObject.ExchangeGoods || (orderObject.TradeNo == rowEffectTrade && orderObject.ReceivableAmount >= 0.00M))
         {
-            // The ratio is the total promotion discount divided by the sum of unit prices. A zero
-            // price sum would throw DivideByZeroException.
-            finalAmount = totalPromotionMinus / orderObject.ProductDetails.Sum(x => x.Price);
+            // The ratio is the total promotion discount divided by the sum of row totals. A zero
+            // total sum would throw DivideByZeroException.
+            finalAmount = totalPromotionMinus / orderObject.ProductDetails.Sum(x => x.TotalAmount);
         }
         else
         {
@@ -499,9 +499,8 @@ public partial class CheckoutDialog : BaseDialog<DialogResult>, IDisposable
 
         // 真正的新增商品（不在 addRows 里的），也需要无条件参与 effectRows
         var newRows = orderObject.ProductDetails.Where(x => !addRows.Exists(a => a.Id == x.Id)).ToList();
-        // After this line addRows keeps only rows that also appear in newRows, so it becomes empty
-        // unless the same Id occurs in both.
-        addRows = addRows.Where(x => newRows.Exists(a => a.Id == x.Id)).ToList();
+        // After this line addRows keeps only rows that are still present in the order.
+        addRows = addRows.Where(x => orderObject.ProductDetails.Exists(a => a.Id == x.Id)).ToList();
 
         // 筛选出每行的 effectRows，在折扣的时候，需要重新计算
         List<OrderItem> effectRows = orderObject.ProductDetails
