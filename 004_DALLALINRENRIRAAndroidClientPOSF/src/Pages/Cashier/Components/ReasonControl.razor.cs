@@ -32,7 +32,7 @@ public partial class ReasonControl
     public async Task RegisterShortcutKey()
     {
         // With no selected value, there is nothing to step from.
-        if (DataSource == null || Selected == null) return; //没有数据源或没有选中值的时候，不允许切换
+        if (DataSource == null || DataSource.Count == 0 || Selected == null) return; //没有数据源或没有选中值的时候，不允许切换
 
         // IndexOf compares references unless BaseParameter overrides Equals. A Selected that is
         // not in the list gives -1, so the step goes to index 0. Stepping past the last entry
