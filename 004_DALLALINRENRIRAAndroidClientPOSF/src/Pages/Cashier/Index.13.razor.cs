@@ -330,7 +330,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             await Task.Delay(100);
 
             // 处理赠送
-            if (selectedOrderItem.CashierAction == CashierAction.Gift)
+            if (selectedOrderItem != null && selectedOrderItem.CashierAction == CashierAction.Gift)
             {
                 await SimulateKeyboardInput("当前状态不可选中：赠送，退货的单据状态不可改");
                 selectedRow = null;
@@ -386,7 +386,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             }
 
             // 处理赠送
-            if (selectedOrderItem.CashierAction == CashierAction.Gift)
+            if (selectedOrderItem != null && selectedOrderItem.CashierAction == CashierAction.Gift)
             {
                 selectedRow = null;
                 selectedOrderItem = (OrderItem)rowData;
@@ -558,7 +558,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         int newValue = Convert.ToInt32(model.Value);
                         // The gift quantity cannot be more than the line's quantity, taken as a
                         // whole number when the dialog opened. Quantity 2.7 allows at most 2.
-                        if (newValue > nums)
+                        if (selectedOrderItem != null && newValue > nums)
                         {
                             await CurrentToast.Show("赠送数量不能大于现有数量");
                             return;
@@ -843,7 +843,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                             await CurrentToast.Show("请填写数量");
                             return;
                         }
-                        var newValue = Convert.ToInt32(model.Value);
+                        var newValue = Convert.ToDecimal(model.Value);
                         // In refund mode the typed quantity is negated, so 2 becomes -2. A refund
                         // order then stays all negative.
                         if (orderObject.CashierAction == CashierAction.退货)
@@ -1426,10 +1426,10 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             if (BusinessConsts.IsBatchDelete)
             {
                 // 批量删除
-                selectedOrderItems.ForEach(async c =>
+                foreach (var c in selectedOrderItems.ToList())
                 {
                     await RemoveGridRow(c);
-                });
+                }
             }
             else
             {
