@@ -477,16 +477,15 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                         if (CurrentOrderItemIndex < 0)
                                             OpenToast("操作失败", "请选择订单的商品项");
                                         OrderItem orderItem = selectedOrderItem;
-                                        // Counts the order lines that share the selected spec, not
-                                        // the quantities on them. A single line with quantity 3
-                                        // gives a count of 1 against 3, so it takes the "not
-                                        // enough" branch.
-                                        var itemCount = orderObject.OrderItems.Count(x => x.SpecId == selectedOrderItem.SpecId);
-                                        if (itemCount < Convert.ToInt32(orderItem.Quantity))
+                                        // Adds up the quantities on the order lines that share the
+                                        // selected spec. A single line with quantity 3 gives 3
+                                        // against 3, so it passes.
+                                        var itemCount = orderObject.OrderItems.Where(x => x.SpecId == selectedOrderItem.SpecId).Sum(x => x.Quantity);
+                                        if (itemCount < orderItem.Quantity)
                                         {
                                             OpenToast("操作失败", "购物车中没有这么多数量的商品");
                                         }
-                                        else if (itemCount >= Convert.ToInt32(orderItem.Quantity))
+                                        else if (itemCount >= orderItem.Quantity)
                                         {
                                             /*面议商品删除*/
                                             if (String.IsNullOrWhiteSpace(orderItem.SpecId) && orderItem.RowType != OrderRowType.捆绑明)
@@ -506,6 +505,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                                 { "OnAcceptClick", OnAcceptClick }
                                                     });
                                                 }
+                                                return;
                                             }
                                             // More than one unit opens the quantity-delete dialog
                                             // so the user picks how many to remove. A single unit
@@ -531,6 +531,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                                     OnYesOrNoFunction("当前登录用户没有权限，是否进入授权？", "", "OrderItemDelete", KeyCode.delete);
                                                     return;
                                                 }
+                                                var removedIndex = orderObject.OrderItems.IndexOf(orderItem);
 
                                                 #endregion
                                                 orderObject.OrderItems.Remove(orderItem);                                                
@@ -538,14 +539,14 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                                 // to the first service order with state -1 and a
                                                 // deleted status. The service order is then put back
                                                 // at the end of the list and synced to the order.
-                                                // Without a service order the delete is reported as
-                                                // failed, but by then the line has already been
-                                                // removed.
+                                                // Without a service order the line is put back and
+                                                // the delete is reported as failed.
                                                 if (OrderObject.OrderSource == OrderSource.dining)
                                                 {
                                                     QueryServOrderModel(OrderObject.SourceNotes);
                                                     if (ServerOrderList.Count() <= 0)
                                                     {
+                                                        orderObject.OrderItems.Insert(removedIndex, orderItem);
                                                         OpenToast("操作失败", "当前订单项对应的服务单不存在！");
                                                         return;
                                                     }
@@ -556,7 +557,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                                     serverOrderModel.StateStr = ServerOrderConsts.DELETED_STATEMENT();
                                                     element.OrderDetailList.Add(serverOrderModel.Value);
                                                     ServerOrderList.Add(element);
-                                                    SyncServerOrderModelToOrderObject(ServerOrderList[0]);
+                                                    SyncServerOrderModelToOrderObject(element);
                                                 }
                                                
                                                 // Totals are recalculated only after the removal and
@@ -571,20 +572,19 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                     else
                                     {
                                         // In normal mode the negotiated-item branch returns after
-                                        // opening its dialog. In weight mode the flow goes on to
-                                        // the quantity test.
+                                        // opening its dialog. The weight mode branch does the same.
                                         if (selectedOrderItem == null)
                                         {
                                             OpenToast("操作失败", "订单项selectedOrderItem不能为空");
                                             CloseDialog(OP_KEY);
                                             return;
                                         }
-                                        var itemCount = orderObject.OrderItems.Count(x => x.SpecId == selectedOrderItem.SpecId);
-                                        if (itemCount < Convert.ToInt32(selectedOrderItem.Quantity))
+                                        var itemCount = orderObject.OrderItems.Where(x => x.SpecId == selectedOrderItem.SpecId).Sum(x => x.Quantity);
+                                        if (itemCount < selectedOrderItem.Quantity)
                                         {
                                             OpenToast("操作失败", "购物车中没有这么多数量的商品");
                                         }
-                                        else if (itemCount >= Convert.ToInt32(selectedOrderItem.Quantity))
+                                        else if (itemCount >= selectedOrderItem.Quantity)
                                         {
                                             /*面议商品删除*/
                                             if (String.IsNullOrWhiteSpace(selectedOrderItem.SpecId) && selectedOrderItem.RowType != OrderRowType.捆绑明)
@@ -592,7 +592,17 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                                 var prolen = orderObject.OrderItems.Where(it => it.ProductId == selectedOrderItem.ProductId && it.RowType == OrderRowType.普通).ToList().Count;
                                                 if (prolen > 1)
                                                 {
+                                                    bool canDelete = await orderBusiness.CheckUserPermissionByKeyCodeAsync(CashierMenuItemMode, KeyCode.delete, selectedOrderItem);
+                                                    if (!canDelete)
+                                                    {
+                                                        OnYesOrNoFunction("当前登录用户没有权限，是否进入授权？", "", "OrderItemDelete", KeyCode.delete);
+                                                        return;
+                                                    }
                                                     orderObject.OrderItems.Remove(selectedOrderItem);
+                                                    await orderBusiness.CalcOrderAmount(OrderObject);
+                                                    OpenToast("操作成功", "");
+                                                    StateHasChanged();
+                                                    return;
                                                 }
                                                 else
                                                 {
@@ -627,10 +637,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 
                                                 #endregion
 
-                                                // This finds the first line of the same product with
-                                                // quantity above 1, which is not always the selected
-                                                // line. If none is found the index is -1.
-                                                var Tindex = orderObject.OrderItems.FindIndex(x => x.ProductId == selectedOrderItem.ProductId && x.Quantity > 1);
+                                                // This finds the position of the selected line itself.
+                                                var Tindex = orderObject.OrderItems.IndexOf(selectedOrderItem);
                                                 #region confirm框
                                                 // A line with gifted quantity needs confirmation,
                                                 // because removing it also drops its gift. Declining
