@@ -221,7 +221,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                             if (result.Count != 1)
                             {
                                 //通过编码匹配（商品编码一致的商品，找两个直接不需要选择）
-                                result = filterProduct.FindAll(x => x.SubNo.Equals(inputVal));
+                                result = filterProduct.FindAll(x => inputVal.Equals(x.SubNo));
                             }
                             if (result.Count != 1)
                             {
