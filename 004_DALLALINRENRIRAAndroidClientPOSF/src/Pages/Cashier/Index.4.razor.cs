@@ -144,6 +144,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                 else
                                 {
                                     modifyPriceItem = PromotionBusiness.NewPromotion(unitOrderItem, PromotionType.WeightProductSpecialPrice);
+                                    unitOrderItem.Promotions = new List<PromotionItem>();
                                     unitOrderItem.Promotions.Add(modifyPriceItem);
                                 }
 
@@ -198,7 +199,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     // 还原之前选中订单行的计价方式
                     if (p.SpecialPrice != p.SalePrice)
                     {
-                        if (!this.selectedOrderItem.AttendPromotions.Any())
+                        if (this.selectedOrderItem != null && this.selectedOrderItem.AttendPromotions != null && !this.selectedOrderItem.AttendPromotions.Any())
                         {
                             this.selectedOrderItem.Quantity = realMoney / p.SalePrice;
 
@@ -852,7 +853,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 
             try
             {
-                var _selectedSales = (this.selectedOrderItem == null || string.IsNullOrWhiteSpace(this.selectedOrderItem.SalesCode)) ? this.orderObject.SalesCode : this.selectedOrderItem.SalesCode;
+                var _selectedSales = (this.selectedOrderItem == null || string.IsNullOrWhiteSpace(this.selectedOrderItem.SalesCode)) ? this.orderObject?.SalesCode : this.selectedOrderItem.SalesCode;
 
                 Worker worker = null;
 
