@@ -689,6 +689,10 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                             && orderObject.Items.Count>0)
                                         {
                                             await Gd();
+                                            if (orderObject != null && orderObject.Items.Count > 0)
+                                            {
+                                                return;
+                                            }
                                         }
                                     }
 
