@@ -106,7 +106,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                             return;
                         }
                         //授权
-                        await CheckAuthz(Model.ModuleKeyCode.EditOrderItemQuantity, PermissionUtils.GetModulePermission(Model.ModuleKeyCode.EntryVip), async authModel =>
+                        await CheckAuthz(Model.ModuleKeyCode.EditOrderItemQuantity, PermissionUtils.GetModulePermission(Model.ModuleKeyCode.EditOrderItemQuantity), async authModel =>
                         {
                             await AddGridRow4Spec(product, weight, joinType);
                         });
@@ -425,11 +425,11 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                 totalCountPrice += orderItemss.TotalReceivableAmonut;
                             }
                         }
-                        // Rows that went over the limit are counted at this item's plus price
-                        // times this item's quantity, not at the row's own values.
+                        // Rows that went over the limit are counted at the row's own plus price
+                        // times the row's own quantity.
                         if (orderItemss.ExceedPlus && orderItemss.IsPlusPrice == 1 &&singleItemPrice == decimal.Zero)//超出plus会员消费上限
                         {
-                            totalCountPrice += item.ProductExt.PlusPrice * item.Quantity;
+                            totalCountPrice += orderItemss.ProductExt.PlusPrice * orderItemss.Quantity;
                         }
 
 
@@ -485,9 +485,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     orderItem.Promotions.RemoveAll(x => x.PromotionType == PromotionType.会员等级优惠);
                     orderItem.Promotions.RemoveAll(x => x.PromotionType == PromotionType.PLUS会员价优惠);
                 }
-                // The result is not awaited, so promotions are recalculated without waiting for
-                // the outcome.
-                PromotionEngine.Calculate(orderObject, orderItem);
+                // Promotions are recalculated and awaited before the grid is refreshed.
+                await PromotionEngine.Calculate(orderObject, orderItem);
             }
             await UpdateGridAllRow();
         }
