@@ -106,11 +106,10 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                         //存在
                                         if (item.Quantity > item.SlaveNum)//非正常倍数相加
                                         {
-                                            // The multiple can have a fraction. For example, 7 of
-                                            // an item against a slave count of 2 gives 3.5, and
-                                            // that amount is passed on as the quantity of the
-                                            // master item.
-                                            decimal contactMulQuantity = item.Quantity / item.SlaveNum;
+                                            // The multiple is rounded down to whole sets. For
+                                            // example, 7 of an item against a slave count of 2
+                                            // gives 3, and the rest stays as a separate row.
+                                            decimal contactMulQuantity = Math.Floor(item.Quantity / item.SlaveNum);
                                             if (mj == 0 && !itemEqualFlag)
                                             {
                                                 // The first row with more than its slave count sets
@@ -141,6 +140,12 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                         }
                                         contactOrderItems.Add(item);
                                     }
+                                    //新增关联主商品
+                                    ProductExt transferItem = ProductBusiness.Instance.GetPosCanSaleProduct().FirstOrDefault(x => x.SpecId == slaveProduct.MasterSpecId);
+                                    if (transferItem == null)
+                                    {
+                                        return;
+                                    }
                                     _contactToMainProduct = true;
                                     //先移除挑选出的从属项，再新增转换后的
                                     if (contactOrderItems.Count > 0)
@@ -153,10 +158,6 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                             // rows back into them.
                                             orderObject.Items.Remove(item);
                                         }
-                                        //新增关联主商品
-                                        ProductExt transferItem = ProductBusiness.Instance.GetPosCanSaleProduct().FirstOrDefault(x => x.SpecId == slaveProduct.MasterSpecId);
-                                        // If the master spec is not among the products that can be
-                                        // sold, transferItem is null here.
                                         await AddGridRow4Spec(transferItem,
                                             contactQuantity,
                                             OrderItemJoinType.Split, false);
