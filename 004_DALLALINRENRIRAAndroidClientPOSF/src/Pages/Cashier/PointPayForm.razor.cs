@@ -235,6 +235,10 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 success = false;
                 msg = "支付金额大于免密金额，请输入支付密码";
             }
+            else
+            {
+                success = true;
+            }
             if (!success)
             {
                 await pwdInput.FocusAsync();
