@@ -242,8 +242,7 @@ public class ProductCreateNewDialog : BaseDialog<ProductExt>
                     this.stockFlag = product.StockFlag == 1;
                     this.supplierId = product.SupplierId;
                     this.productArea = product.ProductArea;
-                    // WeightWay 1 maps to 计重 and 2 to 计数. Any other value leaves the current
-                    // selection unchanged, normally 普通.
+                    // WeightWay 1 maps to 计重 and 2 to 计数. Any other value maps to 普通.
                     if (product.WeightWay == 1)
                     {
                         this.weightWay = "计重";
@@ -251,6 +250,10 @@ public class ProductCreateNewDialog : BaseDialog<ProductExt>
                     else if (product.WeightWay == 2)
                     {
                         this.weightWay = "计数";
+                    }
+                    else
+                    {
+                        this.weightWay = "普通";
                     }
                     this.isDisabled = true;
                 }
@@ -457,6 +460,9 @@ public class ProductCreateNewDialog : BaseDialog<ProductExt>
                     this.unitId = string.Empty;
                     this.memberPrice = string.Empty;
                     this.purPrice = string.Empty;
+                    this._product = null;
+                    this._productInfoMap = null;
+                    this.isDisabled = false;
                     this.SetDefaultProductInfo(false);
                 }
                 else
