@@ -321,7 +321,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     OrderId = OrderItem.OrderId,
                     TradeNo = OrderItem.TradeNo,
                     MakeId = make.Id,
-                    Quantity = 1,
+                    Quantity = OrderItem.Quantity,
                     SalePrice = make.AddPrice,
                     Price = make.AddPrice,
                     Name = make.Description,
