@@ -258,6 +258,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             // without waiting for Enter or a click.
             if (this.dataSource != null && !string.IsNullOrEmpty(this.searchTxt) && this.dataSource.Count == 1)
             {
+                BusinessConsts.SalesType = selectedType.Value == "0" ? 0 : 1;
                 await OnAcceptClick.InvokeAsync(new TransparentEventArgs(TransparentAction.Enter, "", this.dataSource.FirstOrDefault()!));
                 await Close(DialogResult.Close);
                 return;
