@@ -218,7 +218,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 enableDiscount = false;
             }
 
-            // If any rule above turns discounting off, the method ends here without accepting.
+            // If any rule above turns discounting off, a typed price is put back and the item is
+            // accepted at its own price.
             if (enableDiscount)
             {
                 if (price < 0)
@@ -280,6 +281,12 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     await Accept();
                 }
                 this.StateHasChanged();
+            }
+            else
+            {
+                price = OrderItem!.Price;
+                await CalculateRoundAmount();
+                await Accept();
             }
         }
 
