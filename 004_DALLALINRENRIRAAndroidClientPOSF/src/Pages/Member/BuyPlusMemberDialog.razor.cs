@@ -182,6 +182,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
                  // Only a card with Status 1 becomes the current card; with none, Card is null and
                  // the purchase goes ahead without a card face number.
                  this.Card = member.CardList.FirstOrDefault(o=>o.Status==1);
+                 await LoadPlusMemberScheme();
              });     
         }
 
@@ -190,6 +191,11 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
             await InvokeInLoading(async () =>
             {
                 CheckData();
+                if (this.PayMode.No is not ("04" or "05" or "09" or "0405" or "02")
+                    && await AlertDialog.ShowConfirm("确认购买plus会员吗？", "操作提示", true, true, BootstrapBlazor.Components.Size.Small, "确认", "取消") != DialogResult.Yes)
+                {
+                    return;
+                }
               
                     // The order is saved before any payment dialog opens, so the scan and card
                     // flows can find it by TradeNo when their callbacks run.
@@ -210,10 +216,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
                             await CardPay(order);
                             break;
                         default:
-                            if (await AlertDialog.ShowConfirm("确认购买plus会员吗？", "操作提示", true, true, BootstrapBlazor.Components.Size.Small, "确认", "取消") == DialogResult.Yes)
-                            {
-                                await DoRecharge(order);
-                            }
+                            await DoRecharge(order);
                             break;
                 }
                
@@ -307,14 +310,14 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
             var api = new MemberApi();
             var data = await api.PlusMemberRecharge(order);
 
-            // The server id and finished status are saved whatever status the server returns; only
-            // a status of "0" leads to the log, receipt and closing of the dialog.
-            var serverId = data["serverId"].ToString();
-            
-            await FinishedOrderRechargeStatus(order.TradeNo, serverId);  
+            // Only a status of "0" saves the server id and finished status and leads to the log,
+            // receipt and closing of the dialog.
             var msg = data["msg"].ToStr();
             if (data["status"].ToString() == "0")
             {
+                var serverId = data["serverId"].ToString();
+            
+                await FinishedOrderRechargeStatus(order.TradeNo, serverId);  
                 var newTradeNo = data["tradeNo"];
                 //操作日志
                 var remark = $"门店:{BusinessConsts.StoreName},[{BusinessConsts.WorkerName}]执行了[购买PLUS会员]操作,PLUS会员手机号为[{Member.Mobile}],卡号为[{Card?.CardNo??string.Empty}]";
