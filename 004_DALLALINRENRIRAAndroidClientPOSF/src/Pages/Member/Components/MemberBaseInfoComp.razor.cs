@@ -411,7 +411,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member.Components
             {
                 Member.Password = DesUtils.EncryptString(password);
             }
-            else
+            else if (Member.Password == null)
             {
                 Member.Password = string.Empty;
             }
@@ -423,7 +423,10 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member.Components
             {
                 Member.SalesClerk = selectedWorker.Value;
             }
-            Member.CryTypeNo = selectedCryType.Value;
+            if (selectedCryType != null)
+            {
+                Member.CryTypeNo = selectedCryType.Value;
+            }
             Member.IsSolar = selectedCalendar.Value.ToInt();
             await MemberChanged.InvokeAsync(Member);
             if (Operation == MemberOperation.Add)
