@@ -83,7 +83,7 @@ public class MemberInfoPartComp_1 : ComponentBase
     {
         if (Card != null)
         {
-            return MemberBusiness.Instance.GetMemberCardNoShow(Card.CardFaceNo, Card.CardNo, Member.Mobile);
+            return MemberBusiness.Instance.GetMemberCardNoShow(Card.CardFaceNo, Card.CardNo, Member?.Mobile);
         }
         else
         {
