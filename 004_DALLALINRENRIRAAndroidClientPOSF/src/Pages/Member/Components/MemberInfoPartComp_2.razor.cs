@@ -77,7 +77,7 @@ public class MemberInfoPartComp_2 : BaseComponent
     {
         if (Card != null)
         {
-            return MemberBusiness.Instance.GetMemberCardNoShow(Card.CardFaceNo, Card.CardNo, Member.Mobile);
+            return MemberBusiness.Instance.GetMemberCardNoShow(Card.CardFaceNo, Card.CardNo, Member?.Mobile);
         }
         else
         {
