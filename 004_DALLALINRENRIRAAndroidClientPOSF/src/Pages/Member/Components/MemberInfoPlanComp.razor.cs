@@ -427,7 +427,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member.Components
         {
             await CheckAuthz(ModuleKeyCode.member_edit, auth =>
              {
-                 NavigationManager.NavigateTo($"/member-edit/{Member.Mobile}/{false}/{Card.CardNo}");
+                 NavigationManager.NavigateTo($"/member-edit/{Member.Mobile}/{false}/{Card?.CardNo}");
                  return Task.CompletedTask;
              });
         });
