@@ -297,6 +297,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
             if (_freeRecharge)
             {
                 request.RechargeQuantity = RechargeTimes;
+                request.ProjectPrice = DecimalUtils.Yuan2FenToInt(TimesCountProject?.Price ?? 0.00m);
                 request.GiftQuantity = GiftTimes;
             }
 
