@@ -122,7 +122,7 @@ public partial class PointAdjustDialog
             ThrowMsgExIF(Member == null, "会员不能为空");
             ThrowMsgExIF(Card != null && Card.Status != 1, "会员卡态态非法");
             // A null amount also counts as zero here.
-            ThrowMsgExIF(adjustPoint.GetValueOrDefault() == 0, "调整积分不能为空或0");
+            ThrowMsgExIF(adjustPoint.GetValueOrDefault() <= 0, "调整积分必须大于0");
 
             // Deduction is refused when the amount exceeds the current balance. Deducting exactly
             // the balance is allowed and leaves zero, e.g. 50 from 50.
