@@ -134,7 +134,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
         /// <returns></returns>
         private async Task<bool> CheckNP()
         {
-            bool result = false;
+            bool result = true;
             string errorMsg = "";
 
             //背书会员卡判断
@@ -179,7 +179,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
                     ThrowMsgExIF(Card.Status != 1, "会员卡态态非法");
 
                     ThrowMsgExIF(pointSetValue == 0||moneySetValue==0, $"兑换比率不能为0");
-                    ThrowMsgExIF(exchangePoint == 0 || exchangeMoney == 0, $"兑换积分或兑换金额不能为0");
+                    ThrowMsgExIF(exchangePoint <= 0 || exchangeMoney <= 0, $"兑换积分或兑换金额不能为0");
                     ThrowMsgExIF(exchangePoint> (Member?.TotalPoint??0), $"剩余积分不够");
 
                     var pwdDes = password;
@@ -201,7 +201,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
                     if (await AlertDialog.ShowConfirm(content)==DialogResult.Yes)
                     {
                         var type=(selectedRadioItem?.Value ?? "0").ToInt();
-                        var response = await new MemberApi().MemberGiftExchangeAmount(Card.CardNo, pwdDes, pointValue.GetValueOrDefault(), type, string.Empty, isNoPwd);
+                        var response = await new MemberApi().MemberGiftExchangeAmount(Card.CardNo, pwdDes, type == 0 ? exchangePoint : pointValue.GetValueOrDefault(), type, string.Empty, isNoPwd);
 
                         StringBuilder successSb = new StringBuilder();
                         successSb.AppendLine($"会员：{Member.Name}");
