@@ -217,7 +217,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.PriceTicket
                 {
                     builder.OpenElement(8, "tr");
                     builder.AddAttribute(9, "class", "cart-item");
-                    builder.SetKey(product.Id);
+                    builder.SetKey(product.SpecId);
 
                     builder.OpenElement(10, "td");
                     builder.OpenElement(11, "div");
@@ -592,15 +592,15 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.PriceTicket
             {
                 return;
             }
-            // Built from the selection before the loop, so two entries with the same SpecId in one
-            // import are both added.
+            // Built from the selection before the loop and extended as items are added, so an entry
+            // whose SpecId is already present is skipped.
             var existSpecIds = this.selectedProducts.IsNullOrEmpty()
                                 ? new HashSet<string>()
                                 : this.selectedProducts.Select(t => t.SpecId).ToHashSet();
             var newProducts = new List<ProductExt>();
             foreach (var item in products)
             {
-                if (!existSpecIds.Contains(item.SpecId))
+                if (existSpecIds.Add(item.SpecId))
                 {
                     item.Ext1 = item.Ext1.ToInt(1).ToStr();
                     newProducts.Add(item);
@@ -784,8 +784,6 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.PriceTicket
                                                     {
                                                         y = product.MinPrice;
                                                     }
-                                                    product.SpecialPrice = y;
-                                                    product.SpecialPriceLimitDateDesc = ticket.ValidDateDesc;
                                                     // An item matched by several tickets is kept once in
                                                     // the result. The lower special price and its
                                                     // validity text are meant to win.
@@ -801,6 +799,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.PriceTicket
                                                     }
                                                     else
                                                     {
+                                                        product.SpecialPrice = y;
+                                                        product.SpecialPriceLimitDateDesc = ticket.ValidDateDesc;
                                                         result.Add(product);
                                                     }
                                                 }
@@ -827,9 +827,6 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.PriceTicket
                                                         {
                                                             y = product.MinPrice;
                                                         }
-                                                        product.SpecialPrice = y;
-                                                        product.SpecialPriceLimitDateDesc = ticket.ValidDateDesc;
-
                                                         var existsProduct = result.FirstOrDefault(x => x.SpecId == product.SpecId);
                                                         if (existsProduct != null)
                                                         {
@@ -842,6 +839,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.PriceTicket
                                                         }
                                                         else
                                                         {
+                                                            product.SpecialPrice = y;
+                                                            product.SpecialPriceLimitDateDesc = ticket.ValidDateDesc;
                                                             result.Add(product);
                                                         }
                                                     }
@@ -870,8 +869,6 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.PriceTicket
                                                         {
                                                             y = product.MinPrice;
                                                         }
-                                                        product.SpecialPrice = y;
-                                                        product.SpecialPriceLimitDateDesc = ticket.ValidDateDesc;
                                                         var existsProduct = result.FirstOrDefault(x => x.SpecId == product.SpecId);
                                                         if (existsProduct != null)
                                                         {
@@ -884,6 +881,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.PriceTicket
                                                         }
                                                         else
                                                         {
+                                                            product.SpecialPrice = y;
+                                                            product.SpecialPriceLimitDateDesc = ticket.ValidDateDesc;
                                                             result.Add(product);
                                                         }
                                                     }
@@ -908,8 +907,6 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.PriceTicket
                                                 {
                                                     y = product.MinPrice;
                                                 }
-                                                product.SpecialPrice = y;
-                                                product.SpecialPriceLimitDateDesc = ticket.ValidDateDesc;
                                                 var existsProduct = result.FirstOrDefault(x => x.SpecId == product.SpecId);
                                                 if (existsProduct != null)
                                                 {
@@ -922,6 +919,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.PriceTicket
                                                 }
                                                 else
                                                 {
+                                                    product.SpecialPrice = y;
+                                                    product.SpecialPriceLimitDateDesc = ticket.ValidDateDesc;
                                                     result.Add(product);
                                                 }
                                             }
@@ -943,8 +942,6 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.PriceTicket
                                                     {
                                                         y = product.MinPrice;
                                                     }
-                                                    product.SpecialPrice = y;
-                                                    product.SpecialPriceLimitDateDesc = ticket.ValidDateDesc;
                                                     var existsProduct = result.FirstOrDefault(x => x.SpecId == product.SpecId);
                                                     if (existsProduct != null)
                                                     {
@@ -957,6 +954,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.PriceTicket
                                                     }
                                                     else
                                                     {
+                                                        product.SpecialPrice = y;
+                                                        product.SpecialPriceLimitDateDesc = ticket.ValidDateDesc;
                                                         result.Add(product);
                                                     }
                                                 }
@@ -991,8 +990,6 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.PriceTicket
                                                                 {
                                                                     y = product.MinPrice;
                                                                 }
-                                                                product.SpecialPrice = y;
-                                                                product.SpecialPriceLimitDateDesc = ticket.ValidDateDesc;
                                                                 var existsProduct = result.FirstOrDefault(x => x.SpecId == product.SpecId);
                                                                 if (existsProduct != null)
                                                                 {
@@ -1005,6 +1002,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.PriceTicket
                                                                 }
                                                                 else
                                                                 {
+                                                                    product.SpecialPrice = y;
+                                                                    product.SpecialPriceLimitDateDesc = ticket.ValidDateDesc;
                                                                     result.Add(product);
                                                                 }
                                                             }
@@ -1080,22 +1079,22 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.PriceTicket
             //选择时间不在促销时间范围内，返回false
             if (ticket.StartTime.CompareTo(ticket.EndTime) > 0)
             {
-                // The window is anchored on the chosen date and ends on the next day. Only times
-                // at or after StartTime on that date pass.
+                // The window is anchored on the chosen date and ends on the next day. Only the
+                // date part is compared, because the chosen date carries no time of day.
                 var start = Convert.ToDateTime($"{t:yyyy-MM-dd} {ticket.StartTime}");
                 var end = Convert.ToDateTime($"{t.AddDays(1):yyyy-MM-dd} {ticket.EndTime}");
-                if (t.CompareTo(start) < 0 || t.CompareTo(end) > 0)
+                if (t.Date.CompareTo(start.Date) < 0 || t.Date.CompareTo(end.Date) > 0)
                 {
                     return false;
                 }
             }
             else
             {
-                // specDate is taken at midnight, DateTime.Now.Date, unless the picker supplies a
-                // time. So a window that does not start at 00:00 rejects the chosen day here.
+                // specDate is taken at midnight, DateTime.Now.Date, so only the date part is
+                // compared and a window that does not start at 00:00 still counts for that day.
                 var start = Convert.ToDateTime($"{t:yyyy-MM-dd} {ticket.StartTime}");
                 var end = Convert.ToDateTime($"{t:yyyy-MM-dd} {ticket.EndTime}");
-                if (t.CompareTo(start) < 0 || t.CompareTo(end) > 0)
+                if (t.Date.CompareTo(start.Date) < 0 || t.Date.CompareTo(end.Date) > 0)
                 {
                     return false;
                 }
