@@ -439,7 +439,6 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.PriceTicket
             priceTicketPrinterObject.ConfigData = new Dictionary<string, string>();
             priceTicketPrinterObject.ConfigData["weight_jin_price"] = weightJinPrice?"1":"0";
             priceTicketPrinterObject.ConfigData["weight_jin_price_unit"] = weightJinPriceUnit;
-            weightJinPriceUnit = "市斤";
             await BusinessDataCache.Cache.SaveConfig("business", "price_label_printer", JsonConvert.SerializeObject(priceTicketPrinterObject));
 
             await AlertDialog.ShowInfoMessage("保存成功！");
