@@ -566,10 +566,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                         newOrderItem.Amount = 0 - refundAmount;
                         newOrderItem.LabelAmount = 0 - newOrderItem.LabelAmount;
                         newOrderItem.Flavors = ObjectCopyUtil.DeepCloneByEmit(oldOrderItem.Flavors);
-                        if (newOrderItem.Flavors == null)
-                        {
-                            continue;
-                        }
+                        if (newOrderItem.Flavors != null)
                         foreach (var itemFlavor in newOrderItem.Flavors)
                         {
                             //id自成规则，重新减buy
@@ -885,12 +882,11 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                                     var onLinePayLogId = await OnLinePayLogBusiness.Instance.SaveNewPayLog(OnLinePayBusTypeEnum.B, returnOrderObject.TradeNo, refundNo, p.PaidAmount, changeMemberPoint * -1, orgOrderObject.MemberNo, PayChannelEnum.N, p.No, p.Name, null, JsonUtils.Serialize(BizData));
 
                                     Exception exception = null;
-                                    // The remote call sits outside the try. An exception thrown by
-                                    // it reaches the outer catch in BeginRefund, which logs it and
-                                    // saves nothing.
-                                    var response = await new MemberApi().MemberRefund(refundNo, tenderedAmt, returnOrderObject.RefundCause, totalAmount, memberPoint, p.VoucherNo);
+                                    // The remote call sits inside the try. An exception thrown by
+                                    // it marks the order RETURNFAILED like any other failure.
                                     try
                                     {
+                                        var response = await new MemberApi().MemberRefund(refundNo, tenderedAmt, returnOrderObject.RefundCause, totalAmount, memberPoint, p.VoucherNo);
                                         if (response != null)
                                         {
                                             await OnLinePayLogBusiness.Instance.UpdatePayLogPayStatus(onLinePayLogId, OnLinePayPayStatusEnum.PaySuccess, response.Status.ToString(), response.VoucherNo);
@@ -958,9 +954,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                                 var onLinePayLogId = await OnLinePayLogBusiness.Instance.SaveNewPayLog(OnLinePayBusTypeEnum.B, returnOrderObject.TradeNo, refundNo, p.PaidAmount, 0, orgOrderObject.MemberNo, PayChannelEnum.N, p.No, p.Name, null, JsonUtils.Serialize(bizData));
 
                                 Exception exception = null;
-                                var response = await new MemberApi().GiftCardRefund(refundNo, tenderedAmt, returnOrderObject.RefundCause, totalAmount, p.VoucherNo);
                                 try
                                 {
+                                    var response = await new MemberApi().GiftCardRefund(refundNo, tenderedAmt, returnOrderObject.RefundCause, totalAmount, p.VoucherNo);
                                     if (response != null)
                                     {
                                         await OnLinePayLogBusiness.Instance.UpdatePayLogPayStatus(onLinePayLogId, OnLinePayPayStatusEnum.PaySuccess, response.Status.ToString(), response.VoucherNo);
@@ -1011,9 +1007,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                                 var onLinePayLogId = await OnLinePayLogBusiness.Instance.SaveNewPayLog(OnLinePayBusTypeEnum.B, returnOrderObject.TradeNo, refundNo, p.PaidAmount, changeMemberPoint, orgOrderObject.MemberNo, PayChannelEnum.N, p.No, p.Name, null, JsonUtils.Serialize(BizData));
 
                                 Exception exception = null;
-                                var response = await new MemberApi().MemberPointPayRefund(refundNo, tenderedAmt, returnOrderObject.RefundCause, totalAmount, memberPoint, orgOrderObject.MemberId, p.VoucherNo);
                                 try
                                 {
+                                    var response = await new MemberApi().MemberPointPayRefund(refundNo, tenderedAmt, returnOrderObject.RefundCause, totalAmount, memberPoint, orgOrderObject.MemberId, p.VoucherNo);
                                     if (response != null)
                                     {
                                         await OnLinePayLogBusiness.Instance.UpdatePayLogPayStatus(onLinePayLogId, OnLinePayPayStatusEnum.PaySuccess, response.Status.ToString(), response.VoucherNo);
@@ -1067,9 +1063,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                                 var onLinePayLogId = await OnLinePayLogBusiness.Instance.SaveNewPayLog(OnLinePayBusTypeEnum.B, returnOrderObject.TradeNo, refundNo, p.PaidAmount, 0, orgOrderObject.MemberNo, PayChannelEnum.N, p.No, p.Name, null, JsonUtils.Serialize(BizData));
 
                                 Exception exception = null;
-                                var response = await new MemberApi().MemberChangeSmallAmountRefund(refundNo, returnOrderObject.RefundCause, refundMoney, orgOrderObject.MemberId, p.VoucherNo);
                                 try
                                 {
+                                    var response = await new MemberApi().MemberChangeSmallAmountRefund(refundNo, returnOrderObject.RefundCause, refundMoney, orgOrderObject.MemberId, p.VoucherNo);
                                     if (response != null)
                                     {
                                         await OnLinePayLogBusiness.Instance.UpdatePayLogPayStatus(onLinePayLogId, OnLinePayPayStatusEnum.PaySuccess, response.Status.ToString(), response.VoucherNo);
@@ -1164,9 +1160,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
 
                         Exception exception = null;
                         // Money amount 0 with a nonzero point count refunds only points.
-                        var response = await new MemberApi().MemberRefund(pointRefundNo, orgRefundTradeNo, returnOrderObject.RefundCause, 0, memberPoint, null);
                         try
                         {
+                            var response = await new MemberApi().MemberRefund(pointRefundNo, orgRefundTradeNo, returnOrderObject.RefundCause, 0, memberPoint, null);
                             if (response != null)
                             {
                                 await OnLinePayLogBusiness.Instance.UpdatePayLogPayStatus(onLinePayLogId, OnLinePayPayStatusEnum.PaySuccess, response.Status.ToString(), response.VoucherNo);
@@ -1296,9 +1292,10 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
             }
             catch (Exception ex)
             {
-                // The exception is only logged, and the dialog stays open. finally still clears
-                // returnStatus.
+                // The exception is logged and shown, and the dialog stays open. finally still
+                // clears returnStatus.
                 LogUtil.Error(ex, "退货处理异常");
+                await AlertDialog.ShowErrorMessage("退货处理异常:" + ex.Message);
             }
             finally
             {
@@ -1319,6 +1316,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
         {
             #region 聚合支付调用退款
             await AlertDialog.ShowLoading($"正在进行{payType}退款");
+            try
+            {
 
             // The aggregate API takes integer cents.
             int refundAmount = DecimalUtils.Yuan2FenToInt(tempRefundAmount);
@@ -1358,6 +1357,13 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                 }
             }
             return true;
+            }
+            catch (Exception ex)
+            {
+                LogUtil.Error(ex, $"{payType}退款异常");
+                await AlertDialog.ShowErrorMessage($"{payType}退款失败:" + ex.Message);
+                return false;
+            }
             #endregion
         }
 
