@@ -90,7 +90,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                 Value = "0"
             });
 
-            this.workers = (await BusinessDataCache.Cache.GetAllWorkers())?.Select(t => new SelectedItem() { Text = t.Name, Value = t.No })?.ToList();
+            this.workers = (await BusinessDataCache.Cache.GetAllWorkers())?.Select(t => new SelectedItem() { Text = t.Name, Value = t.No })?.ToList() ?? new List<SelectedItem>();
             this.workers.Insert(0, new SelectedItem()
             {
                 Text = "全部员工",
