@@ -11,6 +11,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
     /// Opened from the report list with a ReportType value that picks the starting tab.
     /// </summary>
     [Route("/report-deposit-index")]
+    [Route("/report-deposit-index/{ReportType}")]
     public class ReportDepositIndex : BasePage
     {
         private Tab tab;
