@@ -301,7 +301,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
 
                     if (item.Flavors != null && item.Flavors.Count > 0)
                     {
-                        builder.AddMarkupContent(158, "<tr b-f6a16bzs6r><td colspan=\"4\" b-f6a16bzs6r>item.FlavorNames</td></tr>");
+                        builder.AddMarkupContent(158, "<tr b-f6a16bzs6r><td colspan=\"4\" b-f6a16bzs6r>" + System.Net.WebUtility.HtmlEncode(item.FlavorNames) + "</td></tr>");
                     }
                 }
 
