@@ -43,6 +43,10 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
         /// </summary>
         private List<BarcodeScaleItemProduct> barCodeItems = new List<BarcodeScaleItemProduct>();
         /// <summary>
+        /// 搜索时未显示的已保存商品
+        /// </summary>
+        private List<BarcodeScaleItemProduct> hiddenItems = new List<BarcodeScaleItemProduct>();
+        /// <summary>
         /// 可以台秤商品字典
         /// </summary>
         private Dictionary<string, ProductExt> saleProductMapping = new Dictionary<string, ProductExt>();
@@ -484,6 +488,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
                 // to the list are lost.
                 currentSelected = null;
                 selectedProducts.Clear();
+                hiddenItems.Clear();
                 barCodeItems = await BarcodeScaleBusiness.Instance.ListItems(barcodeScale);
                 if (!barCodeItems.IsNullOrEmpty())
                 {
@@ -496,7 +501,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
                            (!string.IsNullOrWhiteSpace(t.Value.SubNo) && t.Value.SubNo.Contains(keywords)) ||
                            (!string.IsNullOrWhiteSpace(t.Value.Name) && t.Value.Name.Contains(keywords)) ||
                            (!string.IsNullOrWhiteSpace(t.Value.Rem) && t.Value.Rem.Contains(keywords))).Select(t => t.Value.Id).ToList();
+                        var allItems = barCodeItems;
                         barCodeItems = barCodeItems.FindAll(x => producIds.Contains(x.ProductId));
+                        hiddenItems = allItems.Except(barCodeItems).ToList();
                     }
                     foreach (var item in barCodeItems)
                     {
@@ -665,6 +672,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
                         WeightWay = t.WeightWay
                     };
                 }).ToList();
+                barItems.AddRange(hiddenItems.Where(h => !barItems.Exists(b => b.SpecId == h.SpecId)).ToList());
                 await BarcodeScaleBusiness.Instance.Save(barcodeScale, barItems);
                 // Storing the id switches the page to edit mode, which shows the delete and
                 // restore buttons, and lets the transfer buttons proceed.
@@ -821,7 +829,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
                 // result are then removed again, so "04567" becomes "4567".
                 var regex = new Regex("^0+");
                 var length = 5; //默认测试长度5
-                var barcode = regex.Replace(product.BarCode, "");
+                var barcode = regex.Replace(product.BarCode ?? "", "");
                 // Only a stripped barcode of six or more characters is cut down. A shorter one,
                 // such as "01234" stripped to "1234", is used whole as the scale code.
                 if (barcode.Length >= length + 1)
