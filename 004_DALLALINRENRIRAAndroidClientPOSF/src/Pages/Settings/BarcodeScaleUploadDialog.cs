@@ -115,8 +115,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
         {
             // Called from the upload's thread, so the render is marshalled through InvokeAsync
             // instead of calling StateHasChanged directly.
-            Msgs.Add(args.Data.ToStr());
-            return base.InvokeAsync(StateHasChanged);
+            var msg = args.Data.ToStr();
+            return base.InvokeAsync(() => { Msgs.Add(msg); StateHasChanged(); });
         }
     }
 }
