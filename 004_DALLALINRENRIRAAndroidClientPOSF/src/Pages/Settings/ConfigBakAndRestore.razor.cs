@@ -160,7 +160,11 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
             // The first item is "all stores" with value "0", inserted during initialization.
             builder.AddAttribute(7, "Items", (IEnumerable<SelectedItem>)stores);
             builder.AddAttribute(8, "Value", searchStoreId);
-            builder.AddAttribute(9, "ValueChanged", EventCallback.Factory.Create<string>(this, value => searchStoreId = value));
+            builder.AddAttribute(9, "ValueChanged", EventCallback.Factory.Create<string>(this, async value =>
+            {
+                searchStoreId = value;
+                listBaks = await SettingBusiness.Instance.QuerySettingBakData(searchStoreId.IsNullOrWhiteSpace() ? "0" : searchStoreId);
+            }));
             builder.AddAttribute(10, "ValueExpression", (Expression<Func<string>>)(() => searchStoreId));
             builder.CloseComponent();
             builder.AddMarkupContent(11, " ");
