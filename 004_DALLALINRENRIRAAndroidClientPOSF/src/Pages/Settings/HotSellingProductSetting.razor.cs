@@ -254,15 +254,15 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
            // Missing config falls back to 0, the feature off, and to 30 days.
            hotSellingProductEnableType= BusinessDataCache.Cache.GlobalConfigIntValue("hotSellingProductEnable",0);
            hotSellingProductDays = BusinessDataCache.Cache.GlobalConfigIntValue("hotSellingProductDays", 30);
-           if (hotSellingProductEnableType == 1)
+           // The stored custom list is loaded in every mode, so switching to custom mode shows it.
            {
                 List<HotSelling> resultListData = await SettingBusiness.Instance.GetHotSellingProduct(true);
 
                 HashSet<string> ids = resultListData.Select(t => t.ProductId).ToHashSet();
+                var orderOf = resultListData.GroupBy(t => t.ProductId).ToDictionary(g => g.Key, g => g.Min(h => h.OrderNo));
                 // Only products still returned by GetCanSaleProduct are shown, so saved IDs of
-                // products no longer for sale drop out. The row order follows that product list,
-                // not the saved OrderNo.
-                customerHotSellingData=  ProductBusiness.Instance.GetCanSaleProduct().FindAll(t => ids.Contains(t.Id)).Select(t => new HotSellingProductModel()
+                // products no longer for sale drop out. The row order follows the saved OrderNo.
+                customerHotSellingData=  ProductBusiness.Instance.GetCanSaleProduct().FindAll(t => ids.Contains(t.Id)).OrderBy(t => orderOf[t.Id]).Select(t => new HotSellingProductModel()
                 {
                     BarCode = t.BarCode,
                     Name = t.Name,
@@ -273,7 +273,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
                     Unit=t.UnitName
                 }).ToList();
            }
-           else if (hotSellingProductEnableType == 2)
+           if (hotSellingProductEnableType == 2)
            {
 
                 // Online, the ranking is recomputed from server sales. Offline, the list last
@@ -462,9 +462,10 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
         private void LoadAutoSetting(List<HotSelling> autoSettingDatas)
         {
             HashSet<string> ids = autoSettingDatas.Select(t => t.ProductId).ToHashSet();
+            var rankOf = autoSettingDatas.Select((h, i) => (h.ProductId, i)).GroupBy(x => x.ProductId).ToDictionary(g => g.Key, g => g.Min(x => x.i));
             // As with the custom list, the ranking keeps only products that can still be sold, in
-            // the order GetCanSaleProduct returns them.
-            autoHotSellingData = ProductBusiness.Instance.GetCanSaleProduct().FindAll(t => ids.Contains(t.Id)).Select(t => new HotSellingProductModel()
+            // the order of the given ranking.
+            autoHotSellingData = ProductBusiness.Instance.GetCanSaleProduct().FindAll(t => ids.Contains(t.Id)).OrderBy(t => rankOf[t.Id]).Select(t => new HotSellingProductModel()
             {
                 BarCode = t.BarCode,
                 Name = t.Name,
