@@ -179,13 +179,13 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
 
         protected override async Task OnInitializedAsync()
         {
-            // FindAll returns a new list that holds the cached items themselves, so edits on this
-            // page change the cache even before saving.
+            // The page works on copies of the cached items, so edits reach the cache only after
+            // a successful save.
             cashierHookKeyItems = BusinessDataCache.Cache.HookKeyItems.FindAll(
-                t => t.Group == HookKeyGroupEnum.CASHIER.ToStr());
+                t => t.Group == HookKeyGroupEnum.CASHIER.ToStr()).DeepCloneByEmit();
 
             settleHookKeyItems = BusinessDataCache.Cache.HookKeyItems.FindAll(
-                t => t.Group == HookKeyGroupEnum.CHECKOUT.ToStr());
+                t => t.Group == HookKeyGroupEnum.CHECKOUT.ToStr()).DeepCloneByEmit();
 
             // 收银功能键：每个收银界面功能键一行（同结算方式），默认热键取功能键的快捷键，保存后收银界面按热键即执行该功能
             foreach (var module in BusinessDataCache.Cache.Modules.Where(m => m.Area == ModuleArea.fixemain.ToString()).OrderBy(m => m.OrderNo))
