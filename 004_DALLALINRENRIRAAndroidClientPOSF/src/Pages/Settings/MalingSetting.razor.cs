@@ -181,8 +181,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
         }
 
         /// <summary>
-        /// Each helper opens its own region, so its internal sequence numbers restart at 0 without
-        /// clashing with the numbers used here.
+        /// Each helper but OpenDiv opens its own region, so its internal sequence numbers restart at
+        /// 0 without clashing with the numbers used here.
         /// </summary>
         private void BuildMain(RenderTreeBuilder builder)
         {
@@ -259,16 +259,13 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
         }
 
         /// <summary>
-        /// The region is closed here but the div is not, so the caller can add children before
-        /// closing it.
+        /// The div is left open, so the caller can add children before closing it.
         /// </summary>
         private static void OpenDiv(RenderTreeBuilder builder, int sequence, string cssClass)
         {
-            builder.OpenRegion(sequence);
-            builder.OpenElement(0, "div");
+            builder.OpenElement(sequence, "div");
             builder.AddAttribute(1, "class", cssClass);
             builder.AddAttribute(2, CssScope);
-            builder.CloseRegion();
         }
 
         private static void AddLabel(RenderTreeBuilder builder, int sequence, string text)
