@@ -184,7 +184,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
                     main.CloseElement();
                     main.OpenElement(107, "td");
                     main.AddAttribute(108, CssScope);
-                    main.AddContent(109, (object)product.VipPrice);
+                    main.AddContent(109, hideVipOrice ? null : (object)product.VipPrice);
                     main.CloseElement();
                     main.OpenElement(111, "td");
                     main.AddAttribute(112, CssScope);
@@ -192,7 +192,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
                     main.CloseElement();
                     main.OpenElement(115, "td");
                     main.AddAttribute(116, CssScope);
-                    main.AddContent(117, (object)product.OtherPrice);
+                    main.AddContent(117, hideOtherPrice ? null : (object)product.OtherPrice);
                     main.CloseElement();
                     main.OpenElement(119, "td");
                     main.AddAttribute(120, CssScope);
