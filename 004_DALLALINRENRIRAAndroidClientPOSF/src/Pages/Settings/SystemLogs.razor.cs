@@ -119,9 +119,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
 
         protected override async Task OnInitializedAsync()
         {
-            // File enumeration runs on a worker thread so the UI is not blocked. fileDatas is only
-            // touched here before the first render needs it, because OnInitializedAsync awaits
-            // this task.
+            // File enumeration runs on a worker thread so the UI is not blocked. The rows are
+            // gathered in a list of their own and take the place of fileDatas only when complete,
+            // so a render meanwhile never reads a list that is still being filled.
             await Invoke(() => Task.Run(() =>
              {
                  // Only .csv files directly inside AppDataDirectory/logs are listed. If the folder
@@ -131,6 +131,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
                  {
                      DirectoryInfo directoryInfo = new DirectoryInfo(logPath);
                      var logFiles = directoryInfo.GetFiles("*.csv");
+                     var fileDatas = new List<FileData>();
                      foreach (var item in logFiles)
                      {
                          fileDatas.Add(new FileData
