@@ -67,11 +67,10 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
                 }
                 else
                 {
-                    // After a user change, the on-screen page size wins over the size stored in
-                    // the JSON. DesignerStyle is not restored, so while a template is saved for
-                    // this width, the saved style stays in effect and a newly picked style does
-                    // not apply.
+                    // After a user change, the on-screen page size and style win over the values
+                    // stored in the JSON.
                     tickParamer.TickSize = pageType;
+                    tickParamer.DesignerStyle = designerStyle;
                 }
             }
             else
