@@ -261,7 +261,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
 
             // Integer division already rounds down. For example 32 / 4 gives 8, and 42 / 5 gives 8
             // with 2 characters left over.
-            int itemwidth = (int)Math.Floor(StringExtend.GetDecimal(printSize / colNum));
+            int itemwidth = (int)Math.Floor(StringExtend.GetDecimal(printSize / Math.Max(colNum, 1)));
 
             //个别机型会剩余一个字符宽度，导致换行，给它多加一个
             if (printSize >= 42 && colNum < 6)
@@ -343,7 +343,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
             productOldPrice.Align = tickParamer.OldPriceAlign;
             productOldPrice.NewLine = tickParamer.OldPriceNewLine;
             productOldPrice.CutType = tickParamer.OldPriceCut;
-            productBarCode.Sort = 3;
+            productOldPrice.Sort = 3;
             //价格
             var productPrice = productName.DeepCloneByEmit();
             productPrice.ItemCode = PrintItemNameEnums.成交价;
