@@ -383,23 +383,21 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Settings
         }
         private bool IsSelectAll()
         {
-            // This compares only the counts of the selection and the currently filtered list. Ids
-            // that are not in the filtered list still count toward the selection. For example, 3
-            // selected ids against 3 shown rows reads as "all" even if the ids differ.
-            return selectedCategorys.Count == categorys.Count;
+            // Only the rows currently shown count; ids of categories hidden by the filter do not.
+            return categorys.TrueForAll(t => selectedCategorys.Contains(t.Id));
         }
         private Task SelectAll(bool selected)
         {
             if (selected)
             {
-                // Selecting all replaces the selection with the ids of the rows currently shown.
-                // Clearing removes every id, including the ids of categories hidden by the current
-                // filter.
-                selectedCategorys = categorys.Select(t => t.Id).ToList();
+                // Selecting all adds the ids of the rows currently shown to the selection.
+                // Clearing removes only those ids and keeps the ids of categories hidden by the
+                // current filter.
+                selectedCategorys = selectedCategorys.Union(categorys.Select(t => t.Id)).ToList();
             }
             else
             {
-                selectedCategorys.Clear();
+                selectedCategorys.RemoveAll(id => categorys.Exists(t => t.Id == id));
             }
             // StateHasChanged refreshes the header checkbox and the row checkboxes, whose values
             // are recomputed from selectedCategorys during render.
