@@ -169,11 +169,11 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Takeout
                 // sends 0 (resting), anything else sends 1 (open).
                 var statusvalue=mallBusinessFlag == 1?0:1;
                 await new TakeoutApi().WeiDianPoiUpdate(statusvalue);
-                // Only correct when the flag is 0 or 1: from 1 it becomes 0, from 0 it becomes 1,
-                // but from the initial -1 it would become 2. The button that calls this is only
-                // rendered when mallStoreFlag is 1, after the shop info has loaded.
-                mallBusinessFlag=1-mallBusinessFlag;
+                // The button that calls this is only rendered when mallStoreFlag is 1, after the
+                // shop info has loaded.
             });
+            // The shown status is read back from the server instead of being flipped locally.
+            await RefreshWeidianUi();
         }
 
     }
