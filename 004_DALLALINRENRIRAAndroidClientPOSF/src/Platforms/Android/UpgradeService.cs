@@ -28,6 +28,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Platforms.Android
             {
                 var r = new HttpRequestMessage(HttpMethod.Get, url);
                 var response = await _client.SendAsync(r, HttpCompletionOption.ResponseHeadersRead);
+                response.EnsureSuccessStatusCode();
                 var allLength = response.Content.Headers.ContentLength;
                 var stream = await response.Content.ReadAsStreamAsync();
 
@@ -43,7 +44,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Platforms.Android
                     {
                         
                         readLength += num;
-                        action(readLength, (long)allLength);
+                        action(readLength, allLength ?? readLength);
                         fileStream.Write(buffer, 0, num);
                     }
                 }
