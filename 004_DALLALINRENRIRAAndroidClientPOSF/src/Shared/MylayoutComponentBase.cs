@@ -47,7 +47,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared
 				if (result != null)
 				{
 					if (callback != null)
-						await callback(model);
+						await callback(result);
 				}
 			}
 			else
