@@ -205,7 +205,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared
                 builder.AddAttribute(11, "style", $"object-fit: {config.Item7}");
                 // With no storage address, or with pictures turned off, the local placeholder
                 // image is used.
-                builder.AddAttribute(12, "src", (!string.IsNullOrEmpty(product.StorageAddress) && config.Item10) ? (product.StorageAddress.Replace("http", "https") + "?x-oss-process=image/auto-orient,1/resize,m_lfit,w_704/quality,q_80/format,jpg") : "images/no-product.png");
+                builder.AddAttribute(12, "src", (!string.IsNullOrEmpty(product.StorageAddress) && config.Item10) ? (product.StorageAddress.Replace("http://", "https://") + "?x-oss-process=image/auto-orient,1/resize,m_lfit,w_704/quality,q_80/format,jpg") : "images/no-product.png");
                 builder.CloseElement();
                 builder.CloseElement();
 
@@ -337,10 +337,10 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared
             if (Products != null && Products.Count > 0)
             {
                 // 计算哈希值判断 Products 是否发生变化
-                var currentHashCode = Products.GetHashCode();
+                var currentHashCode = HashCode.Combine(Products, member, priceType);
                 // List hash codes come from object identity. The grid is rebuilt only when a
-                // different list instance arrives. Changes made inside the same list are not
-                // picked up.
+                // different list instance, member or price type arrives. Changes made inside the
+                // same list are not picked up.
                 shouldRender = (lastProductHashCode != currentHashCode);
                 if (shouldRender)
                 {
