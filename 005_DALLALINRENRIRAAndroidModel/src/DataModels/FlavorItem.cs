@@ -186,12 +186,11 @@ namespace DALLALIN.RENRIRA.Android.Model.DataModels
 			return x.Id.Equals(y.Id);
 		}
 		/// <summary>
-		/// The hash is per instance, not per Id, so it does not agree with Equals for separate
-		/// copies.
+		/// The hash is per Id, so it agrees with Equals for separate copies.
 		/// </summary>
 		public int GetHashCode(FlavorItem obj)
 		{
-			return obj == null ? 0 : obj.GetHashCode();
+			return obj == null ? 0 : EqualityComparer<object>.Default.GetHashCode(obj.Id);
 		}
 
 		/// <summary>
