@@ -375,14 +375,13 @@ namespace DALLALIN.RENRIRA.Android.Model.DataModels
 			return x.Id.Equals(y.Id);
 		}
 		/// <summary>
-		/// The hash is the object's own GetHashCode, not one built from Id. Two copies with the
-		/// same Id can therefore land in different buckets, and Equals alone decides matches only
-		/// where no hash is used.
+		/// The hash is built from Id, so two copies with the same Id land in the same bucket,
+		/// in line with Equals.
 		/// </summary>
 		public int GetHashCode(OrderPay obj)
 		{
 			// A null record hashes to 0, although Equals has no such null case.
-			return obj == null ? 0 : obj.GetHashCode();
+			return obj == null ? 0 : (((object)obj.Id)?.GetHashCode() ?? 0);
 		}
 	}
 }
