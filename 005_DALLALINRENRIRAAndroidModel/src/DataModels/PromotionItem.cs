@@ -228,12 +228,11 @@ namespace DALLALIN.RENRIRA.Android.Model.DataModels
 		}
 
 		/// <summary>
-		/// The per-instance hash does not follow Id equality, so copies with the same Id may hash
-		/// differently.
+		/// The hash follows Id equality, so copies with the same Id hash the same.
 		/// </summary>
 		public int GetHashCode(PromotionItem obj)
 		{
-			return obj == null ? 0 : obj.GetHashCode();
+			return obj == null ? 0 : obj.Id.GetHashCode();
 		}
 	}
 }
