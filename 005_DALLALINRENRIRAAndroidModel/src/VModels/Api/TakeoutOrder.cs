@@ -22,8 +22,8 @@ namespace DALLALIN.RENRIRA.Android.Model.VModels.Api
         }
 
         /// <summary>
-        /// A null order hashes to 0. Any other order returns its own GetHashCode, not a hash built
-        /// from Id.
+        /// A null order hashes to 0. Any other order returns a hash built from its Id, so orders
+        /// that are equal by Id share the same hash.
         /// </summary>
         public int GetHashCode(TakeoutOrder obj)
         {
@@ -31,7 +31,7 @@ namespace DALLALIN.RENRIRA.Android.Model.VModels.Api
             {
                 return 0;
             }
-            return obj.GetHashCode();
+            return ((object)obj.Id)?.GetHashCode() ?? 0;
         }
 
         /// <summary>
