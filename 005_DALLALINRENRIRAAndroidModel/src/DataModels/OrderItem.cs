@@ -799,6 +799,6 @@ public class OrderItem : BaseEntity, IEqualityComparer<OrderItem>
         if (obj == null)
             return 0;
         else
-            return obj.GetHashCode();
+            return obj.Id?.GetHashCode() ?? 0;
     }
 }

@@ -599,12 +599,12 @@ namespace DALLALIN.RENRIRA.Android.Model.DataModels
         }
 
         /// <summary>
-        /// Null gives 0; otherwise it uses the object's own hash code, not one built from Id.
+        /// Null gives 0; otherwise the hash is built from Id, in line with Equals.
         /// </summary>
         public int GetHashCode(OrderObject obj)
         {
             if (obj == null) return 0;
-            return obj.GetHashCode();
+            return obj.Id?.GetHashCode() ?? 0;
         }
     }
 }
