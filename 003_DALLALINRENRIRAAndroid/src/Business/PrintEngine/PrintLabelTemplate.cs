@@ -97,9 +97,9 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine
 
                 string textTemplate = $"TEXT {textX},{textY},{font},0,{xMulti},{yMulti},";
 
-                // The greedy pattern matches from the first # to the last, so a text like "#a# and
-                // #b#" is looked up as a single key.
-                MatchCollection matchCollection = Regex.Matches(item.Text, @"#(.*)#");
+                // The lazy pattern matches each placeholder on its own, so a text like "#a# and
+                // #b#" is looked up as two keys.
+                MatchCollection matchCollection = Regex.Matches(item.Text, @"#(.*?)#");
 
                 if (matchCollection.Count > 0)
                 {
@@ -108,20 +108,9 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine
                     string plkey = matchCollection[0].Value;
                     // A key that is missing or empty is removed from the text, not printed
                     // literally.
-                    if (dic.ContainsKey(plkey))
+                    foreach (Match match in matchCollection)
                     {
-                        if (!string.IsNullOrEmpty(dic[plkey]))
-                        {
-                            textValue = item.Text.Replace(plkey, dic[plkey]);
-                        }
-                        else
-                        {
-                            textValue = item.Text.Replace(plkey, string.Empty);
-                        }
-                    }
-                    else
-                    {
-                        textValue = item.Text.Replace(plkey, string.Empty);
+                        textValue = textValue.Replace(match.Value, dic.ContainsKey(match.Value) && !string.IsNullOrEmpty(dic[match.Value]) ? dic[match.Value] : string.Empty);
                     }
 
                     // Only the barcode placeholder becomes a barcode; an empty value prints
