@@ -180,16 +180,14 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
             // runs this from the cash dialog's success callback and the scan path from its
             // pay-success callback.
             var data = await (Task<Dictionary<string, object>>)MemberBusiness.Instance.GiftCardSale(order, GiftCard.CardNo);
-            var serverId = data["serverId"].ToString();
-
-            // The sale status is written back with the returned server id before the status is
-            // checked, so the order is updated even when the server reports a failure.
-            await MemberBusiness.Instance.UpdateOrderSaleStatusForGiftCard(tradeNo, serverId, changeAmount);
             var msg = data["msg"].ToString();
-            // A status of "0" is the only value treated as success; any other value shows the
-            // returned message and keeps the dialog open.
+            // A status of "0" is the only value treated as success; only then is the sale status
+            // written back with the returned server id. Any other value shows the returned message
+            // and keeps the dialog open.
             if (data["status"].ToString() == "0")
             {
+                var serverId = data["serverId"].ToString();
+                await MemberBusiness.Instance.UpdateOrderSaleStatusForGiftCard(tradeNo, serverId, changeAmount);
                 var operNumberStr = data["tradeNo"];
                 var msgLog = $"门店:{BusinessConsts.StoreName},[{BusinessConsts.WorkerName}]执行了[购买礼品卡]操作,礼品卡号为[{GiftCard.CardNo}]";
                 WriteBizLog(LogAction.Add, ModuleKeyCode.XXSCM179, msgLog);
