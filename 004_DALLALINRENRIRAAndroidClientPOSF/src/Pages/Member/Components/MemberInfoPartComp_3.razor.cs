@@ -170,7 +170,7 @@ public class MemberInfoPartComp_3 : BaseComponent
     {
         if (Card != null)
         {
-            return MemberBusiness.Instance.GetMemberCardNoShow(Card.CardFaceNo, Card.CardNo, Member.Mobile);
+            return MemberBusiness.Instance.GetMemberCardNoShow(Card.CardFaceNo, Card.CardNo, Member?.Mobile);
         }
         else
         {

@@ -120,7 +120,7 @@ public class MemberInfoPartComp_4 : ComponentBase
     {
         if (Card != null)
         {
-            return MemberBusiness.Instance.GetMemberCardNoShow(Card.CardFaceNo, Card.CardNo, Member.Mobile);
+            return MemberBusiness.Instance.GetMemberCardNoShow(Card.CardFaceNo, Card.CardNo, Member?.Mobile);
         }
         else
         {
