@@ -79,7 +79,7 @@ public partial class ReportDepositTakeHistory : BaseComponent
         {
             Text = t.Name,
             Value = t.No
-        })?.ToList();
+        })?.ToList() ?? new List<SelectedItem>();
         workers.Insert(0, new SelectedItem { Text = "全部员工", Value = "" });
 
         await base.OnInitializedAsync();
