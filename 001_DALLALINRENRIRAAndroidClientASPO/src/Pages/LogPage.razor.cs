@@ -37,6 +37,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
             await Invoke(() => {
                 return Task.Run(() =>
                 {
+                    var fileDatas = new List<FileData>();
                     foreach (var fileInfo in new InitBusiness().GetLogFiles())
                     {
                         fileDatas.Add(new FileData
@@ -56,9 +57,9 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
                             await ReadFile(file);
                         };
                     }
-                    // The list is sorted after building and reassigned, so the table sees the list
-                    // already ordered by last write time, newest first.
-                    fileDatas = fileDatas.OrderByDescending(t => t.LastTime).ToList();
+                    // The list is sorted after building and only then assigned, so the table sees
+                    // the whole list, already ordered by last write time, newest first.
+                    this.fileDatas = fileDatas.OrderByDescending(t => t.LastTime).ToList();
                 });
             });
             await base.OnInitializedAsync();
