@@ -165,7 +165,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     if (dbProduct == null) continue;
                     // 搜索条码匹配，则不需要其他条件
                     if (!string.IsNullOrWhiteSpace(searchText) && !dbProduct.AllCode.Contains(searchText) &&
-                        !dbProduct.Name.Contains(searchText) && !dbProduct.SubNo.Contains(searchText)) continue;
+                        !dbProduct.Name.Contains(searchText) && (string.IsNullOrEmpty(dbProduct.SubNo) || !dbProduct.SubNo.Contains(searchText))) continue;
 
                     // 根据规格id取得规格
                     var dbProductSpec = dbProduct.SpecList.FirstOrDefault(x => x.Id == gift.SpecId);
