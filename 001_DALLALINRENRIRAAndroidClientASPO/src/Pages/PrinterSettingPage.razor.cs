@@ -217,7 +217,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
             {
                 //加载蓝牙打印机
                 paths = await BluetoothPrinter.GetAllBluetoothPrinters();
-                bluetoothDeviceList = paths.Select(t => new SelectedItem() { Text = t, Value = t });
+                bluetoothDeviceList = paths?.Select(t => new SelectedItem() { Text = t, Value = t });
             }
 
             // Only the first cached printer is edited here. When none exists, GetPrinter creates a

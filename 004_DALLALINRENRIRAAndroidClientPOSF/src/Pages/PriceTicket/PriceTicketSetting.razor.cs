@@ -340,7 +340,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.PriceTicket
             if (bluetoothStatus.HasValue && bluetoothStatus.Value)
             {
                 devicesString =await  BluetoothPrinter.GetAllBluetoothPrinters();
-                bluetoothDeviceList = devicesString.Select(t => new SelectedItem { Text = t, Value = t });
+                bluetoothDeviceList = devicesString?.Select(t => new SelectedItem { Text = t, Value = t });
             }
 #endif
             await base.OnInitializedAsync();

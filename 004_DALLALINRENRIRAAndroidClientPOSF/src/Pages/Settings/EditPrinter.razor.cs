@@ -168,7 +168,7 @@ public partial class EditPrinter : BasePage
             // Reuses serialDevices only as a holder for the Bluetooth names. The serial list was
             // already projected from it above.
             serialDevices = await BluetoothPrinter.GetAllBluetoothPrinters();
-            bluetoothDeviceList = serialDevices.Select(t => new SelectedItem()
+            bluetoothDeviceList = serialDevices?.Select(t => new SelectedItem()
             {
                 Text = t,
                 Value = t
