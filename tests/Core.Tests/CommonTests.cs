@@ -42,6 +42,15 @@ public class CommonTests
     }
 
     [Fact]
+    public void YTScale_ReadStartedMidFrame_FindsTheNextFrame()
+    {
+        byte[] frame = [0x55, 0xAA, 0x01, 0x02, 0x03, 0x04, 0x05, 0x06, 0x07, 0x08];
+        var stream = new System.IO.MemoryStream([0x06, 0x07, 0x08, .. frame, .. frame]);
+
+        Assert.Equal(frame, SteelyardReadUtil.YTReader(stream));
+    }
+
+    [Fact]
     public void ThisWeek_RunsMondayToSunday_AlsoOnASunday()
     {
         var sunday = new DateTime(2026, 12, 13);
