@@ -83,6 +83,21 @@ public class BusinessTests
     }
 
     [Fact]
+    public async Task A_member_taken_off_a_sale_leaves_no_member_on_the_order()
+    {
+        await Ready;
+        var member = new Member { Id = "M1", Name = "李四", Mobile = "13800000000", DefaultCard = new MemberCard { CardNo = "C1" } };
+        var order = OrderBusiness.Instance.NewOrderObject(member);
+        OrderBusiness.Calculate(order);
+        Assert.Equal((1, "李四"), (order.IsMember, order.MemberName));
+
+        order.Member = null;
+        OrderBusiness.Calculate(order);
+
+        Assert.Equal((0, null, null, null), (order.IsMember, order.MemberName, order.MemberNo, order.MemberId));
+    }
+
+    [Fact]
     public async Task The_job_loop_runs_the_normal_job_that_applies_plus_prices()
     {
         await Ready;
