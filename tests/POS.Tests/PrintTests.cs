@@ -5,6 +5,7 @@ using System.Text.RegularExpressions;
 using BootstrapBlazor.Components;
 using DALLALIN.RENRIRA.Android.Business;
 using DALLALIN.RENRIRA.Android.Business.PrintEngine;
+using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;
 
 namespace POS.Tests;
@@ -162,6 +163,32 @@ public class PrintTests(PosApp app)
     }
 
     [Fact]
+    public async Task Two_specs_of_one_product_are_two_rows_of_the_price_tag_selection()
+    {
+        await app.FirstRun;
+        using var s = app.Open();
+        Go(s, "priceticket-index");
+        try
+        {
+            s.Click("生鲜");
+            foreach (var spec in new[] { "默认", "精品" })
+            {
+                s.Click(() => s.Main.FindAll(".product-item").FirstOrDefault(x => x.TextContent.Contains("香蕉")));
+                s.Until(() => s.Main.Markup.Contains("选择规格：香蕉") && s.Main.FindAll(".specs-items").Count == 2);
+                s.Click(() => s.Main.FindAll(".specs-items").First(x => x.TextContent.Contains(spec)));
+                s.Until(() => s.Main.FindAll(".modal-dialog").Count == 0);
+            }
+            s.Until(() => s.Main.FindAll("tr.cart-item").Count(r => r.TextContent.Contains("香蕉")) == 2);
+        }
+        finally
+        {
+            s.Nav.NavigateTo("index");
+            s.Until(() => s.Main.FindAll(".shortcut-item").Count > 0);
+            TicketForPricePrintItem.SelectedProductCache.RemoveAll(p => p.Name == "香蕉");
+        }
+    }
+
+    [Fact]
     public async Task I2_I3_I4_tag_products_are_imported_from_adjustment_receipt_and_price_label_tickets()
     {
         await app.FirstRun;
@@ -254,6 +281,26 @@ public class PrintTests(PosApp app)
         // PLU (秤内码 0005), item code 0000005, the promotion price 11.52 in cents, weighed, no shelf life,
         // barcode flag 22 (the server's STEELYARD settings)
         Assert.Contains("!0V0005A0000005001152" + "0" + "000000" + "000" + "22", scale.Text);
+    }
+
+    [Fact] // K9: the scale's products hidden by a search on its page stay with the scale when it is saved
+    public async Task K9_a_barcode_scale_saved_during_a_search_keeps_the_products_the_search_hid()
+    {
+        await app.FirstRun;
+        var scale = new BarcodeScaleItem { Name = "搜索秤", IpAddress = "127.0.0.1", Port = "4001", BrandName = BarCodeScaleBrandEnum.MT.ToString() };
+        await BarcodeScaleBusiness.Instance.Save(scale, ProductBusiness.Instance.GetPosCanSaleProduct().Where(p => p.WeightFlag == 1).Select(p => new BarcodeScaleItemProduct
+        {
+            Id = SnowFlakeUtil.GetIdStr(), ProductId = p.Id, SpecId = p.SpecId, Name = p.Name, BarCode = p.BarCode, SteelyardCode = p.SteelyardCode
+        }).ToList());
+        using var s = app.Open();
+        Go(s, "setting-barcodescale-detail/" + scale.Id);
+        s.Until(() => s.Main.Markup.Contains("香蕉") && s.Main.Markup.Contains("红富士苹果"));
+        Retry(s, () => s.Type(() => s.Main.Find("input[placeholder='条码、自编码、名称、助记码']"), "香蕉"));
+        Press(s, "搜索");
+        s.Until(() => !s.Main.Markup.Contains("红富士苹果"));
+        Press(s, "保存");
+        s.Until(() => s.Main.Markup.Contains("保存成功"));
+        Assert.Equal(["红富士苹果", "香蕉"], (await BarcodeScaleBusiness.Instance.ListItems(scale)).Select(i => i.Name).Order());
     }
 
     [Fact]
