@@ -69,6 +69,15 @@ public class ReportTests(PosApp app)
         s.Nav.NavigateTo("index");
     }
 
+    [Fact]
+    public async Task H3_the_product_sale_report_filtered_on_sales_lists_a_sale_without_promotion()
+    {
+        await app.FirstRun;
+        var sale = await CashSale(("薯片70g", 2));
+        var param = new QueryProductSaleParam { startTime = DateTime.Today, endTime = DateTime.Today.AddDays(1), saleType = "销售", promotionType = PromotionType.None, tradeNo = sale.TradeNo };
+        Assert.Equal(1, (await ReportBusiness.Instance.QueryProductSale(param, 1, 30)).Item1.Rows.Count);
+    }
+
     /// <summary>Logs in again after a shift over sent the app to the login page.</summary>
     static void LogIn(Screen s) => s.LogIn("1001", "123456");
 
