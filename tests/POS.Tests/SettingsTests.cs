@@ -311,6 +311,18 @@ public class SettingsTests(PosApp app)
         s.Until(() => s.Main.FindAll("tr").Any(r => r.TextContent.Contains("可乐330ml") && r.TextContent.Contains("6901234567890") && r.TextContent.Contains("清泉饮品公司")));
     }
 
+    [Fact] // J6: the seed worker has no right to see member prices, so the archive leaves the cola's 3.15 out
+    public async Task J6_the_store_product_archive_hides_the_member_price_from_a_worker_without_the_right()
+    {
+        await app.FirstRun;
+        using var s = app.Open();
+        Go(s, "storeProducts");
+        s.Until(() => s.Main.FindAll("tr").Any(r => r.TextContent.Contains("可乐330ml")));
+        var cells = s.Main.FindAll("tr").First(r => r.TextContent.Contains("可乐330ml")).QuerySelectorAll("td").Select(c => c.TextContent.Trim()).ToList();
+        Assert.Contains(cells, c => c.StartsWith("3.5"));
+        Assert.DoesNotContain(cells, c => c.StartsWith("3.15"));
+    }
+
     [Fact]
     public async Task A3_a_full_download_brings_back_a_product_lost_locally_and_an_incremental_one_runs()
     {
