@@ -208,7 +208,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
         }
 
         /// <summary>
-        /// 商品标签（Index.13 工具栏“标 签”）：选中行的商品按本行售价加入条码价签的已选商品（再打1张），打开标签打印页
+        /// 商品标签（Index.ToolBar 工具栏“标 签”）：选中行的商品按本行售价加入条码价签的已选商品（再打1张），打开标签打印页
         /// </summary>
         private Task OpenProductLabel(OrderItem item)
         {
