@@ -1255,8 +1255,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                 {
                     isSuccess = false;
                 }
-                var saveResult = await OrderBusiness.Instance.SaveRefundOrderObject(orgOrderObject, returnOrderObject);
-                if (!saveResult)
+                var saveFailed = await OrderBusiness.Instance.SaveRefundOrderObject(orgOrderObject, returnOrderObject);
+                if (!saveFailed)
                 {
                     #region --打印销售单--
 
