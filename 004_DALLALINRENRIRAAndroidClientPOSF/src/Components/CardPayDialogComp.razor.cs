@@ -581,7 +581,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components
             this.CheckOnline();
 
             ThrowMsgExIF(this.Card == null, "会员卡不能为空");
-            ThrowMsgExIF(this.Card.Status != 1, "会员卡状态非法");
+            ThrowMsgExIF(this.Card.Status != (int)MemberCardStatusEnum.正常, "会员卡状态非法");
             ThrowMsgExIF(this.Card.IsStoredValue == 0, "当前卡类型没有开启储值功能，不允许小额充值");
             ThrowMsgExIF(this.SmallRecharge == null, "小额充值方案不能为空，请选择方案");
             ThrowMsgExIF(this.RechargePayAmount < this.SmallRecharge.RechargeAmount, "实收金额不能小于充值金额");

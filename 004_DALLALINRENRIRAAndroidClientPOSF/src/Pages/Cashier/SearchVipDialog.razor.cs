@@ -324,7 +324,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 
                         if (member.CardList != null && member.CardList.Count > 0)
                         {
-                            var cards = member.CardList.FindAll(x => x.Status == 1);
+                            var cards = member.CardList.FindAll(x => x.Status == (int)MemberCardStatusEnum.正常);
                             switch (cards.Count)
                             {
                                 case 0:

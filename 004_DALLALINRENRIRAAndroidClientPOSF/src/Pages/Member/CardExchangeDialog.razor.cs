@@ -38,7 +38,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
 
                 ThrowMsgExIF(Member == null, "会员不能为空");
                 ThrowMsgExIF(Card == null, "会员卡不能为空");
-                ThrowMsgExIF(Card.Status != 1, "会员卡态态非法");
+                ThrowMsgExIF(Card.Status != (int)MemberCardStatusEnum.正常, "会员卡态态非法");
                 ThrowMsgExIF(newCardNo.IsNullOrEmpty(), "请输入新卡号");
 
                 string desPw;

@@ -125,13 +125,13 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
             switch (sign)
             {
                 case "6":
-                    ThrowMsgExIF(Card.Status != 1 && Card.Status != 4, "会员卡状态非法,当前状态为" + Card.StatusDesc);
+                    ThrowMsgExIF(Card.Status != (int)MemberCardStatusEnum.正常 && Card.Status != (int)MemberCardStatusEnum.冻结, "会员卡状态非法,当前状态为" + Card.StatusDesc);
                     break;
                 case "4":
-                    ThrowMsgExIF(Card.Status != 1 && Card.Status != 3, "会员卡状态非法,当前状态为" + Card.StatusDesc);
+                    ThrowMsgExIF(Card.Status != (int)MemberCardStatusEnum.正常 && Card.Status != (int)MemberCardStatusEnum.挂失, "会员卡状态非法,当前状态为" + Card.StatusDesc);
                     break;
                 default:
-                    ThrowMsgExIF(Card.Status != 1, "会员卡状态非法,当前状态为" + Card.StatusDesc);
+                    ThrowMsgExIF(Card.Status != (int)MemberCardStatusEnum.正常, "会员卡状态非法,当前状态为" + Card.StatusDesc);
                     break;
             }
         }

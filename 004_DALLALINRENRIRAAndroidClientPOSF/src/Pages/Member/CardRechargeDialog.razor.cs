@@ -463,7 +463,7 @@ public class CardRechargeDialog : BaseDialog<DialogResult>
         ThrowMsgExIF(this.Member == null, "会员不能为空");
         ThrowMsgExIF(Card == null, "会员卡不能为空");
         // Only card status 1 may be recharged.
-        ThrowMsgExIF(Card.Status != 1, "会员卡态态非法");
+        ThrowMsgExIF(Card.Status != (int)MemberCardStatusEnum.正常, "会员卡态态非法");
         ThrowMsgExIF(rechargeAmount <= 0, "充值金额必须大于0");
         ThrowMsgExIF(giftAmount < 0, "赠送金额非法");
         ThrowMsgExIF(payMode == null, "请选择支付方式");

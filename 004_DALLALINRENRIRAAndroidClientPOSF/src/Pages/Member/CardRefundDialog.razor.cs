@@ -219,7 +219,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
                 ThrowMsgExIF(Card == null, "会员卡不能为空");
                 // Only status 1 may be refunded. This runs after the null check on Card, so the
                 // order matters.
-                ThrowMsgExIF(Card.Status != 1, "会员卡态态非法");
+                ThrowMsgExIF(Card.Status != (int)MemberCardStatusEnum.正常, "会员卡态态非法");
                 if (await AlertDialog.ShowConfirm("确认要执行退卡操作吗？", "操作提示", true, true) == DialogResult.Yes)
                 {
                     var refund = await MemberBusiness.Instance.CardRefund(Member, Card, password);

@@ -102,7 +102,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
 
                 // A null Card passes this check; only a card that is present and whose Status is
                 // not 1 blocks the consumption.
-                ThrowMsgExIF(null != Card && Card.Status != 1, "会员卡状态非法");
+                ThrowMsgExIF(null != Card && Card.Status != (int)MemberCardStatusEnum.正常, "会员卡状态非法");
 
                 // Only rows with a positive quantity are sent; rows left at 0 are skipped, so an
                 // all-zero table fails the check below instead of calling the server.

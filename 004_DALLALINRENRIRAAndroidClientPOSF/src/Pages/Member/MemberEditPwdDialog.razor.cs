@@ -86,7 +86,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
                 ThrowMsgExIF(Member == null, "会员不能为空");
                 // A missing card is allowed. Only a card that is present with a status other than
                 // 1 is rejected.
-                ThrowMsgExIF(Card != null && Card.Status != 1, "会员卡状态非法");
+                ThrowMsgExIF(Card != null && Card.Status != (int)MemberCardStatusEnum.正常, "会员卡状态非法");
 
                 ThrowMsgExIF(NewPwd.IsNullOrEmpty(), "新密码不能为空");
                 ThrowMsgExIF(ReNewPwd.IsNullOrEmpty(), "确认密码不能为空");

@@ -439,7 +439,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
             ThrowMsgExIF(Member == null, "会员不能为空");
             ThrowMsgExIF(Card == null, "会员卡不能为空");
             // Only a card whose Status is 1 may be corrected.
-            ThrowMsgExIF(Card.Status != 1, "会员卡态态非法");
+            ThrowMsgExIF(Card.Status != (int)MemberCardStatusEnum.正常, "会员卡态态非法");
             ThrowMsgExIF(SelectRechargeOrder == null, "请选择一项充值单");
             ThrowMsgExIF(PayMode == null, "请选择支付方式");
             ThrowMsgExIF(Amount < decimal.Zero, "实收金额不能是负");

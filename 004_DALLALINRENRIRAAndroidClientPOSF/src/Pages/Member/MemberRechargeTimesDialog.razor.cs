@@ -255,7 +255,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
             CheckOnline();
             ThrowMsgExIF(Member == null, "会员不能为空");
             // A missing card is accepted. Only a card that is present must have status 1.
-            ThrowMsgExIF(Card != null && Card.Status != 1, "会员卡状态非法");
+            ThrowMsgExIF(Card != null && Card.Status != (int)MemberCardStatusEnum.正常, "会员卡状态非法");
             ThrowMsgExIF(TimesCountProject == null, "请选择充值项目");
             ThrowMsgExIF(RechargeTimes <= 0, "充值次数必需大于0");
             ThrowMsgExIF(GiftTimes < 0, "赠送次数不能为负");

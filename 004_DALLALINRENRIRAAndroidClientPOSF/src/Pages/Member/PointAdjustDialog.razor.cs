@@ -120,7 +120,7 @@ public partial class PointAdjustDialog
             CheckTrainingMode();
 
             ThrowMsgExIF(Member == null, "会员不能为空");
-            ThrowMsgExIF(Card != null && Card.Status != 1, "会员卡态态非法");
+            ThrowMsgExIF(Card != null && Card.Status != (int)MemberCardStatusEnum.正常, "会员卡态态非法");
             // A null amount also counts as zero here.
             ThrowMsgExIF(adjustPoint.GetValueOrDefault() <= 0, "调整积分必须大于0");
 

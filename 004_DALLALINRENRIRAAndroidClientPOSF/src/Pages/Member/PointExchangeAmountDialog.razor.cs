@@ -176,7 +176,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
                     CheckTrainingMode();
                     ThrowMsgExIF(Member == null, "会员不能为空");
                     ThrowMsgExIF(Card == null, "无会员卡不能进行操作");
-                    ThrowMsgExIF(Card.Status != 1, "会员卡态态非法");
+                    ThrowMsgExIF(Card.Status != (int)MemberCardStatusEnum.正常, "会员卡态态非法");
 
                     ThrowMsgExIF(pointSetValue == 0||moneySetValue==0, $"兑换比率不能为0");
                     ThrowMsgExIF(exchangePoint <= 0 || exchangeMoney <= 0, $"兑换积分或兑换金额不能为0");
