@@ -2596,7 +2596,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
             // Member and plus-price promotions are removed from every row, and the rows are
             // recalculated at normal pricing.
             orderObject.Member = null;
-            orderObject.IsMember = 0;
+            orderObject.IsMember = (int)YesOrNoEnum.N;
             await RefreshMemberInfo();
             foreach (var item in orderObject.Items.ToList())
             {

@@ -476,7 +476,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             // The member is cleared before the refresh so the display and the power-off file show
             // no member.
             orderObject.Member = null;
-            orderObject.IsMember = 0;
+            orderObject.IsMember = (int)YesOrNoEnum.N;
             await RefreshMemberInfo();
             foreach (var orderItem in orderObject.Items)
             {

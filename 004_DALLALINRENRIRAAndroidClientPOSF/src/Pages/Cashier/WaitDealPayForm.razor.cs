@@ -389,7 +389,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 {
                     order.MemberId = payResponse.MemberId;
                     order.CardFaceNo = payResponse.CardFaceNo;
-                    order.IsMember = 1;
+                    order.IsMember = (int)YesOrNoEnum.Y;
                     order.MemberMobileNo = payResponse.Mobile;
                     order.MemberName = payResponse.Name;
                     order.MemberNo = payResponse.CardNo;
@@ -452,7 +452,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     if (string.IsNullOrEmpty(orderObject.MemberId))
                     {
                         order.MemberId = changePayResponse.MemberId;
-                        order.IsMember = 1;
+                        order.IsMember = (int)YesOrNoEnum.Y;
                         order.MemberMobileNo = changePayResponse.Mobile;
                         order.MemberName = changePayResponse.Name;
                         order.MemberNo = changePayResponse.CardNo;
@@ -558,7 +558,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         {
                             order.MemberId = pointPayResponse.MemberId;
                             order.CardFaceNo = pointPayResponse.CardFaceNo;
-                            order.IsMember = 1;
+                            order.IsMember = (int)YesOrNoEnum.Y;
                             order.MemberMobileNo = pointPayResponse.Mobile;
                             order.MemberName = pointPayResponse.Name;
                             order.MemberNo = pointPayResponse.CardNo;

@@ -321,7 +321,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                 AddTotalRow(builder, 179, "优惠金额:", currentSelected.DiscountAmount);
                 // Change stored to the member account is listed only for member orders, where
                 // IsMember is 1.
-                if (currentSelected.IsMember == 1)
+                if (currentSelected.IsMember == (int)YesOrNoEnum.Y)
                 {
                     AddTotalRow(builder, 185, "存入零钱:", currentSelected.SmallChangeAmount);
                 }
