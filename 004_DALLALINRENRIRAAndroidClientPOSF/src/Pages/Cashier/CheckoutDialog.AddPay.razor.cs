@@ -693,7 +693,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 orderPay.PlatformDiscount = 0.00M;
                 orderPay.PlatformPaid = 0.00M;
                 orderPay.PayNo = null;
-                orderPay.Status = 1; //付款状态
+                orderPay.Status = (int)VoucherPayStatus.Success; //付款状态
                 if (orderPay.No == "06")
                 {
                     orderPay.StatusDesc = "手工抹零";

@@ -295,7 +295,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 
                                 // Pays with Status 0 still need handling in the redemption dialog
                                 // before the order can settle.
-                                var payList = orderObject.Pays.FindAll(x => x.Status == 0).ToList();
+                                var payList = orderObject.Pays.FindAll(x => x.Status == (int)VoucherPayStatus.Unpaid).ToList();
 
 
                                 //如果有卡券优惠转会员储值就需要刷储值核销扣减券码

@@ -204,7 +204,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         PlatformDiscount = 0.00m,
                         PlatformPaid = 0.00m,
                         PayNo = null,
-                        Status = 1,
+                        Status = (int)VoucherPayStatus.Success,
                         PayTime = DateTimeUtil.GetNowFormat(),
                         IncomeFlag = payMode.IncomeFlag,
                         PointFlag = payMode.PointFlag,
@@ -216,7 +216,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     };
                     if (coupon.Item2 != null)
                     {
-                        pay.Status = 0;
+                        pay.Status = (int)VoucherPayStatus.Unpaid;
                         pay.Coupon = coupon.Item2;
                         pay.CouponId = coupon.Item2.CouponId;
                         pay.CouponName = coupon.Item2.CouponName;

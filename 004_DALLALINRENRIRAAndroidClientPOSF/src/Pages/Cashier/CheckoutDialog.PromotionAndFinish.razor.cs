@@ -283,7 +283,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             orderPay.PlatformDiscount = 0;
             orderPay.PlatformPaid = 0;
             orderPay.PayNo = null;
-            orderPay.Status = 1;
+            orderPay.Status = (int)VoucherPayStatus.Success;
             orderPay.PayTime = DateTimeUtil.GetNowFormat();
             orderPay.IncomeFlag = payMode.IncomeFlag;
             orderPay.PointFlag = payMode.PointFlag;

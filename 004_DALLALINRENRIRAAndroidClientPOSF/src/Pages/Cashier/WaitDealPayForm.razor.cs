@@ -122,7 +122,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
 
                 // Only pays still at Status 0 are processed, so pays already marked successful in
                 // an earlier attempt are not charged again.
-                var waitDealPays = orderObject.Pays.FindAll(x => x.Status == 0).ToList();
+                var waitDealPays = orderObject.Pays.FindAll(x => x.Status == (int)VoucherPayStatus.Unpaid).ToList();
                 // only the order's coupon was waiting: it is charged off above, so the order closes
                 if (waitDealPays.Count == 0 && hasCoupon)
                 {
@@ -154,7 +154,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                             case "07"://电子券核销
                                 // The list holds only Status 0 pays, so this branch runs the
                                 // coupon check whenever a "07" pay reaches it.
-                                if (payItem.Status == 0)
+                                if (payItem.Status == (int)VoucherPayStatus.Unpaid)
                                 {
                                     payRet = await VerificationCoupone(orderObject, payItem);
                                 }
@@ -371,7 +371,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 pay.CardPrePoint = DecimalUtils.Fen2Yuan(payResponse.PrePoint);
                 pay.CardAftPoint = DecimalUtils.Fen2Yuan(payResponse.AftPoint);
                 pay.VoucherNo = payResponse.VoucherNo;
-                pay.Status = 1;
+                pay.Status = (int)VoucherPayStatus.Success;
                 pay.AccountName = payResponse.Name;
                 pay.CardFaceNo = payResponse.CardFaceNo;
                 pay.CardPreAmount = DecimalUtils.Fen2Yuan(payResponse.PreAmount);
