@@ -512,7 +512,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         continue;
                     }
                     var exists = orderObject.Pays.Exists(x => x.No == "07" && x.CouponNo == coupon.CouponNo);
-                    if (!exists && coupon.DiscountType == 1)
+                    if (!exists && coupon.DiscountType == (int)DiscountTypeEnum.AMOUNT)
                     {
                         // Checked again against any pay line with this coupon number, whatever its
                         // pay mode, so one coupon never backs two lines.

@@ -733,7 +733,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 // DiscountType 1 shows DiscountValue as a currency amount. Any other type is shown
                 // as a rate: DiscountValue divided by ten with "折" appended, so 85 is shown as
                 // "8.5折".
-                if (elecCoupon.DiscountType == 1)
+                if (elecCoupon.DiscountType == (int)DiscountTypeEnum.AMOUNT)
                 {
                     decimal num = DecimalUtils.ToRound(elecCoupon.DiscountValue);
                     valueStr = "￥" + num.ToString();

@@ -59,7 +59,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 }
                 // DiscountType 1 shows a currency amount; any other type is shown as a rate,
                 // dividing DiscountValue by 10, so 85 displays as 8.5折.
-                if (item.DiscountType == 1)
+                if (item.DiscountType == (int)DiscountTypeEnum.AMOUNT)
                 {
                     amountText = "￥" + DecimalUtils.ToRound(item.DiscountValue).ToString();
                 }

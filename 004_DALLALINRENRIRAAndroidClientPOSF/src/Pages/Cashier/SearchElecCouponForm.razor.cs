@@ -224,7 +224,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         string couponMoneyStr = "";
                         // DiscountType 1 is shown as a money value; other types show DiscountValue
                         // divided by 10 as a discount rate, e.g. 85 shows as 8.5.
-                        if (couponList[0].DiscountType == 1)
+                        if (couponList[0].DiscountType == (int)DiscountTypeEnum.AMOUNT)
                         {
                             couponMoneyStr = string.Format("￥{0}", DecimalUtils.ToRound(couponList[0].DiscountValue));
                         }
@@ -240,7 +240,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                             // A money coupon larger than what is left is capped: amount is passed
                             // instead of the face value, e.g. 30 left with a 50 coupon sends 30,
                             // after a second confirmation.
-                            if (couponList[0].DiscountType == 1 && amount < couponList[0].DiscountValue)
+                            if (couponList[0].DiscountType == (int)DiscountTypeEnum.AMOUNT && amount < couponList[0].DiscountValue)
                             {
                                 //如果优惠券面值超过剩余待支付金额
                                 if (await AlertDialog.ShowConfirm("该优惠券面值已超出剩余金额，是否确认使用？", "操作提示", true, true) == DialogResult.Yes)

@@ -1005,7 +1005,7 @@ public class CardRechargeDialog : BaseDialog<DialogResult>
                 builder.OpenElement(12, "td");
                 // DiscountType 1 is shown as a currency amount; any other type is shown as a
                 // discount rate, where a value of 85 displays as 8.5折.
-                if (coupon.DiscountType == 1)
+                if (coupon.DiscountType == (int)DiscountTypeEnum.AMOUNT)
                 {
                     builder.OpenElement(13, "div");
                     builder.AddAttribute(14, "class", "text-success");
