@@ -1042,7 +1042,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.PriceTicket
         {
             // Member-only promotions never give a shelf price, because the label is not tied to a
             // member.
-            if (ticket.OnlyMemberFlag == 1)
+            if (ticket.OnlyMemberFlag == (int)OnlyMemberFlagEnum.Need)
             {
                 //会员促销不处理
                 return false;

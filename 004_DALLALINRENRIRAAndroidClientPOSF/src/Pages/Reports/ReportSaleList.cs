@@ -530,7 +530,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
                     AddCell(builder, 357, order.FinishDate);
                     // An UploadStatus of 0 shows as not uploaded. Any other value shows as
                     // uploaded.
-                    AddCell(builder, 361, order.UploadStatus == 0 ? "未上传" : "已上传");
+                    AddCell(builder, 361, order.UploadStatus == (int)UploadStatusEnum.WAIT ? "未上传" : "已上传");
                     builder.CloseElement();
                 }
             }
