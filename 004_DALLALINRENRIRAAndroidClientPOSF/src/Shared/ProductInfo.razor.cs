@@ -128,7 +128,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Shared
                 {
                     // For weighed items with WeightFlag and WeightWay both 1, the shown price is
                     // halved when the flag is on. For example 12.00 becomes 6.00.
-                    if (config.Item3 && product.WeightFlag == 1 && product.WeightWay == 1)
+                    if (config.Item3 && product.WeightFlag == 1 && product.WeightWay == ProductWeightWay.Steelyard)
                         salePrice = (salePrice / 2).ToRound();
 
                     if (mallFlag)

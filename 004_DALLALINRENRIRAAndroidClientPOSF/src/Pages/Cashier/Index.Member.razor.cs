@@ -678,7 +678,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             {
                 // An automatically weighed item takes its new quantity from a stable, positive
                 // scale reading instead of the dialog.
-                if (orderItem.WeightFlag == 1 && orderItem.WeightWay == 1)
+                if (orderItem.WeightFlag == 1 && orderItem.WeightWay == ProductWeightWay.Steelyard)
                 {
                     decimal weight = WeightUtils.Instance.Weight;
                     //如果是自动取重的计重商品

@@ -259,7 +259,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         }
 
                         //称品名改价的商品项，不允许使用套改单
-                        if (continueAction && (selectedOrderItem!.WeightFlag == 1 && selectedOrderItem.WeightWay != 1))
+                        if (continueAction && (selectedOrderItem!.WeightFlag == 1 && selectedOrderItem.WeightWay != ProductWeightWay.Steelyard))
                         {
                             continueAction = false;
                             result = "非记重称重商品不能使用凑整";
@@ -426,7 +426,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         if (continueAction)
                         {
                             //连续称重 并且选中项重量与手动删除的重量不一致时 给出提醒
-                            if (selectedOrderItem.WeightFlag == 1 && selectedOrderItem.WeightWay == 1 && WeightUtils.Instance.Weight != 0 && orderBusiness.WeightContinueSwitch())
+                            if (selectedOrderItem.WeightFlag == 1 && selectedOrderItem.WeightWay == ProductWeightWay.Steelyard && WeightUtils.Instance.Weight != 0 && orderBusiness.WeightContinueSwitch())
                             {
                                 var r = await AlertDialog.ShowConfirm("是否已拿下对应的商品", "操作提示", true);
                                 if (r == DialogResult.Yes)

@@ -156,7 +156,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 // Automatic weight rounding only applies to a selected scale-weighed row that is
                 // not sold by amount, has no gift quantity, is not a split row, is not in
                 // continuous weighing and has the line setting switched on.
-                if (selectedOrderItem != null && selectedOrderItem.WeightFlag == 1 && selectedOrderItem.WeightWay == 1 &&
+                if (selectedOrderItem != null && selectedOrderItem.WeightFlag == 1 && selectedOrderItem.WeightWay == ProductWeightWay.Steelyard &&
                     selectedOrderItem.RowType != OrderRowType.普通 && selectedOrderItem.GiftQuantity == 0 &&
                     !selectedOrderItem.SplitFlag && !orderBusiness.WeightContinueSwitch() &&
                     BusinessDataCache.Cache.GetLineSalesSetting("weight_round_open_auto") == "1")

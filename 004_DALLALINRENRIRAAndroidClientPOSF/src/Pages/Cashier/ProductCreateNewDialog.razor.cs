@@ -243,11 +243,11 @@ public class ProductCreateNewDialog : BaseDialog<ProductExt>
                     this.supplierId = product.SupplierId;
                     this.productArea = product.ProductArea;
                     // WeightWay 1 maps to 计重 and 2 to 计数. Any other value maps to 普通.
-                    if (product.WeightWay == 1)
+                    if (product.WeightWay == ProductWeightWay.Steelyard)
                     {
                         this.weightWay = "计重";
                     }
-                    else if (product.WeightWay == 2)
+                    else if (product.WeightWay == ProductWeightWay.CountWeight)
                     {
                         this.weightWay = "计数";
                     }
