@@ -626,7 +626,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         {
                             // Stock mode keeps items flagged for stock plus types 2 and 8, and
                             // skips the weight filter and sorting.
-                            prods = prods.FindAll(x => x.StockFlag == 1 || x.Type == 2 || x.Type == 8);
+                            prods = prods.FindAll(x => x.StockFlag == 1 || x.Type == (int)ProductType.Composite || x.Type == (int)ProductType.Assembly);
                         }
                     }
                     else

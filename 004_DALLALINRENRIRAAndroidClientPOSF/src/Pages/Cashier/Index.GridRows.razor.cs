@@ -191,7 +191,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             string allowStockMessage = $"【{master.DisplayName}】";
             // Product types 2 and 8 always go through the stock check, whatever the item's own
             // stock flag says.
-            if (master.ProductType == 2 || master.ProductType == 8)
+            if (master.ProductType == (int)ProductType.Composite || master.ProductType == (int)ProductType.Assembly)
             {
                 isContinue = true;
                 ProductExt product = ProductBusiness.Instance.GetPosCanSaleProduct().Find(c => c.Id == master.ProductId);

@@ -47,7 +47,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                     if(productList != null)
                     {
                         // In stock mode, only stocked items or types 2 and 8 stay searchable.
-                        productList = productList.FindAll(x => x.StockFlag == 1 || x.Type == 2 || x.Type == 8);
+                        productList = productList.FindAll(x => x.StockFlag == 1 || x.Type == (int)ProductType.Composite || x.Type == (int)ProductType.Assembly);
                     }
                 }
                 else
