@@ -356,8 +356,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Components
             // The online pay number is PayNo plus the suffix padded to at least two digits. PayNo
             // "P001" with suffix 3 gives "P00103". A suffix of 100 or more is appended unpadded.
             this._payNoForOnline = this.PayNo + BusinessConsts.NextPayNoSuffix.ToString().PadLeft(2, '0');
-            var payResult = await OnLinePayBusiness.Instance.OnLinePay(BusType, BusNo, _payNoForOnline, AuthCode, PayAmount, PayMode);
-            return payResult;
+            return await OnLinePayBusiness.Instance.OnLinePay(BusType, BusNo, _payNoForOnline, AuthCode, PayAmount, PayMode);
         }
 
         /// <summary>
