@@ -311,7 +311,7 @@ public class OrderDiscountDialogForm : BaseDialog<DialogResult>
             decimal bargainprice = 0;
             if (a.Promotions is not null && a.Promotions.Any())
             {
-                var p = a.Promotions.FirstOrDefault(x => (int)x.PromotionType == (int)PromotionType.整单折扣);
+                var p = a.Promotions.FirstOrDefault(x => x.PromotionType == PromotionType.整单折扣);
                 if (p is not null)
                 {
                     bargainprice = OrderUtils.ToRound(p.BargainPrice, 2);
