@@ -275,12 +275,12 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 await AlertDialog.ShowErrorMessage($"改价金额必须大于0");
                 return false;
             }
-            var HasLack = BusinessDataCache.Cache.GetLineSalesSetting("notice_salePrice_lt_minPrice") ?? "0";
+            var noticeSetting = BusinessDataCache.Cache.GetLineSalesSetting("notice_salePrice_lt_minPrice") ?? "0";
             // In price mode the minimum-price check only applies when the
             // "notice_salePrice_lt_minPrice" line setting is "1". A missing setting counts as "0".
             if (value < orderItem.MinPrice)
             {
-                if (selectedType.Text == BargainSource.Price.ToString() && HasLack == "1")
+                if (selectedType.Text == BargainSource.Price.ToString() && noticeSetting == "1")
                 {
                     await AlertDialog.ShowErrorMessage($"售价金额不能小于商品最低售价<{orderItem.MinPrice}>");
                     return false;

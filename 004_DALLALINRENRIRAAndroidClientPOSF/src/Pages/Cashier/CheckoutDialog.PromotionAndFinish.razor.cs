@@ -404,8 +404,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                         // example, 12.35 outstanding gives "35", which is 0.35.
                                         // That amount is paid from small change only when the
                                         // member's balance covers it.
-                                        var smallChangeAmount2 = TryConvertUtil.ToDecimal(unReceivedAmountToArray[1], 0) / 100;
-                                        var result = smallChangeAmount >= smallChangeAmount2 ? smallChangeAmount2 : 0;
+                                        var fractionalAmount = TryConvertUtil.ToDecimal(unReceivedAmountToArray[1], 0) / 100;
+                                        var result = smallChangeAmount >= fractionalAmount ? fractionalAmount : 0;
                                         if (result > 0)
                                         {
                                             await AddPay(payMode, result.ToString());

@@ -705,31 +705,31 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             // nothing is drawn and no exception is thrown. The rest are reached through the "more
             // coupons" button.
             List<DALLALIN.RENRIRA.Android.Model.ElecCoupon> elecCouponList = elecCoupons;
-            IEnumerable<DALLALIN.RENRIRA.Android.Model.ElecCoupon> elecCoupons1;
+            IEnumerable<DALLALIN.RENRIRA.Android.Model.ElecCoupon> shownElecCoupons;
             if (elecCouponList == null)
             {
-                elecCoupons1 = Enumerable.Empty<DALLALIN.RENRIRA.Android.Model.ElecCoupon>();
+                shownElecCoupons = Enumerable.Empty<DALLALIN.RENRIRA.Android.Model.ElecCoupon>();
             }
             else
             {
-                elecCoupons1 = elecCouponList.Take<DALLALIN.RENRIRA.Android.Model.ElecCoupon>(2);
+                shownElecCoupons = elecCouponList.Take<DALLALIN.RENRIRA.Android.Model.ElecCoupon>(2);
             }
-            foreach (DALLALIN.RENRIRA.Android.Model.ElecCoupon elecCoupon in elecCoupons1)
+            foreach (DALLALIN.RENRIRA.Android.Model.ElecCoupon elecCoupon in shownElecCoupons)
             {
                 string valueStr = string.Empty;
                 string descStr = string.Empty;
-                string str1 = "";
+                string stateClass = "";
                 // A disabled coupon always gets "coupon-disable", whether or not it is selected.
                 // Selected takes effect only on enabled coupons.
                 if (elecCoupon.Enable)
                 {
                     if (elecCoupon.Selected)
-                        str1 = "coupon-select";
+                        stateClass = "coupon-select";
                     else
-                        str1 = "coupon-default";
+                        stateClass = "coupon-default";
                 }
                 else
-                    str1 = "coupon-disable";
+                    stateClass = "coupon-disable";
                 // DiscountType 1 shows DiscountValue as a currency amount. Any other type is shown
                 // as a rate: DiscountValue divided by ten with "折" appended, so 85 is shown as
                 // "8.5折".
@@ -749,13 +749,13 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 __builder.AddAttribute(475, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>((object) this, (System.Func<System.Threading.Tasks.Task>) (() => OnElecCouponClick(elecCoupon))));
                 __builder.AddAttribute(476, "b-ci9h269rpt");
                 __builder.OpenElement(477, "div");
-                __builder.AddAttribute(478, "class", "coupon-amount " + str1);
+                __builder.AddAttribute(478, "class", "coupon-amount " + stateClass);
                 __builder.AddAttribute(479, "b-ci9h269rpt");
                 __builder.AddContent(480, valueStr);
                 __builder.CloseElement();
                 __builder.AddMarkupContent(481, "\r\n                                        ");
                 __builder.OpenElement(482, "div");
-                __builder.AddAttribute(483, "class", "coupon-desc " + str1);
+                __builder.AddAttribute(483, "class", "coupon-desc " + stateClass);
                 __builder.AddAttribute(484, "b-ci9h269rpt");
                 __builder.AddContent(485, descStr);
                 __builder.CloseElement();

@@ -287,7 +287,7 @@ public class OrderDiscountDialogForm : BaseDialog<DialogResult>
 
         // Setting "notice_salePrice_lt_minPrice" decides whether the minimum-price check below
         // runs; a missing value falls back to "0", which turns the check off.
-        var salePrice0 =
+        var noticeSetting =
             BusinessDataCache.Cache.GetLineSalesSetting("notice_salePrice_lt_minPrice") ?? "0";
 
         var newpromotion = PromotionBusiness.NewPromotion(orderObject, _source);
@@ -316,7 +316,7 @@ public class OrderDiscountDialogForm : BaseDialog<DialogResult>
                 {
                     bargainprice = OrderUtils.ToRound(p.BargainPrice, 2);
                     //销售低于商品设置最低售价
-                    if (bargainprice < a.MinPrice && salePrice0 == "1")
+                    if (bargainprice < a.MinPrice && noticeSetting == "1")
                     {
                         orderObject.Promotions.RemoveAll(x => x.PromotionType == PromotionType.整单折扣);
                         orderObject.Items.ForEach(x =>
