@@ -311,10 +311,10 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             orderObject.CouponList = elecCoupons;
             // The check runs after the "01" amount and coupons are set, because it judges the
             // order in its updated state.
-            var obj = OrderBusiness.Instance.CheckOrderFullPay(orderObject);
+            var isFullPaid = OrderBusiness.Instance.CheckOrderFullPay(orderObject);
             orderObject.IsPrint = enableTicketPrint;
 
-            if (obj)
+            if (isFullPaid)
             {
                 // A fully paid order with no payments, such as a zero total, gets the zero cash
                 // payment before closing.
