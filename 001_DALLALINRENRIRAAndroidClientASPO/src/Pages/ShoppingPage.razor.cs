@@ -693,7 +693,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
                 orderPay.PayChannel = result.PayChannel;
                 orderPay.VoucherNo = result.VoucherNo;
 
-                orderPay.Status = 1;
+                orderPay.Status = (int)VoucherPayStatus.Success;
                 orderPay.StatusDesc = result.StatusDesc;
                 orderPay.Subscribe = result.Subscribe;
                 orderPay.AccountName = result.AccountName;
