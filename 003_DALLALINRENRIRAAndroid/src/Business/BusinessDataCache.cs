@@ -357,12 +357,12 @@ namespace DALLALIN.RENRIRA.Android.Business
 
         public PayMode GetWxPayMode()
         {
-            return this.GetPayMode("05");
+            return this.GetPayMode(BusinessConsts.PAYMODE_CODE_WEIXIN);
         }
 
         public PayMode GetCardPayMode()
         {
-            return this.GetPayMode("02");
+            return this.GetPayMode(BusinessConsts.PAYMODE_CODE_CARD);
         }
 
         public PayMode GetPayModeByAuthCode(string authCode)
@@ -387,16 +387,16 @@ namespace DALLALIN.RENRIRA.Android.Business
                     case "19":
                         // GetPayMode returns null when no PayTypes row has this No, so callers
                         // must handle null even for a recognised prefix.
-                        payMode = this.GetPayMode("05"); break; // 微信
+                        payMode = this.GetPayMode(BusinessConsts.PAYMODE_CODE_WEIXIN); break; // 微信
                     case "30":
                     case "25":
                     case "26":
                     case "27":
                     case "28":
                     case "29":
-                        payMode = this.GetPayMode("04"); break; // 支付宝
+                        payMode = this.GetPayMode(BusinessConsts.PAYMODE_CODE_ALIPAY); break; // 支付宝
                     case "62":
-                        payMode = this.GetPayMode("09"); break; // 银联
+                        payMode = this.GetPayMode(BusinessConsts.PAYMODE_CODE_YUNSHANFU); break; // 银联
                 }
 
             }

@@ -858,7 +858,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 });
             }
             //订单支付的优惠券
-            var payCoupons = order.Pays?.FindAll(x => x.No == "07" && !string.IsNullOrEmpty(x.CouponId));
+            var payCoupons = order.Pays?.FindAll(x => x.No == BusinessConsts.PAYMODE_CODE_COUPON && !string.IsNullOrEmpty(x.CouponId));
             if (payCoupons != null && payCoupons.Count > 0)
             {
                 payCoupons.ForEach(x =>
@@ -2866,8 +2866,8 @@ namespace DALLALIN.RENRIRA.Android.Business
                 MemberName = member.Name,
                 Mobile = member.Mobile,
                 CardNo = card.CardNo,
-                PayNo = "01",
-                PayName = BusinessDataCache.Cache.GetPayMode("01")?.Name ?? string.Empty,
+                PayNo = BusinessConsts.PAYMODE_CODE_CASH,
+                PayName = BusinessDataCache.Cache.GetPayMode(BusinessConsts.PAYMODE_CODE_CASH)?.Name ?? string.Empty,
                 Status = 0,
                 CreateUser = BusinessConsts.Worker.No,
             };
@@ -3168,11 +3168,11 @@ namespace DALLALIN.RENRIRA.Android.Business
                 }
             };
             pays[0].ClientId = pays[0].Id;
-            if (payMode.No == "04"
-                || payMode.No == "05"
-                || payMode.No == "09"
-                || payMode.No == "02"
-                || payMode.No == "0405")
+            if (payMode.No == BusinessConsts.PAYMODE_CODE_ALIPAY
+                || payMode.No == BusinessConsts.PAYMODE_CODE_WEIXIN
+                || payMode.No == BusinessConsts.PAYMODE_CODE_YUNSHANFU
+                || payMode.No == BusinessConsts.PAYMODE_CODE_CARD
+                || payMode.No == BusinessConsts.PAYMODE_CODE_SCANPAY)
             {
                 pays[0].Status = 0;
             }

@@ -49,7 +49,7 @@ public class OnLinePayBusiness : BaseBusiness
         var payParam = OrderBusiness.Instance.GetPayParameterVModel(PayParameterSignEnum.统一下单, busType);
         // Pay mode "04" goes to the ZFB trade way; every other pay mode number falls through to
         // WX.
-        VelviNix.PayWay tradeWay = payMode.No == "04" ? VelviNix.PayWay.ZFB : VelviNix.PayWay.WX;
+        VelviNix.PayWay tradeWay = payMode.No == BusinessConsts.PAYMODE_CODE_ALIPAY ? VelviNix.PayWay.ZFB : VelviNix.PayWay.WX;
         var result = new OnlinePayResultVModel();
         result.PayNo = payNo;
         result.OnlinePayLogId = onlinePayLogId;

@@ -379,9 +379,9 @@ public class OnLinePayLogBusiness : BaseBusiness
         if (!string.IsNullOrWhiteSpace(payType))
         {
             // Pay types 04, 05 and 09 filter as one group, so picking any of them lists all three.
-            if (payType == "04" || payType == "05" || payType == "09")
+            if (payType == BusinessConsts.PAYMODE_CODE_ALIPAY || payType == BusinessConsts.PAYMODE_CODE_WEIXIN || payType == BusinessConsts.PAYMODE_CODE_YUNSHANFU)
             {
-                sql = sql.Where(x => x.PayTypeNo == "04" || x.PayTypeNo == "05" || x.PayTypeNo == "09");
+                sql = sql.Where(x => x.PayTypeNo == BusinessConsts.PAYMODE_CODE_ALIPAY || x.PayTypeNo == BusinessConsts.PAYMODE_CODE_WEIXIN || x.PayTypeNo == BusinessConsts.PAYMODE_CODE_YUNSHANFU);
             }
             else
             {

@@ -48,7 +48,7 @@ namespace DALLALIN.RENRIRA.Android.Business
 
             //订单-加价折扣汇总字段
             //订单多件折扣 + 订单折扣券 + 订单单品折扣券拆分减行
-            decimal orderPromotionTotalDiscount = orderObject.Pays.FindAll(x => x.No == "07" && x.SourceSign == CouponSourceSignEnum.XUS.ToString()).Sum(x => x.PaidAmount);
+            decimal orderPromotionTotalDiscount = orderObject.Pays.FindAll(x => x.No == BusinessConsts.PAYMODE_CODE_COUPON && x.SourceSign == CouponSourceSignEnum.XUS.ToString()).Sum(x => x.PaidAmount);
             //订单单品折扣券
             decimal itemPromotionTotalDiscount = orderObject.Promotions.FindAll(x => !string.IsNullOrEmpty(x.CouponId) && x.SourceSign == CouponSourceSignEnum.XUS.ToString()).Sum(x => x.DiscountAmount);
             //商品加价
@@ -66,7 +66,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 // with a negative sign.
                 if (!string.IsNullOrEmpty(orderObject.OrgTradeNo))
                 {
-                    orderObject.MalingAmount = orderObject.Pays == null ? 0 : orderObject.Pays.FindAll(x => x.No == "06" && x.StatusDesc == null).Sum(x => x.PaidAmount);
+                    orderObject.MalingAmount = orderObject.Pays == null ? 0 : orderObject.Pays.FindAll(x => x.No == BusinessConsts.PAYMODE_CODE_MALING && x.StatusDesc == null).Sum(x => x.PaidAmount);
                 }
                 else
                 {
@@ -115,7 +115,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             // after the maling calculation above, because it overwrites the result.
             if (BusinessDataCache.Cache.PayRealAmount())
             {
-                if (orderObject.Pays.Exists(x => x.No == "04" || x.No == "05" || x.No == "09" || x.No == "0405" || x.No == "02" || x.No == "03" || x.No == "08"))
+                if (orderObject.Pays.Exists(x => x.No == BusinessConsts.PAYMODE_CODE_ALIPAY || x.No == BusinessConsts.PAYMODE_CODE_WEIXIN || x.No == BusinessConsts.PAYMODE_CODE_YUNSHANFU || x.No == BusinessConsts.PAYMODE_CODE_SCANPAY || x.No == BusinessConsts.PAYMODE_CODE_CARD || x.No == BusinessConsts.PAYMODE_CODE_BANK || x.No == BusinessConsts.PAYMODE_CODE_POINTPAY))
                 {
                     orderObject.MalingAmount = 0;
                     orderObject.PayRealAmountFlag = true;
@@ -136,7 +136,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             orderObject.PaidAmount = orderObject.ReceivableAmount - orderObject.MalingAmount;
             orderObject.ReceivedAmount = orderObject.Pays == null ? 0 : orderObject.Pays.Sum(m => m.PaidAmount);
             // Change is only kept while a pay with code "01" exists. Otherwise it is forced to 0.
-            if (!orderObject.Pays.Exists(x => x.No == "01"))
+            if (!orderObject.Pays.Exists(x => x.No == BusinessConsts.PAYMODE_CODE_CASH))
             {
                 orderObject.ChangeAmount = 0;
             }
@@ -170,7 +170,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                     orderObject.IsMember = 0;
                     if (orderObject.Pays != null && orderObject.Pays.Count > 0)
                     {
-                        var vipPay = orderObject.Pays.FirstOrDefault(x => x.No == "02");
+                        var vipPay = orderObject.Pays.FirstOrDefault(x => x.No == BusinessConsts.PAYMODE_CODE_CARD);
                         if (vipPay != null)
                         {
                             orderObject.CardFaceNo = vipPay.CardFaceNo;
@@ -285,7 +285,7 @@ namespace DALLALIN.RENRIRA.Android.Business
         /// <returns></returns>
         public static PayMode GetMalingPayMode()
         {
-            PayMode payMode = GetPayMode("06", false);
+            PayMode payMode = GetPayMode(BusinessConsts.PAYMODE_CODE_MALING, false);
 
             return payMode;
         }
@@ -591,14 +591,14 @@ namespace DALLALIN.RENRIRA.Android.Business
                 {
                     switch (x.No)
                     {
-                        case "04":
+                        case BusinessConsts.PAYMODE_CODE_ALIPAY:
                             Plugin.Maui.Audio.AudioManager.Current.CreatePlayer(await Microsoft.Maui.Storage.FileSystem.OpenAppPackageFileAsync("newOrder.wav")).Play();
                             break;
-                        case "05":
+                        case BusinessConsts.PAYMODE_CODE_WEIXIN:
                             break;
-                        case "09":
+                        case BusinessConsts.PAYMODE_CODE_YUNSHANFU:
                             break;
-                        case "02":
+                        case BusinessConsts.PAYMODE_CODE_CARD:
                             break;
                     }
                 });

@@ -195,7 +195,7 @@ public partial class OrderBusiness : BaseBusiness
         {
             // A type 06 payment that is not manual rounding-off means rounding-off was already
             // added, so running again must not add a second row.
-            if (orderObject.Pays != null && orderObject.Pays.Exists(x => x.No == "06" && x.StatusDesc != "手工抹零"))
+            if (orderObject.Pays != null && orderObject.Pays.Exists(x => x.No == BusinessConsts.PAYMODE_CODE_MALING && x.StatusDesc != BusinessConsts.PAYMODE_MALING_HAND))
             {
                 return new Tuple<bool, string>(true, "已存在抹零支付方式，跳过本次执行");
             }
@@ -205,7 +205,7 @@ public partial class OrderBusiness : BaseBusiness
             {
                 // When the pay mode table has no rounding-off entry a default 06 mode is used with
                 // income and point flags off.
-                malingPayModeDB = new PayMode { No = "06", Name = "抹零", IncomeFlag = 0, PointFlag = 0 };
+                malingPayModeDB = new PayMode { No = BusinessConsts.PAYMODE_CODE_MALING, Name = "抹零", IncomeFlag = 0, PointFlag = 0 };
             }
             OrderPay orderPayInfo = new OrderPay()
             {
@@ -632,7 +632,7 @@ public partial class OrderBusiness : BaseBusiness
         // same amount that was taken off the order's ChangeAmount.
         orderObject.Pays.ForEach(x =>
         {
-            if (x.No == "01")
+            if (x.No == BusinessConsts.PAYMODE_CODE_CASH)
             {
                 x.ChangeAmount -= money;
             }

@@ -477,7 +477,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             master.TotalReceivableAmonut = master.ReceivableAmount + master.FlavorReceivableAmount;
 
             //优惠券金额
-            master.CouponAmount = master.ItemPayList.FindAll(x => x.No == "07").Sum(x => x.ShareAmount);
+            master.CouponAmount = master.ItemPayList.FindAll(x => x.No == BusinessConsts.PAYMODE_CODE_COUPON).Sum(x => x.ShareAmount);
 
             //扣减优惠券后的应收金额
             master.TotalReceivableRemoveCouponAmount = master.TotalReceivableAmonut - master.CouponAmount;
@@ -485,7 +485,7 @@ namespace DALLALIN.RENRIRA.Android.Business
 
 
             //优惠券最低消费金额
-            master.ShareCouponLeastCost = master.ItemPayList.FindAll(x => x.No == "07")?.Sum(x => x.ShareCouponLeastCost) ?? 0;
+            master.ShareCouponLeastCost = master.ItemPayList.FindAll(x => x.No == BusinessConsts.PAYMODE_CODE_COUPON)?.Sum(x => x.ShareCouponLeastCost) ?? 0;
 
 
             //扣减优惠券最低消费金额后的应收金额

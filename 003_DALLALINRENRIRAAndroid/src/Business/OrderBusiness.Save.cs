@@ -109,9 +109,9 @@ namespace DALLALIN.RENRIRA.Android.Business
                 // Only pays with codes 02, 04 and 05 have an online pay log. Those logs are marked
                 // finished after the transaction, so a failure here reaches the catch even though
                 // the order rows are already stored.
-                if (orderObject.Pays.Exists(x => x.No == "04" || x.No == "05" || x.No == "02"))
+                if (orderObject.Pays.Exists(x => x.No == BusinessConsts.PAYMODE_CODE_ALIPAY || x.No == BusinessConsts.PAYMODE_CODE_WEIXIN || x.No == BusinessConsts.PAYMODE_CODE_CARD))
                 {
-                    var list = orderObject.Pays.FindAll(x => x.No == "04" || x.No == "05" || x.No == "02");
+                    var list = orderObject.Pays.FindAll(x => x.No == BusinessConsts.PAYMODE_CODE_ALIPAY || x.No == BusinessConsts.PAYMODE_CODE_WEIXIN || x.No == BusinessConsts.PAYMODE_CODE_CARD);
                     foreach (var item in list)
                     {
                         await OnLinePayLogBusiness.Instance.UpdatePayLogQuoteStatus(item.PayNo, item.VoucherNo, OnlinePayQuoteStatusEnum.finsh, item.TradeNo, item.PayNo);
@@ -647,7 +647,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                         case "18":
                         case "19":
                             //微信
-                            paymode = GetPayMode("05");
+                            paymode = GetPayMode(BusinessConsts.PAYMODE_CODE_WEIXIN);
                             break;
                         case "25":
                         case "26":
@@ -656,16 +656,16 @@ namespace DALLALIN.RENRIRA.Android.Business
                         case "29":
                         case "30":
                             //支付宝
-                            paymode = GetPayMode("04");
+                            paymode = GetPayMode(BusinessConsts.PAYMODE_CODE_ALIPAY);
                             break;
                         case "62":
                             //云闪付
-                            paymode = GetPayMode("09");
+                            paymode = GetPayMode(BusinessConsts.PAYMODE_CODE_YUNSHANFU);
                             break;
                         case "99":
                             if (payCode.Length == 18)
                             {
-                                paymode = GetPayMode("02");
+                                paymode = GetPayMode(BusinessConsts.PAYMODE_CODE_CARD);
                             }
                             break;
                         default:

@@ -161,7 +161,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             //积分计算
             var point = 0M;
             // A "02" pay on the order's own member card means points are not credited here.
-            var currentMemberPay = orderObject.Pays.Exists(x => x.No == "02" && x.CardNo == orderObject.MemberNo);
+            var currentMemberPay = orderObject.Pays.Exists(x => x.No == BusinessConsts.PAYMODE_CODE_CARD && x.CardNo == orderObject.MemberNo);
             OnLinePayLog log = null;//优先用异步扫描去匹配会员信息，如果不为空将其重新设置到订单中去
             // When the order has no member, the member is recovered from a matching pay log. That
             // log must be a 会员卡支付 with 支付失败 status whose StatusDesc holds the serialized member.
@@ -217,7 +217,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                     // An existing log from the lookup above is reused, so a retry updates the same
                     // record instead of creating a second one.
                     if (log == null)
-                        onlinePayLogId = await OnLinePayLogBusiness.Instance.SaveNewPayLog(OnLinePayBusTypeEnum.会员卡支付, orderObject.TradeNo, payNo, 0, point, orderObject.MemberNo, PayChannelEnum.None, "02", "消费积分充值", null, "");
+                        onlinePayLogId = await OnLinePayLogBusiness.Instance.SaveNewPayLog(OnLinePayBusTypeEnum.会员卡支付, orderObject.TradeNo, payNo, 0, point, orderObject.MemberNo, PayChannelEnum.None, BusinessConsts.PAYMODE_CODE_CARD, "消费积分充值", null, "");
                     else
                         onlinePayLogId = log.Id;
                     var memberNo = defaultMemberCard?.CardNo;
@@ -255,7 +255,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                     // When the rule gives no points and there is no "08" pay, the point fields are
                     // set to the member's current balance. This keeps the printed before and after
                     // values consistent.
-                    var hasAddPoint = orderObject.Pays.Exists(x => x.No == "08");//支付宝口碑储值,没有进行积分规则赠送积分
+                    var hasAddPoint = orderObject.Pays.Exists(x => x.No == BusinessConsts.PAYMODE_CODE_POINTPAY);//支付宝口碑储值,没有进行积分规则赠送积分
                     if (!hasAddPoint)
                     {
                         orderObject.AddPoint = 0;

@@ -799,12 +799,12 @@ namespace DALLALIN.RENRIRA.Android.Business
                 // Online pays (pay numbers 04 and 05) of an unpaid new order are reset in the log
                 // from status 1 back to 0, so their transactions can be picked up again. Other
                 // statuses are left as they are.
-                var onlinePays = orderObject.Pays.FindAll(t => t.No == "04" || t.No == "05");
+                var onlinePays = orderObject.Pays.FindAll(t => t.No == BusinessConsts.PAYMODE_CODE_ALIPAY || t.No == BusinessConsts.PAYMODE_CODE_WEIXIN);
                 if (onlinePays.Count > 0)
                 {
                     if (orderObject.Pays != null && orderObject.OrderStatus == OrderStatus.等待付款)
                     {
-                        var pays = orderObject.Pays.FindAll(t => t.No == "04" || t.No == "05");
+                        var pays = orderObject.Pays.FindAll(t => t.No == BusinessConsts.PAYMODE_CODE_ALIPAY || t.No == BusinessConsts.PAYMODE_CODE_WEIXIN);
                         if (pays.Count > 0)
                         {
                             string sql = "UPDATE pos_online_pay_log SET payStatus=0 WHERE payNo=? AND payStatus=1 AND payTypeNo=?";

@@ -256,7 +256,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 {
                     payItems.Add(new CheckoutPayItems()
                     {
-                        PaymentName = x.No == "10" ? x.Name + " " + DecimalUtils.ToRound(x.InputAmount, 2).ToString() : x.Name + " " + DecimalUtils.ToRound(x.InputAmount, 2).ToString()
+                        PaymentName = x.No == BusinessConsts.PAYMODE_CODE_GIFTCARD ? x.Name + " " + DecimalUtils.ToRound(x.InputAmount, 2).ToString() : x.Name + " " + DecimalUtils.ToRound(x.InputAmount, 2).ToString()
                     });
                 });
             }
@@ -301,7 +301,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                     {
                         orderObject.Pays = await OrderBusiness.Instance.Query<OrderPay>(x => x.OrderId == orderObject.Id);
                     }
-                    var payobj = orderObject.Pays.Find(x => x.No == "10");
+                    var payobj = orderObject.Pays.Find(x => x.No == BusinessConsts.PAYMODE_CODE_GIFTCARD);
                     if (payobj == null)
                     {
                         printAreas.Add(item);
@@ -335,7 +335,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 {
                     orderObject.Pays = await OrderBusiness.Instance.Query<OrderPay>(x => x.OrderId == orderObject.Id);
                 }
-                var cs = orderObject.Pays.Where(x => x.No == "02").ToList();
+                var cs = orderObject.Pays.Where(x => x.No == BusinessConsts.PAYMODE_CODE_CARD).ToList();
                 if (cs != null && cs.Any())
                 {
                     cs.ForEach(o =>
@@ -408,10 +408,10 @@ namespace DALLALIN.RENRIRA.Android.Business
 
             #endregion
             List<GiftCardItems> giftCards = new List<GiftCardItems>();
-            if (orderObject.Pays != null && orderObject.Pays.Exists(x => x.No == "10"))
+            if (orderObject.Pays != null && orderObject.Pays.Exists(x => x.No == BusinessConsts.PAYMODE_CODE_GIFTCARD))
             {
 
-                var cardPays = orderObject.Pays.Where(x => x.No == "10").ToList();
+                var cardPays = orderObject.Pays.Where(x => x.No == BusinessConsts.PAYMODE_CODE_GIFTCARD).ToList();
                 cardPays?.ForEach(x =>
                 {
                     card = !string.IsNullOrWhiteSpace(x.CardFaceNo) ? x.CardFaceNo : x.CardNo;

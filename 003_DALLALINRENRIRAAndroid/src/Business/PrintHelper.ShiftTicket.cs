@@ -109,7 +109,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                     // exist and their section is enabled. The deposit is then counted in this row
                     // and in the grand total below. Example: Amount 100.00 and a deposit of 5.00
                     // gives 105.00 here.
-                    if (pay.PayModeNo == "01" && shiftOrder.SmallChangeAmounts != null && shiftOrder.SmallChangeAmounts.Any() && shiftOrder.SmallChangeAmountEnable)
+                    if (pay.PayModeNo == BusinessConsts.PAYMODE_CODE_CASH && shiftOrder.SmallChangeAmounts != null && shiftOrder.SmallChangeAmounts.Any() && shiftOrder.SmallChangeAmountEnable)
                     {
                         hasTable.Add("@收款金额@", (DecimalUtils.ToRound(pay.Amount + xjAmounts, 2)).ToString());
                     }

@@ -215,7 +215,7 @@ namespace DALLALIN.RENRIRA.Android.Business
 
                 // Pay number "10" marks a gift card payment. The same test drives the gift card
                 // list below.
-                if (orderObject.Pays.Exists(x=>x.No== "10"))
+                if (orderObject.Pays.Exists(x=>x.No== BusinessConsts.PAYMODE_CODE_GIFTCARD))
                 {
                     orderVarValues.Add("@是否打印礼品卡@","true");
                 }
@@ -250,14 +250,14 @@ namespace DALLALIN.RENRIRA.Android.Business
                     decimal aftAmount = 0;
                     decimal changeAmount = 0;
                     // Pay number "02" is taken as payment by member card.
-                    if (orderObject.Pays.Exists(x => x.No == "02"))
+                    if (orderObject.Pays.Exists(x => x.No == BusinessConsts.PAYMODE_CODE_CARD))
                     {
                         // Only card payments made with the member's own card are summed. For
                         // example, two "02" payments of 30 and 20 on the member card give a
                         // deduction of 50 and a balance equal to the sum of both CardAftAmount
                         // values. A payment with another card number is ignored.
-                        aftAmount = orderObject.Pays.Where(x => x.No == "02" && x.CardNo == orderObject.MemberNo).Sum(x => x.CardAftAmount);
-                        changeAmount = orderObject.Pays.Where(x => x.No == "02" && x.CardNo == orderObject.MemberNo).Sum(x => x.CardChangeAmount);
+                        aftAmount = orderObject.Pays.Where(x => x.No == BusinessConsts.PAYMODE_CODE_CARD && x.CardNo == orderObject.MemberNo).Sum(x => x.CardAftAmount);
+                        changeAmount = orderObject.Pays.Where(x => x.No == BusinessConsts.PAYMODE_CODE_CARD && x.CardNo == orderObject.MemberNo).Sum(x => x.CardChangeAmount);
                         orderVarValues.Add("@扣款金额@", DecimalUtils.ToRound(changeAmount).ToString());
                         orderVarValues.Add("@会员余额@", DecimalUtils.ToRound(aftAmount).ToString());
                     }
@@ -288,9 +288,9 @@ namespace DALLALIN.RENRIRA.Android.Business
                 _orderVar.DataType = DataType.List;
                 List<Dictionary<string, string>> orderVarValues_list1 = new List<Dictionary<string, string>>();
 
-                if (orderObject.Pays.Exists(x => x.No == "10"))
+                if (orderObject.Pays.Exists(x => x.No == BusinessConsts.PAYMODE_CODE_GIFTCARD))
                 {
-                    foreach (OrderPay orderPay in orderObject.Pays.FindAll(x => x.No == "10"))
+                    foreach (OrderPay orderPay in orderObject.Pays.FindAll(x => x.No == BusinessConsts.PAYMODE_CODE_GIFTCARD))
                     {
                         // The face number is preferred, falling back to the internal card number
                         // when the face number is blank.
@@ -605,13 +605,13 @@ namespace DALLALIN.RENRIRA.Android.Business
 
                 // Payments of mode "06" are left off the list unless their status is "手工抹零". If
                 // mode "06" cannot be found, every payment is printed.
-                PayMode weixinPayMode = OrderBusiness.GetPayMode("06");
+                PayMode weixinPayMode = OrderBusiness.GetPayMode(BusinessConsts.PAYMODE_CODE_MALING);
                 bool IsMultiPayMode = true;
                 if (orderObject.Pays != null && orderObject.Pays.Count > 0)
                 {
                     foreach (var pay in orderObject.Pays)
                     {
-                        if (!IsMultiPayMode || weixinPayMode == null || weixinPayMode.No.Equals(pay.No) == false || pay.StatusDesc == "手工抹零")
+                        if (!IsMultiPayMode || weixinPayMode == null || weixinPayMode.No.Equals(pay.No) == false || pay.StatusDesc == BusinessConsts.PAYMODE_MALING_HAND)
                         {
                             ////支付方式明细行
                             Dictionary<string, string> record1 = new Dictionary<string, string>();

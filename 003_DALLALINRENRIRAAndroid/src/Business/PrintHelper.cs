@@ -208,7 +208,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 {
                     // The drawer opens once, before any copy prints, and only when a pay code is
                     // "01" or "03". A reprint never opens it.
-                    if (orderObject.Pays.Exists(m => m.No == "01" || m.No == "03") && !orderObject.RePrint)
+                    if (orderObject.Pays.Exists(m => m.No == BusinessConsts.PAYMODE_CODE_CASH || m.No == BusinessConsts.PAYMODE_CODE_BANK) && !orderObject.RePrint)
                         OpenCashBox();
                     foreach (var itemConfig in configList)
                     {
@@ -369,10 +369,10 @@ namespace DALLALIN.RENRIRA.Android.Business
                 decimal aftAmount = 0;
                 // Deduction and balance are sums over every pay with code "02", so a split card
                 // payment adds up all of its parts.
-                if (orderObject.Pays.Exists(m => m.No == "02"))
+                if (orderObject.Pays.Exists(m => m.No == BusinessConsts.PAYMODE_CODE_CARD))
                 {
-                    aftAmount = orderObject.Pays.Where(m => m.No == "02").Sum(x => x.CardAftAmount);
-                    decimal sumCardChangeAmount = orderObject.Pays.Where(m => m.No == "02").Sum(x => x.CardChangeAmount);
+                    aftAmount = orderObject.Pays.Where(m => m.No == BusinessConsts.PAYMODE_CODE_CARD).Sum(x => x.CardAftAmount);
+                    decimal sumCardChangeAmount = orderObject.Pays.Where(m => m.No == BusinessConsts.PAYMODE_CODE_CARD).Sum(x => x.CardChangeAmount);
                     dataSource.Add("@扣款金额@", sumCardChangeAmount.ToRound().ToString());
                     dataSource.Add("@会员余额@", aftAmount.ToRound().ToString());
                 }
@@ -586,7 +586,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 {
                     // The drawer opens once before the copies, only for pay code "01" or "03", and
                     // never on a reprint.
-                    if (orderObject.Pays.Exists(m => m.No == "01" || m.No == "03") && !orderObject.RePrint)
+                    if (orderObject.Pays.Exists(m => m.No == BusinessConsts.PAYMODE_CODE_CASH || m.No == BusinessConsts.PAYMODE_CODE_BANK) && !orderObject.RePrint)
                         OpenCashBox();
                     foreach (var itemConfig in configList)
                     {

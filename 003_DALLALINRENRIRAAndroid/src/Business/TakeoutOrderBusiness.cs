@@ -845,7 +845,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 // Only one pay with code "04", "05" or "09" is allowed. A second one throws before
                 // anything reaches the database, so the catch writes the failure backup and the
                 // method returns true.
-                var _lampases = orderObject.Pays.Where(x => x.No == "04" || x.No == "05" || x.No == "09")?.ToList();
+                var _lampases = orderObject.Pays.Where(x => x.No == BusinessConsts.PAYMODE_CODE_ALIPAY || x.No == BusinessConsts.PAYMODE_CODE_WEIXIN || x.No == BusinessConsts.PAYMODE_CODE_YUNSHANFU)?.ToList();
                 if (_lampases?.Count() > 1)
                 {
                     LogUtil.Error("存在多条移动支付记录，请校验订单，保存失败！");
@@ -952,9 +952,9 @@ namespace DALLALIN.RENRIRA.Android.Business
                     return;
                 });
                 // 操作线上支付流水数据
-                if (orderObject.Pays.Exists(x => x.No == "04" || x.No == "05" || x.No == "02"))
+                if (orderObject.Pays.Exists(x => x.No == BusinessConsts.PAYMODE_CODE_ALIPAY || x.No == BusinessConsts.PAYMODE_CODE_WEIXIN || x.No == BusinessConsts.PAYMODE_CODE_CARD))
                 {
-                    var onlinePays = orderObject.Pays.FindAll(x => x.No == "04" || x.No == "05" || x.No == "02");
+                    var onlinePays = orderObject.Pays.FindAll(x => x.No == BusinessConsts.PAYMODE_CODE_ALIPAY || x.No == BusinessConsts.PAYMODE_CODE_WEIXIN || x.No == BusinessConsts.PAYMODE_CODE_CARD);
                     foreach (var onlinePay in onlinePays)
                     {
                         await OnLinePayLogBusiness.Instance.UpdatePayLogQuoteStatus(

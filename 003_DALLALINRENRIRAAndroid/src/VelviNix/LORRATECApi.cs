@@ -62,9 +62,9 @@ namespace VelviNix
                 // The channel name is used only in log text. Codes 04 and 09 select other labels,
                 // and every other code logs under the default one.
                 string lorratecPayway = "微信支付";
-                if (lorraTecQueryParams.PayTypeNo == "04")
+                if (lorraTecQueryParams.PayTypeNo == BusinessConsts.PAYMODE_CODE_ALIPAY)
                     lorratecPayway = "支付宝支付";
-                else if (lorraTecQueryParams.PayTypeNo == "09")
+                else if (lorraTecQueryParams.PayTypeNo == BusinessConsts.PAYMODE_CODE_YUNSHANFU)
                     lorratecPayway = "云闪付支付";
                 LogUtil.Info($"订单[{lorraTecQueryParams.PayNo}]发起聚好付支付({lorratecPayway})查询,支付:<{DecimalUtils.Yuan2Fen(lorraTecQueryParams.PayAmount)}>分");
                 // With payCheck the query uses our own PayNo; otherwise it uses the provider's
@@ -123,9 +123,9 @@ namespace VelviNix
                 string rsa_privatekey = d.ContainsKey("rsa_privatekey") ? d["rsa_privatekey"].ToString() : "";
 
                 string lorratecPayway = "微信支付";
-                if (payTypeNo == "04")
+                if (payTypeNo == BusinessConsts.PAYMODE_CODE_ALIPAY)
                     lorratecPayway = "支付宝支付";
-                else if (payTypeNo == "09")
+                else if (payTypeNo == BusinessConsts.PAYMODE_CODE_YUNSHANFU)
                     lorratecPayway = "云闪付支付";
 
                 // The T prefix appears only in the log text. Refund receives refundPayNo
