@@ -172,7 +172,7 @@ namespace DALLALIN.RENRIRA.Android.Model
         /// </summary>
         [JsonIgnore]
         [Ignore]
-        public string WeightWayName => WeightWay == 1 ? "计重" : "计数";
+        public string WeightWayName => WeightWay == ProductWeightWay.Steelyard ? "计重" : "计数";
 
         /// <summary>
         /// 电子秤码

@@ -1009,7 +1009,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                     if (enable && orderObject != null && orderObject.Items.Count > 0)
                     {
                         decimal mayUseOrderAmount = 0;
-                        var useItems = orderObject.Items.FindAll(x => x.RowType != OrderRowType.ProductGiveaway && x.TotalReceivableRemoveCouponLeastCost > 0 && (coupon.DiscountType == 1 || x.ForeDiscount == 1));
+                        var useItems = orderObject.Items.FindAll(x => x.RowType != OrderRowType.ProductGiveaway && x.TotalReceivableRemoveCouponLeastCost > 0 && (coupon.DiscountType == (int)DiscountTypeEnum.AMOUNT || x.ForeDiscount == 1));
                         if (coupon.CanUseForBargin == 0 || coupon.CanUseForDiscount == 0 || coupon.CanUseForMemberDiscount == 0 || coupon.CanUseForPromotion == 0)
                         {
                             var allNormalUseItems = useItems;
@@ -1058,7 +1058,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                     //根据规则判断订单
                     if (enable && orderObject != null && orderObject.Items.Count > 0)
                     {
-                        var useItems = orderObject.Items.FindAll(x => x.RowType != OrderRowType.ProductGiveaway && x.TotalReceivableRemoveCouponLeastCost > 0 && (coupon.DiscountType == 1 || x.ForeDiscount == 1));
+                        var useItems = orderObject.Items.FindAll(x => x.RowType != OrderRowType.ProductGiveaway && x.TotalReceivableRemoveCouponLeastCost > 0 && (coupon.DiscountType == (int)DiscountTypeEnum.AMOUNT || x.ForeDiscount == 1));
                         var fitRange = coupon.FitRange;
                         switch (fitRange)
                         {
@@ -1229,7 +1229,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                         dicountCoupons.ForEach(x =>
                         {
                             x.Enable = false;
-                            if (firstCoupon.DiscountType == 1)
+                            if (firstCoupon.DiscountType == (int)DiscountTypeEnum.AMOUNT)
                                 x.Reason = "折扣券请优先使用";
                             else
                                 x.Reason = "只能用一张折扣券";
@@ -1251,7 +1251,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             if (orderObject != null && orderObject.Items.Count > 0)
             {
                 //根据规则判断订单
-                useItems = orderObject.Items.FindAll(x => x.RowType != OrderRowType.ProductGiveaway && x.TotalReceivableRemoveCouponLeastCost > 0 && (coupon.DiscountType == 1 || x.ForeDiscount == 1));
+                useItems = orderObject.Items.FindAll(x => x.RowType != OrderRowType.ProductGiveaway && x.TotalReceivableRemoveCouponLeastCost > 0 && (coupon.DiscountType == (int)DiscountTypeEnum.AMOUNT || x.ForeDiscount == 1));
                 if (coupon.CanUseForBargin == 0)
                 {
                     useItems = useItems.FindAll(x => x.Promotions == null || x.Promotions.Count == 0 || !x.Promotions.Exists(t => t.PromotionType == PromotionType.proprice || t.PromotionType == PromotionType.单品议价));
@@ -1365,7 +1365,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                             promotion.CouponNo = coupon.CouponNo;
                             promotion.SourceSign = coupon.SourceSign;
                             promotion.CouponName = coupon.Name;
-                            promotion.OnlineFlag = 0;
+                            promotion.OnlineFlag = PromotionOnlineFlag.OFFLINE;
                             promotion.Reason = coupon.Name;
                             promotion.Amount = orderObject.Amount;
                             //这里即使折扣金额为0
@@ -1617,7 +1617,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                                         var discountRate = tempReceivable / item.ReceivableAmount;
                                         var discountPrice = (item.SalePrice * discountRate).ToRound(2);
                                         var promotion = PromotionBusiness.NewPromotion(item, PromotionType.优惠券);
-                                        promotion.OnlineFlag = 0;
+                                        promotion.OnlineFlag = PromotionOnlineFlag.OFFLINE;
                                         promotion.CouponId = scoupon.CouponId;
                                         promotion.CouponNo = scoupon.CouponNo;
                                         promotion.SourceSign = scoupon.SourceSign;

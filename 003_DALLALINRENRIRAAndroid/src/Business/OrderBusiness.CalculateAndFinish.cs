@@ -143,7 +143,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             var member = orderObject.Member;
             if (member != null)
             {
-                orderObject.IsMember = 1;
+                orderObject.IsMember = (int)YesOrNoEnum.Y;
                 orderObject.MemberMobileNo = member.Mobile;
                 orderObject.MemberName = member.Name;
                 orderObject.MemberId = member.Id;
@@ -167,14 +167,14 @@ namespace DALLALIN.RENRIRA.Android.Business
                 // they already had.
                 if (orderObject.CashierAction == CashierAction.SELL)
                 {
-                    orderObject.IsMember = 0;
+                    orderObject.IsMember = (int)YesOrNoEnum.N;
                     if (orderObject.Pays != null && orderObject.Pays.Count > 0)
                     {
                         var vipPay = orderObject.Pays.FirstOrDefault(x => x.No == BusinessConsts.PAYMODE_CODE_CARD);
                         if (vipPay != null)
                         {
                             orderObject.CardFaceNo = vipPay.CardFaceNo;
-                            orderObject.IsMember = 1;
+                            orderObject.IsMember = (int)YesOrNoEnum.Y;
                             orderObject.MemberMobileNo = vipPay.MemberMobileNo;
                             orderObject.MemberName = vipPay.AccountName;
                             orderObject.MemberNo = vipPay.CardNo;
@@ -185,7 +185,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                         }
                     }
 
-                    if (orderObject.IsMember == 0)
+                    if (orderObject.IsMember == (int)YesOrNoEnum.N)
                     {
                         orderObject.MemberMobileNo = null;
                         orderObject.MemberName = null;
@@ -389,7 +389,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                             promotion = PromotionBusiness.NewPromotion(bindingItem, PromotionType.BINDING_SHARE);
                             bindingItem.Promotions.Add(promotion);
 
-                            promotion.OnlineFlag = 0;
+                            promotion.OnlineFlag = PromotionOnlineFlag.OFFLINE;
                             // This is the per-unit price, to 4 places. A zero quantity gives a
                             // price of 0.
                             promotion.BargainPrice = bindingItem.Quantity == 0 ? 0 : ToRound(bindingSharingReceivableAmonut / bindingItem.Quantity, 4);

@@ -22,7 +22,7 @@ public partial class OrderBusiness : BaseBusiness
         // The order passes only when every check below holds; checks run in this order and the
         // first mismatch is returned, so one failing field hides any later ones. Any payment whose
         // Status is not 1 fails the order before amounts are compared.
-        OrderPay orderPayException = orderObject.Pays.FirstOrDefault(x => x.Status != 1);
+        OrderPay orderPayException = orderObject.Pays.FirstOrDefault(x => x.Status != (int)VoucherPayStatus.Success);
         if (orderPayException != null)
         {
             return new Tuple<bool, string>(false, string.Format("订单支付流水存在未支付记录:{0}-金额：{1}", orderPayException.Name, orderPayException.PaidAmount));
@@ -224,7 +224,7 @@ public partial class OrderBusiness : BaseBusiness
                 PlatformDiscount = 0.00m,
                 PlatformPaid = 0.00m,
                 PayNo = null,
-                Status = 1,
+                Status = (int)VoucherPayStatus.Success,
                 PayTime = DateTimeUtil.GetNowFormat(),
                 IncomeFlag = malingPayModeDB.IncomeFlag,
                 PointFlag = malingPayModeDB.PointFlag,
@@ -455,7 +455,7 @@ public partial class OrderBusiness : BaseBusiness
         {
             // Product types 2 and 8 are bundle parents: they become group rows and get one binding
             // row per component.
-            if (itemInfo.ProductType == 2 || itemInfo.ProductType == 8)
+            if (itemInfo.ProductType == (int)ProductType.Composite || itemInfo.ProductType == (int)ProductType.Assembly)
             {
                 itemInfo.RowType = OrderRowType.Group;
                 var bindItemList = itemInfo.ProductExt.BindingList;

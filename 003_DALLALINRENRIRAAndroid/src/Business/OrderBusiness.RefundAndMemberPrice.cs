@@ -255,7 +255,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 }
 
                 PromotionItem promotion = PromotionBusiness.NewPromotion(item, PromotionType.会员等级优惠);
-                promotion.OnlineFlag = 0;
+                promotion.OnlineFlag = PromotionOnlineFlag.OFFLINE;
                 promotion.Reason = $"会员等级优惠<{memberLevel.Name}>";
                 promotion.BargainPrice = vipPriceDiscount;
                 promotion.Enabled = false;
@@ -286,7 +286,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 }
 
                 PromotionItem promotion = PromotionBusiness.NewPromotion(item, PromotionType.PLUS会员价优惠);
-                promotion.OnlineFlag = 0;
+                promotion.OnlineFlag = PromotionOnlineFlag.OFFLINE;
                 promotion.Reason = $"PLUS会员价优惠<{member.Name}>";
                 promotion.BargainPrice = vipPriceDiscount;
                 promotion.Enabled = false;
@@ -310,7 +310,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 }
 
                 PromotionItem promotion = PromotionBusiness.NewPromotion(item, PromotionType.会员等级优惠);
-                promotion.OnlineFlag = 0;
+                promotion.OnlineFlag = PromotionOnlineFlag.OFFLINE;
                 promotion.Reason = $"会员等级优惠<{memberLevel.Name}>";
                 promotion.BargainPrice = vipBatchPriceDiscount;
                 promotion.Enabled = false;
@@ -433,7 +433,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             }
 
             PromotionItem promotion = PromotionBusiness.NewPromotion(item, PromotionType.会员等级优惠);
-            promotion.OnlineFlag = 0;
+            promotion.OnlineFlag = PromotionOnlineFlag.OFFLINE;
             promotion.Reason = $"会员等级优惠<{memberLevel.Name}>";
             promotion.BargainPrice = vipPriceDiscount;
             promotion.Enabled = false;
@@ -577,14 +577,14 @@ namespace DALLALIN.RENRIRA.Android.Business
 
         public decimal GetWeightProductTotalQuantity(OrderObject orderObject, OrderItem item = null)
         {
-            if (item != null && item.WeightFlag == 1 && item.WeightWay == 1)
+            if (item != null && item.WeightFlag == 1 && item.WeightWay == ProductWeightWay.Steelyard)
             {
                 LogUtil.Info("===>"+ orderObject.WeightContinueItems.Count.ToString());
                 // The given item is left out of the total, so its own quantity is not counted
                 // twice.
-                return orderObject.WeightContinueItems.FindAll(x => x.WeightFlag == 1 && x.WeightWay == 1 && x.Id != item.Id).Sum(x=>x.Quantity);
+                return orderObject.WeightContinueItems.FindAll(x => x.WeightFlag == 1 && x.WeightWay == ProductWeightWay.Steelyard && x.Id != item.Id).Sum(x=>x.Quantity);
             }
-            return orderObject.WeightContinueItems.FindAll(x => x.WeightFlag == 1 && x.WeightWay == 1).Sum(x=>x.Quantity);
+            return orderObject.WeightContinueItems.FindAll(x => x.WeightFlag == 1 && x.WeightWay == ProductWeightWay.Steelyard).Sum(x=>x.Quantity);
         }
 
         #endregion

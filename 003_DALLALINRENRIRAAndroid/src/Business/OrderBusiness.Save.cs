@@ -563,7 +563,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                     orderItem.Promotions.Add(promotion);
                 }
 
-                promotion.OnlineFlag = 0;
+                promotion.OnlineFlag = PromotionOnlineFlag.OFFLINE;
                 promotion.BargainPrice = bargainPrice;
                 promotion.Reason = "单品抹零";
                 promotion.Enabled = false;
@@ -581,7 +581,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             {
                 var card = order.Member.DefaultCard;
                 var cardtype = BusinessDataCache.Cache.MemberCardTypes.FirstOrDefault(x => x.Id == card.CardTypeId);
-                if (cardtype != null && cardtype.EnabledLimitPayAmount == 1)
+                if (cardtype != null && cardtype.EnabledLimitPayAmount == (int)TrueOrFalse.Success)
                 {
                     var limitType = cardtype.LimitPayAmountType;
                     var amount = cardtype.LimitPayAmount;

@@ -170,7 +170,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             ticket.DeviceIp = AndroidHelper.GetIPAddress();
             ticket.DeviceMac = AndroidHelper.GetMacAddress();
             ticket.DeviceName = AndroidHelper.GetDeviceName();
-            ticket.UploadStatus = 0;
+            ticket.UploadStatus = (int)UploadStatusEnum.WAIT;
             ticket.CreateUser = BusinessConsts.Worker.No;
             ticket.CreateDate = now;
             // The report switches come from the handover options loaded in LoadShiftInfo, or from

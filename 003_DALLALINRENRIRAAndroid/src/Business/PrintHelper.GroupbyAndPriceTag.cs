@@ -122,7 +122,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             orderItems = new Dictionary<string, string>();
             // Only IsMember == 1 counts as a member. Any other value prints no member block, and
             // only the flag key is sent.
-            if (orderObject.IsMember == 1)
+            if (orderObject.IsMember == (int)YesOrNoEnum.Y)
             {
                 orderItems.Add("@会员号@", MemberBusiness.Instance.GetMemberCardNoShow(orderObject.CardFaceNo, orderObject.MemberNo, orderObject.MemberMobileNo));
                 orderItems.Add("@消费前积分@", orderObject.PrePoint.ToRound(2).ToString());
@@ -362,7 +362,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             productMap.Add("#ValidDays#", product.ValidDays);
             // Each product becomes one Hashtable of #Key# placeholders, which the label template
             // fills in.
-            if (product.WeightFlag == 1 && product.WeightWay == 1)
+            if (product.WeightFlag == 1 && product.WeightWay == ProductWeightWay.Steelyard)
             {
                 // Weighed items priced per kilo are shown per half-kilo when weight_jin_price is
                 // "1": a SalePrice of 25.99 prints as 12.995 rounded to two places. Only items

@@ -239,7 +239,7 @@ namespace DALLALIN.RENRIRA.Android.Business
 
                 // Member fields are only filled when IsMember is 1. Any other value prints the
                 // member section as hidden.
-                if (orderObject.IsMember == 1) 
+                if (orderObject.IsMember == (int)YesOrNoEnum.Y) 
                 {
                     orderVarValues.Add("@会员号@", MemberBusiness.Instance.GetMemberCardNoShow(orderObject.CardFaceNo, orderObject.MemberNo, orderObject.MemberMobileNo));
                     orderVarValues.Add("@会员姓名@", orderObject.MemberName == null ? "" : MemberBusiness.Instance.GetMemberNameShow(orderObject.MemberName));

@@ -359,7 +359,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             dataSource = new Dictionary<string, string>();
             // Member fields are added only when IsMember is 1. Otherwise the only field is the
             // flag that hides the member section.
-            if (orderObject.IsMember == 1)
+            if (orderObject.IsMember == (int)YesOrNoEnum.Y)
             {
                 dataSource.Add("@会员号@", MemberBusiness.Instance.GetMemberCardNoShow(orderObject.CardFaceNo, orderObject.MemberNo, orderObject.MemberMobileNo, null));
                 dataSource.Add("@消费前积分@", orderObject.PrePoint.ToRound().ToString());

@@ -40,7 +40,7 @@ namespace DALLALIN.RENRIRA.Android.Business
 		static bool CheckPromotionEffect(OrderObject order, PromotionTicket ticket)
 		{
 			//VIP促销,验证会员等级
-            if (ticket.OnlyMemberFlag == 1)
+            if (ticket.OnlyMemberFlag == (int)OnlyMemberFlagEnum.Need)
             {
                 // A members-only promotion never applies to an order without a member.
                 if (order.Member == null)

@@ -37,7 +37,7 @@ public partial class PromotionBusiness
                         if (item.Promotions.RemoveAll(x => x.PromotionType == promotionOrder.PromotionType) > 0) OrderBusiness.Calculate(item, false);
                         var promotion = NewPromotion(item, promotionOrder.PromotionType);
                         item.Promotions.Add(promotion);
-                        promotion.OnlineFlag = 0;
+                        promotion.OnlineFlag = PromotionOnlineFlag.OFFLINE;
                         promotion.Reason = promotionOrder.Reason;
                         // Enabled is false here, whereas the ordinaryVipReduce branch enables its
                         // promotions.
@@ -92,7 +92,7 @@ public partial class PromotionBusiness
                         }
                         promotion = NewPromotion(item, promotionOrder.PromotionType);
                         item.Promotions.Add(promotion);
-                        promotion.OnlineFlag = 0;
+                        promotion.OnlineFlag = PromotionOnlineFlag.OFFLINE;
                         promotion.Reason = promotionOrder.Reason;
                         promotion.BargainPrice = (item.Price * rateC).ToRound(2);
                         promotion.DiscountRate = rateC;
@@ -207,7 +207,7 @@ public partial class PromotionBusiness
                             // this does not stack discounts.
                             item.Promotions.RemoveAll(x => x.PromotionType == promotionOrder.PromotionType);
                             var promotion = NewPromotion(item, promotionOrder.PromotionType);
-                            promotion.OnlineFlag = 0;
+                            promotion.OnlineFlag = PromotionOnlineFlag.OFFLINE;
                             promotion.Reason = promotionOrder.Reason;
                             promotion.BargainPrice = item.SalePrice - discountPriceM;
                             bargainAmountM += OrderUtils.ToRound(promotion.BargainPrice * quantityM, 2);

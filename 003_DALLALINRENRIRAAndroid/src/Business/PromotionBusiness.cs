@@ -30,7 +30,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             }
             else
             {
-                promotion.OnlineFlag = 0;
+                promotion.OnlineFlag = PromotionOnlineFlag.OFFLINE;
             }
             promotion.CreateUser = BusinessConsts.Worker.No;
             promotion.CreateDate = DateTimeUtil.GetNowFormat();

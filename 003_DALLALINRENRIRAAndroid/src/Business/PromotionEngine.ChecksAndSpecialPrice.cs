@@ -47,7 +47,7 @@ namespace DALLALIN.RENRIRA.Android.Business
         {
             #region 会员限制判断
             //判断是否仅允许会员使用
-            if (ticket.OnlyMemberFlag == 1)
+            if (ticket.OnlyMemberFlag == (int)OnlyMemberFlagEnum.Need)
             {
                 //非会员订单
                 if (order.Member == null)

@@ -155,7 +155,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                         memberInfo.DefaultCard = _memCard;
                     }
                     newOrder.Member = memberInfo;
-                    newOrder.IsMember = 1;
+                    newOrder.IsMember = (int)YesOrNoEnum.Y;
                     // MemberId is taken from the looked-up member, so it can differ from the id
                     // sent with the online order.
                     newOrder.MemberId = memberInfo.Id;
@@ -310,7 +310,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                         memberInfo.DefaultCard = _memCard;
                     }
                     newOrder.Member = memberInfo;
-                    newOrder.IsMember = 1;
+                    newOrder.IsMember = (int)YesOrNoEnum.Y;
                 }
                 #endregion
                 newOrder.ReceivedAmount = groupbyOrder.PaidAmount; // 微信订单没有应收
@@ -784,7 +784,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             {
                 var product = item.ProductExt;
                 // 绑定商品
-                if (item.ProductType == 2 || item.ProductType == 8)
+                if (item.ProductType == (int)ProductType.Composite || item.ProductType == (int)ProductType.Assembly)
                 {
                     // Product types 2 and 8 become master rows even when no bundled items are
                     // configured for them.

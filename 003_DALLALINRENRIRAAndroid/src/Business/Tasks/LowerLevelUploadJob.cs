@@ -79,7 +79,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Tasks
             try
             {
                 //1.取出特定数量的未上传销售单[status,uploadErrors]
-                var list = await Query<ShiftOverTicket>(x => x.UploadStatus == 0);
+                var list = await Query<ShiftOverTicket>(x => x.UploadStatus == (int)UploadStatusEnum.WAIT);
                 // Fetches all waiting tickets, then sorts by error count and takes 5 in memory, so
                 // failing tickets do not starve others.
                 list = list.OrderBy(x => x.UploadErrors).Take(limit).ToList();

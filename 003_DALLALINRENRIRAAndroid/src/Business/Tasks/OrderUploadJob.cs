@@ -80,7 +80,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Tasks
             {
                 // Only orders with UploadStatus 0 qualify; a successful upload sets 1 and drops
                 // the order from later queries.
-                var list = await OrderBusiness.Instance.Query<OrderObject>(x => x.UploadStatus == 0);
+                var list = await OrderBusiness.Instance.Query<OrderObject>(x => x.UploadStatus == (int)UploadStatusEnum.WAIT);
                 // Sorting by UploadErrors ascending lets fresh orders go before ones that keep
                 // failing, so a few bad orders cannot block the queue. With limit 5 and errors 0,
                 // 0, 3, 7, 9, 12, the order with 12 waits.
@@ -169,7 +169,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Tasks
                             // pending query.
                             case "0": //上传成功
                                 order.ServerId = id;
-                                order.UploadStatus = 1;
+                                order.UploadStatus = (int)UploadStatusEnum.SUCCESS;
                                 break;
 
                             // Server rejection and network failure are counted the same way,
