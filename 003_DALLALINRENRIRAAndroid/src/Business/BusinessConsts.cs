@@ -945,10 +945,10 @@ namespace DALLALIN.RENRIRA.Android.Business
             }
             // The second argument is the default used when the key is missing, so package label
             // printing is on by default.
-            var bo = BusinessDataCache.Cache.GlobalConfigBoolValue(BusinessConsts.PACKAGELABELTPRINT_ENABLE, true);
+            var packageLabelEnabled = BusinessDataCache.Cache.GlobalConfigBoolValue(BusinessConsts.PACKAGELABELTPRINT_ENABLE, true);
             // Both conditions must hold. A configured ticket with the switch turned off still
             // disables package labels.
-            BusinessConsts.EnablePrintPackageLabel = printTicket.Exists(x => x.PrintTicket == PrintTicketEnum.包装价签.ToString()) && bo;
+            BusinessConsts.EnablePrintPackageLabel = printTicket.Exists(x => x.PrintTicket == PrintTicketEnum.包装价签.ToString()) && packageLabelEnabled;
         }
         /// <summary>
         /// Cached result of RefreshEnablePrintPackageLabel. It stays false until that method has

@@ -213,9 +213,9 @@ namespace DALLALIN.RENRIRA.Android.Business
                     #region 表征处理
                     int flag = 0;
                     // flag is always 0, so this condition reduces to item.Flavors != null; every
-                    // add-on is listed, priced or not, and blag has no effect on the outcome.
-                    bool blag = item.Flavors?.Exists(x => x.Price != 0) == true;
-                    if ((flag == 0 || blag) && item.Flavors != null)
+                    // add-on is listed, priced or not, and hasPricedFlavor has no effect on the outcome.
+                    bool hasPricedFlavor = item.Flavors?.Exists(x => x.Price != 0) == true;
+                    if ((flag == 0 || hasPricedFlavor) && item.Flavors != null)
                     {
                         foreach (var fav in item.Flavors)
                         {

@@ -226,10 +226,10 @@ namespace DALLALIN.RENRIRA.Android.Business
                     }
                     string unit = (BusinessDataCache.Cache.GlobalConfigIntValue("print_product_unit_enable", 0) == 1 ? BusinessConsts.Additional.Item1 + x.ProductUnitName + BusinessConsts.Additional.Item2 : "");
                     //用于打印零头分
-                    decimal sour = x.TotalReceivableAmonut;
+                    decimal receivable = x.TotalReceivableAmonut;
                     // CalculateMaling is negated here. When it returns a nonzero amount, the line
-                    // total becomes sour + extTotal instead of the receivable amount.
-                    decimal extTotal = OrderBusiness.Instance.CalculateMaling(sour, "malingSingleRule", "malingSignleEnable") * -1m;
+                    // total becomes receivable + extTotal instead of the receivable amount.
+                    decimal extTotal = OrderBusiness.Instance.CalculateMaling(receivable, "malingSingleRule", "malingSignleEnable") * -1m;
                     string orderNo = BusinessConsts.ShowOrderNo() ? $"{x.OrderNo}." : "";
                     string kgUnit = BusinessDataCache.Cache.GlobalConfigBoolValue("show_kg_enable", false) && x.WeightFlag == 1 ? "kg" : "";
 
@@ -242,7 +242,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                         OldPrice = x.WeightFlag == 1 ? noPrintQtyPrice ? "--" : x.SalePrice.ToString() : x.SalePrice.ToString(),
                         Price = x.WeightFlag == 1 ? noPrintQtyPrice ? "--" : priceNoDiscount ? DecimalUtils.ToRound(x.SalePrice, 2).ToString() : DecimalUtils.ToRound(x.Price, 2).ToString() : DecimalUtils.ToRound(x.Price, 2).ToString(),
                         ProductName = orderNo + x.ProductName + spec + unit + discount + gift,
-                        Total = DecimalUtils.ToRound(extTotal == 0 ? x.TotalReceivableAmonut : sour + extTotal, 2),
+                        Total = DecimalUtils.ToRound(extTotal == 0 ? x.TotalReceivableAmonut : receivable + extTotal, 2),
                         FlavorNames = x.CheckoutFlavorNames
                     });
 
@@ -335,26 +335,26 @@ namespace DALLALIN.RENRIRA.Android.Business
                 {
                     orderObject.Pays = await OrderBusiness.Instance.Query<OrderPay>(x => x.OrderId == orderObject.Id);
                 }
-                var cs = orderObject.Pays.Where(x => x.No == BusinessConsts.PAYMODE_CODE_CARD).ToList();
-                if (cs != null && cs.Any())
+                var memberCardPays = orderObject.Pays.Where(x => x.No == BusinessConsts.PAYMODE_CODE_CARD).ToList();
+                if (memberCardPays != null && memberCardPays.Any())
                 {
-                    cs.ForEach(o =>
+                    memberCardPays.ForEach(o =>
                     {
                         // SurplusAmount printed on the ticket is the total paid by all payments
                         // with No "02".
                         cardChangeAmount += o.Amount;
-                        string tst = o.CardNo;
+                        string maskedCardNo = o.CardNo;
                         // A 16-character card number has characters 5 to 9 masked. Replace swaps
                         // every occurrence of that 5-character text, not only the one at position
                         // 5. Other lengths print unmasked.
-                        string substr = tst.Length == 16 ? tst.Substring(5, 5) : "";
+                        string substr = maskedCardNo.Length == 16 ? maskedCardNo.Substring(5, 5) : "";
                         if (!string.IsNullOrEmpty(substr))
                         {
-                            tst = tst.Replace(substr, "*****");
+                            maskedCardNo = maskedCardNo.Replace(substr, "*****");
                         }
                         cardBalance.Add(new VipSurplusAmountResidueItems()
                         {
-                            CardNo = tst,//会员卡/手机号
+                            CardNo = maskedCardNo,//会员卡/手机号
                             SurplusAmountResidue = OrderUtils.ToRound(o.CardAftAmount).ToString()
                         });
                     });
@@ -439,7 +439,7 @@ namespace DALLALIN.RENRIRA.Android.Business
             if (orderObject.RePrint)
             {
                 // Padding per side for the reprint mark. With width 42, (42 - 4) / 2 = 19.
-                int temp2 = (width - 4) / 2;
+                int sidePadding = (width - 4) / 2;
                 // SortIndex -2 is used for the reprint area so it can be ordered apart from the
                 // template's own areas.
                 tickParamer.Template.PrintAreas.Add(new PrintArea()
@@ -448,7 +448,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                         new PrintItemTemplate() {
                             Align = PrintItemAlign.Center,
                             CutType = PrintItemCutType.CutRight,
-                            DefaultValue =("(补打)").PadBSide(temp2,'*'),
+                            DefaultValue =("(补打)").PadBSide(sidePadding,'*'),
                             ItemType = PrintItemType.Text,
                             ItemCode = PrintItemNameEnums.AutoText,
                             FontSize = PrintItemFontSize.DoubleHeightWidth,
@@ -525,10 +525,10 @@ namespace DALLALIN.RENRIRA.Android.Business
             }
             #region 拼接操作员和收银员
             // Builds "No/Name" when both are enabled, or just the enabled one.
-            string li2 = tickParamer.CashierNo && tickParamer.Cashier ? "/" : string.Empty;
-            string cc2 = tickParamer.CashierNo ? BusinessConsts.Worker.No : string.Empty;
+            string separator = tickParamer.CashierNo && tickParamer.Cashier ? "/" : string.Empty;
+            string cashierNo = tickParamer.CashierNo ? BusinessConsts.Worker.No : string.Empty;
             string cashier = tickParamer.Cashier ? BusinessConsts.Worker.Name : string.Empty;
-            string czryAndSkyNo = cc2 + li2 + cashier;
+            string czryAndSkyNo = cashierNo + separator + cashier;
             #endregion
 
             PrintPage ppage = new PrintPage(new CheckoutDataSource()

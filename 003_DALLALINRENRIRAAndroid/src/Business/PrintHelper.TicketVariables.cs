@@ -522,8 +522,8 @@ namespace DALLALIN.RENRIRA.Android.Business
                         int flagZero = 0;
                         // Flavours are printed whenever the list is non-null, each as its own
                         // indented row below the item.
-                        bool isZero = _sale.Flavors?.Exists(x => x.Price != 0) ?? false;
-                        if (flagZero == 0 || isZero)
+                        bool hasPricedFlavor = _sale.Flavors?.Exists(x => x.Price != 0) ?? false;
+                        if (flagZero == 0 || hasPricedFlavor)
                         {
                             if (_sale.Flavors != null)
                             {
@@ -605,13 +605,13 @@ namespace DALLALIN.RENRIRA.Android.Business
 
                 // Payments of mode "06" are left off the list unless their status is "手工抹零". If
                 // mode "06" cannot be found, every payment is printed.
-                PayMode weixinPayMode = OrderBusiness.GetPayMode(BusinessConsts.PAYMODE_CODE_MALING);
+                PayMode malingPayMode = OrderBusiness.GetPayMode(BusinessConsts.PAYMODE_CODE_MALING);
                 bool IsMultiPayMode = true;
                 if (orderObject.Pays != null && orderObject.Pays.Count > 0)
                 {
                     foreach (var pay in orderObject.Pays)
                     {
-                        if (!IsMultiPayMode || weixinPayMode == null || weixinPayMode.No.Equals(pay.No) == false || pay.StatusDesc == BusinessConsts.PAYMODE_MALING_HAND)
+                        if (!IsMultiPayMode || malingPayMode == null || malingPayMode.No.Equals(pay.No) == false || pay.StatusDesc == BusinessConsts.PAYMODE_MALING_HAND)
                         {
                             ////支付方式明细行
                             Dictionary<string, string> record1 = new Dictionary<string, string>();

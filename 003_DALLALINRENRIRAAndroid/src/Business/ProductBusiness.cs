@@ -823,12 +823,12 @@ namespace DALLALIN.RENRIRA.Android.Business
                                 {
                                     // The whole-order discount uses only the first mix rule's rate
                                     // and applies it to every item in the list.
-                                    var disco = mixRuleList[0].Discount;
+                                    var mixRuleDiscount = mixRuleList[0].Discount;
                                     foreach (var innerProduct in _allProduct)
                                     {
                                         if (CheckProductBlack(black, innerProduct.SpecId))
                                         {
-                                            var tempSpecilPrice = DecimalUtils.ToRound(DecimalUtils.Convert2CalculateRate(disco) * innerProduct.SalePrice, 2);//对后面两位进行四舍五入变化
+                                            var tempSpecilPrice = DecimalUtils.ToRound(DecimalUtils.Convert2CalculateRate(mixRuleDiscount) * innerProduct.SalePrice, 2);//对后面两位进行四舍五入变化
                                             //以下为防止特价小于成本价或最小价，方便价签打印使用
                                             if (tempSpecilPrice < innerProduct.MinPrice)
                                             {

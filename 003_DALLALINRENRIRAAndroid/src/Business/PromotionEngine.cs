@@ -482,28 +482,28 @@ namespace DALLALIN.RENRIRA.Android.Business
                                     // deal from the lines.
                                     if (Math.Floor(sum / 2) > 0)
                                     {
-                                        var a2 = Math.Floor(sum / 2);
+                                        var discountQuantity = Math.Floor(sum / 2);
                                         var firstItem = doubles.First();
                                         // If the cheapest line holds exactly the discounted
                                         // quantity, the whole line is discounted.
-                                        if (firstItem.Quantity == a2)
+                                        if (firstItem.Quantity == discountQuantity)
                                         {
                                             discountItems.Add(firstItem);
                                         }
-                                        else if (firstItem.Quantity > a2)
+                                        else if (firstItem.Quantity > discountQuantity)
                                         {
                                             // If the cheapest line holds more, it is split. It
-                                            // keeps Quantity - a2 at its own price, and a new
-                                            // 系统自动添加 line carries a2. Example: quantity 5
-                                            // with a2 = 2 leaves 3 on the old line and 2 on the
+                                            // keeps Quantity - discountQuantity at its own price, and a new
+                                            // 系统自动添加 line carries discountQuantity. Example: quantity 5
+                                            // with discountQuantity = 2 leaves 3 on the old line and 2 on the
                                             // new one.
-                                            firstItem.Quantity -= a2;
+                                            firstItem.Quantity -= discountQuantity;
                                             var pe = firstItem.ProductExt;
                                             // The split only goes ahead if GenerateOrderItem
                                             // succeeds. If it fails, the old line keeps its
                                             // reduced quantity and no new line is added.
                                             var newoi2 = OrderBusiness.Instance.NewOrderItem(order, pe!, OrderItemJoinType.系统自动添加);
-                                            newoi2.Quantity = a2;
+                                            newoi2.Quantity = discountQuantity;
                                             var generate2 = OrderBusiness.Instance.GenerateOrderItem(order, pe!, newoi2);
                                             if (generate2.Item1)
                                             {
@@ -521,33 +521,33 @@ namespace DALLALIN.RENRIRA.Android.Business
                                         }
                                         else
                                         {
-                                            // If the cheapest line holds less than a2, lines are
-                                            // taken in price order until a2 is used up. The line
+                                            // If the cheapest line holds less than discountQuantity, lines are
+                                            // taken in price order until discountQuantity is used up. The line
                                             // where the count runs out is split the same way as
                                             // above.
                                             for (int i = 0; i < doubles.Count; i++)
                                             {
                                                 var q = doubles[i].Quantity;
-                                                if (q < a2)
+                                                if (q < discountQuantity)
                                                 {
                                                     // Example: lines of 1, 1 and 4 have a sum of 6 and
-                                                    // a2 = 3. The first two lines are taken whole,
+                                                    // discountQuantity = 3. The first two lines are taken whole,
                                                     // leaving 1, and the third line is split into 3 and
                                                     // 1.
-                                                    a2 -= q;
+                                                    discountQuantity -= q;
                                                     discountItems.Add(doubles[i]);
                                                 }
-                                                else if (q == a2)
+                                                else if (q == discountQuantity)
                                                 {
                                                     discountItems.Add(doubles[i]);
                                                     break;
                                                 }
                                                 else
                                                 {
-                                                    doubles[i].Quantity -= a2;
+                                                    doubles[i].Quantity -= discountQuantity;
                                                     var pe = doubles[i].ProductExt;
                                                     var newoi2 = OrderBusiness.Instance.NewOrderItem(order, pe!, OrderItemJoinType.系统自动添加);
-                                                    newoi2.Quantity = a2;
+                                                    newoi2.Quantity = discountQuantity;
                                                     var generate2 = OrderBusiness.Instance.GenerateOrderItem(order, pe!, newoi2);
                                                     if (generate2.Item1)
                                                     {
@@ -663,18 +663,18 @@ namespace DALLALIN.RENRIRA.Android.Business
                                         var specialPrice = cate.Price;
                                         if (Math.Floor(sum / 2) > 0)
                                         {
-                                            var a2 = Math.Floor(sum / 2);
+                                            var discountQuantity = Math.Floor(sum / 2);
                                             var firstItem = doubles.First();
-                                            if (firstItem.Quantity == a2)
+                                            if (firstItem.Quantity == discountQuantity)
                                             {
                                                 discountItems.Add(firstItem);
                                             }
-                                            else if (firstItem.Quantity > a2)
+                                            else if (firstItem.Quantity > discountQuantity)
                                             {
-                                                firstItem.Quantity -= a2;
+                                                firstItem.Quantity -= discountQuantity;
                                                 var pe = firstItem.ProductExt;
                                                 var newoi2 = OrderBusiness.Instance.NewOrderItem(order, pe!, OrderItemJoinType.系统自动添加);
-                                                newoi2.Quantity = a2;
+                                                newoi2.Quantity = discountQuantity;
                                                 var generate2 = OrderBusiness.Instance.GenerateOrderItem(order, pe!, newoi2);
                                                 if (generate2.Item1)
                                                 {
@@ -692,22 +692,22 @@ namespace DALLALIN.RENRIRA.Android.Business
                                                 for (int i = 0; i < doubles.Count; i++)
                                                 {
                                                     var q = doubles[i].Quantity;
-                                                    if (q < a2)
+                                                    if (q < discountQuantity)
                                                     {
-                                                        a2 -= q;
+                                                        discountQuantity -= q;
                                                         discountItems.Add(doubles[i]);
                                                     }
-                                                    else if (q == a2)
+                                                    else if (q == discountQuantity)
                                                     {
                                                         discountItems.Add(doubles[i]);
                                                         break;
                                                     }
                                                     else
                                                     {
-                                                        doubles[i].Quantity -= a2;
+                                                        doubles[i].Quantity -= discountQuantity;
                                                         var pe = doubles[i].ProductExt;
                                                         var newoi2 = OrderBusiness.Instance.NewOrderItem(order, pe!, OrderItemJoinType.系统自动添加);
-                                                        newoi2.Quantity = a2;
+                                                        newoi2.Quantity = discountQuantity;
                                                         var generate2 = OrderBusiness.Instance.GenerateOrderItem(order, pe!, newoi2);
                                                         if (generate2.Item1)
                                                         {
@@ -805,18 +805,18 @@ namespace DALLALIN.RENRIRA.Android.Business
                                         var specialPrice = brand.Price;
                                         if (Math.Floor(sum / 2) > 0)
                                         {
-                                            var a2 = Math.Floor(sum / 2);
+                                            var discountQuantity = Math.Floor(sum / 2);
                                             var firstItem = doubles.First();
-                                            if (firstItem.Quantity == a2)
+                                            if (firstItem.Quantity == discountQuantity)
                                             {
                                                 discountItems.Add(firstItem);
                                             }
-                                            else if (firstItem.Quantity > a2)
+                                            else if (firstItem.Quantity > discountQuantity)
                                             {
-                                                firstItem.Quantity -= a2;
+                                                firstItem.Quantity -= discountQuantity;
                                                 var pe = firstItem.ProductExt;
                                                 var newoi2 = OrderBusiness.Instance.NewOrderItem(order, pe!, OrderItemJoinType.系统自动添加);
-                                                newoi2.Quantity = a2;
+                                                newoi2.Quantity = discountQuantity;
                                                 var generate2 = OrderBusiness.Instance.GenerateOrderItem(order, pe!, newoi2);
                                                 if (generate2.Item1)
                                                 {
@@ -834,22 +834,22 @@ namespace DALLALIN.RENRIRA.Android.Business
                                                 for (int i = 0; i < doubles.Count; i++)
                                                 {
                                                     var q = doubles[i].Quantity;
-                                                    if (q < a2)
+                                                    if (q < discountQuantity)
                                                     {
-                                                        a2 -= q;
+                                                        discountQuantity -= q;
                                                         discountItems.Add(doubles[i]);
                                                     }
-                                                    else if (q == a2)
+                                                    else if (q == discountQuantity)
                                                     {
                                                         discountItems.Add(doubles[i]);
                                                         break;
                                                     }
                                                     else
                                                     {
-                                                        doubles[i].Quantity -= a2;
+                                                        doubles[i].Quantity -= discountQuantity;
                                                         var pe = doubles[i].ProductExt;
                                                         var newoi2 = OrderBusiness.Instance.NewOrderItem(order, pe!, OrderItemJoinType.系统自动添加);
-                                                        newoi2.Quantity = a2;
+                                                        newoi2.Quantity = discountQuantity;
                                                         var generate2 = OrderBusiness.Instance.GenerateOrderItem(order, pe!, newoi2);
                                                         if (generate2.Item1)
                                                         {

@@ -677,11 +677,11 @@ namespace DALLALIN.RENRIRA.Android.Business
                             // row. For example, cash order pays of 300 and cash card recharges of
                             // 100 give one cash row of 400. Pay modes seen only in recharges are
                             // added as new rows.
-                            var stuff = orderPaySummary.Find(t => t.No == card.No);
-                            if (stuff != null)
+                            var samePayItem = orderPaySummary.Find(t => t.No == card.No);
+                            if (samePayItem != null)
                             {
-                                stuff.PaidAmount += card.PaidAmount;
-                                stuff.TotalCount += card.OrderNo;
+                                samePayItem.PaidAmount += card.PaidAmount;
+                                samePayItem.TotalCount += card.OrderNo;
                             }
                             else
                             {
