@@ -904,16 +904,14 @@ namespace DALLALIN.RENRIRA.Android.Business
         public static bool WeightNoPrintQtyAndPrice()
         {
             // True means quantity and price are left off the printout for weighed items.
-            bool b = BusinessDataCache.Cache.GlobalConfigBoolValue(BusinessConsts.WEIGHT_NO_PRINT_QTY_AND_PRICE);
-            return b;
+            return BusinessDataCache.Cache.GlobalConfigBoolValue(BusinessConsts.WEIGHT_NO_PRINT_QTY_AND_PRICE);
         }
         //是否打印销售价
         public static bool WeightPrintSalePrice()
         {
             // True means the retail price is printed for weighed items instead of the member
             // price.
-            bool b = BusinessDataCache.Cache.GlobalConfigBoolValue(BusinessConsts.WEIGHT_PRINT_SALE_PRICE);
-            return b;
+            return BusinessDataCache.Cache.GlobalConfigBoolValue(BusinessConsts.WEIGHT_PRINT_SALE_PRICE);
         }
         //条码称上打印折扣
         public static bool ShowDiscount()

@@ -39,8 +39,7 @@ public class OnLinePayLogBusiness : BaseBusiness
         decimal point, string authCode, PayChannelEnum payChannel, string payTypeNo, string payTypeName, string createDate = null, string description = "")
     {
         // Delegates with a zero point-amount rate and no password.
-        var id = await SaveNewPayLog(busType, tradeNo, payNo, payAmount, point, authCode, payChannel, payTypeNo, payTypeName, 0, null, createDate, description);
-        return id;
+        return await SaveNewPayLog(busType, tradeNo, payNo, payAmount, point, authCode, payChannel, payTypeNo, payTypeName, 0, null, createDate, description);
     }
 
     public async Task<string> SaveNewPayLog(OnLinePayBusTypeEnum busType, string tradeNo, string payNo, decimal payAmount,
@@ -188,8 +187,7 @@ public class OnLinePayLogBusiness : BaseBusiness
 
     public async Task<List<OnLinePayLog>> QueryPayLogRecord(OnLinePayBusTypeEnum busType, string tradeNo)
     {
-        var logs = await Query<OnLinePayLog>(x => x.BusType == busType && x.TradeNo == tradeNo);
-        return logs;
+        return await Query<OnLinePayLog>(x => x.BusType == busType && x.TradeNo == tradeNo);
     }
 
     public async Task<OnLinePayLog> Get(string onLinePayLogId, bool forceError = false)

@@ -22,8 +22,7 @@ public class AISteelyardApi : BaseApi
         var response = await Post<Dictionary<string, string>>("store.aisteelyard.decodecdkey", request);
         var salt = response["Salt"];
         var data = response["Data"];
-        var result = SecurityUtil.DesDecrypt(salt + BusinessConsts.StoreId, data);
-        return result;
+        return SecurityUtil.DesDecrypt(salt + BusinessConsts.StoreId, data);
     }
 
     /// <summary>

@@ -59,8 +59,7 @@ public abstract class BaseApi
             {
                 // Non-normal replies are deserialized straight into T, with no Code check; any
                 // error body from the server is returned as if it were data.
-                var rsp = JsonConvert.DeserializeObject<T>(resultStr);
-                return rsp;
+                return JsonConvert.DeserializeObject<T>(resultStr);
             }
             
 

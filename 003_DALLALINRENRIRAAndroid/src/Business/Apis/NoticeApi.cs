@@ -83,8 +83,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
                     recipientIds = recipientIds,
                 };
                 // The delete is keyed on recipient ids for this store, not on notice ids.
-                var response = await PostReturnCode<string>("store.notice.delete", request);
-                return response;
+                return await PostReturnCode<string>("store.notice.delete", request);
             }
             catch (Exception ex)
             {

@@ -2665,12 +2665,12 @@ namespace DALLALIN.RENRIRA.Android.Business.Utils
                         // the magnitude in grams, e.g. "800003E8" -> -1000 / 1000 = -1.000.
                         if (xweight.Substring(0, 2) == "80")
                         {
-                            weight = (decimal)(((-Int32.Parse(xweight.Substring(2), System.Globalization.NumberStyles.HexNumber))) / (1000m));
+                            weight = (((-Int32.Parse(xweight.Substring(2), System.Globalization.NumberStyles.HexNumber))) / (1000m));
                         }
                         else
                         {
                             // e.g. "000004D2" -> 1234 / 1000 = 1.234 kg.
-                            weight = (decimal)((Int32.Parse(xweight, System.Globalization.NumberStyles.HexNumber) / (1000m)));
+                            weight = ((Int32.Parse(xweight, System.Globalization.NumberStyles.HexNumber) / (1000m)));
                         }
 
 

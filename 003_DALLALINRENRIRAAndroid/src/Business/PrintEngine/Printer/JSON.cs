@@ -26,8 +26,7 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer
         public static string Serialize(object value)
         {
             JsonSerializerSettings settings = NewJsonSerializerSettings();
-            string result = JsonConvert.SerializeObject(value, settings);
-            return result;
+            return JsonConvert.SerializeObject(value, settings);
         }
 
         /// <summary>
@@ -36,8 +35,7 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer
         public static T Deserialize<T>(string json)
         {
             JsonSerializerSettings settings = NewJsonSerializerSettings();
-            T value = JsonConvert.DeserializeObject<T>(json, settings);
-            return value;
+            return JsonConvert.DeserializeObject<T>(json, settings);
         }
     }
 }

@@ -299,15 +299,13 @@ public class MifareCardUtils
 
     private static int Mwrf32_Init(short port, int baud)
     {
-        int handle = Mwrf32.rf_init(port, baud);
-        return handle;
+        return Mwrf32.rf_init(port, baud);
     }
 
     private static int Mwrf32_Status(int handle)
     {
         byte[] version = new byte[30];
-        var status = Mwrf32.rf_get_status(handle, version);
-        return status;
+        return Mwrf32.rf_get_status(handle, version);
     }
 
     public static string GetVersion(int handle)
@@ -395,14 +393,12 @@ public class MifareCardUtils
 
     private static int Mwrf32_Halt(int handle)
     {
-        var  i = Mwrf32.rf_halt(handle);
-        return i;
+        return Mwrf32.rf_halt(handle);
     }
 
     private static int Mwrf32_Exit(int handle)
     {
-        var i = Mwrf32.rf_exit(handle);
-        return i;
+        return Mwrf32.rf_exit(handle);
     }
 
     #endregion
@@ -434,7 +430,7 @@ public class MifareCardUtils
         s = s.Replace(" ", "");
         byte[] buffer = new byte[s.Length / 2];
         for (int i = 0; i < s.Length; i += 2)
-            buffer[i / 2] = (byte)Convert.ToByte(s.Substring(i, 2), 16);
+            buffer[i / 2] = Convert.ToByte(s.Substring(i, 2), 16);
         return buffer;
     }
 

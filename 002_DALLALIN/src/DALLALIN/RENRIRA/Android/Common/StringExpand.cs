@@ -234,8 +234,8 @@ namespace DALLALIN.RENRIRA.Android.Common
                     byte[] bytes = System.Text.Encoding.GetEncoding("GB2312").GetBytes(character.Substring(i, 1));
                     if (bytes.Length == 2)
                     {
-                        short _b1 = (short)bytes[0];
-                        short _b2 = (short)bytes[1];
+                        short _b1 = bytes[0];
+                        short _b2 = bytes[1];
                         // A two-byte GB2312 character becomes its area and position numbers, each
                         // 160 less than the byte, written as two digits each, four digits in all.
                         cod.Append((_b1 - 160).ToString().PadLeft(2, '0') + (_b2 - 160).ToString().PadLeft(2, '0'));
@@ -244,7 +244,7 @@ namespace DALLALIN.RENRIRA.Android.Common
                     {
                         // A single-byte character is coded as "03" followed by its byte value
                         // minus 32, written as two digits.
-                        int b = (int)bytes[0] - 32;
+                        int b = bytes[0] - 32;
                         if (b < 10)
                         {
                             cod.Append("030").Append(b.ToStr());
