@@ -2700,7 +2700,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 {
                     order.ServerId = serverId;
                     order.OrderStatus = 1;
-                    order.PaymentStatus = 1;
+                    order.PaymentStatus = (int)OrderPaymentStatus.已付款;
                     order.FinishDate = now;
                     db.Update(order);
                 }
@@ -2711,7 +2711,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                     foreach (var item in itemList)
                     {
                         item.OrderStatus = 1;
-                        item.PaymentStatus = 1;
+                        item.PaymentStatus = (int)OrderPaymentStatus.已付款;
                         item.FinishDate = now;
                         db.Update(item);
                     }
@@ -3079,7 +3079,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 AdviceAmount = giftCard.Price,
                 PaidAmount = payAmount,
                 OrderStatus = 0,
-                PaymentStatus = 0,
+                PaymentStatus = (int)OrderPaymentStatus.未付款,
                 WorkerNo = BusinessConsts.Worker.No,
                 ShopId = BusinessConsts.StoreId,
                 ShopNo = BusinessConsts.StoreNo,
@@ -3117,7 +3117,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                     AdvicePrice = giftCard.Price,
                     Price = payAmount,
                     OrderStatus = 0,
-                    PaymentStatus = 0,
+                    PaymentStatus = (int)OrderPaymentStatus.未付款,
                     WorkerNo = BusinessConsts.WorkerNo,
                     ShopId = BusinessConsts.StoreId,
                     ShopNo = BusinessConsts.StoreNo,
