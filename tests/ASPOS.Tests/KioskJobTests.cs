@@ -6,7 +6,7 @@ using DALLALIN.RENRIRA.Android.Model.DataModels;
 
 namespace ASPOS.Tests;
 
-/// <summary>The kiosk's jobs (aspos_jobs.md J1 to J24) through its own pages, started as the host starts it.</summary>
+/// <summary>The kiosk's jobs through its own pages, started as the host starts it.</summary>
 [Collection("aspos")]
 public class KioskJobTests(KioskApp app)
 {
@@ -28,7 +28,7 @@ public class KioskJobTests(KioskApp app)
 
     static OrderObject Saved(string id) => new InitBusiness().GetDb().Table<OrderObject>().Where(o => o.Id == id).FirstOrDefaultAsync().Result;
 
-    [Fact] // J1, J14 to J16: boot, the hidden corner to registration, staff login with the first download
+    [Fact] // boot, the hidden corner to registration, staff login with the first download
     public void J01_first_run_registers_downloads_and_logs_in()
     {
         using var s = app.Ready("setting");
@@ -37,7 +37,7 @@ public class KioskJobTests(KioskApp app)
         Assert.Contains("切换到自助收银", s.Main.Markup);
     }
 
-    [Fact] // J2, J4 to J7: start a sale, scan plain and scale-label codes, key in a code, add a bag, change and delete lines
+    [Fact] // start a sale, scan plain and scale-label codes, key in a code, add a bag, change and delete lines
     public void J02_shopping_by_scanning_keying_and_bags()
     {
         using var s = Kiosk();
@@ -65,7 +65,7 @@ public class KioskJobTests(KioskApp app)
         Assert.Equal(3, OrderBusiness.Instance.LoadUnFinishedOrder().Items.Count);
     }
 
-    [Fact] // J3, J4: a member buys cola past its special-price limit of 5, then the member is taken off
+    [Fact] // a member buys cola past its special-price limit of 5, then the member is taken off
     public void J03_J04_the_special_price_limit_holds_for_a_member_and_after_the_member_is_cancelled()
     {
         using var s = Kiosk();
@@ -87,7 +87,7 @@ public class KioskJobTests(KioskApp app)
         Assert.Contains("￥18.00", s.Main.Markup);
     }
 
-    [Fact] // J3, J8: a member at the start (phone number keyed in), then a sales guide set and cleared in the cart
+    [Fact] // a member at the start (phone number keyed in), then a sales guide set and cleared in the cart
     public void J03_member_and_sales_guide()
     {
         using var s = Kiosk();
@@ -106,7 +106,7 @@ public class KioskJobTests(KioskApp app)
         Assert.Equal("C0000001", OrderBusiness.Instance.LoadUnFinishedOrder().Member.DefaultCard.CardNo);
     }
 
-    [Fact] // J9, J10, J24: pay by payment code through the gateway (a refused code first), the result page, the upload job
+    [Fact] // pay by payment code through the gateway (a refused code first), the result page, the upload job
     public void J09_scan_pay_result_and_upload()
     {
         using var s = Kiosk();
@@ -126,7 +126,7 @@ public class KioskJobTests(KioskApp app)
         s.Until(() => Saved(order.Id).UploadStatus == 1, 20); // OrderUploadJob, every 5 s
     }
 
-    [Fact] // J11: staff cancels the shopper's sale with the staff code
+    [Fact] // staff cancels the shopper's sale with the staff code
     public void J11_staff_cancels_the_sale()
     {
         using var s = Kiosk();
@@ -139,7 +139,7 @@ public class KioskJobTests(KioskApp app)
         Assert.Null(OrderBusiness.Instance.LoadUnFinishedOrder());
     }
 
-    [Fact] // J12: the gateway took the money but the kiosk never heard back; staff settles it with the check code
+    [Fact] // the gateway took the money but the kiosk never heard back; staff settles it with the check code
     public void J12_staff_settles_an_order_paid_at_the_gateway()
     {
         using var s = Kiosk();
@@ -155,7 +155,7 @@ public class KioskJobTests(KioskApp app)
         Assert.Equal(order.TradeNo, Saved(order.Id).TradeNo);
     }
 
-    [Fact] // J9, J12: the payment is taken but the sale cannot be saved: the cart, saved too, is back as it was
+    [Fact] // the payment is taken but the sale cannot be saved: the cart, saved too, is back as it was
     public void J12b_a_checkout_failing_after_the_payment_leaves_the_saved_cart_unsettled()
     {
         using (var first = Kiosk()) StartSale(first);
@@ -181,7 +181,7 @@ public class KioskJobTests(KioskApp app)
         new InitBusiness().GetDb().DeleteAsync<OrderObject>(order.Id).Wait();
     }
 
-    [Fact] // J13: after a power loss the sale comes back from its file at the next login
+    [Fact] // after a power loss the sale comes back from its file at the next login
     public void J13_interrupted_sale_resumes()
     {
         using (var s = Kiosk()) StartSale(s);
@@ -196,7 +196,7 @@ public class KioskJobTests(KioskApp app)
         again.Until(() => again.Nav.Uri.EndsWith("/shopping") && again.Main.Markup.Contains("可乐330ml"));
     }
 
-    [Fact] // J17: staff downloads the data again from the menu
+    [Fact] // staff downloads the data again from the menu
     public void J17_full_download()
     {
         using var s = app.Ready("setting");
@@ -205,7 +205,7 @@ public class KioskJobTests(KioskApp app)
         s.Until(() => s.Main.Markup.Contains("下载数据完成..."), 60);
     }
 
-    [Fact] // J18: shift handover: closed, uploaded, back to the menu
+    [Fact] // shift handover: closed, uploaded, back to the menu
     public void J18_shift_handover()
     {
         OrderBusiness.Instance.CancelUnFinishedOrder(); // a sale in progress stops the handover
@@ -216,7 +216,7 @@ public class KioskJobTests(KioskApp app)
         s.Until(() => s.Nav.Uri.EndsWith("/setting"));
     }
 
-    [Fact] // J19: look up the sales (the paid one shows uploaded) and reprint one
+    [Fact] // look up the sales (the paid one shows uploaded) and reprint one
     public void J19_order_query_and_reprint()
     {
         using var s = app.Ready("order-query");
@@ -227,7 +227,7 @@ public class KioskJobTests(KioskApp app)
         s.Click("补打");
     }
 
-    [Fact] // J20: a network receipt printer on this machine: test print, then saved for the checkout tickets
+    [Fact] // a network receipt printer on this machine: test print, then saved for the checkout tickets
     public void J20_printer_setting_and_test_print()
     {
         using var s = app.Ready("printer-setting");
@@ -242,12 +242,12 @@ public class KioskJobTests(KioskApp app)
         Assert.Equal(app.PrinterIp, PrintHelper.GetPrinterTicket(PrintTicketEnum.结账单).Single().PrinterItem.IpAddress);
     }
 
-    [Fact] // J9, J19, J18 on the saved printer: the sale's receipt, its reprint and the shift slip come out of it
+    [Fact] // on the saved printer: the sale's receipt, its reprint and the shift slip come out of it
     public void J20b_receipt_and_shift_slip_printed()
     {
         List<string> texts() { lock (app.Printed) return app.Printed.Select(b => System.Text.Encoding.GetEncoding("GBK").GetString(b)).ToList(); }
         bool printed(string text) => texts().Any(t => t.Contains(text));
-        using (var s = app.Ready("login")) // the shift closed in J18: a login opens the next one, which takes the sale
+        using (var s = app.Ready("login")) // the shift closed by J18_shift_handover: a login opens the next one, which takes the sale
         {
             s.Until(() => s.Main.FindAll("button.login-btn").Any(b => !b.HasAttribute("disabled")));
             s.Type(() => s.Main.FindAll("input")[0], "1001");
@@ -273,7 +273,7 @@ public class KioskJobTests(KioskApp app)
         using (var s = app.Ready("setting")) s.Until(() => printed("交班单") && printed("收银员:1001") && printed("微信 1 2.90") && printed("合计：  2.90"));
     }
 
-    [Fact] // J21: the update check (the server has no newer version)
+    [Fact] // the update check (the server has no newer version)
     public void J21_upgrade_check()
     {
         using var s = app.Ready("setting");
@@ -281,7 +281,7 @@ public class KioskJobTests(KioskApp app)
         s.Until(() => s.Main.Markup.Contains("当前已是最新版本了"));
     }
 
-    [Fact] // J22: the log files, opened and read
+    [Fact] // the log files, opened and read
     public void J22_read_the_log()
     {
         using var s = app.Ready("log");
@@ -290,7 +290,7 @@ public class KioskJobTests(KioskApp app)
         s.Until(() => s.Main.Markup.Contains("收银员&lt;1001&gt;") || s.Main.Markup.Contains("收银员<1001>"));
     }
 
-    [Fact] // J23: log out and quit
+    [Fact] // log out and quit
     public void J23_exit()
     {
         OrderBusiness.Instance.CancelUnFinishedOrder(); // a sale in progress stops the exit

@@ -1,7 +1,7 @@
 using DALLALIN.RENRIRA.Android.Business;
 namespace POS.Tests;
 
-/// <summary>D1 to D16: the member page and its dialogs against the replacement server's members and cards.</summary>
+/// <summary>The member page and its dialogs against the replacement server's members and cards.</summary>
 [Collection("pos")]
 public class MemberTests(PosApp app)
 {
@@ -94,7 +94,7 @@ public class MemberTests(PosApp app)
     public async Task B15_a_frozen_card_is_refused_at_the_till_with_its_status_and_the_sale_goes_on_without_the_member()
     {
         await app.FirstRun;
-        await new DALLALIN.RENRIRA.Android.Business.Apis.MemberApi().MemberCardManager("C0000002", "", "5"); // D11 冻结
+        await new DALLALIN.RENRIRA.Android.Business.Apis.MemberApi().MemberCardManager("C0000002", "", "5"); // 冻结
         try
         {
             using var s = app.Open();

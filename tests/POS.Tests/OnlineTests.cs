@@ -8,7 +8,7 @@ using Newtonsoft.Json.Linq;
 
 namespace POS.Tests;
 
-/// <summary>G1-G7, A8, M1 and M2: the online shop page, store notices and the background jobs against the replacement server and its broker.</summary>
+/// <summary>The online shop page, store notices and the background jobs against the replacement server and its broker.</summary>
 [Collection("pos")]
 public class OnlineTests(PosApp app)
 {

@@ -10,7 +10,7 @@ using DALLALIN.RENRIRA.Android.Model;
 
 namespace POS.Tests;
 
-/// <summary>Printing and peripherals (issue 13: I1 to I9, J13, K1 to K9; J9 and J10 are in SettingsTests).</summary>
+/// <summary>Printing and peripherals (printers added and designed in the settings are in SettingsTests).</summary>
 [Collection("pos")]
 public class PrintTests(PosApp app)
 {
@@ -232,7 +232,7 @@ public class PrintTests(PosApp app)
         s.Until(() => printer.Text.Contains("价格:3"));
         Assert.Contains("\"测试打印\"", printer.Text);
 
-        // I9: the header's pre-pack icon switches package labels off and on (on needs the label printer just added)
+        // the header's pre-pack icon switches package labels off and on (on needs the label printer just added)
         bool Config(string key) => BusinessDataCache.Cache.GlobalConfigBoolValue(key, true);
         foreach (var on in new[] { false, true })
         {
@@ -240,7 +240,7 @@ public class PrintTests(PosApp app)
             s.Until(() => Config("packageLabelPrintEnable") == on);
             Assert.Equal(on, BusinessConsts.EnablePrintPackageLabel);
         }
-        // J13: the receipt printer icon asks first
+        // the receipt printer icon asks first
         foreach (var on in new[] { false, true })
         {
             Retry(s, () => s.Main.Find("img[src$='/open.png'], img[src$='/close.png']").Click());
@@ -283,7 +283,7 @@ public class PrintTests(PosApp app)
         Assert.Contains("!0V0005A0000005001152" + "0" + "000000" + "000" + "22", scale.Text);
     }
 
-    [Fact] // K9: the scale's products hidden by a search on its page stay with the scale when it is saved
+    [Fact] // the scale's products hidden by a search on its page stay with the scale when it is saved
     public async Task K9_a_barcode_scale_saved_during_a_search_keeps_the_products_the_search_hid()
     {
         await app.FirstRun;
@@ -309,7 +309,7 @@ public class PrintTests(PosApp app)
         await app.FirstRun;
         using var printer = new Device(9100);
         using var s = app.Open();
-        // a receipt printer on the network, as J9 adds it
+        // a receipt printer on the network, as the printer settings add it
         Go(s, "edit-printer");
         s.Until(() => s.Main.Markup.Contains("打印机名称"));
         Tap(s, "网口");

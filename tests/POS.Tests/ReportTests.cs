@@ -7,14 +7,14 @@ using DALLALIN.RENRIRA.Android.Model.DataModels;
 
 namespace POS.Tests;
 
-/// <summary>H reports, L1/L2 shift over and F deposits, over sales saved as the checkout saves them (OrderBusiness.OrderObjectFinished).</summary>
+/// <summary>Reports, shift over and deposits, over sales saved as the checkout saves them (OrderBusiness.OrderObjectFinished).</summary>
 [Collection("pos")]
 public class ReportTests(PosApp app)
 {
     /// <summary>A cash sale of the given products, paid in full, finished through OrderBusiness.</summary>
     internal static Task<OrderObject> CashSale(params (string name, decimal qty)[] lines) => CashSale(0, lines);
 
-    /// <summary>The same, with part of the first line deposited at checkout (F3).</summary>
+    /// <summary>The same, with part of the first line deposited at checkout.</summary>
     static async Task<OrderObject> CashSale(decimal deposit, params (string name, decimal qty)[] lines)
     {
         var ob = OrderBusiness.Instance;
@@ -46,7 +46,7 @@ public class ReportTests(PosApp app)
         var today = new ReportSaleSummaryStoreParam { begin = DateTime.Today, end = DateTime.Today.AddDays(1).AddSeconds(-1) };
         var store = (await ReportBusiness.Instance.QueryReportSaleSummaryStore(1, 30, today)).Single();
         var items = await OrderBusiness.Instance.Query<OrderItem>("select * from pos_order_item");
-        // sales and refunds (H2) are summed apart, then together
+        // sales and refunds are summed apart, then together
         Assert.Equal((items.Where(i => i.Quantity >= 0).Sum(i => i.TotalReceivableAmonut), items.Sum(i => i.TotalReceivableAmonut)), (store.totalReceivableAmount, store.subAmount));
         Assert.Equal(store.quantity + store.giftQuantity + store.returnQuantity, store.subQuantity);
         var brands = await ReportBusiness.Instance.QueryReportSaleSummaryBrand(1, 30, new ReportSaleSummaryBrandParam { begin = today.begin, end = today.end });
@@ -60,7 +60,7 @@ public class ReportTests(PosApp app)
         s.Until(() => s.Main.Markup.Contains("示例一店") && s.Main.Markup.Contains($"<td>{store.subAmount}</td>"));
         s.Nav.NavigateTo("report-productsale");
         s.Until(() => s.Main.Markup.Contains(sale.TradeNo) && s.Main.Markup.Contains("可乐330ml"));
-        // H3: 搜索 with the 优惠方式 select left at 请选择优惠方式 lists the sales, one made after the page opened too
+        // 搜索 with the 优惠方式 select left at 请选择优惠方式 lists the sales, one made after the page opened too
         var later = await CashSale(("薯片70g", 1));
         s.Click("搜索");
         s.Until(() => s.Main.Markup.Contains(later.TradeNo));
@@ -87,7 +87,7 @@ public class ReportTests(PosApp app)
         await app.FirstRun;
         var sale = await CashSale(("可乐330ml", 1));
         using var s = app.Open();
-        // a cash return in the shift (H2)
+        // a cash return in the shift
         s.Until(() => s.Main.FindAll(".side-item").Count > 0);
         Refund(s, await CashSale(("薯片70g", 1)), 1);
         s.Nav.NavigateTo("index");
@@ -118,12 +118,12 @@ public class ReportTests(PosApp app)
         decimal Cell(string label) => decimal.Parse(s.Main.FindAll("tr").First(r => r.QuerySelector("td")?.TextContent.Trim() == label).QuerySelectorAll("td").Last().TextContent);
         Assert.Equal(Cell("现金") + Cell("备用金："), Cell("应上交现金："));
         s.Click("确认交班");
-        // a refund made in this shift (H2) is warned about before the shift is handed over
+        // a refund made in this shift is warned about before the shift is handed over
         s.Until(() => s.Nav.Uri.EndsWith("/login") || s.Main.Markup.Contains("是否继续交班？"));
         if (!s.Nav.Uri.EndsWith("/login")) s.Click("确认");
         // the app prints the slip and uploads before it returns to the login page itself
         s.Until(() => s.Nav.Uri.EndsWith("/login"));
-        // L2: the store asks for the reserve cash when a new shift starts
+        // the store asks for the reserve cash when a new shift starts
         var reserve = new LineSalesSetting { SetKey = "allow_reservefund", SetValue = "1" };
         BusinessDataCache.Cache.SalesSetting.Add(reserve);
         try
@@ -141,7 +141,7 @@ public class ReportTests(PosApp app)
         var next = (await OrderBusiness.Instance.Query<ShiftLog>("select * from pos_shift_log where status=0")).Single();
         Assert.NotEqual(shift.Id, next.Id);
         Assert.Equal(50, next.Imprest);
-        // H5: the ticket is listed in the shift records, with its detail on selection
+        // the ticket is listed in the shift records, with its detail on selection
         s.Nav.NavigateTo("report-shiftrecord");
         s.Until(() => s.Main.FindAll("tr").Any(r => r.TextContent.Contains(ticket.No)));
         s.Click(() => s.Main.FindAll("tr").First(r => r.TextContent.Contains(ticket.No)));
@@ -158,7 +158,7 @@ public class ReportTests(PosApp app)
         // each line as sent fills no more than the 48 characters of the paper
         Assert.All(slips[1].Split('\n'), l => Assert.InRange(System.Text.Encoding.GetEncoding("GBK").GetByteCount(Regex.Replace(l, "\u001b@|[\u001b\u001c]!.", "")), 0, 48));
         await SettingBusiness.Instance.DeletePrinterItem(BusinessDataCache.Cache.PrinterItems.Single(p => p.Name == "交班"));
-        // H10: the operation log holds the shift over with its amount
+        // the operation log holds the shift over with its amount
         s.Nav.NavigateTo("report-log-index/2");
         s.Until(() => s.Main.FindAll("tr").Any(r => r.TextContent.Contains($"执行了[交班]操作,交班金额为[{ticket.ShiftAmount}]")));
         s.Nav.NavigateTo("index");
@@ -235,7 +235,7 @@ public class ReportTests(PosApp app)
         s.Nav.NavigateTo("index");
     }
 
-    /// <summary>F2: the member's deposit of the given number found by the member's mobile, all of it taken back after the member's password.</summary>
+    /// <summary>The member's deposit of the given number found by the member's mobile, all of it taken back after the member's password.</summary>
     static void Pick(Screen s, string depositNo)
     {
         s.Until(() => s.Nav.Uri.EndsWith("/index"));
@@ -327,7 +327,7 @@ public class ReportTests(PosApp app)
         s.Nav.NavigateTo("index");
     }
 
-    /// <summary>The whole sale refunded from the sales list (H1 -> RefundOrderDialog); the refund as saved and uploaded.</summary>
+    /// <summary>The whole sale refunded from the sales list (RefundOrderDialog); the refund as saved and uploaded.</summary>
     static OrderObject Refund(Screen s, OrderObject sale, int lines)
     {
         s.Nav.NavigateTo("report-salelist");
@@ -470,7 +470,7 @@ public class ReportTests(PosApp app)
         var trade = await VelviNix.LORRATECApi.QueryRefundOrder(back.PayNo);
         Assert.True(trade.Item1, trade.Item2);
         Assert.Equal(("200", pay.PayNo), (trade.Item3.refund_amount, trade.Item3.out_trade_no));
-        // H11: the refund's pay log is taken up by the refund order, so it is no abnormal payment
+        // the refund's pay log is taken up by the refund order, so it is no abnormal payment
         var log = (await OrderBusiness.Instance.Query<OnLinePayLog>("select * from pos_online_pay_log where voucheNo=?", back.PayNo)).Single();
         Assert.Equal((OnLinePayPayStatusEnum.成功, OnlinePayQuoteStatusEnum.已报价), (log.PayStatus, log.QuoteStatus));
         s.Nav.NavigateTo("index");

@@ -478,7 +478,7 @@ public class SalesTests(PosApp app)
         {
             using var s = await Cashier();
             // 20 loaves in stock (the server's stock.summary.warehouse.extend.signSpec), less any an earlier test sold
-            // (B2) once its upload is in, so the count shown is not fixed
+            // by tapping tiles once its upload is in, so the count shown is not fixed
             Scan("6901234567893");
             s.Until(() => Cart(s).Count == 1 && Cart(s)[0].Contains("1 9.9 9.90"));
             Key(s, "数量");

@@ -10,7 +10,7 @@ using DALLALIN.RENRIRA.Android.Model.DataModels;
 
 namespace POS.Tests;
 
-/// <summary>Settings and session jobs (issue 14: J1 to J12, A5, A6, A9; issue 13: J9, J10, J13).</summary>
+/// <summary>Settings and session jobs.</summary>
 [Collection("pos")]
 public class SettingsTests(PosApp app)
 {
@@ -282,7 +282,7 @@ public class SettingsTests(PosApp app)
         s.Until(() => s.Main.Markup.Contains("￥3.5"));
     }
 
-    [Fact] // J3 with issue 39: the product font chosen sets the size and weight of the tiles' names
+    [Fact] // the product font chosen sets the size and weight of the tiles' names
     public async Task J3_the_product_font_chosen_in_settings_sizes_the_product_names()
     {
         await app.FirstRun;
@@ -311,7 +311,7 @@ public class SettingsTests(PosApp app)
         s.Until(() => s.Main.FindAll("tr").Any(r => r.TextContent.Contains("可乐330ml") && r.TextContent.Contains("6901234567890") && r.TextContent.Contains("清泉饮品公司")));
     }
 
-    [Fact] // J6: the seed worker has no right to see member prices, so the archive leaves the cola's 3.15 out
+    [Fact] // the seed worker has no right to see member prices, so the archive leaves the cola's 3.15 out
     public async Task J6_the_store_product_archive_hides_the_member_price_from_a_worker_without_the_right()
     {
         await app.FirstRun;
@@ -489,7 +489,7 @@ public class SettingsTests(PosApp app)
         s.Until(() => s.Main.Markup.Contains("13800000001"));
     }
 
-    [Fact] // J9 with D5: a network printer set for 会员卡充值 prints the member's recharge receipt
+    [Fact] // a network printer set for 会员卡充值 prints the member's recharge receipt
     public async Task J9_D5_a_printer_set_for_card_recharges_prints_the_recharge_receipt()
     {
         await app.FirstRun;
@@ -512,7 +512,7 @@ public class SettingsTests(PosApp app)
         finally { listener.Stop(); }
     }
 
-    [Fact] // J9 with D9: the generic 会员兑换储值 template prints the exchange with its figures on an 80 mm printer
+    [Fact] // the generic 会员兑换储值 template prints the exchange with its figures on an 80 mm printer
     public async Task J9_D9_a_printer_set_for_stored_value_exchanges_prints_the_exchange_slip()
     {
         await app.FirstRun;
@@ -539,7 +539,7 @@ public class SettingsTests(PosApp app)
         finally { listener.Stop(); }
     }
 
-    [Fact] // J10: an 80 mm (42 characters) design with its footer prints a sale on an 80 mm printer, each item row within 42 characters
+    [Fact] // an 80 mm (42 characters) design with its footer prints a sale on an 80 mm printer, each item row within 42 characters
     public async Task J10_an_80_mm_design_prints_the_sale_on_an_80_mm_printer_within_its_width()
     {
         await app.FirstRun;

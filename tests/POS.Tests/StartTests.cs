@@ -2,7 +2,7 @@ using DALLALIN.RENRIRA.Android.Business;
 
 namespace POS.Tests;
 
-/// <summary>A1 to A4: the first start registers the device, downloads the data, logs in and opens the cashier page.</summary>
+/// <summary>The first start registers the device, downloads the data, logs in and opens the cashier page.</summary>
 [Collection("pos")]
 public class StartTests(PosApp app)
 {
