@@ -50,7 +50,7 @@ public class SalesTests(PosApp app)
     }
 
     [Fact]
-    public async Task B1_scanning_a_barcode_a_PLU_and_a_scale_barcode_adds_the_lines()
+    public async Task Scanning_a_barcode_a_PLU_and_a_scale_barcode_adds_the_lines()
     {
         using var s = await Cashier();
         Scan("6901234567890");
@@ -70,7 +70,7 @@ public class SalesTests(PosApp app)
     }
 
     [Fact]
-    public async Task B7_B8_plus_minus_and_delete_change_the_selected_line()
+    public async Task Plus_minus_and_delete_change_the_selected_line()
     {
         using var s = await Cashier();
         Scan("6901234567891");
@@ -84,7 +84,7 @@ public class SalesTests(PosApp app)
     }
 
     [Fact]
-    public async Task B1_B7_cola_scanned_past_its_special_price_limit_of_5_sells_the_rest_at_the_normal_price()
+    public async Task Cola_scanned_past_its_special_price_limit_of_5_sells_the_rest_at_the_normal_price()
     {
         using var s = await Cashier();
         for (var i = 1; i <= 5; i++)
@@ -101,7 +101,7 @@ public class SalesTests(PosApp app)
     }
 
     [Fact]
-    public async Task F3_the_deposit_key_keeps_part_of_the_selected_line_for_the_member_and_the_checkout_saves_the_deposit()
+    public async Task The_deposit_key_keeps_part_of_the_selected_line_for_the_member_and_the_checkout_saves_the_deposit()
     {
         using var s = await Cashier();
         Scan("6901234567892");
@@ -127,7 +127,7 @@ public class SalesTests(PosApp app)
     }
 
     [Fact]
-    public async Task B10_B11_B12_price_discount_and_gift_reprice_the_line()
+    public async Task Price_discount_and_gift_reprice_the_line()
     {
         using var s = await Cashier();
         Scan("6901234567893");
@@ -148,7 +148,7 @@ public class SalesTests(PosApp app)
     }
 
     [Fact]
-    public async Task B17_B18_a_held_order_is_retrieved()
+    public async Task A_held_order_is_retrieved()
     {
         using var s = await Cashier();
         Hold(s, "6901234567891");
@@ -159,7 +159,7 @@ public class SalesTests(PosApp app)
     }
 
     [Fact]
-    public async Task B17_B18_the_take_key_of_the_second_held_order_retrieves_that_order()
+    public async Task The_take_key_of_the_second_held_order_retrieves_that_order()
     {
         using var s = await Cashier();
         Hold(s, "6901234567891");
@@ -193,7 +193,7 @@ public class SalesTests(PosApp app)
         s.Until(() => s.Main.Markup.Contains("提取(Enter)"));
     }
     [Fact]
-    public async Task B15_the_member_found_by_mobile_gets_the_member_price()
+    public async Task The_member_found_by_mobile_gets_the_member_price()
     {
         using var s = await Cashier();
         Scan("6901234567893");
@@ -206,7 +206,7 @@ public class SalesTests(PosApp app)
     }
 
     [Fact]
-    public async Task B2_tiles_tapped_are_sold_and_stay_listed_after_the_checkout_and_food_shows_its_drinks_row()
+    public async Task Tiles_tapped_are_sold_and_stay_listed_after_the_checkout_and_food_shows_its_drinks_row()
     {
         using var s = await Cashier();
         List<string> Tiles() => s.Main.FindAll(".product-item .name").Select(x => x.TextContent.Trim()).ToList();
@@ -227,7 +227,7 @@ public class SalesTests(PosApp app)
     }
 
     [Fact]
-    public async Task B20_a_return_without_receipt_from_an_empty_till_is_paid_out_and_one_with_lines_turns_them_negative()
+    public async Task A_return_without_receipt_from_an_empty_till_is_paid_out_and_one_with_lines_turns_them_negative()
     {
         using var s = await Cashier();
         // from the empty till: 退货, its 无单退货 key (the first reason chosen)
@@ -284,7 +284,7 @@ public class SalesTests(PosApp app)
     }
 
     [Fact]
-    public async Task B3_a_weighed_product_takes_the_weight_on_the_scale_and_tare_zeroes_it()
+    public async Task A_weighed_product_takes_the_weight_on_the_scale_and_tare_zeroes_it()
     {
         await Weighing(1.25m, s =>
         {
@@ -299,7 +299,7 @@ public class SalesTests(PosApp app)
     }
 
     [Fact]
-    public async Task B13_rounding_a_weighed_line_makes_its_amount_whole()
+    public async Task Rounding_a_weighed_line_makes_its_amount_whole()
     {
         await Weighing(1.25m, s =>
         {
@@ -315,7 +315,7 @@ public class SalesTests(PosApp app)
     }
 
     [Fact]
-    public async Task B5_continuous_weighing_sells_what_was_added_to_the_pan()
+    public async Task Continuous_weighing_sells_what_was_added_to_the_pan()
     {
         await Weighing(1.25m, s =>
         {
@@ -335,7 +335,7 @@ public class SalesTests(PosApp app)
     }
 
     [Fact]
-    public async Task B16_B26_the_order_remark_from_the_more_panel_is_kept_with_the_held_order()
+    public async Task The_order_remark_from_the_more_panel_is_kept_with_the_held_order()
     {
         using var s = await Cashier();
         Scan("6901234567891");
@@ -356,7 +356,7 @@ public class SalesTests(PosApp app)
     }
 
     [Fact]
-    public async Task B26_a_panel_of_18_keys_ends_with_more_and_the_checkout_key_and_more_lists_none_of_its_keys()
+    public async Task A_panel_of_18_keys_ends_with_more_and_the_checkout_key_and_more_lists_none_of_its_keys()
     {
         using var s = await Cashier();
         var keys = s.Main.FindAll(".shortcut-item").Select(x => x.TextContent.Trim()).ToList();
@@ -368,7 +368,7 @@ public class SalesTests(PosApp app)
     }
 
     [Fact]
-    public async Task B22_training_mode_switched_on_in_settings_shows_on_the_cashier_page()
+    public async Task Training_mode_switched_on_in_settings_shows_on_the_cashier_page()
     {
         using var s = await Cashier();
         void Training(bool on)
@@ -397,7 +397,7 @@ public class SalesTests(PosApp app)
     }
 
     [Fact]
-    public async Task B14_the_salesperson_chosen_is_shown_for_the_order()
+    public async Task The_salesperson_chosen_is_shown_for_the_order()
     {
         using var s = await Cashier();
         Scan("6901234567891");
@@ -429,7 +429,7 @@ public class SalesTests(PosApp app)
     }
 
     [Fact]
-    public async Task B24_B19_the_last_sale_is_reprinted_and_returned_in_full_against_its_receipt()
+    public async Task The_last_sale_is_reprinted_and_returned_in_full_against_its_receipt()
     {
         using var s = await Cashier();
         using var printer = new PrintTests.Device(9100);
@@ -470,7 +470,7 @@ public class SalesTests(PosApp app)
     }
 
     [Fact]
-    public async Task B21_a_product_out_of_stock_is_refused_when_the_stock_check_is_on()
+    public async Task A_product_out_of_stock_is_refused_when_the_stock_check_is_on()
     {
         await app.FirstRun;
         await BusinessDataCache.Cache.SaveConfig("store", "add_product_check_stock", "1");
@@ -495,7 +495,7 @@ public class SalesTests(PosApp app)
     }
 
     [Fact]
-    public async Task B9_a_product_with_two_specs_asks_for_one_and_the_spec_key_changes_it()
+    public async Task A_product_with_two_specs_asks_for_one_and_the_spec_key_changes_it()
     {
         await Weighing(1m, s =>
         {
@@ -514,7 +514,7 @@ public class SalesTests(PosApp app)
     }
 
     [Fact]
-    public async Task B6_an_unknown_barcode_is_created_on_the_server_and_sold()
+    public async Task An_unknown_barcode_is_created_on_the_server_and_sold()
     {
         await app.FirstRun;
         // the store's sales setting "quick create on an unknown code" (off in the seed)
