@@ -92,7 +92,7 @@ public class CheckoutTests(PosApp app)
     internal static List<string> Received(Screen s) => Modal(s, "结账").QuerySelectorAll(".received-item .name").Select(x => x.TextContent.Trim()).ToList();
 
     [Fact]
-    public async Task C1_C2_cash_refuses_change_of_100_then_gives_change_saves_and_uploads()
+    public async Task Cash_refuses_change_of_100_then_gives_change_saves_and_uploads()
     {
         var (s, before) = await Checkout();
         Amount(s, "200");
@@ -113,7 +113,7 @@ public class CheckoutTests(PosApp app)
     }
 
     [Fact]
-    public async Task C5_scan_pay_refuses_an_unknown_code_with_the_gateway_message_then_a_payer_code_pays()
+    public async Task Scan_pay_refuses_an_unknown_code_with_the_gateway_message_then_a_payer_code_pays()
     {
         var (s, before) = await Checkout();
         PayCode(s, "134567890123450000");
@@ -125,7 +125,7 @@ public class CheckoutTests(PosApp app)
     }
 
     [Fact]
-    public async Task C3_C13_member_card_with_password_is_charged_when_the_order_closes()
+    public async Task Member_card_with_password_is_charged_when_the_order_closes()
     {
         await app.FirstRun;
         var balance = (await MemberBusiness.Instance.GetMember("8800001")).DefaultCard.TotalAmount;
@@ -143,7 +143,7 @@ public class CheckoutTests(PosApp app)
     }
 
     [Fact]
-    public async Task C7_gift_card_with_password_is_charged_when_the_order_closes()
+    public async Task Gift_card_with_password_is_charged_when_the_order_closes()
     {
         await app.FirstRun;
         var amount = (await MemberBusiness.Instance.QueryGiftCardInfo("0100010000000002")).Amount;
@@ -161,7 +161,7 @@ public class CheckoutTests(PosApp app)
     }
 
     [Fact]
-    public async Task C4_a_bank_card_records_part_of_the_amount_and_cash_pays_the_rest()
+    public async Task A_bank_card_records_part_of_the_amount_and_cash_pays_the_rest()
     {
         var (s, before) = await Checkout();
         Amount(s, "1");
@@ -173,7 +173,7 @@ public class CheckoutTests(PosApp app)
     }
 
     [Fact]
-    public async Task C4_a_bank_card_payment_taken_off_by_its_delete_key_leaves_the_order_to_cash()
+    public async Task A_bank_card_payment_taken_off_by_its_delete_key_leaves_the_order_to_cash()
     {
         var (s, before) = await Checkout();
         Amount(s, "1");
@@ -204,7 +204,7 @@ public class CheckoutTests(PosApp app)
     }
 
     [Fact]
-    public async Task C6_member_points_pay_the_order_and_are_taken_off_the_member()
+    public async Task Member_points_pay_the_order_and_are_taken_off_the_member()
     {
         await app.FirstRun;
         var points = (await MemberBusiness.Instance.GetMember("8800001")).TotalPoint;
@@ -222,7 +222,7 @@ public class CheckoutTests(PosApp app)
     }
 
     [Fact]
-    public async Task C6_a_member_sale_takes_the_points_it_pays_with_and_adds_the_points_its_cash_earns()
+    public async Task A_member_sale_takes_the_points_it_pays_with_and_adds_the_points_its_cash_earns()
     {
         await app.FirstRun;
         var points = (await MemberBusiness.Instance.GetMember("8800003")).TotalPoint;
@@ -243,7 +243,7 @@ public class CheckoutTests(PosApp app)
     }
 
     [Fact]
-    public async Task C9_the_small_change_wallet_pays_its_balance_and_cash_the_rest()
+    public async Task The_small_change_wallet_pays_its_balance_and_cash_the_rest()
     {
         await app.FirstRun;
         var wallet = (await MemberBusiness.Instance.GetMember("8800001")).SmallChangeAmount;
@@ -259,7 +259,7 @@ public class CheckoutTests(PosApp app)
     }
 
     [Fact]
-    public async Task C10_the_change_under_one_yuan_goes_into_the_members_wallet()
+    public async Task The_change_under_one_yuan_goes_into_the_members_wallet()
     {
         await app.FirstRun;
         var wallet = (await MemberBusiness.Instance.GetMember("8800001")).SmallChangeAmount;
@@ -274,7 +274,7 @@ public class CheckoutTests(PosApp app)
     }
 
     [Fact]
-    public async Task C8_a_money_coupon_pays_its_value_and_is_charged_off_on_the_server()
+    public async Task A_money_coupon_pays_its_value_and_is_charged_off_on_the_server()
     {
         var (s, before) = await Checkout("8800002");
         s.Click(() => Modal(s, "结账").QuerySelectorAll(".coupon-item").First(x => x.TextContent.Contains("EC0003")));
@@ -286,7 +286,7 @@ public class CheckoutTests(PosApp app)
     }
 
     [Fact]
-    public async Task C8_a_discount_coupon_takes_ten_percent_off_the_member_price_and_is_charged_off()
+    public async Task A_discount_coupon_takes_ten_percent_off_the_member_price_and_is_charged_off()
     {
         var (s, before) = await Checkout("8800002");
         s.Click(() => Modal(s, "结账").QuerySelectorAll(".coupon-item").First(x => x.TextContent.Contains("EC0002")));
@@ -297,7 +297,7 @@ public class CheckoutTests(PosApp app)
     }
 
     [Fact]
-    public async Task C14_a_payer_typing_a_password_keeps_the_till_waiting_until_the_query_finds_it_paid()
+    public async Task A_payer_typing_a_password_keeps_the_till_waiting_until_the_query_finds_it_paid()
     {
         var (s, before) = await Checkout();
         PayCode(s, "135555555555555555");
@@ -318,7 +318,7 @@ public class CheckoutTests(PosApp app)
     }
 
     [Fact]
-    public async Task C11_whole_order_discount_then_bargain_set_the_amount_due_and_the_sale_keeps_them()
+    public async Task Whole_order_discount_then_bargain_set_the_amount_due_and_the_sale_keeps_them()
     {
         var (s, before) = await Checkout();
         OrderDeal(s, "折扣", "整单折扣", "90");
@@ -332,7 +332,7 @@ public class CheckoutTests(PosApp app)
     }
 
     [Fact]
-    public async Task C11_a_bargain_on_a_cart_with_a_special_price_line_comes_out_at_the_typed_amount()
+    public async Task A_bargain_on_a_cart_with_a_special_price_line_comes_out_at_the_typed_amount()
     {
         var (s, before) = await Checkout();
         s.Click(() => Modal(s, "结账").QuerySelector(".btn-close"));
@@ -350,7 +350,7 @@ public class CheckoutTests(PosApp app)
     }
 
     [Fact]
-    public async Task C12_a_cart_of_50_yuan_and_6_items_takes_both_whole_order_plans_five_off_and_a_chosen_free_gift()
+    public async Task A_cart_of_50_yuan_and_6_items_takes_both_whole_order_plans_five_off_and_a_chosen_free_gift()
     {
         var (s, before) = await Checkout();
         s.Click(() => Modal(s, "结账").QuerySelector(".btn-close"));
@@ -407,7 +407,7 @@ public class CheckoutTests(PosApp app)
     }
 
     [Fact]
-    public async Task B23_the_checkout_dialogs_cash_drawer_key_pulses_the_drawer_through_the_receipt_printer()
+    public async Task The_checkout_dialogs_cash_drawer_key_pulses_the_drawer_through_the_receipt_printer()
     {
         await app.FirstRun;
         var drawer = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Parse("127.0.71.9"), 9100);
