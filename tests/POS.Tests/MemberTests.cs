@@ -64,7 +64,7 @@ public class MemberTests(PosApp app)
     static void Input(Screen s, string placeholder, string value, int nth = 0) => s.Type(() => s.Main.FindAll($"input[placeholder='{placeholder}']")[nth], value);
 
     [Fact]
-    public async Task D1_query_shows_the_card_and_an_unknown_card_gives_the_server_message()
+    public async Task Query_shows_the_card_and_an_unknown_card_gives_the_server_message()
     {
         using var s = await Open("8800001");
         Assert.Equal("13800000001", Row(s, "电话"));
@@ -76,7 +76,7 @@ public class MemberTests(PosApp app)
     }
 
     [Fact]
-    public async Task D11_freeze_unfreeze_loss_and_its_cancel_show_in_the_next_query_and_a_wrong_password_is_refused()
+    public async Task Freeze_unfreeze_loss_and_its_cancel_show_in_the_next_query_and_a_wrong_password_is_refused()
     {
         using var s = await Open("8800001");
         Manage(s, "冻结", "111111");
@@ -91,7 +91,7 @@ public class MemberTests(PosApp app)
     }
 
     [Fact]
-    public async Task B15_a_frozen_card_is_refused_at_the_till_with_its_status_and_the_sale_goes_on_without_the_member()
+    public async Task A_frozen_card_is_refused_at_the_till_with_its_status_and_the_sale_goes_on_without_the_member()
     {
         await app.FirstRun;
         await new DALLALIN.RENRIRA.Android.Business.Apis.MemberApi().MemberCardManager("C0000002", "", "5"); // 冻结
@@ -118,7 +118,7 @@ public class MemberTests(PosApp app)
     }
 
     [Fact]
-    public async Task D8_adding_points_shows_in_the_next_query()
+    public async Task Adding_points_shows_in_the_next_query()
     {
         using var s = await Open("8800002");
         decimal Points() => decimal.TryParse(Row(s, "卡内积分"), out var p) ? p : -1;
@@ -136,7 +136,7 @@ public class MemberTests(PosApp app)
     }
 
     [Fact]
-    public async Task D16_password_change_refuses_a_wrong_old_password_and_the_new_one_then_opens_the_card()
+    public async Task Password_change_refuses_a_wrong_old_password_and_the_new_one_then_opens_the_card()
     {
         using var s = await Open("8800003");
         s.Click("修改密码");
@@ -160,7 +160,7 @@ public class MemberTests(PosApp app)
     }
 
     [Fact]
-    public async Task D5_D6_a_cash_recharge_gets_the_scheme_gift_and_its_correction_replaces_it()
+    public async Task A_cash_recharge_gets_the_scheme_gift_and_its_correction_replaces_it()
     {
         using var s = await Open("8800001");
         var before = Num(s, "卡内余额");
@@ -183,7 +183,7 @@ public class MemberTests(PosApp app)
     }
 
     [Fact]
-    public async Task D9_points_exchanged_for_stored_value_show_in_the_next_query()
+    public async Task Points_exchanged_for_stored_value_show_in_the_next_query()
     {
         using var s = await Open("8800001");
         var (points, balance) = (Num(s, "卡内积分"), Num(s, "卡内余额"));
@@ -200,7 +200,7 @@ public class MemberTests(PosApp app)
     }
 
     [Fact]
-    public async Task D10_gifts_take_their_points_and_lower_what_is_left_to_exchange()
+    public async Task Gifts_take_their_points_and_lower_what_is_left_to_exchange()
     {
         using var s = await Open("8800001");
         var points = Num(s, "卡内积分");
@@ -221,7 +221,7 @@ public class MemberTests(PosApp app)
     }
 
     [Fact]
-    public async Task D14_D15_times_recharged_from_the_layout_route_are_then_used()
+    public async Task Times_recharged_from_the_layout_route_are_then_used()
     {
         await app.FirstRun;
         using var s = app.Open();
@@ -246,7 +246,7 @@ public class MemberTests(PosApp app)
     }
 
     [Fact]
-    public async Task D2_D3_D13_D12_a_new_member_is_opened_edited_given_a_new_card_and_refunded()
+    public async Task A_new_member_is_opened_edited_given_a_new_card_and_refunded()
     {
         using var s = await Open("8800002");
         s.Click("新增会员");
@@ -308,7 +308,7 @@ public class MemberTests(PosApp app)
     }
 
     [Fact]
-    public async Task D4_the_member_list_is_searched_by_name()
+    public async Task The_member_list_is_searched_by_name()
     {
         await app.FirstRun;
         using var s = app.Open();
@@ -321,7 +321,7 @@ public class MemberTests(PosApp app)
     }
 
     [Fact]
-    public async Task D7_a_PLUS_month_bought_with_cash_marks_the_member_as_PLUS()
+    public async Task A_PLUS_month_bought_with_cash_marks_the_member_as_PLUS()
     {
         using var s = await Open("8800003");
         Assert.Empty(s.Main.FindAll(".info-container img.plus-icon"));
@@ -336,7 +336,7 @@ public class MemberTests(PosApp app)
     }
 
     [Fact]
-    public async Task D7_the_second_PLUS_plan_paid_with_the_stored_value_card_is_charged_to_the_card()
+    public async Task The_second_PLUS_plan_paid_with_the_stored_value_card_is_charged_to_the_card()
     {
         var balance = (await MemberBusiness.Instance.GetMember("8800001")).DefaultCard.TotalAmount;
         using var s = await Open("8800001");
@@ -353,7 +353,7 @@ public class MemberTests(PosApp app)
     }
 
     [Fact]
-    public async Task E1_a_gift_card_sold_from_the_layout_More_for_cash_cannot_be_sold_again()
+    public async Task A_gift_card_sold_from_the_layout_More_for_cash_cannot_be_sold_again()
     {
         await app.FirstRun;
         using var s = app.Open();
