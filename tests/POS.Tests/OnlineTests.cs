@@ -102,7 +102,7 @@ public class OnlineTests(PosApp app)
         s.Type(() => s.Main.Find("#" + s.Main.FindAll(".modal-dialog label").Last(l => l.TextContent.Contains(label)).GetAttribute("for")), value);
 
     [Fact]
-    public async Task G3_rejecting_a_new_order_with_a_reason_cancels_it_on_the_server()
+    public async Task Rejecting_a_new_order_with_a_reason_cancels_it_on_the_server()
     {
         await app.FirstRun;
         using var s = OpenShop(app);
@@ -115,7 +115,7 @@ public class OnlineTests(PosApp app)
     }
 
     [Fact]
-    public async Task G4_shipping_needs_a_waybill_number_then_the_server_has_it_shipped()
+    public async Task Shipping_needs_a_waybill_number_then_the_server_has_it_shipped()
     {
         await app.FirstRun;
         using var s = OpenShop(app);
@@ -131,7 +131,7 @@ public class OnlineTests(PosApp app)
     }
 
     [Fact]
-    public async Task G5_self_pickup_refuses_a_wrong_code_and_completes_with_the_right_one()
+    public async Task Self_pickup_refuses_a_wrong_code_and_completes_with_the_right_one()
     {
         await app.FirstRun;
         using var s = OpenShop(app);
@@ -156,7 +156,7 @@ public class OnlineTests(PosApp app)
     }
 
     [Fact]
-    public async Task G7_the_shop_is_set_to_rest_and_open_again_on_the_server_and_auto_accept_is_kept_locally()
+    public async Task The_shop_is_set_to_rest_and_open_again_on_the_server_and_auto_accept_is_kept_locally()
     {
         await app.FirstRun;
         using var s = OpenShop(app);
@@ -174,7 +174,7 @@ public class OnlineTests(PosApp app)
     }
 
     [Fact]
-    public async Task M2_the_customer_screen_follows_the_cart_also_when_a_parked_sale_is_recalled()
+    public async Task The_customer_screen_follows_the_cart_also_when_a_parked_sale_is_recalled()
     {
         await app.FirstRun;
         await SettingBusiness.Instance.SaveConfig(BusinessDataCache.Cache.BuildConfigValue("vicescreen", "vicescreenEnable", "1"));
@@ -204,7 +204,7 @@ public class OnlineTests(PosApp app)
     }
 
     [Fact]
-    public async Task M2_K4_the_customer_screen_opened_on_a_cart_shows_it_and_the_scanner_keeps_working()
+    public async Task The_customer_screen_opened_on_a_cart_shows_it_and_the_scanner_keeps_working()
     {
         await app.FirstRun;
         await SettingBusiness.Instance.SaveConfig(BusinessDataCache.Cache.BuildConfigValue("vicescreen", "vicescreenEnable", "1"));
@@ -227,7 +227,7 @@ public class OnlineTests(PosApp app)
     }
 
     [Fact]
-    public async Task M1_a_product_added_on_another_till_reaches_this_one_by_the_brokers_data_update_message()
+    public async Task A_product_added_on_another_till_reaches_this_one_by_the_brokers_data_update_message()
     {
         await Listening();
         await new CommonApi().CreateNewProduct(new() { ["barcode"] = "6909999000001", ["name"] = "推送测试品", ["salePrice"] = "1.5", ["purPrice"] = "1" });
