@@ -1172,9 +1172,7 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer
                                 tmp.Append(ParseEscPosCommand(command.BarcodeHeightCommand.Replace("n", "100")));
                                 var list = System.Text.Encoding.GetEncoding("GBK").GetBytes(printContent.Content.ToString().Trim());
                                 //获取条码类型
-                                Tuple<int, string> tuple = (list.Length == 0 || IsNumber(printContent.Content.ToString().Trim()))
-                                    ? ParseNumber2Code(printContent.Content.ToString().Trim())
-                                    : new Tuple<int, string>(list.Length + 2, "{B" + printContent.Content.ToString().Trim());
+                                Tuple<int, string> tuple = ParseNumber2Code(printContent.Content.ToString().Trim());
                                 tmp.Append(ParseEscPosCommand(command.BarcodeCommand.Replace("m", "73").Replace("n", tuple.Item1.ToString())));
                                 tmp.AppendLine(tuple.Item2);
                             }
@@ -1362,9 +1360,7 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer
                                 tmp.Append(ParseEscPosCommand(command.BarcodeHeightCommand.Replace("n", "100")));
                                 var list = System.Text.Encoding.GetEncoding("GBK").GetBytes(printContent.Content.ToString().Trim());
                                 //获取条码类型
-                                Tuple<int, string> tuple = (list.Length == 0 || IsNumber(printContent.Content.ToString().Trim()))
-                                    ? ParseNumber2Code(printContent.Content.ToString().Trim())
-                                    : new Tuple<int, string>(list.Length + 2, "{B" + printContent.Content.ToString().Trim());
+                                Tuple<int, string> tuple = ParseNumber2Code(printContent.Content.ToString().Trim());
                                 tmp.Append(ParseEscPosCommand(command.BarcodeCommand.Replace("m", "73").Replace("n", tuple.Item1.ToString())));
                                 tmp.AppendLine(tuple.Item2);
                             }
@@ -2113,7 +2109,12 @@ namespace DALLALIN.RENRIRA.Android.Business.PrintEngine.Printer
         {
             // Builds the Code128 data for a digit string. An odd leading digit is sent in code set
             // B, and the rest go in code set C as one byte per digit pair. The returned count is
-            // the byte length the barcode command needs.
+            // the byte length the barcode command needs. A value that is not all digits is sent
+            // whole in code set B.
+            if (content.Length > 0 && !IsNumber(content))
+            {
+                return new Tuple<int, string>(System.Text.Encoding.GetEncoding("GBK").GetByteCount(content) + 2, "{B" + content);
+            }
             StringBuilder tmp = new StringBuilder();
             int index = 0;
             if (content.Length > 0)
