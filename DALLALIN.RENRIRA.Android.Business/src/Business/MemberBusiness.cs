@@ -3168,11 +3168,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                 }
             };
             pays[0].ClientId = pays[0].Id;
-            if (payMode.No == BusinessConsts.PAYMODE_CODE_ALIPAY
-                || payMode.No == BusinessConsts.PAYMODE_CODE_WEIXIN
-                || payMode.No == BusinessConsts.PAYMODE_CODE_YUNSHANFU
-                || payMode.No == BusinessConsts.PAYMODE_CODE_CARD
-                || payMode.No == BusinessConsts.PAYMODE_CODE_SCANPAY)
+            if (BusinessConsts.NEED_PAY_MODE_NOS.Contains(payMode.No))
             {
                 pays[0].Status = 0;
             }
