@@ -325,15 +325,15 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
             if (!await SaveBefore())
                 return null;
             PrinterItem item = null;
-            // An existing printer is the cached instance itself, so the assignments below change
-            // that object in place. This happens for a test print as well as a save.
+            // An existing printer is copied from the cached instance, so a test print leaves the
+            // cache as saved; a save writes the copy and reloads the cache.
             if (_printerItem == null)
             {
                 item = new PrinterItem();
             }
             else
             {
-                item = _printerItem;
+                item = _printerItem.DeepCloneByEmit();
             }
             item.Name = printerName;
             item.TicketType = selectedPrinterTicketType;

@@ -308,12 +308,12 @@ public partial class EditPrinter : BasePage
         }
 
         PrinterItem item = null;
-        // Editing mutates the cached item so its Id and any fields not set here are kept. Adding
-        // starts from a fresh PrinterItem.
+        // Editing works on a copy of the cached item so its Id and any fields not set here are
+        // kept, while a test print leaves the cache as saved. Adding starts from a fresh PrinterItem.
         if (_printerItem == null)
             item = new PrinterItem();
         else
-            item = _printerItem;
+            item = _printerItem.DeepCloneByEmit();
         item.Name = printerName;
         item.TicketType = selectedPrinterTicketType;
         var brand = string.IsNullOrWhiteSpace(printerBrand)
