@@ -419,22 +419,21 @@ namespace DALLALIN.RENRIRA.Android.Business
         async Task<int> DownloadMakeCategory(int pageNumber, int pageSize)
         {
             var result = await _downloadApi.DownloadMakeCategory(pageNumber, pageSize);
-            if (!result.IsNullOrEmpty())
+            if (!result.ListData.IsNullOrEmpty())
             {
-                await UpdateData(result);
+                await UpdateData(result.ListData);
             }
-            // Returns the number of rows in this response. DownloadForPage uses it as the total,
-            // so it plans pages from this count.
-            return result?.Count ?? 0;
+            // The server's totalCount, not the page length, is what DownloadForPage pages over.
+            return result.totalCount;
         }
         async Task<int> DownloadMakeInfo(int pageNumber, int pageSize)
         {
             var result = await _downloadApi.DownloadMakeInfo(pageNumber, pageSize);
-            if (!result.IsNullOrEmpty())
+            if (!result.ListData.IsNullOrEmpty())
             {
-                await UpdateData(result);
+                await UpdateData(result.ListData);
             }
-            return result?.Count ?? 0;
+            return result.totalCount;
         }
 
         async Task DownloadProductPlus()

@@ -911,10 +911,9 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
         #region --加工的操作类型--
 
         /// <summary>
-        /// This method unwraps the pager response and returns only ListData. Any paging totals are
-        /// dropped, so the caller can only stop paging on a short or empty list.
+        /// Returns the pager response whole, so the caller pages over its totalCount.
         /// </summary>
-        public async Task<List<MakeCategory>> DownloadMakeCategory(int pageNumber, int pageSize)
+        public async Task<BasePagerResponseData<MakeCategory>> DownloadMakeCategory(int pageNumber, int pageSize)
         {
             var requestParam = new
             {
@@ -925,7 +924,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
             var response = await this.Post<BasePagerResponseData<MakeCategory>>("make.category.lists",
                 requestParam, useExtendApi: false);
 
-            return response.ListData;
+            return response;
         }
 
         #endregion
@@ -933,10 +932,9 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
         #region --加工单--
 
         /// <summary>
-        /// Unwraps the paged processing orders the same way, returning only ListData and dropping
-        /// any totals.
+        /// Returns the paged processing orders whole in the same way, with their totalCount.
         /// </summary>
-        public async Task<List<MakeInfo>> DownloadMakeInfo(int pageNumber, int pageSize)
+        public async Task<BasePagerResponseData<MakeInfo>> DownloadMakeInfo(int pageNumber, int pageSize)
         {
             var requestParam = new
             {
@@ -947,7 +945,7 @@ namespace DALLALIN.RENRIRA.Android.Business.Apis
             var response = await this.Post<BasePagerResponseData<MakeInfo>>("make.info.lists",
                 requestParam, useExtendApi: false);
 
-            return response.ListData;
+            return response;
         }
 
         #endregion
