@@ -33,6 +33,9 @@ public class MainActivity : MauiAppCompatActivity
 	protected override void OnCreate(Bundle savedInstanceState)
 	{
         System.Console.WriteLine("OnCreate");
+        // Set before base.OnCreate, which builds the page: the dialog in MainPage that rejects
+        // old WebView engines is built on this activity.
+        BusinessConsts.CurrentActivity = this;
         base.OnCreate(savedInstanceState);
 
         // Runtime permission requests exist only from API 23 (M). Below that, manifest permissions
@@ -107,10 +110,6 @@ public class MainActivity : MauiAppCompatActivity
         DeviceManager.GetTtyDevicesPath();
         USBPrinter.GetAllUsbPrinters();
         Business.Tasks.JobManager.Start();
-
-        // Set last. The dialog in MainPage that rejects old WebView engines is built on this
-        // activity.
-        BusinessConsts.CurrentActivity = this;
     }
 
     public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
