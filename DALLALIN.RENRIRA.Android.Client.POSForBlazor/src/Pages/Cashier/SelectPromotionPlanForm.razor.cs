@@ -29,6 +29,11 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
         /// </summary>
         private List<PromotionOrderGroup> selectPromotionOrderGroups = new List<PromotionOrderGroup>();
 
+        /// <summary>
+        /// 正在执行促销方案
+        /// </summary>
+        private bool _isExecuting;
+
         [Parameter]
         public List<PromotionOrderGroup> promotionOrderGroupList { get; set; }
 
@@ -239,10 +244,15 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             // With nothing ticked, an error prompt is shown and the dialog stays open.
             if (selectPromotionOrderGroups.Count > 0)
             {
+                // A confirm that comes while the plans are being sent is ignored, so no plan is
+                // applied twice.
+                if (_isExecuting) return;
+                _isExecuting = true;
                 await Task.Run(async () =>
                 {
-                    // Plans are sent to the parent one at a time in the order they were ticked.
-                    foreach (var item in selectPromotionOrderGroups)
+                    // Plans are sent to the parent one at a time in the order they were ticked,
+                    // from a copy, so a plan clicked meanwhile does not change the list being sent.
+                    foreach (var item in selectPromotionOrderGroups.ToList())
                     {
                         try
                         {
