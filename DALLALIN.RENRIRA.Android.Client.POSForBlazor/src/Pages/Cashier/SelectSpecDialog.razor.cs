@@ -234,15 +234,14 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                 //封装事件
                 if (IsModify)
                 {
-                    // The callback is started but not awaited; the flag is cleared as soon as it
-                    // is started, not when the handler finishes.
+                    // The callback is started but not awaited. The flag stays set, as the dialog
+                    // is closed and takes no second pick.
                     OnAcceptClick.InvokeAsync(new TransparentEventArgs(TransparentAction.MODIFY_PRODUCTSPEC, "", spec));
                 }
                 else
                 {
                     OnAcceptClick.InvokeAsync(new TransparentEventArgs(TransparentAction.ADD_PRODUCTSPEC, "", spec));
                 }
-                _isAcceptIng = false;
             }
         }
 
