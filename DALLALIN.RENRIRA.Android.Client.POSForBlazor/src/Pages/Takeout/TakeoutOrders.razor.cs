@@ -928,10 +928,11 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Takeout
                         if (item.Flavors != null && item.Flavors.Count > 0)
                         {
                             // Flavor quantity is recomputed from BaseQuantity and the item
-                            // quantity, and stamped with the current time and worker.
+                            // quantity, already negated above, and stamped with the current time
+                            // and worker.
                             foreach (FlavorItem flavorItem in item.Flavors)
                             {
-                                flavorItem.Quantity = 0M - (flavorItem.BaseQuantity * item.Quantity);
+                                flavorItem.Quantity = flavorItem.BaseQuantity * item.Quantity;
 
                                 flavorItem.CreateDate = DateTimeUtil.GetNowFormat();
                                 flavorItem.CreateUser = BusinessConsts.Worker.No;
@@ -939,7 +940,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Takeout
                         }
 
                         //退货没有数量 不退促销活动
-                        if (item.Quantity > 0 && item.Promotions != null && item.Promotions.Count > 0)
+                        if (item.Quantity != 0 && item.Promotions != null && item.Promotions.Count > 0)
                         {
                             foreach (PromotionItem promotionItem in item.Promotions)
                             {
