@@ -300,8 +300,8 @@ namespace DALLALIN.RENRIRA.Android.Business
                 //如果限次数并且小于1000次
                 if (limitCount < 1000 && limitCount > 0)
                 {
-                    //汇总当天积分次数
-                    limitCountNum = await ExecuteScalar<int>($"SELECT COUNT(*) FROM pos_order WHERE finishDate>='{DateTime.Now.ToString("yyyy-MM-dd 00:00:00")}' AND finishDate<='{DateTime.Now.ToString("yyyy-MM-dd 23:59:59")}' AND addPoint>0");
+                    //汇总该会员当天积分次数
+                    limitCountNum = await ExecuteScalar<int>($"SELECT COUNT(*) FROM pos_order WHERE finishDate>='{DateTime.Now.ToString("yyyy-MM-dd 00:00:00")}' AND finishDate<='{DateTime.Now.ToString("yyyy-MM-dd 23:59:59")}' AND addPoint>0 AND memberId=?", member.Id);
                 }
                 if (limitCount <= limitCountNum && limitCount > 0)
                 {
