@@ -116,13 +116,13 @@ namespace DALLALIN.RENRIRA.Android.Business
                                     decimal tempBargainPrice = bargainPrice;//原始价
                                     // The price never goes below the item's minimum price. It is
                                     // applied only if it is still below the sale price.
-                                    if (tempBargainPrice < item.MinPrice)
+                                    if (tempBargainPrice < temp.MinPrice)
                                     {
-                                        tempBargainPrice = item.MinPrice;
+                                        tempBargainPrice = temp.MinPrice;
                                     }
-                                    if (tempBargainPrice < item.SalePrice)
+                                    if (tempBargainPrice < temp.SalePrice)
                                     {
-                                        var tempPromotionItem = NewPromotion(item, PromotionType.线上促销);
+                                        var tempPromotionItem = NewPromotion(temp, PromotionType.线上促销);
                                         tempPromotionItem.Enabled = true;
                                         tempPromotionItem.PromotionId = promotionId;
                                         tempPromotionItem.PromotionMode = ticket.Mode;

@@ -141,14 +141,14 @@ namespace DALLALIN.RENRIRA.Android.Business
                                     // runs do not stack entries for the same Sn.
                                     orderitem.AttendPromotions.RemoveAll(x => x.PromotionSn == ticket.Sn && x.PromotionType == PromotionType.ZJTJ);
                                     decimal DiscountPrice = specialPrice;
-                                    // The price is raised to MinPrice when it falls below it, and
-                                    // the entry is only added when the result is still below
-                                    // SalePrice.
-                                    if (DiscountPrice < item.MinPrice)
-                                        DiscountPrice = item.MinPrice;
-                                    if (DiscountPrice < item.SalePrice)
+                                    // The price is raised to the line's MinPrice when it falls
+                                    // below it, and the entry is only added when the result is
+                                    // still below the line's SalePrice.
+                                    if (DiscountPrice < orderitem.MinPrice)
+                                        DiscountPrice = orderitem.MinPrice;
+                                    if (DiscountPrice < orderitem.SalePrice)
                                     {
-                                        var pi = PromotionBusiness.NewPromotion(item, PromotionType.ZJTJ);
+                                        var pi = PromotionBusiness.NewPromotion(orderitem, PromotionType.ZJTJ);
                                         pi.Enabled = true;
                                         pi.PromotionId = promotionId;
                                         pi.PromotionMode = ticket.Mode;
