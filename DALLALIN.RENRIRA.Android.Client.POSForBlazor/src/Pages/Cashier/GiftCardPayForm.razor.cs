@@ -629,8 +629,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                             return;
                         }
                         paying = true;
-                        decimal _currentPay = TryConvertUtil.ToDecimal(currentPayText);
                         await BeforeAccept();
+                        // Read after the check, which lowers the amount to a looked-up card's balance.
+                        decimal _currentPay = TryConvertUtil.ToDecimal(currentPayText);
                         if (PaymentVerify && CurrentPayMode != null && giftCard != null)
                         {
                             payNo = payNoOri + BusinessConsts.NextPayNoSuffix;
