@@ -476,10 +476,11 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                                 item.SendTime = DateTimeUtil.TransDate2Human(item.SendTime);
                             }
 
-                            // The whole list is replaced rather than merged. Selection is kept
-                            // only through nowNotice, whose ID is looked up again in
-                            // OnOrderGridActivated.
+                            // The whole list is replaced rather than merged. The selection is
+                            // moved to the reloaded entry with the same ID, so its read flag is
+                            // current.
                             noticeDetailInfo = noticeList;
+                            nowNotice = noticeList.Find(x => x.ID == nowNotice?.ID) ?? nowNotice;
 
                             if (noticeDetailInfo == null || noticeDetailInfo.Count == 0)
                             {
