@@ -225,9 +225,10 @@ public class NoticeForm : BaseDialog<BootstrapBlazor.Components.DialogResult>
         try
         {
             List<string> recipientIds = new();
-            // The server call always marks the current notice; a notice passed in becomes current
-            // only after the server confirms the mark, and stays not current if the call fails.
-            recipientIds.Add(nowNotice.RecipientID);
+            // The server call marks the notice passed in, or the current notice when none is; a
+            // notice passed in becomes current only after the server confirms the mark, and stays
+            // not current if the call fails.
+            recipientIds.Add((notice ?? nowNotice).RecipientID);
             if (recipientIds != null && recipientIds.Count > 0)
             {
                 await Task.Run(async () =>
@@ -241,9 +242,9 @@ public class NoticeForm : BaseDialog<BootstrapBlazor.Components.DialogResult>
                         // value as the reason.
                         if (ret.Item3.ToString() == "1")
                         {
-                            // On success the current notice is removed from the list before the
-                            // argument becomes current, so the list holds only notices not yet
-                            // confirmed as read.
+                            // On success the notice that was current, which has been shown and
+                            // marked before, is removed from the list before the argument becomes
+                            // current.
                             noticeDetailInfo.Remove(nowNotice);
                             if (notice != null)
                             {
