@@ -460,9 +460,10 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Deposit
                 return;
             }
 
-            // The previous order and selection are cleared before the new results load, so no
-            // selection can point at an order from an earlier search.
+            // The previous order, its items and the selection are cleared before the new results
+            // load, so no selection can point at an order from an earlier search.
             selectedOrder = null;
+            depositItems?.Clear();
             selectedDepositItems = new List<DepositOrderItem>();
 
             await this.Invoke(async () =>
