@@ -331,6 +331,8 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports
 
         protected override async Task OnInitializedAsync()
         {
+            //1.1. 查询类别
+            productCategory = BusinessDataService.BuilderCategoryNodes("");
             //1.2. 查询品牌
             productBrands = BusinessDataCache.Cache.Brands.DeepCloneByEmit().Select(t => new SelectedItem()
             {

@@ -238,6 +238,7 @@ public class ReportDepositProductSum : BaseComponent
 
     protected override async Task OnInitializedAsync()
     {
+        productCategory = BusinessDataService.BuilderCategoryNodes("");
         productBrands = BusinessDataCache.Cache.Brands.DeepCloneByEmit().Select(t => new SelectedItem { Text = t.Name, Value = t.Id }).ToList();
         // An empty value is the all-brands choice and is inserted first so it shows at the top.
         productBrands.Insert(0, new SelectedItem() { Value = string.Empty, Text = "全部品牌" });
