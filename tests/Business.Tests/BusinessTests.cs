@@ -83,6 +83,43 @@ public class BusinessTests
     }
 
     [Fact]
+    public async Task A_quantity_tier_price_builds_each_lines_entry_from_that_line()
+    {
+        await Ready;
+        var milk = new ProductExt { Id = "P3", SpecId = "SP3", Name = "酸奶", SalePrice = 10m, SpecList = new List<ProductSpec>() };
+        var bread = new ProductExt { Id = "P4", SpecId = "SP4", Name = "面包", SalePrice = 8m, MinPrice = 7.5m, SpecList = new List<ProductSpec>() };
+        var today = DateTime.Now.ToString("yyyy-MM-dd");
+        BusinessDataCache.Cache.PromotionEntitys = new List<PromotionEntity>
+        {
+            new PromotionEntity
+            {
+                Ticket = new PromotionTicket { Id = "PT2", Sn = "SN2", Type = "p_t_s_fullquantity", Mode = "01", ScopeType = "01", Status = 1,
+                    StartDate = today, EndDate = today, StartTime = "00:00:00", EndTime = "23:59:59" },
+                Products = new List<PromotionProduct>
+                {
+                    new PromotionProduct { ProductId = "P3", SpecId = "SP3", LowerQuantityLimit = 2m, UpperQuantityLimit = 99m, SpecialPrice = 7m },
+                    new PromotionProduct { ProductId = "P4", SpecId = "SP4", LowerQuantityLimit = 2m, UpperQuantityLimit = 99m, SpecialPrice = 7m }
+                }
+            }
+        };
+        var biz = OrderBusiness.Instance;
+        var order = biz.NewOrderObject(null);
+        var first = biz.NewOrderItem(order, milk, OrderItemJoinType.扫描条码);
+        var second = biz.NewOrderItem(order, milk, OrderItemJoinType.扫描条码);
+        var other = biz.NewOrderItem(order, bread, OrderItemJoinType.扫描条码);
+        order.Items.AddRange(new[] { first, second, other });
+
+        // The cashier's engine groups every listed spec: the bread line's entry is its own, floored at its minimum price.
+        await PromotionEngine.Calculate(order, first);
+        var entry = Assert.Single(other.AttendPromotions, p => p.PromotionType == PromotionType.ZJTJ);
+        Assert.Equal((other.Id, 7.5m), (entry.ItemId, entry.BargainPrice));
+
+        // The quantity-plus path (PromotionBusiness) groups lines of the same spec: the second milk line's entry is its own.
+        await PromotionBusiness.Calculate(order, first);
+        Assert.Equal(second.Id, Assert.Single(second.AttendPromotions, p => p.PromotionType == PromotionType.线上促销).ItemId);
+    }
+
+    [Fact]
     public async Task A_member_taken_off_a_sale_leaves_no_member_on_the_order()
     {
         await Ready;
