@@ -120,6 +120,27 @@ public class BusinessTests
     }
 
     [Fact]
+    public async Task Another_members_points_order_today_leaves_this_members_daily_limit_free()
+    {
+        await Ready;
+        var db = new InitBusiness().GetDb();
+        await db.InsertAsync(new MemberPointRule { Id = "R1", LevelId = "1", PointType = 2, CountPointValue = 5m, LimitCount = 1 });
+        await BusinessDataCache.Cache.UpdateCache<MemberPointRule>();
+        await db.InsertAsync(new OrderObject { Id = "O-M9", TradeNo = "T-M9", MemberId = "M9", AddPoint = 5m });
+
+        var member = new Member { Id = "M3", Name = "王五", DefaultCard = new MemberCard { CardNo = "C3", IsConsumePoint = 1 } };
+        var order = OrderBusiness.Instance.NewOrderObject(member);
+        var item = OrderBusiness.Instance.NewOrderItem(order, new ProductExt { Id = "P5", SpecId = "SP5", SalePrice = 12m, PointFlag = 1, SpecList = new List<ProductSpec>() }, OrderItemJoinType.扫描条码);
+        order.Items.Add(item);
+        OrderBusiness.Calculate(item, false);
+        OrderBusiness.Calculate(order);
+
+        var (ok, _, points) = await MemberBusiness.Instance.CalculateMemberOrderPoint(member, order);
+
+        Assert.Equal((true, 5m), (ok, points));
+    }
+
+    [Fact]
     public async Task A_member_taken_off_a_sale_leaves_no_member_on_the_order()
     {
         await Ready;
