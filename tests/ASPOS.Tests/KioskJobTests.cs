@@ -242,6 +242,22 @@ public class KioskJobTests(KioskApp app)
         Assert.Equal(app.PrinterIp, PrintHelper.GetPrinterTicket(PrintTicketEnum.结账单).Single().PrinterItem.IpAddress);
     }
 
+    [Fact] // the saved printer tried at 58 mm and left unsaved: the cache and the database keep 80 mm
+    public void J20a_a_test_print_left_unsaved_keeps_the_saved_printer()
+    {
+        int tests() { lock (app.Printed) return app.Printed.Count(b => System.Text.Encoding.GetEncoding("GBK").GetString(b).Contains("测试打印")); }
+        var before = tests();
+        using (var s = app.Ready("printer-setting"))
+        {
+            s.Until(() => s.Main.FindAll(".dropdown-item").Any(e => e.TextContent.Trim() == "58"));
+            s.Tap(() => s.Main.FindAll(".dropdown-item").First(e => e.TextContent.Trim() == "58"));
+            s.Click("测试");
+            s.Until(() => tests() > before);
+        }
+        Assert.Equal(80, BusinessDataCache.Cache.PrinterItems.Single().PageWidth);
+        Assert.Equal(80, new InitBusiness().GetDb().Table<PrinterItem>().ToListAsync().Result.Single().PageWidth);
+    }
+
     [Fact] // on the saved printer: the sale's receipt, its reprint and the shift slip come out of it
     public void J20b_receipt_and_shift_slip_printed()
     {
