@@ -4,6 +4,7 @@ using DALLALIN.RENRIRA.Android.Business.Apis;
 using DALLALIN.RENRIRA.Android.Client.POSForBlazor;
 using DALLALIN.RENRIRA.Android.Common;
 using DALLALIN.RENRIRA.Android.Model;
+using DALLALIN.RENRIRA.Android.Model.DataModels;
 using Newtonsoft.Json.Linq;
 
 namespace POS.Tests;
@@ -80,6 +81,25 @@ public class OnlineTests(PosApp app)
         s.Until(() => OrderBusiness.Instance.GetOrderByTradeNo("WT-RETURN").Result.Count == 1);
         Assert.Equal(-7.0m, OrderBusiness.Instance.GetOrderByTradeNo("WT-RETURN").Result[0].PaidAmount);
         s.Until(() => s.Main.Markup.Contains("退货成功") && s.Main.FindAll(".modal-dialog").Count == 0);
+    }
+
+    [Fact]
+    public async Task Approving_the_return_of_a_line_with_a_flavor_and_a_promotion_books_both_negative()
+    {
+        await app.FirstRun;
+        using var s = OpenShop(app);
+        // the line comes with its pay share, so the return is booked from the line as it is (not recalculated)
+        var order = Order("WT-FLAVOR", 12, returnStatus: 1);
+        var item = (JObject)order["items"]![0]!;
+        item["flavors"] = JArray.FromObject(new[] { new { id = "WT-FLAVOR-F", tradeNo = "WT-FLAVOR", name = "加冰", count = 2, baseQuantity = 1 } });
+        item["promotions"] = JArray.FromObject(new[] { new { id = "WT-FLAVOR-P", tradeNo = "WT-FLAVOR", promotionType = (int)PromotionType.线上促销, reason = "线上促销", amount = 7.0, discountAmount = 0.5 } });
+        item["itemPayList"] = JArray.FromObject(new[] { new { id = "WT-FLAVOR-S", tradeNo = "WT-FLAVOR", no = "05", name = "微信", shareAmount = 7.0 } });
+        await Publish("mallOrders", order);
+        ClickInRow(s, "WT-FLAVOR", "同意");
+        s.Until(() => OrderBusiness.Instance.GetOrderByTradeNo("WT-FLAVOR").Result.Count == 1);
+        var flavor = (await OrderBusiness.Instance.Query<FlavorItem>("select * from pos_order_item_make where tradeNo=?", "WT-FLAVOR")).Single();
+        var promotion = (await OrderBusiness.Instance.Query<PromotionItem>("select * from pos_order_item_promotion where tradeNo=?", "WT-FLAVOR")).Single();
+        Assert.Equal((-2m, -7.0m, -0.5m), (flavor.Quantity, promotion.Amount, promotion.DiscountAmount));
     }
 
     [Fact]
