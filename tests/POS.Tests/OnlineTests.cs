@@ -117,6 +117,65 @@ public class OnlineTests(PosApp app)
         s.Until(() => new NoticeApi().StoreNoticeList(0).Result.ListData.Count < unread && s.Main.FindAll(".modal-dialog").Count == 0);
     }
 
+    static List<NoticeDetailInfo> Notices(int status) => new NoticeApi().StoreNoticeList(status).Result!.ListData;
+
+    /// <summary>Reads every unread notice on the server: the notice key then opens the list (门店公告), and a test's own notices are the only unread ones.</summary>
+    static async Task ReadAllNotices()
+    {
+        var unread = Notices(0);
+        if (unread.Count > 0) await new NoticeApi().StoreNoticeRead(unread.Select(n => n.RecipientID).ToList());
+    }
+
+    static void OpenNotices(Screen s) => s.Click(() => s.Main.Find("img[src*='notice.png']").ParentElement!);
+
+    /// <summary>The close key (q) as a cashier presses it (slower than a scanner, so it reaches the shortcut keys).</summary>
+    void PressClose()
+    {
+        Thread.Sleep(150);
+        app.Host.Activity.DispatchKeyEvent(new Android.Views.KeyEvent(Android.Views.KeyEventActions.Down, Android.Views.Keycode.Q));
+        app.Host.Activity.DispatchKeyEvent(new Android.Views.KeyEvent(Android.Views.KeyEventActions.Up, Android.Views.Keycode.Q));
+    }
+
+    [Fact]
+    public async Task Next_in_the_notice_dialog_reads_the_notice_it_shows_so_closing_after_it_leaves_none_unread()
+    {
+        await app.FirstRun;
+        using var s = OpenShop(app);
+        await ReadAllNotices();
+        foreach (var theme in new[] { "通知甲", "通知乙" })
+            await Publish("notices", JObject.FromObject(new { storeId = "20001", theme, type = 1, content = "请查看", publisher = "总部" }));
+        OpenNotices(s);
+        s.Until(() => Notices(0).Count == 1);
+        s.Click("下一条(t)");
+        PressClose();
+        s.Until(() => Notices(0).Count == 0 && s.Main.FindAll(".modal-dialog").Count == 0);
+    }
+
+    [Fact]
+    public async Task A_notice_read_by_opening_it_in_the_notice_list_can_then_be_deleted()
+    {
+        await app.FirstRun;
+        using var s = OpenShop(app);
+        await ReadAllNotices();
+        OpenNotices(s);
+        s.Until(() => s.Main.Markup.Contains("删除(d)"));
+        // a second after any notice before it, so it is the newest: the refresh lists it first and opens it
+        await Task.Delay(1000);
+        await Publish("notices", JObject.FromObject(new { storeId = "20001", theme = "待删通知", type = 1, content = "请删除", publisher = "总部" }));
+        s.Click("刷新(r)");
+        s.Until(() => s.Main.FindAll(".notice-item.selected").Any(n => n.TextContent.Contains("待删通知")));
+        // opening it reads it; delete, which acts on a read notice only, then asks to confirm
+        s.Until(() =>
+        {
+            if (!s.Main.Markup.Contains("确认要删除公告吗")) s.Click("删除(d)");
+            return s.Main.Markup.Contains("确认要删除公告吗");
+        });
+        s.Click("确认");
+        s.Until(() => Notices(2).All(n => n.Theme != "待删通知"));
+        PressClose();
+        s.Until(() => s.Main.FindAll(".modal-dialog").Count == 0);
+    }
+
     /// <summary>Types into the input of a dialog field by its label.</summary>
     static void Fill(Screen s, string label, string value) =>
         s.Type(() => s.Main.Find("#" + s.Main.FindAll(".modal-dialog label").Last(l => l.TextContent.Contains(label)).GetAttribute("for")), value);
