@@ -475,6 +475,34 @@ public class SettingsTests(PosApp app)
         finally { listener.Stop(); }
     }
 
+    [Fact] // the test print of a saved printer being edited uses the form's values; leaving unsaved keeps the saved printer
+    public async Task J9_a_test_print_while_editing_a_printer_leaves_the_saved_printer_unchanged()
+    {
+        await app.FirstRun;
+        var (ip, listener, received) = NetworkPrinter();
+        string id = null;
+        try
+        {
+            using var s = app.Open();
+            AddNetworkPrinter(s, ip, "编辑前", "挂单");
+            id = BusinessDataCache.Cache.PrinterItems.Single(p => p.Name == "编辑前").Id;
+            s.Nav.NavigateTo("edit-printer/" + id);
+            AngleSharp.Dom.IElement Name() => s.Main.FindAll("label").FirstOrDefault(l => l.TextContent.Trim() == "打印机名称：")?.ParentElement!.QuerySelector("input");
+            s.Until(() => Name()?.GetAttribute("value") == "编辑前");
+            s.Type(Name, "编辑后");
+            Press(s, "测试");
+            s.Until(() => received.IsCompleted);
+            s.Nav.NavigateTo("printer-manager");
+            s.Until(() => s.Main.FindAll(".used-printer-item").Count > 0);
+            Assert.Equal("编辑前", BusinessDataCache.Cache.PrinterItems.Single(p => p.Id == id).Name);
+        }
+        finally
+        {
+            listener.Stop();
+            if (id != null) await SettingBusiness.Instance.DeletePrinterItem(BusinessDataCache.Cache.PrinterItems.Single(p => p.Id == id));
+        }
+    }
+
     /// <summary>The member page with member 8800001 found by the keypad.</summary>
     static void FindMember(Screen s)
     {
