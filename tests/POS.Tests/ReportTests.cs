@@ -235,6 +235,24 @@ public class ReportTests(PosApp app)
         s.Nav.NavigateTo("index");
     }
 
+    [Fact] // the category filter of both deposit product reports (tabs 3 and 4) lists the store's categories under 全部类别
+    public async Task H8_the_deposit_product_reports_offer_the_categories_in_their_category_filter()
+    {
+        await app.FirstRun;
+        using var s = app.Open();
+        s.Until(() => s.Nav.Uri.EndsWith("/index"));
+        void Lists<TReport>(string tab) where TReport : class, Microsoft.AspNetCore.Components.IComponent
+        {
+            s.Nav.NavigateTo("report-deposit-index/" + tab);
+            s.Until(() => s.Main.FindComponents<TReport>() is [var report]
+                && report.FindComponents<BootstrapBlazor.Components.SelectTree<DALLALIN.RENRIRA.Android.Client.POSForBlazor.Data.TreeData>>() is [var tree]
+                && new[] { "全部类别", "食品", "生鲜" }.All(tree.Markup.Contains));
+        }
+        Lists<DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports.ReportDepositProductSum>("3");
+        Lists<DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Reports.ReportDepositProductQty>("4");
+        s.Nav.NavigateTo("index");
+    }
+
     /// <summary>The member's deposit of the given number found by the member's mobile, all of it taken back after the member's password.</summary>
     static void Pick(Screen s, string depositNo)
     {
