@@ -203,10 +203,10 @@ public partial class Backend
         _ = Publish(topic, new JObject { ["type"] = type, ["subType"] = subType, ["resTopic"] = "", ["sendDate"] = Now(), ["data"] = data }.ToString(Formatting.None));
 
     /// <summary>Adds a row the way the online shop or the head office would (mallOrders: a new online order,
-    /// notices: a store notice) and tells the store's terminals.</summary>
+    /// notices: a store notice) and tells the store's terminals; makeCategories: a make category, fetched with the next download.</summary>
     public JObject Admin(string col, JObject row)
     {
-        if (col is not ("mallOrders" or "notices" or "appVersions")) throw Fail($"不能添加[{col}]");
+        if (col is not ("mallOrders" or "notices" or "appVersions" or "makeCategories")) throw Fail($"不能添加[{col}]");
         lock (gate)
         {
             // a new app version: its package (base64 "package") is served under /files
@@ -224,6 +224,7 @@ public partial class Backend
             row["tenantId"] ??= store["tenantId"];
             row["storeId"] ??= store["id"];
             Col(col).Add(row);
+            if (col == "makeCategories") return row;
             var topic = $"notify/ls/{store.S("tenantId")}/{store.S("code")}";
             // subType 1: new orders, 11: return applications
             if (col == "mallOrders")
@@ -231,5 +232,13 @@ public partial class Backend
             else { row["readFlag"] ??= 0; row["recipientId"] ??= NewId(); row["sendTime"] ??= Now(); Notify(topic, "StoreNotifyMsg", "", row.S("theme") ?? "门店通知"); }
             return row;
         }
+    }
+
+    /// <summary>Removes a make category added by Admin.</summary>
+    public JObject AdminRemove(string col, string id)
+    {
+        if (col != "makeCategories") throw Fail($"不能删除[{col}]");
+        lock (gate) Col(col).Rows().Where(r => r.Is("id", id)).ToList().ForEach(r => r.Remove());
+        return new JObject { ["id"] = id };
     }
 }

@@ -54,6 +54,7 @@ public static class ServerHost
             await Reply(ctx, backend.HandleUpload(env, file?.FileName, bytes));
         });
         app.MapPost("/admin/{col}", async (HttpContext ctx, string col) => await Reply(ctx, backend.Admin(col, JObject.Parse(await Body(ctx)))));
+        app.MapDelete("/admin/{col}/{id}", async (HttpContext ctx, string col, string id) => await Reply(ctx, backend.AdminRemove(col, id)));
         app.MapGet("/files/{name}", (string name) => backend.Files.TryGetValue(name, out var b) ? Results.Bytes(b, "application/octet-stream") : Results.NotFound());
         app.MapPost("/gateway/Trade/{op}", async (HttpContext ctx, string op) => await Reply(ctx, gateway.Handle(op, await Body(ctx))));
         app.Lifetime.ApplicationStopping.Register(() => broker?.StopAsync().Wait());

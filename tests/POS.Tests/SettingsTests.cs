@@ -342,6 +342,33 @@ public class SettingsTests(PosApp app)
     }
 
 
+    [Fact] // make categories come in pages of 2000: the full download fetches them to the last page of the server's total
+    public async Task A3_a_full_download_fetches_more_than_one_page_of_make_categories()
+    {
+        await app.FirstRun;
+        using var http = new HttpClient();
+        var admin = BusinessConsts.ApiUrl.Replace("/api", "/admin/makeCategories");
+        var ids = Enumerable.Range(1, 2001).Select(i => $"mk{i}").ToList();
+        try
+        {
+            foreach (var id in ids)
+                (await http.PostAsync(admin, new StringContent($"{{\"id\":\"{id}\",\"no\":\"{id}\",\"name\":\"做法{id}\",\"type\":1,\"isRadio\":1,\"orderNo\":9}}"))).EnsureSuccessStatusCode();
+            using var s = app.Open();
+            Go(s, "setting-index");
+            Press(s, "数据下载");
+            s.Until(() => s.Main.Markup.Contains("全量下载"));
+            Press(s, "全量下载");
+            s.Until(() => !s.Main.Markup.Contains("全量下载"), 120);
+            Assert.Equal(ids.Count, BusinessDataCache.Cache.MakeCategories.Count(c => c.Id.StartsWith("mk")));
+        }
+        finally
+        {
+            foreach (var id in ids) await http.DeleteAsync(admin + "/" + id);
+            await WorkerBusiness.Instance.Execute("delete from pos_make_category where id like 'mk%'");
+            await BusinessDataCache.Cache.UpdateCache<MakeCategory>();
+        }
+    }
+
     [Fact]
     public async Task J2_a_hotkey_set_for_a_cashier_key_runs_that_key_on_the_cashier_page()
     {
