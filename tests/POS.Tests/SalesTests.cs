@@ -514,6 +514,25 @@ public class SalesTests(PosApp app)
     }
 
     [Fact]
+    public async Task A_product_with_two_specs_takes_one_line_when_Enter_is_pressed_twice_on_its_spec_dialog()
+    {
+        await Weighing(1m, s =>
+        {
+            s.Click("生鲜");
+            s.Until(() => s.Main.FindAll(".product-item").Any(x => x.TextContent.Contains("香蕉")));
+            s.Click(() => s.Main.FindAll(".product-item").First(x => x.TextContent.Contains("香蕉")));
+            s.Until(() => s.Main.FindAll(".specs-items").Count == 2);
+            // a fast cashier's two Enters, both in before the renderer gets to the first
+            s.Main.InvokeAsync(() => { Press(Keycode.Enter); Press(Keycode.Enter); Thread.Sleep(150); }).Wait();
+            s.Until(() => Cart(s).Count > 0 && s.Main.FindAll(".modal-dialog").Count == 0);
+            Thread.Sleep(1000);
+            Assert.Single(OrderBusiness.Instance.LoadUnFinishedOrder().Items);
+            Assert.Equal(1m, OrderBusiness.Instance.LoadUnFinishedOrder().Items[0].Quantity);
+            CancelOrder(s);
+        });
+    }
+
+    [Fact]
     public async Task An_unknown_barcode_is_created_on_the_server_and_sold()
     {
         await app.FirstRun;
