@@ -380,6 +380,23 @@ public class CheckoutTests(PosApp app)
     }
 
     [Fact]
+    public async Task A_cart_of_50_yuan_whose_plan_is_confirmed_twice_takes_five_off_once()
+    {
+        var (s, before) = await Checkout();
+        s.Click(() => Modal(s, "结账").QuerySelector(".btn-close"));
+        s.Until(() => s.Main.FindAll(".modal-dialog").Count == 0);
+        for (var i = 0; i < 6; i++) { Thread.Sleep(200); s.Click("吐司面包"); }
+        s.Fire(() => s.Main.Find(".checkout-key"), e => e.MouseDown());
+        s.Until(() => s.Main.Markup.Contains("满送-全场-买满50元减5元") && s.Main.FindAll(".promotion-item.selected").Count == 1);
+        // the plan ticked at the start (five off), confirmed twice before the first confirm is through
+        s.Main.InvokeAsync(() => { for (var i = 0; i < 2; i++) Modal(s, "促销方案").QuerySelectorAll("button").Last(x => x.TextContent.Trim() == "确定").Click(); }).Wait();
+        s.Until(() => s.Main.FindAll(".modal-dialog").Count == 1 && Modal(s, "结账").TextContent.Contains("应收金额：56.40"));
+        Press(s, "结账", "完成");
+        var order = Saved(s, before, "01");
+        Assert.Single(await OrderBusiness.Instance.Query<PromotionOrder>("select * from pos_order_promotion where orderId=? and promotionSn='PR0004'", order.Id));
+    }
+
+    [Fact]
     public async Task Hotkey_set_for_union_pay_in_the_settings_opens_it_in_the_checkout_dialog()
     {
         await app.FirstRun;
