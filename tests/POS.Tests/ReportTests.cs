@@ -273,6 +273,9 @@ public class ReportTests(PosApp app)
         s.Type(() => s.Main.Find("input[placeholder='请输入会员密码']"), "123456");
         s.Click("确认(Enter)");
         s.Until(() => s.Main.Markup.Contains("取货成功"));
+        // the search run again lists what is left, with no order chosen and so no items to tick
+        s.Until(() => !s.Main.FindAll("tr").Any(r => r.TextContent.Contains(depositNo)));
+        Assert.Empty(s.Main.FindAll(".modal-dialog input[type=checkbox]"));
         s.Click("退出");
     }
 
