@@ -349,14 +349,21 @@ public class CheckoutTests(PosApp app)
         Assert.Equal([18.50m], Pays(order).Select(p => p.PaidAmount));
     }
 
-    [Fact]
-    public async Task A_cart_of_50_yuan_and_6_items_takes_both_whole_order_plans_five_off_and_a_chosen_free_gift()
+    /// <summary>The water of Checkout and six loaves (61.40, seven items) taken to checkout, where the whole-order plans are offered.</summary>
+    async Task<(Screen s, int orders)> FiftyYuanCheckout()
     {
         var (s, before) = await Checkout();
         s.Click(() => Modal(s, "结账").QuerySelector(".btn-close"));
         s.Until(() => s.Main.FindAll(".modal-dialog").Count == 0);
         for (var i = 0; i < 6; i++) { Thread.Sleep(200); s.Click("吐司面包"); }
         s.Fire(() => s.Main.Find(".checkout-key"), e => e.MouseDown());
+        return (s, before);
+    }
+
+    [Fact]
+    public async Task A_cart_of_50_yuan_and_6_items_takes_both_whole_order_plans_five_off_and_a_chosen_free_gift()
+    {
+        var (s, before) = await FiftyYuanCheckout();
         s.Until(() => s.Main.Markup.Contains("满送-全场-买满50元减5元") && s.Main.Markup.Contains("满送-全场-买满6个商品送赠品"));
         s.Click(() => Modal(s, "促销方案").QuerySelectorAll(".promotion-item")[1]);
         Press(s, "促销方案", "确定");
@@ -382,11 +389,7 @@ public class CheckoutTests(PosApp app)
     [Fact]
     public async Task A_cart_of_50_yuan_whose_plan_is_confirmed_twice_takes_five_off_once()
     {
-        var (s, before) = await Checkout();
-        s.Click(() => Modal(s, "结账").QuerySelector(".btn-close"));
-        s.Until(() => s.Main.FindAll(".modal-dialog").Count == 0);
-        for (var i = 0; i < 6; i++) { Thread.Sleep(200); s.Click("吐司面包"); }
-        s.Fire(() => s.Main.Find(".checkout-key"), e => e.MouseDown());
+        var (s, before) = await FiftyYuanCheckout();
         s.Until(() => s.Main.Markup.Contains("满送-全场-买满50元减5元") && s.Main.FindAll(".promotion-item.selected").Count == 1);
         // the plan ticked at the start (five off), confirmed twice before the first confirm is through
         s.Main.InvokeAsync(() => { for (var i = 0; i < 2; i++) Modal(s, "促销方案").QuerySelectorAll("button").Last(x => x.TextContent.Trim() == "确定").Click(); }).Wait();

@@ -128,14 +128,6 @@ public class OnlineTests(PosApp app)
 
     static void OpenNotices(Screen s) => s.Click(() => s.Main.Find("img[src*='notice.png']").ParentElement!);
 
-    /// <summary>The close key (q) as a cashier presses it (slower than a scanner, so it reaches the shortcut keys).</summary>
-    void PressClose()
-    {
-        Thread.Sleep(150);
-        app.Host.Activity.DispatchKeyEvent(new Android.Views.KeyEvent(Android.Views.KeyEventActions.Down, Android.Views.Keycode.Q));
-        app.Host.Activity.DispatchKeyEvent(new Android.Views.KeyEvent(Android.Views.KeyEventActions.Up, Android.Views.Keycode.Q));
-    }
-
     [Fact]
     public async Task Next_in_the_notice_dialog_reads_the_notice_it_shows_so_closing_after_it_leaves_none_unread()
     {
@@ -147,7 +139,7 @@ public class OnlineTests(PosApp app)
         OpenNotices(s);
         s.Until(() => Notices(0).Count == 1);
         s.Click("下一条(t)");
-        PressClose();
+        app.Press(Android.Views.Keycode.Q);
         s.Until(() => Notices(0).Count == 0 && s.Main.FindAll(".modal-dialog").Count == 0);
     }
 
@@ -172,7 +164,7 @@ public class OnlineTests(PosApp app)
         });
         s.Click("确认");
         s.Until(() => Notices(2).All(n => n.Theme != "待删通知"));
-        PressClose();
+        app.Press(Android.Views.Keycode.Q);
         s.Until(() => s.Main.FindAll(".modal-dialog").Count == 0);
     }
 

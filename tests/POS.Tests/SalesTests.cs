@@ -29,14 +29,6 @@ public class SalesTests(PosApp app)
             app.Host.Activity.DispatchKeyEvent(e);
     }
 
-    /// <summary>One key as a cashier presses it (slower than a scanner, so it reaches the shortcut keys).</summary>
-    void Press(Keycode key)
-    {
-        Thread.Sleep(150);
-        app.Host.Activity.DispatchKeyEvent(new KeyEvent(KeyEventActions.Down, key));
-        app.Host.Activity.DispatchKeyEvent(new KeyEvent(KeyEventActions.Up, key));
-    }
-
     static List<string> Cart(Screen s) => s.Main.FindAll(".cart-item-wrap").Select(x => string.Join(" ", x.TextContent.Split((char[])null, StringSplitOptions.RemoveEmptyEntries))).ToList();
 
     static void Key(Screen s, string name) => s.Fire(() => s.Main.FindAll(".shortcut-item").First(x => x.TextContent.Trim() == name), e => e.MouseDown());
@@ -460,8 +452,8 @@ public class SalesTests(PosApp app)
         s.Until(() => s.Main.FindAll(".reason-item").Select(r => r.TextContent).SequenceEqual(new[] { "商品破损", "顾客不满意" }));
         s.Click("顾客不满意");
         s.Until(() => s.Main.Find(".reason-item.selected").TextContent == "顾客不满意");
-        Press(Keycode.A);
-        Press(Keycode.E);
+        app.Press(Keycode.A);
+        app.Press(Keycode.E);
         s.Until(() => s.Main.Markup.Contains("确认退单"));
         s.Click("确认");
         s.Until(() => s.Main.Markup.Contains("退货成功"));
@@ -494,14 +486,20 @@ public class SalesTests(PosApp app)
         finally { await BusinessDataCache.Cache.SaveConfig("store", "add_product_check_stock", "0"); }
     }
 
+    /// <summary>Taps 香蕉 (two specs) in the 生鲜 category.</summary>
+    static void TapBanana(Screen s)
+    {
+        s.Click("生鲜");
+        s.Until(() => s.Main.FindAll(".product-item").Any(x => x.TextContent.Contains("香蕉")));
+        s.Click(() => s.Main.FindAll(".product-item").First(x => x.TextContent.Contains("香蕉")));
+    }
+
     [Fact]
     public async Task A_product_with_two_specs_asks_for_one_and_the_spec_key_changes_it()
     {
         await Weighing(1m, s =>
         {
-            s.Click("生鲜");
-            s.Until(() => s.Main.FindAll(".product-item").Any(x => x.TextContent.Contains("香蕉")));
-            s.Click(() => s.Main.FindAll(".product-item").First(x => x.TextContent.Contains("香蕉")));
+            TapBanana(s);
             s.Until(() => s.Main.Markup.Contains("选择规格：香蕉") && s.Main.FindAll(".specs-items").Count == 2);
             s.Click(() => s.Main.FindAll(".specs-items").First(x => x.TextContent.Contains("精品")));
             s.Until(() => Cart(s).Count > 0 && Cart(s)[0].StartsWith("香蕉(精品)"));
@@ -518,12 +516,10 @@ public class SalesTests(PosApp app)
     {
         await Weighing(1m, s =>
         {
-            s.Click("生鲜");
-            s.Until(() => s.Main.FindAll(".product-item").Any(x => x.TextContent.Contains("香蕉")));
-            s.Click(() => s.Main.FindAll(".product-item").First(x => x.TextContent.Contains("香蕉")));
+            TapBanana(s);
             s.Until(() => s.Main.FindAll(".specs-items").Count == 2);
             // a fast cashier's two Enters, both in before the renderer gets to the first
-            s.Main.InvokeAsync(() => { Press(Keycode.Enter); Press(Keycode.Enter); Thread.Sleep(150); }).Wait();
+            s.Main.InvokeAsync(() => { app.Press(Keycode.Enter); app.Press(Keycode.Enter); Thread.Sleep(150); }).Wait();
             s.Until(() => Cart(s).Count > 0 && s.Main.FindAll(".modal-dialog").Count == 0);
             Thread.Sleep(1000);
             Assert.Single(OrderBusiness.Instance.LoadUnFinishedOrder().Items);
