@@ -65,7 +65,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                     if (promotions.Count > 1)
                     {
                         //每个时段活动内部按照第一个货品id再次分组
-                        var promotionGroup = promotions.GroupBy(c => c.Products.FirstOrDefault()?.ProductId)?.ToList();
+                        var promotionGroup = promotions.GroupBy(c => c.Products?.FirstOrDefault()?.ProductId)?.ToList();
                         if (promotionGroup != null && promotionGroup.Count > 1)
                         {
                             promotionGroup.ForEach(a =>
