@@ -83,6 +83,29 @@ public class BusinessTests
     }
 
     [Fact]
+    public async Task Two_category_discounts_without_product_rows_still_discount_the_item()
+    {
+        await Ready;
+        var juice = new ProductExt { Id = "P6", SpecId = "SP6", CategoryId = "C1", Name = "果汁", SalePrice = 10m, SpecList = new List<ProductSpec>() };
+        var today = DateTime.Now.ToString("yyyy-MM-dd");
+        // As the cache builds them when the store has no promotion product rows: Products stays null.
+        BusinessDataCache.Cache.PromotionEntitys = new[] { (Id: "PT3", Category: "C1", Discount: 80m), (Id: "PT4", Category: "C2", Discount: 90m) }.Select(p => new PromotionEntity
+        {
+            Ticket = new PromotionTicket { Id = p.Id, Sn = p.Id, Type = "c_d_s_zjzk", Mode = "01", ScopeType = "01", Status = 1,
+                StartDate = today, EndDate = today, StartTime = "00:00:00", EndTime = "23:59:59" },
+            Categorys = new List<PromotionCategory> { new PromotionCategory { PromotionId = p.Id, CategoryId = p.Category, Discount = p.Discount } }
+        }).ToList();
+        var order = OrderBusiness.Instance.NewOrderObject(null);
+        var item = OrderBusiness.Instance.NewOrderItem(order, juice, OrderItemJoinType.扫描条码);
+        order.Items.Add(item);
+
+        var (effect, _, _) = await PromotionEngine.Calculate(order, item);
+        OrderBusiness.Calculate(item, false);
+
+        Assert.Equal((true, 8m), (effect, item.Price));
+    }
+
+    [Fact]
     public async Task A_quantity_tier_price_builds_each_lines_entry_from_that_line()
     {
         await Ready;
