@@ -395,12 +395,11 @@ namespace DALLALIN.RENRIRA.Android.Common
             }
             try
             {
-                // ChangeType can also throw FormatException or OverflowException, and only
-                // InvalidCastException is caught here.
+                // ChangeType can also throw OverflowException, which is not caught here.
                 t = (T)System.Convert.ChangeType(value, typeof(T));
 
             }
-            catch (System.InvalidCastException) //invalid cast, return default value
+            catch (System.Exception e) when (e is System.InvalidCastException or System.FormatException) //invalid cast or format, return default value
             {
                 t = defaultValue == null ? default(T) : (T)defaultValue;
             }
