@@ -1581,7 +1581,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                                 if (theLeastCost > itemTotalAmount)
                                 {
                                     unusable.Add(scoupon.CouponNo, $"不满足条件，满[{theLeastCost.ToString()}]可用，当前合计[{itemTotalAmount.ToString()}]");
-                                    break;
+                                    continue;
                                 }
                                 var theDiscountValue = scoupon.DiscountValue;
                                 if (scoupon.DiscountType == 2)
