@@ -1747,7 +1747,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                         unusable.Add(coupon.CouponNo, "未生效");
                         continue;
                     }
-                    var endDate = DateTime.Parse(coupon.EndEffectiveTime);
+                    var endDate = string.IsNullOrWhiteSpace(coupon.EndEffectiveTime) ? DateTime.MaxValue : DateTime.Parse(coupon.EndEffectiveTime);
                     if (now.CompareTo(endDate) >= 0)
                     {
                         unusable.Add(coupon.CouponNo, "已过期");
