@@ -1804,7 +1804,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                             var fitRange = coupon.FitRange;
                             switch (fitRange)
                             {
-                                case 1://不限范围
+                                case 1://特殊商品外
                                     if (coupon.LeastCost > orderInfo.ReceivableAmount)
                                     {
                                         unusable.Add(coupon.CouponNo, $"未达到使用条件，消费满[{coupon.LeastCost.ToString()}]可用");
@@ -1812,7 +1812,7 @@ namespace DALLALIN.RENRIRA.Android.Business
                                     }
                                     foreach (var item in orderInfo.Items)
                                     {
-                                        if (coupounItems.IndexOf(item) < 0)
+                                        if (coupounItems.IndexOf(item) < 0 && item.RowType != OrderRowType.ProductGiveaway && (coupon.ExgoodsList == null || !coupon.ExgoodsList.Exists(y => y.SpecId == item.SpecId)))
                                         {
                                             coupounItems.Add(item);
                                         }
