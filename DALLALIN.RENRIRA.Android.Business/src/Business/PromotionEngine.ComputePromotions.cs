@@ -467,11 +467,10 @@ namespace DALLALIN.RENRIRA.Android.Business
                         //-------step.1.1 系统遍历已参与商品规则,寻找最优的叠加规则
                         var ticket1 = attendPromotion.Ticket;
 
-                        var categories1 = attendPromotion.AttendOrderItems.Select(o => o.CategoryId).ToList();
+                        var categories1 = attendPromotion.AttendOrderItems.Select(o => o.SpecId).ToList();
 
-                        // Category ids and whitelisted spec ids are merged into one key list. Each
-                        // key is then matched against SpecId, so a category id only adds quantity
-                        // if it equals some SpecId.
+                        // The items' spec ids and whitelisted spec ids are merged into one key
+                        // list. Each key is then matched against SpecId.
                         categories1.AddRange(whilteSpecIds1);
 
                         var uniqueElements1 = categories1.Distinct().ToList();
