@@ -28,7 +28,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
         private List<PromotionGiftProduct> selectGiftProduct = [];
 
         /// <summary>
-        /// Flat row shape for the table; ProductId is the row key and the link back to
+        /// Flat row shape for the table; ProductId and SpecId are the row key and the link back to
         /// giftProductDataSource.
         /// </summary>
         private class GiftProductExtend {
@@ -37,6 +37,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             public decimal Quantity { get; set; }
             public decimal SalePrice { get; set; }
             public string ProductId { get; set; }
+            public string SpecId { get; set; }
         }
 
         private List<GiftProductExtend> products = [];
@@ -104,7 +105,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
         /// </summary>
         /// <param name="productId"></param>
         /// <returns></returns>
-        private Task CheckPromotionProductGift(string productId = "", bool checkAll = false)
+        private Task CheckPromotionProductGift(string productId = "", bool checkAll = false, string specId = null)
         {
             // A null or blank id clears the whole selection: the clear-all button passes "" and
             // select-all passes null so it starts from empty before adding every gift.
@@ -114,7 +115,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             }
             else
             {
-                var gift = giftProductDataSource.FirstOrDefault(x => x.ProductId == productId);
+                var gift = giftProductDataSource.FirstOrDefault(x => x.ProductId == productId && x.SpecId == specId);
                 // Selection is by reference to the PromotionGiftProduct held in
                 // giftProductDataSource, so after a search rebuilds that list, membership is
                 // checked against the same gift objects from the promotion.
@@ -198,6 +199,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
                         Barcode = dbProduct.BarCode,
                         ProductName = productName,
                         ProductId = gift.ProductId,
+                        SpecId = gift.SpecId,
                         Quantity = gift.Quantity,
                         SalePrice = dbProduct.SalePrice,
                     });
