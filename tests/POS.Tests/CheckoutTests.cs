@@ -360,6 +360,20 @@ public class CheckoutTests(PosApp app)
         return (s, before);
     }
 
+    /// <summary>Ticks the checkbox of a row of the gift dialog as the page script does: it calls the component's
+    /// [JSInvokable] handler that Checkbox's init handed it.</summary>
+    static void TickGift(Screen s, Func<IElement> row)
+    {
+        s.Until(() => row()?.QuerySelector("input") != null);
+        var box = row().QuerySelector("input");
+        var ctx = (BunitContext)typeof(Screen).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .First(f => f.FieldType == typeof(BunitContext)).GetValue(s);
+        var a = ctx.JSInterop.Invocations["init"].Last(x => x.Arguments.Count == 3 && x.Arguments[0] as string == box.Id).Arguments;
+        var checkbox = a[1].GetType().GetProperty("Value").GetValue(a[1]);
+        var click = checkbox.GetType().GetMethod((string)a[2]);
+        s.Main.InvokeAsync(async () => await (dynamic)click.Invoke(checkbox, new object[click.GetParameters().Length])).Wait();
+    }
+
     [Fact]
     public async Task A_cart_of_50_yuan_and_6_items_takes_both_whole_order_plans_five_off_and_a_chosen_free_gift()
     {
@@ -368,14 +382,7 @@ public class CheckoutTests(PosApp app)
         s.Click(() => Modal(s, "促销方案").QuerySelectorAll(".promotion-item")[1]);
         Press(s, "促销方案", "确定");
         s.Until(() => s.Main.Markup.Contains("选择赠品"));
-        // the page script ticks a checkbox: it calls the component's [JSInvokable] handler that Checkbox's init handed it
-        var box = Modal(s, "选择赠品").QuerySelectorAll("tr").First(r => r.TextContent.Contains("矿泉水550ml")).QuerySelector("input");
-        var ctx = (BunitContext)typeof(Screen).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-            .First(f => f.FieldType == typeof(BunitContext)).GetValue(s);
-        var a = ctx.JSInterop.Invocations["init"].Last(x => x.Arguments.Count == 3 && x.Arguments[0] as string == box.Id).Arguments;
-        var checkbox = a[1].GetType().GetProperty("Value").GetValue(a[1]);
-        var click = checkbox.GetType().GetMethod((string)a[2]);
-        s.Main.InvokeAsync(async () => await (dynamic)click.Invoke(checkbox, new object[click.GetParameters().Length])).Wait();
+        TickGift(s, () => Modal(s, "选择赠品").QuerySelectorAll("tr").FirstOrDefault(r => r.TextContent.Contains("矿泉水550ml")));
         Press(s, "选择赠品", "确定(Enter)");
         s.Until(() => s.Main.FindAll(".modal-dialog").Count == 1 && Modal(s, "结账").TextContent.Contains("矿泉水550ml"));
         Press(s, "结账", "完成");
@@ -384,6 +391,24 @@ public class CheckoutTests(PosApp app)
         var gift = (await OrderBusiness.Instance.Query<OrderItem>("select * from pos_order_item where orderId=? and giftQuantity=1", order.Id)).Single();
         Assert.Equal(("71002", "满6件送赠品"), (gift.SpecId, gift.GiftReason));
         Assert.Contains(await OrderBusiness.Instance.Query<PromotionOrder>("select * from pos_order_promotion where orderId=?", order.Id), p => p.PromotionSn == "PR0004" && p.DiscountAmount == 5m);
+    }
+
+    [Fact]
+    public async Task Of_two_gift_specs_of_one_product_the_second_row_ticked_is_the_gift_given()
+    {
+        var (s, before) = await FiftyYuanCheckout();
+        s.Until(() => s.Main.Markup.Contains("满送-全场-买满6个商品送赠品"));
+        s.Click(() => Modal(s, "促销方案").QuerySelectorAll(".promotion-item")[1]);
+        Press(s, "促销方案", "确定");
+        s.Until(() => s.Main.Markup.Contains("选择赠品"));
+        // the gifts 香蕉 默认 (71006) and 香蕉 精品 (71008): the second row is ticked
+        TickGift(s, () => Modal(s, "选择赠品").QuerySelectorAll("tr").Where(r => r.TextContent.Contains("香蕉")).ElementAtOrDefault(1));
+        Press(s, "选择赠品", "确定(Enter)");
+        s.Until(() => s.Main.FindAll(".modal-dialog").Count == 1 && Modal(s, "结账").TextContent.Contains("香蕉"));
+        Press(s, "结账", "完成");
+        var order = Saved(s, before, "01");
+        var gift = (await OrderBusiness.Instance.Query<OrderItem>("select * from pos_order_item where orderId=? and giftQuantity=1", order.Id)).Single();
+        Assert.Equal("71008", gift.SpecId);
     }
 
     [Fact]
