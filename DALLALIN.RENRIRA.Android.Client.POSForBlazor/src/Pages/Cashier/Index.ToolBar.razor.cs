@@ -1660,12 +1660,12 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
             // An order that already has a give-away product is accepted without the trial run.
             if (orderObject.HasGiveProduct()) return true;
 
-            // IsEnabled changes the live order before it decides anything. It sets Enabled to 2,
-            // marks the first item as a gift, recalculates that item and keeps only its
-            // 赠送 promotions. These changes stay even when the method returns false.
+            // IsEnabled sets the live order's Enabled to 2 before it decides anything. The trial
+            // works on a copy of the first item: the copy is marked as a gift, recalculated and
+            // keeps only its 赠送 promotions, so the order's own item is left as it was.
             orderObject.Enabled = 2;
 
-            var promotionItem = orderObject.Items[0];
+            var promotionItem = ObjectCopyUtil.DeepCloneByEmit(orderObject.Items[0]);
             promotionItem.CashierAction = CashierAction.Gift;
             OrderBusiness.Calculate(promotionItem);
             promotionItem.Promotions = promotionItem.Promotions.Where(x => x.PromotionType == PromotionType.赠送).Select(x => x).ToList();
