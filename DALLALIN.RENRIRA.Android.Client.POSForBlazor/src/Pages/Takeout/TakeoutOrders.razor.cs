@@ -82,9 +82,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Takeout
             // The payload is read by reflection, so it must expose OrderStatus and OrderType
             // properties. If either is missing, GetProperty returns null and the next call throws.
             Type type = args.Data.GetType();
-            // The pushed status replaces the user's status filter before the reload, so the list
-            // switches to the status named in the message.
-            orderStatus = type.GetProperty("OrderStatus").GetValue(args.Data, null).ToString();
+            // The pushed status replaces the user's status filter only when the message is for the
+            // source shown (below), so the list switches to the status named in the message.
+            string pushedStatus = type.GetProperty("OrderStatus").GetValue(args.Data, null).ToString();
             string orderType = type.GetProperty("OrderType").GetValue(args.Data, null).ToString();
 
             // Any order type other than 拼团 is treated as a 微店 message.
@@ -94,10 +94,10 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Takeout
                 sourceEnum = TicketSourceEnum.拼团;
             }
 
-            // Messages for the other source are ignored, but the status filter has already been
-            // overwritten above.
+            // Messages for the other source are ignored and leave the status filter as it is.
             if (sourceEnum == orderSource)
             {
+                orderStatus = pushedStatus;
                 // The push arrives outside the render context, so the reload is marshalled through
                 // InvokeAsync before it touches component state.
                 await InvokeAsync(async () =>
