@@ -227,6 +227,23 @@ public class OnlineTests(PosApp app)
     }
 
     [Fact]
+    public async Task A_shop_order_message_while_group_orders_show_leaves_their_status_filter()
+    {
+        await app.FirstRun;
+        using var s = OpenShop(app);
+        s.Click("拼团");
+        s.Click(() => s.Main.FindAll(".dropdown-item").FirstOrDefault(i => i.TextContent.Trim() == "已收货"));
+        // a received group order of today, added by the shop: its message (a new 微店 order, 待处理) comes while 拼团 shows
+        var order = Order("WT-GROUP", 3);
+        order["x_group"] = 1; order["groupOrderStatus"] = 3;
+        await Publish("mallOrders", order);
+        s.Until(() => s.Main.Markup.Contains("有新的微店订单"));
+        // the search still asks for 已收货 group orders, not for the pushed 待处理
+        s.Click("搜索");
+        s.Until(() => s.Main.FindAll("tr").Any(tr => tr.TextContent.Contains("WT-GROUP")));
+    }
+
+    [Fact]
     public async Task The_shop_is_set_to_rest_and_open_again_on_the_server_and_auto_accept_is_kept_locally()
     {
         await app.FirstRun;
