@@ -398,7 +398,7 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Member
                 {"giftAmount", GiftAmount},
                 {"preAmount", DecimalUtils.Fen2Yuan(response.PreAmount.ToDecimal())},
                 {"aftAmount", DecimalUtils.Fen2Yuan(response.AftAmount.ToDecimal())},
-                {"orderNo", response.TradeNo?.ToString()}
+                {"orderNo", response.TradeNo?.ToString() ?? string.Empty}
             };
 
             //打印小票不要阻塞处理
