@@ -2319,9 +2319,9 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
             }
 
             var newProduct = ObjectCopyUtil.DeepCloneByEmit(product);
-            // When a clerk is required, SelectSaleManEnable adds the product itself, and the next
-            // line adds it again.
-            await SelectSaleManEnable(newProduct, quantity, joinType, labelAmount);
+            // When a clerk is required, SelectSaleManEnable may add the product itself; it is then
+            // not added again here.
+            if (await SelectSaleManEnable(newProduct, quantity, joinType, labelAmount)) return;
             LogUtil.Info($"选择商品<{newProduct.Name}>");
             await AddGridRowGetWeight(newProduct, quantity, joinType, labelAmount);
         }
@@ -2329,7 +2329,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
         /// <summary>
         /// 是否需要选择导购员
         /// </summary>
-        private async Task SelectSaleManEnable(ProductExt product, decimal quantity, OrderItemJoinType joinType,
+        private async Task<bool> SelectSaleManEnable(ProductExt product, decimal quantity, OrderItemJoinType joinType,
             decimal labelAmount = 0)
         {
             var orderWorkerNoNotNull =
@@ -2337,15 +2337,17 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
             if (!string.IsNullOrEmpty(orderWorkerNoNotNull) && orderWorkerNoNotNull.Equals("1") &&
                 string.IsNullOrEmpty(orderObject.SalesName))
             {
-                await SelectSalesForm(product, quantity, joinType, labelAmount);
+                return await SelectSalesForm(product, quantity, joinType, labelAmount);
             }
+
+            return false;
         }
 
         /// <summary>
         /// 选择导购员
         /// </summary>
         /// <returns></returns>
-        private async Task SelectSalesForm(ProductExt product, decimal quantity, OrderItemJoinType joinType,
+        private async Task<bool> SelectSalesForm(ProductExt product, decimal quantity, OrderItemJoinType joinType,
             decimal labelAmount = 0)
         {
             var curSales = BusinessConsts.Worker;
@@ -2358,11 +2360,14 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
                 await AddGridRowGetWeight(product, quantity, joinType, labelAmount);
                 await RefreshGrid(true); //刷新界面
                 LogUtil.Info($"先选择导购({salesTemp.Name})，后选择商品<{product.Name}>");
+                return true;
             }
             else
             {
                 await SettingSaleMan(curSales, false);
             }
+
+            return false;
         }
 
         /// <summary>
