@@ -65,6 +65,22 @@ public class KioskJobTests(KioskApp app)
         Assert.Equal(3, OrderBusiness.Instance.LoadUnFinishedOrder().Items.Count);
     }
 
+    [Fact] // the store requires a clerk on each sale: the products scanned before one is chosen are added once each
+    public void J02a_products_scanned_with_a_clerk_required_are_added_once()
+    {
+        using var s = Kiosk();
+        var clerkRequired = new LineSalesSetting { SetKey = "order_worker_notNull", SetValue = "1" };
+        BusinessDataCache.Cache.SalesSetting.Add(clerkRequired);
+        try
+        {
+            StartSale(s);
+            s.Scan("6901234567891");
+            s.Until(() => OrderBusiness.Instance.LoadUnFinishedOrder()?.Items.Any(x => x.ProductName == "矿泉水550ml") == true);
+            Assert.Equal([("可乐330ml", 1m), ("矿泉水550ml", 1m)], OrderBusiness.Instance.LoadUnFinishedOrder().Items.Select(x => (x.ProductName, x.Quantity)));
+        }
+        finally { BusinessDataCache.Cache.SalesSetting.Remove(clerkRequired); }
+    }
+
     [Fact] // a member buys cola past its special-price limit of 5, then the member is taken off
     public void J03_J04_the_special_price_limit_holds_for_a_member_and_after_the_member_is_cancelled()
     {
