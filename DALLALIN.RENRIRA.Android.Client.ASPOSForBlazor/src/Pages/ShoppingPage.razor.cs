@@ -1895,14 +1895,15 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
 
         private async Task<bool> MergeSameProduct(ProductExt product, OrderItem master)
         {
-            // Rows are not merged when auto-merge is "0" or when the item is weighed. Otherwise
-            // the existing row of the same spec is incremented instead of adding a new row.
+            // Rows are not merged when auto-merge is "0", when the item is weighed, or when it comes
+            // with a quantity other than 1 (the increment below adds only 1). Otherwise the
+            // existing row of the same spec is incremented instead of adding a new row.
             if (BusinessDataCache.Cache.GetLineSalesSetting("auto_add_quantity_when_sale") == "0")
             {
                 return false;
             }
 
-            if (master.WeightFlag == 1)
+            if (master.WeightFlag == 1 || master.Quantity != 1)
             {
                 return false;
             }
