@@ -81,6 +81,32 @@ public class KioskJobTests(KioskApp app)
         finally { BusinessDataCache.Cache.SalesSetting.Remove(clerkRequired); }
     }
 
+    [Fact] // bundles made as they are sold, a toast for each 0.25 kg of bananas: 1.25 kg of bananas with a toast in the cart makes 6 toasts
+    public void J02b_a_bundle_made_of_a_product_already_in_the_cart_keeps_its_quantity()
+    {
+        using var s = Kiosk();
+        LineSalesSetting[] bundling = [new() { SetKey = "auto_add_quantity_when_sale", SetValue = "1" }, new() { SetKey = "auto_transfer_binding_product_when_sale", SetValue = "1" }];
+        var rule = new ProductContact { MasterSpecId = "71004", SlaveSpecId = "71006", SlaveNum = 0.25m };
+        BusinessDataCache.Cache.SalesSetting.AddRange(bundling);
+        BusinessDataCache.Cache.ProductContacts.Add(rule);
+        try
+        {
+            s.Click("开始购物");
+            s.Until(() => s.Nav.Uri.EndsWith("/shopping"));
+            s.Scan("6901234567893");
+            s.Until(() => s.Main.Markup.Contains("吐司面包"));
+            s.Scan("2200006012502"); // scale label: banana, 1.250 kg
+            decimal Toasts() => OrderBusiness.Instance.LoadUnFinishedOrder().Items.Where(x => x.SpecId == "71004").Sum(x => x.Quantity);
+            s.Until(() => Toasts() != 1);
+            Assert.Equal(6m, Toasts());
+        }
+        finally
+        {
+            foreach (var x in bundling) BusinessDataCache.Cache.SalesSetting.Remove(x);
+            BusinessDataCache.Cache.ProductContacts.Remove(rule);
+        }
+    }
+
     [Fact] // a member buys cola past its special-price limit of 5, then the member is taken off
     public void J03_J04_the_special_price_limit_holds_for_a_member_and_after_the_member_is_cancelled()
     {
