@@ -811,7 +811,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
             {
                 // The scan must resolve as an authorisation code, not a worker code, before a
                 // manual check is offered.
-                CheckQrAuth(inputVal, true);
+                if (!await Invoke(() => { CheckQrAuth(inputVal, true); return Task.CompletedTask; })) return;
                 var r = await AlertDialog.ShowConfirm("核销订单完成交易", "操作提示", true, true, Size.Small, "确认", "取消");
                 if (r == DialogResult.Yes)
                 {
