@@ -197,6 +197,17 @@ public class KioskJobTests(KioskApp app)
         Assert.Equal(order.TradeNo, Saved(order.Id).TradeNo);
     }
 
+    [Fact] // a staff code that is not a check code, scanned in a sale: the kiosk says so and offers no check
+    public void J12a_a_prefixed_code_that_is_not_a_check_code_is_refused_with_its_message()
+    {
+        using var s = Kiosk();
+        StartSale(s);
+        s.Scan("renrira:10010001:worker:1001");
+        // the kiosk's own message (a message the page lets escape is shown by the framework's error boundary instead)
+        s.Until(() => s.Main.FindAll(".message .alert").Any(m => m.TextContent.Contains("不是核销码")));
+        Assert.DoesNotContain("核销订单完成交易", s.Main.Markup);
+    }
+
     [Fact] // the payment is taken but the sale cannot be saved: the cart, saved too, is back as it was
     public void J12b_a_checkout_failing_after_the_payment_leaves_the_saved_cart_unsettled()
     {
