@@ -466,8 +466,9 @@ namespace DALLALIN.RENRIRA.Android.Client.POSForBlazor.Pages.Cashier
         /// <returns></returns>
         private async Task<bool> MergeSameProduct(ProductExt product, OrderItem master)
         {
-            // Merging is on unless the setting is exactly "0". Weighed items always get a new row.
-            if (BusinessDataCache.Cache.GetLineSalesSetting("auto_add_quantity_when_sale") != "0" && master.WeightFlag != 1)
+            // Merging is on unless the setting is exactly "0". Weighed items always get a new row,
+            // and so do items added with a quantity other than 1 (the add-product action adds only 1).
+            if (BusinessDataCache.Cache.GetLineSalesSetting("auto_add_quantity_when_sale") != "0" && master.WeightFlag != 1 && master.Quantity == 1)
             {
                 //订单已存在相同商品（除称重），相同行合并数量
                 string specId = product.SpecId;
