@@ -486,6 +486,39 @@ public class SalesTests(PosApp app)
         finally { await BusinessDataCache.Cache.SaveConfig("store", "add_product_check_stock", "0"); }
     }
 
+    [Fact]
+    public async Task A_bundle_made_of_a_product_already_in_the_cart_keeps_its_quantity()
+    {
+        await app.FirstRun;
+        // the store's settings: bundles made as they are sold; a bundle rule: a loaf for each 2 bottles of water
+        LineSalesSetting[] bundling = [new() { SetKey = "auto_add_quantity_when_sale", SetValue = "1" }, new() { SetKey = "auto_transfer_binding_product_when_sale", SetValue = "1" }];
+        var rule = new ProductContact { MasterSpecId = "71004", SlaveSpecId = "71002", SlaveNum = 2 };
+        BusinessDataCache.Cache.SalesSetting.AddRange(bundling);
+        BusinessDataCache.Cache.ProductContacts.Add(rule);
+        try
+        {
+            using var s = await Cashier();
+            Scan("6901234567893");
+            s.Until(() => Cart(s).Count == 1 && Cart(s)[0].Contains("1 9.9 9.90"));
+            Scan("6901234567891");
+            s.Until(() => Cart(s).Count == 2 && Cart(s)[1].Contains("矿泉水550ml"));
+            // 6 bottles make 3 loaves, with the loaf already in the cart 4
+            Key(s, "数量");
+            s.Until(() => s.Main.FindAll(".modal-dialog").Count > 0);
+            app.Press(Android.Views.Keycode.Del); // the 1 shown goes
+            Scan("6");
+            decimal Loaves() => OrderBusiness.Instance.LoadUnFinishedOrder().Items.Where(x => x.SpecId == "71004").Sum(x => x.Quantity);
+            s.Until(() => !Cart(s).Any(x => x.Contains("矿泉水550ml")) && Loaves() != 1);
+            Assert.Equal(4m, Loaves());
+            CancelOrder(s);
+        }
+        finally
+        {
+            foreach (var x in bundling) BusinessDataCache.Cache.SalesSetting.Remove(x);
+            BusinessDataCache.Cache.ProductContacts.Remove(rule);
+        }
+    }
+
     /// <summary>Taps 香蕉 (two specs) in the 生鲜 category.</summary>
     static void TapBanana(Screen s)
     {
