@@ -65,6 +65,48 @@ public class KioskJobTests(KioskApp app)
         Assert.Equal(3, OrderBusiness.Instance.LoadUnFinishedOrder().Items.Count);
     }
 
+    [Fact] // the store requires a clerk on each sale: the products scanned before one is chosen are added once each
+    public void J02a_products_scanned_with_a_clerk_required_are_added_once()
+    {
+        using var s = Kiosk();
+        var clerkRequired = new LineSalesSetting { SetKey = "order_worker_notNull", SetValue = "1" };
+        BusinessDataCache.Cache.SalesSetting.Add(clerkRequired);
+        try
+        {
+            StartSale(s);
+            s.Scan("6901234567891");
+            s.Until(() => OrderBusiness.Instance.LoadUnFinishedOrder()?.Items.Any(x => x.ProductName == "矿泉水550ml") == true);
+            Assert.Equal([("可乐330ml", 1m), ("矿泉水550ml", 1m)], OrderBusiness.Instance.LoadUnFinishedOrder().Items.Select(x => (x.ProductName, x.Quantity)));
+        }
+        finally { BusinessDataCache.Cache.SalesSetting.Remove(clerkRequired); }
+    }
+
+    [Fact] // bundles made as they are sold, a toast for each 0.25 kg of bananas: 1.25 kg of bananas with a toast in the cart makes 6 toasts
+    public void J02b_a_bundle_made_of_a_product_already_in_the_cart_keeps_its_quantity()
+    {
+        using var s = Kiosk();
+        LineSalesSetting[] bundling = [new() { SetKey = "auto_add_quantity_when_sale", SetValue = "1" }, new() { SetKey = "auto_transfer_binding_product_when_sale", SetValue = "1" }];
+        var rule = new ProductContact { MasterSpecId = "71004", SlaveSpecId = "71006", SlaveNum = 0.25m };
+        BusinessDataCache.Cache.SalesSetting.AddRange(bundling);
+        BusinessDataCache.Cache.ProductContacts.Add(rule);
+        try
+        {
+            s.Click("开始购物");
+            s.Until(() => s.Nav.Uri.EndsWith("/shopping"));
+            s.Scan("6901234567893");
+            s.Until(() => s.Main.Markup.Contains("吐司面包"));
+            s.Scan("2200006012502"); // scale label: banana, 1.250 kg
+            decimal Toasts() => OrderBusiness.Instance.LoadUnFinishedOrder().Items.Where(x => x.SpecId == "71004").Sum(x => x.Quantity);
+            s.Until(() => Toasts() != 1);
+            Assert.Equal(6m, Toasts());
+        }
+        finally
+        {
+            foreach (var x in bundling) BusinessDataCache.Cache.SalesSetting.Remove(x);
+            BusinessDataCache.Cache.ProductContacts.Remove(rule);
+        }
+    }
+
     [Fact] // a member buys cola past its special-price limit of 5, then the member is taken off
     public void J03_J04_the_special_price_limit_holds_for_a_member_and_after_the_member_is_cancelled()
     {
@@ -153,6 +195,17 @@ public class KioskJobTests(KioskApp app)
         s.Click("确认");
         s.Until(() => s.Nav.Uri.EndsWith("/pay-success/" + order.Id));
         Assert.Equal(order.TradeNo, Saved(order.Id).TradeNo);
+    }
+
+    [Fact] // a staff code that is not a check code, scanned in a sale: the kiosk says so and offers no check
+    public void J12a_a_prefixed_code_that_is_not_a_check_code_is_refused_with_its_message()
+    {
+        using var s = Kiosk();
+        StartSale(s);
+        s.Scan("renrira:10010001:worker:1001");
+        // the kiosk's own message (a message the page lets escape is shown by the framework's error boundary instead)
+        s.Until(() => s.Main.FindAll(".message .alert").Any(m => m.TextContent.Contains("不是核销码")));
+        Assert.DoesNotContain("核销订单完成交易", s.Main.Markup);
     }
 
     [Fact] // the payment is taken but the sale cannot be saved: the cart, saved too, is back as it was

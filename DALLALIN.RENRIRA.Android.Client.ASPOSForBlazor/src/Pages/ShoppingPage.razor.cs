@@ -811,7 +811,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
             {
                 // The scan must resolve as an authorisation code, not a worker code, before a
                 // manual check is offered.
-                CheckQrAuth(inputVal, true);
+                if (!await Invoke(() => { CheckQrAuth(inputVal, true); return Task.CompletedTask; })) return;
                 var r = await AlertDialog.ShowConfirm("核销订单完成交易", "操作提示", true, true, Size.Small, "确认", "取消");
                 if (r == DialogResult.Yes)
                 {
@@ -1895,14 +1895,15 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
 
         private async Task<bool> MergeSameProduct(ProductExt product, OrderItem master)
         {
-            // Rows are not merged when auto-merge is "0" or when the item is weighed. Otherwise
-            // the existing row of the same spec is incremented instead of adding a new row.
+            // Rows are not merged when auto-merge is "0", when the item is weighed, or when it comes
+            // with a quantity other than 1 (the increment below adds only 1). Otherwise the
+            // existing row of the same spec is incremented instead of adding a new row.
             if (BusinessDataCache.Cache.GetLineSalesSetting("auto_add_quantity_when_sale") == "0")
             {
                 return false;
             }
 
-            if (master.WeightFlag == 1)
+            if (master.WeightFlag == 1 || master.Quantity != 1)
             {
                 return false;
             }
@@ -2319,9 +2320,9 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
             }
 
             var newProduct = ObjectCopyUtil.DeepCloneByEmit(product);
-            // When a clerk is required, SelectSaleManEnable adds the product itself, and the next
-            // line adds it again.
-            await SelectSaleManEnable(newProduct, quantity, joinType, labelAmount);
+            // When a clerk is required, SelectSaleManEnable may add the product itself; it is then
+            // not added again here.
+            if (await SelectSaleManEnable(newProduct, quantity, joinType, labelAmount)) return;
             LogUtil.Info($"选择商品<{newProduct.Name}>");
             await AddGridRowGetWeight(newProduct, quantity, joinType, labelAmount);
         }
@@ -2329,7 +2330,7 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
         /// <summary>
         /// 是否需要选择导购员
         /// </summary>
-        private async Task SelectSaleManEnable(ProductExt product, decimal quantity, OrderItemJoinType joinType,
+        private async Task<bool> SelectSaleManEnable(ProductExt product, decimal quantity, OrderItemJoinType joinType,
             decimal labelAmount = 0)
         {
             var orderWorkerNoNotNull =
@@ -2337,15 +2338,17 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
             if (!string.IsNullOrEmpty(orderWorkerNoNotNull) && orderWorkerNoNotNull.Equals("1") &&
                 string.IsNullOrEmpty(orderObject.SalesName))
             {
-                await SelectSalesForm(product, quantity, joinType, labelAmount);
+                return await SelectSalesForm(product, quantity, joinType, labelAmount);
             }
+
+            return false;
         }
 
         /// <summary>
         /// 选择导购员
         /// </summary>
         /// <returns></returns>
-        private async Task SelectSalesForm(ProductExt product, decimal quantity, OrderItemJoinType joinType,
+        private async Task<bool> SelectSalesForm(ProductExt product, decimal quantity, OrderItemJoinType joinType,
             decimal labelAmount = 0)
         {
             var curSales = BusinessConsts.Worker;
@@ -2358,11 +2361,14 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
                 await AddGridRowGetWeight(product, quantity, joinType, labelAmount);
                 await RefreshGrid(true); //刷新界面
                 LogUtil.Info($"先选择导购({salesTemp.Name})，后选择商品<{product.Name}>");
+                return true;
             }
             else
             {
                 await SettingSaleMan(curSales, false);
             }
+
+            return false;
         }
 
         /// <summary>
