@@ -1762,11 +1762,11 @@ namespace DALLALIN.RENRIRA.Android.Client.ASPOSForBlazor.Pages
                                     {
                                         if (orderItem.Quantity > orderItem.SlaveNum)
                                         {
-                                            // The bundle count is the smallest whole-or-fractional
-                                            // ratio of quantity to required count. Any component
-                                            // at or below its required count caps the count at 1.
-                                            // For example, 6 and 4 against 2 each gives 2.
-                                            var num = orderItem.Quantity / orderItem.SlaveNum;
+                                            // The bundle count is the smallest number of whole sets
+                                            // the quantities make. Any component at or below its
+                                            // required count caps the count at 1. For example, 7
+                                            // and 4 against 2 each gives 2.
+                                            var num = Math.Floor(orderItem.Quantity / orderItem.SlaveNum);
                                             if (item == 0 && !isOne)
                                             {
                                                 contactQuantity = num;
