@@ -81,7 +81,7 @@ public class KioskJobTests(KioskApp app)
         finally { BusinessDataCache.Cache.SalesSetting.Remove(clerkRequired); }
     }
 
-    [Fact] // bundles made as they are sold, a toast for each 0.25 kg of bananas: 1.25 kg of bananas with a toast in the cart makes 6 toasts
+    [Fact] // bundles made as they are sold, a toast for each 0.25 kg of bananas: 1.3 kg of bananas with a toast in the cart makes 5 whole toasts, 6 in all
     public void J02b_a_bundle_made_of_a_product_already_in_the_cart_keeps_its_quantity()
     {
         using var s = Kiosk();
@@ -95,7 +95,7 @@ public class KioskJobTests(KioskApp app)
             s.Until(() => s.Nav.Uri.EndsWith("/shopping"));
             s.Scan("6901234567893");
             s.Until(() => s.Main.Markup.Contains("吐司面包"));
-            s.Scan("2200006012502"); // scale label: banana, 1.250 kg
+            s.Scan("2200006013002"); // scale label: banana, 1.300 kg
             decimal Toasts() => OrderBusiness.Instance.LoadUnFinishedOrder().Items.Where(x => x.SpecId == "71004").Sum(x => x.Quantity);
             s.Until(() => Toasts() != 1);
             Assert.Equal(6m, Toasts());
